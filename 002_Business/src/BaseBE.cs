@@ -1,0 +1,19 @@
+using Data.DAO.Commons;
+// Usings
+using NHibernate;
+using NHibernate.Linq;
+using System.Linq.Expressions;
+using DataExtensions;
+using Data;
+
+namespace Business
+{
+    public class BaseBE<T> where T : EntityBase
+    {
+        public string GetMessage(string message, int messageNumber)
+        {
+            MessageDAO messageDAO = new MessageDAO();
+            return message + "\n" + messageDAO.GetMessage(messageNumber);
+        }
+    }
+}

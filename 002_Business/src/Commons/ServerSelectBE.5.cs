@@ -1,0 +1,8 @@
+using Data.VO.Accounts;
+
+namespace Business.Commons
+{
+    public partial class ServerSelectBE
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace Business.ERP.BrilliantWhatsApp;
+#nullable disable
+/// <summary>
+/// Type with no members.
+/// </summary>
+public class BrilliantWhatsAppBE
+{
+}

@@ -1,0 +1,20 @@
+using Data.DAO.Masters;
+using Data.DAO.Settings;
+using Data.VO.Masters;
+using Data.VO.Settings;
+
+namespace Business.Settings
+{
+    /// <summary>
+    /// Saves the manufacturing setting.
+    /// </summary>
+    public class ManufacturingSettingBE
+    {
+        public async Task<string> Persist(ManufacturingSettingVO manufacturingSetting)
+        {
+            var dao = new ManufacturingSettingDAO();
+            var result = await dao.PersistAsync(manufacturingSetting);
+            return result;
+        }
+    }
+}

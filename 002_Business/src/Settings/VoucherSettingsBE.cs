@@ -1,0 +1,28 @@
+using Data.DAO.Settings;
+using Data.VO.Settings;
+
+namespace Business.Settings
+{
+    public class VoucherSettingsBE
+    {
+        /// <summary>
+        /// Only a single settings record may exist.
+        /// </summary>
+        public async Task<string> Persist(VoucherSettingsVO voucherSettings)
+        {
+            VoucherSettingsDAO voucherSettingsDAO =new VoucherSettingsDAO();
+            
+            // This check only refuses when more than one row already exists.
+            if (await voucherSettingsDAO.GetRowsCount() > 1)
+            {
+                throw new BEException("", BEException.MessageNumber.MoreThanTenant);
+            }
+            string result = await voucherSettingsDAO.PersistAsync(voucherSettings);
+            // The global auto-post flag and the lease settings are refreshed only after a
+            // successful persist.
+            Data.AppBaseEntity.IsAutoPost = voucherSettings.IsPost;
+            new RealEstate.LeaseBE().ResetLeaseSetting();
+            return result;
+        }
+ }
+}

@@ -1,0 +1,61 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using MethodDecorator.Fody.Interfaces;
+using Business.Accounts;
+using Data.CommonMethods;
+using Data.VO.Accounts;
+using Data.DAO.Accounts;
+using DTO.Models.Accounts;
+using Business;
+using Business.Commons;
+using DTO.OtherParams;
+using DTO.Commons;
+using Data.VO.Common;
+using Business.Logging;
+using Data.DAO.Settings;
+using Data.VO.Accounts.AccountReports;
+using DTO.DepositBook;
+using Business.SystemObjects.APIs;
+
+namespace DTO.Management.Accounts
+{
+    public class TeacherManager : ManagerBase
+    {
+        TeacherBE _be = new TeacherBE();
+        public async Task<IList<TeacherDTO>> GetTeacherList(TeacherSearch req)
+        {
+            // The range is clamped before use, 20 back and 10 ahead in the units ValidatePast and
+            // ValidateFuture apply.
+            DateTime fromDate = req.FromDate.ValidatePast(20);
+            DateTime toDate = req.ToDate.ValidateFuture(10);
+            // Account numbers are optional. An empty or null list gives no ids, which sends the
+            // lookup through customer/supplier codes instead.
+            IList<Guid> accountIDList = await CommonBE.GetIdListOptionalBy<AccountVO>(req.AccountNumberList?.Select(number => number.ToString()).ToList(), "AccountCodeList");
+            IList<Guid> customerSupplierIDList = new List<Guid>();
+            // Customer/supplier ids are filled only on this fallback path. When account numbers
+            // are given, the list stays empty.
+            if (accountIDList.Count == 0)
+            {
+                var customerSupplierBE = new CustomerSupplierBE();
+                var customerSupplierList = await customerSupplierBE.GetCustomerSupplierAccountListBy(req.CustomerSupplierCodeList, req.CustomerSupplierKind);
+                (accountIDList, customerSupplierIDList) = await customerSupplierBE.GetCustomerSupplierAccountIdListBy(customerSupplierList);
+            }
+            IList<Guid> costCenterIDList = new List<Guid>();
+            // Both lookups can come back empty: account numbers may be absent, and the
+            // customer/supplier path may match nothing. The report never runs without at least one
+            // account id.
+            if (accountIDList == null || accountIDList.Count == 0)
+                throw new BEException("AccountCodeList", BEException.MessageNumber.AccountNumberListCannotBeEmpty);
+            CurrencyVO localCurrency = await new CurrencyBE().GetLocalCurrency();
+            var ledgerSetting = await new CustomerSupplierSettingDAO().GetLedgerSetting();
+            // Ledger flags that have no stored value fall back to false. EnableAging and the
+            // period settings are passed as stored.
+            IList<TeacherVO> teacherList = await _be.GetTeacherBy("", accountIDList.ToList(), customerSupplierIDList.ToList(), costCenterIDList.ToList(), fromDate, toDate,
+                   localCurrency, 0, 0, null, null, true, CostCenterVO.RangeKinds.None, ledgerSetting["GroupByDate"] ?? false, ledgerSetting["AggregationAccounts"] ?? false,
+                   false,"","", ledgerSetting["AggregationEntryVouchers"] ?? false,"",false,true,ledgerSetting["EnableAging"], ledgerSetting["PeriodDays"], ledgerSetting["PeriodCount"], ledgerSetting["FetchAll"]);
+            return mapper.MapList<TeacherDTO>(teacherList);
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using AutoMapper;
+using Business;
+using Data;
+using Microsoft.Extensions.Logging;
+using DTO.Models;
+using DTO.Models.Accounts;
+using DTO.Models.Store;
+using DTO.Models.RealEstate;
+
+namespace DTO.Management
+{
+    public class ManagerBase
+    {
+
+        static ILoggerFactory loggerFactory = new LoggerFactory();
+        /// <summary>
+        /// One mapper is built once per process and shared by every manager, so any profile a
+        /// manager needs must be registered here before first use.
+        /// </summary>
+        public static IMapper mapper = new MapperConfiguration(cfg =>
+        {
+            cfg.AddProfile<AccountProfile>();
+
+            cfg.AddProfile<VoucherPropertyProfile>();
+
+            cfg.AddProfile<VoucherProfile>();
+
+            cfg.AddProfile<VoucherItemProfile>();
+
+            cfg.AddProfile<VoucherChequeProfile>();
+
+            cfg.AddProfile<CustomerSupplierProfile>();
+
+            cfg.AddProfile<OrderPropertyProfile>();
+
+            cfg.AddProfile<OrderProfile>();
+
+            cfg.AddProfile<OrderItemProfile>();
+
+            cfg.AddProfile<ItemProfile>();
+
+            cfg.AddProfile<InvoicePropertyProfile>();
+
+            cfg.AddProfile<InvoiceProfile>();
+
+            cfg.AddProfile<InvoiceItemProfile>();
+
+            cfg.AddProfile<StoreProfile>();
+
+            cfg.AddProfile<RealEstateProfile>();
+
+            cfg.AddProfile<RealEstateUnitProfile>();
+
+            cfg.AddProfile<RealEstateTemplateProfile>();
+
+            cfg.AddProfile<LeaseProfile>();
+
+            cfg.AddProfile<CurrencyProfile>();
+            cfg.AddProfile<ItemAttributeProfile>();
+            cfg.AddProfile<TaxProfile>();
+            cfg.AddProfile<TeacherProfile>();
+            // These profiles are named by namespace because their short names would be ambiguous
+            // or unresolved with the imported namespaces.
+            cfg.AddProfile<Models.Store.InvoiceItemMovementProfile>();
+            cfg.AddProfile<Models.Accounts.CostCenterProfile>();
+            cfg.AddProfile<Models.HR.EmployeeProfile>();
+            cfg.AddProfile<Models.HR.HRDictionaryProfile>();
+
+        }, loggerFactory).CreateMapper();
+    }
+
+}

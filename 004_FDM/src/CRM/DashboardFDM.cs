@@ -1,0 +1,8 @@
+namespace FDM.CRM;
+
+/// <summary>
+/// Dashboard facade with no members.
+/// </summary>
+public class DashboardFDM
+{
+}

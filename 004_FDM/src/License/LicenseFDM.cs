@@ -1,0 +1,14 @@
+using Business.License;
+using Business.License.Decode;
+using Data.VO.Lincense;
+using System.Security.Cryptography;
+
+namespace FDM.License
+{
+    /// <summary>
+    /// The class declares no members, so it offers no operations.
+    /// </summary>
+    public class LicenseFDM
+    {
+    }
+}

@@ -1,0 +1,48 @@
+using Data.VO.Online;
+using Business.Online;
+
+namespace FDM.Online
+{
+    /// <summary>
+    /// Front-layer entry for web user logins, user lookups and per-user menus; every call goes to a
+    /// fresh OnlineUserBE.
+    /// </summary>
+    public class OnlineUserFDM
+    {
+        public async Task<OnlineUserVO> LogIn(string username, string password)
+        {
+            return await new OnlineUserBE().LogIn(username, password);
+        }
+        /// <summary>
+        /// The caller may pass a null user id; this layer forwards it as it is.
+        /// </summary>
+        public async Task<OnlineUserVO> LogInPublic(Guid? userId)
+        {
+            return await new OnlineUserBE().LogInPublic(userId);
+        }
+
+        public async Task<IList<OnlineUserVO>> GetOnlineUserListBy()
+        {
+            return await new OnlineUserBE().GetOnlineUserListBy();
+        }
+
+        public async Task<OnlineUserVO> GetOnlineUserById(Guid id)
+        {
+            return await new OnlineUserBE().GetOnlineUserById(id);
+        }
+
+        public async Task<IList<OnlineUserWebMenuVO>> GetOnlineUserMenus(Guid onlineUserId)
+        {
+            return await new OnlineUserBE().GetOnlineUserMenus(onlineUserId);
+        }
+
+        /// <summary>
+        /// Returns the business layer's message string rather than throwing, so callers must
+        /// inspect the result.
+        /// </summary>
+        public async Task<string> Persist(OnlineUserVO onlineUser)
+        {
+            return await new OnlineUserBE().Persist(onlineUser);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace TaxService
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+        }
+    }
+
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace Data.CommonMethods
+{
+    /// <summary>
+    /// Pairs a display name with an enum value. GetValue returns it boxed, so code holding
+    /// IEnumClass needs no TEnum.
+    /// </summary>
+    public class EnumClass<TEnum> : IEnumClass where TEnum : Enum
+    {
+        public string Name { get; set; }
+        public TEnum Value { get; set; }
+        public object GetValue() => Value;
+    }
+}

@@ -1,0 +1,32 @@
+using NHibernate.Envers.Configuration.Attributes;
+using System;
+using HT.Framework;
+using VO;
+using Models.Data.Common;
+using Data.VO.Accounts;
+
+namespace Data.VO.Commons;
+
+/// <summary>
+/// Envers writes each change of this entity to revision tables.
+/// </summary>
+[Audited]
+public class ContactVO:AppBaseEntity
+{
+    /// <summary>
+    /// Members stay virtual so NHibernate can build lazy-loading proxies; a non-virtual member
+    /// makes proxy creation fail.
+    /// </summary>
+    public virtual String LandPhone { get; set; }
+    public virtual String CellPhone { get; set; }
+    public virtual String WaId { get; set; }
+    public virtual Byte[] Photo { get; set; }
+    public virtual String Fax { get; set; }
+    public virtual String Email { get; set; }
+    public virtual String WebSite { get; set; }
+    public virtual String HomeAdrees { get; set; }
+    public virtual String WorkAdrees { get; set; }
+    public virtual String PostCode { get; set; }
+    public virtual CustomerSupplierVO CustomerSupplier { get; set; }
+    public ContactVO() { }
+}

@@ -1,0 +1,21 @@
+using Data.Mapping;
+using Data.VO.Commons;
+
+namespace Data.VO.Commons
+{
+	#region RecurringList
+	public class RecurringListMap : EntityWithNameMapping<RecurringTaskVO>
+	{
+		public RecurringListMap()
+		{
+			Map(x => x.TaskDate);
+			Map(x => x.TaskNumber);
+			Map(x => x.IsDone);
+
+			// Saving or deleting a task entry also saves or deletes its schedule, which always
+			// loads eagerly.
+			References(x => x.ScheduleRecurring, "ScheduleRecurring").Not.LazyLoad().Cascade.AllDeleteOrphan();
+		}
+	}
+	#endregion
+}

@@ -1,0 +1,252 @@
+using DevExpress.Blazor;
+using Microsoft.AspNetCore.Components;
+using Data;
+using Data.CommonMethods;
+using Data.Localization;
+using Data.VO;
+using Data.VO.Commons;
+using Data.VO.RealEstate;
+using Microsoft.JSInterop;
+using System;
+using System.Collections.Generic;
+using System.Web;
+using WebCommon.Services.Page;
+using WebSettings;
+using Data.VO.Accounts;
+using WebCommon.Services;
+
+namespace WebRealEstate.Components.Pages.Leases
+{
+    public partial class PageLease : WebCommon.Base.PageBase
+    {
+        /// <summary>
+        /// Builds the lease form in four groups: lease details, fee and total figures, property tax
+        /// and management tax. Every editable field takes !IsCheckOut as its enabled flag, so the
+        /// form locks once the tenant has checked out. The figure fields get no change callback, so
+        /// they only ever display values.
+        /// </summary>
+        private void RenderLeaseDetails(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder3)
+        {
+            // Blazor diffs the render tree by these sequence numbers and matches old and new nodes
+            // by position. Each call site needs its own constant number, never shared with another
+            // site or computed at run time.
+            __builder3.OpenComponent<global::DevExpress.Blazor.DxFormLayout>(225);
+            __builder3.AddComponentParameter(226, "CssClass", (object)"w-100");
+            __builder3.AddAttribute(227, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder4) =>
+            {
+                __builder4.OpenComponent<global::DevExpress.Blazor.DxFormLayoutGroup>(228);
+                // TypeCheck only pins the argument's static type at compile time; at run time it
+                // returns its input unchanged.
+                __builder4.AddComponentParameter(229, "Caption", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.LeaseInformation));
+                // Widths use a 12-column grid: 12 fills a row and 6 takes half. The two tax groups
+                // use 6 each so they sit side by side, and the boxes inside them use 12 of their
+                // group's width.
+                __builder4.AddComponentParameter(230, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(12));
+                __builder4.AddAttribute(231, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
+                {
+                    // This is a two-way binding: the inferred callback writes the typed value
+                    // straight into Lease.Code. Number, note, insurance, other fee, management
+                    // revenue and the tax percentages and amounts are bound the same way.
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_18<global::System.String>(__builder5, 232, 233, global::Data.Localization.Resources.Code, 234, !IsCheckOut, 235, 6, 236, Lease.Code, 237, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Code = __value, Lease.Code)));
+                    // These markup strings are only whitespace between controls, but each still
+                    // holds a sequence number. Removing one is fine as long as the remaining
+                    // numbers stay unique.
+                    __builder5.AddMarkupContent(238, "\r\n                ");
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_19<global::System.Int32>(__builder5, 239, 240, global::Data.Localization.Resources.Number, 241, !IsCheckOut, 242, 6, 243, Lease.Number, 244, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Int32>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Number = __value, Lease.Number)));
+                    __builder5.AddMarkupContent(245, "\r\n\r\n                ");
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxDateEdit<global::System.DateTime>>(246);
+                    __builder5.AddComponentParameter(247, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.ContractDate));
+                    __builder5.AddComponentParameter(248, "Date", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.DateTime>(Lease.ContractDate));
+                    // The new date is stored on Lease before LeaseDates_DateChanged is awaited, so
+                    // the handler sees the edited value. The contract, start and end dates and
+                    // both time boxes all funnel into this one handler.
+                    __builder5.AddComponentParameter(249, "DateChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<global::System.DateTime>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.DateTime>(this, async x => { Lease.ContractDate = x; await LeaseDates_DateChanged(); })));
+                    __builder5.AddComponentParameter(250, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(251, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                    __builder5.CloseComponent();
+                    __builder5.AddMarkupContent(252, "\r\n                ");
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxComboBox<global::Data.VO.RealEstate.RentPriceVO.RentalKinds>>(253);
+                    __builder5.AddComponentParameter(254, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.RentalKind));
+                    // The choices come from GetEnumClassList over RentalKinds. ValueFieldName
+                    // "Value" names the item property whose value is compared with
+                    // Lease.RentalKind.
+                    __builder5.AddComponentParameter(255, "Data", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Collections.IEnumerable>(global::Data.CommonMethods.CommonMethod.GetEnumClassList<global::Data.VO.RealEstate.RentPriceVO.RentalKinds>()));
+                    __builder5.AddComponentParameter(256, "ValueFieldName", (object)"Value");
+                    __builder5.AddComponentParameter(257, "Value", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::Data.VO.RealEstate.RentPriceVO.RentalKinds>(Lease.RentalKind));
+                    // The selected rental kind is not written to Lease here. It goes only to
+                    // cbRentalKind_ValueChanged.
+                    __builder5.AddComponentParameter(258, "ValueChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<global::Data.VO.RealEstate.RentPriceVO.RentalKinds>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::Data.VO.RealEstate.RentPriceVO.RentalKinds>(this, cbRentalKind_ValueChanged)));
+                    __builder5.AddComponentParameter(259, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(260, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                    __builder5.CloseComponent();
+                    __builder5.AddMarkupContent(261, "\r\n\r\n                ");
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxDateEdit<global::System.DateTime>>(262);
+                    __builder5.AddComponentParameter(263, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.StartDate));
+                    __builder5.AddComponentParameter(264, "Date", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.DateTime>(Lease.StartDate));
+                    __builder5.AddComponentParameter(265, "DateChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<global::System.DateTime>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.DateTime>(this, async x => { Lease.StartDate = x; await LeaseDates_DateChanged(); })));
+                    __builder5.AddComponentParameter(266, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(267, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                    __builder5.CloseComponent();
+                    __builder5.AddMarkupContent(268, "\r\n                ");
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxDateEdit<global::System.DateTime>>(269);
+                    __builder5.AddComponentParameter(270, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.EndDate));
+                    __builder5.AddComponentParameter(271, "Date", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.DateTime>(Lease.EndDate));
+                    __builder5.AddComponentParameter(272, "DateChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<global::System.DateTime>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.DateTime>(this, async x => { Lease.EndDate = x; await LeaseDates_DateChanged(); })));
+                    __builder5.AddComponentParameter(273, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(274, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                    __builder5.CloseComponent();
+                    __builder5.AddMarkupContent(275, "\r\n\r\n                ");
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxDateEdit<global::System.DateTime>>(276);
+                    __builder5.AddComponentParameter(277, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.TimeIn));
+                    // This time box binds to Lease.StartDate, the same value the start date box
+                    // above edits, shown with a short-time mask. Date and time are one DateTime,
+                    // so editing either replaces the whole value and runs the same
+                    // LeaseDates_DateChanged step.
+                    __builder5.AddComponentParameter(278, "Date", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.DateTime>(Lease.StartDate));
+                    __builder5.AddComponentParameter(279, "DateChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<global::System.DateTime>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.DateTime>(this, async x => { Lease.StartDate = x; await LeaseDates_DateChanged(); })));
+                    __builder5.AddComponentParameter(280, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(281, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                    __builder5.AddComponentParameter(282, "Mask", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(DevExpress.Blazor.DateTimeMask.ShortTime));
+                    __builder5.CloseComponent();
+                    __builder5.AddMarkupContent(283, "\r\n                ");
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxDateEdit<global::System.DateTime>>(284);
+                    __builder5.AddComponentParameter(285, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.TimeOut));
+                    // The end side works the same way as the time-in box: the end date and time
+                    // out are one Lease.EndDate shown by two controls.
+                    __builder5.AddComponentParameter(286, "Date", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.DateTime>(Lease.EndDate));
+                    __builder5.AddComponentParameter(287, "DateChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<global::System.DateTime>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.DateTime>(this, async x => { Lease.EndDate = x; await LeaseDates_DateChanged(); })));
+                    __builder5.AddComponentParameter(288, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(289, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                    __builder5.AddComponentParameter(290, "Mask", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(DevExpress.Blazor.DateTimeMask.ShortTime));
+                    __builder5.CloseComponent();
+                    __builder5.AddMarkupContent(291, "\r\n\r\n                ");
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxTextBox<global::System.Int32>>(292);
+                    __builder5.AddComponentParameter(293, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.DaysNumber));
+                    __builder5.AddComponentParameter(294, "Value", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Int32>(Lease.DaysNumber));
+                    // Unlike the plain bound boxes, this one does not assign Lease.DaysNumber
+                    // here. The typed value goes only to tbDaysNumber_ValueChanged.
+                    __builder5.AddComponentParameter(295, "ValueChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<global::System.Int32>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<global::System.Int32>(this, tbDaysNumber_ValueChanged)));
+                    __builder5.AddComponentParameter(296, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(297, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                    __builder5.CloseComponent();
+                    __builder5.AddMarkupContent(298, "\r\n                ");
+                    // Days left gets no change callback, so it only shows Lease.DaysLeft as it
+                    // stood at render time.
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_20<global::System.Int32>(__builder5, 299, 300, global::Data.Localization.Resources.DaysLeft, 301, Lease.DaysLeft, 302, 6, 303, true);
+                    __builder5.AddMarkupContent(304, "\r\n\r\n                ");
+                    // The status combo gets no change callback and no enabled flag, so a pick here
+                    // is not written to Lease.Status.
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxComboBox_21<global::Data.VO.RealEstate.LeaseVO.Statuses>(__builder5, 305, 306, global::Data.Localization.Resources.LeaseStatus, 307, global::Data.CommonMethods.CommonMethod.GetEnumClassList<global::Data.VO.RealEstate.LeaseVO.Statuses>(), 308, "Value", 309, Lease.Status, 310, 6);
+                    __builder5.AddMarkupContent(311, "\r\n\r\n                ");
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxMemo>(312);
+                    __builder5.AddComponentParameter(313, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.Note));
+                    __builder5.AddComponentParameter(314, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(315, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(12));
+                    __builder5.AddComponentParameter(316, "Text", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(Lease.Note));
+                    __builder5.AddComponentParameter(317, "TextChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<Microsoft.AspNetCore.Components.EventCallback<System.String>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Note = __value, Lease.Note))));
+                    __builder5.CloseComponent();
+                }
+                ));
+                __builder4.CloseComponent();
+                __builder4.AddMarkupContent(318, "\r\n            ");
+                __builder4.OpenComponent<global::DevExpress.Blazor.DxFormLayoutGroup>(319);
+                __builder4.AddComponentParameter(320, "Caption", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.LeaseInformation));
+                __builder4.AddComponentParameter(321, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(12));
+                __builder4.AddAttribute(322, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
+                {
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxTextBox<global::System.Decimal>>(323);
+                    __builder5.AddComponentParameter(324, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.DailyFee));
+                    __builder5.AddComponentParameter(325, "Value", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Decimal>(Lease.DailyRentalFee));
+                    // The daily fee and the rental value route through their own handlers,
+                    // tbDailyRentalFee_ValueChanged and RentalValue_ValueChanged. Insurance and
+                    // other fee below instead assign Lease directly.
+                    __builder5.AddComponentParameter(326, "ValueChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<decimal>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<decimal>(this, tbDailyRentalFee_ValueChanged)));
+                    __builder5.AddComponentParameter(327, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(328, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                    __builder5.CloseComponent();
+                    __builder5.AddMarkupContent(329, "\r\n                ");
+                    __builder5.OpenComponent<global::WebControls.Controls.WebDxTextBox<global::System.Decimal>>(330);
+                    __builder5.AddComponentParameter(331, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.RentalValue));
+                    __builder5.AddComponentParameter(332, "Value", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Decimal>(Lease.RentalValue));
+                    __builder5.AddComponentParameter(333, "ValueChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<decimal>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<decimal>(this, RentalValue_ValueChanged)));
+                    __builder5.AddComponentParameter(334, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
+                    __builder5.AddComponentParameter(335, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                    __builder5.CloseComponent();
+                    __builder5.AddMarkupContent(336, "\r\n\r\n                ");
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_22<global::System.Decimal>(__builder5, 337, 338, global::Data.Localization.Resources.Insurance, 339, !IsCheckOut, 340, 6, 341, Lease.Insurance, 342, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Insurance = __value, Lease.Insurance)));
+                    __builder5.AddMarkupContent(343, "\r\n                ");
+                    // This box is built through named locals for its sequence numbers and flags.
+                    // The numbers still follow the literal run of 344 to 350 around it, and must
+                    // stay unique and increasing within this method.
+                    Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder = __builder5;
+                    int componentSequence = 344;
+                    int labelSequence = 345;
+                    string labelText = global::Data.Localization.Resources.ManagementRevenue;
+                    int enabledSequence = 346;
+                    bool enabled = !IsCheckOut;
+                    int fixedSequence = 347;
+                    // Each ?. step yields null when Lease, its RealEstateUnit or that unit's
+                    // RealEstate is null. GetValueOrDefault then passes false, so a lease with no
+                    // linked real estate gives the box false rather than null.
+                    bool? revenueFixed = Lease?.RealEstateUnit?.RealEstate?.ManagementRevenueFxied;
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_23<System.Decimal>(builder, componentSequence, labelSequence, labelText, enabledSequence, enabled, fixedSequence, revenueFixed.GetValueOrDefault(), 348, 6, 349, Lease.ManagementRevenueValue, 350, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementRevenueValue = __value, Lease.ManagementRevenueValue)));
+                    __builder5.AddMarkupContent(351, "\r\n\r\n                ");
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_24<global::System.Decimal>(__builder5, 352, 353, global::Data.Localization.Resources.OtherFee, 354, !IsCheckOut, 355, 6, 356, Lease.OtherFee, 357, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.OtherFee = __value, Lease.OtherFee)));
+                    __builder5.AddMarkupContent(358, "\r\n                ");
+                    // The final total through the remaining balance are display-only. None has a
+                    // change callback, so they show whatever Lease holds when the form renders.
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_25<global::System.Decimal>(__builder5, 359, 360, global::Data.Localization.Resources.FinalTotal, 361, Lease.FinalTotal, 362, 6, 363, true);
+                    __builder5.AddMarkupContent(364, "\r\n\r\n                ");
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_26<global::System.Decimal>(__builder5, 365, 366, global::Data.Localization.Resources.TotalIncTax, 367, Lease.FinalTotalIncludingTax, 368, 6, 369, true);
+                    __builder5.AddMarkupContent(370, "\r\n                ");
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_27<global::System.Decimal>(__builder5, 371, 372, global::Data.Localization.Resources.PaymentTotal, 373, Lease.PaymentTotal, 374, 6, 375, true);
+                    __builder5.AddMarkupContent(376, "\r\n\r\n                ");
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_28<global::System.Decimal>(__builder5, 377, 378, global::Data.Localization.Resources.ActualRental, 379, Lease.ActualRentalValue, 380, 6, 381, true);
+                    __builder5.AddMarkupContent(382, "\r\n                ");
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_29<global::System.Decimal>(__builder5, 383, 384, global::Data.Localization.Resources.RemainingBalance, 385, Lease.BalanceRemaining, 386, 6, 387, true);
+                }
+                ));
+                __builder4.CloseComponent();
+                __builder4.AddMarkupContent(388, "\r\n            ");
+                __builder4.OpenComponent<global::DevExpress.Blazor.DxFormLayoutGroup>(389);
+                __builder4.AddComponentParameter(390, "Caption", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.PropertyTax));
+                __builder4.AddComponentParameter(391, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                __builder4.AddAttribute(392, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
+                {
+                    // The property tax selector is enabled only before check-out and when the unit
+                    // type's TaxKind is not IRP. If RealEstateUnit or UnitType is null, the
+                    // comparison is null != IRP, which is true, so the selector stays enabled.
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxButtonSelect_30<global::Data.VO.Accounts.TaxVO>(__builder5, 393, 394, global::Data.Localization.Resources.Tax, 395, global::Data.VO.Commons.SearchKinds.Taxes, 396, Lease.PropertyTax, 397, !IsCheckOut && Lease.RealEstateUnit?.UnitType?.TaxKind != Data.VO.RealEstate.RealEstateTemplateVO.TaxKinds.IRP, 398, 12);
+                    __builder5.AddMarkupContent(399, "\r\n                ");
+                    // This box uses the same enable rule as the selector above. Keep the two
+                    // conditions in step when changing either one.
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_31<global::System.Decimal>(__builder5, 400, 401, global::Data.Localization.Resources.TaxPercentage, 402, !IsCheckOut && Lease.RealEstateUnit?.UnitType?.TaxKind != Data.VO.RealEstate.RealEstateTemplateVO.TaxKinds.IRP, 403, 12, 404, Lease.PropertyTaxPercentage, 405, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.PropertyTaxPercentage = __value, Lease.PropertyTaxPercentage)));
+                    __builder5.AddMarkupContent(406, "\r\n                ");
+                    // The amount box checks only IsCheckOut and not TaxKind, so it follows a
+                    // different enable rule from the selector and percentage above it.
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_32<global::System.Decimal>(__builder5, 407, 408, global::Data.Localization.Resources.TaxAmount, 409, !IsCheckOut, 410, 12, 411, Lease.PropertyTaxAmount, 412, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.PropertyTaxAmount = __value, Lease.PropertyTaxAmount)));
+                }
+                ));
+                __builder4.CloseComponent();
+                __builder4.AddMarkupContent(413, "\r\n            ");
+                __builder4.OpenComponent<global::DevExpress.Blazor.DxFormLayoutGroup>(414);
+                __builder4.AddComponentParameter(415, "Caption", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.ManagementTax));
+                __builder4.AddComponentParameter(416, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
+                __builder4.AddAttribute(417, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) =>
+                {
+                    // Management tax has no TaxKind rule: its selector, percentage and amount
+                    // follow only IsCheckOut.
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxButtonSelect_33<global::Data.VO.Accounts.TaxVO>(__builder5, 418, 419, global::Data.Localization.Resources.Tax, 420, global::Data.VO.Commons.SearchKinds.Taxes, 421, Lease.ManagementTax, 422, !IsCheckOut, 423, 12);
+                    __builder5.AddMarkupContent(424, "\r\n                ");
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_34<global::System.Decimal>(__builder5, 425, 426, global::Data.Localization.Resources.TaxPercentage, 427, !IsCheckOut, 428, 12, 429, Lease.ManagementTaxPercentage, 430, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementTaxPercentage = __value, Lease.ManagementTaxPercentage)));
+                    __builder5.AddMarkupContent(431, "\r\n                ");
+                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_35<global::System.Decimal>(__builder5, 432, 433, global::Data.Localization.Resources.TaxAmount, 434, !IsCheckOut, 435, 12, 436, Lease.ManagementTaxAmount, 437, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementTaxAmount = __value, Lease.ManagementTaxAmount)));
+                }
+                ));
+                __builder4.CloseComponent();
+            }
+            ));
+            __builder3.CloseComponent();
+        }
+    }
+}
