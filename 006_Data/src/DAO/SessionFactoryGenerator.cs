@@ -1,0 +1,39 @@
+using FluentNHibernate.Cfg;
+using FluentNHibernate.Cfg.Db;
+using NHibernate;
+using NHibernate.Cfg;
+
+namespace Data.DAO
+{
+    /// <summary>Builds the NHibernate session factory from a connection's settings and the Fluent maps of Data.</summary>
+    public static class SessionFactoryGenerator
+    {
+        public static ISessionFactory SessionFactory { get; private set; }
+
+        public static Configuration BuildConfiguration(Connection connection)
+        {
+            var database = new DatabaseConfiguration()
+                .Dialect(connection.Dialect)
+                .Driver(connection.Driver)
+                .ConnectionString(connection.GetConnectionString());
+            if (connection.command_timeout > 0)
+                database.Raw(NHibernate.Cfg.Environment.CommandTimeout, connection.command_timeout.ToString());
+            return Fluently.Configure()
+                .Database(database)
+                .Mappings(m => m.FluentMappings.AddFromAssemblyOf<UserVO>())
+                // Table and column names such as Order or User are quoted where the database reserves them.
+                .ExposeConfiguration(cfg => cfg.SetProperty(NHibernate.Cfg.Environment.Hbm2ddlKeyWords, "auto-quote"))
+                .BuildConfiguration();
+        }
+
+        public static ISessionFactory Build(Connection connection)
+        {
+            SessionFactory?.Dispose();
+            return SessionFactory = BuildConfiguration(connection).BuildSessionFactory();
+        }
+
+        private sealed class DatabaseConfiguration : PersistenceConfiguration<DatabaseConfiguration>
+        {
+        }
+    }
+}
