@@ -1,0 +1,5 @@
+namespace Data.Search.Store;
+
+public class ShelfQuantitySH
+{
+}

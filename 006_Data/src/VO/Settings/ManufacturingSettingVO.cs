@@ -1,0 +1,5 @@
+namespace Data.VO.Settings;
+
+public class ManufacturingSettingVO : AppBaseEntity
+{
+}

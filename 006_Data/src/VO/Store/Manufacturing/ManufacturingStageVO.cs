@@ -1,0 +1,5 @@
+namespace Data.VO.Store.Manufacturing;
+
+public class ManufacturingStageVO : AppBaseEntity
+{
+}

@@ -1,0 +1,5 @@
+namespace Data.VO.Store.StockTransfer;
+
+public class StockTransferItemVO : AppBaseEntity
+{
+}

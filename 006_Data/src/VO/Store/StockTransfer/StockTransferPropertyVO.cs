@@ -1,0 +1,5 @@
+namespace Data.VO.Store.StockTransfer;
+
+public class StockTransferPropertyVO : AppBaseEntity
+{
+}
