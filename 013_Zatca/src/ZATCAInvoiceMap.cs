@@ -33,7 +33,7 @@ public class ZATCAInvoiceMap
         zATCAInvoice.secret = invoice.Company.Secret;
         zATCAInvoice.InvoiceTaxTotal = invoice.InvoiceTaxTotal;
         // Only this kind sets a transaction type. Every other kind keeps the template's default.
-        if (invoice.Kind == InvoiceVO.Kinds.منصرف)
+        if (invoice.Kind == InvoiceVO.Kinds.ReturnSale)
         {
             zATCAInvoice.TransactionType = 381;
         }

@@ -3,10 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Data.VO.Accounts;
-using Data.VO.Accounts.StoreInvoiceAccountsVO;
 using Data.VO.Commons;
 using Data.VO.Store;
-using Data.VO.Store.Settings;
 
 namespace Data.DAO.Store
 {

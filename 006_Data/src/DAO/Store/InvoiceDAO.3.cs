@@ -4,20 +4,15 @@ using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
 using Data.VO.Commons;
 using Data.VO.Store;
-using Data.VO.Store.Reporting;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Util;
-using Shared.Enums;
-using Shared.Enums.Store;
-using Shared.Helpers;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using static Data.VO.Store.ReportItemStatusCardVO;
 using static Data.VO.Store.InvoiceVO;
-using Data.VO.Store.Maintenances;
 
 namespace Data.DAO.Store
 {

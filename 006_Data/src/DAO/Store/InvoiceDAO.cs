@@ -1,4 +1,3 @@
-using Data.VO.Financial;
 using Data.VO.Store;
 using NHibernate;
 using NHibernate.Criterion;
@@ -8,7 +7,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Tools.Helpers.Invoice;
 
 namespace Data.DAO.Store
 {

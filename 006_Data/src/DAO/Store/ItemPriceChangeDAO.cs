@@ -1,4 +1,3 @@
-using Data.Type;
 using Data.VO.Store;
 using System;
 using System.Collections;

@@ -1,4 +1,3 @@
-using Data.VO.Accounting;
 using Data.VO.Commons;
 using Data.VO.Store;
 using NHibernate;

@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using DataCommon;
-using Data.VO.Company;
-using Data.VO.Accounting;
 using Data.VO.Store;
 using NHibernate;
 

@@ -14,7 +14,7 @@ public class AddOnsVO : AppBaseEntity
     public virtual Kinds Kind { get; set; }
     public virtual ItemVO Item { get; set; }
     public virtual ItemVO ItemParent { get; set; }
-    public virtual ItemUnitVO ItemUnit { get; set; }
+    public virtual ItemAttributeVO ItemUnit { get; set; }
 }
 
 public class AddOnsMap : EntityWithIdMapping<AddOnsVO>

@@ -1,5 +1,4 @@
 using Data.Mapping;
-using Data.VO.Finance;
 using NHibernate.Envers.Configuration.Attributes;
 
 namespace Data.VO.Store

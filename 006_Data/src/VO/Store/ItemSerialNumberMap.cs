@@ -1,5 +1,4 @@
 using Data.Mapping;
-using Data.VO.Accounting;
 using FluentNHibernate.Mapping;
 using System;
 

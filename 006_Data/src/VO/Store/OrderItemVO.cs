@@ -1,4 +1,3 @@
-using Data.Loadable.Commands;
 using Data.Mapping;
 using Data.VO.Accounts;
 using Data.VO.Commons;

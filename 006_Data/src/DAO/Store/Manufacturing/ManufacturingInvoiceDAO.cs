@@ -1,27 +1,14 @@
 using System.Collections;
-using Common.Helper;
-using Data.DAO.HR.Settings;
 using Data.VO.HR;
-using Data.VO.HR.PersonnelRelated;
-using Data.VO.HR.JobRelated;
-using Data.VO.HR.Settings;
-using Data.VO.HR.SettlementRelated;
-using Data.VO.Payroll;
-using Data.VO.Payroll.Settings;
-using Data.VO.Store.Settings;
-using Data.VO.ToDos;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Exceptions;
 using NHibernate.Linq;
 using NHibernate.SqlCommand;
 using Data.VO.Store;
-using Data.VO.Acc;
 using NHibernate.Transform;
 using NHibernate.Dialect.Schema;
 using static Data.VO.Commons.CommonVO;
-using Data.VO.Acc.Settings;
-using Data.DAO.Acc.Settings;
 using Data.VO.Store.Manufacturing;
 
 

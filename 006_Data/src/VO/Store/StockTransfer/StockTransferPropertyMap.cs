@@ -1,5 +1,4 @@
 using Data.Mapping;
-using Data.VO.Language;
 using Data.VO.Resources;
 
 namespace Data.VO.Store.StockTransfer;

@@ -1,4 +1,3 @@
-using Data.VO.Buss;
 
 namespace Data.VO.Store.StockTransfer;
 

@@ -1,5 +1,4 @@
 using Data.VO.Accounts;
-using Data.VO.Buss;
 using Data.VO.Commons;
 using Data.VO.Store;
 using Data.VO.Store.StockTransfer;
