@@ -1,0 +1,120 @@
+namespace Data.VO.Store;
+
+public class InvoiceMap : EntityBaseMapping<InvoiceVO>
+{
+    public InvoiceMap()
+    {
+        Map(e => e.Code).Index("InvoiceVO_Code");
+        Map(e => e.Number);
+        Map(e => e.GroupNumber);
+        Map(e => e.Description);
+        Map(e => e.Note).Length(1500);
+        Map(e => e.SpecialNumber);
+        Map(e => e.BookNumber);
+        Map(e => e.Document);
+        Map(e => e.InvoiceOnHold);
+        Map(e => e.InvoiceTime);
+        Map(e => e.InvoiceDate).Index("InvoiceVO_InvoiceDate");
+        Map(e => e.DueDate);
+        Map(e => e.ClientName);
+        Map(e => e.ClientPhone);
+        Map(e => e.FreightOffice);
+        Map(e => e.FreightSite);
+        Map(e => e.FreightCost);
+        Map(e => e.Discount);
+        Map(e => e.DiscountedMoney);
+        Map(e => e.InvoiceTotal);
+        Map(e => e.InvoiceTotalMain);
+        Map(e => e.InvoiceTotalOther);
+        // Derived totals are stored too, so queries and reports read them without the rows.
+        Map(e => e.InvoiceTotalNet);
+        Map(e => e.TotalGross);
+        Map(e => e.TotalNetExcludingTax);
+        Map(e => e.InvoiceTaxTotal);
+        Map(e => e.InvoiceVoucherAmountPaid);
+        Map(e => e.Sourceid);
+        Map(e => e.ContractingRetention);
+        Map(e => e.ContractingRetentionPercentage);
+        Map(e => e.ContractingAdvance);
+        Map(e => e.ContractingAdvancePercentage);
+        Map(e => e.ContractingVatAmount);
+        Map(e => e.ContractingVatPercentage);
+        Map(e => e.InvoiceCostPrice);
+        Map(e => e.InvoiceProfit);
+        Map(e => e.Kind).Index("InvoiceVO_Kind");
+        Map(e => e.Type);
+        Map(e => e.PaymentStatus);
+        Map(e => e.Category);
+        Map(e => e.CurrencyEquivalent);
+        Map(e => e.IsPost).Index("InvoiceVO_Post");
+        Map(e => e.PostAnyway);
+        Map(e => e.OrderSyncPending);
+        Map(e => e.OrderSyncError);
+        Map(e => e.IsDeleted);
+        Map(e => e.IsImported);
+        Map(e => e.CustomerCashTaken);
+        Map(e => e.CustomerCashChange);
+        Map(e => e.CashPaid);
+        Map(e => e.AmountCardPaid);
+        Map(e => e.CreditCardNumber);
+        Map(e => e.ApprovalCode);
+        Map(e => e.IsCashedUp);
+        Map(e => e.AmountCreditPaid);
+        Map(e => e.DeletedReason);
+        Map(e => e.IsLocked);
+        Map(e => e.Status);
+        Map(e => e.SettlementByRound);
+        Map(e => e.RSDNotificationId);
+        Map(e => e.RSDResponseMessage);
+        Map(e => e.RSDToBePosted);
+        Map(e => e.PihZATCA).Length(1500);
+        Map(e => e.ErrorMessageZATCA).Length(int.MaxValue);
+        Map(e => e.ReportingStatusZATCA);
+        Map(e => e.ValidationResultsStatusZATCA);
+        Map(e => e.TaxQR).Length(int.MaxValue);
+        Map(e => e.ICV);
+        Map(e => e.HasSignature);
+        Map(e => e.MaintenanceJobSpecialNumber);
+        Map(e => e.ManufacturingInvoiceId);
+
+        References(e => e.InvoiceProperty, "InvoiceProperty").Not.Nullable().Not.LazyLoad().Cascade.None();
+        References(e => e.Store, "Store").Cascade.None();
+        References(e => e.AccountDebit, "AccountDebit").Cascade.None();
+        References(e => e.AccountCredit, "AccountCredit").Cascade.None();
+        References(e => e.AccountDiscount, "AccountDiscount").Cascade.None();
+        References(e => e.AccountCardDebit, "AccountCardDebit").Cascade.None();
+        References(e => e.AccountRetention, "AccountRetention").Cascade.None();
+        References(e => e.AccountAdvance, "AccountAdvance").Cascade.None();
+        References(e => e.ContractingVat, "ContractingVat").Cascade.None();
+        References(e => e.Currency, "Currency").Cascade.None().Not.LazyLoad();
+        References(e => e.Branch, "Branch").Cascade.None().Index("Branch");
+        References(e => e.CustomerSupplier, "CustomerSupplier").Cascade.None();
+        References(e => e.CostCenter, "CostCenter").Cascade.None();
+        References(e => e.Project, "Project").Cascade.None();
+        // The invoice's voucher and loyalty points are saved and deleted with it.
+        References(e => e.Voucher, "Voucher").Cascade.All();
+        References(e => e.LoyaltyPoint, "LoyaltyPoint").Cascade.All();
+        References(e => e.Invoice, "Invoice").Cascade.None();
+        References(e => e.GoodsReceiptNoteInvoiceSource, "GoodsReceiptNoteInvoiceSource").Cascade.None();
+        References(e => e.MaintenanceContract, "MaintenanceContract").Cascade.None();
+        References(e => e.MaintenanceJob, "MaintenanceJob").Cascade.None();
+        References(e => e.Lease, "Lease").Cascade.None();
+        References(e => e.ShippingAddress, "ShippingAddress").Cascade.All();
+        References(e => e.CashUp, "CashUp").Cascade.None();
+        References(e => e.ReturnSaleCashUp, "ReturnSaleCashUp").Cascade.None();
+        References(e => e.WholesaleAuthorisedUser, "WholesaleAuthorisedUser").Cascade.None();
+        References(e => e.DiscountAuthorisedUser, "DiscountAuthorisedUser").Cascade.None();
+        References(e => e.Representative, "Representative").Cascade.None();
+        References(e => e.DiscountItem, "DiscountItem").Cascade.None();
+
+        HasMany(e => e.InvoiceItems).KeyColumn("Invoice").Cascade.AllDeleteOrphan().Inverse().BatchSize(256);
+        HasMany(e => e.InvoiceVouchers).KeyColumn("Invoice").Cascade.AllDeleteOrphan().Inverse().LazyLoad();
+        HasMany(e => e.DeliveryNotes).KeyColumn("Invoice").Cascade.None().Inverse().LazyLoad();
+        HasMany(e => e.GoodsReceiptNote).KeyColumn("GoodsReceiptNoteInvoiceSource").Cascade.None().Inverse().LazyLoad();
+        HasMany(e => e.Followups).KeyColumn("Invoice").Cascade.AllDeleteOrphan().LazyLoad();
+        HasMany(e => e.Conditions).KeyColumn("Invoice").Cascade.AllDeleteOrphan().LazyLoad();
+        HasMany(e => e.Files).KeyColumn("Invoice").Cascade.AllDeleteOrphan().LazyLoad();
+        HasMany(e => e.InstallmentList).KeyColumn("Invoice").Cascade.AllDeleteOrphan().LazyLoad();
+        HasManyToMany(e => e.Orders).Table("InvoiceOrder").ParentKeyColumn("Invoice").ChildKeyColumn("OrderParent").Cascade.None().LazyLoad();
+    }
+}
