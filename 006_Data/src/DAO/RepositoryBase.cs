@@ -1,4 +1,6 @@
+using System.Collections;
 using NHibernate;
+using NLog;
 
 namespace Data.DAO
 {
@@ -30,6 +32,169 @@ namespace Data.DAO
         public static Task RefreshEntityAsync(EntityBase entity) => Session.RefreshAsync(entity);
 
         public static void SessionClear() => Session?.Clear();
+
+        private static string Saved(object entity) => Message(entity, "تم الحفظ بنجاح", "was Saved successfully");
+        private static string Deleted(object entity) => Message(entity, "تم الحذف بنجاح", "was Deleted successfully");
+
+        private static string Message(object entity, string local, string english)
+        {
+            var name = (entity as AppBaseEntity)?.Name;
+            return AppBaseEntity.RightToLeft ? $"{name}\n {local}" : $"{name} {english}";
+        }
+
+        /// <summary>Runs the work in a transaction of the shared session: committed when it ends, rolled back when it throws.</summary>
+        public async Task<TResult> ExecuteUpdateWithSessionAsync<TResult>(Func<ISession, CancellationToken, Task<TResult>> work, CancellationToken cancellationToken = default)
+        {
+            var session = Session;
+            using var transaction = session.BeginTransaction();
+            try
+            {
+                var result = await work(session, cancellationToken);
+                await transaction.CommitAsync(cancellationToken);
+                return result;
+            }
+            catch
+            {
+                await transaction.RollbackAsync(cancellationToken);
+                session.Clear();
+                throw;
+            }
+        }
+
+        private Task<string> Write(Func<ISession, CancellationToken, Task> work, string message, CancellationToken cancellationToken = default)
+        {
+            return ExecuteUpdateWithSessionAsync(async (session, ct) =>
+            {
+                await work(session, ct);
+                return message;
+            }, cancellationToken);
+        }
+
+        /// <summary>Saves a new entity or updates a stored one; an entity the session already holds under its Id is merged.</summary>
+        private static async Task Store(ISession session, object entity, CancellationToken cancellationToken)
+        {
+            if (entity is EntityBase entityBase)
+                entityBase.IsOnHold = false;
+            try
+            {
+                await session.SaveOrUpdateAsync(entity, cancellationToken);
+            }
+            catch (NonUniqueObjectException)
+            {
+                await session.MergeAsync(entity, cancellationToken);
+            }
+        }
+
+        public Task<string> PersistAsync<T>(T entity, CancellationToken cancellationToken = default) where T : class
+            => Write((session, ct) => Store(session, entity, ct), Saved(entity), cancellationToken);
+
+        /// <summary>Merges the entity into the session; a new entity takes the Id it was stored under.</summary>
+        public Task<string> MergeAsync<T>(T entity, CancellationToken cancellationToken = default) where T : class
+        {
+            return Write(async (session, ct) =>
+            {
+                if (entity is EntityBase entityBase)
+                    entityBase.IsOnHold = false;
+                var merged = await session.MergeAsync(entity, ct);
+                if (entity is EntityBase original && merged is EntityBase stored)
+                    original.Id = stored.Id;
+            }, Saved(entity), cancellationToken);
+        }
+
+        public Task<string> DeleteAsync<T>(T entity, CancellationToken cancellationToken = default) where T : class
+            => Write((session, ct) => session.DeleteAsync(entity, ct), Deleted(entity), cancellationToken);
+
+        /// <summary>Saves the list in one transaction, flushing every batchSize entities.</summary>
+        public Task<string> PersistList<T>(IEnumerable<T> list, int batchSize = 100) where T : class
+        {
+            return Write(async (session, ct) =>
+            {
+                var count = 0;
+                foreach (var entity in list)
+                {
+                    await Store(session, entity, ct);
+                    if (++count % batchSize == 0)
+                        await session.FlushAsync(ct);
+                }
+            }, Saved(list.FirstOrDefault()));
+        }
+
+        public Task<string> MergeList<T>(IEnumerable<T> list, int batchSize = 100) where T : class
+        {
+            return Write(async (session, ct) =>
+            {
+                var count = 0;
+                foreach (var entity in list)
+                {
+                    await session.MergeAsync(entity, ct);
+                    if (++count % batchSize == 0)
+                        await session.FlushAsync(ct);
+                }
+            }, Saved(list.FirstOrDefault()));
+        }
+
+        public Task<string> DeleteListAsync<T>(IEnumerable<T> list, CancellationToken cancellationToken = default) where T : class
+        {
+            return Write(async (session, ct) =>
+            {
+                foreach (var entity in list)
+                    await session.DeleteAsync(entity, ct);
+            }, Deleted(list.FirstOrDefault()), cancellationToken);
+        }
+
+        /// <summary>Sets one property of the stored entity (and of the given instance) by an HQL update.</summary>
+        public Task<string> UpdateAsync<T>(T entity, string propertyName, object value) where T : EntityBase
+        {
+            entity.GetType().GetProperty(propertyName)?.SetValue(entity, value);
+            return Write((session, ct) => session.CreateQuery($"UPDATE {EntityName(entity)} SET {propertyName} = :value WHERE Id = :id")
+                .SetParameter("value", value).SetParameter("id", entity.Id).ExecuteUpdateAsync(ct), Saved(entity));
+        }
+
+        /// <summary>Sets one property on every stored row of the entity's type that meets the condition.</summary>
+        public Task<string> UpdateWhereAsync<T>(T entity, string propertyName, object value, string whereCondition) where T : EntityBase
+        {
+            return Write((session, ct) => session.CreateQuery($"UPDATE {EntityName(entity)} SET {propertyName} = :value WHERE {whereCondition}")
+                .SetParameter("value", value).ExecuteUpdateAsync(ct), Saved(entity));
+        }
+
+        private static string EntityName(object entity) => NHibernateUtil.GetClass(entity).Name;
+
+        public async Task<TResult> ExecuteWithSessionAsync<TResult>(Func<ISession, Task<TResult>> work) => await work(Session);
+
+        public async Task ExecuteWithSessionAsync(Func<ISession, Task> work) => await work(Session);
+
+        private static IQuery Query(string hql, IEnumerable<(string Name, object Value)> parameters)
+        {
+            var query = Session.CreateQuery(hql);
+            foreach (var (name, value) in parameters ?? [])
+            {
+                if (value is IEnumerable list and not string)
+                    query.SetParameterList(name, list);
+                else
+                    query.SetParameter(name, value);
+            }
+            return query;
+        }
+
+        public Task<IList> RunHQLAsync(string hql, List<(string Name, object Value)> parameters) => Query(hql, parameters).ListAsync();
+
+        public Task<IList<T>> RunHQLAsync<T>(string hql, List<(string Name, object Value)> parameters) => Query(hql, parameters).ListAsync<T>();
+
+        /// <summary>Runs each query with its own parameters and answers their rows in the same order.</summary>
+        public async Task<IList<IList>> RunMultipleHQLAsync<T>(List<(string Query, List<(string Name, object Value)> Parameters)> queries)
+        {
+            var results = new List<IList>();
+            foreach (var (hql, parameters) in queries)
+                results.Add(await Query(hql, parameters).ListAsync());
+            return results;
+        }
+
+        /// <summary>Writes the failure of work on an entity to the program's log.</summary>
+        public Task loggErrorMessage(AppBaseEntity entity, string message, Exception exception)
+        {
+            LogManager.GetCurrentClassLogger().Error(exception, "{0} {1}: {2}", entity?.GetType().Name, entity?.Id, message);
+            return Task.CompletedTask;
+        }
     }
 
     /// <summary>A stateless session that is closed when the scope is disposed.</summary>
