@@ -590,5 +590,73 @@ namespace Data.DAO.Store
 " + "";
         }
 
+            /// <summary>The next invoice number of the property: the highest one plus 1, or 1.</summary>
+        public async Task<int> GetLastInvoiceNumber(Guid invoicePropertyId)
+        {
+            var last = await Session.CreateQuery(@"
+			SELECT MAX(invoice.Number) FROM InvoiceVO as invoice
+			WHERE invoice.InvoiceProperty.Id = :propertyId")
+                .SetParameter("propertyId", invoicePropertyId)
+                .UniqueResultAsync<int?>();
+            return (last ?? 0) + 1;
+        }
+
+        /// <summary>The special number of the property's latest invoice, or null when it has none.</summary>
+        public async Task<string> GetLastSpecialNumber(Guid invoicePropertyId)
+        {
+            return await Session.CreateQuery(@"
+			SELECT invoice.SpecialNumber FROM InvoiceVO as invoice
+			WHERE invoice.InvoiceProperty.Id = :propertyId
+			ORDER BY invoice.InvoiceTime DESC")
+                .SetParameter("propertyId", invoicePropertyId)
+                .SetMaxResults(1)
+                .UniqueResultAsync<string>();
+        }
+
+        /// <summary>True when another invoice of the same property has this invoice's code.</summary>
+        public async Task<bool> isCodeExist(InvoiceVO invoice)
+        {
+            return await Session.CreateQuery(@"
+			SELECT COUNT(*) FROM InvoiceVO as invoice
+			WHERE invoice.Code = :code AND invoice.InvoiceProperty.Id = :propertyId AND invoice.Id <> :id")
+                .SetParameter("code", invoice.Code)
+                .SetParameter("propertyId", invoice.InvoiceProperty.Id)
+                .SetParameter("id", invoice.Id)
+                .UniqueResultAsync<long>() > 0;
+        }
+
+        /// <summary>
+        /// True when another invoice of the same property already has this invoice's special
+        /// number, which the caller refuses.
+        /// </summary>
+        public async Task<bool> IsSpecialNumberUnique(InvoiceVO invoice)
+        {
+            return await Session.CreateQuery(@"
+			SELECT COUNT(*) FROM InvoiceVO as invoice
+			WHERE invoice.SpecialNumber = :specialNumber AND invoice.InvoiceProperty.Id = :propertyId AND invoice.Id <> :id")
+                .SetParameter("specialNumber", invoice.SpecialNumber)
+                .SetParameter("propertyId", invoice.InvoiceProperty.Id)
+                .SetParameter("id", invoice.Id)
+                .UniqueResultAsync<long>() > 0;
+        }
+
+        /// <summary>
+        /// Chains the invoice onto the e-invoice reported last: it takes that invoice's hash as
+        /// the previous hash and the next counter value.
+        /// </summary>
+        public async Task GetLastPihZATCA(InvoiceVO invoice)
+        {
+            var last = await Session.CreateQuery(@"
+			SELECT invoice.PihZATCA, invoice.ICV FROM InvoiceVO as invoice
+			WHERE invoice.PihZATCA IS NOT NULL AND invoice.Id <> :id
+			ORDER BY invoice.ICV DESC")
+                .SetParameter("id", invoice.Id)
+                .SetMaxResults(1)
+                .UniqueResultAsync<object[]>();
+            if (last == null) return;
+            invoice.PihZATCA = (string)last[0];
+            invoice.ICV = Convert.ToInt32(last[1]) + 1;
+        }
+
     }
 }

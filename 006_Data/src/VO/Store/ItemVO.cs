@@ -4,7 +4,6 @@ using System.Collections.Generic;
 namespace Data.VO.Store
 {
     using VO.Accounts;
-    using VO.Products;
     using Data.VO.Resources;
     using Data.VO.Store.Manufacturing;
     using NHibernate.Envers.Configuration.Attributes;
