@@ -11,7 +11,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using static Data.VO.Store.ReportItemStatusCardVO;
 using static Data.VO.Store.InvoiceVO;
 
 namespace Data.DAO.Store

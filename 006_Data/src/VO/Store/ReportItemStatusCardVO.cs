@@ -1,5 +1,0 @@
-namespace Data.VO.Store;
-
-public class ReportItemStatusCardVO : AppBaseEntity
-{
-}
