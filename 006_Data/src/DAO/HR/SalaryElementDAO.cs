@@ -46,7 +46,7 @@ namespace Data.DAO.HR
         {
             string employeeStatusSql = "";
 
-            if (employeeStatus == EmployeeVO.EmployeeStatuses.InService)
+            if (employeeStatus == EmployeeVO.EmployeeStatuses.Employed)
             {
                 employeeStatusSql = "AND employee.ServiceEndDate IS NULL";
             }

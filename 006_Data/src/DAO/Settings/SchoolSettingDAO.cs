@@ -1,4 +1,3 @@
-using Data.Helper;
 using Data.VO.Settings;
 using Data.VO.Store;
 using System.Threading.Tasks;

@@ -1,12 +1,10 @@
 using Data.DAO.Accounts;
 using Data.DAO.Commons;
-using Data.DAO.HR.Lease;
 using Data.DAO.Online;
 using Data.Mapping;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.HR.HRCommon;
-using Data.VO.HR.Lease;
 using Data.VO.HR.Salary;
 using Data.VO.Online;
 using System;

@@ -91,7 +91,7 @@ namespace Data.VO.HR
         /// </summary>
         public virtual decimal TotalAllowance => 
             SalaryElements?.Count > 0 ?
-            SalaryElements.Where(o => o.ElementKind == SalaryElementItemVO.ElementKinds.Earning && o.Element.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.BasicSaraly)
+            SalaryElements.Where(o => o.ElementKind == SalaryElementItemVO.ElementKinds.Allowance && o.Element.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.BasicSaraly)
             .Sum(o => o.Amount) : decimal.Zero;
 
         /// <summary>

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Data;
 using Data.VO.HR;
-using Data.VAL.HR.AttendanceTypes;
 using System.Collections;
 
 namespace Data.DAO.HR.Attendance

@@ -1,7 +1,6 @@
 using Data.VO.Commons;
 using Data.VO.HR;
 using Data.VO.HR.Vacation;
-using DataAccess.Common;
 using NHibernate;
 using System;
 using System.Collections;

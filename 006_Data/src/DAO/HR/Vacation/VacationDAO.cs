@@ -1,6 +1,5 @@
 using Data.VO.HR;
 using Data.VO.HR.Vacation;
-using DataAccess.Common;
 using NHibernate.Linq;
 using System;
 using System.Collections.Generic;

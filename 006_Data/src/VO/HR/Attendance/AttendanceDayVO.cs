@@ -27,7 +27,9 @@ namespace Data.VO.HR.Attendance
             [DescriptionResourceKey("Holiday")]
             Holiday,
             [DescriptionResourceKey("DayOff")]
-            DayOff
+            DayOff,
+            [DescriptionResourceKey("VacationDay")]
+            VacationDay
         }
         public virtual DateTime AttendanceDate { get; set; } = DateTime.Now.Date;
         /// <summary>

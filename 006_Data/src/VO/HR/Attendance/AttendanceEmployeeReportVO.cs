@@ -1,4 +1,3 @@
-using Data.HR;
 using System;
 
 namespace Data.VO.HR.Attendance

@@ -1,5 +1,4 @@
 using Data.DAO.Commons;
-using Data.HR;
 using Data.VO.HR.Salary;
 using Data.VO.Resources;
 using System;

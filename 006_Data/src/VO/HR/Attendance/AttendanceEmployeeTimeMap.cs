@@ -1,5 +1,4 @@
 using Data.Mapping;
-using Data.Resources;
 using Data.VO;
 using Data.VO.HR.Attendance;
 using Data.VO.HR.Salary;

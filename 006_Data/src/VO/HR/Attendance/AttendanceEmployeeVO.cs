@@ -1,4 +1,3 @@
-using Data.Resources;
 using NHibernate.Envers.Configuration.Attributes;
 using System.ComponentModel.DataAnnotations;
 

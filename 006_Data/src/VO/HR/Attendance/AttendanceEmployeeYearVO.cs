@@ -1,4 +1,3 @@
-using Data.Resources;
 using NHibernate.Envers.Configuration.Attributes;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

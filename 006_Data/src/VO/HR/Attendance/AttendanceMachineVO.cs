@@ -1,4 +1,4 @@
-using Data.Resources;
+using Data.VO.Resources;
 using NHibernate.Envers.Configuration.Attributes;
 using System;
 using System.ComponentModel.DataAnnotations;

@@ -1,0 +1,7 @@
+
+namespace Data.DAO.HR.HRCommon
+{
+    public class EmployeeRequestPropertyDAO : RepositoryBase
+    {
+    }
+}

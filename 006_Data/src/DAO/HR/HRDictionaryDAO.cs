@@ -1,0 +1,7 @@
+
+namespace Data.DAO.HR
+{
+    public class HRDictionaryDAO : RepositoryBase
+    {
+    }
+}

@@ -1,0 +1,7 @@
+
+namespace Data.DAO.HR.Vacation
+{
+    public class VacationEmployeeDAO : RepositoryBase
+    {
+    }
+}
