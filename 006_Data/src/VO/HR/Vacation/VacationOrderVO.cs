@@ -3,7 +3,6 @@ using Data.Mapping;
 using Data.VO.Commons;
 using Data.VO.HR.HRCommon;
 using Data.VO.HR.Salary;
-using Data.VO.Logics.HR;
 using Data.VO.Resources;
 using NHibernate.Envers.Configuration.Attributes;
 using System;
