@@ -113,6 +113,16 @@ namespace Data.DAO.HR
                 .UniqueResultAsync<long>() > 0;
         }
 
+        /// <summary>
+        /// True when another employee has the same code.
+        /// </summary>
+        public async Task<bool> IsCodeExist(EmployeeVO employee) => await this.IsCodeExist<EmployeeVO>(employee.Id, employee.Code);
+
+        /// <summary>
+        /// True when another employee has the same number.
+        /// </summary>
+        public async Task<bool> IsNumberExist(EmployeeVO employee) => await this.IsNumberExist<EmployeeVO>(employee.Id, employee.Number);
+
         public async Task<List<Guid>> GetEmployeeIdsBy(HRDictionaryVO department)
         {
             return (await Session.CreateQuery("SELECT employee.Id FROM EmployeeVO as employee WHERE employee.Department.Id = :departmentId")

@@ -129,6 +129,16 @@ namespace Data.DAO.HR
             return amounts;
         }
 
+        /// <summary>
+        /// The next number among entries of the kind.
+        /// </summary>
+        public async Task<int> GetLastNumber(HRDictionaryVO.EntityKinds kind)
+        {
+            return (await Session.CreateQuery("SELECT MAX(hrDictionary.Number) FROM HRDictionaryVO as hrDictionary WHERE hrDictionary.EntityKind = :kind")
+                .SetParameter("kind", kind)
+                .UniqueResultAsync<int?>() ?? 0) + 1;
+        }
+
         public async Task<bool> isBasicSaralyExist()
         {
             return await Session.CreateQuery("SELECT COUNT(hrDictionary.Id) FROM HRDictionaryVO as hrDictionary WHERE hrDictionary.SalaryElementKind = :kind")

@@ -31,14 +31,6 @@ namespace Data.DAO.School
         /// <summary>
         /// Buses whose code or name contains the text.
         /// </summary>
-        public async Task<IList<BusVO>> GetBy(string text)
-        {
-            return await Session.CreateQuery(@"
-                FROM BusVO as bus
-                WHERE bus.Code LIKE :text OR bus.LocalName LIKE :text OR bus.EnglishName LIKE :text
-                ORDER BY bus.Number")
-                .SetParameter("text", "%" + text + "%")
-                .ListAsync<BusVO>();
-        }
+        public async Task<IList<BusVO>> GetBy(string text) => await GetBy(text, DateTime.MinValue, DateTime.MaxValue);
     }
 }

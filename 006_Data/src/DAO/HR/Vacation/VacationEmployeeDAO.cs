@@ -31,27 +31,22 @@ namespace Data.DAO.HR.Vacation
                 .UniqueResultAsync<long>() > 0;
         }
 
-        public async Task<bool> IsEmployeeHasRecord(Guid employeeId, Guid vacationId)
-        {
-            return await Session.CreateQuery(@"
-                SELECT COUNT(detail.Id) FROM VacationEmployeeDetailVO as detail
-                WHERE detail.Employee.Id = :employeeId AND detail.VacationEmployee.Vacation.Id = :vacationId")
-                .SetParameter("employeeId", employeeId)
-                .SetParameter("vacationId", vacationId)
-                .UniqueResultAsync<long>() > 0;
-        }
+        public async Task<bool> IsEmployeeHasRecord(Guid employeeId, Guid vacationId) => await lastCalculateTo(employeeId, vacationId) != null;
 
         /// <summary>
         /// The last day accrued for the employee and vacation.
         /// </summary>
-        public async Task<DateTime> GetLastCalculateFromForEmployee(Guid employeeId, Guid vacationId)
+        public async Task<DateTime> GetLastCalculateFromForEmployee(Guid employeeId, Guid vacationId) =>
+            await lastCalculateTo(employeeId, vacationId) ?? default;
+
+        async Task<DateTime?> lastCalculateTo(Guid employeeId, Guid vacationId)
         {
             return await Session.CreateQuery(@"
                 SELECT MAX(detail.CalculateTo) FROM VacationEmployeeDetailVO as detail
                 WHERE detail.Employee.Id = :employeeId AND detail.VacationEmployee.Vacation.Id = :vacationId")
                 .SetParameter("employeeId", employeeId)
                 .SetParameter("vacationId", vacationId)
-                .UniqueResultAsync<DateTime>();
+                .UniqueResultAsync<DateTime?>();
         }
 
         /// <summary>
