@@ -1,6 +1,5 @@
 using System;
 using Data.Mapping;
-using Data.VO.Web;
 
 namespace Data.VO.Online
 {
@@ -12,7 +11,8 @@ namespace Data.VO.Online
     {
         public OnlineUserWebMenuMap()
         {
- 
+            // OnlineUserDAO queries these rows as UserWebMenuVO.
+            ImportType<OnlineUserWebMenuVO>().As("UserWebMenuVO");
             Map(e => e.IsShow).Index("UserMenu_IsShow"); 
             Map(e => e.AllowAll);
             Map(e => e.AllowAdd); 

@@ -1,0 +1,6 @@
+namespace Data.Search.Online
+{
+    public class OnlineUserSH
+    {
+    }
+}

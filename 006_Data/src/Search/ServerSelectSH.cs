@@ -1,0 +1,6 @@
+namespace Data.Search
+{
+    public class ServerSelectSH
+    {
+    }
+}

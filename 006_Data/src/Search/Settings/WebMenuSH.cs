@@ -1,0 +1,6 @@
+namespace Data.Search.Settings
+{
+    public class WebMenuSH
+    {
+    }
+}

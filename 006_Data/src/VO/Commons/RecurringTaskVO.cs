@@ -1,0 +1,8 @@
+using Data.Mapping;
+
+namespace Data.VO.Commons
+{
+    public class RecurringTaskVO : AppBaseEntity
+    {
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using Data.DAO.Commons;
+using Data.Mapping;
+using Data.VO.Accounts;
+using Data.VO.Accounts.Representative;
+using Data.VO.RealEstate;
+
+namespace Data.VO.Maintenance
+{
+    /// <summary>The work done for a maintenance request: its detail lines by stage and the invoices raised for it.</summary>
+    public class MaintenanceJobVO : AppBaseEntityWithCode
+    {
+        public enum Statuses { New, InProgress, Finished, Delivered, Canceled }
+
+        public virtual MaintenanceJobPropertyVO MaintenanceJobProperty { get; set; }
+        public virtual MaintenanceRequestVO MaintenanceRequest { get; set; }
+        public virtual Statuses Status { get; set; }
+        public virtual string StatusDescription => DataHelper.GetDescriptionResource(Status);
+        public virtual MaintenanceRequestVO.Priorities Priority { get; set; }
+        public virtual string PriorityDescription => DataHelper.GetDescriptionResource(Priority);
+        public virtual DateTime? DueDate { get; set; }
+        public virtual string Note { get; set; }
+        public virtual string SpecialNumber { get; set; }
+        public virtual bool IsDeleted { get; set; }
+        public virtual string DeletedReason { get; set; }
+        public virtual CostCenterVO CostCenter { get; set; }
+        public virtual CustomerSupplierVO Customer { get; set; }
+        public virtual CustomerSupplierVO InsuranceCompany { get; set; }
+        public virtual CustomerSupplierVO MaintenanceCompany { get; set; }
+        public virtual MaintenanceModuleVO MaintenanceElement { get; set; }
+        public virtual MaintenanceModuleVO MaintenanceModel { get; set; }
+        public virtual RealEstateUnitVO RealEstateUnit { get; set; }
+        public virtual RepresentativeVO Sender { get; set; }
+        public virtual RepresentativeVO Receiver { get; set; }
+        public virtual IList<MaintenanceJobDetailsVO> MaintenanceJobDetails { get; set; } = new List<MaintenanceJobDetailsVO>();
+        public virtual IList<MaintenanceJobInvoiceVO> MaintenanceJobInvoices { get; set; } = new List<MaintenanceJobInvoiceVO>();
+        // Totals that the job list fills from its query.
+        public virtual decimal TotalNet { get; set; }
+        public virtual decimal TotalNetInvoiced { get; set; }
+        public virtual decimal TotalNetNotInvoiced { get; set; }
+        public virtual decimal TotalReceipt { get; set; }
+        public virtual decimal TotalBalance { get; set; }
+        public virtual decimal TotalInvoiceBalance { get; set; }
+    }
+
+    public class MaintenanceJobMap : EntityWithNameAndUserEditedCreatedDateMapping<MaintenanceJobVO>
+    {
+        public MaintenanceJobMap()
+        {
+            Map(e => e.Code).Index("MaintenanceJob_Code");
+            Map(e => e.Number);
+            Map(e => e.Status);
+            Map(e => e.Priority);
+            Map(e => e.DueDate);
+            Map(e => e.Note);
+            Map(e => e.SpecialNumber);
+            Map(e => e.IsDeleted);
+            Map(e => e.DeletedReason);
+            References(e => e.MaintenanceJobProperty, "MaintenanceJobProperty").Cascade.None();
+            References(e => e.MaintenanceRequest, "MaintenanceRequest").Cascade.None();
+            References(e => e.CostCenter, "CostCenter").Cascade.None();
+            References(e => e.Customer, "Customer").Cascade.None();
+            References(e => e.InsuranceCompany, "InsuranceCompany").Cascade.None();
+            References(e => e.MaintenanceCompany, "MaintenanceCompany").Cascade.None();
+            References(e => e.MaintenanceElement, "MaintenanceElement").Cascade.None();
+            References(e => e.MaintenanceModel, "MaintenanceModel").Cascade.None();
+            References(e => e.RealEstateUnit, "RealEstateUnit").Cascade.None();
+            References(e => e.Sender, "Sender").Cascade.None();
+            References(e => e.Receiver, "Receiver").Cascade.None();
+            HasMany(e => e.MaintenanceJobDetails).KeyColumn("MaintenanceJob").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.MaintenanceJobInvoices).KeyColumn("MaintenanceJob").Inverse().Cascade.AllDeleteOrphan();
+        }
+    }
+}
