@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using Data.Commons;
 using Data.VO.Commons.Reminder;
 using Data.VO.HR.Analysis;
 using Data.VO.HR.Attendance;

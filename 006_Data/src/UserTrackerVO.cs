@@ -1,4 +1,3 @@
-using Data.Commons;
 using Data.VO.Commons.Reminder;
 using NHibernate.Envers.Default;
 using System;

@@ -1,4 +1,3 @@
-using Data.VO.Identity;
 using Newtonsoft.Json;
 using System;
 using System.IO;
@@ -6,7 +5,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using System.Linq.Expressions;
 using System.Xml.Schema;
-using Data.DTO.Base;
 using Data.VO.Store;
 
 namespace Data.CommonMethods

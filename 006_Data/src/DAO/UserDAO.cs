@@ -6,14 +6,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Data.CommonMethods;
-using Data.CommonMethods.ModelManager;
 using Data.DAO.UserAccess;
 using Data.VO;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Store;
 using Data.VO.UserAccess;
-using Data.VO.Utilities;
 using NHibernate;
 using NHibernate.Criterion;
 

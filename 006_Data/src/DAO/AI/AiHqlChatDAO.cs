@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using NHibernate;
-using Shared.AI;
 
 namespace Data.DAO.AI
 {

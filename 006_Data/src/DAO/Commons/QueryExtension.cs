@@ -1,4 +1,3 @@
-using Data.Utilities;
 using Microsoft.Extensions.Logging;
 using NHibernate;
 using NHibernate.Exceptions;

@@ -1,6 +1,5 @@
 using Data.VO;
 using Data.VO.Maintenance;
-using DataBase;
 using NHibernate.Criterion;
 using NHibernate.Transform;
 using System;

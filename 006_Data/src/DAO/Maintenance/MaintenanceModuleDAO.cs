@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DataBase;
 using NHibernate.Criterion;
 using NHibernate.Transform;
 using System.Collections;
 using Data.VO.Accounts;
-using Data.VO.Security;
 using Data.VO.Maintenance;
 using static Data.VO.Accounts.AccountVO;
 

@@ -11,9 +11,6 @@ using System.Threading.Tasks;
 using Data.VO.Commons;
 using Data.VO.Accounts.Representative;
 using Data.VO.RealEstate;
-using Data.VO.Management.Sub;
-using Data.VO.RealEstate.enums;
-using Data.VO.Management;
 using Data.VO.Maintenance;
 using static Data.VO.RealEstate.RentPriceVO;
 

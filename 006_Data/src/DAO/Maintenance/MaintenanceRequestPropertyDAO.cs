@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Data.VO.Maintenance;
-using Data.VO.Property;
 using NHibernate;
 using NHibernate.Criterion;
 

@@ -1,11 +1,5 @@
-using Common.Helper;
-using Data.DAO.Acc.Settings;
-using Data.DAO.Acc;
 using Data.DAO.Store;
-using Data.DAO.Print;
-using Data.VO.Acc;
 using Data.VO.Store;
-using Data.VO.Print;
 using Data.VO.Settings;
 using NHibernate;
 using NHibernate.Exceptions;

@@ -1,9 +1,5 @@
-using Common.Helper;
-using Data.DAO.Acc.Settings;
-using Data.DAO.Acc;
 using Data.DAO.HR;
 using Data.DAO.HR.JobRelated;
-using Data.VO.Acc;
 using Data.VO.HR;
 using Data.VO.HR.JobRelated;
 using Data.VO.Settings;

@@ -1,15 +1,12 @@
-using Common.Helper;
 using Data.DAO.HR.Settings;
 using Data.VO.HR;
 using Data.VO.HR.Settings;
-using Data.VO.ToDos;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Exceptions;
 using NHibernate.Linq;
 using NHibernate.SqlCommand;
 using Data.VO.Store;
-using Data.VO.Acc;
 using NHibernate.Transform;
 using NHibernate.Dialect.Schema;
 using static Data.VO.Commons.CommonVO;

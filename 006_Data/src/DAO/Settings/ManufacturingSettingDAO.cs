@@ -1,4 +1,3 @@
-using Data.Helper;
 using Data.VO.Settings;
 using System.Linq;
 using System.Threading.Tasks;

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Data.Helper;
 using Data.VO.Settings;
 using NHibernate.Criterion;
 

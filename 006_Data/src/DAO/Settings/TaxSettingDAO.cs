@@ -1,4 +1,3 @@
-using Data.Helper;
 using Data.VO.Settings;
 using NHibernate.Criterion;
 using System.Threading.Tasks;

@@ -1,8 +1,5 @@
 using NHibernate.Envers.Configuration.Attributes;
 using System;
-using HT.Framework;
-using VO;
-using Models.Data.Common;
 using Data.VO.Accounts;
 
 namespace Data.VO.Commons;

@@ -11,6 +11,8 @@ namespace Data.VO.Commons
 			Map(x => x.TaskDate);
 			Map(x => x.TaskNumber);
 			Map(x => x.IsDone);
+			Map(x => x.Amount);
+			Map(x => x.ChequeNumber);
 
 			// Saving or deleting a task entry also saves or deletes its schedule, which always
 			// loads eagerly.

@@ -19,6 +19,9 @@ namespace Data.VO.Commons
             Map(x => x.MonthlyStartType);
             Map(x => x.YearlyOnDate);
             Map(x => x.OccurrenceNumber);
+            Map(x => x.Amount);
+            Map(x => x.ChequeNumber);
+            References(x => x.Currency, "Currency").Cascade.None();
             References(x => x.EntryVoucher, "EntryVoucher").Cascade.None().Not.LazyLoad();
             References(x => x.VoucherCheque, "VoucherCheque").Cascade.None().Not.LazyLoad();
             References(x => x.FixedAsset, "FixedAsset").Cascade.None();

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using Data.VO.Accounts;
 using Data.VO.Resources;
-using Data.VO.Security;
 
 namespace Data.VO.Commons
 {

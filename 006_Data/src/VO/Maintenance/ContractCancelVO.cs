@@ -1,5 +1,4 @@
 using Data.Mapping;
-using Infrastructure.Web.Api.Common.Extentions;
 using NHibernate.Envers.Configuration.Attributes;
 using System;
 

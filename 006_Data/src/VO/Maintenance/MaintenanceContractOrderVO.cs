@@ -1,6 +1,5 @@
 using Data.Mapping;
 using Data.VO.Store;
-using Infrastructure.Web.Api.Common.Extentions;
 using NHibernate.Envers.Configuration.Attributes;
 using System;
 

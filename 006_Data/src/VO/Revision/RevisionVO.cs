@@ -1,5 +1,4 @@
 using System;
-using Core.ActionFilter;
 
 namespace Data.VO.Revision
 {

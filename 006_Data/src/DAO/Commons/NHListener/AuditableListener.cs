@@ -7,7 +7,6 @@ using NHibernate;
 using NHibernate.Event;
 using NHibernate.SqlCommand;
 using NHibernate.Type;
-using Data.VO.Users;
 using Data.VO.Accounts;
 using System.Threading.Tasks;
 using System.Threading;

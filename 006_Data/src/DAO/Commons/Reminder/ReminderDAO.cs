@@ -6,7 +6,6 @@ using Data.VO.Commons.Reminder;
 using NHibernate;
 using NHibernate.Cache;
 using NHibernate.Linq;
-using Data.VO.Users;
 using Data.VO.Commons;
 
 namespace Data.DAO.Commons.Reminder
