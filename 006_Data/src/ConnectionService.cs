@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Xml.Serialization;
 using Data.VO.Commons.Reminder;
-using Data.VO.HR.Analysis;
 using Data.VO.HR.Attendance;
 using Data.VO.Store;
 

@@ -1,7 +1,5 @@
 using Data.DAO.HR;
-using Data.DAO.HR.JobRelated;
 using Data.VO.HR;
-using Data.VO.HR.JobRelated;
 using Data.VO.Settings;
 using NHibernate;
 using NHibernate.Exceptions;

@@ -1,6 +1,4 @@
-using Data.DAO.HR.Settings;
 using Data.VO.HR;
-using Data.VO.HR.Settings;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Exceptions;

@@ -15,7 +15,7 @@ namespace Data.VO.Maintenance
 
         public virtual string Code { get; set; }
         public virtual int Number { get; set; }
-        public virtual bool IsDefault { get; set; }
+        public virtual int IsDefault { get; set; }
         public virtual string Note { get; set; }
         public virtual bool HideTabInvoice { get; set; }
         public virtual bool HideTabOrder { get; set; }
@@ -25,11 +25,11 @@ namespace Data.VO.Maintenance
         public virtual bool ForceOrder { get; set; }
         public virtual bool HideInsuranceCompany { get; set; }
         public virtual bool HideMaintenanceCompany { get; set; }
-        public virtual string ImageIco { get; set; }
-        public virtual long IdNumber { get; set; }
+        public virtual byte[] ImageIco { get; set; }
+        public virtual int IdNumber { get; set; }
         public virtual bool AutoCreateCostCenter { get; set; }
         public virtual CostCenterVO ParentCostCenter { get; set; }
-        public virtual bool EnableExpenseAndRevenueAllocation { get; set; }
+        public virtual Commons.CommonVO.ToggleOption EnableExpenseAndRevenueAllocation { get; set; }
 
         public virtual AmortizationVO Amortization { get; set; }
 
@@ -74,7 +74,7 @@ namespace Data.VO.Maintenance
 
         #region Relations
 
-        public virtual IEnumerable<PropertyUserVO> PropertyUsers { get; set; }
+        public virtual IList<PropertyUserVO> PropertyUsers { get; set; }
 
         #endregion
     }

@@ -18,46 +18,6 @@ namespace Data.VO.Maintenance
     /// Envers records a revision for each saved change to this entity.
     /// </summary>
     [Audited]
-    public class MaintenanceContractPropertyVO : AppBaseEntity
-    {
-        public virtual string Code { get; set; }
-        public virtual int Number { get; set; }
-        public virtual string Note { get; set; }
-        public virtual int IdNumber { get; set; }
-        public virtual int IsDefault { get; set; }
-        public virtual byte[] ImageIco { get; set; }
-
-        public virtual bool HideTabRequest { get; set; }
-        public virtual bool HideTabOrder { get; set; }
-        public virtual bool HideTabInvoice { get; set; }
-        public virtual bool HideTabVoucher { get; set; }
-        public virtual bool HideTabMaintenanceKind { get; set; }
-        public virtual bool HideInsuranceCompany { get; set; }
-        public virtual bool HideMaintenanceCompany { get; set; }
-        public virtual bool ForceOrder { get; set; }
-        public virtual CommonVO.ToggleOption EnableExpenseAndRevenueAllocation { get; set; }
-        public virtual bool AutoCreateCostCenter { get; set; }
-        public virtual CostCenterVO ParentCostCenter { get; set; }
-        /// <summary>
-        /// This hides the inherited Amortization, so code holding the object as AppBaseEntity sees
-        /// the base member instead.
-        /// </summary>
-        public virtual new AmortizationVO Amortization { get; set; }
-        public virtual AccountVO DebitAccount { get; set; }
-        public virtual AccountVO CreditAccount { get; set; }
-
-        public virtual BranchVO Branch { get; set; }
-
-        public virtual OrderPropertiesVO RequestProperty { get; set; }
-        public virtual OrderPropertiesVO OrderProperty { get; set; }
-        public virtual InvoicePropertiesVO InvoiceProperty { get; set; }
-        public virtual IList<PropertyUserVO> PropertyUsers { get; set; } = new List<PropertyUserVO>();
-    }
-
-    /// <summary>
-    /// Envers records a revision for each saved change to this entity.
-    /// </summary>
-    [Audited]
     public class MaintenanceContractVO : AppBaseEntity
     {
         public virtual string Code { get; set; }

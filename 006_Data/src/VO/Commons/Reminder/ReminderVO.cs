@@ -8,7 +8,6 @@ using NHibernate.Envers.Configuration.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
-using static Data.VO.Accounts.ReferenceVO;
 using static Data.VO.Commons.Reminder.ReminderVO;
 
 namespace Data.VO.Commons.Reminder;
