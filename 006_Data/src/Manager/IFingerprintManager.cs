@@ -93,3 +93,14 @@ namespace Data.Manager
         }
     }
 }
+
+namespace Data.Manager
+{
+    /// <summary>The fingerprint image a reader captured.</summary>
+    public class ImageEventArgs : EventArgs
+    {
+        public ImageEventArgs(Image image) => Image = image;
+
+        public Image Image { get; }
+    }
+}
