@@ -66,7 +66,8 @@ namespace Data.VO.Settings
             [DescriptionResourceKey("CompanySetting_JawalSms")]
             JawalSms = 1,
             [DescriptionResourceKey("CompanySetting_Broadnet")]
-            Broadnet = 2
+            Broadnet = 2,
+            None = 3
         }
     }
 }
