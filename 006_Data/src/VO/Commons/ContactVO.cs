@@ -1,3 +1,4 @@
+using Data.Mapping;
 using NHibernate.Envers.Configuration.Attributes;
 using System;
 using Data.VO.Accounts;
@@ -27,3 +28,22 @@ public class ContactVO:AppBaseEntity
     public virtual CustomerSupplierVO CustomerSupplier { get; set; }
     public ContactVO() { }
 }
+
+public class ContactMap : EntityWithNameAndUserEditedCreatedDateMapping<ContactVO>
+{
+    public ContactMap()
+    {
+        Map(e => e.LandPhone);
+        Map(e => e.CellPhone);
+        Map(e => e.WaId);
+        Map(e => e.Photo);
+        Map(e => e.Fax);
+        Map(e => e.Email);
+        Map(e => e.WebSite);
+        Map(e => e.HomeAdrees);
+        Map(e => e.WorkAdrees);
+        Map(e => e.PostCode);
+        References(e => e.CustomerSupplier, "CustomerSupplier").Cascade.None();
+    }
+}
+

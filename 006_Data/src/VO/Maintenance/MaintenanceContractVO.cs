@@ -1,3 +1,4 @@
+using Data.Mapping;
 using System;
 using System.Collections.Generic;
 using Data.VO.Accounts;
@@ -148,4 +149,48 @@ namespace Data.VO.Maintenance
         public virtual IList<MaintenanceContractVoucherVO> ContractVouchers { get; set; }
         public virtual IList<InstallmentVO> InstallmentList { get; set; }
     }
+
+    public class MaintenanceContractMap : EntityWithNameAndUserEditedCreatedDateMapping<MaintenanceContractVO>
+    {
+        public MaintenanceContractMap()
+        {
+            Map(e => e.ContractValue);
+            Map(e => e.Code);
+            Map(e => e.Rating);
+            Map(e => e.Number);
+            Map(e => e.RentalKind);
+            Map(e => e.Status);
+            Map(e => e.Level);
+            Map(e => e.ContractDate);
+            Map(e => e.StartDate);
+            Map(e => e.EndDate);
+            Map(e => e.CanceledDate);
+            Map(e => e.CustomerPercentage);
+            Map(e => e.InsuranceCompanyPercentage);
+            Map(e => e.MaintenancePercentage);
+            Map(e => e.Note);
+            References(e => e.MaintenanceContractProperty, "MaintenanceContractProperty").Cascade.None();
+            References(e => e.Customer, "Customer").Cascade.None();
+            References(e => e.InsuranceCompany, "InsuranceCompany").Cascade.None();
+            References(e => e.MaintenanceCompany, "MaintenanceCompany").Cascade.None();
+            References(e => e.Representative, "Representative").Cascade.None();
+            References(e => e.MaintenanceElement, "MaintenanceElement").Cascade.None();
+            References(e => e.MaintenanceModel, "MaintenanceModel").Cascade.None();
+            References(e => e.RealEstateUnit, "RealEstateUnit").Cascade.None();
+            References(e => e.CostCenter, "CostCenter").Cascade.None();
+            References(e => e.Amortization, "Amortization").Cascade.None();
+            Map(e => e.SumOrderTotal);
+            Map(e => e.SumInvoiceTotal);
+            Map(e => e.SumVoucherTotal);
+            References(e => e.OrderRequest, "OrderRequest").Cascade.None();
+            References(e => e.Branch, "Branch").Cascade.None();
+            HasMany(e => e.ContractKinds).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.ContractConditions).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.ContractOrders).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.ContractInvoices).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.ContractVouchers).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.InstallmentList).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+        }
+    }
+
 }

@@ -76,4 +76,37 @@ namespace Data.VO.Maintenance
         public virtual RepresentativeVO Sender { get; set; }
         public virtual RepresentativeVO Receiver { get; set; }
     }
+
+    public class MaintenanceRequestMap : EntityWithNameAndUserEditedCreatedDateMapping<MaintenanceRequestVO>
+    {
+        public MaintenanceRequestMap()
+        {
+            Map(e => e.Code);
+            Map(e => e.Number);
+            Map(e => e.RequestDate);
+            Map(e => e.DueDate);
+            Map(e => e.Note);
+            Map(e => e.IsDeleted);
+            Map(e => e.DeletedReason);
+            Map(e => e.Status);
+            Map(e => e.SpecialNumber);
+            Map(e => e.SerialNumber);
+            Map(e => e.Priority);
+            Map(e => e.Total);
+            References(e => e.CostCenter, "CostCenter").Cascade.None();
+            References(e => e.MaintenanceRequestProperty, "MaintenanceRequestProperty").Cascade.None();
+            References(e => e.Customer, "Customer").Cascade.None();
+            References(e => e.InsuranceCompany, "InsuranceCompany").Cascade.None();
+            References(e => e.MaintenanceCompany, "MaintenanceCompany").Cascade.None();
+            References(e => e.MaintenanceElement, "MaintenanceElement").Cascade.None();
+            References(e => e.MaintenanceModel, "MaintenanceModel").Cascade.None();
+            References(e => e.RealEstateUnit, "RealEstateUnit").Cascade.None();
+            References(e => e.MaintenanceContract, "MaintenanceContract").Cascade.None();
+            HasMany(e => e.RequestKinds).KeyColumn("MaintenanceRequest").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.RequestItems).KeyColumn("MaintenanceRequest").Inverse().Cascade.AllDeleteOrphan();
+            References(e => e.Sender, "Sender").Cascade.None();
+            References(e => e.Receiver, "Receiver").Cascade.None();
+        }
+    }
+
 }

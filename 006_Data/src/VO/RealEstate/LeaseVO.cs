@@ -1,3 +1,4 @@
+using Data.Mapping;
 using System;
 using System.Collections.Generic;
 using Data.VO.Commons;
@@ -665,4 +666,82 @@ namespace Data.VO.RealEstate
 
         #endregion Complexes
     }
+
+    public class LeaseMap : EntityWithNameAndUserEditedCreatedDateMapping<LeaseVO>
+    {
+        public LeaseMap()
+        {
+            Map(e => e.Code);
+            Map(e => e.Number);
+            Map(e => e.UnitCount);
+            Map(e => e.RentalKind);
+            Map(e => e.Kind);
+            Map(e => e.ContractDate);
+            Map(e => e.StartDate);
+            Map(e => e.EndDate);
+            Map(e => e.DaysNumber);
+            Map(e => e.DailyRentalFee);
+            Map(e => e.RentalValue);
+            Map(e => e.UnearnedRevenueAmount);
+            Map(e => e.EarnedRevenueAmount);
+            Map(e => e.Note);
+            Map(e => e.Status);
+            Map(e => e.LeaseType);
+            Map(e => e.Insurance);
+            Map(e => e.ManagementRevenueValue);
+            Map(e => e.OtherFee);
+            Map(e => e.EntryVoucherNote);
+            References(e => e.UserCreated, "UserCreated").Cascade.None();
+            Map(e => e.CreationStartDateTime);
+            Map(e => e.CreationEndDateTime);
+            Map(e => e.IsMultiUnits);
+            Map(e => e.CheckOutDate);
+            Map(e => e.Discount);
+            Map(e => e.CheckOuOtherCharge);
+            Map(e => e.CheckOutChargeDays);
+            Map(e => e.InsuranceReturn);
+            Map(e => e.CheckOutNote);
+            Map(e => e.IsInsuranceReturn);
+            Map(e => e.IsPreviousInsuranceReturn);
+            Map(e => e.AutoRenew);
+            Map(e => e.PaymentChequeCount);
+            Map(e => e.ReturnedChequeCount);
+            Map(e => e.PDCCount);
+            Map(e => e.CollectdChequeCount);
+            References(e => e.PropertyTax, "PropertyTax").Cascade.None();
+            References(e => e.PropertyTaxAccount, "PropertyTaxAccount").Cascade.None();
+            Map(e => e.PropertyTaxPercentage);
+            Map(e => e.PropertyTaxAmount);
+            Map(e => e.IsTaxRefund);
+            References(e => e.ManagementTax, "ManagementTax").Cascade.None();
+            References(e => e.ManagementTaxAccount, "ManagementTaxAccount").Cascade.None();
+            Map(e => e.ManagementTaxPercentage);
+            Map(e => e.ManagementTaxAmount);
+            References(e => e.RealEstateUnit, "RealEstateUnit").Cascade.None();
+            HasMany(e => e.LeaseUnits).KeyColumn("LeaseParent").Inverse().Cascade.AllDeleteOrphan();
+            References(e => e.Tenant, "Tenant").Cascade.None();
+            HasMany(e => e.Vouchers).KeyColumn("Lease").Inverse().Cascade.None();
+            HasMany(e => e.Conditions).KeyColumn("Lease").Inverse().Cascade.AllDeleteOrphan();
+            References(e => e.EntryVoucher, "EntryVoucher").Cascade.None();
+            References(e => e.EntryVoucherCheckOut, "EntryVoucherCheckOut").Cascade.None();
+            References(e => e.TenantAccount, "TenantAccount").Cascade.None();
+            References(e => e.PropertyOwner, "PropertyOwner").Cascade.None();
+            References(e => e.PropertyRevenue, "PropertyRevenue").Cascade.None();
+            References(e => e.UnearnedRevenue, "UnearnedRevenue").Cascade.None();
+            References(e => e.InsuranceAccount, "InsuranceAccount").Cascade.None();
+            References(e => e.ManagementRevenue, "ManagementRevenue").Cascade.None();
+            References(e => e.OtherFeeAccount, "OtherFeeAccount").Cascade.None();
+            References(e => e.Amortization, "Amortization").Cascade.None();
+            References(e => e.ManagementRevenueAmortization, "ManagementRevenueAmortization").Cascade.None();
+            References(e => e.Classification, "Classification").Cascade.None();
+            References(e => e.OrderRequest, "OrderRequest").Cascade.None();
+            HasMany(e => e.LeaseOrders).KeyColumn("LeaseParent").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.LeaseInvoices).KeyColumn("LeaseParent").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.AdditionalFeeInvoiceList).KeyColumn("Lease").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.LeaseVouchers).KeyColumn("LeaseParent").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.LeaseAdditionalFees).KeyColumn("Lease").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.InstallmentList).KeyColumn("Lease").Inverse().Cascade.AllDeleteOrphan();
+        }
+    }
+
 }

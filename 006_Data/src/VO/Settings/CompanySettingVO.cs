@@ -70,4 +70,34 @@ namespace Data.VO.Settings
             None = 3
         }
     }
+
+    public class CompanySettingMap : EntityWithNameAndUserEditedCreatedDateMapping<CompanySettingVO>
+    {
+        public CompanySettingMap()
+        {
+            Map(e => e.IsSewingCompany);
+            Map(e => e.IsAutoTranslater);
+            Map(e => e.DeleteTemplateAfterOpenning);
+            Map(e => e.BackgroundImagePath);
+            Map(e => e.Email);
+            Map(e => e.EmailPassword);
+            Map(e => e.Signature);
+            Map(e => e.SmtpHost);
+            Map(e => e.Port);
+            Map(e => e.SmsUserName);
+            Map(e => e.SmsPassword);
+            Map(e => e.SmsUrl);
+            Map(e => e.SmsApiParameter);
+            Map(e => e.SmsSenderName);
+            Map(e => e.SmsPhoneNumber);
+            Map(e => e.CountryCode);
+            Map(e => e.SelectionRowHeight);
+            Map(e => e.BrilliantToken);
+            Map(e => e.WhatsAppAPIURL);
+            Map(e => e.SmsUserType);
+            Map(e => e.SmsLanguage);
+            Map(e => e.SmsProvider);
+        }
+    }
+
 }
