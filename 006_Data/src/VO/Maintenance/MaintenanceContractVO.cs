@@ -1,3 +1,4 @@
+using Data.Mapping;
 using System;
 using System.Collections.Generic;
 using Data.VO.Accounts;
@@ -14,46 +15,6 @@ using Data.DAO.Commons;
 
 namespace Data.VO.Maintenance
 {
-    /// <summary>
-    /// Envers records a revision for each saved change to this entity.
-    /// </summary>
-    [Audited]
-    public class MaintenanceContractPropertyVO : AppBaseEntity
-    {
-        public virtual string Code { get; set; }
-        public virtual int Number { get; set; }
-        public virtual string Note { get; set; }
-        public virtual int IdNumber { get; set; }
-        public virtual int IsDefault { get; set; }
-        public virtual byte[] ImageIco { get; set; }
-
-        public virtual bool HideTabRequest { get; set; }
-        public virtual bool HideTabOrder { get; set; }
-        public virtual bool HideTabInvoice { get; set; }
-        public virtual bool HideTabVoucher { get; set; }
-        public virtual bool HideTabMaintenanceKind { get; set; }
-        public virtual bool HideInsuranceCompany { get; set; }
-        public virtual bool HideMaintenanceCompany { get; set; }
-        public virtual bool ForceOrder { get; set; }
-        public virtual CommonVO.ToggleOption EnableExpenseAndRevenueAllocation { get; set; }
-        public virtual bool AutoCreateCostCenter { get; set; }
-        public virtual CostCenterVO ParentCostCenter { get; set; }
-        /// <summary>
-        /// This hides the inherited Amortization, so code holding the object as AppBaseEntity sees
-        /// the base member instead.
-        /// </summary>
-        public virtual new AmortizationVO Amortization { get; set; }
-        public virtual AccountVO DebitAccount { get; set; }
-        public virtual AccountVO CreditAccount { get; set; }
-
-        public virtual BranchVO Branch { get; set; }
-
-        public virtual OrderPropertiesVO RequestProperty { get; set; }
-        public virtual OrderPropertiesVO OrderProperty { get; set; }
-        public virtual InvoicePropertiesVO InvoiceProperty { get; set; }
-        public virtual IList<PropertyUserVO> PropertyUsers { get; set; } = new List<PropertyUserVO>();
-    }
-
     /// <summary>
     /// Envers records a revision for each saved change to this entity.
     /// </summary>
@@ -188,4 +149,48 @@ namespace Data.VO.Maintenance
         public virtual IList<MaintenanceContractVoucherVO> ContractVouchers { get; set; }
         public virtual IList<InstallmentVO> InstallmentList { get; set; }
     }
+
+    public class MaintenanceContractMap : EntityWithNameAndUserEditedCreatedDateMapping<MaintenanceContractVO>
+    {
+        public MaintenanceContractMap()
+        {
+            Map(e => e.ContractValue);
+            Map(e => e.Code);
+            Map(e => e.Rating);
+            Map(e => e.Number);
+            Map(e => e.RentalKind);
+            Map(e => e.Status);
+            Map(e => e.Level);
+            Map(e => e.ContractDate);
+            Map(e => e.StartDate);
+            Map(e => e.EndDate);
+            Map(e => e.CanceledDate);
+            Map(e => e.CustomerPercentage);
+            Map(e => e.InsuranceCompanyPercentage);
+            Map(e => e.MaintenancePercentage);
+            Map(e => e.Note);
+            References(e => e.MaintenanceContractProperty, "MaintenanceContractProperty").Cascade.None();
+            References(e => e.Customer, "Customer").Cascade.None();
+            References(e => e.InsuranceCompany, "InsuranceCompany").Cascade.None();
+            References(e => e.MaintenanceCompany, "MaintenanceCompany").Cascade.None();
+            References(e => e.Representative, "Representative").Cascade.None();
+            References(e => e.MaintenanceElement, "MaintenanceElement").Cascade.None();
+            References(e => e.MaintenanceModel, "MaintenanceModel").Cascade.None();
+            References(e => e.RealEstateUnit, "RealEstateUnit").Cascade.None();
+            References(e => e.CostCenter, "CostCenter").Cascade.None();
+            References(e => e.Amortization, "Amortization").Cascade.None();
+            Map(e => e.SumOrderTotal);
+            Map(e => e.SumInvoiceTotal);
+            Map(e => e.SumVoucherTotal);
+            References(e => e.OrderRequest, "OrderRequest").Cascade.None();
+            References(e => e.Branch, "Branch").Cascade.None();
+            HasMany(e => e.ContractKinds).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.ContractConditions).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.ContractOrders).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.ContractInvoices).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.ContractVouchers).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.InstallmentList).KeyColumn("MaintenanceContract").Inverse().Cascade.AllDeleteOrphan();
+        }
+    }
+
 }
