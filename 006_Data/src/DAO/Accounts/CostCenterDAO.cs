@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Data.VO;
-using Data.VO.Logistics;
 using FluentNHibernate.Conventions;
 using NHibernate.Linq;
 

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Data.DAO;
 using NHibernate;
 using Data.VO.Accounts;
-using Data.VO.Live;
 using System.Collections;
 using System;
 

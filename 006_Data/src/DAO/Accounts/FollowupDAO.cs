@@ -1,6 +1,5 @@
 using Data.VO.Accounts;
 using Data.VO.Store;
-using Data.VO.Utility;
 using NHibernate;
 using NHibernate.Criterion;
 using System;

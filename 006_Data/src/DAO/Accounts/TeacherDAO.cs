@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using Data.VO.Accounts;
 using Data.VO.Construction;
-using DataCommon.Utilities;
 using Data.VO.Commons;
 using Data.VO.Store;
 

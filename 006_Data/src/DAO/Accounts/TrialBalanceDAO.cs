@@ -11,7 +11,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using NHibernate.Dialect;
-using static Data.VO.Accounts.LeaseContractVO;
 using NHibernate.Hql.Ast;
 
 namespace Data.DAO.Accounts

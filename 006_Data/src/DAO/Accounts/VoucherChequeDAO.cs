@@ -239,7 +239,7 @@ namespace Data.DAO.Accounts
 					cheque.LastVoucherDate = Convert.ToDateTime(item[index++]);
 				else
 				{
-					if (cheque.chequeStatus == VoucherChequeVO.ChequeStatuses.NotCollected)
+					if (cheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Ready)
 						cheque.LastVoucherDate = null;
 
 					index++;

@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Data.DAO.Commons;
 using Data.DAO.Construction;
-using Data.VO.Attendance.AttendanceCompany;
 using Data.VO.RealEstate;
 using NHibernate.Criterion;
 using System.Linq;
@@ -16,13 +15,9 @@ using Data.VO.Store;
 using static Data.VO.Accounts.VoucherVO;
 using NHibernate.Envers;
 using NHibernate.Envers.Configuration.Attributes;
-using Data.General.VoucherNumberGenerator;
 using Data.VO.Accounts.Representative;
 using System.Linq.Expressions;
 using NHibernate.Linq;
-using Data.VO.Payroll;
-using static Data.VO.Construction.SiteSupervisorVO;
-using static Data.VO.Construction.QualityControlVO;
 using NHibernate.Envers.Query;
 
 namespace Data.DAO.Accounts

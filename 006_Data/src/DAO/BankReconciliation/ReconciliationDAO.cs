@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using NHibernate.SqlCommand;
 using NHibernate.Criterion;
-using Shared;
 using System.Threading.Tasks;
 using Data.VO.Commons;
 namespace Data.DAO.BankReconciliation

@@ -246,16 +246,16 @@ namespace Data.DAO.FixedAsset
                 VO.Parent = new AmortizationVO();
                 VO.Parent.LocalName = Convert.ToString(e[i++]);
                 VO.Parent.EnglishName = Convert.ToString(e[i++]);
-                VO.Branch = new Commons.BranchVO();
+                VO.Branch = new Data.VO.Commons.BranchVO();
                 VO.Branch.Code = Convert.ToString(e[i++]);
                 VO.Branch.LocalName = Convert.ToString(e[i++]);
                 VO.Branch.EnglishName = Convert.ToString(e[i++]);
-                VO.AccountCredit = new Accounts.AccountVO();
+                VO.AccountCredit = new Data.VO.Accounts.AccountVO();
                 // Convert.ToInt64 turns a missing account into code 0.
                 VO.AccountCredit.Code = Convert.ToInt64(e[i++]);
                 VO.AccountCredit.LocalName = Convert.ToString(e[i++]);
                 VO.AccountCredit.EnglishName = Convert.ToString(e[i++]);
-                VO.AccountDebit = new Accounts.AccountVO();
+                VO.AccountDebit = new Data.VO.Accounts.AccountVO();
                 VO.AccountDebit.Code = Convert.ToInt64(e[i++]);
                 VO.AccountDebit.LocalName = Convert.ToString(e[i++]);
                 VO.AccountDebit.EnglishName = Convert.ToString(e[i++]);
@@ -269,7 +269,7 @@ namespace Data.DAO.FixedAsset
         /// its parameter, so no unused name is ever bound.
         /// </summary>
         public async Task<IList<AmortizationVO>> GetBy
-            (string code, Guid parentId, DateTime from, DateTime to, Commons.BranchVO branch, AssetStatuses assetStatuse)
+            (string code, Guid parentId, DateTime from, DateTime to, VO.Commons.BranchVO branch, AssetStatuses assetStatuse)
         {
             String assetStatuseHql = "";
             var notes = new List<(string, object)>()

@@ -1,5 +1,3 @@
-using Common.Helper;
-using Data.DAO.Acc.Settings;
 using Data.DAO.Store;
 using Data.VO.Accounts;
 using Data.VO.Settings;

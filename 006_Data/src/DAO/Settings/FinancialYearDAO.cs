@@ -1,9 +1,5 @@
-using Common.Helper;
 using NHibernate;
-using Data.DAO.Acc.Settings;
-using Data.DAO.Acc;
 using Data.DAO.HR;
-using Data.VO.Acc;
 using Data.VO.HR;
 using NHibernate.Exceptions;
 using static Data.VO.Settings.FinancialYearVO;

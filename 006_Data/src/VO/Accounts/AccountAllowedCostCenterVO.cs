@@ -6,7 +6,7 @@ using System;
 namespace Data.VO.Accounts
 {
     [AuditedAttribute()]
-    public class AccountAllowedCostCenterVO : Data.VO.Commons.AppBaseEntity
+    public class AccountAllowedCostCenterVO : AppBaseEntity
     {
         /// <summary>
         /// Sort key for AccountVO.AllowedCostCenters; a byte caps it at 255.

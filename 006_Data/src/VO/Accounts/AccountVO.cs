@@ -1,7 +1,6 @@
 using Data.DAO.Commons;
 using Data.Mapping;
 using Data.VO.Commons;
-using Data.VO.Global;
 using Data.VO.Resources;
 using FluentNHibernate.Mapping;
 using NHibernate;

@@ -70,5 +70,13 @@ namespace Data.VO.Accounts
         Order,
         [DescriptionResourceKey("OrderVO_Kinds_Request")]
         Request,
+        // Ledger report rows and postings that no document kind names.
+        PreviousDebit,
+        PreviousCredit,
+        CurrentBalance,
+        GroupBy,
+        YearBeginning,
+        Settlement,
+        SpecialCredit,
     }
 }

@@ -3,7 +3,6 @@ using Data.VO.Store;
 using NHibernate;
 using NHibernate.Criterion;
 using NHibernate.Envers.Configuration.Attributes;
-using Data.Premissions;
 using Data.VO.Resources;
 
 namespace Data.VO.Accounts

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static Data.VO.Accounts.AccountVO;
-using static Data.VO.AppBaseEntity;
 
 namespace Data.VO.Accounts
 {

@@ -1,8 +1,6 @@
 using Data.DAO.Commons;
-using Data.DAO.Hr;
 using Data.VO.Accounts;
 using Data.VO.Commons;
-using Data.VO.Hr;
 using Data.VO.Reports;
 using Data.VO.Resources;
 using NHibernate;
