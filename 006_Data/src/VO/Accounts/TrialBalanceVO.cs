@@ -97,4 +97,12 @@ namespace Data.VO.Accounts
         public virtual decimal Balance => Debit - Credit;
         public virtual decimal MonthlyBalance => MonthDebitTotal - MonthCreditTotal;
     }
+
+    /// <summary>One period of a balance sheet compared over several periods.</summary>
+    public class BalanceSheetPeriod
+    {
+        public int Number { get; set; }
+        public DateTime FromDate { get; set; }
+        public DateTime ToDate { get; set; }
+    }
 }
