@@ -28,19 +28,5 @@ namespace Data.VO.Settings
         }
     }
 
-    /// <summary>Whether vouchers post on saving and how duplicated numbers are handled.</summary>
-    public class VoucherSettingsVO : AppBaseEntity
-    {
-        public virtual bool IsPost { get; set; }
-        public virtual bool NewGlNumberIfDoublicated { get; set; }
-    }
 
-    public class VoucherSettingsMap : EntityWithUserEditedMapping<VoucherSettingsVO>
-    {
-        public VoucherSettingsMap()
-        {
-            Map(e => e.IsPost);
-            Map(e => e.NewGlNumberIfDoublicated);
-        }
-    }
 }
