@@ -1,5 +1,4 @@
 using Data.VO.Commons.Reminder;
-using NHibernate.Envers.Default;
 using System;
 
 namespace Data

@@ -3,6 +3,7 @@ using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
 using Data.VO.Commons;
 using Data.VO.Online;
+using Data.VO.Store;
 using Data.VO.UserAccess;
 
 namespace Data

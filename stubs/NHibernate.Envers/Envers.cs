@@ -19,17 +19,14 @@ namespace NHibernate.Envers.Configuration.Attributes
     public class RevisionEntityAttribute : Attribute { }
 }
 
-namespace NHibernate.Envers.Default
+namespace NHibernate.Envers
 {
     public class DefaultRevisionEntity
     {
         public virtual int Id { get; set; }
         public virtual DateTime RevisionDate { get; set; } = DateTime.Now;
     }
-}
 
-namespace NHibernate.Envers
-{
     public interface IRevisionEntityInfo<out TEntity, out TRevisionEntity>
     {
         TEntity Entity { get; }
@@ -44,7 +41,7 @@ namespace NHibernate.Envers
     public class AuditReader
     {
         public Task<T> FindAsync<T>(object primaryKey, long revision) => Task.FromResult(default(T));
-        public Task<object> GetCurrentRevisionAsync(bool persist) => Task.FromResult<object>(new Default.DefaultRevisionEntity());
+        public Task<object> GetCurrentRevisionAsync(bool persist) => Task.FromResult<object>(new DefaultRevisionEntity());
         public Task<IEnumerable<long>> GetRevisionsAsync(System.Type entityType, object primaryKey) => Task.FromResult(Enumerable.Empty<long>());
         public AuditQueryCreator CreateQuery() => new();
         public CrossTypeRevisionChangesReader CrossTypeRevisionChangesReader() => new();

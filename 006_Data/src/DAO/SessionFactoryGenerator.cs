@@ -1,5 +1,9 @@
 using FluentNHibernate.Cfg;
 using FluentNHibernate.Cfg.Db;
+using FluentNHibernate.Conventions;
+using FluentNHibernate.Conventions.AcceptanceCriteria;
+using FluentNHibernate.Conventions.Inspections;
+using FluentNHibernate.Conventions.Instances;
 using NHibernate;
 using NHibernate.Cfg;
 
@@ -20,7 +24,7 @@ namespace Data.DAO
                 database.Raw(NHibernate.Cfg.Environment.CommandTimeout, connection.command_timeout.ToString());
             return Fluently.Configure()
                 .Database(database)
-                .Mappings(m => m.FluentMappings.AddFromAssemblyOf<UserVO>())
+                .Mappings(m => m.FluentMappings.AddFromAssemblyOf<UserVO>().Conventions.Add<EnumAsIntegerConvention>())
                 // Table and column names such as Order or User are quoted where the database reserves them.
                 .ExposeConfiguration(cfg => cfg.SetProperty(NHibernate.Cfg.Environment.Hbm2ddlKeyWords, "auto-quote"))
                 .BuildConfiguration();
@@ -30,6 +34,15 @@ namespace Data.DAO
         {
             SessionFactory?.Dispose();
             return SessionFactory = BuildConfiguration(connection).BuildSessionFactory();
+        }
+
+        /// <summary>Enums are stored as their integer value, as the queries compare them with numbers.</summary>
+        private sealed class EnumAsIntegerConvention : IPropertyConvention, IPropertyConventionAcceptance
+        {
+            public void Accept(IAcceptanceCriteria<IPropertyInspector> criteria)
+                => criteria.Expect(x => (Nullable.GetUnderlyingType(x.Property.PropertyType) ?? x.Property.PropertyType).IsEnum);
+
+            public void Apply(IPropertyInstance instance) => instance.CustomType(instance.Property.PropertyType);
         }
 
         private sealed class DatabaseConfiguration : PersistenceConfiguration<DatabaseConfiguration>

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Store;
+using Representative = Data.VO.Accounts.Representative;
 
 namespace Data.DAO.Store
 {
@@ -442,5 +443,16 @@ namespace Data.DAO.Store
 			return query;
 		}
 		
+	
+		/// <summary>
+		/// The id of the current user when the invoice lists are limited to the invoices that user
+		/// edited: every user who is not an administrator; null (no limit) for administrators.
+		/// </summary>
+		private static Task<Guid?> getUserId_InvoiceFilter()
+		{
+			var user = CommonMethods.UserSessionManager.CurrentUser;
+			var admins = new[] { UserVO.UserTypes.Admin, UserVO.UserTypes.Administrator, UserVO.UserTypes.SuperAdmin, UserVO.UserTypes.System_Admin, UserVO.UserTypes.AdminLogin };
+			return Task.FromResult(user == null || admins.Contains(user.UserType) ? null : (Guid?)user.Id);
+		}
 	}
 }

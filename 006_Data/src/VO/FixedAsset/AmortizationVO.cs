@@ -32,6 +32,7 @@ namespace Data.VO.FixedAsset
         public virtual DateTime FirstPreviousDepreciationDate { get; set; } = DateTime.Now;
         public virtual decimal Amount { get; set; }
         public virtual decimal PreviousdepreciatedAmount { get; set; }
+        public virtual bool AutoCalculation { get; set; }
         public virtual decimal DepreciationPerDay { get; set; }
         public virtual bool IsStopped { get; set; }
         public virtual DateTime? StoppedDate { get; set; }
@@ -78,6 +79,7 @@ namespace Data.VO.FixedAsset
             Map(e => e.FirstPreviousDepreciationDate);
             Map(e => e.Amount);
             Map(e => e.PreviousdepreciatedAmount);
+            Map(e => e.AutoCalculation);
             Map(e => e.DepreciationPerDay).Precision(19).Scale(9);
             Map(e => e.IsStopped);
             Map(e => e.StoppedDate);

@@ -39,6 +39,7 @@ namespace Data.VO.FixedAsset
         public virtual decimal DepreciationAnnualPercentage { get; set; }
         public virtual DepreciationMethods DepreciationMethod { get; set; }
         public virtual bool IsSold { get; set; }
+        public virtual bool AutoCalculation { get; set; }
         public virtual FixedAssetVO Parent { get; set; }
         public virtual BranchVO Branch { get; set; }
         public virtual AccountVO AccountAsset { get; set; }
@@ -76,6 +77,7 @@ namespace Data.VO.FixedAsset
             Map(e => e.PurchaseDate);
             Map(e => e.Amount);
             Map(e => e.PreviousdepreciatedAmount);
+            Map(e => e.AutoCalculation);
             Map(e => e.LastDepreciationDate);
             Map(e => e.DepreciationAnnualPercentage);
             Map(e => e.DepreciationMethod);

@@ -10,6 +10,7 @@ using Data.VO.Commons;
 using Data.VO.Construction;
 using Data.VO.Maintenance;
 using Data.VO.RealEstate;
+using Data.VO.Reports;
 using Newtonsoft.Json;
 using NHibernate.Envers.Configuration.Attributes;
 using System.Drawing;

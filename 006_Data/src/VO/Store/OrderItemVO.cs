@@ -1,3 +1,4 @@
+using Data.CommonMethods;
 using Data.Mapping;
 using Data.VO.Accounts;
 using Data.VO.Commons;

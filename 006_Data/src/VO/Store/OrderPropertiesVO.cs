@@ -22,6 +22,9 @@ public class OrderPropertiesVO : AppBaseEntity
     public virtual string BookNumber { get { return _bookNumber; } set { _bookNumber = value; } }
     public virtual string Document { get; set; }
     public virtual int SpecialNumber { get; set; }
+
+    /// <summary>Hands this property's starting number and the given number to the generator.</summary>
+    public virtual void GenerateOrderNumber(int number, Action<int, int> generator) => generator(SpecialNumber, number);
     public virtual int FormWidth { get; set; }
     public virtual int FormHeight { get; set; }
     public virtual string Note { get; set; }

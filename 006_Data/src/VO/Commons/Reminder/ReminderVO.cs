@@ -71,7 +71,8 @@ public class ReminderVO : AppBaseEntity
         [DescriptionResourceKey("ReoccurringKinds_Specific")]
         Specific,
         [DescriptionResourceKey("ReoccurringKinds_Descending")]
-        Descending
+        Descending,
+        Day
     }
     /// <summary>
     /// Persisted through ReportingKind, so keep existing names and order. These members carry no

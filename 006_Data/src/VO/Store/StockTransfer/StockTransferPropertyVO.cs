@@ -1,3 +1,4 @@
+using Data.VO.UserAccess;
 using Data.Mapping;
 using Data.VO.Accounts;
 using Data.VO.Commons;
