@@ -22,12 +22,38 @@ namespace Data.DAO
                 .ConnectionString(connection.GetConnectionString());
             if (connection.command_timeout > 0)
                 database.Raw(NHibernate.Cfg.Environment.CommandTimeout, connection.command_timeout.ToString());
-            return Fluently.Configure()
+            var configuration = Fluently.Configure()
                 .Database(database)
                 .Mappings(m => m.FluentMappings.AddFromAssemblyOf<UserVO>().Conventions.Add<EnumAsIntegerConvention>())
                 // Table and column names such as Order or User are quoted where the database reserves them.
                 .ExposeConfiguration(cfg => cfg.SetProperty(NHibernate.Cfg.Environment.Hbm2ddlKeyWords, "auto-quote"))
                 .BuildConfiguration();
+            ShareKeyColumnsWithParentCollections(configuration);
+            return configuration;
+        }
+
+        /// <summary>
+        /// A child whose parent's list writes the key column (not inverse, key not null) leaves that
+        /// column to the list: its own reference on the same column is read-only, so the column is
+        /// written once.
+        /// </summary>
+        private static void ShareKeyColumnsWithParentCollections(Configuration configuration)
+        {
+            configuration.BuildMappings();
+            foreach (var collection in configuration.CollectionMappings)
+            {
+                if (collection.IsInverse || collection.Key.IsNullable || collection.Element is not NHibernate.Mapping.OneToMany oneToMany)
+                    continue;
+                var keyColumns = collection.Key.ColumnIterator.Select(c => c.Text).ToList();
+                foreach (var property in oneToMany.AssociatedClass.PropertyClosureIterator)
+                {
+                    if (property.Value is NHibernate.Mapping.ManyToOne && property.ColumnIterator.Select(c => c.Text).SequenceEqual(keyColumns))
+                    {
+                        property.IsInsertable = false;
+                        property.IsUpdateable = false;
+                    }
+                }
+            }
         }
 
         public static ISessionFactory Build(Connection connection)
