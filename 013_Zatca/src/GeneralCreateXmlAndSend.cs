@@ -16,7 +16,7 @@ namespace Zatca
         /// Returns null for a null template, the compliance result on success, or the exception
         /// text if any step throws, so callers get a string rather than an exception.
         /// </summary>
-        public static object CreateXmlInvoiceAndSend(InvoiceTemplate sender)
+        public static dynamic CreateXmlInvoiceAndSend(InvoiceTemplate sender)
         {
             object result;
             if (sender == null)

@@ -26,14 +26,14 @@ public class ZATCAInvoiceMap
         }
         zATCAInvoice.Icv = Convert.ToString(invoice.ICV);
         zATCAInvoice.InvoiceDate = invoice.InvoiceDate;
-        zATCAInvoice.CertificateContent = invoice.Company.CertificateContent;
+        zATCAInvoice.CertificateContent = NormalizeBase64(invoice.Company.CertificateContent);
         zATCAInvoice.PrivateKey = invoice.Company.PrivateKey;
         zATCAInvoice.ZatcaLink = invoice.Company.ZatcaLink;
         zATCAInvoice.binarySecurityToken = invoice.Company.BinarySecurityToken;
         zATCAInvoice.secret = invoice.Company.Secret;
         zATCAInvoice.InvoiceTaxTotal = invoice.InvoiceTaxTotal;
         // Only this kind sets a transaction type. Every other kind keeps the template's default.
-        if (invoice.Kind == InvoiceVO.Kinds.منصرف)
+        if (invoice.Kind == InvoiceVO.Kinds.ReturnSale)
         {
             zATCAInvoice.TransactionType = 381;
         }
