@@ -68,7 +68,7 @@ namespace DevExpress.Blazor
 
         public void Dispose() => disposed = true;
         protected override bool ShouldRender() => updates == 0;
-        protected override void OnParametersSet() => rows = null;
+        protected override void OnParametersSet() { rows = null; SelectedDataItems ??= Array.Empty<object>(); }
 
         internal IEnumerable<DxGridColumn> VisibleColumns =>
             columns.Where(c => c.Visible).Select((c, i) => (c, i)).OrderBy(x => x.c.VisibleIndex >= 0 ? x.c.VisibleIndex : x.i).Select(x => x.c);
