@@ -26,7 +26,7 @@ public class ZATCAInvoiceMap
         }
         zATCAInvoice.Icv = Convert.ToString(invoice.ICV);
         zATCAInvoice.InvoiceDate = invoice.InvoiceDate;
-        zATCAInvoice.CertificateContent = invoice.Company.CertificateContent;
+        zATCAInvoice.CertificateContent = NormalizeBase64(invoice.Company.CertificateContent);
         zATCAInvoice.PrivateKey = invoice.Company.PrivateKey;
         zATCAInvoice.ZatcaLink = invoice.Company.ZatcaLink;
         zATCAInvoice.binarySecurityToken = invoice.Company.BinarySecurityToken;
