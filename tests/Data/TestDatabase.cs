@@ -14,7 +14,7 @@ public static class TestDatabase
         {
             DataBaseKind = Connection.DataBaseKinds.PostgreSQL,
             Server = "127.0.0.1",
-            DataBaseName = "enterprise",
+            DataBaseName = Environment.GetEnvironmentVariable("TEST_DATABASE") ?? "enterprise",
             User = "enterprise",
             Password = "enterprise",
             Dialect = "NHibernate.Dialect.PostgreSQL83Dialect",
