@@ -9,13 +9,15 @@ pg_ctlcluster "$ver" main start >/dev/null 2>&1 || pg_ctlcluster "$ver" main sta
 [ "$(su postgres -c "psql -qtAc \"SELECT 1 FROM pg_database WHERE datname='enterprise'\"")" = 1 ] ||
   su postgres -c "psql -qc \"CREATE DATABASE enterprise OWNER enterprise\""
 # SQL Server idioms that the code's queries use, made to work on PostgreSQL: a bit column compared
-# with 1 or 0, and ISNULL.
+# with 1 or 0, LIKE on a number column, and ISNULL.
 su postgres -c "psql -q -d enterprise" <<'SQL'
 CREATE OR REPLACE FUNCTION mssql_bool_eq_int(boolean, integer) RETURNS boolean AS 'SELECT $1 = ($2 <> 0)' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE FUNCTION mssql_bool_ne_int(boolean, integer) RETURNS boolean AS 'SELECT $1 <> ($2 <> 0)' LANGUAGE sql IMMUTABLE;
+CREATE OR REPLACE FUNCTION mssql_int_like(integer, text) RETURNS boolean AS 'SELECT $1::text LIKE $2' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE FUNCTION isnull(anycompatible, anycompatible) RETURNS anycompatible AS 'SELECT coalesce($1, $2)' LANGUAGE sql IMMUTABLE;
 DO $$ BEGIN
   CREATE OPERATOR = (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = mssql_bool_eq_int, NEGATOR = <>);
   CREATE OPERATOR <> (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = mssql_bool_ne_int, NEGATOR = =);
+  CREATE OPERATOR ~~ (LEFTARG = integer, RIGHTARG = text, FUNCTION = mssql_int_like);
 EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 SQL
