@@ -29,6 +29,8 @@ namespace Data.DAO
                 .ExposeConfiguration(cfg => cfg.SetProperty(NHibernate.Cfg.Environment.Hbm2ddlKeyWords, "auto-quote"))
                 .BuildConfiguration();
             ShareKeyColumnsWithParentCollections(configuration);
+            // The listener keeps the id of the last saved invoice, order, voucher... for the business classes.
+            configuration.SetInterceptor(new Commons.NHListener.AuditableListener());
             return configuration;
         }
 
