@@ -1,5 +1,6 @@
 using System.Drawing;
 using Data.Manager;
+using Business.Commons;
 using DPFP.Capture;
 
 namespace Business;

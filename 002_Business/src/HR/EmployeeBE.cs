@@ -9,34 +9,25 @@ using AE.EmiratesId.IdCard.DataModels;
 using AE.EmiratesId.IdCard.VerifiedData;
 using Business.Accounts;
 using Business.Commons;
-using Business.Construction;
-using Business.DAO.Commons;
 using Business.Online;
-using Business.Tasks;
 using Business.Tools;
-using Business.UserSecurity;
-using Business.Validation;
 using Data;
 using Data.CommonMethods;
 using Data.DAO.Accounts;
 using Data.DAO.Commons;
 using Data.DAO.HR;
-using Data.DAO.UserSecurity;
-using Data.Interface.MOHREmployeeInfoAPI;
 using Data.Validation;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Construction;
 using Data.VO.HR;
 using Data.VO.HR.HRCommon;
-using Data.VO.Tasks;
 using FluentFTP;
 using Humanizer;
 using Newtonsoft.Json;
 using NHibernate.Impl;
 using NHibernate.Linq;
 using NLog;
-using OfficeIMO.Word;
 using Plugins.IDReaderUAE2;
 
 namespace Business.HR
@@ -62,7 +53,7 @@ namespace Business.HR
 
             while (await _dao.IsCodeExist(employee))
             {
-                employee.Code = employee.Code.GetLastDigit();
+                employee.Code = Tools.StringLib.GetLastDigit(employee.Code);
             }
         }
 
@@ -111,7 +102,7 @@ namespace Business.HR
                 var costCenter = await costCenterBE.GetNew(costCenterParent, CostCenterVO.ObjectKinds.Employee);
                 costCenter.LocalName = employee.LocalName;
                 costCenter.EnglishName = employee.EnglishName;
-                costCenter.Type = CostCenterVO.NodeTypes.Ledger;
+                costCenter.Type = CostCenterVO.NodeTypes.Sub;
 
                 await costCenterBE.validation(costCenter);
                 
@@ -122,11 +113,11 @@ namespace Business.HR
         }
         public async Task<string> ImportFromExcel(DataTable dataTable, ExcelRecordMessages excelRecordMessages)
         {
-            var entityKinds = new List<HRDictionaryVO.EntityKinds> { HRDictionaryVO.EntityKinds.DEPARTMENT };
-            IList<HRDictionaryVO> departments = await new HRDictionaryDAO().GetBy("",entityKinds,AccountVO.NodeTypes.Ledger);
+            var entityKinds = new List<HRDictionaryVO.EntityKinds> { HRDictionaryVO.EntityKinds.Department };
+            IList<HRDictionaryVO> departments = await new HRDictionaryDAO().GetBy("",entityKinds,AccountVO.NodeTypes.Sub);
             entityKinds.Clear();
-            entityKinds.Add(HRDictionaryVO.EntityKinds.PROFESSION);
-            IList<HRDictionaryVO> professions = await new HRDictionaryDAO().GetBy("",entityKinds,AccountVO.NodeTypes.Ledger);
+            entityKinds.Add(HRDictionaryVO.EntityKinds.Profession);
+            IList<HRDictionaryVO> professions = await new HRDictionaryDAO().GetBy("",entityKinds,AccountVO.NodeTypes.Sub);
             IList<NationalityVO> NationalityVOList = await new NationalityDAO().GetAllNationality("");
             EmployeeVO employee = null;
             foreach (DataRow dr in dataTable.Rows)
@@ -274,7 +265,7 @@ namespace Business.HR
         {
             if (employee.Department == null)
             {
-                throw new BEException(employee.Code, BEException.MessageNumber.MandatoryDepartment);
+                throw new BEException(employee.Code, BEException.MessageNumber.FieldIsRequired);
             }
             if (string.IsNullOrEmpty(employee.Name))
                 throw new BEException("Name", BEException.MessageNumber.FieldIsNull);
@@ -288,15 +279,15 @@ namespace Business.HR
 
             if (await _dao.IsCodeExist(employee))
             {
-                throw new BEException(employee.Code + " for " + employee.Name, BEException.MessageNumber.RecordCodeAlreadyExist);
+                throw new BEException(employee.Code + " for " + employee.Name, BEException.MessageNumber.CodeExist);
             }
             if (await _dao.IsNumberExist(employee))
             {
-                throw new BEException(employee.Number.ToString(), BEException.MessageNumber.RecordNumberAlreadyExist);
+                throw new BEException(employee.Number.ToString(), BEException.MessageNumber.NumerExist);
             }
             if (!string.IsNullOrEmpty(employee.EmployeeID) && await _dao.IsIDExist(employee))
             {
-                throw new BEException(employee.EmployeeID.ToString(), BEException.MessageNumber.EmployeeIDAlreadyExists);
+                throw new BEException(employee.EmployeeID.ToString(), BEException.MessageNumber.CodeExist);
             }
 
             if(employee.Classification != null && employee.Classification.Id == Guid.Empty)

@@ -58,7 +58,7 @@ public class HRDictionaryBE
     {
         IList<HRDictionaryVO> basicSalaries = await _dao.GetBy(kind, code);
 
-        if (basicSalaries.Count == 0 || basicSalaries.Any(o => o.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.BasicSalary))
+        if (basicSalaries.Count == 0 || basicSalaries.Any(o => o.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.BasicSaraly))
         {
             await new SalaryElementBE().CreateBasicSalary();
             basicSalaries = await _dao.GetBy(kind, code);
@@ -135,10 +135,10 @@ public class HRDictionaryBE
                 parrent = instanse.Parent.CostCenterMain;
             }
             Business.Accounts.CostCenterBE costCenterBE = new Business.Accounts.CostCenterBE();
-            Data.VO.Accounts.CostCenterVO costCenter = await costCenterBE.GetNew(parrent, CostCenterVO.ObjectKinds.Department);
+            Data.VO.Accounts.CostCenterVO costCenter = await costCenterBE.GetNew(parrent, CostCenterVO.ObjectKinds.CostCenter);
             costCenter.LocalName = instanse.LocalName;
             costCenter.EnglishName = instanse.EnglishName;
-            costCenter.Type = CostCenterVO.NodeTypes.Detail;
+            costCenter.Type = CostCenterVO.NodeTypes.Sub;
             await costCenterBE.validation(costCenter);
             instanse.CostCenterMain = costCenter;
         }
@@ -150,17 +150,17 @@ public class HRDictionaryBE
         // empty.
         if (instanse.Parent != null && instanse.Id == instanse.Parent.Id)
         {
-            throw new BEException(instanse.Code, BEException.MessageNumber.CanNotBecauseDataIsUsed);
+            throw new BEException(instanse.Code, BEException.MessageNumber.CanNOTDeleteHaveDependencies);
         }
 
-        if (instanse.EntityKind == HRDictionaryVO.EntityKinds.SalaryElement ||
-            instanse.EntityKind == HRDictionaryVO.EntityKinds.DeductionCategory ||
+        if (instanse.EntityKind == HRDictionaryVO.EntityKinds.Allowance ||
+            instanse.EntityKind == HRDictionaryVO.EntityKinds.Deduction ||
             instanse.EntityKind == HRDictionaryVO.EntityKinds.LoanCategory ||
             instanse.EntityKind == HRDictionaryVO.EntityKinds.CreditCategory)
         {
             // These kinds post to an account, so every one except the basic salary must have an
             // Account.
-            if (instanse.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.BasicSalary && instanse.Account == null)
+            if (instanse.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.BasicSaraly && instanse.Account == null)
                 throw new BEException(instanse.Code, BEException.MessageNumber.FieldIsNull);
         }
 
@@ -170,7 +170,7 @@ public class HRDictionaryBE
 
         // The code "bs01" is the one CreateBasicSalary uses; such an entry is forced to be the
         // default basic salary. The check is case sensitive.
-        if (instanse.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.BasicSalary
+        if (instanse.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.BasicSaraly
                 && instanse.Code.Equals("bs01"))
         {
             instanse.IsDefault = true;
@@ -178,13 +178,13 @@ public class HRDictionaryBE
         }
         if (instanse.IsBasicSalary)
         {
-            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.BasicSalary;
+            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.BasicSaraly;
         }
         // Only one default basic salary may exist; IsDefaultExist is asked whether another one is
         // already stored.
         if (instanse.IsDefault && instanse.IsBasicSalary)
         {
-            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.BasicSalary;
+            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.BasicSaraly;
             if (await _dao.IsDefaultExist(instanse))
                 throw new BEException(instanse.Code, BEException.MessageNumber.OnlyOneIsDefault);
 
@@ -212,10 +212,10 @@ public class HRDictionaryBE
     {
         // The default basic salary can never be deleted, since salary lookups recreate or depend
         // on it.
-        if (instanse.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.BasicSalary
+        if (instanse.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.BasicSaraly
             && instanse.IsDefault)
         {
-            throw new BEException(instanse.Code, BEException.MessageNumber.DefaultCannotAbleToDelete);
+            throw new BEException(instanse.Code, BEException.MessageNumber.CanNOTDeleteDefaultProperty);
         }
        
         return await _dao.DeleteAsync(instanse);
@@ -233,10 +233,10 @@ public class HRDictionaryBE
 
         HRDictionaryVO instanse = new HRDictionaryVO();
         instanse.Code = "bs01";
-        instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.BasicSalary;
+        instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.BasicSaraly;
         instanse.IsDefault = true;
-        instanse.NodeType = AccountVO.NodeTypes.Tree;
-        instanse.EntityKind = HRDictionaryVO.EntityKinds.SalaryElement;
+        instanse.NodeType = AccountVO.NodeTypes.Main;
+        instanse.EntityKind = HRDictionaryVO.EntityKinds.Allowance;
         instanse.LocalName = "الراتب الاساسي";
         instanse.EnglishName = "Basic Saraly";
         instanse.Amount = 1;
@@ -258,9 +258,9 @@ public class HRDictionaryBE
         {
             HRDictionaryVO instanse = new HRDictionaryVO();
             instanse.Code = "Quantity01";
-            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.NotSalaryElement;
+            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.None;
             instanse.IsDefault = true;
-            instanse.NodeType = AccountVO.NodeTypes.Tree;
+            instanse.NodeType = AccountVO.NodeTypes.Main;
             instanse.EntityKind = entityKind;
             instanse.LocalName = "الكمية";
             instanse.EnglishName = "Quantity";
@@ -274,9 +274,9 @@ public class HRDictionaryBE
         {
             HRDictionaryVO instanse = new HRDictionaryVO();
             instanse.Code = "EndOfServiceDate";
-            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.NotSalaryElement;
+            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.None;
             instanse.IsDefault = true;
-            instanse.NodeType = AccountVO.NodeTypes.Tree;
+            instanse.NodeType = AccountVO.NodeTypes.Main;
             instanse.EntityKind = entityKind;
             instanse.LocalName = "تاريخ نهاية الخدمة";
             instanse.EnglishName = "End Of Service Date";
@@ -285,9 +285,9 @@ public class HRDictionaryBE
 
             HRDictionaryVO instanse0 = new HRDictionaryVO();
             instanse0.Code = "WorkingDays";
-            instanse0.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.NotSalaryElement;
+            instanse0.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.None;
             instanse0.IsDefault = true;
-            instanse0.NodeType = AccountVO.NodeTypes.Tree;
+            instanse0.NodeType = AccountVO.NodeTypes.Main;
             instanse0.EntityKind = entityKind;
             instanse0.LocalName = "أيام العمل (نهاية الخدمة)";
             instanse0.EnglishName = "Working Days (End Of Service)";
@@ -296,9 +296,9 @@ public class HRDictionaryBE
 
             HRDictionaryVO instanse1 = new HRDictionaryVO();
             instanse1.Code = "DeductedDays";
-            instanse1.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.NotSalaryElement;
+            instanse1.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.None;
             instanse1.IsDefault = true;
-            instanse1.NodeType = AccountVO.NodeTypes.Tree;
+            instanse1.NodeType = AccountVO.NodeTypes.Main;
             instanse1.EntityKind = entityKind;
             instanse1.LocalName = "الأيام المخصومة (نهاية الخدمة)";
             instanse1.EnglishName = "Deducted Days (End Of Service)";
@@ -307,9 +307,9 @@ public class HRDictionaryBE
 
             HRDictionaryVO instanse2 = new HRDictionaryVO();
             instanse2.Code = "JoiningDate";
-            instanse2.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.NotSalaryElement;
+            instanse2.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.None;
             instanse2.IsDefault = true;
-            instanse2.NodeType = AccountVO.NodeTypes.Tree;
+            instanse2.NodeType = AccountVO.NodeTypes.Main;
             instanse2.EntityKind = entityKind;
             instanse2.LocalName = "تاريخ الالتحاق (نهاية الخدمة)";
             instanse2.EnglishName = "Joining Date (End Of Service)";
@@ -321,9 +321,9 @@ public class HRDictionaryBE
         {
             HRDictionaryVO instanse = new HRDictionaryVO();
             instanse.Code = "Days Of The Month";
-            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.NotSalaryElement;
+            instanse.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.None;
             instanse.IsDefault = true;
-            instanse.NodeType = AccountVO.NodeTypes.Tree;
+            instanse.NodeType = AccountVO.NodeTypes.Main;
             instanse.EntityKind = entityKind;
             instanse.LocalName = "أيام الشهر";
             instanse.EnglishName = "Days Of The Month";

@@ -131,7 +131,7 @@ namespace Business.School
             if (enrollment.Invoice != null && enrollment.Invoice.InvoiceItems.Count > 0)
             {
                 enrollment.Invoice.IsLocked = true;
-                enrollment.Invoice.Type = InvoiceVO.InvoiceTypes.Sales;
+                enrollment.Invoice.Kind = InvoiceVO.Kinds.Sale;
                 enrollment.Invoice.CustomerSupplier = enrollment.Student;
                 enrollment.Invoice.AccountDebit = await new CustomerSupplierBE().GetCustomerSupplierAccoun(enrollment.Student);
                 enrollment.Invoice.Representative = enrollment.Guardian;

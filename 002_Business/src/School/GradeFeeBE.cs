@@ -2,7 +2,6 @@ using Data;
 using Data.DAO.Commons;
 using Data.DAO.School;
 using Data.VO.School;
-using DPFP.Verification;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -52,7 +52,7 @@ namespace Business.HR.Attendance {
                 if (attendanceEmployeeDay.AttendanceEmployeeTimes.Count(_=> _.LogType == AttendanceEmployeeTimeVO.LogTypes.AutoLogin)>1) {
                     throw new BEException("Auto Login", BEException.MessageNumber.OnlyOneIsDefault);
                 }
-                if (attendanceEmployeeDay.AttendanceEmployeeTimes.Count(_=> _.LogType == AttendanceEmployeeTimeVO.LogTypes.AutoLogout)>1) {
+                if (attendanceEmployeeDay.AttendanceEmployeeTimes.Count(_=> _.LogType == AttendanceEmployeeTimeVO.LogTypes.AutoLogOut)>1) {
                     throw new BEException("Auto Logout", BEException.MessageNumber.OnlyOneIsDefault);
                 }
                 if (attendanceEmployeeDay.AttendanceDay == null) {

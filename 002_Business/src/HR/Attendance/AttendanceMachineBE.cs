@@ -100,7 +100,7 @@ namespace Business.HR.Attendance
             List<IGrouping<int, AttendanceMachineVO>> logGroupsByEmployee = logs.GroupBy(o => o.IndRegID).ToList();
             // Existing timesheet rows for these employees in the date range are deleted before new
             // ones are built, and only when the settings ask for it.
-            if (machineSettings.DeleteExistingData == AttendanceMachineVO.DeleteExistingDataTypes.Yes)
+            if (machineSettings.DeleteExistingData == AttendanceMachineVO.DeleteExistingDataTypes.Delete)
             {
                 TimeSheetEmployeeDAO timeSheetEmployeeDAO = new();
                 IList<TimeSheetEmployeeVO> currentTimeSheetEmployees = await new TimeSheetEmployeeDAO().DeleteTimeSheetEmployeeByNumber(logs.Select(o => o.IndRegID).Distinct().ToList(),
@@ -167,7 +167,7 @@ namespace Business.HR.Attendance
                             TimeSheetEmployeeLogVO timeSheetEmployeeLog = new();
                             timeSheetEmployeeLog.AttendanceMachine = machineSettings;
                             #region check attendance time and shift
-                            if (machineSettings.LogMode == AttendanceMachineVO.LogModes.TowLogs)
+                            if (machineSettings.LogMode == AttendanceMachineVO.LogModes.DeviceMode)
                             {
                                 if (attendanceMachine.dwInOutMode == 0)//Log In
                                 {
@@ -178,7 +178,7 @@ namespace Business.HR.Attendance
                                     await setAutoLogout(timeSheetEmployeeLog, attendanceMachine.DateTimeRecord, timeSheetEmployee, false);
                                 }
                             }
-                            else if (machineSettings.LogMode == AttendanceMachineVO.LogModes.OneLog)
+                            else if (machineSettings.LogMode == AttendanceMachineVO.LogModes.RecordSequence)
                             {
                                 #region Log In
                                 // OneLog mode alternates punches. A punch starts a new entry when

@@ -54,7 +54,7 @@ namespace Business.HR.Attendance
                     attendanceDay.AttendanceYear = attendanceYear;
                     attendanceDay.MonthNumber = i;
                     attendanceDay.AttendanceDate = new DateTime(attendanceYear.Year, i, r);
-                    attendanceDay.LocalName = attendanceDay.AttendanceDate.DayOfWeek.DayOfWeekArabic();
+                    attendanceDay.LocalName = Commons.CommonBE.DayOfWeekArabic(attendanceDay.AttendanceDate.DayOfWeek);
                     attendanceDay.EnglishName = attendanceDay.AttendanceDate.DayOfWeek.ToString();
                     attendanceDay.DayOfWeek = attendanceDay.AttendanceDate.DayOfWeek;
                     // Each day starts with one slot from 08:00 to 17:00 on its own date, since the
@@ -141,7 +141,7 @@ namespace Business.HR.Attendance
                 attendanceDay = new AttendanceDayVO();
                 attendanceDay.MonthNumber = DateTime.Now.Month;
                 attendanceDay.AttendanceDate = new DateTime(DateTime.Now.Year, attendanceDay.MonthNumber, i);
-                attendanceDay.LocalName = attendanceDay.AttendanceDate.DayOfWeek.DayOfWeekArabic();
+                attendanceDay.LocalName = Commons.CommonBE.DayOfWeekArabic(attendanceDay.AttendanceDate.DayOfWeek);
                 attendanceDay.EnglishName = attendanceDay.AttendanceDate.DayOfWeek.ToString();
                 attendanceDay.DayOfWeek = attendanceDay.AttendanceDate.DayOfWeek;
                 CreateTimesForDay(ref attendanceDay);
@@ -191,10 +191,10 @@ namespace Business.HR.Attendance
         {
             attendanceYear.Number = await _dao.GetLastNumber(attendanceYear.GetType());
             attendanceYear.Code = await _dao.GetLastCode(attendanceYear.GetType());
-            attendanceYear.Code = attendanceYear.Code.GetLastDigit();
+            attendanceYear.Code = Tools.StringLib.GetLastDigit(attendanceYear.Code);
             while (await _dao.IsCodeExist(attendanceYear.GetType(), attendanceYear.Id, attendanceYear.Code))
             {
-                attendanceYear.Code = attendanceYear.Code.GetLastDigit();
+                attendanceYear.Code = Tools.StringLib.GetLastDigit(attendanceYear.Code);
             }
         }
 

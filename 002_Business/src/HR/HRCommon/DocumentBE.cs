@@ -5,20 +5,17 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Data;
 using Data.VO.HR;
-using Business.Reports;
 using System.Collections;
 using System.Collections.Generic;
-using Data.Reports;
 using Data;
 using System.Text;
 using Data.VO.Commons;
 using Data.VO.Accounts;
-using Libraries.NumberLib;
 using Business.Tools;
 using CostCenterVO = Data.VO.Accounts.CostCenterVO;
 using Data.DAO.Accounts;
 using Data.DAO.HR;
-using static Data.CommonMethods;
+using Data.CommonMethods;
 
 namespace Business.HR.HRCommon
 {
@@ -82,7 +79,7 @@ namespace Business.HR.HRCommon
             if (previousDocument != null)
             {
                 document.PreviousDocument = previousDocument;
-                document.PreviousDocument.Status = DocumentVO.Statuses.Archived;
+                document.PreviousDocument.Status = DocumentVO.Statuses.Renewed;
 
                 document.LocalName = document.PreviousDocument.LocalName;
                 document.EnglishName = document.PreviousDocument.EnglishName;
@@ -221,12 +218,12 @@ namespace Business.HR.HRCommon
         private async Task validation( DocumentVO document) 
         { 
            // A general-account document needs an employee, a customer/supplier, or a parent.
-           if (document.Employee == null && document.CustomerSupplier==null&& document.NodeType == AccountVO.NodeTypes.GeneralAccount && document.Parent == null) { throw new BEException(document.Code, BEException.MessageNumber.EmployeeProjectParentCantBeNull); }
+           if (document.Employee == null && document.CustomerSupplier==null&& document.NodeType == AccountVO.NodeTypes.Sub && document.Parent == null) { throw new BEException(document.Code, BEException.MessageNumber.SelectParent); }
            if (string.IsNullOrEmpty(document.LocalName)) { throw new BEException(document.Code, BEException.MessageNumber.FieldIsNull); }
            // The document's own Id is passed so that an update doesn't collide with itself.
            if (await _dao.isCodeExist(document.Code, document.Id)) { throw new BEException(document.Code, BEException.MessageNumber.CodeExist); } 
            // A document type is required only for general-account documents.
-           if (document.NodeType == AccountVO.NodeTypes.GeneralAccount && document.DocumentType == null) { throw new BEException(document.Code,BEException.MessageNumber.SelectType); }
+           if (document.NodeType == AccountVO.NodeTypes.Sub && document.DocumentType == null) { throw new BEException(document.Code,BEException.MessageNumber.SelectType); }
         }
 
         /// <summary>
@@ -266,7 +263,7 @@ namespace Business.HR.HRCommon
                 ccCodes.Add(Convert.ToString(group.Key.Col1));
             }
 
-            IList<CostCenterVO> costCenters = await new CostCenterDAO().GetBy(CostCenterVO.NodeTypes.GeneralCostCenter, ccCodes);
+            IList<CostCenterVO> costCenters = await new CostCenterDAO().GetBy(CostCenterVO.NodeTypes.Sub, ccCodes);
             #endregion
             #region Employees
 
@@ -314,11 +311,11 @@ namespace Business.HR.HRCommon
                 newDocument.IssuePlace = Convert.ToString(row["Issue Place"]);
                 newDocument.IssueDate = Convert.ToDateTime(row["Issue Date"]);
                 newDocument.ExpiryDate = Convert.ToDateTime(row["Expiry Date"]);
-                newDocument.Status = DocumentVO.Statuses.New;
+                newDocument.Status = DocumentVO.Statuses.Active;
                 newDocument.Note = Convert.ToString(row["Note"]);
                 // Imported rows are always general-account documents with status New. Validation
                 // on save therefore requires a type and an owner or a parent.
-                newDocument.NodeType = AccountVO.NodeTypes.GeneralAccount;
+                newDocument.NodeType = AccountVO.NodeTypes.Sub;
                   // Codes are compared as text. An unmatched code leaves the field null, and only
                   // the document type reports an error for it.
                   newDocument.Parent = docParents.Where(o => o.Code == Convert.ToString(row["Document Parent Code"])).FirstOrDefault();
@@ -413,7 +410,7 @@ namespace Business.HR.HRCommon
         {
             
                 // A null result leaves the caller's list empty rather than failing.
-                var list = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.GeneralAccount,  objectCodes, CustomerSupplierVO.Kinds.Customer);
+                var list = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Sub,  objectCodes, CustomerSupplierVO.Kinds.Customer);
                 if (list != null)
                     foreach (var item in list) customers.Add(item);
            
@@ -422,7 +419,7 @@ namespace Business.HR.HRCommon
         private async Task getSupplierList(DocumentVO document, List<string> objectCodes, IList<CustomerSupplierVO> suppliers)
         {
             
-                var list = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.GeneralAccount, objectCodes, CustomerSupplierVO.Kinds.Supplier);
+                var list = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Sub, objectCodes, CustomerSupplierVO.Kinds.Supplier);
                 if (list != null)
                     foreach (var item in list) suppliers.Add(item);
            

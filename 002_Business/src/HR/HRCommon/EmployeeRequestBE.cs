@@ -104,14 +104,14 @@ namespace Business.HR.HRCommon
 
                     // Status drop-downs store the enum member as text and are turned back into the
                     // enum here.
-                    foreach (DynamicControlData item in DynamicControlsData.Where(w => w.DropDownKind == EmployeeRequestPropertyDetailVO.DropDownKinds.ServiceStatus))
+                    foreach (DynamicControlData item in DynamicControlsData.Where(w => w.DropDownKind == EmployeeRequestPropertyDetailVO.DropDownKinds.Status))
                     {
                         empRequest[item.ControlName] = (EmployeeRequestVO.Statuses)Enum.Parse(typeof(EmployeeRequestVO.Statuses), item.ControlData.ToString());
                     }
 
                     //نقوم باستدعاء اسماء كل الريليشنز من الوسيطات التي نمررها عن القيمة الكود لكل ريليشن
                     IList listEntity = await dao.GetEntitiesNamesById(DynamicControlsData.Where(w => w.DropDownKind.HasValue && w.DropDownKind != 
-                    EmployeeRequestPropertyDetailVO.DropDownKinds.ServiceStatus && w.ControlData != null).ToList());
+                    EmployeeRequestPropertyDetailVO.DropDownKinds.Status && w.ControlData != null).ToList());
                     //نقوم بعمل فحص مقارنة لربط النتائج المستخرجة مع الكود المناسب لمثيلات الدايناميك كونترولز
                     string controlName = "";
                     int q = 0;
@@ -154,7 +154,7 @@ namespace Business.HR.HRCommon
             EmployeeRequestVO employeeRequest = new EmployeeRequestVO();
             employeeRequest.RequestDate = DateTime.Now;
             employeeRequest.SpecialNumber = "";
-            employeeRequest.Status = EmployeeRequestVO.Statuses.Requested;
+            employeeRequest.Status = EmployeeRequestVO.Statuses.Submitted;
             employeeRequest.Description = "Write Employee Request Description";
             employeeRequest.Note = "Write Employee Request Note";
             employeeRequest.Branch = new BranchVO();

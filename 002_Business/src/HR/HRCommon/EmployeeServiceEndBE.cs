@@ -4,31 +4,15 @@ using System.Threading.Tasks;
 using Data.DAO.Commons;
 using Data.DAO.HR;
 using Data.DAO.HR.HRCommon;
-using Data.VO.HrCalculations;
 using Data.VO.HR;
 using Data.VO.HR.HRCommon;
-using Data.VO.UI;
-using Data.VO.Lookup;
 using Data.VO.HR.Salary;
 using Data.VO;
-using Data.CustomRepresentation.Policy;
-using Data.DAO.HR.Recruiting;
-using Data.VO.HR.AttendanceConfiguration;
-using Data.VO.HR.CommissionAndBonus;
-using Data.VO.HR.Form;
-using Data.Tools;
-using Data.VO.HR.Recruiting;
 using System;
-using Data.Tools.Brokers;
-using Data.VO.HR.Printroom;
 using Data.VO.Commons;
-using Data.VO.HR.Cooperative;
-using Data.Tools.SshConnection;
 using Business.Tools;
 using Business.Commons;
 using DocumentFormat.OpenXml.Bibliography;
-using Data.VO.SystemAdmin;
-using Concrete = Data.VO.HR.Printroom.Concrete;
 using Business.HR.Salary;
 using DocumentFormat.OpenXml.Office2010.Word;
 using System.Reflection.Emit;
@@ -58,7 +42,7 @@ namespace Business.HR.HRCommon
 
 			employeeServiceEnd.Number = await _dao.GetLastNumber(employeeServiceEnd.GetType(), "", "");
 			employeeServiceEnd.Code = await _dao.GetLastCode(employeeServiceEnd.GetType(), "", "", "", "Code");
-			employeeServiceEnd.Code = await employeeServiceEnd.Code.GetLastDigitAsync();
+			employeeServiceEnd.Code = await Tools.StringLib.GetLastDigitAsync(employeeServiceEnd.Code);
 
 			return employeeServiceEnd;
 		}
@@ -87,7 +71,7 @@ namespace Business.HR.HRCommon
             if (employeeServiceEnd.SalaryOnceOff != null || employeeServiceEnd.Amount == 0)
                 return;
 
-            employeeServiceEnd.SalaryOnceOff = await new SalaryOnceOffBE().GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.AllowanceOnceOff);
+            employeeServiceEnd.SalaryOnceOff = await new SalaryOnceOffBE().GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.OnceOffAllowance);
             employeeServiceEnd.SalaryOnceOff.OnceOffDate = employeeServiceEnd.SubmissionDate;
             employeeServiceEnd.SalaryOnceOff.EffectiveDate = employeeServiceEnd.ActualServiceEndDate;
             // StatusOnceOffCalculation must be set here; if it is null, this line throws

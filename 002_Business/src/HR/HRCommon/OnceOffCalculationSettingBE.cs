@@ -6,30 +6,14 @@ using System.Threading.Tasks;
 using Data.DAO.Commons;
 using Data.DAO.HR;
 using Data.DAO.HR.HRCommon;
-using Data.VO.HrCalculations;
 using Data.VO.HR;
-using Data.VO.UI;
-using Data.VO.Lookup;
 using Data.VO.HR.Salary;
 using Data.VO;
-using Data.CustomRepresentation.Policy;
-using Data.DAO.HR.Recruiting;
-using Data.VO.HR.AttendanceConfiguration;
-using Data.VO.HR.CommissionAndBonus;
-using Data.VO.HR.Form;
-using Data.Tools;
-using Data.VO.HR.Recruiting;
 using System;
-using Data.Tools.Brokers;
-using Data.VO.HR.Printroom;
 using Data.VO.Commons;
-using Data.VO.HR.Cooperative;
-using Data.Tools.SshConnection;
 using Business.Tools;
 using Business.Commons;
 using DocumentFormat.OpenXml.Bibliography;
-using Data.VO.SystemAdmin;
-using Concrete = Data.VO.HR.Printroom.Concrete;
 using System.Net.NetworkInformation;
 using Data.VO.HR.HRCommon;
 using System.Net.Sockets;
@@ -139,7 +123,7 @@ namespace Business.HR.HRCommon
             onceOffCalculationSetting.Code = onceOffCalculationSetting.Number.ToString();
 
             while (await _dao.IsCodeExist(onceOffCalculationSetting.GetType(), onceOffCalculationSetting.Id, onceOffCalculationSetting.Code, "Code"))
-                onceOffCalculationSetting.Code = onceOffCalculationSetting.Code.GetLastDigit();
+                onceOffCalculationSetting.Code = Tools.StringLib.GetLastDigit(onceOffCalculationSetting.Code);
         }
     }
 }

@@ -206,7 +206,7 @@ namespace Business.HR.Salary
                     Note = Convert.ToString(row[index++])
                 };
 
-                if(salaryMonthlyReport.SalaryOnceOffKinds == SalaryOnceOffVO.Kinds.Allowance)
+                if(salaryMonthlyReport.SalaryOnceOffKinds == SalaryOnceOffVO.Kinds.OnceOffAllowance)
                     {salaryMonthlyReport.ReportElementKind = SalaryMonthlyReportVO.ReportElementKinds.OnceOffAllowance;}
                 else {
                     salaryMonthlyReport.ReportElementKind = SalaryMonthlyReportVO.ReportElementKinds.OnceOffDeduction;
@@ -435,12 +435,12 @@ namespace Business.HR.Salary
 
             if (salaryCalculation.SalaryCalcEmployees.Any(o => o.Employee == null))
             {
-                throw new BEException(salaryCalculation.Code, BEException.MessageNumber.EmployeeNotDefined);
+                throw new BEException(salaryCalculation.Code, BEException.MessageNumber.NoEmployee);
             }
 
             if (await _dao.IsCodeExist(salaryCalculation))
             {
-                throw new BEException(salaryCalculation.Code, BEException.MessageNumber.CodeDuplicated);
+                throw new BEException(salaryCalculation.Code, BEException.MessageNumber.CodeExist);
             }
             foreach (SalaryCalcEmployeeVO salaryCalcEmployee in salaryCalculation.SalaryCalcEmployees)
             {
@@ -448,7 +448,7 @@ namespace Business.HR.Salary
                 // does not count its own employees as duplicates.
                 if (await _dao.HasSalaryCalculated(salaryCalcEmployee.Employee.Id, salaryCalculation.Id, salaryCalculation.SalaryMonth))
                 {
-                    throw new BEException(await daoEmployee.GetEmployeeName(salaryCalcEmployee.Employee.Id), BEException.MessageNumber.SalaryCalculatedForMonth);
+                    throw new BEException(await daoEmployee.GetEmployeeName(salaryCalcEmployee.Employee.Id), BEException.MessageNumber.CalculationCompleted);
                 }
                 foreach (SalaryOnceOffItemVO onceOff in salaryCalcEmployee.SalaryOnceOffItems)
                 {
@@ -562,11 +562,11 @@ namespace Business.HR.Salary
                         {
                             // Ignored allowance or deduction kinds add nothing to the totals, but
                             // the item is still linked and may be added to the employee's list.
-                            if (salaryOnceOffItem.SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.Allowance && !salaryCalculation.IgnorOnceOffAllowance)
+                            if (salaryOnceOffItem.SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.OnceOffAllowance && !salaryCalculation.IgnorOnceOffAllowance)
                             {
                                 salaryCalcEmployee.OnceOffAllowanceTotal += salaryOnceOffItem.Amount;
                             }
-                            else if (salaryOnceOffItem.SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.Deduction && !salaryCalculation.IgnorOnceOffDeduction)
+                            else if (salaryOnceOffItem.SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.OnceOffDeduction && !salaryCalculation.IgnorOnceOffDeduction)
                             {
                                 salaryCalcEmployee.OnceOffDeductionTotal += salaryOnceOffItem.Amount;
                             }
@@ -681,14 +681,14 @@ namespace Business.HR.Salary
                 // Only Normal allowances go to AllowanceTotal. Basic-salary allowances, flagged
                 // either by IsBasicSalary or by kind, go to BasicSalary. An allowance of any other
                 // kind adds to no total, although it is still stored as a calculated item.
-                if (salaryElementItem.ElementKind == SalaryElementItemVO.ElementKinds.Allowance  && salaryElementItem.Element.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.Normal)
+                if (salaryElementItem.ElementKind == SalaryElementItemVO.ElementKinds.Allowance  && salaryElementItem.Element.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.None)
                 {
                     salaryCalcEmployee.AllowanceTotal += salaryElementItem.Amount;
                 }
                 else
                 {
                     if (salaryElementItem.ElementKind == SalaryElementItemVO.ElementKinds.Allowance 
-                        && (salaryElementItem.Element.IsBasicSalary || salaryElementItem.Element.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.BasicSalary))
+                        && (salaryElementItem.Element.IsBasicSalary || salaryElementItem.Element.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.BasicSaraly))
                     {
                         salaryCalcEmployee.BasicSalary += salaryElementItem.Amount;
                     }
@@ -746,7 +746,7 @@ namespace Business.HR.Salary
                     foreach (SalaryElementItemVO salaryElementItem in salaryCalcEmployee.SalaryElementCalcEmployee.SalaryElement.SalaryElementItems.OrderBy(o => o.ElementKind).ToList())
                     {
                         if (salaryElementItem.ElementKind == SalaryElementItemVO.ElementKinds.Allowance
-                            && salaryElementItem.Element.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.BasicSalary)
+                            && salaryElementItem.Element.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.BasicSaraly)
                         {
                             salaryCalculation.EntryVoucher.VoucherItems = CreateSalaryVoucherItems(salaryCalculation.EntryVoucher.VoucherItems, salaryCalcEmployee, salaryElementItem, empTimeSheetPro);
                         }
@@ -785,7 +785,7 @@ namespace Business.HR.Salary
 
             // A once-off allowance debits the element account and credits the employee's accrued
             // salary account. A deduction does the reverse. Any other kind adds no lines.
-            if (salaryOnceOffItem.SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.Allowance)
+            if (salaryOnceOffItem.SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.OnceOffAllowance)
             {
                 voucherItem.Account = salaryOnceOffItem.Element.Account;
                 voucherItem.InputDebit = salaryOnceOffItem.Amount;
@@ -806,7 +806,7 @@ namespace Business.HR.Salary
                 voucherItem.ItemOrder = voucherItems.Count;
                 voucherItems.Add(voucherItem);
             }
-            else if (salaryOnceOffItem.SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.Deduction)
+            else if (salaryOnceOffItem.SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.OnceOffDeduction)
             {
                 voucherItem.Account = salaryCalcEmployee.Employee.AccruedSalaryAccount;
                 voucherItem.CostCenter = salaryCalcEmployee.Employee.CostCenter;
@@ -863,7 +863,7 @@ namespace Business.HR.Salary
                 if (salaryCalcEmployee.Employee.DefaultProject.ProjectExpenses == null)
                 {
                     throw new BEException("\n Employee :  " + salaryCalcEmployee.Employee.Name + " \n Project Expenses Acc is Null",
-                                                BEException.MessageNumber.AccountNotSelected);
+                                                BEException.MessageNumber.SelectAccount);
                 }
                 account = salaryCalcEmployee.Employee.DefaultProject.ProjectExpenses;
                 project = salaryCalcEmployee.Employee.DefaultProject;
@@ -879,7 +879,7 @@ namespace Business.HR.Salary
                 if (salaryElementItem.Element.Account == null)
                 {
                     throw new BEException($"\n Element Name :  {salaryElementItem.Element.Name} \n Amount:  {decimal.Round(salaryElementItem.Amount, 2)}",
-                                           BEException.MessageNumber.AccountNotSelected);
+                                           BEException.MessageNumber.SelectAccount);
                 }
 
                 if (isDistributed)
@@ -931,7 +931,7 @@ namespace Business.HR.Salary
                 if (salaryCalcEmployee.Employee.AccruedSalaryAccount == null)
                 {
                     throw new BEException($"\n Element Name :  {salaryElementItem.Element.Name} \n Amount:  {decimal.Round(salaryElementItem.Amount, 2)}",
-                                           BEException.MessageNumber.AccountNotSelected);
+                                           BEException.MessageNumber.SelectAccount);
                 }
                 voucherItem.Account = salaryCalcEmployee.Employee.AccruedSalaryAccount;
                 voucherItem.CostCenter = salaryCalcEmployee.Employee.CostCenter;

@@ -1,16 +1,11 @@
 using Data;
 using Data.DAO.HR;
-using Data.VO.Appointment;
-using Data.VO.Attendance;
 using Data.VO.Commons;
 using Data.VO.Construction;
-using Data.VO.Finance;
 using Data.VO.HR;
 using Data.VO.HR.Salary;
 using DocumentFormat.OpenXml.Presentation;
-using IISSiteUpdater;
 using KellermanSoftware.CompareNetObjects;
-using Microsoft.Web.Administration;
 using NHibernate;
 using NHibernate.Linq;
 using System;
@@ -21,7 +16,7 @@ using System.Data.SqlClient;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
-using static Data.CommonMethods;
+using Data.CommonMethods;
 
 namespace Business.HR.Salary
 {
@@ -46,7 +41,7 @@ namespace Business.HR.Salary
 			var items = await new HRDictionaryDAO().SalaryElementItems();
             // If no dictionary item is a basic salary or non-Allowance kind, the default basic
             // salary is created and the items are reloaded so the new record includes it.
-            if (!items.Any(o => o.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.Allowance || o.IsBasicSalary==true)) 
+            if (!items.Any(o => o.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.BasicSaraly || o.IsBasicSalary==true)) 
             {
                 await CreateBasicSalary();
 				 items = await new HRDictionaryDAO().SalaryElementItems();
@@ -61,9 +56,9 @@ namespace Business.HR.Salary
 				salaryElementItem.Amount = items[i].Amount;
 				// Items whose entity kind is Kind become earnings, and every other kind becomes a
 				// deduction.
-				if (items[i].EntityKind == HRDictionaryVO.EntityKinds.Kind)
+				if (items[i].EntityKind == HRDictionaryVO.EntityKinds.Allowance)
                 {
-					salaryElementItem.ElementKind = SalaryElementItemVO.ElementKinds.Earning;
+					salaryElementItem.ElementKind = SalaryElementItemVO.ElementKinds.Allowance;
                 }
 				else
 				{
@@ -141,7 +136,7 @@ namespace Business.HR.Salary
                 salaryElementItem.ItemSequence = seq++;
                 if (salaryElementItem.Element.IsBasicSalary) 
                 {
-                    salaryElementItem.Element.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.Allowance;
+                    salaryElementItem.Element.SalaryElementKind = HRDictionaryVO.SalaryElementKinds.BasicSaraly;
                 }
             }
 
@@ -202,7 +197,7 @@ namespace Business.HR.Salary
 
             if (await _dao.IsCodeExist(salaryElement))
             {
-                throw new BEException(salaryElement.Code, BEException.MessageNumber.CodeIsExist);
+                throw new BEException(salaryElement.Code, BEException.MessageNumber.CodeExist);
             }
             if (salaryElement.Employee == null)
             {
@@ -211,7 +206,7 @@ namespace Business.HR.Salary
 
             // At most one item may be an Allowance-kind or basic-salary element. This is the same
             // condition GetNewSalaryElement uses to detect a basic salary.
-            if (salaryElement.SalaryElementItems.Count(o => o.Element.SalaryElementKind== HRDictionaryVO.SalaryElementKinds.Allowance || o.Element.IsBasicSalary==true)>1) {
+            if (salaryElement.SalaryElementItems.Count(o => o.Element.SalaryElementKind== HRDictionaryVO.SalaryElementKinds.BasicSaraly || o.Element.IsBasicSalary==true)>1) {
                 throw new BEException("Basic Salary: " , BEException.MessageNumber.OnlyOneIsDefault); 
             }
             if (await _dao.HasAnySalaryElementSameDate(salaryElement))
@@ -330,7 +325,7 @@ namespace Business.HR.Salary
 
 			var salaryElementIndex = 0;
 			var salaryElementSaved = 0;
-			HRDictionaryVO.EntityKinds entityKind = HRDictionaryVO.EntityKinds.Kind;
+			HRDictionaryVO.EntityKinds entityKind = HRDictionaryVO.EntityKinds.Allowance;
 
 			foreach (var item in salaryElementListgroup)
 			{

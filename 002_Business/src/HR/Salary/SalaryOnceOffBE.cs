@@ -36,13 +36,13 @@ namespace Business.HR.Salary
             salaryOnceOff.Kind = kind;
 
             IList<HRDictionaryVO> elementList;
-            if (kind == SalaryOnceOffVO.Kinds.Allowances)
+            if (kind == SalaryOnceOffVO.Kinds.OnceOffAllowance)
             {
-                elementList = await new HRDictionaryDAO().GetBy(HRDictionaryVO.EntityKinds.ElementAllowance, "");
+                elementList = await new HRDictionaryDAO().GetBy(HRDictionaryVO.EntityKinds.OnceOffAllowance, "");
             }
             else
             {
-                elementList = await new HRDictionaryDAO().GetBy(HRDictionaryVO.EntityKinds.ElementDeduction, "");
+                elementList = await new HRDictionaryDAO().GetBy(HRDictionaryVO.EntityKinds.OnceOffDeduction, "");
             }
             for (int i = 0; i < elementList.Count; i++)
             {
@@ -163,14 +163,14 @@ namespace Business.HR.Salary
                                 // ToMinute, and the first match in list order wins. With ranges
                                 // 0–30 and 30–60, a 30-minute gap falls in 0–30 and 31 minutes
                                 // falls in 30–60.
-                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.EarlyOut && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
+                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.WorkingDays_Overtime_Checkout && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
                                 if (onceOffCalculationEmployee != null)
                                 {
                                     // The employee is written onto the shared setting object from
                                     // the list. The same object is reused for this employee's
                                     // later days.
                                     onceOffCalculationEmployee.Employee = attendanceEmployeeSummaryList.First(o => o.Employee.Id == currentEmployee.Key).Employee; ;
-                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.Allowances, toDate, minutes, calculationCounter);
+                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffAllowance, toDate, minutes, calculationCounter);
                                 }
                             }
                             #endregion
@@ -181,11 +181,11 @@ namespace Business.HR.Salary
                             if (currentAttendanceEmployee.ActualLogOut != null && currentAttendanceEmployee.AttendanceLogOutDate != null && currentAttendanceEmployee.ActualHours > currentAttendanceEmployee.AttendanceHours)
                             {
                                 minutes = (currentAttendanceEmployee.ActualHours.Value - currentAttendanceEmployee.AttendanceHours.Value).TotalMinutes;
-                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.OverTime && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
+                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.WorkingDays_Overtime_TotalHours && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
                                 if (onceOffCalculationEmployee != null)
                                 {
                                     onceOffCalculationEmployee.Employee = attendanceEmployeeSummaryList.First(o => o.Employee.Id == currentEmployee.Key).Employee; ;
-                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.Allowances, toDate, minutes, calculationCounter);
+                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffAllowance, toDate, minutes, calculationCounter);
                                 }
                             }
                             #endregion
@@ -199,7 +199,7 @@ namespace Business.HR.Salary
                                 if (onceOffCalculationEmployee != null)
                                 {
                                     onceOffCalculationEmployee.Employee = attendanceEmployeeSummaryList.First(o => o.Employee.Id == currentEmployee.Key).Employee; ;
-                                    calculationCounter = await createAutoOnceOff_Absent(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.Deductions, toDate, calculationCounter);
+                                    calculationCounter = await createAutoOnceOff_Absent(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffDeduction, toDate, calculationCounter);
                                 }
                             }
                             #endregion
@@ -211,7 +211,7 @@ namespace Business.HR.Salary
                                 if (onceOffCalculationEmployee != null)
                                 {
                                     onceOffCalculationEmployee.Employee = attendanceEmployeeSummaryList.First(o => o.Employee.Id == currentEmployee.Key).Employee; ;
-                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.Deductions, toDate, minutes, calculationCounter);
+                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffDeduction, toDate, minutes, calculationCounter);
                                 }
                             }
                             #endregion
@@ -222,21 +222,21 @@ namespace Business.HR.Salary
                             else if (currentAttendanceEmployee.AttendanceLogOutDate != null && currentAttendanceEmployee.AttendanceLogOutDate < currentAttendanceEmployee.ActualLogOutDate)
                             {
                                 minutes = (currentAttendanceEmployee.ActualLogOutDate.Value - currentAttendanceEmployee.AttendanceLogOutDate.Value).TotalMinutes;
-                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.PartialAttendance && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
+                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.IncompleteDayCheckOut && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
                                 if (onceOffCalculationEmployee != null)
                                 {
                                     onceOffCalculationEmployee.Employee = attendanceEmployeeSummaryList.First(o => o.Employee.Id == currentEmployee.Key).Employee; ;
-                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.Deductions, toDate, minutes, calculationCounter);
+                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffDeduction, toDate, minutes, calculationCounter);
                                 }
                             }
                             else if (currentAttendanceEmployee.AttendanceLogOutDate != null && currentAttendanceEmployee.ActualHours > currentAttendanceEmployee.AttendanceHours)
                             {
                                 minutes = (currentAttendanceEmployee.ActualHours.Value - currentAttendanceEmployee.AttendanceHours.Value).TotalMinutes;
-                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.Deficiency && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
+                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.IncompleteDayTotalHours && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
                                 if (onceOffCalculationEmployee != null)
                                 {
                                     onceOffCalculationEmployee.Employee = attendanceEmployeeSummaryList.First(o => o.Employee.Id == currentEmployee.Key).Employee; ;
-                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.Deductions, toDate, minutes, calculationCounter);
+                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffDeduction, toDate, minutes, calculationCounter);
                                 }
                             }
                             #endregion
@@ -249,11 +249,11 @@ namespace Business.HR.Salary
                             if (currentAttendanceEmployee.ActualHours != null)
                             {
                                 minutes = currentAttendanceEmployee.ActualHours.Value.TotalMinutes;
-                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.OverTimeDuringHoliday && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
+                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.Holiday && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
                                 if (onceOffCalculationEmployee != null)
                                 {
                                     onceOffCalculationEmployee.Employee = attendanceEmployeeSummaryList.First(o => o.Employee.Id == currentEmployee.Key).Employee; ;
-                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.Allowances, toDate, minutes, calculationCounter);
+                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffAllowance, toDate, minutes, calculationCounter);
                                 }
                             }
                             #endregion
@@ -264,11 +264,11 @@ namespace Business.HR.Salary
                             if (currentAttendanceEmployee.ActualHours != null)
                             {
                                 minutes = currentAttendanceEmployee.ActualHours.Value.TotalMinutes;
-                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.OverTimeDuringDayOff && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
+                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.DayOff && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
                                 if (onceOffCalculationEmployee != null)
                                 {
                                     onceOffCalculationEmployee.Employee = attendanceEmployeeSummaryList.First(o => o.Employee.Id == currentEmployee.Key).Employee; ;
-                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.Allowances, toDate, minutes, calculationCounter);
+                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffAllowance, toDate, minutes, calculationCounter);
                                 }
                             }
                             #endregion
@@ -279,11 +279,11 @@ namespace Business.HR.Salary
                             if (currentAttendanceEmployee.ActualHours != null)
                             {
                                 minutes = currentAttendanceEmployee.ActualHours.Value.TotalMinutes;
-                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.ExtraDayDuringVacation && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
+                                var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.vacation_allowance && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
                                 if (onceOffCalculationEmployee != null)
                                 {
                                     onceOffCalculationEmployee.Employee = attendanceEmployeeSummaryList.First(o => o.Employee.Id == currentEmployee.Key).Employee; ;
-                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.Allowances, toDate, minutes, calculationCounter);
+                                    calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffAllowance, toDate, minutes, calculationCounter);
                                 }
                             }
                             #endregion
@@ -355,7 +355,7 @@ namespace Business.HR.Salary
             timeSheetEmployeeLog.SalaryOnceOff = salaryOnceOff;
             timeSheetEmployeeLog.IsCalculated = true;
 
-            if (kind == SalaryOnceOffVO.Kinds.Allowances)
+            if (kind == SalaryOnceOffVO.Kinds.OnceOffAllowance)
             {
                 currentAttendanceEmployee.AllowanceIsCalculated = timeSheetEmployeeLog.IsCalculated;
             }
@@ -617,15 +617,15 @@ namespace Business.HR.Salary
             }
             else if (salaryOnceOff.SalaryOnceOffItems.Any(o => o.SalaryOnceOff == null))
             {
-                throw new BEException(salaryOnceOff.Code, BEException.MessageNumber.RecordCodeDoesNotExist);
+                throw new BEException(salaryOnceOff.Code, BEException.MessageNumber.ObjectDoesnotExsit);
             }
             else if (await _dao.IsCodeExist(salaryOnceOff))
             {
-                throw new BEException(salaryOnceOff.Code, BEException.MessageNumber.RecordCodeAlreadyExist);
+                throw new BEException(salaryOnceOff.Code, BEException.MessageNumber.CodeExist);
             }
             else if (salaryOnceOff.SalaryOnceOffItems.Any(o => o.Employee == null))
             {
-                throw new BEException(salaryOnceOff.Code, BEException.MessageNumber.EmployeeCodeDoesNotExist);
+                throw new BEException(salaryOnceOff.Code, BEException.MessageNumber.NoEmployee);
             }
         }
 
@@ -701,13 +701,13 @@ namespace Business.HR.Salary
 
             salaryOnceOffItemsList = new List<SalaryOnceOffItemVO>();
             IList<HRDictionaryVO> elementList;
-            if (kind == SalaryOnceOffVO.Kinds.Allowances)
+            if (kind == SalaryOnceOffVO.Kinds.OnceOffAllowance)
             {
-                elementList = await new HRDictionaryDAO().GetBy(HRDictionaryVO.EntityKinds.ElementAllowance, "");
+                elementList = await new HRDictionaryDAO().GetBy(HRDictionaryVO.EntityKinds.OnceOffAllowance, "");
             }
             else
             {
-                elementList = await new HRDictionaryDAO().GetBy(HRDictionaryVO.EntityKinds.ElementDeduction, "");
+                elementList = await new HRDictionaryDAO().GetBy(HRDictionaryVO.EntityKinds.OnceOffDeduction, "");
             }
             for (int i = 0; i < elementList.Count; i++)
             {
@@ -731,11 +731,11 @@ namespace Business.HR.Salary
             if (string.IsNullOrEmpty(salaryOnceOff.Code))
             {
                 salaryOnceOff.Code = await _dao.GetLastSalaryOnceOffCode(salaryOnceOff.Kind);
-                salaryOnceOff.Code = salaryOnceOff.Code.GetLastDigit();
+                salaryOnceOff.Code = Tools.StringLib.GetLastDigit(salaryOnceOff.Code);
             }
             while (await _dao.IsCodeExist(salaryOnceOff))
             {
-                salaryOnceOff.Code = salaryOnceOff.Code.GetLastDigit();
+                salaryOnceOff.Code = Tools.StringLib.GetLastDigit(salaryOnceOff.Code);
             }
 
             // The number is fetched independently of the code, so the two are not required to
@@ -754,12 +754,12 @@ namespace Business.HR.Salary
             if (string.IsNullOrEmpty(salaryOnceOff.MultiEntryCode))
             {
                 salaryOnceOff.MultiEntryCode = await _dao.GetLastSalaryOnceOffMultiEntryCode(salaryOnceOff.Kind);
-                salaryOnceOff.MultiEntryCode = salaryOnceOff.MultiEntryCode.GetLastDigit();
+                salaryOnceOff.MultiEntryCode = Tools.StringLib.GetLastDigit(salaryOnceOff.MultiEntryCode);
             }
 
             while (await _dao.IsMultiEntryCodeExist(salaryOnceOff))
             {
-                salaryOnceOff.MultiEntryCode = salaryOnceOff.MultiEntryCode.GetLastDigit();
+                salaryOnceOff.MultiEntryCode = Tools.StringLib.GetLastDigit(salaryOnceOff.MultiEntryCode);
             }
         }
 
@@ -786,16 +786,16 @@ namespace Business.HR.Salary
             var branchesCodeList = dataTable.AsEnumerable().Where(row => !string.IsNullOrEmpty(row["BranchCode"].ToString())).Select(row => row["BranchCode"].ToString()).Distinct().ToList();
             var branchList = await new Commons.BranchBE().GetBranchListBy(branchesCodeList);
             IList<HRDictionaryVO> ElementList = null;
-            if (kind == SalaryOnceOffVO.Kinds.Allowances)
+            if (kind == SalaryOnceOffVO.Kinds.OnceOffAllowance)
             {
-                ElementList = await new HRDictionaryBE().GetBy(string.Empty, HRDictionaryVO.EntityKinds.ElementAllowance);
+                ElementList = await new HRDictionaryBE().GetBy(HRDictionaryVO.EntityKinds.OnceOffAllowance, string.Empty);
             }
             else
             {
-                ElementList = await new HRDictionaryBE().GetBy(string.Empty, HRDictionaryVO.EntityKinds.ElementDeduction);
+                ElementList = await new HRDictionaryBE().GetBy(HRDictionaryVO.EntityKinds.OnceOffDeduction, string.Empty);
             }
             IList<OnceOffCalculationSettingVO> onceOffEquoationList;
-            if (kind == SalaryOnceOffVO.Kinds.Allowances)
+            if (kind == SalaryOnceOffVO.Kinds.OnceOffAllowance)
             {
                 onceOffEquoationList = await new OnceOffCalculationSettingDAO().GetOnceOffCalculation_AllowanceBy("");
             }

@@ -148,7 +148,7 @@ public class ReturnVacationBE
     public async Task<ReturnVacationVO> GetNewCode(ReturnVacationVO returnVacation)
     {
         ReturnVacationVO returnVacationVO = new ReturnVacationVO();
-        returnVacationVO.Code = Convert.ToString(await _dao.GetLastCode());
+        returnVacationVO.Code = Convert.ToString(await _dao.GetLastCode<ReturnVacationVO>());
         returnVacationVO.Number = Convert.ToInt32(returnVacationVO.Code);
         returnVacationVO.ReturnDate = DateTime.Now;
         return returnVacationVO;

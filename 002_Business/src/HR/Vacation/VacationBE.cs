@@ -37,7 +37,7 @@ public class VacationBE
 
         // Both code and name must be unique among vacation types.
         if (await _dao.IsCodeExist(vacation.GetType(), vacation.Id, vacation.Code))
-            throw new BEException(vacation.Code, BEException.MessageNumber.CodeIsDuplicated);
+            throw new BEException(vacation.Code, BEException.MessageNumber.CodeExist);
 
         if (await _dao.IsNameExist(vacation))
             throw new BEException(vacation.NameDisplay, BEException.MessageNumber.NameIsExist);

@@ -46,7 +46,7 @@ namespace Business.HR.Vacation
             }
             if (await _dao.IsCodeExist(vacationEmployee.GetType(), vacationEmployee.Id, vacationEmployee.Code, "Number"))
             {
-                throw new BEException(vacationEmployee.Number.ToString(), BEException.MessageNumber.NumberExist);
+                throw new BEException(vacationEmployee.Number.ToString(), BEException.MessageNumber.NumerExist);
             }
 
             //Delete Empty Row.
@@ -168,7 +168,7 @@ namespace Business.HR.Vacation
 
         private void CalculateVacationDays(VacationEmployeeVO vacationEmployee, ref VacationEmployeeDetailVO vacationEmployeeDetail)
         {
-            if (vacationEmployee.Vacation.CalculationKind== VacationVO.CalculationKinds.DailyAccrual)
+            if (vacationEmployee.Vacation.CalculationKind== VacationVO.CalculationKinds.Calculation)
             {
                 // Inclusive count: 1 Jan to 31 Jan gives 31 days.
                 vacationEmployeeDetail.CalculationDays = (vacationEmployee.CalculateTo.Date - vacationEmployeeDetail.CalculateFrom.Date).Days + 1;
@@ -177,7 +177,7 @@ namespace Business.HR.Vacation
                 vacationEmployeeDetail.VacationDaysPerDay = (decimal)vacationEmployee.Vacation.VacationDays / (365 * vacationEmployee.Vacation.ForYears);
                 vacationEmployeeDetail.VacationDays = vacationEmployeeDetail.VacationDaysPerDay * vacationEmployeeDetail.CalculationDays;
             }
-            else if (vacationEmployee.Vacation.CalculationKind == VacationVO.CalculationKinds.FullBalanceAccrual)
+            else if (vacationEmployee.Vacation.CalculationKind == VacationVO.CalculationKinds.Fixed)
             {
                 // The full entitlement is granted regardless of the period length.
                 vacationEmployeeDetail.VacationDays = vacationEmployee.Vacation.VacationDays;

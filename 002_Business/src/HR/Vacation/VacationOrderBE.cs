@@ -58,7 +58,7 @@ namespace Business.HR.Vacation
 
                 if (vacationOrder.Id == Guid.Empty)
                 {
-                    vacationOrder.SalaryOnceOff = await salaryOnceOffBE.GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.Allowance);
+                    vacationOrder.SalaryOnceOff = await salaryOnceOffBE.GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.OnceOffAllowance);
                 }
 
     
@@ -137,7 +137,7 @@ namespace Business.HR.Vacation
             }
             if (await _dao.IsCodeExist(vacationOrder.GetType(), vacationOrder.Id, vacationOrder.Code, "Number"))
             {
-                throw new BEException(vacationOrder.Number.ToString(), BEException.MessageNumber.NumberExist);
+                throw new BEException(vacationOrder.Number.ToString(), BEException.MessageNumber.NumerExist);
             }
             if (vacationOrder.LastVacationOrders != null)
             {
@@ -181,7 +181,7 @@ namespace Business.HR.Vacation
                     vacationOrder.VacationOrderDetails.Add(vacationOrderDetail);
                 }
             }
-            else if (vacationOrder.Vacation.VacationKind == (VacationVO.VacationKinds.BusinessDay))
+            else if (vacationOrder.Vacation.VacationKind == (VacationVO.VacationKinds.WorkingDays))
             {
                 AttendanceEmployeeDAO daoAttendanceEmployee = new AttendanceEmployeeDAO();
             }

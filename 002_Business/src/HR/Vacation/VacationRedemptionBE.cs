@@ -50,7 +50,7 @@ namespace Business.HR.Vacation
 
                 if (vacationRedemption.Id == Guid.Empty)
                 {
-                    vacationRedemption.SalaryOnceOff = await salaryOnceOffBE.GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.Allowance);
+                    vacationRedemption.SalaryOnceOff = await salaryOnceOffBE.GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.OnceOffAllowance);
                 }
 
                 if (vacationRedemption.SalaryOnceOff.SalaryOnceOffItems != null && vacationRedemption.SalaryOnceOff.SalaryOnceOffItems.Count > 0)

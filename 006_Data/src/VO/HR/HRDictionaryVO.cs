@@ -47,7 +47,9 @@ namespace Data.VO.HR
             [DescriptionResourceKey("LeaseAdditionalFee")]
             LeaseAdditionalFee,
             [DescriptionResourceKey("TaskType")]
-            CRMTaskType
+            CRMTaskType,
+            LoanCategory,
+            CreditCategory
         }
 
         /// <summary>
