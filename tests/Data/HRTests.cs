@@ -5,6 +5,9 @@ using Data.VO.HR;
 using Data.VO.HR.Attendance;
 using Data.VO.HR.Vacation;
 
+// The DAOs share one session, so the test classes that reach the database may not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests.Data;
 
 public class HRTests
