@@ -1,8 +1,10 @@
 using Data.DAO;
+using Data.DAO.HR;
 using Data.DAO.HR.Attendance;
 using Data.DAO.HR.Vacation;
 using Data.VO.HR;
 using Data.VO.HR.Attendance;
+using Data.VO.HR.Salary;
 using Data.VO.HR.Vacation;
 
 // The DAOs share one session, so the test classes that reach the database may not run side by side.
@@ -133,5 +135,26 @@ public class HRTests
         Assert.True(await dao.AnyIntersection(new VacationOrderVO { Employee = employee, FromDate = new DateTime(2033, 6, 25), ToDate = new DateTime(2033, 7, 1) }));
         Assert.False(await dao.AnyIntersection(new VacationOrderVO { Employee = employee, FromDate = new DateTime(2033, 7, 11), ToDate = new DateTime(2033, 7, 20) }));
         Assert.True(await dao.IsLastVacationOrder(employee.Id, new DateTime(2033, 7, 5), vacation.Id));
+    }
+
+    [Fact]
+    public async Task Once_off_entries_of_one_multiple_entry_read_back_together_by_kind()
+    {
+        var employee = await NewEmployee();
+        var code = "M" + employee.Number;
+        SalaryOnceOffVO OnceOff(SalaryOnceOffVO.Kinds kind, decimal amount)
+        {
+            var onceOff = new SalaryOnceOffVO { Code = code + amount, MultiEntryCode = code, Kind = kind };
+            onceOff.SalaryOnceOffItems.Add(new SalaryOnceOffItemVO { Employee = employee, Amount = amount, Quantity = 1, SalaryOnceOff = onceOff });
+            return onceOff;
+        }
+        var dao = new SalaryOnceOffDAO();
+        var allowance = OnceOff(SalaryOnceOffVO.Kinds.OnceOffAllowance, 100);
+        foreach (var onceOff in new[] { allowance, OnceOff(SalaryOnceOffVO.Kinds.OnceOffAllowance, 50), OnceOff(SalaryOnceOffVO.Kinds.OnceOffDeduction, 20) })
+            await dao.PersistAsync(onceOff);
+        RepositoryBase.SessionClear();
+
+        var items = await dao.GetMultipleDeductionsAndAllowancesById(allowance);
+        Assert.Equal(new[] { 50m, 100m }, items.Select(o => o.Amount).OrderBy(o => o));
     }
 }

@@ -562,7 +562,7 @@ namespace Data.DAO.HR
 			WHERE
 			salaryOnceOff.MultiEntryCode = :MultiEntryCode
 			AND
-            salaryOnceOff.Kind LIKE :Kind
+            salaryOnceOff.Kind = :Kind
 			")
 			.SetParameter("MultiEntryCode", salaryOnceOff.MultiEntryCode)
 			.SetParameter("Kind", salaryOnceOff.Kind)

@@ -25,11 +25,10 @@ namespace Data.VO.HR.Salary
             References(e => e.SalaryElementCalcEmployee, "SalaryElementCalcEmployee").LazyLoad().Cascade.Merge().Cascade.Delete();
 
             // Only merge cascades here, so removing an item from this list does not delete its
-            // row.
+            // row. An item stands without a result until its salary is calculated.
             HasMany(e => e.SalaryOnceOffItems)
                 .KeyColumn("SalaryCalcEmployee")
                 .LazyLoad()
-                .Not.KeyNullable()
                 .Cascade.Merge()
                 .Not.KeyUpdate()
                 .BatchSize(25);
