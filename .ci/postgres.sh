@@ -14,8 +14,12 @@ su postgres -c "psql -q -d enterprise" <<'SQL'
 CREATE OR REPLACE FUNCTION mssql_bool_eq_int(boolean, integer) RETURNS boolean AS 'SELECT $1 = ($2 <> 0)' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE FUNCTION mssql_bool_ne_int(boolean, integer) RETURNS boolean AS 'SELECT $1 <> ($2 <> 0)' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE FUNCTION mssql_int_like(integer, text) RETURNS boolean AS 'SELECT $1::text LIKE $2' LANGUAGE sql IMMUTABLE;
+CREATE OR REPLACE FUNCTION mssql_int_like(bigint, text) RETURNS boolean AS 'SELECT $1::text LIKE $2' LANGUAGE sql IMMUTABLE;
+CREATE OR REPLACE FUNCTION mssql_int_like(numeric, text) RETURNS boolean AS 'SELECT $1::text LIKE $2' LANGUAGE sql IMMUTABLE;
 CREATE OR REPLACE FUNCTION isnull(anycompatible, anycompatible) RETURNS anycompatible AS 'SELECT coalesce($1, $2)' LANGUAGE sql IMMUTABLE;
 DO $$ BEGIN CREATE OPERATOR = (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = mssql_bool_eq_int, NEGATOR = <>); EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 DO $$ BEGIN CREATE OPERATOR <> (LEFTARG = boolean, RIGHTARG = integer, FUNCTION = mssql_bool_ne_int, NEGATOR = =); EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 DO $$ BEGIN CREATE OPERATOR ~~ (LEFTARG = integer, RIGHTARG = text, FUNCTION = mssql_int_like); EXCEPTION WHEN duplicate_function THEN NULL; END $$;
+DO $$ BEGIN CREATE OPERATOR ~~ (LEFTARG = bigint, RIGHTARG = text, FUNCTION = mssql_int_like); EXCEPTION WHEN duplicate_function THEN NULL; END $$;
+DO $$ BEGIN CREATE OPERATOR ~~ (LEFTARG = numeric, RIGHTARG = text, FUNCTION = mssql_int_like); EXCEPTION WHEN duplicate_function THEN NULL; END $$;
 SQL
