@@ -144,8 +144,8 @@ namespace Data.DAO.BankReconciliation
             (
             t.Account.LocalName Like : code
             OR t.Account.EnglishName Like : code
-            OR t.LocalCredit Like : code
-            OR t.LocalDebit Like : code
+            OR str(t.LocalCredit) Like : code
+            OR str(t.LocalDebit) Like : code
             )
             AND (t.LocalCredit + t.LocalDebit) > 0
             AND t.Id NOT IN
