@@ -1,5 +1,8 @@
 using Data;
 
+// The DAOs share one static session, which is not thread-safe: database tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests.Data;
 
 /// <summary>
