@@ -6,8 +6,6 @@ using Data.VO.Commons;
 using Business.Tools;
 using System.Linq;
 using System.Data;
-using Business.Invoices;
-using Data.DAO.Invoices;
 using System.ComponentModel;
 using Data;
 
@@ -91,21 +89,21 @@ namespace Business.Accounts
 
             // A customer or supplier record is prepared only for a new EndChild account whose type
             // is customer or Suppliers. Its number comes from the last number for that kind.
-            if (account.Id == Guid.Empty && account.Type == AccountVO.NodeTypes.EndChild)
+            if (account.Id == Guid.Empty && account.Type == AccountVO.NodeTypes.Sub)
             {
-                if (account.AccountType == AccountVO.AccountTypes.customer || account.AccountType == AccountVO.AccountTypes.Suppliers)
+                if (account.AccountType == AccountVO.AccountTypes.AccountsReceivable || account.AccountType == AccountVO.AccountTypes.AccountsPayable)
                 {
-                    customer.NodeType = CustomerSupplierVO.NodeTypes.EndChild;
+                    customer.NodeType = CustomerSupplierVO.NodeTypes.Sub;
                     customer.LocalName = account.LocalName;
                     customer.EnglishName = account.EnglishName;
                     customer.Account = account;
-                    if (account.AccountType == AccountVO.AccountTypes.customer)
+                    if (account.AccountType == AccountVO.AccountTypes.AccountsReceivable)
                     {
                         customer.Number = await daoCustomerSupplier.GetLastNumber(CustomerSupplierVO.Kinds.Customer);
                         customer.Code = customer.Number.ToString();
                         customer.Kind = CustomerSupplierVO.Kinds.Customer;
                     }
-                    else if (account.AccountType == AccountVO.AccountTypes.Suppliers)
+                    else if (account.AccountType == AccountVO.AccountTypes.AccountsPayable)
                     {
                         customer.Number = await daoCustomerSupplier.GetLastNumber(CustomerSupplierVO.Kinds.Supplier);
                         customer.Code = customer.Number.ToString();
@@ -182,14 +180,14 @@ namespace Business.Accounts
             #region check if exist code in account
             if (await dao.IsExistCode(account))
             {
-                throw new BEException(account.Code.ToString(), BEException.MessageNumber.AlreadyExistCode);
+                throw new BEException(account.Code.ToString(), BEException.MessageNumber.CodeExist);
             }
             #endregion
 
             #region check if exist name in account
             if (await dao.IsExistName(account))
             {
-                throw new BEException(account.Name, BEException.MessageNumber.AlreadyExistName);
+                throw new BEException(account.Name, BEException.MessageNumber.NameIsExist);
             }
             #endregion
 
@@ -211,7 +209,7 @@ namespace Business.Accounts
                 account.AllowedCostCenters = account.AllowedCostCenters.Where(o => o.CostCenter != null).ToList();
                 if (account.AllowedCostCenters.GroupBy(x => x.CostCenter.Id).Any(g => g.Count() > 1))
                 {
-                    throw new BEException(account.Name, BEException.MessageNumber.DuplicationCostCenter);
+                    throw new BEException(account.Name, BEException.MessageNumber.NoDuplicate);
                 }
                 foreach (AccountAllowedCostCenterVO dr in account.AllowedCostCenters)
                 {
@@ -223,7 +221,7 @@ namespace Business.Accounts
             #endregion
 
             #region check if node type is allow to add children and parent null
-            if (account.Type == AccountVO.NodeTypes.EndChild && account.Parent is null)
+            if (account.Type == AccountVO.NodeTypes.Sub && account.Parent is null)
             {
                 throw new BEException("Parent", BEException.MessageNumber.FieldIsNull);
             }
@@ -235,7 +233,7 @@ namespace Business.Accounts
             // Sequences are numbered from 1 as a byte, so more than 255 rows wrap around.
             if (account.IsAccountAllocation)
             {
-                if (account.Type != AccountVO.NodeTypes.EndChild)
+                if (account.Type != AccountVO.NodeTypes.Sub)
                 {
                     throw new BEException(account.Name, BEException.MessageNumber.NodeTypeNotAllowedToAdd);
                 }
@@ -278,7 +276,7 @@ namespace Business.Accounts
             // keeps the earlier results.
             foreach (AccountVO a in allAccounts.Where(o => o.Parent != null && o.Parent.Id == accountParentId).OrderBy(o => o.Type).ToList())
             {
-                if (a.Type == AccountVO.NodeTypes.EndChild)
+                if (a.Type == AccountVO.NodeTypes.Sub)
                     subAccounts.Add(a);
                 else
                     GetSubAccounts(allAccounts, a.Id);
@@ -308,7 +306,7 @@ namespace Business.Accounts
             #region check if account has movement  => account has movement
             if (await daoTeacher.GetAccountHasMovement(account) == true)
             {
-                throw new BEException(account.Name, BEException.MessageNumber.CanntRemoveAccountWithItsMovements);
+                throw new BEException(account.Name, BEException.MessageNumber.AccountHasmovement);
             }
             #endregion
 
@@ -342,8 +340,8 @@ namespace Business.Accounts
             // wrong side shows as negative.
             if (accountType is null)
             {
-                var customers = await GetAccountAgingReportBy(AccountVO.AccountTypes.customer, from, to, customerSupplier, currency, branch, costCenter, countPeriod, daysPeriodAging);
-                var Suppliers = await GetAccountAgingReportBy(AccountVO.AccountTypes.Suppliers, from, to, customerSupplier, currency, branch, costCenter, countPeriod, daysPeriodAging);
+                var customers = await GetAccountAgingReportBy(AccountVO.AccountTypes.AccountsReceivable, from, to, customerSupplier, currency, branch, costCenter, countPeriod, daysPeriodAging);
+                var Suppliers = await GetAccountAgingReportBy(AccountVO.AccountTypes.AccountsPayable, from, to, customerSupplier, currency, branch, costCenter, countPeriod, daysPeriodAging);
                 var customersAndSuppliers = customers.Concat(Suppliers).ToList();
                 foreach (AccountAgingVO item in customersAndSuppliers)
                 {
@@ -391,7 +389,7 @@ namespace Business.Accounts
                 accountAging.LocalName = Convert.ToString(arrayRow[2]);
                 accountAging.EnglishName = Convert.ToString(arrayRow[3]);
 
-                if (accountType.Value == AccountVO.AccountTypes.customer)
+                if (accountType.Value == AccountVO.AccountTypes.AccountsReceivable)
                 {
                     // For customers, column 5 is read as credit and column 6 as debit. Suppliers
                     // read the same columns the other way round, so BalancePeriod is credit minus
@@ -445,7 +443,7 @@ namespace Business.Accounts
                         accountAging.LocalName = Convert.ToString(arrayRow[2]);
                         accountAging.EnglishName = Convert.ToString(arrayRow[3]);
 
-                        if (accountType.Value == AccountVO.AccountTypes.customer)
+                        if (accountType.Value == AccountVO.AccountTypes.AccountsReceivable)
                         {
                             // The bucket's movement is set against the customer credit still
                             // unallocated. Example: credit 500 and bucket debit 200 gives 300 > 0,
@@ -466,7 +464,7 @@ namespace Business.Accounts
                             }
                             accountAging.BalancePeriod = accountAging.BalancePeriod * -1;
                         }
-                        else if (accountType.Value == AccountVO.AccountTypes.Suppliers)
+                        else if (accountType.Value == AccountVO.AccountTypes.AccountsPayable)
                         {
                             // This is the supplier form of the same carry, with debit as the
                             // amount being used up.

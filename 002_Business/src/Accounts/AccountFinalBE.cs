@@ -33,7 +33,7 @@ namespace Business.Accounts
             // accountParent is moved forward after each save so the next record hangs under the
             // one just saved, not under the root.
             accountParent = account;
-            account.Kind = AccountFinalVO.Kinds.كشف_حساب;
+            account.Kind = AccountFinalVO.Kinds.BalanceSheet;
             // The parent has to be saved before its child so the child can refer to it.
             await dao.PersistAsync(account);
             account = new AccountFinalVO();
@@ -41,7 +41,7 @@ namespace Business.Accounts
             account.Code += "02";
             account.LocalName = "الارباح و الخسائر - قائمة الدخل";
             account.EnglishName = "Income Statement / Profit&Loss";
-            account.Kind = AccountFinalVO.Kinds.حساب_فرعي;
+            account.Kind = AccountFinalVO.Kinds.IncomeStatement;
             account.IsDefault = true;
             account.Parent = accountParent;
             accountParent = account;
@@ -52,7 +52,7 @@ namespace Business.Accounts
             account.Code += "03";
             account.LocalName = "التشغيل";
             account.EnglishName = "Operation";
-            account.Kind = AccountFinalVO.Kinds.حساب_رئيسي;
+            account.Kind = AccountFinalVO.Kinds.Operation;
             account.IsDefault = true;
             account.Parent = accountParent;
             accountParent = account;

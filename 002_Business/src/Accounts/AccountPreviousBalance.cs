@@ -1,10 +1,4 @@
 namespace Business.Accounts{
-    using Business.Common;
-    using Business.Common.Model;
-    using Business.Core;
-    using Business.Helper;
-    using Business.User;
-    using Business.User.DAL;
     using NHibernate.Cfg;
     using System;
     using System.Data.SqlClient;

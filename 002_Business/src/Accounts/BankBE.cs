@@ -39,11 +39,11 @@ namespace Business.Accounts
             // even when the name is missing too.
             if (await dao.isCodeExisted(bank))
             {
-                throw new BEException(bank.Code, BEException.MessageNumber.ThisCodeIsAlreadyExis);
+                throw new BEException(bank.Code, BEException.MessageNumber.CodeExist);
             }
             else if (string.IsNullOrEmpty(bank.LocalName))
             {
-                throw new BEException(bank.Code, BEException.MessageNumber.TheBankNameisRequired);
+                throw new BEException(bank.Code, BEException.MessageNumber.FieldIsRequired);
             }
 
             if (bank.Id == System.Guid.Empty)

@@ -1,4 +1,3 @@
-using Business.Reports;
 using Data;
 using Data.DAO.Accounts;
 using Data.DAO.Accounts.Reports;
@@ -108,9 +107,9 @@ namespace Business.Accounts
             addOperatingWorkingCapital(ref cashFlows); //INDEX=5 : التغيرات في رأس المال العامل
 
             accountTypesList.Clear();
-            accountTypesList.Add((int)AccountVO.AccountTypes.AssetsCurrent);
-            accountTypesList.Add((int)AccountVO.AccountTypes.LiabilitiesCurrent);
-            accountTypesList.Add((int)AccountVO.AccountTypes.AssetsFixed);
+            accountTypesList.Add((int)AccountVO.AccountTypes.OtherCurrentAssest);
+            accountTypesList.Add((int)AccountVO.AccountTypes.OtherCurrentLiability);
+            accountTypesList.Add((int)AccountVO.AccountTypes.FixedAssest);
             addCashFlows_BeforePeriod(
                 ref cashFlows,
                  accountsOperatingActivities,
@@ -126,9 +125,9 @@ namespace Business.Accounts
 
             // حساب التغيرات في رأس المال العامل ويضيف خصم اعلاه
             accountTypesList.Clear();
-            accountTypesList.Add((int)AccountVO.AccountTypes.LiabilitiesNonCurrent);
-            accountTypesList.Add((int)AccountVO.AccountTypes.OwnerEquity);
-            accountTypesList.Add((int)AccountVO.AccountTypes.CONTROL);
+            accountTypesList.Add((int)AccountVO.AccountTypes.LongTermLiability);
+            accountTypesList.Add((int)AccountVO.AccountTypes.AccountsPayable);
+            accountTypesList.Add((int)AccountVO.AccountTypes.CreditCard);
             // The second working-capital group is computed as period minus before, which is the
             // reverse sign of the first group.
             addCashFlows_BeforePeriod(ref cashFlows, accountsOperatingActivities, accountTypesList, CashFlowVO.ParentIndexs.WorkingCapitalChange, true, null);
@@ -140,7 +139,7 @@ namespace Business.Accounts
             addInvestingActivites(ref cashFlows); //INDEX=7 : الأنشطة الإستثمارية
 
             accountTypesList.Clear();
-            accountTypesList.Add((int)AccountVO.AccountTypes.AssetsInvestments);
+            accountTypesList.Add((int)AccountVO.AccountTypes.OtherAssest);
             addCashFlows_BeforePeriod(
                  ref cashFlows,
                  accountsOperatingActivities,
@@ -157,15 +156,15 @@ namespace Business.Accounts
             addFinancingActivities(ref cashFlows); //INDEX=9 : الأنشطة التمويلية
 
             accountTypesList.Clear();
-            accountTypesList.Add((int)AccountVO.AccountTypes.LiabilitiesLoan);
+            accountTypesList.Add((int)AccountVO.AccountTypes.Loan);
             // Loan accounts whose ids are in the list at index 3 are left out of financing
             // activities.
             addCashFlows_BeforePeriod(ref cashFlows, accountsOperatingActivities, accountTypesList, CashFlowVO.ParentIndexs.FinancingActivities, true, (IList)accountBalancesList[3]);
             addCashFlows_CurrentBalance(ref cashFlows, accountsBalances, accountTypesList, CashFlowVO.ParentIndexs.FinancingActivities, true, (IList)accountBalancesList[3]);
 
             accountTypesList.Clear();
-            accountTypesList.Add((int)AccountVO.AccountTypes.Capital);
-            accountTypesList.Add((int)AccountVO.AccountTypes.PartnersCurrent);
+            accountTypesList.Add((int)AccountVO.AccountTypes.Equity);
+            accountTypesList.Add((int)AccountVO.AccountTypes.Equity);
             addCashFlows_BeforePeriod(ref cashFlows, accountsOperatingActivities, accountTypesList, CashFlowVO.ParentIndexs.FinancingActivities, true);
             addCashFlows_CurrentBalance(ref cashFlows, accountsBalances, accountTypesList, CashFlowVO.ParentIndexs.FinancingActivities, true);
             addTotal(ref cashFlows, CashFlowVO.ParentIndexs.FinancingActivities);
@@ -182,7 +181,7 @@ namespace Business.Accounts
             addOpeningBalance(ref cashFlows);
 
             accountTypesList.Clear();
-            accountTypesList.Add((int)AccountVO.AccountTypes.AssetsCash);
+            accountTypesList.Add((int)AccountVO.AccountTypes.Bank);
             // Only the before-period cash balance is gathered here. No period pass is run for cash
             // accounts.
             addCashFlows_BeforePeriod(ref cashFlows, accountsOperatingActivities, accountTypesList, CashFlowVO.ParentIndexs.OpeningBalance, false, null, showOpeningBalanceAccounts);
@@ -208,7 +207,7 @@ namespace Business.Accounts
 
             account = await new AccountDefaultBE().GetBy(AccountDefaultVO.DefaultAccountsTypes.FinancialProfitAccount);
             List<object> indexes = new List<object>();
-            if (account != null && account.Type == NodeTypes.GENERAL)//حساب ارباح ناتجه من صفقات مالية
+            if (account != null && account.Type == NodeTypes.Main)//حساب ارباح ناتجه من صفقات مالية
             {
                 foreach (object[] obj in list)
                 {
@@ -229,7 +228,7 @@ namespace Business.Accounts
                     list.Remove(indx);
                 }
             }
-            else if (account != null && account.Type == NodeTypes.DETAILED)
+            else if (account != null && account.Type == NodeTypes.Sub)
             {
                 foreach (object[] obj in list)
                 {
@@ -249,7 +248,7 @@ namespace Business.Accounts
             // Unlike profit records, loss records are not removed from the list. They can
             // therefore also appear in later sections whose type filters match them.
             account = await new AccountDefaultBE().GetBy(AccountDefaultVO.DefaultAccountsTypes.Condition_FinancialLossAccount);
-            if (account != null && account.Type == NodeTypes.GENERAL)//خسائر مالية
+            if (account != null && account.Type == NodeTypes.Main)//خسائر مالية
             {
                 foreach (object[] obj in list)
                 {
@@ -259,7 +258,7 @@ namespace Business.Accounts
                     }
                 }
             }
-            else if (account != null && account.Type == NodeTypes.DETAILED)
+            else if (account != null && account.Type == NodeTypes.Sub)
             {
                 foreach (object[] obj in list)
                 {
@@ -278,7 +277,7 @@ namespace Business.Accounts
         {
             AccountVO account = new AccountVO();
             account = await new AccountDefaultBE().GetBy(AccountDefaultVO.DefaultAccountsTypes.FinancialProfitAccount);
-            if (account != null && account.Type == NodeTypes.GENERAL)//حساب ارباح ناتجه من صفقات مالية
+            if (account != null && account.Type == NodeTypes.Main)//حساب ارباح ناتجه من صفقات مالية
             {
                 foreach (object[] obj in list)
                 {
@@ -288,7 +287,7 @@ namespace Business.Accounts
                     }
                 }
             }
-            else if (account != null && account.Type == NodeTypes.DETAILED)
+            else if (account != null && account.Type == NodeTypes.Sub)
             {
                 foreach (object[] obj in list)
                 {
@@ -300,7 +299,7 @@ namespace Business.Accounts
             }
 
             account = await new AccountDefaultBE().GetBy(AccountDefaultVO.DefaultAccountsTypes.Condition_FinancialLossAccount);
-            if (account != null && account.Type == NodeTypes.GENERAL)//خسائر مالية
+            if (account != null && account.Type == NodeTypes.Main)//خسائر مالية
             {
                 foreach (object[] obj in list)
                 {
@@ -310,7 +309,7 @@ namespace Business.Accounts
                     }
                 }
             }
-            else if (account != null && account.Type == NodeTypes.DETAILED)
+            else if (account != null && account.Type == NodeTypes.Sub)
             {
                 foreach (object[] obj in list)
                 {
@@ -515,9 +514,9 @@ namespace Business.Accounts
                     cashFlows[openingBalanceIndex].BeforeDebit += Convert.ToDecimal(obj[1]);
                 }
                 else if (accountTypesList.Contains(Convert.ToInt32(obj[6]))
-                    || (parentIndex == CashFlowVO.ParentIndexs.OperatingActivities && (AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.OperatingActivity)
+                    || (parentIndex == CashFlowVO.ParentIndexs.OperatingActivities && (AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.Operating)
                     || (parentIndex == CashFlowVO.ParentIndexs.InvestingActivities && ((AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.Investing))
-                    || (parentIndex == CashFlowVO.ParentIndexs.FinancingActivities && ((AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.FinancingActivities)))
+                    || (parentIndex == CashFlowVO.ParentIndexs.FinancingActivities && ((AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.Financing)))
                 {
                     // For financing activities, accounts whose id is in accountDefaultList are
                     // skipped. A null list skips nothing. The first loan pass uses this to leave
@@ -566,9 +565,9 @@ namespace Business.Accounts
             foreach (object[] obj in list)
             {
                 if (accountTypesList.Contains(Convert.ToInt32(obj[6]))
-                    || (parentIndex == CashFlowVO.ParentIndexs.OperatingActivities && (AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.OperatingActivity)
+                    || (parentIndex == CashFlowVO.ParentIndexs.OperatingActivities && (AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.Operating)
                     || (parentIndex == CashFlowVO.ParentIndexs.InvestingActivities && ((AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.Investing))
-                    || (parentIndex == CashFlowVO.ParentIndexs.FinancingActivities && ((AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.FinancingActivities)))
+                    || (parentIndex == CashFlowVO.ParentIndexs.FinancingActivities && ((AccountVO.CashFlows)obj[8] == AccountVO.CashFlows.Financing)))
                 {
                     if (parentIndex != CashFlowVO.ParentIndexs.FinancingActivities || accountDefaultList == null || !accountDefaultList.Contains((Guid)obj[5]))
                     {

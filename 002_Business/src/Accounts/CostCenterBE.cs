@@ -1,8 +1,6 @@
 using Data.DAO;
 using Data.DAO.Accounts;
-using Data.DAO.Sales;
 using Data.VO.Accounts;
-using Data.VO.Sales;
 using DocumentFormat.OpenXml.Spreadsheet;
 using KellermanSoftware.CompareNetObjects;
 using NHibernate;
@@ -47,7 +45,7 @@ namespace Business.Accounts
             // code, and Code must be non-null here.
             if (costCenter.Parent != null && costCenter.Id == costCenter.Parent.Id)
             {
-                throw new BEException(costCenter.Code.ToString(), BEException.MessageNumber.Duplicate);
+                throw new BEException(costCenter.Code.ToString(), BEException.MessageNumber.NoDuplicate);
             }
 
             // Each pass applies GetLastDigit to the current code and asks the database again, so
@@ -65,7 +63,7 @@ namespace Business.Accounts
             }
             if (await _dao.IsExistName(costCenter))
             {
-                throw new BEException(costCenter.Name, BEException.MessageNumber.Duplicate);
+                throw new BEException(costCenter.Name, BEException.MessageNumber.NoDuplicate);
             }
             // The parent is unproxied before its TreeLevel is read, so the level comes from the
             // real entity. A child is always one level below its parent, e.g. parent level 2 gives
@@ -102,7 +100,7 @@ namespace Business.Accounts
             // The "emp" prefix is added only after getLastNumber has checked the code for
             // uniqueness, and getLastNumber strips this prefix before checking. Uniqueness is
             // therefore tested on the bare code.
-            if (objectKind == CostCenterVO.ObjectKinds.Project)
+            if (objectKind == CostCenterVO.ObjectKinds.Employee)
             {
                 cost.Code = cost.Code.Insert(0, "emp");
             }
@@ -126,7 +124,7 @@ namespace Business.Accounts
                     cost.Code = await _dao.GetLastCodeBy(objectKind);
                     cost.Code = StringLib.GetLastDigit(cost.Code);
                 }
-                else if (objectKind == CostCenterVO.ObjectKinds.Project)
+                else if (objectKind == CostCenterVO.ObjectKinds.Employee)
                 {
                     // A top-level project gets only a Number here. Its Code comes from the
                     // fallback below.
@@ -201,7 +199,7 @@ namespace Business.Accounts
                 {
                     string parentCode = Convert.ToString(dr["Parent"]);
                     CostCenterVO parent = await _dao.GetCostCenterByCode(parentCode, CostCenterVO.ObjectKinds.CostCenter);
-                    if (parent != null && parent.Type == CostCenterVO.NodeTypes.Branch)
+                    if (parent != null && parent.Type == CostCenterVO.NodeTypes.Main)
                     {
                         costCenter.Parent = parent;
                     }
@@ -304,7 +302,7 @@ namespace Business.Accounts
                 {
                     string parentCode = Convert.ToString(dr["Parent"]);
                     CostCenterVO parent = await _dao.GetCostCenterByCode(parentCode, CostCenterVO.ObjectKinds.CostCenter);
-                    if (parent != null && parent.Type == CostCenterVO.NodeTypes.Branch)
+                    if (parent != null && parent.Type == CostCenterVO.NodeTypes.Main)
                     {
                         costCenter.Parent = parent;
                     }

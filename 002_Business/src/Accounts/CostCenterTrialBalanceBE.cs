@@ -87,7 +87,7 @@ namespace Business.Accounts {
 			moderatedAccount.LocalName = account.LocalName;
 			moderatedAccount.EnglishName = account.EnglishName;
 			moderatedAccount.TreeLevel = account.TreeLevel;
-			moderatedAccount.NodeType = account.Type;
+			moderatedAccount.NodeType = (Data.VO.Accounts.AccountVO.NodeTypes)account.Type;
 			moderatedAccount.Id = account.Id;
 			// Top-level accounts have no Parent. Their ParentId stays at its default and
 			// ParentTreeLevel is left unset.
@@ -118,7 +118,7 @@ namespace Business.Accounts {
                     // Only Root nodes get rolled-up totals written onto them. Other non-posting
                     // parents keep whatever amounts they arrived with, and only their names are
                     // indented.
-                    if (item.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Root)
+                    if (item.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Main)
                     {
                         // The accumulators are class fields shared by the recursive GetSumAllSub
                         // calls. They must be zeroed here, before each root is summed, or one
@@ -256,7 +256,7 @@ namespace Business.Accounts {
             {
                 // Only Posting accounts carry amounts that count toward totals. Adding parent rows
                 // as well would count the same postings twice.
-                if (x.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting)
+                if (x.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub)
                 {
                     childrenDebitSum += x.Debit;
                     childrenCreditSum += x.Credit;
@@ -315,7 +315,7 @@ namespace Business.Accounts {
             // comparing balances only.
             if (!showParent)
             {
-                list = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).ToList();
+                list = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).ToList();
             }
             if (!showZeroAccount && !showParent)
             {
@@ -345,12 +345,12 @@ namespace Business.Accounts {
                 {
                     LocalName = "الاجمالي",
                     EnglishName = "Total",
-                    Debit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Root && o.TreeLevel == 0).Sum(o => o.Debit),
-                    Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Root && o.TreeLevel == 0).Sum(o => o.Credit),
-                    BalanceDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Root && o.TreeLevel == 0).Sum(o => o.BalanceDebit),
-                    BalanceCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Root && o.TreeLevel == 0).Sum(o => o.BalanceCredit),
+                    Debit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.Debit),
+                    Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.Credit),
+                    BalanceDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.BalanceDebit),
+                    BalanceCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.BalanceCredit),
                     IsBalanceSheetTotal = true,
-                    NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Root
+                    NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Main
 
                 };
                 // The grand total always goes last. It is flagged IsBalanceSheetTotal so the
@@ -370,7 +370,7 @@ namespace Business.Accounts {
 				costCenterVO.EnglishName = costCenterMain.EnglishName;
 				costCenterVO.TreeLevel =0;
 				costCenterVO.ParentId = System.Guid.Empty;
-				costCenterVO.NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Root;
+				costCenterVO.NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Main;
 				list.Insert(0, costCenterVO);
 			}
 
@@ -383,12 +383,12 @@ namespace Business.Accounts {
                 {
                     LocalName = "الاجمالي",
                     EnglishName = "Total",
-                    Debit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.Debit),
-                    Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.Credit),
-                    BalanceDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.BalanceDebit),
-                    BalanceCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.BalanceCredit),
+                    Debit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.Debit),
+                    Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.Credit),
+                    BalanceDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.BalanceDebit),
+                    BalanceCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.BalanceCredit),
                     IsBalanceSheetTotal = true,
-                    NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Root
+                    NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Main
 
                 };
 
@@ -419,7 +419,7 @@ namespace Business.Accounts {
           
             if (!showParent)
             { 
-                list = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).ToList();
+                list = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).ToList();
 				
             }
 
@@ -447,7 +447,7 @@ namespace Business.Accounts {
                     EnglishName = costCenterMain.EnglishName, 
 					TreeLevel = 0,
 					ParentId = System.Guid.Empty,
-					NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Root,
+					NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Main,
 					JanuaryCredit = row.JanuaryCredit,
                     JanuaryDebit = row.JanuaryDebit,
                     FebruaryCredit = row.FebruaryCredit, 
@@ -491,32 +491,32 @@ namespace Business.Accounts {
             {
                 LocalName = "الاجمالي",
                 EnglishName = "Total",
-                JanuaryCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.JanuaryCredit),
-                JanuaryDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.JanuaryDebit),
-                FebruaryCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.FebruaryCredit),
-                FebruaryDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.FebruaryDebit),
-                MarchCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.MarchCredit),
-                MarchDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.MarchDebit),
-                AprilCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.AprilCredit),
-                AprilDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.AprilDebit),
-                MayCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.MayCredit),
-                MayDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.MayDebit),
-                JuneCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.JuneCredit),
-                JuneDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.JuneDebit),
-                JulyCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.JulyCredit),
-                JulyDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.JulyDebit),
-                AugustCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.AugustCredit),
-                AugustDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.AugustDebit),
-                SeptemberCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.SeptemberCredit),
-                SeptemberDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.SeptemberDebit),
-                OctoberCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.OctoberCredit),
-                OctoberDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.OctoberDebit),
-                NovemberCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.NovemberCredit),
-                NovemberDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.NovemberDebit),
-                DecemberCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.DecemberCredit),
-                DecemberDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.DecemberDebit),
-                MonthCreditTotal = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.MonthCreditTotal),
-                MonthDebitTotal = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.MonthDebitTotal),
+                JanuaryCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.JanuaryCredit),
+                JanuaryDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.JanuaryDebit),
+                FebruaryCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.FebruaryCredit),
+                FebruaryDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.FebruaryDebit),
+                MarchCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.MarchCredit),
+                MarchDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.MarchDebit),
+                AprilCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.AprilCredit),
+                AprilDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.AprilDebit),
+                MayCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.MayCredit),
+                MayDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.MayDebit),
+                JuneCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.JuneCredit),
+                JuneDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.JuneDebit),
+                JulyCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.JulyCredit),
+                JulyDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.JulyDebit),
+                AugustCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.AugustCredit),
+                AugustDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.AugustDebit),
+                SeptemberCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.SeptemberCredit),
+                SeptemberDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.SeptemberDebit),
+                OctoberCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.OctoberCredit),
+                OctoberDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.OctoberDebit),
+                NovemberCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.NovemberCredit),
+                NovemberDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.NovemberDebit),
+                DecemberCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.DecemberCredit),
+                DecemberDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.DecemberDebit),
+                MonthCreditTotal = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.MonthCreditTotal),
+                MonthDebitTotal = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.MonthDebitTotal),
 
 
             };
@@ -540,7 +540,7 @@ namespace Business.Accounts {
         {
              if (!showParent)
             {
-                list = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).ToList();
+                list = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).ToList();
             }
 
             if (!showZeroAccount && !showParent)
@@ -565,10 +565,10 @@ namespace Business.Accounts {
 				{
 					LocalName = "الاجمالي",
 					EnglishName = "Total",
-					BeforeSelectedPeriodCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.BeforeSelectedPeriodCredit),
-					BeforeSelectedPeriodDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.BeforeSelectedPeriodDebit),
-					DuringSelectedPeriodCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.DuringSelectedPeriodCredit),
-					DuringSelectedPeriodDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.DuringSelectedPeriodDebit), 
+					BeforeSelectedPeriodCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.BeforeSelectedPeriodCredit),
+					BeforeSelectedPeriodDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.BeforeSelectedPeriodDebit),
+					DuringSelectedPeriodCredit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.DuringSelectedPeriodCredit),
+					DuringSelectedPeriodDebit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.DuringSelectedPeriodDebit), 
 				};
 				// The cost-center header appears only when parents are shown, and it goes before
 				// all account rows.
@@ -583,7 +583,7 @@ namespace Business.Accounts {
 					costCenterVO.EnglishName = costCenterMain.EnglishName;
 					costCenterVO.TreeLevel = 0;
 					costCenterVO.ParentId = System.Guid.Empty;
-					costCenterVO.NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Root;
+					costCenterVO.NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Main;
 					list.Insert(0, costCenterVO);
 				}
 				
@@ -628,7 +628,7 @@ namespace Business.Accounts {
 		
             if (!showParent)
             {
-                list = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).ToList();
+                list = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).ToList();
             }
             if (!showZeroAccount )
             {
@@ -654,7 +654,7 @@ namespace Business.Accounts {
 					EnglishName = costCenterMain.EnglishName,   
 					TreeLevel = 0,
 					ParentId = System.Guid.Empty,
-					NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Root,
+					NodeType = Data.VO.Accounts.AccountVO.NodeTypes.Main,
 					Year1Credit = row.Year1Credit,
 					Year1Debit	= row.Year1Debit	,
 					Year2Credit	= row.Year2Credit,
@@ -675,12 +675,12 @@ namespace Business.Accounts {
 			{
 				LocalName = "الاجمالي",
 				EnglishName = "Total",
-				Year1Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.Year1Credit),
-				Year1Debit  = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.Year1Debit),
-				Year2Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.Year2Credit),
-				Year2Debit  = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.Year2Debit),
-				Year3Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.Year3Credit),
-				Year3Debit  = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Posting).Sum(o => o.Year3Debit),
+				Year1Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.Year1Credit),
+				Year1Debit  = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.Year1Debit),
+				Year2Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.Year2Credit),
+				Year2Debit  = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.Year2Debit),
+				Year3Credit = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.Year3Credit),
+				Year3Debit  = list.Where(o => o.NodeType == Data.VO.Accounts.AccountVO.NodeTypes.Sub).Sum(o => o.Year3Debit),
 
 
 			};

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Data.VO.Accounts;
 using Data.DAO.Accounts;
 using Business.Tools;
-using Microsoft.Data.SqlClient;
 using System.Threading.Tasks;
 namespace Business.Accounts
 {

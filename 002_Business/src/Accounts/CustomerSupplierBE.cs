@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using System.Data;
-using Business.MessageBox;
 using Data.DAO.Settings;
 using Business.Commons;
 using System.Data.SqlClient;
@@ -18,7 +17,6 @@ using Data.VO.Online;
 using Data.VO.Accounts.Representative;
 using Data.DAO.Accounts;
 using Business.Online;
-using Data.VO.Encryption;
 using AE.EmiratesId.IdCard.DataModels;
 using System.Text.Json;
 using Data.CommonMethods;
@@ -181,20 +179,20 @@ namespace Business.Accounts
                 // Each row is [invoice id, invoice kind], as returned by GetInvoiceItemsBy.
                 var kind = (InvoiceVO.Kinds)ids[1];
 
-                // POS sales, settled sales orders and POS refunds keep the party on the debit
-                // side. Sales invoices, sales refunds and purchase invoices keep it on the credit
-                // side. Any other invoice kind is left untouched.
+                // Sales, delivery notes and purchase returns keep the party on the debit side.
+                // Sales returns, goods receipt notes and purchases keep it on the credit side.
+                // Any other invoice kind is left untouched.
                 if (
-                    kind == InvoiceVO.Kinds.SalesPos ||
-                    kind == InvoiceVO.Kinds.SettlementOf_SalesOrder ||
-                    kind == InvoiceVO.Kinds.RefundOf_SalesPos)
+                    kind == InvoiceVO.Kinds.Sale ||
+                    kind == InvoiceVO.Kinds.DeliveryNote ||
+                    kind == InvoiceVO.Kinds.ReturnPurchase)
                 {
                     await dao.UpdateAsync(invoiceVO, "AccountDebit.Id", newAccount.Id);
                 }
                 else if (
-                    kind == InvoiceVO.Kinds.SalesInvoice ||
-                    kind == InvoiceVO.Kinds.RefundOf_SalesInvoice ||
-                    kind == InvoiceVO.Kinds.PurchaseInvoice)
+                    kind == InvoiceVO.Kinds.ReturnSale ||
+                    kind == InvoiceVO.Kinds.GoodsReceiptNote ||
+                    kind == InvoiceVO.Kinds.Purchase)
                 {
                     await dao.UpdateAsync(invoiceVO, "AccountCredit.Id", newAccount.Id);
                 }
@@ -280,11 +278,11 @@ namespace Business.Accounts
                 custSupp.Classification = null;
             }
 
-            if (custSupp.NodeType == CustomerSupplierVO.NodeTypes.Item && custSupp.Parent == null)
+            if (custSupp.NodeType == CustomerSupplierVO.NodeTypes.Sub && custSupp.Parent == null)
             {
                 throw new BEException("Parent", BEException.MessageNumber.SelectParent);
             }
-            if (custSupp.Parent != null && custSupp.Parent.NodeType == CustomerSupplierVO.NodeTypes.Item)
+            if (custSupp.Parent != null && custSupp.Parent.NodeType == CustomerSupplierVO.NodeTypes.Sub)
             {
                 throw new BEException("Parent", BEException.MessageNumber.ParentMustBeMain);
             }
@@ -354,7 +352,7 @@ namespace Business.Accounts
 
                         acc = await new AccountBE().GetNewAccount(accountMain.Parent);
                         accountMain = acc;
-                        accountMain.AccountType = AccountVO.AccountTypes.Customer;
+                        accountMain.AccountType = AccountVO.AccountTypes.AccountsReceivable;
                     }
                     else if (custSupp.Kind == CustomerSupplierVO.Kinds.Supplier)
                     {
@@ -362,7 +360,7 @@ namespace Business.Accounts
 
                         acc = await new AccountBE().GetNewAccount(accountMain.Parent);
                         accountMain = acc;
-                        accountMain.AccountType = AccountVO.AccountTypes.Supplier;
+                        accountMain.AccountType = AccountVO.AccountTypes.AccountsPayable;
                     }
 
                     accountMain.Type = AccountVO.NodeTypes.Main;
@@ -388,21 +386,21 @@ namespace Business.Accounts
                     acc = await new AccountBE().GetNewAccount(custSupp.Parent.Account.Parent);
                 }
 
-                acc.Type = AccountVO.NodeTypes.Item;
+                acc.Type = AccountVO.NodeTypes.Sub;
 
                 if (custSupp.Kind == CustomerSupplierVO.Kinds.Customer)
                 {
                     if(acc.Parent == null)                    
                         acc.Parent = await daoAccountDefault.GetAccountByDefaultTypes(AccountDefaultVO.DefaultAccountsTypes.Customers);
 
-                    acc.AccountType = AccountVO.AccountTypes.Customer;
+                    acc.AccountType = AccountVO.AccountTypes.AccountsReceivable;
                 }
                 else if (custSupp.Kind == CustomerSupplierVO.Kinds.Supplier)
                 {
                     if (acc.Parent == null)
                         acc.Parent = await daoAccountDefault.GetAccountByDefaultTypes(AccountDefaultVO.DefaultAccountsTypes.Suppliers);
 
-                    acc.AccountType = AccountVO.AccountTypes.Supplier;
+                    acc.AccountType = AccountVO.AccountTypes.AccountsPayable;
                 }
 
                 acc.AccountFinal = await daoAccountFinal.GetBy(acc.AccountType);
@@ -428,7 +426,7 @@ namespace Business.Accounts
             {
                 // On an insert NHibernate leaves custSupp.Id empty, so the generated id is copied
                 // back from the audit listener that observed the save; MergeAsync must run first.
-                custSupp.Id = NHListener.AuditableListener.entityId;
+                custSupp.Id = Data.DAO.Commons.NHListener.AuditableListener.entityId;
             }
             return grn;
             
@@ -574,7 +572,7 @@ namespace Business.Accounts
                 customerSupplierVOCurrent.IsActive = true;
                 customerSupplierVOCurrent.Parent = custSupp.Parent;
                 customerSupplierVOCurrent.Kind = custSupp.Kind;
-                customerSupplierVOCurrent.NodeType = CustomerSupplierVO.NodeTypes.Item;
+                customerSupplierVOCurrent.NodeType = CustomerSupplierVO.NodeTypes.Sub;
 
                 // Optional columns are read only when the column exists and the cell is non-empty.
                 // LocalName, EnglishName and NationalityCode are read unconditionally, so these
@@ -744,7 +742,7 @@ namespace Business.Accounts
             
         }
 
-        public async Task<IList<CustomerSupplierVO>> GetCustomerSupplierListBy(string code, Guid parentId, CustomerSupplierVO.Kinds kind, CustomerSupplierVO.NodeTypes nodeType = CustomerSupplierVO.NodeTypes.Item, bool? isActive = null, bool? isCompany = null, List<Guid> parentIds = null, Guid? representativeId = null, IList<Guid> repIds = null, CustomerSupplierVO customerParent = null, Guid? customerId = null, bool includeLeads = false)
+        public async Task<IList<CustomerSupplierVO>> GetCustomerSupplierListBy(string code, Guid parentId, CustomerSupplierVO.Kinds kind, CustomerSupplierVO.NodeTypes nodeType = CustomerSupplierVO.NodeTypes.Sub, bool? isActive = null, bool? isCompany = null, List<Guid> parentIds = null, Guid? representativeId = null, IList<Guid> repIds = null, CustomerSupplierVO customerParent = null, Guid? customerId = null, bool includeLeads = false)
         {
             var List = await dao.GetAllAsync(code, parentId, kind, nodeType, isActive, isCompany, parentIds, representativeId, repIds, customerParent, customerId, includeLeads);
             IList<CustomerSupplierVO> customerSupplierList = new List<CustomerSupplierVO>();

@@ -22,7 +22,7 @@ namespace Business.Accounts
             // layer.
             if (followup.FromUser == null || followup.ToUser == null)
             {
-                throw new BEException(followup.Code, BEException.ExceptionType.AllFieldsMandatory);
+                throw new BEException(followup.Code, BEException.MessageNumber.FieldIsRequired);
             }
 
             return await dao.PersistAsync(followup);

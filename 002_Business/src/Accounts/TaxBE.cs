@@ -33,13 +33,13 @@ namespace Business.Accounts
         {
             if (String.IsNullOrEmpty(tax.LocalName))
             {
-                throw new BEException(tax.Code, BEException.ExceptionType.NAME__AR__MANDATORY);
+                throw new BEException(tax.Code, BEException.MessageNumber.FieldIsRequired);
             }
 
             // Codes must be unique; the data layer decides what counts as a clash.
             if (await dao.IsExistCode(tax))
             {
-                throw new BEException(tax.Code.ToString(), BEException.ExceptionType.CODE_EXIST);
+                throw new BEException(tax.Code.ToString(), BEException.MessageNumber.CodeExist);
             }
 
             // Only a default tax is checked against other defaults of its kind.
@@ -47,14 +47,14 @@ namespace Business.Accounts
             {
                 if (await dao.IsTaxKinUnique(tax))
                 {
-                    throw new BEException(tax.Name, BEException.ExceptionType.DefaultTaxKindExist);
+                    throw new BEException(tax.Name, BEException.MessageNumber.OnlyOneIsDefault);
                 }
             }
 
             // Exactly 100 is accepted; only values above it are rejected.
             if (tax.PercentageTax > 100)
             {
-                throw new BEException(tax.Name, BEException.ExceptionType.TaxPercentageMustBeLessThanOrEqualTo100);
+                throw new BEException(tax.Name, BEException.MessageNumber.TaxPercentageMustBeLessThanOrEqualTo100);
             }
         }
         public async Task<string> Delete(TaxVO tax)

@@ -1,19 +1,15 @@
-using DPFPShrNET;
 using NHibernate;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using AppSymbol;
 using Business.Commons;
 using Business.Construction;
 using Data;
 using Data.DAO.Accounts;
-using Data.DAO.Assets;
 using Data.DAO.Commons;
 using Data.DAO.Construction;
-using Data.NHibernate;
 using Data.VO.Commons;
 using Data.VO.Construction;
 using KellermanSoftware.CompareNetObjects;
@@ -98,7 +94,7 @@ namespace Business.Accounts
 
             teacherList = await dao.GetTeacherBy(code, accountIds, customerIds, costCenterIds, from, toDate, currency, fromCode, toCode, branch, voucherKind, false, "", "",propertyID, "", false, null, false, false);
 
-            if (currency.Type == CurrencyVO.Types.Domestic)
+            if (currency.Type == CurrencyVO.Types.Main)
             {
                 foreach (var o in teacherList)
                 {
@@ -107,7 +103,7 @@ namespace Business.Accounts
                 }
             }
 
-            else if (currency.Type == CurrencyVO.Types.Foreign)
+            else if (currency.Type == CurrencyVO.Types.Other)
             {
 
                 foreach (var o in teacherList)
@@ -145,7 +141,7 @@ namespace Business.Accounts
                 teacherList = await dao.GetTeacherBy(code, accountIds, customerIds, costCenterIds, from, toDate, currency, fromCode, toCode, branch, voucherKind, aggregationAccounts, note, reference, Guid.Empty, bookNumber, viewInvoiceDetails, null, showChequeNumbers, false);
             }
 
-            if (currency.Type == CurrencyVO.Types.Foreign)
+            if (currency.Type == CurrencyVO.Types.Other)
             {
                 foreach (var o in teacherList)
                 {
@@ -436,7 +432,7 @@ namespace Business.Accounts
                .ToList();
 
                 int index = 0;
-                var accountType = AccountVO.AccountTypes.ReceivableNetOfCollectionLosses;
+                var accountType = AccountVO.AccountTypes.AccountsReceivable;
                 foreach (CustomerSupplierVO currentCustomer in customerList)
                 {
                     // The sign of the customer's last balance picks which account type the aging
@@ -444,11 +440,11 @@ namespace Business.Accounts
                     // customer was taken from these rows.
                     if (teachers.LastOrDefault(o => o.Customer != null && o.Customer.Id == currentCustomer.Id).Balance > 0)
                     {
-                        accountType = AccountVO.AccountTypes.ReceivableNetOfCollectionLosses;
+                        accountType = AccountVO.AccountTypes.AccountsReceivable;
                     }
                     else
                     {
-                        accountType = AccountVO.AccountTypes.Customers;
+                        accountType = AccountVO.AccountTypes.AccountsReceivable;
                     }
                     IList<AccountAgingVO> accountAgingList = await new AccountBE().GetAccountAgingReportBy(accountType, fromDate, toDate, currentCustomer, currency, branch, null, periodCount, periodDays);
                     if (customerIds.Count == 1)
@@ -659,7 +655,7 @@ namespace Business.Accounts
 
             teacherList = await dao.GetTeacherBy(code, accountIds, customerIds, costCenterIds, from, toDate, currency, fromCode, toCode, branch, voucherKind,false,"","",Guid.Empty, "", false, projectIds, false);
 
-            if (currency.Type == CurrencyVO.Types.Domestic)
+            if (currency.Type == CurrencyVO.Types.Main)
             {
                 foreach (var o in teacherList)
                 {
@@ -668,7 +664,7 @@ namespace Business.Accounts
                 }
             }
 
-            else if (currency.Type == CurrencyVO.Types.Foreign)
+            else if (currency.Type == CurrencyVO.Types.Other)
             {
 
                 foreach (var o in teacherList)
@@ -682,7 +678,7 @@ namespace Business.Accounts
             decimal balance = 0;
 
 
-            if (reportType == ReportTypes.Transactions)
+            if (reportType == ReportTypes.CostCenter)
             {
                 if (previousBalance)
                 {
@@ -882,7 +878,7 @@ namespace Business.Accounts
             teacherList = await dao.GetTeacherBy(code, accountIds, customerIds, costCenterIds, from, toDate, currency, fromCode, toCode, branch, voucherKind,false,"","", Guid.Empty, "", false, projectIds, false);
 
 
-            if (currency.Type == CurrencyVO.Types.Domestic)
+            if (currency.Type == CurrencyVO.Types.Main)
             {
                 foreach (var o in teacherList)
                 {
@@ -891,7 +887,7 @@ namespace Business.Accounts
                 }
             }
 
-            else if (currency.Type == CurrencyVO.Types.Foreign)
+            else if (currency.Type == CurrencyVO.Types.Other)
             {
 
                 foreach (var o in teacherList)
@@ -1091,7 +1087,7 @@ namespace Business.Accounts
 
             teacherList = await dao.GetTeacherBy(code, accountIds, customerIds, costCenterIds, from, toDate, currency, fromCode, toCode, branch, voucherKind, false,"","", Guid.Empty, "", false, projectIdList, false, ignoreCostCenterInInvoiceVoucher);
 
-            if (currency.Type == CurrencyVO.Types.Group)
+            if (currency.Type == CurrencyVO.Types.Local)
             {
                 foreach (var o in teacherList)
                 {
@@ -1099,7 +1095,7 @@ namespace Business.Accounts
                 }
             }
 
-            else if (currency.Type == CurrencyVO.Types.Domestic)
+            else if (currency.Type == CurrencyVO.Types.Main)
             {
 
                 foreach (var o in teacherList)
@@ -1110,7 +1106,7 @@ namespace Business.Accounts
                 }
 
             }
-            else if (currency.Type == CurrencyVO.Types.Foreign)
+            else if (currency.Type == CurrencyVO.Types.Other)
             {
 
                 foreach (var o in teacherList)

@@ -66,7 +66,7 @@ namespace Business.Accounts
 
             if (!showParent)
             {
-                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).ToList();
+                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).ToList();
             }
             if (!showZeroAccount)
             {
@@ -90,7 +90,7 @@ namespace Business.Accounts
                     EnglishName = accountMain.EnglishName,
                     TreeLevel = 0,
                     ParentId = Guid.Empty,
-                    NodeType = AccountVO.NodeTypes.Parent,
+                    NodeType = AccountVO.NodeTypes.Main,
                     Year1Credit = total.Year1Credit,
                     Year1Debit = total.Year1Debit,
                     Year2Credit = total.Year2Credit,
@@ -108,12 +108,12 @@ namespace Business.Accounts
             {
                 LocalName = "الاجمالي",
                 EnglishName = "Total",
-                Year1Credit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.Year1Credit),
-                Year1Debit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.Year1Debit),
-                Year2Credit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.Year2Credit),
-                Year2Debit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.Year2Debit),
-                Year3Credit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.Year3Credit),
-                Year3Debit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.Year3Debit)
+                Year1Credit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.Year1Credit),
+                Year1Debit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.Year1Debit),
+                Year2Credit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.Year2Credit),
+                Year2Debit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.Year2Debit),
+                Year3Credit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.Year3Credit),
+                Year3Debit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.Year3Debit)
             };
             return trialBalanceVO;
         }
@@ -144,7 +144,7 @@ namespace Business.Accounts
         {
             foreach (TrialBalanceVO item in currentList)
             {
-                if (item.NodeType == AccountVO.NodeTypes.Parent)
+                if (item.NodeType == AccountVO.NodeTypes.Main)
                 {
                     childrenCount = 0;
                     childrenDebitSum = 0;
@@ -160,7 +160,7 @@ namespace Business.Accounts
                     totalAccount.Credit = childrenCreditSum;
                     totalAccount.TreeLevel = item.TreeLevel;
                     totalAccount.IsBalanceSheetTotal = true;
-                    totalAccount.NodeType = AccountVO.NodeTypes.Parent;
+                    totalAccount.NodeType = AccountVO.NodeTypes.Main;
                     totalAccount.AccountType = item.AccountType;
                     // The position is looked up in balanceSheetList, not currentList, because
                     // earlier total rows already shifted the indices there; the total is placed
@@ -334,11 +334,11 @@ namespace Business.Accounts
             foreach (TrialBalanceVO vo in list.ToList())
             {
                 childrenCount++;
-                if (vo.NodeType == AccountVO.NodeTypes.Parent)
+                if (vo.NodeType == AccountVO.NodeTypes.Main)
                 {
                     getAllChildren(vo.Id, currentList, accountParentId);
                 }
-                else if (vo.NodeType == AccountVO.NodeTypes.Child)
+                else if (vo.NodeType == AccountVO.NodeTypes.Sub)
                 {
                     childrenDebitSum += vo.Debit;
                     childrenCreditSum += vo.Credit;
@@ -397,7 +397,7 @@ namespace Business.Accounts
         {
             if (!showParent)
             {
-                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).ToList();
+                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).ToList();
             }
 
             if (!showZeroAccount && !showParent)
@@ -418,12 +418,12 @@ namespace Business.Accounts
                 {
                     LocalName = "الاجمالي",
                     EnglishName = "Total",
-                    Debit = -list.Where(o => o.NodeType == AccountVO.NodeTypes.Parent && o.TreeLevel == 0 && o.Debit > 0).Sum(o => o.Debit),
-                    Credit = -list.Where(o => o.NodeType == AccountVO.NodeTypes.Parent && o.TreeLevel == 0 && o.Credit > 0).Sum(o => o.Credit),
-                    BalanceDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Parent && o.TreeLevel == 0 && o.BalanceDebit > 0).Sum(o => o.BalanceDebit),
-                    BalanceCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Parent && o.TreeLevel == 0 && o.BalanceCredit > 0).Sum(o => o.BalanceCredit),
+                    Debit = -list.Where(o => o.NodeType == AccountVO.NodeTypes.Main && o.TreeLevel == 0 && o.Debit > 0).Sum(o => o.Debit),
+                    Credit = -list.Where(o => o.NodeType == AccountVO.NodeTypes.Main && o.TreeLevel == 0 && o.Credit > 0).Sum(o => o.Credit),
+                    BalanceDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Main && o.TreeLevel == 0 && o.BalanceDebit > 0).Sum(o => o.BalanceDebit),
+                    BalanceCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Main && o.TreeLevel == 0 && o.BalanceCredit > 0).Sum(o => o.BalanceCredit),
                     IsBalanceSheetTotal = true,
-                    NodeType = AccountVO.NodeTypes.Parent
+                    NodeType = AccountVO.NodeTypes.Main
                 };
                 // The total row takes its caption and account type from the NetLose account when
                 // its balance is negative, or from NetProfit otherwise; if that default is missing
@@ -442,7 +442,7 @@ namespace Business.Accounts
                         EnglishName = accountMain.EnglishName,
                         TreeLevel = 0,
                         ParentId = Guid.Empty,
-                        NodeType = AccountVO.NodeTypes.Parent
+                        NodeType = AccountVO.NodeTypes.Main
                     };
                     list.Insert(0, trialBalanceVO);
                 }
@@ -454,12 +454,12 @@ namespace Business.Accounts
                 {
                     LocalName = "الاجمالي",
                     EnglishName = "Total",
-                    Debit = -list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.Debit),
-                    Credit = -list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.Credit),
-                    BalanceDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.BalanceDebit),
-                    BalanceCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.BalanceCredit),
+                    Debit = -list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.Debit),
+                    Credit = -list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.Credit),
+                    BalanceDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.BalanceDebit),
+                    BalanceCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.BalanceCredit),
                     IsBalanceSheetTotal = true,
-                    NodeType = AccountVO.NodeTypes.Parent
+                    NodeType = AccountVO.NodeTypes.Main
                 };
                 total = await getBalanceSheetFinalAccount(total);
                 list.Insert(list.Count, total);
@@ -571,7 +571,7 @@ namespace Business.Accounts
         {
             if (!showParent)
             {
-                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).ToList();
+                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).ToList();
             }
             // With isTrialBalance set, a row is kept when any balance, general balance or opening
             // balance field is positive.
@@ -594,19 +594,19 @@ namespace Business.Accounts
                     LocalName = "الاجمالي",
                     EnglishName = "Total",
                     Debit = list.Where(o => o.NodeType ==
-                    AccountVO.NodeTypes.Parent && o.TreeLevel == 0).Sum(o => o.Debit),
+                    AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.Debit),
                     Credit = list.Where(o => o.NodeType ==
-                   AccountVO.NodeTypes.Parent && o.TreeLevel == 0).Sum(o => o.Credit),
+                   AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.Credit),
                     BalanceDebit = list.Where(o => o.NodeType ==
-                    AccountVO.NodeTypes.Parent && o.TreeLevel == 0).Sum(o => o.BalanceDebit),
+                    AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.BalanceDebit),
                     BalanceCredit = list.Where(o => o.NodeType ==
-                    AccountVO.NodeTypes.Parent && o.TreeLevel == 0).Sum(o => o.BalanceCredit),
+                    AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.BalanceCredit),
                     BalanceDebitGeneral = list.Where(o => o.NodeType ==
-                   AccountVO.NodeTypes.Parent && o.TreeLevel == 0).Sum(o => o.BalanceDebitGeneral),
+                   AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.BalanceDebitGeneral),
                     BalanceCreditGeneral = list.Where(o => o.NodeType ==
-                    AccountVO.NodeTypes.Parent && o.TreeLevel == 0).Sum(o => o.BalanceCreditGeneral),
+                    AccountVO.NodeTypes.Main && o.TreeLevel == 0).Sum(o => o.BalanceCreditGeneral),
                     IsBalanceSheetTotal = true,
-                    NodeType = AccountVO.NodeTypes.Parent
+                    NodeType = AccountVO.NodeTypes.Main
                 };
                 list.Insert(list.Count, trialBalanceVO);
                 if (accountMain != null)
@@ -623,7 +623,7 @@ namespace Business.Accounts
                         EnglishName = accountMain.EnglishName,
                         TreeLevel = 0,
                         ParentId = Guid.Empty,
-                        NodeType = AccountVO.NodeTypes.Parent
+                        NodeType = AccountVO.NodeTypes.Main
                     };
                     list.Insert(0, newTrialBalanceVO);
                 }
@@ -636,20 +636,20 @@ namespace Business.Accounts
                     LocalName = "الاجمالي",
                     EnglishName = "Total",
                     Debit = list.Where(o => o.NodeType ==
-                    AccountVO.NodeTypes.Child).Sum(o => o.Debit),
+                    AccountVO.NodeTypes.Sub).Sum(o => o.Debit),
                     Credit = list.Where(o => o.NodeType ==
-                   AccountVO.NodeTypes.Child && o.Credit > 0).Sum(o => o.Credit),
+                   AccountVO.NodeTypes.Sub && o.Credit > 0).Sum(o => o.Credit),
                     BalanceDebit = list.Where(o => o.NodeType ==
-                   AccountVO.NodeTypes.Child).Sum(o => o.BalanceDebit),
+                   AccountVO.NodeTypes.Sub).Sum(o => o.BalanceDebit),
                     BalanceCredit = list.Where(o => o.NodeType ==
-                   AccountVO.NodeTypes.Child).Sum(o => o.BalanceCredit),
+                   AccountVO.NodeTypes.Sub).Sum(o => o.BalanceCredit),
                     BalanceDebitGeneral = list.Where(o => o.NodeType ==
-                   AccountVO.NodeTypes.Child).Sum(o => o.BalanceDebitGeneral),
-                    BalanceCreditGeneral = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.BalanceCreditGeneral),
-                    OpeningBalanceDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.OpeningBalanceDebit),
-                    OpeningBalanceCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.OpeningBalanceCredit),
+                   AccountVO.NodeTypes.Sub).Sum(o => o.BalanceDebitGeneral),
+                    BalanceCreditGeneral = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.BalanceCreditGeneral),
+                    OpeningBalanceDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.OpeningBalanceDebit),
+                    OpeningBalanceCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.OpeningBalanceCredit),
                     IsBalanceSheetTotal = true,
-                    NodeType = AccountVO.NodeTypes.Parent
+                    NodeType = AccountVO.NodeTypes.Main
                 };
                 list.Insert(list.Count, trialBalanceVO);
             }
@@ -664,10 +664,10 @@ namespace Business.Accounts
         private async Task assignPeriodProfit_Loss(IList<TrialBalanceVO> list)
         {
             // Only Child rows are summed, so parent aggregates are not counted twice.
-            decimal debitBalanceGeneral = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.BalanceDebitGeneral);
-            decimal creditBalanceGeneral = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.BalanceCreditGeneral);
-            decimal OpeningBalanceDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.OpeningBalanceDebit);
-            decimal OpeningBalanceCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.OpeningBalanceCredit);
+            decimal debitBalanceGeneral = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.BalanceDebitGeneral);
+            decimal creditBalanceGeneral = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.BalanceCreditGeneral);
+            decimal OpeningBalanceDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.OpeningBalanceDebit);
+            decimal OpeningBalanceCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.OpeningBalanceCredit);
 
             TrialBalanceVO accountPeriodProfit_Loss = new TrialBalanceVO();
             decimal balanceGeneral;
@@ -750,7 +750,7 @@ namespace Business.Accounts
                 list[index].TreeLevel = account.AccountLevel;
                 list[index].Id = account.Id;
                 list[index].ParentId = account.Parent.Id;
-                list[index].NodeType = AccountVO.NodeTypes.Child;
+                list[index].NodeType = AccountVO.NodeTypes.Sub;
                 // Balances are netted against the existing side; a result that goes negative moves
                 // to the other side, for example credit 100 less debit 150 gives debit 50.
                 if (list[index].BalanceCreditGeneral > 0 && accountPeriodProfit_Loss.BalanceCreditGeneral > 0)
@@ -801,7 +801,7 @@ namespace Business.Accounts
                 accountPeriodProfit_Loss.TreeLevel = account.AccountLevel;
                 accountPeriodProfit_Loss.Id = account.Id;
                 accountPeriodProfit_Loss.ParentId = account.Parent.Id;
-                accountPeriodProfit_Loss.NodeType = AccountVO.NodeTypes.Child;
+                accountPeriodProfit_Loss.NodeType = AccountVO.NodeTypes.Sub;
                 // A new row is added at the end; PopulateTreeView later places it under its
                 // parent.
                 list.Insert(list.Count, accountPeriodProfit_Loss);
@@ -874,7 +874,7 @@ namespace Business.Accounts
         {
             if (!showParent)
             {
-                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).ToList();
+                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).ToList();
             }
             if (!showZeroAccount && !showParent)
             {
@@ -896,10 +896,10 @@ namespace Business.Accounts
                 {
                     LocalName = "الاجمالي",
                     EnglishName = "Total",
-                    BeforeSelectedPeriodCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.BeforeSelectedPeriodCredit),
-                    BeforeSelectedPeriodDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.BeforeSelectedPeriodDebit),
-                    DuringSelectedPeriodCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.DuringSelectedPeriodCredit),
-                    DuringSelectedPeriodDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.DuringSelectedPeriodDebit)
+                    BeforeSelectedPeriodCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.BeforeSelectedPeriodCredit),
+                    BeforeSelectedPeriodDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.BeforeSelectedPeriodDebit),
+                    DuringSelectedPeriodCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.DuringSelectedPeriodCredit),
+                    DuringSelectedPeriodDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.DuringSelectedPeriodDebit)
                 };
                 if (accountMain != null)
                 {
@@ -913,7 +913,7 @@ namespace Business.Accounts
                         EnglishName = accountMain.EnglishName,
                         TreeLevel = 0,
                         ParentId = Guid.Empty,
-                        NodeType = AccountVO.NodeTypes.Parent
+                        NodeType = AccountVO.NodeTypes.Main
                     };
                     list.Insert(0, trialBalanceVO);
                 }
@@ -954,7 +954,7 @@ namespace Business.Accounts
 
             if (!showParent)
             {
-                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).ToList();
+                list = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).ToList();
             }
             if (!showZeroAccount && !showParent)
             {
@@ -974,7 +974,7 @@ namespace Business.Accounts
                     EnglishName = accountMain.EnglishName,
                     TreeLevel = 0,
                     ParentId = Guid.Empty,
-                    NodeType = AccountVO.NodeTypes.Parent,
+                    NodeType = AccountVO.NodeTypes.Main,
                     JanuaryCredit = total.JanuaryCredit,
                     JanuaryDebit = total.JanuaryDebit,
                     FebruaryCredit = total.FebruaryCredit,
@@ -1012,32 +1012,32 @@ namespace Business.Accounts
             {
                 LocalName = "الاجمالي",
                 EnglishName = "Total",
-                JanuaryCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.JanuaryCredit),
-                JanuaryDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.JanuaryDebit),
-                FebruaryCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.FebruaryCredit),
-                FebruaryDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.FebruaryDebit),
-                MarchCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.MarchCredit),
-                MarchDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.MarchDebit),
-                AprilCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.AprilCredit),
-                AprilDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.AprilDebit),
-                MayCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.MayCredit),
-                MayDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.MayDebit),
-                JuneCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.JuneCredit),
-                JuneDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.JuneDebit),
-                JulyCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.JulyCredit),
-                JulyDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.JulyDebit),
-                AugustCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.AugustCredit),
-                AugustDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.AugustDebit),
-                SeptemberCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.SeptemberCredit),
-                SeptemberDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.SeptemberDebit),
-                OctoberCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.OctoberCredit),
-                OctoberDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.OctoberDebit),
-                NovemberCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.NovemberCredit),
-                NovemberDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.NovemberDebit),
-                DecemberCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.DecemberCredit),
-                DecemberDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.DecemberDebit),
-                MonthCreditTotal = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.MonthCreditTotal),
-                MonthDebitTotal = list.Where(o => o.NodeType == AccountVO.NodeTypes.Child).Sum(o => o.MonthDebitTotal),
+                JanuaryCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.JanuaryCredit),
+                JanuaryDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.JanuaryDebit),
+                FebruaryCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.FebruaryCredit),
+                FebruaryDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.FebruaryDebit),
+                MarchCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.MarchCredit),
+                MarchDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.MarchDebit),
+                AprilCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.AprilCredit),
+                AprilDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.AprilDebit),
+                MayCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.MayCredit),
+                MayDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.MayDebit),
+                JuneCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.JuneCredit),
+                JuneDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.JuneDebit),
+                JulyCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.JulyCredit),
+                JulyDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.JulyDebit),
+                AugustCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.AugustCredit),
+                AugustDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.AugustDebit),
+                SeptemberCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.SeptemberCredit),
+                SeptemberDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.SeptemberDebit),
+                OctoberCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.OctoberCredit),
+                OctoberDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.OctoberDebit),
+                NovemberCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.NovemberCredit),
+                NovemberDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.NovemberDebit),
+                DecemberCredit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.DecemberCredit),
+                DecemberDebit = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.DecemberDebit),
+                MonthCreditTotal = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.MonthCreditTotal),
+                MonthDebitTotal = list.Where(o => o.NodeType == AccountVO.NodeTypes.Sub).Sum(o => o.MonthDebitTotal),
             };
             return trialBalanceVO;
         }
@@ -1132,7 +1132,7 @@ namespace Business.Accounts
                 // an earlier walk, or an earlier call on the same instance, is skipped here rather
                 // than added twice.
                 if (TreeList.Any(o => o.Id == item.Id)) continue;
-                if (item.NodeType == AccountVO.NodeTypes.Parent)
+                if (item.NodeType == AccountVO.NodeTypes.Main)
                 {
                     // These instance-level accumulators are reset only once per parent, and
                     // GetSumAllSub adds every child account below it at any depth, so a parent's
@@ -1260,7 +1260,7 @@ namespace Business.Accounts
                     item.EnglishName = "".PadRight(item.TreeLevel + 2) + item.EnglishName;
                 }
                 TreeList.Add(item);
-                if (item.NodeType == AccountVO.NodeTypes.Parent)
+                if (item.NodeType == AccountVO.NodeTypes.Main)
                 {
                     // The recursive call appends this parent's descendants straight after it,
                     // which gives the depth-first order the indented tree and the balance sheet
@@ -1285,7 +1285,7 @@ namespace Business.Accounts
             listSums = list.Where(o => o.ParentId == item.Id).OrderBy(o => o.NodeType).ToList();
             foreach (TrialBalanceVO sum in listSums)
             {
-                if (sum.NodeType == AccountVO.NodeTypes.Child)
+                if (sum.NodeType == AccountVO.NodeTypes.Sub)
                 {
                     childrenDebitSum += sum.Debit;
                     childrenCreditSum += sum.Credit;
@@ -1332,7 +1332,7 @@ namespace Business.Accounts
                     Year3Debit += sum.Year3Debit;
                     Year3Credit += sum.Year3Credit;
                 }
-                else if (sum.NodeType == AccountVO.NodeTypes.Parent)
+                else if (sum.NodeType == AccountVO.NodeTypes.Main)
                 {
                     // Parents contribute nothing themselves; recursion reaches their Child rows so
                     // every leaf under the starting parent is counted once, provided the tree has

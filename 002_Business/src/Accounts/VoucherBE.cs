@@ -315,10 +315,10 @@ namespace Business.Accounts
                 // receipts. Other kinds take both sides.
                 switch (voucher.VoucherKind)
                 {
-                    case VoucherKinds.CashPayment:
+                    case VoucherKinds.Payment:
                         voucherItem.InputCredit = voucher.VoucherProperty.VoucherDefaultValueList[i].Credit;
                         break;
-                    case VoucherKinds.CashReceipt:
+                    case VoucherKinds.Receipt:
                         voucherItem.InputDebit = voucher.VoucherProperty.VoucherDefaultValueList[i].Debit;
                         break;
                     default:
@@ -465,9 +465,9 @@ namespace Business.Accounts
             // and file steps below still run.
             if (
                 !voucher.IsCascadeSave &&
-                voucher.VoucherKind != VoucherKinds.AccountClosing &&
-                voucher.VoucherKind != VoucherKinds.BankCheque &&
-                voucher.VoucherKind != VoucherKinds.MaintenanceContract
+                voucher.VoucherKind != VoucherKinds.InvoiceVoucher &&
+                voucher.VoucherKind != VoucherKinds.ChequeVoucher &&
+                voucher.VoucherKind != VoucherKinds.EntryVoucherCashUp
                 )
             {
                 msg = await _daoVoucher.MergeAsync(voucher);
@@ -715,7 +715,7 @@ namespace Business.Accounts
         /// </summary>
         public async Task<string> RemoveToRecycle(VoucherVO voucher, bool toMergeNow = true)
         {
-            if (voucher.VoucherKind == VoucherKinds.BankCheque)
+            if (voucher.VoucherKind == VoucherKinds.ChequeVoucher)
             {
                 await new VoucherChequeBE().DeleteVoucher(voucher);
                 return "OK";
@@ -767,7 +767,7 @@ namespace Business.Accounts
             // A new journal-entry voucher supplies the number, code, follow-ups and 50 blank rows.
             // The kind and property are then overwritten from the source voucher. The blank rows
             // are dropped by validation because their amounts are zero.
-            VoucherVO clone = await GetNewVoucher(VoucherVO.VoucherKinds.JournalEntry, voucherPropertyVO);
+            VoucherVO clone = await GetNewVoucher(VoucherVO.VoucherKinds.EntryVoucher, voucherPropertyVO);
             clone.BookNumber = voucherOrginal.BookNumber;
             clone.Branch = voucherOrginal.Branch;
             clone.Currency = voucherOrginal.Currency;
@@ -893,7 +893,7 @@ namespace Business.Accounts
                 }
 
                 await _daoVoucher.MergeAsync(voucher);
-                return GetMessage(voucher.Code.ToString(), BEException.MessageNumber.UnpostingSuccessfully);
+                return GetMessage(voucher.Code.ToString(), BEException.MessageNumber.VoucherUnpost);
             }
             await voucherPost(voucher, teacherItemsDelete);
 
@@ -919,7 +919,7 @@ namespace Business.Accounts
 
             await _daoVoucher.MergeAsync(voucher);
             await deleteRemovedTeacherItems(teacherItemsDelete);
-            return GetMessage(voucher.Code.ToString(), BEException.MessageNumber.PostingSuccessfully);
+            return GetMessage(voucher.Code.ToString(), BEException.MessageNumber.VoucherPost);
         }
 
         /// <summary>
@@ -1054,7 +1054,7 @@ namespace Business.Accounts
             {
                 if (voucherItem.Account == null)
                 {
-                    throw new BEException("\n Row: " + index.ToString() + "\n Amount: " + (voucherItem.InputCredit + voucherItem.InputDebit).ToString(), BEException.MessageNumber.AcountIsNull);
+                    throw new BEException("\n Row: " + index.ToString() + "\n Amount: " + (voucherItem.InputCredit + voucherItem.InputDebit).ToString(), BEException.MessageNumber.SelectAccount);
                 }
                 // A cost center object with an empty Id is treated as no cost center.
                 if (voucherItem.CostCenter != null && voucherItem.CostCenter.Id == Guid.Empty)
@@ -1069,14 +1069,14 @@ namespace Business.Accounts
                 voucherItem.Account = TypeExtenions.Unproxy(voucherItem.Account);
                 // Payable and receivable accounts need a customer or supplier. All other account
                 // types must not have one.
-                if (voucherItem.Account.AccountType == AccountTypes.Payable || voucherItem.Account.AccountType == AccountTypes.Receivable)
+                if (voucherItem.Account.AccountType == AccountTypes.AccountsPayable || voucherItem.Account.AccountType == AccountTypes.AccountsReceivable)
                 {
                     if (voucherItem.CustomerSupplier == null)
                     {
                         throw new BEException(voucherItem.Account.CodeName + "\n Row: " + index.ToString(), BEException.MessageNumber.RequestNotProcessed);
                     }
                 }
-                if (voucherItem.Account.AccountType != AccountTypes.Payable && voucherItem.Account.AccountType != AccountTypes.Receivable && voucherItem.CustomerSupplier != null)
+                if (voucherItem.Account.AccountType != AccountTypes.AccountsPayable && voucherItem.Account.AccountType != AccountTypes.AccountsReceivable && voucherItem.CustomerSupplier != null)
                 {
                     throw new BEException(voucherItem.Account.CodeName + "\n Row: " + index.ToString(), BEException.MessageNumber.CustomerSupplierWithReceivablePayableOnly);
                 }
@@ -1127,7 +1127,7 @@ namespace Business.Accounts
             // Journal-like kinds must balance: the sum of InputCredit must equal the sum of
             // InputDebit. The cash kinds are balanced by the opposite and discount accounts at
             // posting, so they are not checked here.
-            if (voucher.VoucherKind == VoucherKinds.JournalEntry || voucher.VoucherKind == VoucherKinds.AccountClosing || voucher.VoucherKind == VoucherKinds.BankCheque || voucher.VoucherKind == VoucherKinds.MaintenanceContract || voucher.VoucherKind == VoucherKinds.YearlyClosing)
+            if (voucher.VoucherKind == VoucherKinds.EntryVoucher || voucher.VoucherKind == VoucherKinds.InvoiceVoucher || voucher.VoucherKind == VoucherKinds.ChequeVoucher || voucher.VoucherKind == VoucherKinds.EntryVoucherCashUp || voucher.VoucherKind == VoucherKinds.OpeningBalance)
             {
                 decimal subDebit = voucher.VoucherItems.Sum(o => o.InputCredit);
                 decimal subCredit = voucher.VoucherItems.Sum(o => o.InputDebit);
@@ -1155,24 +1155,24 @@ namespace Business.Accounts
             {
                 if (voucher.VoucherItems.Any(o => o.Account == null))
                 {
-                    throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.AcountIsNull);
+                    throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.SelectAccount);
                 }
                 if (voucher.OppositeAccount == null)
                 {
-                    if (voucher.VoucherKind == VoucherKinds.CashReceipt || voucher.VoucherKind == VoucherKinds.CashPayment)
+                    if (voucher.VoucherKind == VoucherKinds.Receipt || voucher.VoucherKind == VoucherKinds.Payment)
                     {
                         throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.OppositeAccountIsNull);
                     }
                 }
                 if (voucher.DiscountAccount == null)
                 {
-                    if (voucher.VoucherKind == VoucherKinds.CashReceipt || voucher.VoucherKind == VoucherKinds.CashPayment)
+                    if (voucher.VoucherKind == VoucherKinds.Receipt || voucher.VoucherKind == VoucherKinds.Payment)
                     {
                         throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.DiscountAccountIsNull);
                     }
                 }
                 // Cheque and post-dated-cheque voucher types need at least one cheque.
-                if (voucher.VoucherType == VoucherTypes.VoucherPDC || voucher.VoucherType == VoucherTypes.VoucherChq)
+                if (voucher.VoucherType == VoucherTypes.PDC || voucher.VoucherType == VoucherTypes.Cheque)
                 {
                     if (voucher.VoucherCheques == null || voucher.VoucherCheques.Count == 0)
                     {
@@ -1386,10 +1386,10 @@ namespace Business.Accounts
             costCenterCodes = costCenterCodes.Distinct().ToList();
             customerCodes = customerCodes.Distinct().ToList();
             supplierCodes = supplierCodes.Distinct().ToList();
-            var accounts = await new AccountDAO().GetAllIncludingPayableReceivableBy(AccountVO.NodeTypes.Detail, accountCodes);
-            var costCenters = await new Data.DAO.Accounts.CostCenterDAO().GetBy(CostCenterVO.NodeTypes.Detail, costCenterCodes);
-            var customers = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Detail, customerCodes, Kinds.Customer);
-            var suppliers = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Detail, supplierCodes, Kinds.Supplier);
+            var accounts = await new AccountDAO().GetAllIncludingPayableReceivableBy(AccountVO.NodeTypes.Sub, accountCodes);
+            var costCenters = await new Data.DAO.Accounts.CostCenterDAO().GetBy(CostCenterVO.NodeTypes.Sub, costCenterCodes);
+            var customers = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Sub, customerCodes, Kinds.Customer);
+            var suppliers = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Sub, supplierCodes, Kinds.Supplier);
 
 
             foreach (var voucherGroup in dtGroup)
@@ -1419,15 +1419,15 @@ namespace Business.Accounts
                     // remain saved.
                     if (voucherItem.Account == null)
                     {
-                        throw new BEException(Convert.ToString(dr["AccountCode"]), BEException.MessageNumber.AcountIsNull);
+                        throw new BEException(Convert.ToString(dr["AccountCode"]), BEException.MessageNumber.SelectAccount);
                     }
                     // A customer is attached only to receivable accounts, and a supplier only to
                     // payable accounts. Otherwise the code is ignored.
-                    if (!string.IsNullOrEmpty(Convert.ToString(dr["CustomerCode"])) && voucherItem.Account.AccountType == AccountTypes.Receivable)
+                    if (!string.IsNullOrEmpty(Convert.ToString(dr["CustomerCode"])) && voucherItem.Account.AccountType == AccountTypes.AccountsReceivable)
                     {
                         voucherItem.CustomerSupplier = customers.FirstOrDefault(o => o.Code == Convert.ToString(dr["CustomerCode"]));
                     }
-                    else if (!string.IsNullOrEmpty(Convert.ToString(dr["SupplierCode"])) && voucherItem.Account.AccountType == AccountTypes.Payable)
+                    else if (!string.IsNullOrEmpty(Convert.ToString(dr["SupplierCode"])) && voucherItem.Account.AccountType == AccountTypes.AccountsPayable)
                     {
                         voucherItem.CustomerSupplier = suppliers.FirstOrDefault(o => o.Code == Convert.ToString(dr["SupplierCode"]));
                     }
@@ -1472,7 +1472,7 @@ namespace Business.Accounts
             // Saved links stay even at zero. New links stay only when they carry a payment, or a
             // non-zero amount on a sales or purchase return.
             voucher.InvoiceVouchers = voucher.InvoiceVouchers.Where(o => o.Id != Guid.Empty || o.AmountPaid > 0
-                || (o.Invoice.Kind == InvoiceVO.Kinds.SalesReturn || o.Invoice.Kind == InvoiceVO.Kinds.PurchaseReturn) && o.AmountPaid != 0).ToList();
+                || (o.Invoice.Kind == InvoiceVO.Kinds.ReturnSale || o.Invoice.Kind == InvoiceVO.Kinds.ReturnPurchase) && o.AmountPaid != 0).ToList();
             // Payments net of returns may not exceed the voucher's row total. Example: a 500
             // voucher can cover 300 on one invoice and 200 on another, but not 300 and 250.
             if (voucher.InvoiceVouchers.Sum(o => o.AmountPaid - o.ReturnTotalNet) > voucher.VoucherItems.Sum(o => (o.InputCredit + o.InputDebit)))
@@ -1547,15 +1547,15 @@ namespace Business.Accounts
 
                 if (amountPaidTotal == invoiceTotalNet)
                 {
-                    voucher.InvoiceVouchers.First(o => o.Invoice.Id == InvoiceVoucher.Id).Invoice.PaymentStatus = InvoiceVO.PaymentStatuses.Complete;
+                    voucher.InvoiceVouchers.First(o => o.Invoice.Id == InvoiceVoucher.Id).Invoice.PaymentStatus = InvoiceVO.PaymentStatuses.Completely;
                 }
                 else if (amountPaidTotal > 0)
                 {
-                    voucher.InvoiceVouchers.First(o => o.Invoice.Id == InvoiceVoucher.Id).Invoice.PaymentStatus = InvoiceVO.PaymentStatuses.Partial;
+                    voucher.InvoiceVouchers.First(o => o.Invoice.Id == InvoiceVoucher.Id).Invoice.PaymentStatus = InvoiceVO.PaymentStatuses.Partially;
                 }
                 else
                 {
-                    voucher.InvoiceVouchers.First(o => o.Invoice.Id == InvoiceVoucher.Id).Invoice.PaymentStatus = InvoiceVO.PaymentStatuses.None;
+                    voucher.InvoiceVouchers.First(o => o.Invoice.Id == InvoiceVoucher.Id).Invoice.PaymentStatus = InvoiceVO.PaymentStatuses.Unpaid;
                 }
 
                 // The status is written straight away with UpdateAsync and does not wait for the
@@ -1608,12 +1608,12 @@ namespace Business.Accounts
             // relies on the stored main price being non-zero.
             if (mainCurrencyPrice == 0)
             {
-                mainCurrencyPrice = await daoCurrency.GetPrice(CurrencyVO.Types.MainCurrency);
+                mainCurrencyPrice = await daoCurrency.GetPrice(CurrencyVO.Types.Main);
             }
             decimal otherCurrencyPrice = new decimal();
             if (other == null)
             {
-                other = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.OtherCurrency);
+                other = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Other);
             }
             if (other != null)
             {
@@ -1631,7 +1631,7 @@ namespace Business.Accounts
                 // Local currency: the entered amounts are already local. Main amounts are local
                 // divided by the main price and rounded to 5 places. Example: local 375 with a
                 // main price of 3.75 gives main 100.00000.
-                if (voucher.Currency.Type == CurrencyVO.Types.LocalCurrency)
+                if (voucher.Currency.Type == CurrencyVO.Types.Local)
                 {
                     voucherItem.MainCredit = Decimal.Round(voucherItem.LocalCredit / mainCurrencyPrice, 5);
                     voucherItem.MainDebit = Decimal.Round(voucherItem.LocalDebit / mainCurrencyPrice, 5);
@@ -1641,7 +1641,7 @@ namespace Business.Accounts
                         voucherItem.OtherDebit = voucherItem.LocalDebit / otherCurrencyPrice;
                     }
                 }
-                else if (voucher.Currency.Type == CurrencyVO.Types.MainCurrency)
+                else if (voucher.Currency.Type == CurrencyVO.Types.Main)
                 {
                     voucherItem.MainCredit = voucherItem.LocalCredit;
                     voucherItem.MainDebit = voucherItem.LocalDebit;
@@ -1653,7 +1653,7 @@ namespace Business.Accounts
                         voucherItem.OtherDebit = voucherItem.LocalDebit / otherCurrencyPrice;
                     }
                 }
-                else if (voucher.Currency.Type == CurrencyVO.Types.OtherCurrency)
+                else if (voucher.Currency.Type == CurrencyVO.Types.Other)
                 {
                     voucherItem.OtherCredit = voucherItem.LocalCredit;
                     voucherItem.OtherDebit = voucherItem.LocalDebit;
@@ -1723,7 +1723,7 @@ namespace Business.Accounts
 
             // These kinds post each row on one side only: debit when LocalDebit > 0, otherwise
             // credit. A row carrying both amounts posts only its debit.
-            if (voucher.VoucherKind == VoucherKinds.JournalEntry || voucher.VoucherKind == VoucherKinds.YearlyClosing || voucher.VoucherKind == VoucherKinds.BankCheque || voucher.VoucherKind == VoucherKinds.MaintenanceContract)
+            if (voucher.VoucherKind == VoucherKinds.EntryVoucher || voucher.VoucherKind == VoucherKinds.OpeningBalance || voucher.VoucherKind == VoucherKinds.ChequeVoucher || voucher.VoucherKind == VoucherKinds.EntryVoucherCashUp)
             {
                 foreach (VoucherItemVO voucherItem in voucher.VoucherItems)
                 {
@@ -1742,13 +1742,10 @@ namespace Business.Accounts
                         }
 
 
-                        // Journal-like kinds are always posted with MovementTypes.YearBeginning,
-                        // whatever voucher.MovementType holds. AccountClosing below is the branch
-                        // that uses voucher.MovementType and the invoice.
                         voucherItem.TeacherDebit.SetDebit(voucherItem.Account, voucherItem.LocalDebit,
                             voucherItem.MainDebit, voucherItem.OtherDebit,
                             voucherItem.CostCenter, voucherItem.Project,
-                            MovementTypes.YearBeginning, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
+                            voucher.MovementType, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
                         voucherItem.TeacherDebit.Customer = voucherItem.CustomerSupplier;
 
                         if (voucherItem.TeacherCredit != null && voucherItem.TeacherCredit.Id != Guid.Empty)
@@ -1780,7 +1777,7 @@ namespace Business.Accounts
                         voucherItem.TeacherCredit.SetCredit(voucherItem.Account, voucherItem.LocalCredit,
                             voucherItem.MainCredit, voucherItem.OtherCredit,
                             voucherItem.CostCenter, voucherItem.Project,
-                            MovementTypes.YearBeginning, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
+                            voucher.MovementType, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
                         voucherItem.TeacherCredit.Customer = voucherItem.CustomerSupplier;
 
                         if (voucherItem.TeacherDebit != null && voucherItem.TeacherDebit.Id != Guid.Empty)
@@ -1806,7 +1803,7 @@ namespace Business.Accounts
                 }
                 isSaved = true;
             }
-            else if (voucher.VoucherKind == VoucherKinds.CashPayment)
+            else if (voucher.VoucherKind == VoucherKinds.Payment)
             {
                 // Cash payment uses three rows per item. The item account is credited with the
                 // full amount. The opposite account is debited with the amount less the discount,
@@ -1818,17 +1815,17 @@ namespace Business.Accounts
                     voucherItem.TeacherCredit.SetCredit(voucherItem.Account, voucherItem.LocalCredit,
                         voucherItem.MainCredit, voucherItem.OtherCredit,
                         voucherItem.CostCenter, voucherItem.Project,
-                        MovementTypes.CashPayment, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
+                        MovementTypes.Payment, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
 
                     voucherItem.TeacherDebit.SetDebit(voucher.OppositeAccount, voucherItem.LocalCredit - voucherItem.DiscountedMoney,
                         voucherItem.MainCredit - voucherItem.DiscountedMoney, voucherItem.OtherCredit - voucherItem.DiscountedMoney,
                         null, null,
-                        MovementTypes.CashPayment, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
+                        MovementTypes.Payment, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
 
                     voucherItem.TeacherDiscount.SetDebit(voucher.DiscountAccount, voucherItem.DiscountedMoney,
                         voucherItem.DiscountedMoney, voucherItem.DiscountedMoney,
                         null, null,
-                        MovementTypes.CashPayment, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
+                        MovementTypes.Payment, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
 
                     // These checks run before Customer is assigned to the debit and discount rows.
                     // On those rows a customer is present only if one was set by an earlier post.
@@ -1840,14 +1837,14 @@ namespace Business.Accounts
                 }
 
                 // A cheque-type payment marks the voucher as PDCPayable each time it is posted.
-                if (voucher.VoucherType == VoucherTypes.VoucherChq)
+                if (voucher.VoucherType == VoucherTypes.Cheque)
                 {
                     voucher.VoucherStatus = VoucherStatuses.PDCPayable;
                 }
 
                 isSaved = true;
             }
-            else if (voucher.VoucherKind == VoucherKinds.CashReceipt)
+            else if (voucher.VoucherKind == VoucherKinds.Receipt)
             {
                 foreach (VoucherItemVO voucherItem in voucher.VoucherItems)
                 {
@@ -1855,18 +1852,18 @@ namespace Business.Accounts
                     voucherItem.TeacherDebit.SetDebit(voucherItem.Account, voucherItem.LocalDebit,
                         voucherItem.MainDebit, voucherItem.OtherDebit,
                         voucherItem.CostCenter, voucherItem.Project,
-                        MovementTypes.CashReceipt, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
+                        MovementTypes.Receipt, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
 
 
                     voucherItem.TeacherCredit.SetCredit(voucher.OppositeAccount, voucherItem.LocalDebit - voucherItem.DiscountedMoney,
                         voucherItem.MainDebit - voucherItem.DiscountedMoney, voucherItem.OtherDebit - voucherItem.DiscountedMoney,
                         null, null,
-                        MovementTypes.CashReceipt, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
+                        MovementTypes.Receipt, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
 
                     voucherItem.TeacherDiscount.SetCredit(voucher.DiscountAccount, voucherItem.DiscountedMoney,
                         voucherItem.DiscountedMoney, voucherItem.DiscountedMoney,
                         null, null,
-                        MovementTypes.CashReceipt, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
+                        MovementTypes.Receipt, voucher, null, movementNumber, voucherItem.Note, voucherItem.Reference, voucherItem.ItemOrder);
 
                     ValidateTeacherAccount(voucherItem.TeacherCredit);
                     ValidateTeacherAccount(voucherItem.TeacherDiscount);
@@ -1882,7 +1879,7 @@ namespace Business.Accounts
 
                 isSaved = true;
             }
-            else if (voucher.VoucherKind == VoucherKinds.AccountClosing)
+            else if (voucher.VoucherKind == VoucherKinds.InvoiceVoucher)
             {
                 foreach (VoucherItemVO voucherItem in voucher.VoucherItems)
                 {
@@ -2035,14 +2032,14 @@ namespace Business.Accounts
         {
             if (teacher.Account == null || teacher.Customer == null) return;
 
-            if (teacher.Account.AccountType == AccountTypes.Payable || teacher.Account.AccountType == AccountTypes.Receivable)
+            if (teacher.Account.AccountType == AccountTypes.AccountsPayable || teacher.Account.AccountType == AccountTypes.AccountsReceivable)
             {
                 if (teacher.Customer == null)
                 {
                     throw new BEException(teacher.Account.CodeName + "\n Row: ", BEException.MessageNumber.RequestNotProcessed);
                 }
             }
-            if (teacher.Account.AccountType != AccountTypes.Payable && teacher.Account.AccountType != AccountTypes.Receivable && teacher.Customer != null)
+            if (teacher.Account.AccountType != AccountTypes.AccountsPayable && teacher.Account.AccountType != AccountTypes.AccountsReceivable && teacher.Customer != null)
             {
                 teacher.Customer = null;
                 throw new BEException(teacher.Account.CodeName + "\n Row: ", BEException.MessageNumber.CustomerSupplierWithReceivablePayableOnly);
@@ -2086,12 +2083,12 @@ namespace Business.Accounts
             costCenterCodes = costCenterCodes.Distinct().ToList();
             customerCodes = customerCodes.Distinct().ToList();
             supplierCodes = supplierCodes.Distinct().ToList();
-            var accounts = await new AccountDAO().GetAllIncludingPayableReceivableBy(AccountVO.NodeTypes.Detail, accountCodes);
-            var costCenters = await new Data.DAO.Accounts.CostCenterDAO().GetBy(CostCenterVO.NodeTypes.Detail, costCenterCodes);
-            var customers = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Detail, customerCodes, Kinds.Customer);
-            var suppliers = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Detail, supplierCodes, Kinds.Supplier);
+            var accounts = await new AccountDAO().GetAllIncludingPayableReceivableBy(AccountVO.NodeTypes.Sub, accountCodes);
+            var costCenters = await new Data.DAO.Accounts.CostCenterDAO().GetBy(CostCenterVO.NodeTypes.Sub, costCenterCodes);
+            var customers = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Sub, customerCodes, Kinds.Customer);
+            var suppliers = await new CustomerSupplierDAO().GetBy(CustomerSupplierVO.NodeTypes.Sub, supplierCodes, Kinds.Supplier);
             var currencies = await new CurrencyDAO().GetBy("");
-            var branches = await new BranchDAO().GetBy("");
+            var branches = await new BranchDAO().GetBy("", BranchVO.Types.Branch);
             var representatives = await new RepresentativeDAO().GetAll("");
             var banks = await new BankDAO().GetBanks("");
 
@@ -2125,7 +2122,7 @@ namespace Business.Accounts
                         voucher.Currency = currencies.FirstOrDefault(o => o.Code.Equals(Convert.ToString(dr["CurrencyCode"])));
                         if (voucher.Currency == null)
                         {
-                            voucher.Currency = currencies.FirstOrDefault(o => o.Type == CurrencyVO.Types.LocalCurrency);
+                            voucher.Currency = currencies.FirstOrDefault(o => o.Type == CurrencyVO.Types.Local);
                         }
                         voucher.Branch = branches.FirstOrDefault(o => o.Code.Equals(Convert.ToString(dr["BranchCode"])));
                         voucher.Beneficiary = customers.FirstOrDefault(o => o.Code == Convert.ToString(dr["BeneficiaryCode"]));
@@ -2146,11 +2143,11 @@ namespace Business.Accounts
                         // The single amount is placed on the credit side for payments and on the
                         // debit side for receipts. Other kinds get no amount, and validation then
                         // drops the row.
-                        if (voucher.VoucherKind == VoucherVO.VoucherKinds.CashPayment)
+                        if (voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
                         {
                             voucherItem.InputCredit = testAmount;
                         }
-                        else if (voucher.VoucherKind == VoucherVO.VoucherKinds.CashReceipt)
+                        else if (voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
                         {
 
                             voucherItem.InputDebit = testAmount;
@@ -2161,13 +2158,13 @@ namespace Business.Accounts
 
                         if (voucherItem.Account == null)
                         {
-                            throw new BEException(Convert.ToString(dr["AccountCode"]), BEException.MessageNumber.AcountIsNull);
+                            throw new BEException(Convert.ToString(dr["AccountCode"]), BEException.MessageNumber.SelectAccount);
                         }
-                        if (!string.IsNullOrEmpty(Convert.ToString(dr["CustomerCode"])) && voucherItem.Account.AccountType == AccountTypes.Receivable)
+                        if (!string.IsNullOrEmpty(Convert.ToString(dr["CustomerCode"])) && voucherItem.Account.AccountType == AccountTypes.AccountsReceivable)
                         {
                             voucherItem.CustomerSupplier = customers.FirstOrDefault(o => o.Code == Convert.ToString(dr["CustomerCode"]));
                         }
-                        else if (!string.IsNullOrEmpty(Convert.ToString(dr["SupplierCode"])) && voucherItem.Account.AccountType == AccountTypes.Payable)
+                        else if (!string.IsNullOrEmpty(Convert.ToString(dr["SupplierCode"])) && voucherItem.Account.AccountType == AccountTypes.AccountsPayable)
                         {
                             voucherItem.CustomerSupplier = suppliers.FirstOrDefault(o => o.Code == Convert.ToString(dr["SupplierCode"]));
                         }
@@ -2175,7 +2172,7 @@ namespace Business.Accounts
                         voucherItem.CostCenter = costCenters.FirstOrDefault(o => o.Code == Convert.ToString(dr["CostCenterCode"]));
                         voucher.VoucherItems.Add(voucherItem);
                     }
-                    else if (voucher.VoucherType != VoucherVO.VoucherTypes.VoucherCash)
+                    else if (voucher.VoucherType != VoucherVO.VoucherTypes.Cash)
                     {
                         if (voucher.VoucherCheques == null)
                         {
@@ -2199,11 +2196,11 @@ namespace Business.Accounts
                         cheque.Note = Convert.ToString(dr["ChequeNote"]);
                         // Post-dated cheques are always PDCPayable. Ordinary cheques take the
                         // given status, or Received when it is blank.
-                        if (voucher.VoucherType == VoucherVO.VoucherTypes.VoucherPDC)
+                        if (voucher.VoucherType == VoucherVO.VoucherTypes.PDC)
                         {
-                            cheque.chequeStatus = VoucherChequeVO.ChequeStatuses.PDCPayable;
+                            cheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Ready;
                         }
-                        else if (voucher.VoucherType == VoucherVO.VoucherTypes.VoucherChq)
+                        else if (voucher.VoucherType == VoucherVO.VoucherTypes.Cheque)
                         {
                             if (!string.IsNullOrEmpty(Convert.ToString(dr["ChequeStatus"])))
                             {
@@ -2211,7 +2208,7 @@ namespace Business.Accounts
                             }
                             else
                             {
-                                cheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Received;
+                                cheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Ready;
                             }
                         }
                         voucher.VoucherCheques.Add(cheque);
@@ -2244,22 +2241,22 @@ namespace Business.Accounts
             bindPDClist(dataobjList, ref PdcChartList);
             BalanceChats.Add(PdcChartList);
 
-            dataobjList = await new VoucherChequeDAO().GetVoucherPaymentReciveCheq(fromdate, todate, VoucherKinds.CashPayment);
+            dataobjList = await new VoucherChequeDAO().GetVoucherPaymentReciveCheq(fromdate, todate, VoucherKinds.Payment);
             IList<VoucherChequeVO> vouchersRecivableChq = new List<VoucherChequeVO>();
             bindVouchersRecivelist(dataobjList, ref vouchersRecivableChq);
             BalanceChats.Add(vouchersRecivableChq);
 
-            dataobjList = await new VoucherChequeDAO().GetVoucherPaymentReciveCheq(fromdate, todate, VoucherKinds.CashReceipt);
+            dataobjList = await new VoucherChequeDAO().GetVoucherPaymentReciveCheq(fromdate, todate, VoucherKinds.Receipt);
             IList<VoucherChequeVO> vouchersPayableChq = new List<VoucherChequeVO>();
             bindVouchersRecivelist(dataobjList, ref vouchersPayableChq);
             BalanceChats.Add(vouchersPayableChq);
 
-            dataobjList = await new TeacherDAO().GetAccountStatmentSummary(fromdate, todate, AccountTypes.Expenses);
+            dataobjList = await new TeacherDAO().GetAccountStatmentSummary(fromdate, todate, AccountTypes.Expense);
             IList<TeacherVO> ExpensesDetail = new List<TeacherVO>();
             bindExpensesRevenseDetaillist(dataobjList, ref ExpensesDetail);
             BalanceChats.Add(ExpensesDetail);
 
-            dataobjList = await new TeacherDAO().GetAccountStatmentSummary(fromdate, todate, AccountTypes.Revenue);
+            dataobjList = await new TeacherDAO().GetAccountStatmentSummary(fromdate, todate, AccountTypes.Income);
             IList<TeacherVO> RevenseDetail = new List<TeacherVO>();
             bindExpensesRevenseDetaillist(dataobjList, ref RevenseDetail);
             BalanceChats.Add(RevenseDetail);
@@ -2350,7 +2347,7 @@ namespace Business.Accounts
                 TeacherVOwList.Account.EnglishName = (String)r[1];
                 // Revenue balances are negated, so a credit-side total shows as positive. Zero
                 // balances are left out.
-                if (TeacherVOwList.Account.AccountType == AccountVO.AccountTypes.Revenue)
+                if (TeacherVOwList.Account.AccountType == AccountVO.AccountTypes.Income)
                 {
                     TeacherVOwList.Balance = (-1) * Convert.ToDecimal(r[2]);
                     TeacherVOwList.LocalCredit = (-1) * Convert.ToDecimal(r[2]);

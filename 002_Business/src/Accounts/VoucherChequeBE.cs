@@ -12,7 +12,6 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using System.Linq.Expressions;
 using Business.Commons;
-using static Business.Commons.ReportPathConfig;
 using System.Data;
 
 namespace Business.Accounts
@@ -41,14 +40,14 @@ namespace Business.Accounts
 
             // The cheque voucher property is created on first use, so the first call on an empty
             // database persists one before the code is taken.
-            VoucherPropertiesVO voucherProp = await daoProperty.GetVoucherPropertyBy(VoucherVO.VoucherKinds.Cheque);
+            VoucherPropertiesVO voucherProp = await daoProperty.GetVoucherPropertyBy(VoucherVO.VoucherKinds.ChequeVoucher);
             if (voucherProp == null)
                 voucherProp = await createVoucherChequeProperty();
 
             voucher.VoucherProperty = voucherProp;
-            voucher.VoucherKind = VoucherVO.VoucherKinds.Cheque;
+            voucher.VoucherKind = VoucherVO.VoucherKinds.ChequeVoucher;
             voucher.Code = await dao.GetLastCode(voucher.VoucherKind, voucherProp);
-            voucher.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Primary);
+            voucher.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main);
             voucher.CurrencyEquivalent = 1;
             voucher.Document = "D";
             voucher.BookNumber = "A";
@@ -100,7 +99,7 @@ namespace Business.Accounts
 
             VoucherPropertiesVO voucherProp = new VoucherPropertiesVO();
             voucherProp.SpecialNumber = 1;
-            voucherProp.VoucherKind = VoucherVO.VoucherKinds.Cheque;
+            voucherProp.VoucherKind = VoucherVO.VoucherKinds.ChequeVoucher;
             voucherProp.LocalName = "شيك";
             voucherProp.EnglishName = "Cheque Voucher";
             voucherProp.BookNumber = "A";
@@ -109,7 +108,7 @@ namespace Business.Accounts
             voucherProp.IdNumber = await dao.getLastIdNumber();
             voucherProp.IsDefault = 1;
             voucherProp.IsPost = true;
-            voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Primary);
+            voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main);
 
             await dao.PersistAsync(voucherProp);
 
@@ -181,27 +180,27 @@ namespace Business.Accounts
 
             // A Canceled status is never replaced by PaidOff or PartiallyPaid. For example,
             // LocalAmount 1000 with 400 paid gives PartiallyPaid; 1000 paid gives PaidOff.
-            if (voucherCheque.AmountPaid == voucherCheque.LocalAmount && voucherCheque.chequeStatus != VoucherChequeVO.ChequeStatuses.Canceled)
+            if (voucherCheque.AmountPaid == voucherCheque.LocalAmount && voucherCheque.chequeStatus != VoucherChequeVO.ChequeStatuses.Returned)
             {
-                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.PaidOff;
+                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Collected;
             }
-            else if (voucherCheque.AmountPaid > 0 && voucherCheque.AmountPaid < voucherCheque.LocalAmount && voucherCheque.chequeStatus != VoucherChequeVO.ChequeStatuses.Canceled)
+            else if (voucherCheque.AmountPaid > 0 && voucherCheque.AmountPaid < voucherCheque.LocalAmount && voucherCheque.chequeStatus != VoucherChequeVO.ChequeStatuses.Returned)
             {
-                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.PartiallyPaid;
+                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.PartiallyCollected;
             }
-            else if (voucherCheque.AmountLeft == 0 && voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Canceled)
+            else if (voucherCheque.AmountLeft == 0 && voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Returned)
             {
-                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Canceled;
+                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Returned;
             }
-            else if (voucherCheque.AmountLeft > 0 && voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Pending)
+            else if (voucherCheque.AmountLeft > 0 && voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Delivered)
             {
-                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Pending;
+                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Delivered;
             }
             else
             {
                 // Any case not matched above, including a cheque with nothing paid that was not
                 // Pending, falls back to Founded.
-                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Founded;
+                voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Ready;
             }
 
             return voucherCheque;
@@ -283,7 +282,7 @@ namespace Business.Accounts
                     dataRow.ItemArray = row.ItemArray;
                     copiedDataTable.Rows.Add(dataRow);
                 }
-                else if (voucherCheque != null && (voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Canceled || voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.PaidOff))
+                else if (voucherCheque != null && (voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Returned || voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Collected))
                 {
                     var dataRow = copiedDataTable.NewRow();
                     dataRow.ItemArray = row.ItemArray;

@@ -118,7 +118,7 @@ namespace Business.Accounts
             UserDAO daoUser = new UserDAO();
 
             voucherProp.SpecialNumber = 1;
-            voucherProp.VoucherKind = VoucherKinds.Journal;
+            voucherProp.VoucherKind = VoucherKinds.EntryVoucher;
             voucherProp.LocalName = "سند قيد";
             voucherProp.EnglishName = "Entry Voucher";
             voucherProp.BookNumber = "A";
@@ -164,7 +164,7 @@ namespace Business.Accounts
 
             voucherProp = new VoucherPropertiesVO();
             voucherProp.SpecialNumber = 1;
-            voucherProp.VoucherKind = VoucherKinds.Service;
+            voucherProp.VoucherKind = VoucherKinds.InvoiceVoucher;
             voucherProp.LocalName = "فاتورة";
             voucherProp.EnglishName = "Invoice Voucher";
             voucherProp.BookNumber = "A";

@@ -3,7 +3,6 @@ using Data.DAO.BankReconciliation;
 using Data.DAO.Commons;
 using Data.VO.BankReconciliation;
 using Data.VO.Accounts;
-using Data.VO.ChequeCases;
 using System.Data;
 using Business.Commons;
 
@@ -52,7 +51,7 @@ namespace Business.BankReconciliation
                 throw new BEException(reconciliation.Code, BEException.MessageNumber.SelectAccount);
 
             if (await _dao.IsCodeExist(reconciliation.GetType(), reconciliation.Id, reconciliation.Code))
-                throw new BEException(reconciliation.Code, BEException.MessageNumber._0001_DuplicateCode);
+                throw new BEException(reconciliation.Code, BEException.MessageNumber.CodeExist);
 
         }
 

@@ -10,7 +10,6 @@ using NHibernate.Mapping;
 using System.Data;
 using System.Diagnostics.Metrics;
 using System.Text;
-using static Data.Constants.ConstParameters;
 using static Data.VO.FixedAsset.AmortizationVO;
 
 namespace Business.FixedAsset
@@ -175,7 +174,7 @@ namespace Business.FixedAsset
         {
             if (amort.Depreciations.Count == 0 || (amort.Depreciations.Count ==1 && amort.Depreciations[0].Id == Guid.Empty))
             {
-                if (amort.NodeType == NodeTypes.Amortization)
+                if (amort.NodeType == NodeTypes.Sub)
                 {
 
 
@@ -494,17 +493,17 @@ namespace Business.FixedAsset
 
                 // The default depreciation voucher property for the branch is tried first, then
                 // any matching property.
-                voucher.VoucherProperty = await daoProp.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.Depreciation ,branch);
+                voucher.VoucherProperty = await daoProp.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher ,branch);
 
                 if (voucher.VoucherProperty == null)
                 {
-                    voucher.VoucherProperty = await daoProp.GetVoucherPropertyBy(VoucherVO.VoucherKinds.Depreciation , branch);
+                    voucher.VoucherProperty = await daoProp.GetVoucherPropertyBy(VoucherVO.VoucherKinds.EntryVoucher , branch);
                 }
                 
 
                 // GetNewVoucher replaces the voucher object, and its followups and items are
                 // cleared so only depreciation lines are on it.
-                voucher = await beVoucher.GetNewVoucher(VoucherVO.VoucherKinds.Depreciation, voucher.VoucherProperty);
+                voucher = await beVoucher.GetNewVoucher(VoucherVO.VoucherKinds.EntryVoucher, voucher.VoucherProperty);
                 voucher.VoucherFollowups.Clear();
 
                 voucher.Branch = depreciation.Amortization?.Branch;
@@ -607,7 +606,7 @@ namespace Business.FixedAsset
                 throw new BEException(amort.Code, BEException.MessageNumber.FieldIsNull);
             }
 
-            if (amort.NodeType == AmortizationVO.NodeTypes.Amortization && amort.Parent == null)
+            if (amort.NodeType == AmortizationVO.NodeTypes.Sub && amort.Parent == null)
             {
                 throw new BEException(amort.Name, BEException.MessageNumber.CantSetTowsSameParent);
             }
@@ -660,7 +659,7 @@ namespace Business.FixedAsset
         /// </summary>
         private async Task deleteValidation(AmortizationVO amort)
         {
-            bool hasChild = amort.NodeType == AmortizationVO.NodeTypes.Node;
+            bool hasChild = amort.NodeType == AmortizationVO.NodeTypes.Main;
 
             if (hasChild)
             {

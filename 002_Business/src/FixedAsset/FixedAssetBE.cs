@@ -1,27 +1,15 @@
 using Business.Accounts;
-using Business.Bank;
-using Business.BulkPayment;
 using Business.Commons;
-using Business.GeneralSetting;
-using Business.HumanResource;
 using Business.Tools;
 using Data;
 using Data.CommonMethods;
 using Data.DAO.Accounts;
-using Data.DAO.Bank;
-using Data.DAO.BulkPayment;
 using Data.DAO.Commons;
 using Data.DAO.FixedAsset;
-using Data.DAO.GeneralSetting;
-using Data.DAO.HumanResource;
 using Data.VO;
 using Data.VO.Accounts;
-using Data.VO.Bank;
-using Data.VO.BulkPayment;
 using Data.VO.Commons;
 using Data.VO.FixedAsset;
-using Data.VO.GeneralSetting;
-using Data.VO.HumanResource;
 using KellermanSoftware.CompareNetObjects;
 using NHibernate.Util;
 using NLog;
@@ -33,11 +21,8 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
-using static Data.VO.Accounts.AccountVO;
 using static Data.VO.Accounts.VoucherVO;
-using static Data.VO.Bank.BankStatmentVO;
 using static Data.VO.FixedAsset.FixedAssetVO;
-using NODSelectedItem = Data.VO.GeneralSetting.NODSelectedItemVO.NODSelectedItems;
 
 namespace Business.FixedAsset
 {
@@ -184,7 +169,7 @@ namespace Business.FixedAsset
         {
             // Only node-type assets are checked for children, which saves a query for plain
             // assets.
-            bool hasChilds = (fix.NodeType == NodeTypes.Node);
+            bool hasChilds = (fix.NodeType == NodeTypes.Main);
             if (hasChilds)
                 hasChilds = await _dao.GetChildren(fix);
 
@@ -346,11 +331,11 @@ namespace Business.FixedAsset
         {
             if (fixedAsset.Parent != null && fixedAsset.Id == fixedAsset.Parent.Id)
                 throw new BEException(fixedAsset.Code, BEException.MessageNumber.InvalidAssignedParent);
-            if (fixedAsset.NodeType == NodeTypes.Child && fixedAsset.DepreciationAnnualPercentage <= 0)
+            if (fixedAsset.NodeType == NodeTypes.Sub && fixedAsset.DepreciationAnnualPercentage <= 0)
                 throw new BEException(fixedAsset.Code, BEException.MessageNumber.DepreciationPercentageMustNotZero);
             if (string.IsNullOrEmpty(fixedAsset.LocalName))
                 throw new BEException(fixedAsset.Code, BEException.MessageNumber.InvalidName);
-            if (fixedAsset.NodeType == NodeTypes.Child && fixedAsset.Parent == null)
+            if (fixedAsset.NodeType == NodeTypes.Sub && fixedAsset.Parent == null)
                 throw new BEException(fixedAsset.Name, BEException.MessageNumber.InvalidAssignedParent);
             // Total depreciation, including the opening entry, may not exceed the purchase amount.
             if (fixedAsset.Depreciations.Sum(o => o.DepreciationAmount) > fixedAsset.Amount)
@@ -403,10 +388,10 @@ namespace Business.FixedAsset
             // this voucher kind and branch is the fallback.
             if (voucher.VoucherProperty == null)
             {
-                voucher.VoucherProperty = await daoProp.GetVoucherPropertyDefault(VoucherKinds.FixedAssetDepreciation, branch);//voucher proprties with the isDefault equal to true 
+                voucher.VoucherProperty = await daoProp.GetVoucherPropertyDefault(VoucherKinds.EntryVoucher, branch);//voucher proprties with the isDefault equal to true 
                 if (voucher.VoucherProperty == null)
-                    voucher.VoucherProperty = await daoProp.GetVoucherPropertyBy(VoucherKinds.FixedAssetDepreciation, branch);
-                voucher = await beVoucher.GetNewVoucher(VoucherKinds.FixedAssetDepreciation, voucher.VoucherProperty);
+                    voucher.VoucherProperty = await daoProp.GetVoucherPropertyBy(VoucherKinds.EntryVoucher, branch);
+                voucher = await beVoucher.GetNewVoucher(VoucherKinds.EntryVoucher, voucher.VoucherProperty);
                 // Follow-ups from the template voucher are cleared, so a depreciation voucher
                 // carries only its own lines.
                 voucher.VoucherFollowups.Clear();

@@ -90,8 +90,8 @@ public class AccountAllocationBE
         // existing one is unposted and its items cleared so they can be rebuilt.
         if (accountAllocation.Voucher == null || accountAllocation.Voucher.Id == Guid.Empty)
         {
-            voucherProperty = await daoVoucherProperty.GetVoucherPropertyDefault(Data.VO.Accounts.VoucherVO.VoucherKinds.SettlementVoucher, null);
-            accountAllocation.Voucher = await beVoucher.GetNewVoucher(Data.VO.Accounts.VoucherVO.VoucherKinds.SettlementVoucher, voucherProperty);
+            voucherProperty = await daoVoucherProperty.GetVoucherPropertyDefault(Data.VO.Accounts.VoucherVO.VoucherKinds.EntryVoucher, null);
+            accountAllocation.Voucher = await beVoucher.GetNewVoucher(Data.VO.Accounts.VoucherVO.VoucherKinds.EntryVoucher, voucherProperty);
             accountAllocation.Voucher.Currency = voucherProperty.Currency;
             accountAllocation.Voucher.VoucherProperty = voucherProperty;
         }
@@ -99,7 +99,7 @@ public class AccountAllocationBE
         {
             if (accountAllocation.Voucher == null)
             {
-                accountAllocation.Voucher = await beVoucher.GetNewVoucher(Data.VO.Accounts.VoucherVO.VoucherKinds.SettlementVoucher, voucherProperty);
+                accountAllocation.Voucher = await beVoucher.GetNewVoucher(Data.VO.Accounts.VoucherVO.VoucherKinds.EntryVoucher, voucherProperty);
 
                 accountAllocation.Voucher.VoucherProperty = voucherProperty;
                 accountAllocation.Voucher.VoucherItems = new List<VoucherItemVO>();
@@ -125,11 +125,11 @@ public class AccountAllocationBE
         accountAllocation.AccountAllocationItems = accountAllocation.AccountAllocationItems.Where(o => o.Credit + o.Debit > 0).ToList();
         if (accountAllocation.AccountAllocationItems.Count == 0)
         {
-            throw new BEException(accountAllocation.Code, BEException.ExceptionTypes.details_cann_t_be_empty);
+            throw new BEException(accountAllocation.Code, BEException.MessageNumber.GridIsEmpty);
         }
         if (accountAllocation.AccountAllocationItems.Any(o => o.Account == null))
         {
-            throw new BEException(accountAllocation.Code, BEException.ExceptionTypes.account_is_null);
+            throw new BEException(accountAllocation.Code, BEException.MessageNumber.SelectAccount);
         }
         // SingleOrDefault throws if more than one line is flagged as allocator.
         AccountAllocationItemVO allocatorItem = accountAllocation.AccountAllocationItems.Where(o => o.IsAccountAllocator).SingleOrDefault()!;

@@ -22,7 +22,6 @@ using Business.Commons;
 using Data.DAO.Commons.NHListener;
 using Data.CommonMethods;
 using Data.VO.Store.Manufacturing;
-using Data.VO.Setting;
 using Data.DAO.Store.Manufacturing;
 using Business.Store.Manufacturing;
 
@@ -67,11 +66,11 @@ namespace Business.Accounts.Cashup
                     }
                     throw new BEException($"{strB} Invoices are On Hold", BEException.MessageNumber.IsOnHold);
                 }
-                cashup.Invoices = await daoInvoce.GetInvoicesByCashier(cashier, false, cashUpProperty.CashUpToDateTime, cashUpToDateTime, branch, InvoiceVO.Kinds.SALE, true, representative);
+                cashup.Invoices = await daoInvoce.GetInvoicesByCashier(cashier, false, cashUpProperty.CashUpToDateTime, cashUpToDateTime, branch, InvoiceVO.Kinds.Sale, true, representative);
             }
 
             if (cashUpProperty.ShowSaleReturn)
-                cashup.ReturnSaleInvoices = await daoInvoce.GetInvoicesByCashier(cashier, false, cashUpProperty.CashUpToDateTime, cashUpToDateTime, branch, InvoiceVO.Kinds.RETURN, false, representative);
+                cashup.ReturnSaleInvoices = await daoInvoce.GetInvoicesByCashier(cashier, false, cashUpProperty.CashUpToDateTime, cashUpToDateTime, branch, InvoiceVO.Kinds.ReturnSale, false, representative);
 
             if (cashUpProperty.ShowPaymentVouchers || cashUpProperty.ShowReceiptVouchers)
             {
@@ -81,18 +80,18 @@ namespace Business.Accounts.Cashup
 
             if (cashup.Invoices != null)
             {
-                cashup.CashInvoiceCount = cashup.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.CASH);
-                cashup.CashTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.CASH).Sum(o => o.CashPaid);
-                cashup.CardInvoiceCount = cashup.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.CARD);
-                cashup.CardTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.CARD).Sum(o => o.AmountCardPaid);
-                cashup.MultiInvoiceCount = cashup.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.MULTI);
-                cashup.MultiCashTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MULTI).Sum(o => o.CustomerCashTaken);
-                cashup.MultiCardTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MULTI).Sum(o => o.AmountCardPaid);
+                cashup.CashInvoiceCount = cashup.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.Cash);
+                cashup.CashTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.Cash).Sum(o => o.CashPaid);
+                cashup.CardInvoiceCount = cashup.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.CreditCard);
+                cashup.CardTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.CreditCard).Sum(o => o.AmountCardPaid);
+                cashup.MultiInvoiceCount = cashup.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.MultiPayment);
+                cashup.MultiCashTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MultiPayment).Sum(o => o.CustomerCashTaken);
+                cashup.MultiCardTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MultiPayment).Sum(o => o.AmountCardPaid);
                 // The credit total first takes the credit part of multi-payment invoices, and line
                 // 95 then adds the full net total of credit invoices.
-                cashup.CreditTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MULTI).Sum(o => o.AmountCreditPaid);
-                cashup.CreditInvoiceCount = cashup.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.CREDIT);
-                cashup.CreditTotal = cashup.CreditTotal + cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.CREDIT).Sum(o => o.InvoiceTotalNet);
+                cashup.CreditTotal = cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MultiPayment).Sum(o => o.AmountCreditPaid);
+                cashup.CreditInvoiceCount = cashup.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.Credit);
+                cashup.CreditTotal = cashup.CreditTotal + cashup.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.Credit).Sum(o => o.InvoiceTotalNet);
                 // Total Sales excl returns
                 cashup.SalesTotal = cashup.Invoices.Sum(o => o.InvoiceTotalNet);
                 cashup.SalesDiscount = cashup.Invoices.Sum(o => o.DiscountedMoney);
@@ -143,18 +142,18 @@ namespace Business.Accounts.Cashup
             if (cashup.Vouchers == null || cashup.Vouchers.Count == 0)
                 return;
 
-            cashup.PaymentCashCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.PAYMENT && o.VoucherType == VoucherVO.VoucherTypes.CASH);
-            cashup.PaymentCashTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.PAYMENT && o.VoucherType == VoucherVO.VoucherTypes.CASH).ToList().Sum(o => o.LocalTotal);
-            cashup.PaymentChequeCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.PAYMENT && o.VoucherType == VoucherVO.VoucherTypes.CHEQUE);
-            cashup.PaymentChequeTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.PAYMENT && o.VoucherType == VoucherVO.VoucherTypes.CHEQUE).ToList().Sum(o => o.LocalTotal);
-            cashup.PaymentPDCCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.PAYMENT && o.VoucherType == VoucherVO.VoucherTypes.PDC);
-            cashup.PaymentPDCTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.PAYMENT && o.VoucherType == VoucherVO.VoucherTypes.PDC).ToList().Sum(o => o.LocalTotal);
-            cashup.ReceiptCashCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.RECEIPT && o.VoucherType == VoucherVO.VoucherTypes.CASH);
-            cashup.ReceiptCashTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.RECEIPT && o.VoucherType == VoucherVO.VoucherTypes.CASH).ToList().Sum(o => o.LocalTotal);
-            cashup.ReceiptChequeCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.RECEIPT && o.VoucherType == VoucherVO.VoucherTypes.CHEQUE);
-            cashup.ReceiptChequeTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.RECEIPT && o.VoucherType == VoucherVO.VoucherTypes.CHEQUE).ToList().Sum(o => o.LocalTotal);
-            cashup.ReceiptPDCCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.RECEIPT && o.VoucherType == VoucherVO.VoucherTypes.PDC);
-            cashup.ReceiptPDCTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.RECEIPT && o.VoucherType == VoucherVO.VoucherTypes.PDC).ToList().Sum(o => o.LocalTotal);
+            cashup.PaymentCashCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.Payment && o.VoucherType == VoucherVO.VoucherTypes.Cash);
+            cashup.PaymentCashTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.Payment && o.VoucherType == VoucherVO.VoucherTypes.Cash).ToList().Sum(o => o.LocalTotal);
+            cashup.PaymentChequeCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.Payment && o.VoucherType == VoucherVO.VoucherTypes.Cheque);
+            cashup.PaymentChequeTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.Payment && o.VoucherType == VoucherVO.VoucherTypes.Cheque).ToList().Sum(o => o.LocalTotal);
+            cashup.PaymentPDCCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.Payment && o.VoucherType == VoucherVO.VoucherTypes.PDC);
+            cashup.PaymentPDCTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.Payment && o.VoucherType == VoucherVO.VoucherTypes.PDC).ToList().Sum(o => o.LocalTotal);
+            cashup.ReceiptCashCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.Receipt && o.VoucherType == VoucherVO.VoucherTypes.Cash);
+            cashup.ReceiptCashTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.Receipt && o.VoucherType == VoucherVO.VoucherTypes.Cash).ToList().Sum(o => o.LocalTotal);
+            cashup.ReceiptChequeCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.Receipt && o.VoucherType == VoucherVO.VoucherTypes.Cheque);
+            cashup.ReceiptChequeTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.Receipt && o.VoucherType == VoucherVO.VoucherTypes.Cheque).ToList().Sum(o => o.LocalTotal);
+            cashup.ReceiptPDCCount = cashup.Vouchers.Count(o => o.VoucherKind == VoucherVO.VoucherKinds.Receipt && o.VoucherType == VoucherVO.VoucherTypes.PDC);
+            cashup.ReceiptPDCTotal = cashup.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.Receipt && o.VoucherType == VoucherVO.VoucherTypes.PDC).ToList().Sum(o => o.LocalTotal);
         }
 
 
@@ -203,8 +202,8 @@ namespace Business.Accounts.Cashup
             if (cashUp.Vouchers != null && cashUp.Vouchers.Count > 0)
             {
                 VoucherDAO daoVoucher = new VoucherDAO();
-                var voucherReceiptIds = cashUp.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.RECEIPT).Select(o => o.Id).ToList();
-                var voucherPaymentIds = cashUp.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.PAYMENT).Select(o => o.Id).ToList();
+                var voucherReceiptIds = cashUp.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.Receipt).Select(o => o.Id).ToList();
+                var voucherPaymentIds = cashUp.Vouchers.Where(o => o.VoucherKind == VoucherVO.VoucherKinds.Payment).Select(o => o.Id).ToList();
                 // The vouchers are reloaded by id, so that the entities linked below are the ones
                 // the session loads rather than the copies gathered for display.
                 cashUp.Vouchers.Clear();
@@ -338,7 +337,7 @@ namespace Business.Accounts.Cashup
                     var rowTotal = ir.Total * quantity;
                     totalGrossRowItems += rowTotal;
 
-                    if (ir.Item.TaxKind == ItemVO.TaxKinds.TAXABLE)
+                    if (ir.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                         isTaxable = true;
 
                     // The key joins the raw item with its purchase row, so a raw item used twice
@@ -373,7 +372,7 @@ namespace Business.Accounts.Cashup
                 // 4 units gives 2.5. Quantity is at least 1 here.
                 purchaseInvoiceItem.ItemPrice = totalGrossRowItems / quantity;
 
-                if (groupedItem.TaxKind == ItemVO.TaxKinds.TAXABLE)
+                if (groupedItem.TaxKind == ItemVO.TaxKinds.Taxable)
                     isTaxable = true;
 
                 purchaseInvoiceItem = invoiceBE.ApplyTaxLogic(purchaseInvoiceItem, purchaseInvoiceItem.Item, taxDefualt, isTaxable);
@@ -528,13 +527,13 @@ namespace Business.Accounts.Cashup
             // voucher is unposted first and its lines are rebuilt from scratch.
             if (cashUp.Voucher == null || cashUp.Voucher.Id == Guid.Empty)
             {
-                voucherProperty = await daoVoucherProperty.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.CashUp);
-                cashUp.Voucher = await beVoucher.GetNewVoucher(VoucherVO.VoucherKinds.CashUp, voucherProperty);
+                voucherProperty = await daoVoucherProperty.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucherCashUp);
+                cashUp.Voucher = await beVoucher.GetNewVoucher(VoucherVO.VoucherKinds.EntryVoucherCashUp, voucherProperty);
 
                 cashUp.Voucher.VoucherProperty = voucherProperty;
                 cashUp.Voucher.Currency = voucherProperty.Currency;
-                cashUp.Voucher.MovementType = MovementTypes.CASHUP;
-                cashUp.Voucher.VoucherKind = VoucherVO.VoucherKinds.CashUp;
+                cashUp.Voucher.MovementType = MovementTypes.EntryVoucherCashUp;
+                cashUp.Voucher.VoucherKind = VoucherVO.VoucherKinds.EntryVoucherCashUp;
                 cashUp.Voucher.CashUp = cashUp;
             }
             else
@@ -843,12 +842,12 @@ namespace Business.Accounts.Cashup
                     }
                     throw new BEException($"{strB} Invoices are On Hold", BEException.MessageNumber.IsOnHold);
                 }
-                cashUp.Invoices = await daoInvoice.GetInvoicesByCashier(cashUp.Cashier, false, cashUp.CashUpProperty.CashUpToDateTime, cashUp.CashUpTo, cashUp.Branch, InvoiceVO.Kinds.SALE, true, cashUp.Representative);
+                cashUp.Invoices = await daoInvoice.GetInvoicesByCashier(cashUp.Cashier, false, cashUp.CashUpProperty.CashUpToDateTime, cashUp.CashUpTo, cashUp.Branch, InvoiceVO.Kinds.Sale, true, cashUp.Representative);
             }
 
 
             if (cashUp.CashUpProperty.ShowSaleReturn)
-                cashUp.ReturnSaleInvoices = await daoInvoice.GetInvoicesByCashier(cashUp.Cashier, false, cashUp.CashUpProperty.CashUpToDateTime, cashUp.CashUpTo, cashUp.Branch, InvoiceVO.Kinds.RETURN, false, cashUp.Representative);
+                cashUp.ReturnSaleInvoices = await daoInvoice.GetInvoicesByCashier(cashUp.Cashier, false, cashUp.CashUpProperty.CashUpToDateTime, cashUp.CashUpTo, cashUp.Branch, InvoiceVO.Kinds.ReturnSale, false, cashUp.Representative);
 
             if (cashUp.CashUpProperty.ShowPaymentVouchers || cashUp.CashUpProperty.ShowReceiptVouchers)
             {
@@ -858,16 +857,16 @@ namespace Business.Accounts.Cashup
 
             if (cashUp.Invoices != null)
             {
-                cashUp.CashInvoiceCount = cashUp.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.CASH);
-                cashUp.CashTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.CASH).Sum(o => o.CashPaid);
-                cashUp.CardInvoiceCount = cashUp.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.CARD);
-                cashUp.CardTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.CARD).Sum(o => o.AmountCardPaid);
-                cashUp.MultiInvoiceCount = cashUp.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.MULTI);
-                cashUp.MultiCashTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MULTI).Sum(o => o.CustomerCashTaken);
-                cashUp.MultiCardTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MULTI).Sum(o => o.AmountCardPaid);
-                cashUp.CreditTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MULTI).Sum(o => o.AmountCreditPaid);
-                cashUp.CreditInvoiceCount = cashUp.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.CREDIT);
-                cashUp.CreditTotal = cashUp.CreditTotal + cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.CREDIT).Sum(o => o.InvoiceTotalNet);
+                cashUp.CashInvoiceCount = cashUp.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.Cash);
+                cashUp.CashTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.Cash).Sum(o => o.CashPaid);
+                cashUp.CardInvoiceCount = cashUp.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.CreditCard);
+                cashUp.CardTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.CreditCard).Sum(o => o.AmountCardPaid);
+                cashUp.MultiInvoiceCount = cashUp.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.MultiPayment);
+                cashUp.MultiCashTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MultiPayment).Sum(o => o.CustomerCashTaken);
+                cashUp.MultiCardTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MultiPayment).Sum(o => o.AmountCardPaid);
+                cashUp.CreditTotal = cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.MultiPayment).Sum(o => o.AmountCreditPaid);
+                cashUp.CreditInvoiceCount = cashUp.Invoices.Count(o => o.Type == InvoiceVO.InvoiceTypes.Credit);
+                cashUp.CreditTotal = cashUp.CreditTotal + cashUp.Invoices.Where(o => o.Type == InvoiceVO.InvoiceTypes.Credit).Sum(o => o.InvoiceTotalNet);
                 // Total Sales excl returns
                 cashUp.SalesTotal = cashUp.Invoices.Sum(o => o.InvoiceTotalNet);
                 cashUp.SalesDiscount = cashUp.Invoices.Sum(o => o.DiscountedMoney);

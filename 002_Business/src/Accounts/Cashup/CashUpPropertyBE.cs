@@ -18,7 +18,7 @@ public class CashUpPropertyBE
         // A setting marked default is refused deletion so that at least one setting always stays
         // available.
         if (cashUpProperty.IsDefault == 1)
-        { throw new BEException(cashUpProperty.Name, BEException.ExceptionTypes.this_is_default_element_can_not_be_deleted); }
+        { throw new BEException(cashUpProperty.Name, BEException.MessageNumber.CanNOTDeleteDefaultProperty); }
 
         return await _dao.DeleteAsync(cashUpProperty);
     }
@@ -84,10 +84,10 @@ public class CashUpPropertyBE
         VoucherPropertiesVO voucherProp = new VoucherPropertiesVO();
         // A default property already exists, so none is created and a second default never
         // appears.
-        if (await dao.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.CashUpEntryVoucher, null) != null)
+        if (await dao.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucherCashUp, null) != null)
             return;
         voucherProp.SpecialNumber = 1;
-        voucherProp.VoucherKind = Data.VO.Accounts.VoucherVO.VoucherKinds.CashUpEntryVoucher;
+        voucherProp.VoucherKind = Data.VO.Accounts.VoucherVO.VoucherKinds.EntryVoucherCashUp;
         voucherProp.LocalName = "فاتورة";
         voucherProp.EnglishName = "Entry Voucher CashUp";
         voucherProp.BookNumber = "A";
@@ -96,7 +96,7 @@ public class CashUpPropertyBE
         voucherProp.IsDefault = 1;
         voucherProp.IsPost = true;
         voucherProp.IdNumber = await dao.getLastIdNumber();
-        voucherProp.Currency = await daoCurrency.GetCurrencyBy(Data.VO.Accounts.CurrencyVO.Types.National);
+        voucherProp.Currency = await daoCurrency.GetCurrencyBy(Data.VO.Accounts.CurrencyVO.Types.Main);
         await dao.PersistAsync(voucherProp);
     }
     public async Task<IList<CashUpPropertyVO>> GetBy(string? code, UserVO user, bool readOnly = false)

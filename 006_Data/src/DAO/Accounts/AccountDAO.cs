@@ -67,8 +67,8 @@ namespace Data.DAO.Accounts
         }
 
         /// <summary>Accounts of the node type with the given codes, customer and supplier accounts included.</summary>
-        public async Task<IList<AccountVO>> GetAllIncludingPayableReceivableBy(NodeTypes nodeType, List<string> accountCodes) =>
-            (await GetBy(accountCodes, false)).Where(o => o.Type == nodeType).ToList();
+        public async Task<IList<AccountVO>> GetAllIncludingPayableReceivableBy(NodeTypes nodeType, List<long> accountCodes) =>
+            (await GetBy(accountCodes.ConvertAll(o => o.ToString()), false)).Where(o => o.Type == nodeType).ToList();
 
         /// <summary>Every account but the given ones.</summary>
         public async Task<IList<AccountVO>> GetAllExceptacc(IList<Guid> ids) =>

@@ -143,6 +143,13 @@ namespace Data.DAO.Accounts
             return true;
         }
 
+        /// <summary>Whether another setting (of another Id) already has this local or English name.</summary>
+        public async Task<bool> IsNameExist(VoucherPropertiesVO prop) =>
+            await Session.CreateQuery(@"SELECT COUNT(vou.Id) FROM VoucherPropertiesVO as vou
+            WHERE (vou.LocalName = :localName OR vou.EnglishName = :englishName) AND vou.Id <> :id")
+                .SetParameter("localName", prop.LocalName).SetParameter("englishName", prop.EnglishName).SetParameter("id", prop.Id)
+                .UniqueResultAsync<long>() > 0;
+
         /// <summary>
         /// برگه های مخصوص کاربر و برگه های عمومی را برمیگرداند
         /// </summary>

@@ -75,7 +75,6 @@ namespace Data.VO.Accounts
         PreviousCredit,
         CurrentBalance,
         GroupBy,
-        YearBeginning,
         Settlement,
         SpecialCredit,
     }

@@ -13,10 +13,12 @@ namespace Data.VO.Construction
         public virtual NodeTypes NodeType { get; set; }
         public virtual string Note { get; set; }
         public virtual byte[] Photo { get; set; }
-        public virtual DateTime? StartDate { get; set; }
-        public virtual DateTime? ExpectedEndDate { get; set; }
+        public virtual DateTime StartDate { get; set; }
+        public virtual DateTime ExpectedEndDate { get; set; }
         public virtual DateTime? ActualEndDate { get; set; }
-        public virtual bool CostCenterMandatory { get; set; }
+        public virtual Commons.CommonVO.ToggleOption CostCenterMandatory { get; set; }
+        /// <summary>The cost the project is expected to reach; the cost-centre statement compares its spending with it.</summary>
+        public virtual decimal ApproximateCost { get; set; }
         public virtual AccountVO ProjectExpenses { get; set; }
     }
 
@@ -33,6 +35,7 @@ namespace Data.VO.Construction
             Map(e => e.ExpectedEndDate);
             Map(e => e.ActualEndDate);
             Map(e => e.CostCenterMandatory);
+            Map(e => e.ApproximateCost);
             References(e => e.Parent, "Parent").Cascade.None();
             References(e => e.ProjectExpenses, "ProjectExpenses").Cascade.None();
         }

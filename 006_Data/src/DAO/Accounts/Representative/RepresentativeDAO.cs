@@ -14,7 +14,7 @@ namespace Data.DAO.Accounts.Representative
     /// </summary>
     public class RepresentativeDAO : RepositoryBase
     {
-        public async Task<IList<RepresentativeVO>> GetAll(string code, AccountVO.NodeTypes nodeType, CustomerSupplierVO customerSupplier, RepresentativeVO.Kinds kind, Data.VO.Commons.BranchVO branch = null)
+        public async Task<IList<RepresentativeVO>> GetAll(string code, AccountVO.NodeTypes nodeType = AccountVO.NodeTypes.Sub, CustomerSupplierVO customerSupplier = null, RepresentativeVO.Kinds kind = RepresentativeVO.Kinds.All, Data.VO.Commons.BranchVO branch = null)
         {
             IList<RepresentativeVO> result = null;
 
@@ -54,7 +54,7 @@ namespace Data.DAO.Accounts.Representative
             rep.LocalName LIKE :code
             OR rep.EnglishName LIKE :code
             OR rep.Code LIKE :code
-            OR rep.Number LIKE :code
+            OR str(rep.Number) LIKE :code
             )
             {conditionBranch}
 			Order BY  rep.Code ASC,rep.NodeType ASC
@@ -150,7 +150,7 @@ namespace Data.DAO.Accounts.Representative
                         rep.LocalName LIKE :code
                         OR rep.EnglishName LIKE :code
                         OR rep.Code LIKE :code
-                        OR rep.Number LIKE :code
+                        OR str(rep.Number) LIKE :code
                         )
                         {conditionBranch}
                         Order BY rep.Number ASC
@@ -175,7 +175,7 @@ namespace Data.DAO.Accounts.Representative
                     rep.LocalName LIKE :code
                     OR rep.EnglishName LIKE :code
                     OR rep.Code LIKE :code
-                    OR rep.Number LIKE :code
+                    OR str(rep.Number) LIKE :code
                     )
                     {conditionBranch}
                     Order BY rep.Code ASC

@@ -134,7 +134,7 @@ namespace Data.VO.Accounts.Cashup
             References(e => e.AccountCash, "AccountCash").Cascade.None();
             References(e => e.AccountShortage, "AccountShortage").Cascade.None();
             References(e => e.AccountSurplus, "AccountSurplus").Cascade.None();
-            References(e => e.Voucher, "Voucher").Cascade.None();
+            References(e => e.Voucher, "Voucher").Cascade.Merge();
             References(e => e.ManufacturingInvoice, "ManufacturingInvoice").Cascade.None();
         }
     }
