@@ -313,7 +313,7 @@ namespace Business.Accounts
             #region check if account has child node
             if (await dao.GetAccountChildren(account))
             {
-                throw new BEException(account.Name, BEException.MessageNumber.CantRemoveAccountHasChildren);
+                throw new BEException(account.Name, BEException.MessageNumber.CanNOTDeleteHaveDependencies);
             }
             #endregion
             account = await dao.GetAccountById(account.Id);

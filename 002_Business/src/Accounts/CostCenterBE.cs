@@ -83,7 +83,7 @@ namespace Business.Accounts
             CostCenterDAO taxCodeDAO = new CostCenterDAO();
             if (await taxCodeDAO.CheckChildren(costCenter))
             {
-                throw new BEException(costCenter.Code, BEException.MessageNumber.ControlDependency);
+                throw new BEException(costCenter.Code, BEException.MessageNumber.CanNOTDeleteHaveDependencies);
             }
             return await taxCodeDAO.DeleteAsync(costCenter);
         }

@@ -908,7 +908,7 @@ namespace Business.Accounts
         {
             if (customerSupplier == null)
             {
-                throw new BEException("", BEException.MessageNumber.CustomerIsNotExist);
+                throw new BEException("", BEException.MessageNumber.ObjectDoesnotExsit);
             }
         }
 

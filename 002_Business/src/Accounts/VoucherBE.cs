@@ -756,7 +756,7 @@ namespace Business.Accounts
         {
             if (voucherId == Guid.Empty || voucherPropertyId == Guid.Empty)
             {
-                throw new BEException("", BEException.MessageNumber.DebitCreditZero);
+                throw new BEException("", BEException.MessageNumber.MustBeGreaterThanZero);
             }
 
 
@@ -878,7 +878,7 @@ namespace Business.Accounts
         {
             if (voucher.Id == Guid.Empty)
             {
-                throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.RecordNotSaved);
+                throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.TransactionMustBeSavedFirst);
             }
             await voucherValidation(voucher);
 
@@ -1117,11 +1117,11 @@ namespace Business.Accounts
 
             if (voucher.VoucherItems.Count == 0)
             {
-                throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.NoRowToSave);
+                throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.GridIsEmpty);
             }
             if (voucher.VoucherItems.Any(o => (o.InputCredit + o.InputDebit == 0)))
             {
-                throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.DebitCreditZero);
+                throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.MustBeGreaterThanZero);
             }
 
             // Journal-like kinds must balance: the sum of InputCredit must equal the sum of
@@ -1161,14 +1161,14 @@ namespace Business.Accounts
                 {
                     if (voucher.VoucherKind == VoucherKinds.Receipt || voucher.VoucherKind == VoucherKinds.Payment)
                     {
-                        throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.OppositeAccountIsNull);
+                        throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.SelectAccount);
                     }
                 }
                 if (voucher.DiscountAccount == null)
                 {
                     if (voucher.VoucherKind == VoucherKinds.Receipt || voucher.VoucherKind == VoucherKinds.Payment)
                     {
-                        throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.DiscountAccountIsNull);
+                        throw new BEException(voucher.Code.ToString(), BEException.MessageNumber.SelectAccount);
                     }
                 }
                 // Cheque and post-dated-cheque voucher types need at least one cheque.

@@ -73,7 +73,7 @@ namespace Business.Accounts
             // merged.
             if (await dao.CheckCode(property))
             {
-                throw new BEException(property.Code, BEException.MessageNumber.CodeIsNotValid);
+                throw new BEException(property.Code, BEException.MessageNumber.CodeExist);
             }
 
             // Each grid row is pointed back at this type before merging, so the rows are saved
@@ -211,7 +211,7 @@ namespace Business.Accounts
             // Seeded types carry IsDefault 1 and can never be deleted here.
             if (voucherProp.IsDefault == 1)
             {
-                throw new BEException(voucherProp.Name, BEException.MessageNumber.ThisRecodHasBeenUsed);
+                throw new BEException(voucherProp.Name, BEException.MessageNumber.CanNOTDeleteDefaultProperty);
             }
             else
             {

@@ -28,12 +28,12 @@ namespace Business.BankReconciliation
         private async Task validate(ReconciliationVO reconciliation)
         {
             if (reconciliation.ReconciliationTeachers.Count == 0)
-                throw new BEException(reconciliation.Code, BEException.MessageNumber.NothingToSave);
+                throw new BEException(reconciliation.Code, BEException.MessageNumber.GridIsEmpty);
 
             // At least one line must be marked reconciled. A list with lines but none ticked
             // counts as nothing to save.
             if (reconciliation.ReconciliationTeachers.Where(o => o.IsReconciled).ToList().Count == 0)
-                throw new BEException(reconciliation.Code, BEException.MessageNumber.NothingToSave);
+                throw new BEException(reconciliation.Code, BEException.MessageNumber.GridIsEmpty);
 
             // The difference must lie strictly inside ±0.05. For example, 0.04 passes, while 0.05
             // and -0.05 are rejected.

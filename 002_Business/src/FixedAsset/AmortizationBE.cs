@@ -637,7 +637,7 @@ namespace Business.FixedAsset
 
             if (depreciation.DepreciationDate.Date != dep.Date)
             {
-                throw new BEException(depreciation.Amortization.Name, BEException.MessageNumber.CanNotDeleteMiddleDepreciation);
+                throw new BEException(depreciation.Amortization.Name, BEException.MessageNumber.DeleteMustBeDoneByDescendingOrder);
             }
         }
         public async Task<string> Delete(AmortizationVO amort)
@@ -668,12 +668,12 @@ namespace Business.FixedAsset
 
             if (hasChild)
             {
-                throw new BEException(amort.Name, BEException.MessageNumber.HasChildren);
+                throw new BEException(amort.Name, BEException.MessageNumber.CanNOTDeleteHaveDependencies);
             }
 
             if (amort.Depreciations !=null && amort.Depreciations.Count > 0)
             {
-                throw new BEException(amort.Name, BEException.MessageNumber.CanNotDeleteMiddleDepreciation);
+                throw new BEException(amort.Name, BEException.MessageNumber.DeleteMustBeDoneByDescendingOrder);
             }
 
         }

@@ -174,7 +174,7 @@ namespace Business.FixedAsset
                 hasChilds = await _dao.GetChildren(fix);
 
             if (hasChilds)
-                throw new BEException(fix.Name, BEException.MessageNumber.ParentCanNotDeleted);
+                throw new BEException(fix.Name, BEException.MessageNumber.CanNOTDeleteHaveDependencies);
             // Any recorded depreciation blocks deletion, whether or not it has a voucher.
             if (fix.Depreciations != null && fix.Depreciations.Count > 0)
                 throw new BEException(fix.Name, BEException.MessageNumber.FixedAssetHasDepreciationbutNoVoucher);
@@ -332,9 +332,9 @@ namespace Business.FixedAsset
             if (fixedAsset.Parent != null && fixedAsset.Id == fixedAsset.Parent.Id)
                 throw new BEException(fixedAsset.Code, BEException.MessageNumber.InvalidAssignedParent);
             if (fixedAsset.NodeType == NodeTypes.Sub && fixedAsset.DepreciationAnnualPercentage <= 0)
-                throw new BEException(fixedAsset.Code, BEException.MessageNumber.DepreciationPercentageMustNotZero);
+                throw new BEException(fixedAsset.Code, BEException.MessageNumber.MustBeGreaterThanZero);
             if (string.IsNullOrEmpty(fixedAsset.LocalName))
-                throw new BEException(fixedAsset.Code, BEException.MessageNumber.InvalidName);
+                throw new BEException(fixedAsset.Code, BEException.MessageNumber.FieldIsRequired);
             if (fixedAsset.NodeType == NodeTypes.Sub && fixedAsset.Parent == null)
                 throw new BEException(fixedAsset.Name, BEException.MessageNumber.InvalidAssignedParent);
             // Total depreciation, including the opening entry, may not exceed the purchase amount.
@@ -422,7 +422,7 @@ namespace Business.FixedAsset
         public DepreciationVO DepreciaionCalculation(DepreciationVO depreciation)
         {
             if (depreciation.FixedAsset.NetAmount == 0)
-                throw new BEException(depreciation.FixedAsset.Name, BEException.MessageNumber.NetAmountMustNotZero);
+                throw new BEException(depreciation.FixedAsset.Name, BEException.MessageNumber.MustBeGreaterThanZero);
             if (depreciation.FixedAsset.IsSold)
                 throw new BEException(depreciation.FixedAsset.Name, BEException.MessageNumber.AssetIsSold);
             depreciation = checkLastDepreciationDate(depreciation);

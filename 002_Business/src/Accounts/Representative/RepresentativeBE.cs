@@ -250,7 +250,7 @@ namespace Business.Accounts.Representative
             bool isExistCode = await _dao.IsCodeExist(representative);
             if (isExistCode)
             {
-                throw new BEException(representative.Code, BEException.MessageNumber.CodeIsNotValid);
+                throw new BEException(representative.Code, BEException.MessageNumber.CodeExist);
             }
             // Online-user rules run last, after the parent, name and code checks have passed.
             await new OnlineUserBE().Validation(representative);
