@@ -73,7 +73,7 @@ namespace Business.Accounts
             // merged.
             if (await dao.CheckCode(property))
             {
-                throw new BEException(property.Code, BEException.MessageNumber.CodeIsNotValid);
+                throw new BEException(property.Code, BEException.MessageNumber.CodeExist);
             }
 
             // Each grid row is pointed back at this type before merging, so the rows are saved
@@ -118,7 +118,7 @@ namespace Business.Accounts
             UserDAO daoUser = new UserDAO();
 
             voucherProp.SpecialNumber = 1;
-            voucherProp.VoucherKind = VoucherKinds.Journal;
+            voucherProp.VoucherKind = VoucherKinds.EntryVoucher;
             voucherProp.LocalName = "سند قيد";
             voucherProp.EnglishName = "Entry Voucher";
             voucherProp.BookNumber = "A";
@@ -164,7 +164,7 @@ namespace Business.Accounts
 
             voucherProp = new VoucherPropertiesVO();
             voucherProp.SpecialNumber = 1;
-            voucherProp.VoucherKind = VoucherKinds.Service;
+            voucherProp.VoucherKind = VoucherKinds.InvoiceVoucher;
             voucherProp.LocalName = "فاتورة";
             voucherProp.EnglishName = "Invoice Voucher";
             voucherProp.BookNumber = "A";
@@ -211,7 +211,7 @@ namespace Business.Accounts
             // Seeded types carry IsDefault 1 and can never be deleted here.
             if (voucherProp.IsDefault == 1)
             {
-                throw new BEException(voucherProp.Name, BEException.MessageNumber.ThisRecodHasBeenUsed);
+                throw new BEException(voucherProp.Name, BEException.MessageNumber.CanNOTDeleteDefaultProperty);
             }
             else
             {

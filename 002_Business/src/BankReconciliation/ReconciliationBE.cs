@@ -3,7 +3,6 @@ using Data.DAO.BankReconciliation;
 using Data.DAO.Commons;
 using Data.VO.BankReconciliation;
 using Data.VO.Accounts;
-using Data.VO.ChequeCases;
 using System.Data;
 using Business.Commons;
 
@@ -29,12 +28,12 @@ namespace Business.BankReconciliation
         private async Task validate(ReconciliationVO reconciliation)
         {
             if (reconciliation.ReconciliationTeachers.Count == 0)
-                throw new BEException(reconciliation.Code, BEException.MessageNumber.NothingToSave);
+                throw new BEException(reconciliation.Code, BEException.MessageNumber.GridIsEmpty);
 
             // At least one line must be marked reconciled. A list with lines but none ticked
             // counts as nothing to save.
             if (reconciliation.ReconciliationTeachers.Where(o => o.IsReconciled).ToList().Count == 0)
-                throw new BEException(reconciliation.Code, BEException.MessageNumber.NothingToSave);
+                throw new BEException(reconciliation.Code, BEException.MessageNumber.GridIsEmpty);
 
             // The difference must lie strictly inside ±0.05. For example, 0.04 passes, while 0.05
             // and -0.05 are rejected.
@@ -52,7 +51,7 @@ namespace Business.BankReconciliation
                 throw new BEException(reconciliation.Code, BEException.MessageNumber.SelectAccount);
 
             if (await _dao.IsCodeExist(reconciliation.GetType(), reconciliation.Id, reconciliation.Code))
-                throw new BEException(reconciliation.Code, BEException.MessageNumber._0001_DuplicateCode);
+                throw new BEException(reconciliation.Code, BEException.MessageNumber.CodeExist);
 
         }
 

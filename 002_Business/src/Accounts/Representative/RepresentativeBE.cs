@@ -4,19 +4,17 @@ using Data.DAO.Accounts.Representative;
 using Data.VO.Accounts;
 using Business.Tools;
 using Data.DAO.RealEstate;
+using Data.VO.RealEstate;
 using Data.DAO.Online;
 using Data.DAO;
 using AE.EmiratesId.IdCard.DataModels;
 using Plugins.IDReaderUAE2;
 using Data.VO.Accounts.Representative;
-using Business.MachineLearning;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Collections;
 using Business.Online;
 using System;
-using Data.VO.Attachments;
-using Business.Attachments;
 using Business.Commons;
 using Data.VO.Online;
 using System.Linq;
@@ -252,7 +250,7 @@ namespace Business.Accounts.Representative
             bool isExistCode = await _dao.IsCodeExist(representative);
             if (isExistCode)
             {
-                throw new BEException(representative.Code, BEException.MessageNumber.CodeIsNotValid);
+                throw new BEException(representative.Code, BEException.MessageNumber.CodeExist);
             }
             // Online-user rules run last, after the parent, name and code checks have passed.
             await new OnlineUserBE().Validation(representative);
