@@ -8,7 +8,6 @@ using Data.VO.HR.Salary;
 using Data.VO.HR.Vacation;
 
 // The DAOs share one session, so the test classes that reach the database may not run side by side.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Tests.Data;
 
