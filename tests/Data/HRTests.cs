@@ -7,8 +7,6 @@ using Data.VO.HR.Attendance;
 using Data.VO.HR.Salary;
 using Data.VO.HR.Vacation;
 
-// The DAOs share one session, so the test classes that reach the database may not run side by side.
-
 namespace Tests.Data;
 
 public class HRTests
