@@ -44,7 +44,7 @@ namespace DTO.Management
         }
 
         public static PagedResultDTO MapPagedResult<TDestination, T>(this IMapper mapper, IList<T> source, PagedBase pagedRequest)
-            where TDestination : DTOBase, new()
+            where TDestination : BaseDTO, new()
             where T : AppBaseEntity
         {
             IList<T> pageItems;

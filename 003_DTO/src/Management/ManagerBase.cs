@@ -21,6 +21,8 @@ namespace DTO.Management
         {
             cfg.AddProfile<AccountProfile>();
 
+            cfg.AddProfile<Models.Commons.BranchProfile>();
+
             cfg.AddProfile<VoucherPropertyProfile>();
 
             cfg.AddProfile<VoucherProfile>();
@@ -66,7 +68,7 @@ namespace DTO.Management
             cfg.AddProfile<Models.HR.EmployeeProfile>();
             cfg.AddProfile<Models.HR.HRDictionaryProfile>();
 
-        }, loggerFactory).CreateMapper();
+        }).CreateMapper();
     }
 
 }

@@ -17,4 +17,20 @@ namespace DTO.Models
         int Number { get; set; }
     }
 
+    /// <summary>
+    /// Reply of an add, edit or delete: the business layer's message and the record as it stands.
+    /// </summary>
+    public class ResponseDTO
+    {
+        public string Message { get; set; }
+        public object Model { get; set; }
+    }
+    public class AddBase
+    {
+    }
+    public class AddBaseWithName : AddBase
+    {
+        public string LocalName { get; set; }
+        public string EnglishName { get; set; }
+    }
 }

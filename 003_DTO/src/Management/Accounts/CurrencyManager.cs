@@ -3,7 +3,6 @@ using Business;
 using Business.Accounts;
 using Data.DAO;
 using Data.DAO.Accounts;
-using Data.Management.Operations;
 using Data.VO;
 using System;
 using Data.VO.Accounts;

@@ -10,14 +10,7 @@ using Data.DAO.Accounts;
 using DTO.Models.Accounts;
 using Business;
 using Business.Commons;
-using DTO.OtherParams;
-using DTO.Commons;
-using Data.VO.Common;
-using Business.Logging;
 using Data.DAO.Settings;
-using Data.VO.Accounts.AccountReports;
-using DTO.DepositBook;
-using Business.SystemObjects.APIs;
 
 namespace DTO.Management.Accounts
 {

@@ -1,10 +1,8 @@
 using Business;
 using Business.Accounts;
-using Business.CommonMethods;
 using Business.Commons;
 using Data;
 using Data.CommonMethods;
-using Data.Models;
 using Data.VO.Accounts;
 using DTO.Common.Permission;
 using DTO.Models;

@@ -7,7 +7,6 @@ using Data.VO.RealEstate;
 using Data.VO.HR;
 using Data.VO;
 using DTO;
-using DTO.Management.Base;
 using DTO.Models;
 using DTO.Models.Commons;
 using Business.Commons;
@@ -28,7 +27,7 @@ namespace DTO.Management.Common
 
         public async Task<PagedResultDTO> FetchServerList<TSource, TResult>(ServerSelectDTO req)
             where TSource : AppBaseEntity, new()
-            where TResult : DTOBase, new()
+            where TResult : BaseDTO, new()
         {
             // Use Search method to get entities
             var entities = await _be.Search<TSource>(

@@ -1,13 +1,11 @@
 namespace DTO.Management.HR
 {
     using Common;
-    using Common.Permission;
+    using DTO.Common.Permission;
     using Data.VO.HR;
     using DTO.Models;
     using DTO.Models.HR;
     using System;
-    using System.Collections.Generic;
-    using System.Threading.Tasks;
 
     /// <summary>
     /// Each public method is gated by a PermissionHandler on "frmEmployeeItem" with the action

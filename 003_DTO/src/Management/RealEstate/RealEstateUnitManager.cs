@@ -8,10 +8,8 @@ using DTO.Models;
 using DTO.Models.RealEstate;
 using System;
 using System.Threading.Tasks;
-using Business.Common;
 using DTO.Common;
 using Business.Commons;
-using Business.Accounting;
 
 namespace DTO.Management.RealEstate
 {

@@ -1,9 +1,7 @@
 using AutoMapper;
-using Business.Access;
 using Business.Commons;
 using Business.Store;
 using Data.CommonMethods;
-using Data.VO.Access;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Store;

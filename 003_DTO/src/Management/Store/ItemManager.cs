@@ -16,7 +16,6 @@ using FluentFTP;
 using System.Collections;
 using System.ComponentModel;
 using System.Linq.Expressions;
-using static Business.Main;
 using static Data.VO.Store.ItemVO;
 using static Data.VO.Store.StoreVO;
 using static DTO.Common.Permission.PermissionManager;
@@ -30,7 +29,7 @@ namespace DTO.Management.Store
     {
         Business.Store.ItemBE _be = new Business.Store.ItemBE();
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.Add)]
+        [PermissionHandler("frmItem", ActionType.Add)]
         public async Task<ItemDTO> GetNewItem(ItemNew req)
         {
             // Rejected before any lookup so a missing code gives a required-value error, not a
@@ -55,7 +54,7 @@ namespace DTO.Management.Store
             return result;
         }
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.Add)]
+        [PermissionHandler("frmItem", ActionType.Add)]
         public async Task<ResponseDTO> AddNewItem(ItemAdd req)
         {
 
@@ -93,7 +92,7 @@ namespace DTO.Management.Store
             };
         }
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.Edit)]
+        [PermissionHandler("frmItem", ActionType.Edit)]
         public async Task<ResponseDTO> EditItemBy(ItemEdit req)
         {
             var vo = await CommonBE.GetEntityByCode<ItemVO>(req.Code);
@@ -140,7 +139,7 @@ namespace DTO.Management.Store
             };
         }
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.View)]
+        [PermissionHandler("frmItem", ActionType.View)]
         public async Task<ItemDTO> GetItemBy(ItemGet req)
         {
             var vo = await CommonBE.GetEntityByCode<ItemVO>(req.Code);
@@ -154,7 +153,7 @@ namespace DTO.Management.Store
             return result;
         }
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.Delete)]
+        [PermissionHandler("frmItem", ActionType.Delete)]
         public async Task<ResponseDTO> DeleteItemBy(ItemGet req)
         {
             var vo = await CommonBE.GetEntityByCode<ItemVO>(req.Code);
@@ -184,7 +183,7 @@ namespace DTO.Management.Store
         }
 
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItemIndex, ActionType.View)]
+        [PermissionHandler("frmItem"Index, ActionType.View)]
         public async Task<PagedResultDTO> GetItemListBy(ItemSearch req)
         {
             // A list holding one empty entry is cleared first, so a blank filter from the caller

@@ -10,7 +10,6 @@ using Data.DAO.Store;
 using Data.VO.Commons;
 using Data.VO.Store;
 using DTO.Common.Permission;
-using DTO.Common.Purge;
 using DTO.Models;
 using DTO.Models.Store;
 using System.Linq;

@@ -8,7 +8,7 @@ namespace DTO.Models.Accounts
     /// One account movement of a teacher, with local credit and debit amounts and the resulting
     /// balance as sent to clients.
     /// </summary>
-    public class TeacherDTO : DTOBase
+    public class TeacherDTO : BaseDTO
     {
         public virtual System.DateTime MovementDate { get; set; }
         public decimal Balance { get; set; }

@@ -10,7 +10,7 @@ namespace DTO.Models.Accounts
     /// A cheque as sent to clients, with its amounts, paid and left totals, status and optional
     /// parent voucher.
     /// </summary>
-    public class VoucherChequeDTO : DTOBase
+    public class VoucherChequeDTO : BaseDTO
     {
         public virtual System.DateTime ChequeDate { get; set; }
         /// <summary>
@@ -54,7 +54,7 @@ namespace DTO.Models.Accounts
     /// <summary>
     /// Same input as for adding, plus the inherited identity of the cheque being edited.
     /// </summary>
-    public class VoucherChequeEdit : DTOBase
+    public class VoucherChequeEdit : BaseDTO
     {
         public virtual System.DateTime ChequeDate { get; set; }
         public virtual string ChequeNumber { get; set; } = "";

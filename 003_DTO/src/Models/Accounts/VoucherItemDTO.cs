@@ -1,4 +1,3 @@
-using DTO.Models.Base;
 
 namespace DTO.Models.Accounts
 {
@@ -6,7 +5,7 @@ namespace DTO.Models.Accounts
     /// Line item as returned to callers, carrying the full customer or supplier and account
     /// objects.
     /// </summary>
-    public class VoucherItemDTO : DTOBase
+    public class VoucherItemDTO : BaseDTO
     {
 		public virtual string? Note { get; set; }
 		public virtual decimal InputDebit { get; set; }

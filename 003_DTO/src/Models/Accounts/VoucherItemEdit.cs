@@ -1,12 +1,11 @@
 using DTO.Models.Accounts;
-using DTO.Models.Base;
 
 namespace DTO.Models.Accounts
 {
     /// <summary>
-    /// Edit input like the add model, but inheriting DTOBase so the edited item can be identified.
+    /// Edit input like the add model, but inheriting BaseDTO so the edited item can be identified.
     /// </summary>
-    public class VoucherItemEdit : DTOBase
+    public class VoucherItemEdit : BaseDTO
     {
 		public virtual string? Note { get; set; }
 		public virtual decimal InputDebit { get; set; }

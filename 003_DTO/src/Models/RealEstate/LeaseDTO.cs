@@ -1,7 +1,6 @@
 using DTO;
 using DTO.Models;
 using DTO.Models.Accounts;
-using DTO.Models.Inventory;
 using System;
 using System.ComponentModel.DataAnnotations;
 

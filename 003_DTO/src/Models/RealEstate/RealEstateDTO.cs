@@ -1,5 +1,3 @@
-using DTO.Base;
-using DTO.Reports;
 using System.Text.Json.Serialization;
 using Data.VO.RealEstate;
 using static System.Net.WebRequestMethods;

@@ -7,7 +7,7 @@ namespace DTO.Models.Store
     /// Read shape of an order. The totals, status and type come from the stored record, and the
     /// description strings travel alongside their enum values.
     /// </summary>
-    public class OrderDTO : DTOBase
+    public class OrderDTO : BaseDTO
     {
         public string Code { get; set; }
 
