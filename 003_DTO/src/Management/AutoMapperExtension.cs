@@ -12,7 +12,7 @@ namespace DTO.Management
             // A null source means the lookup by code found nothing, so the error reports which
             // code could not be resolved instead of mapping null.
             if (source == null)
-                throw new Business.BEException(propertyName + " : " + code, Business.BEException.MessageNumber.CanNotBeResolvedByID);
+                throw new Business.BEException(propertyName + " : " + code, Business.BEException.MessageNumber.ObjectDoesnotExsit);
 
             var result = mapper.Map<TDestination>(source);
             if (result == null)

@@ -33,4 +33,15 @@ namespace DTO.Models
         public string LocalName { get; set; }
         public string EnglishName { get; set; }
     }
+    public class UserLoginDTO
+    {
+        public string UserName { get; set; }
+        public string Password { get; set; }
+    }
+    public class UserBasicDTO : DTOBaseWithName
+    {
+        public string UserName { get; set; }
+        public string Message { get; set; }
+        public int Fraction { get; set; }
+    }
 }

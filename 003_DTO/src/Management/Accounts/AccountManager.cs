@@ -182,7 +182,7 @@ namespace DTO.Management.Accounts
             // A missing account stops here with an error naming the number, so Delete is never
             // called with null.
             var entity = await CommonBE.GetEntityByNumber<AccountVO>(req.Number)
-                         ?? throw new BEException("Number : " + req.Number, BEException.MessageNumber.RES_IS_NOT_MATCH_DB);
+                         ?? throw new BEException("Number : " + req.Number, BEException.MessageNumber.ObjectDoesnotExsit);
 
             string _string = await _be.Delete(entity);
 

@@ -125,7 +125,7 @@ namespace DTO.Management.Accounts
             var reg = await new CostCenterDAO().GetCostCenterByCode(req.Code);
             // A missing code is reported as a business error instead of passing null to Delete.
             if (reg == null)
-                throw new Business.BEException("Code : " + req.Code, Business.BEException.MessageNumber.NoItemToShow);
+                throw new Business.BEException("Code : " + req.Code, Business.BEException.MessageNumber.ObjectDoesnotExsit);
 
             var st = await _be.Delete(reg);
             // The reply carries only identifying names, built from the record loaded before

@@ -21,9 +21,9 @@ namespace DTO.Management.Accounts
         public async Task<CustomerSupplierDTO> GetNewCustomerSupplier(CustomerSupplierNew req)
         {
             var parent = await CommonBE.GetEntityOrThrowByCode<CustomerSupplierVO>(req.ParentCode, nameof(req.ParentCode), nameof(CustomerSupplierVO.Code), $"AND entity.Kind = '{req.Kind}'");
-            if (parent.NodeType != CustomerSupplierVO.NodeTypes.Node)
+            if (parent.NodeType != CustomerSupplierVO.NodeTypes.Main)
             {
-                throw new BEException(nameof(req.ParentCode), BEException.MessageNumber.BadRequest);
+                throw new BEException(nameof(req.ParentCode), BEException.MessageNumber.ParentMustBeMain);
             }
             var req1 = await _be.GetNewCustSupp(parent, req.Kind);
             return mapper.Map<CustomerSupplierDTO>(req1);
@@ -32,9 +32,9 @@ namespace DTO.Management.Accounts
         public async Task<ResponseDTO> AddNewCustomerSupplier(CustomerSupplierAdd req)
         {
             var parent = await CommonBE.GetEntityOrThrowByCode<CustomerSupplierVO>(req.ParentCode, nameof(req.ParentCode), nameof(CustomerSupplierVO.Code), $"AND entity.Kind = '{req.Kind}'");
-            if (parent.NodeType != CustomerSupplierVO.NodeTypes.Node)
+            if (parent.NodeType != CustomerSupplierVO.NodeTypes.Main)
             {
-                throw new BEException(nameof(req.ParentCode), BEException.MessageNumber.BadRequest);
+                throw new BEException(nameof(req.ParentCode), BEException.MessageNumber.ParentMustBeMain);
             }
             var vo = await _be.GetNewCustSupp(parent, req.Kind);
             vo.Code = req.Code;
@@ -56,12 +56,12 @@ namespace DTO.Management.Accounts
             Guid? id = await CommonBE.GetIdBy<CustomerSupplierVO>(req.Code, "", $"AND entity.Kind = '{req.Kind}' AND entity.NodeType = '{req.NodeType}'", "", nameof(CustomerSupplierVO.Code), "");
             if (id == null)
             {
-                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.RecordNotFound);
+                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.ObjectDoesnotExsit);
             }
             var vo = await new CustomerSupplierDAO().GetCustomerSupplierBy(id.Value);
             if (vo == null)
             {
-                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.RecordNotFound);
+                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.ObjectDoesnotExsit);
             }
             var res = mapper.Map<CustomerSupplierDTO>(vo);
             return res;
@@ -72,7 +72,7 @@ namespace DTO.Management.Accounts
             var vo = await new CustomerSupplierDAO().GetBy(req.Kind, req.NodeType, req.Code);
             if (vo == null)
             {
-                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.RecordNotFound);
+                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.ObjectDoesnotExsit);
             }
             if (!string.IsNullOrEmpty(req.ParentCode))
             {
@@ -104,7 +104,7 @@ namespace DTO.Management.Accounts
             var vo = await new CustomerSupplierDAO().GetBy(req.Kind, req.NodeType, req.Code);
             if (vo == null)
             {
-                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.RecordNotFound);
+                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.ObjectDoesnotExsit);
             }
             var msg = await _be.Delete(vo);
             var model = new DeleteBaseWithName
@@ -120,7 +120,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("CustSuppIndex", ActionType.View)]
         public async Task<PagedResultDTO> GetCustomerSupplierList(CustomerSupplierSearch req)
         {
-            var id = await CommonBE.GetIdBy<CustomerSupplierVO>(req.ParentCode, "", $"AND entity.Kind = '{req.Kind}' AND entity.NodeType = '{CustomerSupplierVO.NodeTypes.Node}'", null, nameof(CustomerSupplierVO.Code), nameof(req.ParentCode));
+            var id = await CommonBE.GetIdBy<CustomerSupplierVO>(req.ParentCode, "", $"AND entity.Kind = '{req.Kind}' AND entity.NodeType = '{CustomerSupplierVO.NodeTypes.Main}'", null, nameof(CustomerSupplierVO.Code), nameof(req.ParentCode));
             var from = id != null ? id : Guid.Empty;
             var date = DateTime.Now;
             var ids = new List<Guid>();
@@ -133,7 +133,7 @@ namespace DTO.Management.Accounts
             var vo = await new CustomerSupplierDAO().GetCustomerSupplierBy(id!.Value);
             if (vo == null)
             {
-                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.RecordNotFound);
+                throw new BEException($"Code : {req.Code}", BEException.MessageNumber.ObjectDoesnotExsit);
             }
             var account = (await _be.GetAccountBy(vo)).Item1;
             var res = mapper.Map<AccountDTO>(account);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using MethodDecorator.Fody.Interfaces;
 using Business.Accounts;
 using Data.CommonMethods;
 using Data.VO.Accounts;
@@ -40,14 +39,14 @@ namespace DTO.Management.Accounts
             // customer/supplier path may match nothing. The report never runs without at least one
             // account id.
             if (accountIDList == null || accountIDList.Count == 0)
-                throw new BEException("AccountCodeList", BEException.MessageNumber.AccountNumberListCannotBeEmpty);
+                throw new BEException("AccountCodeList", BEException.MessageNumber.FieldIsRequired);
             CurrencyVO localCurrency = await new CurrencyBE().GetLocalCurrency();
             var ledgerSetting = await new CustomerSupplierSettingDAO().GetLedgerSetting();
             // Ledger flags that have no stored value fall back to false. EnableAging and the
             // period settings are passed as stored.
             IList<TeacherVO> teacherList = await _be.GetTeacherBy("", accountIDList.ToList(), customerSupplierIDList.ToList(), costCenterIDList.ToList(), fromDate, toDate,
-                   localCurrency, 0, 0, null, null, true, CostCenterVO.RangeKinds.None, ledgerSetting["GroupByDate"] ?? false, ledgerSetting["AggregationAccounts"] ?? false,
-                   false,"","", ledgerSetting["AggregationEntryVouchers"] ?? false,"",false,true,ledgerSetting["EnableAging"], ledgerSetting["PeriodDays"], ledgerSetting["PeriodCount"], ledgerSetting["FetchAll"]);
+                   localCurrency, 0, 0, null, null, true, CostCenterVO.RangeKinds.All, (bool)(ledgerSetting["GroupByDate"] ?? false), (bool)(ledgerSetting["AggregationAccounts"] ?? false),
+                   false,"","", (bool)(ledgerSetting["AggregationEntryVouchers"] ?? false),"",false,true,(bool)ledgerSetting["EnableAging"], (int)ledgerSetting["PeriodDays"], (int)ledgerSetting["PeriodCount"], (Data.VO.Commons.CommonVO.ToggleOption)ledgerSetting["FetchAll"]);
             return mapper.MapList<TeacherDTO>(teacherList);
         }
     }

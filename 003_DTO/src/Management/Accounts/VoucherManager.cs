@@ -225,7 +225,7 @@ namespace DTO.Management.Accounts
             var voucher = await new VoucherBE().GetVoucherByCode(req.Code, req.VoucherKind, voucherProperties);
             // A missing voucher is reported with its code; Edit and Get have no such check and
             // would fail on the null voucher.
-            if (voucher == null) throw new BEException("Code : " + req.Code, BEException.MessageNumber.MessageWasNotFound);
+            if (voucher == null) throw new BEException("Code : " + req.Code, BEException.MessageNumber.ObjectDoesnotExsit);
 
             // The voucher goes to the recycle bin, and IsDeleted is read back from the same object
             // for the response.

@@ -132,7 +132,7 @@ namespace DTO.Management.HR
             // A missing code is reported as RecordNotFound with the code in the text.
             if (Id == null)
             {
-                throw new Business.BEException("Code : " + employeeEdit.Code, Business.BEException.MessageNumber.RecordNotFound);
+                throw new Business.BEException("Code : " + employeeEdit.Code, Business.BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             var employeeBO = await _be.GetEmployeeBy(Id.Value);
@@ -187,7 +187,7 @@ namespace DTO.Management.HR
 
             if (Id == null)
             {
-                throw new Business.BEException("Code : " + req.Code, Business.BEException.MessageNumber.RecordNotFound);
+                throw new Business.BEException("Code : " + req.Code, Business.BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             var EmployeeBO = await _be.GetEmployeeBy(Id.Value);

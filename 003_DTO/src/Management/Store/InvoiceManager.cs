@@ -1,4 +1,5 @@
 using AutoMapper;
+using Business;
 using Business.Commons;
 using Business.Store;
 using Data.CommonMethods;
@@ -57,23 +58,23 @@ namespace DTO.Management.Store
             // Purchases and purchase returns are matched against suppliers, every other kind
             // against clients, so a code of the wrong party kind is not found. Only leaf nodes
             // qualify, never group nodes.
-            CustomerSupplierVO.Kinds CustomerSupplierKind = (req.Kind == InvoiceVO.Kinds.Purchase || req.Kind == InvoiceVO.Kinds.PurchaseReturn) 
+            CustomerSupplierVO.Kinds CustomerSupplierKind = (req.Kind == InvoiceVO.Kinds.Purchase || req.Kind == InvoiceVO.Kinds.ReturnPurchase) 
                 ? CustomerSupplierVO.Kinds.Supplier 
-                : CustomerSupplierVO.Kinds.Client;
+                : CustomerSupplierVO.Kinds.Customer;
             Guid? CSKey;
 
             // For this invoice type the customer or supplier code is mandatory and an unknown code
             // throws; every other type accepts a missing or unknown code and leaves the party
             // empty.
-            if (req.Type == InvoiceVO.InvoiceTypes.PosingOutSide)
+            if (req.Type == InvoiceVO.InvoiceTypes.Credit)
             {
                  CSKey = await CommonBE.GetIdOrExceptionBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Leaf}'");
+                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
             }
             else
             {
                 CSKey = await CommonBE.GetIdOptionalBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Leaf}'");
+                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
             }
             
 
@@ -156,23 +157,23 @@ namespace DTO.Management.Store
             Invoice.SpecialNumber = req.SpecialNumber;
             Invoice.Note = req.Note;
             Invoice.InvoiceDate = req.InvoiceDate;
-            CustomerSupplierVO.Kinds CustomerSupplierKind = (req.Kind == InvoiceVO.Kinds.Purchase || req.Kind == InvoiceVO.Kinds.PurchaseReturn)
+            CustomerSupplierVO.Kinds CustomerSupplierKind = (req.Kind == InvoiceVO.Kinds.Purchase || req.Kind == InvoiceVO.Kinds.ReturnPurchase)
              ? CustomerSupplierVO.Kinds.Supplier
-             : CustomerSupplierVO.Kinds.Client;
+             : CustomerSupplierVO.Kinds.Customer;
 
 
 
             Guid? CSKey;
 
-            if (req.Type == InvoiceVO.InvoiceTypes.PosingOutSide)
+            if (req.Type == InvoiceVO.InvoiceTypes.Credit)
             {
                 CSKey = await CommonBE.GetIdOrExceptionBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                       $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Leaf}'");
+                       $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
             }
             else
             {
                 CSKey = await CommonBE.GetIdOptionalBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Leaf}'");
+                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
             }
 
             // Unlike the add path, an edit clears the party when no code resolves, so omitting the
@@ -257,7 +258,7 @@ namespace DTO.Management.Store
             InvoiceVO Invoice = await _be.GetInvoiceByCode(req.Code, req.Kind, property);
             // Deleting an unknown code fails with a not-found error instead of sending null to the
             // recycle step.
-            if (Invoice == null) { throw new BEException(nameof(Properties.Resources.Code) + " : " + req.Code, BEException.MessageNumber.DataNotFound); }
+            if (Invoice == null) { throw new BEException(nameof(Properties.Resources.Code) + " : " + req.Code, BEException.MessageNumber.ObjectDoesnotExsit); }
 
             // The invoice is moved to the recycle store rather than removed, and the response
             // echoes its code and names so the caller can show what was deleted.
@@ -304,16 +305,16 @@ namespace DTO.Management.Store
             var invoices = await new InvoiceDAO().GetInvoicesBySearch(
                 fromDate: fromDate, toDate: toDate
                 , dueDate: req.DueDate
-                , itemIdList: req.ItemIdList, storeId: storeId, itemGroup: req.ItemGroup, itemClass: req.ItemClass
+                , itemIds: req.ItemIdList, store: storeId, itemGroup: req.ItemGroup, itemClass: req.ItemClass
                 , kind: req.Kind, branch: branch, currencyId: req.CurrencyId, costCenterIdList: req.CostCenterIdList
-                , customerSupplierName: req.ClientName, bookNumber: req.BookNumber,
-                document: req.Document, note: req.Note, userIds: req.UserIds, propertyIdList: req.InvoicePropertyIDList, isPosted: req.IsPosted
+                , clientName: req.ClientName, bookNumber: req.BookNumber,
+                document: req.Document, note: req.Note, userIds: req.UserIds, invoicePropertyIdList: req.InvoicePropertyIDList, isPosted: req.IsPosted
 
                 , invoiceType: req.InvoiceType
                 , isPointOfSale: req.IsPointOfSale
                 , isCashedUp: req.IsCashedUp, isStockEffect: req.IsStockEffect, representativeId: req.RepresentativeId
                 , shippingAddress: shippingAddress, useTime: req.UseTime, fromTime: req.FromTime, toTime: req.ToTime
-                , invoiceTypes: req.InvoiceTypes, IsRSDPost: req.IsRSDPost, IsManufacturingInvoiceList: req.IsManufacturingInvoiceList
+                , invoiceTypes: req.InvoiceTypes, IsRSDPost: req.IsRSDPost, isManufacturingInvoiceList: req.IsManufacturingInvoiceList
                 );
             PagedResultDTO pagedResult = mapper.MapPagedResult<InvoiceDTO, InvoiceVO>(invoices, req);
             return pagedResult;
@@ -325,13 +326,13 @@ namespace DTO.Management.Store
         /// </summary>
         public async Task<InvoiceItemDTO> GetRowDetails(UpdateRowDetailsDTO req, bool IsNewRow = true)
         {
-            CustomerSupplierVO.Kinds CustomerSupplierKind = (req.Kind == Kinds.Purchase || req.Kind == Kinds.PurchaseReturn)
+            CustomerSupplierVO.Kinds CustomerSupplierKind = (req.Kind == Kinds.Purchase || req.Kind == Kinds.ReturnPurchase)
                 ? CustomerSupplierVO.Kinds.Supplier
-                : CustomerSupplierVO.Kinds.Client;
+                : CustomerSupplierVO.Kinds.Customer;
             Guid? customerSupplierKey;
 
             customerSupplierKey = await CommonBE.GetIdOptionalBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                    $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Leaf}'");
+                    $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
 
             CustomerSupplierVO customerSupplier = null;
             if (customerSupplierKey != null)
@@ -364,7 +365,7 @@ namespace DTO.Management.Store
 
             // Sales and sale returns take the default output tax; every other kind, including
             // purchases, takes the input tax.
-            TaxVO.TaxKinds taxType = (req.Kind == InvoiceVO.Kinds.Sale || req.Kind == InvoiceVO.Kinds.SaleReturn) ? TaxVO.TaxKinds.Output : TaxVO.TaxKinds.Input;
+            TaxVO.TaxKinds taxType = (req.Kind == InvoiceVO.Kinds.Sale || req.Kind == InvoiceVO.Kinds.ReturnSale) ? TaxVO.TaxKinds.SaleTax : TaxVO.TaxKinds.PurchaseTax;
 
             TaxVO Tax = await new TaxDAO().GetDefaultTax(taxType);
             // Inclusive items are taxed as if the tax is already inside the price; the result

@@ -37,13 +37,13 @@ namespace DTO.Management.Store
             if (string.IsNullOrEmpty(req.ItemGroupCode))
             {
                 throw new BEException("ItemGroupCode",
-                    BEException.MessageNumber.ConstraintValueIsRequired);
+                    BEException.MessageNumber.FieldIsRequired);
             }
             var itemGroupVO = await new StoreDAO().GetByCode(StoreVO.Kinds.ItemGroup, req.ItemGroupCode);
             if (itemGroupVO == null)
             {
                 throw new BEException("ItemGroupCode : " + req.ItemGroupCode,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             // The blank item comes from the business layer for the group's id, so group-based
@@ -62,7 +62,7 @@ namespace DTO.Management.Store
             if (gourpVO == null)
             {
                 throw new BEException("Group code : " + req.ItemGroupCode,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
             // Start from the same blank item GetNewItem returns, then overlay the request fields
             // so defaults survive for anything not sent.
@@ -99,7 +99,7 @@ namespace DTO.Management.Store
             if (vo == null)
             {
                 throw new BEException("Code : " + req.Code,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             // Code is written back with the value used for the lookup, so it never changes here.
@@ -146,7 +146,7 @@ namespace DTO.Management.Store
             if (vo == null)
             {
                 throw new BEException("Code : " + req.Code,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             var result = mapper.Map<ItemDTO>(vo);
@@ -160,7 +160,7 @@ namespace DTO.Management.Store
             if (vo == null)
             {
                 throw new BEException("Code : " + req.Code,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             // The model is built from the loaded item after deletion, so the response can still
@@ -183,7 +183,7 @@ namespace DTO.Management.Store
         }
 
 
-        [PermissionHandler("frmItem"Index, ActionType.View)]
+        [PermissionHandler("frmItemIndex", ActionType.View)]
         public async Task<PagedResultDTO> GetItemListBy(ItemSearch req)
         {
             // A list holding one empty entry is cleared first, so a blank filter from the caller

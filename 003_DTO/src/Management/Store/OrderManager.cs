@@ -7,6 +7,7 @@ using Data;
 using Data.CommonMethods;
 using Data.DAO.Accounts;
 using Data.DAO.Store;
+using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Store;
 using DTO.Common.Permission;
@@ -97,8 +98,8 @@ namespace DTO.Management.Store
 
             // Customer orders look up the Customer kind and every other order type looks up
             // Supplier. Only individual nodes qualify, so a group code resolves to nothing.
-            var customerSupplierKind = req.OrderType==OrderTypes.Customer ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Individual}'");
+            var customerSupplierKind = req.OrderType==OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
+            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
             if (customerSupplierId !=null)
             {
                 entity.CustomerSupplier = await new CustomerSupplierDAO().GetCustomerSupplierBy(customerSupplierId.Value);
@@ -213,8 +214,8 @@ namespace DTO.Management.Store
             // only rows still listed can be matched below.
             entity.OrderItems = entity.OrderItems.Where(x => req.OrderItems.Any(y => y.Id == x.Id)).ToList();
 
-            var customerSupplierKind = req.OrderType == OrderTypes.Customer ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Individual}'");
+            var customerSupplierKind = req.OrderType == OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
+            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
             if (customerSupplierId != null )
             {
                 // The customer or supplier is reloaded only when none is set or the resolved Id
@@ -414,8 +415,8 @@ namespace DTO.Management.Store
         /// </exception>
         private async Task<OrderItemVO> GetRowDetailsVO(UpdateOrderRowDetailsDTO req, bool IsNewRow = true)
         {
-            var type = req.Type == OrderTypes.Customer ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var id = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{type}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Individual}'");
+            var type = req.Type == OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
+            var id = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{type}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
             Data.VO.Accounts.CustomerSupplierVO? customerSupplier = null;
             if (id != null)
             {
@@ -459,13 +460,13 @@ namespace DTO.Management.Store
             }
 
             orderItem.ItemPrice = req.ItemPrice;
-            // Supplier orders use the Juridical default tax and customer orders use the Acceptive
-            // one.
-            var taxKind = req.Type == OrderTypes.Supplier ? Data.VO.Accounts.TaxVO.TaxKinds.Juridical : Data.VO.Accounts.TaxVO.TaxKinds.Acceptive;
+            // Purchase orders use the default purchase tax and sale orders the default sale
+            // tax.
+            var taxKind = req.Type == OrderTypes.Purchase ? Data.VO.Accounts.TaxVO.TaxKinds.PurchaseTax : Data.VO.Accounts.TaxVO.TaxKinds.SaleTax;
             var tax =  await new TaxDAO().GetDefaultTax(taxKind);
-            // The last argument is true only for items whose tax kind is TaxIncluded. The row
+            // The last argument is true only for items whose tax kind is Inclusive. The row
             // returned by InsertTaxForItem replaces the local row.
-            orderItem = await _be.InsertTaxForItem(orderItemList, item, 0, tax, item.TaxKind == ItemVO.TaxKinds.TaxIncluded);
+            orderItem = await _be.InsertTaxForItem(orderItemList, item, 0, tax, item.TaxKind == ItemVO.TaxKinds.Inclusive);
             return orderItem;
         }
 

@@ -3,7 +3,6 @@ using Business.Commons;
 using Business.IIS;
 using Data;
 using DTO.Models;
-using DTO.Models.System;
 using Microsoft.Extensions.Logging;
 using System.IO.Compression;
 
@@ -20,7 +19,7 @@ namespace DTO.Management.System
         {
             cfg.AddProfile<DataBaseProfile>();
 
-        }, loggerFactory).CreateMapper();
+        }).CreateMapper();
 
         private DataBaseBE _be = new();
         public async Task<ResponseDTO> SetDataBaseConnection(DataBaseDTO req)

@@ -1,14 +1,13 @@
 using APIUpdateAPP;
 using Business.IIS;
 using Data.VO.IIS;
-using DTO.Models.System;
 using FluentFTP;
 using FluentFTP.Client.BaseClient;
 using FluentFTP.Exceptions;
 using System.Collections.Concurrent;
 using System.Net;
 using System.Threading.Channels;
-using static DTO.Models.System.UpdateDownloadDTO;
+using static DTO.Management.System.UpdateDownloadDTO;
 using Path = System.IO.Path;
 
 namespace DTO.Management.System;

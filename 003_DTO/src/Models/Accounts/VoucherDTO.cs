@@ -1,7 +1,6 @@
 using AutoMapper;
 using Data.VO.Accounts;
 
-using MethodDecorator.Fody.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

@@ -1,4 +1,5 @@
 using AutoMapper;
+using Data.CommonMethods;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
