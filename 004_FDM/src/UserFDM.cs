@@ -8,14 +8,11 @@ namespace FDM
     using Data.VO;
     using Data.VO.Store;
     using Data.VO.HR.HRCommon;
-    using Data.VO.HR.Payroll;
     using Data.VO.Commons;
     using Data.DAO.Commons;
     using Business.Store;
     using System;
     using Data.DAO.HR.HRCommon;
-    using Data.VO.LocalService;   
-    using Data.VO.Carts;
     using Data.VO.Accounts;
     using Data.VO.Store.StockTransfer;
     using Data.VO.UserAccess;
@@ -24,21 +21,11 @@ namespace FDM
     using Data.VO.Maintenance;
     using Data.DAO.Maintenance;
     using Data.DAO.Settings;
-    using Data.DAO.Commons.Printers;
     using System.Net.Mail;
     using Data.DAO;
-    using Data.DAO.Commons.Peripherals;
-    using Data.VO.Settings.General.Accounting;
     using System.IO;
     using Business.Commons;
-    using Data.VO.AutoCompleteProperties;
     using Data.DAO.Accounts;
-    using Data.DAO.Settings.RestaurantReservationPortal;
-    using Business.Settings.RestaurantReservationPortal;
-    using Data.VO.Accounts.Voucher;
-    using Business.Report.Log;
-    using Data.VO.Log.PrintLog;
-    using Data.DAO.Log.PrintLog;
 
     /// <summary>
     /// Screen-facing wrapper over user business and data objects; most methods create a fresh BE or

@@ -1,7 +1,5 @@
 using Business.AI.OCR;
 using Data.DAO.Commons;
-using Data.IDAO.DAO.Sertifications;
-using Data.Services.AI;
 using System;
 using System.Threading.Tasks;
 

@@ -1,6 +1,5 @@
 using Business.Accounts;
 using Data.DAO.Accounts;
-using Data.IDAO.DAO.Accounts;
 using Data.VO.Accounts;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using Business.Store;
 using Business.Commons;
 using Data.DAO.RealEstate;
 using Business;
-using Data.VO.HR.Payroll;
 using Data.VO.Commons;
 using Data.VO.Store;
 using Business.HR;

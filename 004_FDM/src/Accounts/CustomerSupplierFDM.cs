@@ -6,13 +6,8 @@ namespace FDM.Accounts
     using System.Data;
     using Business.Accounts;
     using Business.Accounts.Representative;
-    using Business.Construction;
-    using Business.Documents;
-    using Business.FileManagement;
     using Business.RealEstate;
-    using Business.RealEstate.WayBills;
     using Business.Settings;
-    using Business.Ticket;
     using Data;
     using Data.DAO.Accounts;
     using Data.VO.Accounts;
@@ -20,12 +15,8 @@ namespace FDM.Accounts
     using Data.VO.Commons;
     using Data.VO.Construction;
     using Data.VO.CRM;
-    using Data.VO.Documents;
     using Data.VO.RealEstate;
-    using Data.VO.RealEstate.WayBills;
-    using Data.VO.Ticket;
     using FDM;
-    using Fiscal;
 
     /// <summary>
     /// FDM.Accounts.CustomerSupplierFDM

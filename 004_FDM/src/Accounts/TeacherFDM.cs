@@ -5,25 +5,16 @@ namespace FDM.Accounts
     using System.Collections.Generic;
     using System.Linq.Expressions;
     using Business.Accounts;
-    using Business.Construction;
-    using Business.FixedAssets;
-    using Business.Invoice;
     using Business.RealEstate;
     using Data;
     using Data.DAO.Accounts;
     using Data.DAO.Commons;
     using Data.DAO.Construction;
-    using Data.DAO.FixedAssets;
-    using Data.DAO.Invoice;
     using Data.DAO.Settings;
     using Data.VO.Accounts;
     using Data.VO.Accounts.Representative;
     using Data.VO.Commons;
     using Data.VO.Construction;
-    using Data.VO.FixedAssets;
-    using Data.VO.Invoice;
-    using Data.VO.PointOfSale;
-    using Data.VO.Production;
     using Data.VO.RealEstate;
 
     /// <summary>

@@ -1,9 +1,7 @@
 using Business.CRM;
-using Data.DAO.CRM;
 using Data.Search.CRM;
 using Data.VO.Accounts.Representative;
 using Data.VO.CRM;
-using Data.VO.FileContents;
 
 namespace FDM.CRM;
 

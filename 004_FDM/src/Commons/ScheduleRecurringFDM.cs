@@ -1,5 +1,4 @@
 using Business.Commons;
-using Business.DBTableDataHandler;
 using Business.RealEstate;
 using Data;
 using Data.DAO.Commons;

@@ -1,5 +1,4 @@
 using Business.Commons;
-using Business.DataBaseHandler;
 using Data;
 using Data.Search;
 using Data.VO.Accounts;

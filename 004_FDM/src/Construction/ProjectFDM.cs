@@ -1,4 +1,3 @@
-using Business.Construction;
 using Data.DAO.Construction;
 using Data.VO.Construction;
 

@@ -1,7 +1,6 @@
 #nullable disable
 using Business.FixedAsset;
 using Data.DAO.FixedAsset;
-using Data.SearchForms.FixedAsset;
 using Data.VO.FixedAsset;
 
 namespace FDM.FixedAsset;

@@ -1,6 +1,5 @@
 using Business.FixedAsset;
 using Data.DAO.FixedAsset;
-using Data.SearchForms.FixedAsset;
 using Data.VO.FixedAsset;
 
 namespace FDM.FixedAsset;

@@ -3,7 +3,6 @@ using System.Data;
 using Business.FixedAsset;
 using Data.CommonMethods;
 using Data.DAO.FixedAsset;
-using Data.SearchForms.FixedAsset;
 using Data.VO.FixedAsset;
 
 namespace FDM.FixedAsset;

@@ -4,7 +4,6 @@ using Data;
 using Data.DAO.HR;
 using Data.DAO.HR.Vacation;
 using Data.VO.HR;
-using Data.VO.HR.EmployeeCommon;
 using Data.VO.HR.HRCommon;
 using Data.VO.HR.Salary;
 using Data.VO.HR.Vacation;

@@ -1,6 +1,3 @@
-using Business.License;
-using Business.License.Decode;
-using Data.VO.Lincense;
 using System.Security.Cryptography;
 
 namespace FDM.License

@@ -1,5 +1,3 @@
-using Attachments.DAO;
-using Attachments.VO;
 using Business.Maintenance;
 using Data;
 using Data.DAO.Maintenance;
@@ -8,7 +6,6 @@ using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
 using Data.VO.Maintenance;
 using Data.VO.RealEstate;
-using Enums.StaticValues;
 using System;
 using System.Collections.Generic;
 using System.Linq;

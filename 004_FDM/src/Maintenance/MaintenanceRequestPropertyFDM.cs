@@ -4,7 +4,6 @@ using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
 using Data.VO.Maintenance;
 using Data.VO.RealEstate;
-using Enums.StaticValues;
 
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,6 @@ using Data;
 using Data.DAO.Maintenance;
 using Data.VO.Accounts;
 using Data.VO.Maintenance;
-using Enums.StaticValues;
 
 using System;
 using System.Collections.Generic;

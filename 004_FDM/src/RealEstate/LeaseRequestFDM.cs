@@ -1,6 +1,5 @@
 using Business.RealEstate;
 using Data.DAO.RealEstate;
-using Data.EntityHelper.RealEstate;
 using Data.Search.RealEstate;
 using Data.VO.RealEstate;
 using System;

@@ -1,5 +1,4 @@
 using Data.DAO.RealEstate;
-using Data.HelperClasses;
 using Data.VO.Accounts.Representative;
 using Data.VO.RealEstate;
 using System;

@@ -1,8 +1,6 @@
 using Business.RealEstate;
-using Data.Contracts;
 using Data.DAO.Accounts;
 using Data.DAO.RealEstate;
-using Data.HelperClasses;
 using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
 using Data.VO.Commons;

@@ -1,5 +1,4 @@
 using Data;
-using Data.DAO.Revision;
 using Data.VO.Revision;
 using System;
 using System.Collections.Generic;

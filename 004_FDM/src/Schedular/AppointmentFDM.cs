@@ -1,6 +1,4 @@
 using Business.Schedular;
-using Data.DAO.Schedular;
-using Data.VO.Schedular;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

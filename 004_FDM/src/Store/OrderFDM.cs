@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using Business.Accounts;
-using Business.Accounting;
 using Business.AI.OCR.OCRInventory;
 using Business.Store;
 using Data;
@@ -20,7 +19,6 @@ using System.Collections;
 using Data.DAO.Accounts;
 using Data.DAO.Store;
 using Data.Search;
-using Data.Services.AI;
 using Data.VO.Store.Reports;
 
 

@@ -4,7 +4,6 @@ using Business.Store;
 using Data.DAO.Store;
 using Data.VO.Store;
 using System.Threading.Tasks;
-using Business.Accounting;
 using Data.DAO;
 using Data.Search.Store;
 

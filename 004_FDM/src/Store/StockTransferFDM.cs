@@ -12,7 +12,6 @@ using System.Collections.Generic;
 using Data.VO.Accounts;
 using System;
 using Business.Accounts;
-using Data.VO.Store.BarCode;
 using Data.Search.Store;
 namespace FDM.Store
 {

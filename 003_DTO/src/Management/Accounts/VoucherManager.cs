@@ -248,13 +248,13 @@ namespace DTO.Management.Accounts
             var toDate = req.ToDate.ValidateFuture(10, true);
 
             // User, properties, branch and beneficiary entity are passed as null, and the
-            // exclusion list is empty, so only the request filters narrow the list.
-            var objects = await _be.GetVoucherListBy(text: req.Text, fromDate: fromDate, toDate: toDate,
+            // user list is empty, so only the request filters narrow the list.
+            var objects = await _be.GetVoucherListBy(code: req.Text, from: fromDate, to: toDate,
                 fromCode: req.FromCode, toCode: req.ToCode, specialNumber: req.SpecialNumber, bookNumber: req.BookNumber,
                 document: req.Document, user: null, voucherKind: req.VoucherKind, voucherType: req.VoucherType,
-                isPosted: req.IsPosted, voucherProperties: null, branch: null,
-                exceptionIds: new List<Guid>(),
-                beneficiaryName: req.BeneficiaryName,beneficiary:null);
+                isPosted: req.IsPosted, voucherProperty: null, branch: null,
+                userIds: new List<Guid>(),
+                beneficiaryName: req.BeneficiaryName,customerSupplier:null);
 
             return mapper.MapPagedResult<VoucherDTO, VoucherVO>(objects, req);
         }

@@ -1,5 +1,4 @@
 using Data.DAO.HR.Attendance;
-using Data.SearchForms.HR.Attendance;
 using Data.VO.HR.Attendance;
 using Data.VO.HR;
 using Data.CommonMethods;

@@ -1,6 +1,5 @@
 using Business.HR.Attendance;
 using Data.DAO.HR.Attendance;
-using Data.SearchForms.HR.Attendance;
 using Data.VO.HR.Attendance;
 using Data.VO.HR;
 using System.Data;
