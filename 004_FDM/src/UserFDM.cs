@@ -36,7 +36,7 @@ namespace FDM
         /// <summary>
         /// Only search.Code is passed on; FromCode and ToCode are ignored here.
         /// </summary>
-        public async Task<IList<UserVO>> GetUsersBy(df search)
+        public async Task<IList<UserVO>> GetUsersBy(Search search)
         {
             return await new UserBE().GetBy(search.Code);
         }
@@ -96,7 +96,7 @@ namespace FDM
         /// <summary>
         /// As with GetUsersBy, only the Code of the search object is forwarded.
         /// </summary>
-        public async Task<IList<StoreVO>> GetGroupsForUser(df search, StoreVO.Kinds Kind, UserVO user)
+        public async Task<IList<StoreVO>> GetGroupsForUser(Search search, StoreVO.Kinds Kind, UserVO user)
         {
             return await new UserBE().GetGroupsForUser(search.Code, Kind, user);
         }
@@ -107,7 +107,7 @@ namespace FDM
         /// <summary>
         /// Search criteria for the user screens; only Code is read by this class.
         /// </summary>
-        public class df : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
             public int ToCode { get; set; }

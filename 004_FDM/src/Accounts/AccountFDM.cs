@@ -335,7 +335,7 @@ namespace FDM.Accounts
         {
             // The node type is fixed at Detail, so only detail-level employee documents are
             // listed.
-            return await new DocumentDAO().GetEmployeeDocumentsBy(AccountVO.NodeTypes.Detail, text);
+            return await new DocumentDAO().GetEmployeeDocumentsBy(AccountVO.NodeTypes.Sub, text);
         }
         public async Task<IList<ItemSerialNumberVO>> GetItemSerialNumbers(string text, Guid itemId, List<Guid> serialNumberIds)
         {

@@ -27,7 +27,7 @@ namespace FDM.Accounts
         /// <summary>
         /// Searching class for filtering.
         /// </summary>
-        public class CustomerSupplierSearch : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             /// <summary>
             /// Gets/sets FromCode for filtering.
@@ -71,7 +71,7 @@ namespace FDM.Accounts
         /// <param name="search">Search parameters (search string, filter string, start item number, max item number.</param>
         /// <returns>All customers from a database</returns>
         /// <date>17.03.2008</date>
-        public async System.Threading.Tasks.Task<IList<CustomerSupplierVO>> GetCustomerSupplyListBy(CustomerSupplierSearch search)
+        public async System.Threading.Tasks.Task<IList<CustomerSupplierVO>> GetCustomerSupplyListBy(Search search)
         {
             // Only Code, ParentId, Kind, To, RepIds, CustomerId and IncludeLeads are forwarded;
             // From, FromCode and ToCode set on the search have no effect on this query.

@@ -27,7 +27,7 @@ namespace FDM.Accounts
         /// A single search object serves every ledger, trial balance, balance sheet and cost centre
         /// report below, and each method reads only the fields it needs.
         /// </summary>
-        public class TeacherSearch : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public bool ViewInvoiceDetails { get; set; }
 
@@ -162,7 +162,7 @@ namespace FDM.Accounts
         /// Comparison, Monthly and Yearly each call their own method with the same argument list;
         /// any other type falls through to the general trial balance, which drops Type and Numbers.
         /// </summary>
-        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetTrialBalanceBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetTrialBalanceBy(Search search)
         {
             var be = new TrialBalanceBE();
             if (search.Type == TrialBalanceVO.Types.Comparison)
@@ -215,7 +215,7 @@ namespace FDM.Accounts
             return await be.GetGeneralTrialBalance(search.ShowParent, search.ShowZeroAccount, search.Currency, search.Branch, search.TreeLevel, search.From, search.To, search.AccountMain);
         }
 
-        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetTaxReturnTotalBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetTaxReturnTotalBy(Search search)
         {
             return await new TrialBalanceBE().GetTaxReturnTotalBy(search.Currency, search.Branch, search.From, search.To);
         }
@@ -224,7 +224,7 @@ namespace FDM.Accounts
         /// Same dispatch as GetTrialBalanceBy, except that the cost centre root is passed instead
         /// of the account root.
         /// </summary>
-        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetCostCenterTrialBalanceBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetCostCenterTrialBalanceBy(Search search)
         {
             var be = new CostCenterTrialBalanceBE();
             if (search.Type == TrialBalanceVO.Types.Comparison)
@@ -275,7 +275,7 @@ namespace FDM.Accounts
             return await be.GetGeneralTrialBalance(search.ShowParent, search.ShowZeroAccount, search.Currency, search.Branch, search.TreeLevel, search.From, search.To, search.costCenterMain);
         }
 
-        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetTeacherBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetTeacherBy(Search search)
         {
             // Arguments go by position into a long list; adding or reordering a field means
             // changing this call to match the business method's signature.
@@ -293,29 +293,29 @@ namespace FDM.Accounts
         /// <param name="search">Search parameters.</param>
         /// <returns>IList<TeacherVO>.</returns>
         /// <date>08/07/2009</date>
-        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetGeneralLedgerBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetGeneralLedgerBy(Search search)
         {
             // Unlike the other ledger queries, this one also filters by property.
             return await new TeacherBE().GetGeneralLedgerBy(search.Code, search.accountIds, search.CustomerIds, search.CostCenterIds, search.From, search.To, search.Currency, search.FromCode, search.ToCode, search.Branch, search.VoucherKind, search.PreviousBalance, search.RangeKind, search.GroupByDate, search.PropertyID);
         }
 
-        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetCostCenterTeacherBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetCostCenterTeacherBy(Search search)
         {
             return await new TeacherBE().GetCostCenterTeacherBy(search.Code, search.accountIds, search.CustomerIds, search.CostCenterIds, search.From, search.To, search.Currency, search.FromCode, search.ToCode, search.Branch, search.VoucherKind, search.PreviousBalance, search.RangeKind, search.GroupByDate, search.ProjectIds, search.ReportType);
         }
 
-        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetCostCenterAccountTeacherBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetCostCenterAccountTeacherBy(Search search)
         {
             // Only this variant forwards IgnoreCostCenterInInvoiceVoucher.
             return await new TeacherBE().GetCostCenterAccountTeacherBy(search.Code, search.accountIds, search.CustomerIds, search.CostCenterIds, search.From, search.To, search.Currency, search.FromCode, search.ToCode, search.Branch, search.VoucherKind, search.PreviousBalance, search.RangeKind, search.GroupByDate, search.IgnoreCostCenterInInvoiceVoucher, search.ProjectIds);
         }
 
-        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetCustomerSupplierBalanceBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetCustomerSupplierBalanceBy(Search search)
         {
             return await new TrialBalanceBE().GetCustomerSupplierBalanceBy(search.From, search.To, search.CustomerIds, search.accountIds, search.ShowZeroAccount, search.ClientKind, search.Branch, search.Currency, search.CostCenterIds, search.ParentIds);
         }
 
-        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetBalanceSheet(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TrialBalanceVO>> GetBalanceSheet(Search search)
         {
             var be = new TrialBalanceBE();
             // A value of 0 picks the balance sheet account types and also passes the income
@@ -329,7 +329,7 @@ namespace FDM.Accounts
             return await be.BalanceSheet(search.ShowParent, search.ShowZeroAccount, search.Currency, search.Branch, search.TreeLevel, search.From, search.To, search.AccountTypesIncomeStatment, search.AccountMain, null, search.AccountTypeReport, search.CostCenterIds);
         }
 
-        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetCostCenterBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetCostCenterBy(Search search)
         {
             // Goes to the data layer directly and uses only Code, AccountId and the date range.
             return await new TeacherDAO().GetCostCenterBy(search.Code, search.AccountId, search.From, search.To);
@@ -359,7 +359,7 @@ namespace FDM.Accounts
             return await new CostCenterDAO().GetCostCenterByParent(mainIds);
         }
 
-        public async System.Threading.Tasks.Task<IList<ContactVO>> GetContactBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<ContactVO>> GetContactBy(Search search)
         {
             return await new ContactDAO().GetContactBy(search.CustomerIds, search.From, search.To, search.Code, search.Branch);
         }
@@ -382,7 +382,7 @@ namespace FDM.Accounts
             return await new ProjectDAO().GetProjectsByParent(mainIds);
         }
 
-        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetProjectTeacherBy(TeacherSearch search)
+        public async System.Threading.Tasks.Task<IList<TeacherVO>> GetProjectTeacherBy(Search search)
         {
             // Takes the same arguments as GetCostCenterTeacherBy and differs only in the business
             // method it calls.

@@ -7,7 +7,7 @@ namespace FDM.Accounts
 
     public class UserTrackerFDM : FDMBase
     {
-        public class UserTrackerSearch : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             /// <summary>
             /// Gets/sets FromCode for filtering.
@@ -32,7 +32,7 @@ namespace FDM.Accounts
             public List<Guid> UserIds { get; set; } = new List<Guid>();
         }
 
-        public async System.Threading.Tasks.Task<IList<UserTrackerVO>> GetBy(UserTrackerSearch search)
+        public async System.Threading.Tasks.Task<IList<UserTrackerVO>> GetBy(Search search)
         {
             // Only Code, EntityId, the date range and UserIds are forwarded; FromCode, ToCode and
             // User are not used here.

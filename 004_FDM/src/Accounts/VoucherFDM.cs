@@ -26,7 +26,7 @@ namespace FDM.Accounts;
 public class VoucherFDM : FDMBase
 {
     ////جست و جوی رسید و پرداخت
-    public class VoucherSearch : BaseFromToSearch
+    public class Search : BaseFromToSearch
     {
         public int FromCode { get; set; }
         public int ToCode { get; set; }
@@ -79,7 +79,7 @@ public class VoucherFDM : FDMBase
     /// UserKind, Note and SearchByVoucherDate are ignored here, so setting them does not filter
     /// vouchers.
     /// </summary>
-    public async Task<IList<VoucherVO>> GetVoucherListBy(VoucherSearch search)
+    public async Task<IList<VoucherVO>> GetVoucherListBy(Search search)
     {
         return await new VoucherBE().GetVoucherListBy(search.Code, search.From, search.To, search.FromCode, search.ToCode, search.SpecialNumber, search.BookNumber, search.Document, search.User, search.VoucherKind, search.VoucherType, search.IsPosted, search.VoucherProperty, search.Branch, search.UserIds, search.BeneficiaryName, search.CustomerSupplier);
     }
@@ -100,7 +100,7 @@ public class VoucherFDM : FDMBase
     /// The parameter named Kind is capitalised and passed by position, so renaming it does not
     /// affect callers that pass it positionally.
     /// </summary>
-    public async Task<ArrayList?> GetObjectList(VoucherPropertiesVO voucherProperty, VoucherVO.VoucherKinds Kind, Guid voucherId, CostCenterVO.ObjectKinds objectKind)
+    public async Task<ArrayList?> GetObjectList(VoucherPropertiesVO voucherProperty, VoucherVO.VoucherKinds Kind, Guid voucherId, CostCenterVO.ObjectKinds objectKind = CostCenterVO.ObjectKinds.CostCenter)
     {
         return await new VoucherBE().GetObjectList(voucherProperty, Kind, voucherId, objectKind);
     }
@@ -144,7 +144,7 @@ public class VoucherFDM : FDMBase
     /// Uses a different subset of the search than GetVoucherListBy: cheque filters such as Account,
     /// BankName, ChequeStatus and Bank apply, while SpecialNumber, Document and IsPosted do not.
     /// </summary>
-    public async Task<IList<VoucherChequeVO>> GetCheques(VoucherSearch search) => await new VoucherChequeDAO().GetCheques(search.From, search.To, search.VoucherKind, search.User, search.FromCode, search.ToCode, search.Account, search.BankName, search.BookNumber, search.ChequeStatus, search.Code, search.DateSearch, search.CustomerSupplier, search.UserKind, search.Bank);
+    public async Task<IList<VoucherChequeVO>> GetCheques(Search search) => await new VoucherChequeDAO().GetCheques(search.From, search.To, search.VoucherKind, search.User, search.FromCode, search.ToCode, search.Account, search.BankName, search.BookNumber, search.ChequeStatus, search.Code, search.DateSearch, search.CustomerSupplier, search.UserKind, search.Bank);
     public async Task<BankVO?> GetBankByCode(string code) => await new BankDAO().GetBankByCode(code);
 
     public async Task<VoucherVO?> GetNewVoucherCheque(VoucherChequeVO voucherCheque) => await new VoucherChequeBE().GetNewVoucherCheque(voucherCheque);
@@ -155,9 +155,9 @@ public class VoucherFDM : FDMBase
     public async Task<VoucherVO?> GetVoucherForChequeById(Guid id) => await new VoucherDAO().GetVoucherForChequeById(id);
     /// <summary>
     /// Takes its criteria from the lease search type in the real-estate layer, not from
-    /// VoucherSearch.
+    /// Search.
     /// </summary>
-    public async Task<IList<VoucherVO>?> GetLeaseVouvherReportBy(LeaseFDM.ua search)
+    public async Task<IList<VoucherVO>?> GetLeaseVouvherReportBy(LeaseFDM.Search search)
     {
         return await new VoucherBE().GetLeaseVouvherReportBy(search.Code, search.From, search.To, search.ParentId, search.FromCode, search.ToCode, search.CostCenter, search.Tenant, search.RentalKind, search.RealEstateUnit, search.Status, search.Kind, search.LeaseDateSearch, search.UnitTypeId, search.RealEstateIds);
     }

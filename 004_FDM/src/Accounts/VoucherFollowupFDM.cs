@@ -10,7 +10,7 @@ public class VoucherFollowupFDM : FDMBase
     /// FromCode, ToCode, ToUser and Note are declared but never passed to the query, so they do not
     /// narrow the result.
     /// </summary>
-    public class VoucherFollowupSearch : BaseFromToSearch
+    public class Search : BaseFromToSearch
     {
         public int FromCode { get; set; }
         public int ToCode { get; set; }
@@ -26,7 +26,7 @@ public class VoucherFollowupFDM : FDMBase
     /// Only the date range, voucher kind, status, sending user and invoice kind are passed on;
     /// ToUser is not used as a filter.
     /// </summary>
-    public async Task<IList<FollowupVO>?> GetVoucherFollowupBy(VoucherFollowupSearch search)
+    public async Task<IList<FollowupVO>?> GetVoucherFollowupBy(Search search)
     {
         return await new FollowupDAO().GetBy(search.From, search.To, search.VoucherKind, search.Status, search.FromUser,
             search.InvoiceKind);

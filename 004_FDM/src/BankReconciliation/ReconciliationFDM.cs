@@ -67,7 +67,7 @@ namespace FDM.BankReconciliation
         /// <summary>
         /// Search criteria for GetReconciliationBy; From, To and Branch come from BaseFromToSearch.
         /// </summary>
-        public class apg : Search.BaseFromToSearch
+        public class apg : BaseFromToSearch
         {
             public Int32 FromCode { get; set; }
             public Int32 ToCode { get; set; }

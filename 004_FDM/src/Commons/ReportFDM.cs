@@ -46,7 +46,7 @@ namespace FDM.Commons
             return await new ReportBE().Persist(reports);
         }
 
-        public async Task<IList<OnlineReportVO>> GetOnlineReportBy(string formID, string mode , Guid? propertyId)
+        public async Task<IList<OnlineReportVO>> GetOnlineReportBy(string formID, string mode , Guid? propertyId = null)
         {
             return await new ReportBE().GetOnlineReportBy(formID, mode, propertyId);
         }

@@ -32,7 +32,7 @@ namespace FDM.Commons
             IList<Guid> parentIdList = null
 )where T:AppBaseEntity,new()
         {
-            return await _be.Search<T>(kind, searchText, null, default(Guid), parentIdList, null, null, default(Guid), ItemVO.Filters.Normal, null, null, null, null, null, null, false, null, null);
+            return await _be.Search<T>(kind, searchText, null, default(Guid), parentIdList, null, null, default(Guid), ItemVO.Filters.None, null, null, null, null, null, null, false, null, null);
         }
 
         /// <summary>

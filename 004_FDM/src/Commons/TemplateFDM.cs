@@ -19,7 +19,7 @@ namespace FDM.Commons
     /// </summary>
     public class TemplateFDM
     {
-        public async Task<IList<TemplateVO>> GetBy(String str, TemplateVO.Kinds kind = TemplateVO.Kinds.Pdf, Boolean isEditable = false)
+        public async Task<IList<TemplateVO>> GetBy(String str, TemplateVO.Kinds kind = TemplateVO.Kinds.All, Boolean isEditable = false)
         {
             return await new TemplateBE().GetBy(str, kind, isEditable);
         }

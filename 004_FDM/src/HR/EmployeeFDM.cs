@@ -125,7 +125,7 @@ namespace FDM.HR
         /// record's outcome is reported in the returned string.
         /// </summary>
         public async Task<string> ImportFromExcel(DataTable list,
-                                                       CommonMethods.ExcelRecordMessages excelRecordMessages)
+                                                       Data.CommonMethods.ExcelRecordMessages excelRecordMessages)
         {
             return await new EmployeeBE()
                 .ImportFromExcel(

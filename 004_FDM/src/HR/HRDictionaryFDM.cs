@@ -42,7 +42,7 @@ namespace FDM.HR
             var retVal = await new HRDictionaryDAO().GetBy(id);
             // The comparison is ordinal and case-sensitive, so only the exact string bs01 matches.
             // retVal is assumed to be non-null here.
-            if (retVal.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.Factor
+            if (retVal.SalaryElementKind == HRDictionaryVO.SalaryElementKinds.BasicSaraly
                 && retVal.Code.Equals("bs01")
                 && !retVal.IsDefault)
             {

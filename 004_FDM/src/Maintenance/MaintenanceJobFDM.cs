@@ -19,7 +19,7 @@ namespace FDM.Maintenance
         /// Filter for listing jobs. FromCode and ToCode are plain ints, so they default to 0 when
         /// unset. Note is never passed to the query.
         /// </summary>
-        public class MaintenanceJobSearch : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
 
             public int FromCode { get; set; }
@@ -39,7 +39,7 @@ namespace FDM.Maintenance
         /// Besides these fields, the inherited From, To, Branch and Code are forwarded to the query
         /// in a fixed positional order.
         /// </summary>
-        public async Task<IList<MaintenanceJobVO>?> GetMaintenanceJobsBy(MaintenanceJobSearch search)
+        public async Task<IList<MaintenanceJobVO>?> GetMaintenanceJobsBy(Search search)
         {
 
 

@@ -32,7 +32,7 @@ namespace FDM.RealEstate
         /// Search criteria shared by lease lookups, reports and dashboard charts; the Boolean flags
         /// choose which payment totals the report computes.
         /// </summary>
-        public class LeaseSearch : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
             public int ToCode { get; set; }
@@ -69,7 +69,7 @@ namespace FDM.RealEstate
         /// Only active units are requested; the other filters are fixed to empty values so that
         /// just parent, code range, branch and the real estate list narrow the result.
         /// </summary>
-        public async Task<IList<RealEstateUnitVO>> GetAvailableRealEstateUnits(LeaseSearch search)
+        public async Task<IList<RealEstateUnitVO>> GetAvailableRealEstateUnits(Search search)
             => await new RealEstateUnitBE().GetAvailableRealEstateUnits(search.ParentId, search.Code,
             search.FromCode, search.ToCode, null, search.Branch, "", RealEstateUnitVO.Statuses.Active, Guid.Empty,
             null, search.RealEstateIds);
@@ -78,14 +78,14 @@ namespace FDM.RealEstate
         /// Passes Guid.Empty as the lease id so the report covers every matching lease; the payment
         /// flags come from the search as the screen set them.
         /// </summary>
-        public async Task<IList<LeaseVO>> GetMainLeaseReportBy(LeaseSearch search) => await new LeaseBE().GetLeaseReportBy(search.Code, search.From, search.To,
+        public async Task<IList<LeaseVO>> GetMainLeaseReportBy(Search search) => await new LeaseBE().GetLeaseReportBy(search.Code, search.From, search.To,
             search.ParentId, search.FromCode, search.ToCode, search.CostCenter, search.Tenant, search.RentalKind, search.RealEstateUnit,
             search.Status, search.Kind, search.DateSearch, search.UnitTypeId, search.RealEstateIds, Guid.Empty,
             search.PaymentCashCount, search.CashTotal, search.PaymentChequeCount, search.ChequeTotal, search.YearlyRentalPrice,
             search.ReturnedChequeCount, search.ReturnedChequeAmount, search.PDCCount, search.PDCAmountLeft,
             search.CollectdChequeCount, search.CollectdChequeAmountPaid);
 
-        public async Task<ArrayList> GetLeasesDashboard(LeaseSearch search)
+        public async Task<ArrayList> GetLeasesDashboard(Search search)
              => await new LeaseBE().GetLeasesDashboard(search.From, search.To, search.RealEstateIds, search.Branch);
 
         public async Task<string> LeaseUpdateClassification(LeaseVO lease) => await new LeaseBE().LeaseUpdateClassification(lease);
@@ -143,7 +143,7 @@ namespace FDM.RealEstate
         /// Looks up one lease through the report query so it carries the same computed totals as a
         /// report row.
         /// </summary>
-        public async Task<LeaseVO> GetLeaseReportBy(LeaseSearch search, Guid leaseId)
+        public async Task<LeaseVO> GetLeaseReportBy(Search search, Guid leaseId)
         {
             // Fixes the first five payment flags to true and the rest to false, whatever the
             // search holds, so only those totals are filled in.
@@ -181,28 +181,28 @@ namespace FDM.RealEstate
 
         public async Task<IList<LeaseAdditionalFeeVO>> GetLeaseAdditionalFees() => await new LeaseBE().GetLeaseAdditionalFees();
 
-        public async Task<IList<LeaseReportVO>> GetChartLeasesCollectionData(LeaseSearch search) => await new LeaseBE().GetLeasesCollection(search.From, search.To, search.RealEstateIds, search.Branch);
+        public async Task<IList<LeaseReportVO>> GetChartLeasesCollectionData(Search search) => await new LeaseBE().GetLeasesCollection(search.From, search.To, search.RealEstateIds, search.Branch);
 
-        public async Task<IList<RealEstateUnitVO>> GetChartLeasesStatusData(LeaseSearch search) => await new LeaseBE().GetLeasesStatus(search.From, search.To, search.RealEstateIds, search.Branch);
+        public async Task<IList<RealEstateUnitVO>> GetChartLeasesStatusData(Search search) => await new LeaseBE().GetLeasesStatus(search.From, search.To, search.RealEstateIds, search.Branch);
 
         /// <summary>
         /// Differs from the taxable chart below only in the tax kind passed.
         /// </summary>
-        public async Task<IList<RealEstateUnitVO>> GetChartNonTaxableData(LeaseSearch search) => await new RealEstateUnitBE().GetUnitTypeByTaxKind(search.From, search.To, search.RealEstateIds, search.Branch, RealEstateTemplateVO.TaxKinds.NonTaxable);
+        public async Task<IList<RealEstateUnitVO>> GetChartNonTaxableData(Search search) => await new RealEstateUnitBE().GetUnitTypeByTaxKind(search.From, search.To, search.RealEstateIds, search.Branch, RealEstateTemplateVO.TaxKinds.NonTaxable);
 
-        public async Task<IList<RealEstateUnitVO>> GetChartTaxableData(LeaseSearch search) => await new RealEstateUnitBE().GetUnitTypeByTaxKind(search.From, search.To, search.RealEstateIds, search.Branch, RealEstateTemplateVO.TaxKinds.Taxable);
+        public async Task<IList<RealEstateUnitVO>> GetChartTaxableData(Search search) => await new RealEstateUnitBE().GetUnitTypeByTaxKind(search.From, search.To, search.RealEstateIds, search.Branch, RealEstateTemplateVO.TaxKinds.Taxable);
 
         /// <summary>
         /// Takes no date range, unlike the other charts; only the real estate list and branch
         /// filter it.
         /// </summary>
-        public async Task<IList<RealEstateUnitVO>> GetChartLeaseExpiredData(LeaseSearch search) => await new LeaseBE().GetLeaseExpiredBy(search.RealEstateIds, search.Branch);
+        public async Task<IList<RealEstateUnitVO>> GetChartLeaseExpiredData(Search search) => await new LeaseBE().GetLeaseExpiredBy(search.RealEstateIds, search.Branch);
 
         /// <summary>
         /// Calls the overload that takes the date range, so this gives lease report rows rather
         /// than units.
         /// </summary>
-        public async Task<IList<LeaseReportVO>> GetChartLeasesData(LeaseSearch search) => await new LeaseBE().GetLeaseExpiredBy(search.From, search.To, search.RealEstateIds, search.Branch);
+        public async Task<IList<LeaseReportVO>> GetChartLeasesData(Search search) => await new LeaseBE().GetLeaseExpiredBy(search.From, search.To, search.RealEstateIds, search.Branch);
 
         public async Task<String> AutoRenewLeaseList(IList<LeaseVO> leaseList) => await new LeaseBE().AutoRenewLeaseList(leaseList);
         

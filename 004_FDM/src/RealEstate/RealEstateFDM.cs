@@ -16,7 +16,7 @@ namespace FDM.RealEstate
         /// <summary>
         /// Search criteria for buildings; only Code and ParentId are used by the list lookup here.
         /// </summary>
-        public class RealEstateSearch : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
             public int ToCode { get; set; }
@@ -38,7 +38,7 @@ namespace FDM.RealEstate
         /// <summary>
         /// The code range and CalcTo are not passed on; only code and parent filter the list.
         /// </summary>
-        public async Task<IList<RealEstateVO>> GetRealEstateListBy(RealEstateSearch search) => await new RealEstateBE().GetRealEstateListBy(search.Code, search.ParentId);
+        public async Task<IList<RealEstateVO>> GetRealEstateListBy(Search search) => await new RealEstateBE().GetRealEstateListBy(search.Code, search.ParentId);
 
         public async Task<RealEstateVO> GetById(Guid id) { RealEstateDAO by = new(); return await by.GetById(id); }
 

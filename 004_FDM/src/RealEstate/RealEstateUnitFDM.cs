@@ -22,7 +22,7 @@ namespace FDM.RealEstate
         /// Search criteria for the unit screen and unit reports; Flexi is the free text filter for
         /// list lookups.
         /// </summary>
-        public class RealEstateUnitSearch : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public string Flexi { get; set; }
             public int FromCode { get; set; }
@@ -58,7 +58,7 @@ namespace FDM.RealEstate
         /// Passes Guid.Empty as the unit id so every matching unit is returned, and sends the Flexi
         /// text in the text slot.
         /// </summary>
-        public async Task<IList<RealEstateUnitVO>> GetRealEstateUnitListBy(RealEstateUnitSearch search) => await new RealEstateUnitDAO().GetRealEstateUnitListBy(search.ParentId,
+        public async Task<IList<RealEstateUnitVO>> GetRealEstateUnitListBy(Search search) => await new RealEstateUnitDAO().GetRealEstateUnitListBy(search.ParentId,
             search.Flexi, search.FromCode, search.ToCode, search.CostCenter, search.Branch, search.Note, search.Status,
             search.RealEstateUnitTypeId, search.RealEstateKind, search.RealEstateIds, Guid.Empty,
             search.PaymentCashCount, search.CashTotal, search.PaymentChequeCount,
@@ -66,7 +66,7 @@ namespace FDM.RealEstate
 
         public async Task<RealEstateUnitVO> GetById(Guid realEstateUnitId) => await new RealEstateUnitBE().GetBy(realEstateUnitId);
 
-        public async Task<RealEstateUnitVO> GetNewRealEstateUnit(RealEstateVO pareent) => await new RealEstateUnitBE().GetNewRealEstateUnit(pareent);
+        public async Task<RealEstateUnitVO> GetNewRealEstateUnit(RealEstateVO pareent = null) => await new RealEstateUnitBE().GetNewRealEstateUnit(pareent);
 
         public async Task<RealEstateVO> GetRealEstate(Guid id) => await new RealEstateDAO().GetById(id);
 
@@ -84,7 +84,7 @@ namespace FDM.RealEstate
         /// Looks up one unit through the list query; unlike the list call it sends Code instead of
         /// Flexi in the text slot.
         /// </summary>
-        public async Task<RealEstateUnitVO> GetBy(RealEstateUnitSearch search, Guid realEstateUnitId)
+        public async Task<RealEstateUnitVO> GetBy(Search search, Guid realEstateUnitId)
         {
             // The first four payment flags are fixed to true and IsReport to false, whatever the
             // search holds.

@@ -18,7 +18,7 @@ namespace FDM.School
         /// Search criteria for the grade fee screen, adding a code range, the user and the fee kind
         /// to the shared from/to fields.
         /// </summary>
-        public class GradeFeeSearch : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
             public int ToCode { get; set; }

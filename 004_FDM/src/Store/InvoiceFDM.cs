@@ -75,7 +75,7 @@ namespace FDM.Store
         /// here has no effect on reports that do not pass it along. Collection members start empty
         /// rather than null, so callers can add to them without creating the list first.
         /// </summary>
-        public class fi : Data.BaseFromToSearch
+        public class fi : BaseFromToSearch
         {
             public IList<Guid> ItemIds { get; set; } = new List<Guid>();
             public bool DueDate { get; set; }
@@ -467,9 +467,9 @@ namespace FDM.Store
 
             if (kind == InvoiceVO.Kinds.Sale)
             {
-                return await be.GetTaxsBy("", TaxVO.TaxKinds.Sales);
+                return await be.GetTaxsBy("", TaxVO.TaxKinds.SaleTax);
             }
-            return await be.GetTaxsBy("", TaxVO.TaxKinds.Purchase);
+            return await be.GetTaxsBy("", TaxVO.TaxKinds.PurchaseTax);
         }
 
         public async Task<string> GetItemBalanceNotification(InvoiceItemVO invoiceItem, InvoiceVO.Kinds invoiceKind)
@@ -754,7 +754,7 @@ namespace FDM.Store
             decimal accountCredit = 0;
             // The balance comes from TeacherDAO even though the subject is a customer or supplier;
             // the out parameters carry the two account totals.
-            new TeacherDAO().GetCustomerSupplyAccountBalance(customerSupplier, out accountDebit, out accountCredit);
+            new TeacherDAO().GetCustomerSupplyAccountBalance(customerSupplier, ref accountDebit, ref accountCredit);
             sum = accountCredit - accountDebit;
             return sum;
         }

@@ -126,7 +126,7 @@ namespace FDM.Store
         {
             // Fixed arguments: empty text, false flag, no filter and five nulls, so only the group
             // id narrows the result.
-            return await new ItemBE().GetBy(groupId, "", false, ItemVO.Filters.NoFilter, null, null, null, null, null);
+            return await new ItemBE().GetBy(groupId, "", false, ItemVO.Filters.None, null, null, null, null, null);
         }
 
         public async Task<string> Persist(IList<ItemQRVO> itemQAVOs)

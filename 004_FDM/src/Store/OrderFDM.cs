@@ -94,7 +94,7 @@ namespace FDM.Store
             /// it.
             /// </summary>
             public OrderWorksheetVO.ItemSupplierVisibility ItemSupplierVisibility { get; set; } =
-                OrderWorksheetVO.ItemSupplierVisibility.DisplayAll;
+                OrderWorksheetVO.ItemSupplierVisibility.All;
             public string ClientName { get; set; }
             public string BankName { get; set; }
             public string Note { get; set; }
@@ -121,7 +121,7 @@ namespace FDM.Store
         {
             // Fetches every item in the group: an empty name filter, inactive items excluded, the
             // All filter, and no further narrowing.
-            return await new ItemBE().GetBy(groupId, "", false, ItemVO.Filters.All, null, null, null, null, null);
+            return await new ItemBE().GetBy(groupId, "", false, ItemVO.Filters.None, null, null, null, null, null);
         }
 
         #endregion
@@ -297,8 +297,8 @@ namespace FDM.Store
             // The tax kind is the opposite of the order type: Input orders get OutputTax and every
             // other type gets InputTax. An empty name filter returns every tax of that kind.
             if (orderType == OrderVO.OrderTypes.Input)
-                return await be.GetTaxsBy("", TaxVO.TaxKinds.OutputTax);
-            return await be.GetTaxsBy("", TaxVO.TaxKinds.InputTax);
+                return await be.GetTaxsBy("", TaxVO.TaxKinds.SaleTax);
+            return await be.GetTaxsBy("", TaxVO.TaxKinds.PurchaseTax);
         }
 
         public async Task<IList<OrderItemVO>> GetOrderItemStatusBy(mv search)

@@ -15,7 +15,7 @@ public class SalaryCalculationFDM : FDMBase
 {
 
 
-    public class SalaryCalculationSearch : BaseFromToSearchWithEmployee
+    public class Search : BaseFromToSearchWithEmployee
     {
         public IList<Guid> UserIds { get; set; } = new List<Guid>();
         public IList<Guid> DepartmentIds { get; set; } = new List<Guid>();
@@ -31,7 +31,7 @@ public class SalaryCalculationFDM : FDMBase
         public Data.VO.Commons.CommonVO.ToggleOption ShowZeroSalary { get; set; }
     }
 
-    public async Task<IList<SalaryCalculationVO>> GetSalaryCalculationListBy(SalaryCalculationSearch search)
+    public async Task<IList<SalaryCalculationVO>> GetSalaryCalculationListBy(Search search)
     {
         // The run list ignores Project, Classification and ShowZeroSalary; only the employee
         // listing and monthly report use those filters.
@@ -68,11 +68,11 @@ public class SalaryCalculationFDM : FDMBase
         // result message.
         return await new SalaryCalculationBE().createSalaryEntryVoucher(salaryCalculation);
     }
-    public async Task<IList<SalaryCalcEmployeeVO>> GetSalaryCalcEmployeeBy(SalaryCalculationSearch search)
+    public async Task<IList<SalaryCalcEmployeeVO>> GetSalaryCalcEmployeeBy(Search search)
     {
         return await new SalaryCalculationBE().GetSalaryCalcEmployeeBy(search.From, search.To, search.FromCode, search.ToCode, search.Branch, search.Employee, search.Code, search.UserIds, search.Note, search.DepartmentIds, search.Classification, search.Project, search.ShowZeroSalary);
     }
-    public async Task<IList<SalaryMonthlyReportVO>> GetSalaryMonthlyReport(SalaryCalculationSearch search)
+    public async Task<IList<SalaryMonthlyReportVO>> GetSalaryMonthlyReport(Search search)
     {
         return await new SalaryCalculationBE().GetSalaryMonthlyReport(search.From, search.To, search.FromCode, search.ToCode, search.Branch, search.Employee, search.Code, search.UserIds, search.Note, search.DepartmentIds, search.Classification, search.Project);
     }

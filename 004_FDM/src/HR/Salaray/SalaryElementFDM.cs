@@ -16,7 +16,7 @@ namespace FDM.HR.Salaray;
 /// </summary>
 public class SalaryElementFDM : FDMBase
 {
-    public class SalaryElementSearch : BaseFromToSearchWithEmployee
+    public class Search : BaseFromToSearchWithEmployee
     {
         public IList<Guid> UserIds { get; set; } = new List<Guid>();
         public int FromCode { get; set; }
@@ -46,7 +46,7 @@ public class SalaryElementFDM : FDMBase
         return await new SalaryElementBE().Delete(salaryElement);
     }
 
-    public async Task<IList<SalaryElementVO>> GetSalaryElementListBy(SalaryElementSearch search)
+    public async Task<IList<SalaryElementVO>> GetSalaryElementListBy(Search search)
     {
 
         // Argument order differs from the search property order; keep it in line with the business

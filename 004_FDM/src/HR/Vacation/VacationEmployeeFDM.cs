@@ -19,7 +19,7 @@ namespace FDM.HR.Vacation
     /// </summary>
     public class VacationEmployeeFDM : FDMBase
     {
-        public class VacationEmployeeSearch : BaseFromToSearchWithEmployee
+        public class Search : BaseFromToSearchWithEmployee
         {
             public int FromNumber { get; set; }
             public int ToNumber { get; set; }
@@ -34,7 +34,7 @@ namespace FDM.HR.Vacation
             public VacationVO? Vacation { get; set; }
         }
 
-        public async Task<IList<VacationEmployeeDetailVO>> GetVacationEmployeeDetailListBy(VacationEmployeeSearch search)
+        public async Task<IList<VacationEmployeeDetailVO>> GetVacationEmployeeDetailListBy(Search search)
         {
             // The lists are copied with ToList before passing, so the DAO gets its own List
             // instances rather than the search object's.

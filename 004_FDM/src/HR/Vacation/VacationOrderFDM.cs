@@ -18,7 +18,7 @@ namespace FDM.HR.Vacation;
 public class VacationOrderFDM : FDMBase
 {
 
-    public class VacationOrderSearch : BaseFromToSearchWithEmployee
+    public class Search : BaseFromToSearchWithEmployee
     {
         public IList<Guid> UserIds { get; set; } = new List<Guid>();
         /// <summary>
@@ -33,7 +33,7 @@ public class VacationOrderFDM : FDMBase
         public VacationOrderVO.VacationDateTypes DateTypes { get; set; }
     }
 
-    public async Task<IList<VacationOrderVO>> GetVacationOrderListBy(VacationOrderSearch search)
+    public async Task<IList<VacationOrderVO>> GetVacationOrderListBy(Search search)
     {
         return await new VacationOrderDAO().GetVacationOrderListBy(search.Code, search.From, search.To, search.FromCode, search.ToCode, search.UserIds, search.EmployeeIds, search.Branch, search.Vacation, search.DateTypes);
     }
@@ -71,7 +71,7 @@ public class VacationOrderFDM : FDMBase
         return await new VacationOrderDAO().IsLastVacationOrder(vacationOrder.Employee.Id, vacationOrder.ToDate, vacationOrder.Vacation.Id);
     }
 
-    public async Task<IList<VacationBalanceReportVO>> GetVacationBalanceBy(VacationOrderSearch search)
+    public async Task<IList<VacationBalanceReportVO>> GetVacationBalanceBy(Search search)
     {
         // Detailed balance uses both From and To, while the summary below takes only To as its
         // cut-off date.
@@ -84,7 +84,7 @@ public class VacationOrderFDM : FDMBase
         await new VacationRequestBE().getLastVacationOrders(vacationOrder);
     }
 
-    public async Task<IList<VacationBalanceReportVO>> GetVacationSummaryBalanceBy(VacationOrderSearch search)
+    public async Task<IList<VacationBalanceReportVO>> GetVacationSummaryBalanceBy(Search search)
     {
         return await new VacationBalanceReportDAO().GetVacationSummaryBalanceBy(search.Code, search.To, search.FromCode, search.ToCode, search.UserIds, search.EmployeeIds, search.Branch, search.Vacation);
     }
