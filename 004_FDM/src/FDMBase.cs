@@ -57,7 +57,7 @@ namespace FDM
         /// </summary>
         public async Task<IList<StoreVO>> getStoreGroupBy(StoreVO.Kinds kind, bool isSubOnly = false) => await new StoreDAO().GetForSearchCriteria(kind, isSubOnly);
         public async Task<IList<ItemVO>> GetItemRawByCode(string code, Guid groupId) => await new Business.Store.Manufacturing.ItemRawBE().GetItemRawBy(groupId, code);
-        public async Task<IList<TemplateVO>> GetTemplateBy(TemplateVO.Kinds kind) => await new TemplateDAO().GetByKind(kind: kind);
+        public async Task<IList<TemplateVO>> GetTemplateBy(TemplateVO.Kinds kind) => await new TemplateDAO().GetByKind(code: "", kind: kind);
         public async Task<MaintenanceModuleVO?> GetMaintenanceModuleById(Guid id) => await new MaintenanceModuleDAO().GetMaintenanceModuleById(id);
         public async Task<IList<ItemAttributeVO>> GetAttributeBy(ItemAttributeVO.Kinds kind) => await new ItemAttributeDAO().GetAttributeBy(kind);
         public async Task<IList<OnceOffCalculationSettingVO>> GetOnceOffCalculation_AllowanceBy(string? code) => await new OnceOffCalculationSettingDAO().GetOnceOffCalculation_AllowanceBy(code);
@@ -242,7 +242,7 @@ namespace FDM
         /// </summary>
         public async Task<IList<TaxVO>?> GetTaxsBy(TaxVO.TaxKinds taxKind) => await new TaxDAO().GetTaxsBy("", taxKind);
         public async Task<IList<RealEstateVO?>?> GetRealEstate(RealEstateVO.NodeTypes nodeType, string code) => await new RealEstateDAO().GetAll(nodeType, code);
-        public async Task<IList<RealEstateVO?>?> GetAllRealEstate(string code) => await new Business.RealEstate.RealEstateBE().GetRealEstateListBy(code);
+        public async Task<IList<RealEstateVO?>?> GetAllRealEstate(string code) => await new Business.RealEstate.RealEstateBE().GetRealEstateListBy(code, Guid.Empty);
         public async Task<IList<RealEstateVO?>?> GetAllForDropDownList(string? str) => await new Business.RealEstate.RealEstateBE().GetAllForDropDownList(str);
         public async Task<OrderVO?> getOrderByCode(string code, OrderPropertiesVO orderProperty) => await new OrderDAO().GetOrderBy(code, orderProperty);
         public async Task<OrderVO?> getOrderByCode(string code, OrderVO.OrderTypes orderType, OrderVO.Kinds kind, OrderVO.Statuses Notstatus) => await new OrderDAO().getOrderByCode(code, orderType, kind, Notstatus);

@@ -329,7 +329,7 @@ namespace FDM.Accounts
 
         public async Task<IList<CostCenterVO>> GetCostCenters(string text)
         {
-            return await new CostCenterDAO().GetBy(text);
+            return await new CostCenterDAO().GetBy(text, CostCenterVO.ObjectKinds.CostCenter);
         }
         public async Task<IList<DocumentVO>> GetEmployeeDocument(string text)
         {
@@ -448,7 +448,7 @@ namespace FDM.Accounts
 
         public async Task<IList<CustomerSupplierVO>> GetCustomerBalance(IList<CustomerSupplierVO> customerList)
         {
-            return await new CustomerSupplierBE().GetCustomerBalance(customerList);
+            return await new CustomerSupplierBE().GetCustomerBalance(customerList, null);
         }
         public async Task<IList<TaskVO>> GetTasksBy(string text)
         {

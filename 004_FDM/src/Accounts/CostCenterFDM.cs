@@ -89,7 +89,7 @@ namespace FDM.Accounts
         public async Task<CostCenterVO> GetCostCenterByCode(string code)
         {
             var dao = new CostCenterDAO();
-            return await dao.GetCostCenterByCode(code);
+            return await dao.GetCostCenterByCode(code, CostCenterVO.ObjectKinds.CostCenter);
         }
         public async Task<CostCenterVO> GetCostCenterByName(string name)
         {

@@ -137,7 +137,7 @@ public class VoucherFDM : FDMBase
         var db = new VoucherPropertiesDAO();
         return await db.GetBy(voucherProperty.Id);
     }
-    public async Task<IList<BankVO>> GetBankAll() => await new BankDAO().GetBanks();
+    public async Task<IList<BankVO>> GetBankAll() => await new BankDAO().GetBanks("");
 
     public async Task<VoucherVO?> GetOpeningBalance(Guid financialYearId, BranchVO? branch) => await new VoucherDAO().GetOpeningBalance(financialYearId, branch);
     /// <summary>

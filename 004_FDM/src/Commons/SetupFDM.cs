@@ -26,7 +26,7 @@ namespace FDM.Commons
         /// </summary>
         public async Task AdminPersist(UserVO user)
         {
-            await new UserBE().Persist(user);
+            await new UserBE().Persist(user, null);
             Data.AppBaseEntity.Instance.UserCurrentStatic = user;
         }
 

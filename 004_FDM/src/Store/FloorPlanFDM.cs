@@ -43,14 +43,14 @@ namespace FDM.Store
         /// </summary>
         public async Task<IList<TemplateVO>> GetFloorPlanTable_ByBranch()
         {
-            return await new TemplateBE().GetFloorPlanTable_ByBranch("", TemplateVO.Kinds.Floors);
+            return await new TemplateBE().GetFloorPlanTable_ByBranch("", TemplateVO.Kinds.Floors, false);
         }
         /// <summary>
         /// Same empty filter and Floor kind as above, but through TemplateBE.GetBy.
         /// </summary>
         public async Task<IList<TemplateVO>> GetFloors()
         {
-            return await new TemplateBE().GetBy("", TemplateVO.Kinds.Floors);
+            return await new TemplateBE().GetBy("", TemplateVO.Kinds.Floors, false);
         }
 
 

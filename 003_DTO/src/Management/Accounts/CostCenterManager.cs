@@ -16,7 +16,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmCostCenterItem", PermissionManager.ActionType.View)]
         public async Task<CostCenterDTO> GetCostCenterBy(CostCenterGet req)
         {
-            var reg = await new CostCenterDAO().GetCostCenterByCode(req.Code);
+            var reg = await new CostCenterDAO().GetCostCenterByCode(req.Code, CostCenterVO.ObjectKinds.CostCenter);
             return mapper.Map<CostCenterDTO>(reg);
         }
 
@@ -27,7 +27,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmCostCenterItem", PermissionManager.ActionType.Add)]
         public async Task<CostCenterDTO> GetNewCostCenter()
         {
-            var nw = await _be.GetNew();
+            var nw = await _be.GetNew(null, CostCenterVO.ObjectKinds.CostCenter);
             return mapper.Map<CostCenterDTO>(nw);
         }
         #endregion
@@ -41,9 +41,9 @@ namespace DTO.Management.Accounts
             // An empty or null ParentCode creates a top-level cost center; otherwise the parent is
             // looked up first so GetNew can place the new record under it.
             if (!string.IsNullOrEmpty(costCenterAdd.ParentCode))
-                fathe = await new CostCenterDAO().GetCostCenterByCode(costCenterAdd.ParentCode);
+                fathe = await new CostCenterDAO().GetCostCenterByCode(costCenterAdd.ParentCode, CostCenterVO.ObjectKinds.CostCenter);
 
-            var reg = await _be.GetNew(fathe);
+            var reg = await _be.GetNew(fathe, CostCenterVO.ObjectKinds.CostCenter);
 
             reg.LocalName = costCenterAdd.LocalName;
             reg.EnglishName = costCenterAdd.EnglishName;
@@ -82,13 +82,13 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmCostCenterItem", PermissionManager.ActionType.Edit)]
         public async Task<ResponseDTO> EditCostCenterBy(CostCenterEdit costCenterEdit)
         {
-            var reg = await new CostCenterDAO().GetCostCenterByCode(costCenterEdit.Code);
+            var reg = await new CostCenterDAO().GetCostCenterByCode(costCenterEdit.Code, CostCenterVO.ObjectKinds.CostCenter);
 
             // An empty ParentCode leaves the current parent unchanged, so this edit can move a
             // cost center but never detach it to the top level.
             if (!string.IsNullOrEmpty(costCenterEdit.ParentCode))
             {
-                var p = await new CostCenterDAO().GetCostCenterByCode(costCenterEdit.ParentCode);
+                var p = await new CostCenterDAO().GetCostCenterByCode(costCenterEdit.ParentCode, CostCenterVO.ObjectKinds.CostCenter);
                 reg.Parent = p;
             }
 
@@ -122,7 +122,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmCostCenterItem", PermissionManager.ActionType.Delete)]
         public async Task<ResponseDTO> DeleteCostCenterBy(CostCenterGet req)
         {
-            var reg = await new CostCenterDAO().GetCostCenterByCode(req.Code);
+            var reg = await new CostCenterDAO().GetCostCenterByCode(req.Code, CostCenterVO.ObjectKinds.CostCenter);
             // A missing code is reported as a business error instead of passing null to Delete.
             if (reg == null)
                 throw new Business.BEException("Code : " + req.Code, Business.BEException.MessageNumber.ObjectDoesnotExsit);
@@ -149,7 +149,7 @@ namespace DTO.Management.Accounts
         {
             // The whole match list is loaded here and paging is applied afterwards while mapping,
             // using the paging fields on req.
-            IList<CostCenterVO> mixlst = await new CostCenterDAO().GetBy(req.Text);
+            IList<CostCenterVO> mixlst = await new CostCenterDAO().GetBy(req.Text, CostCenterVO.ObjectKinds.CostCenter);
             return mapper.MapPagedResult<CostCenterDTO, CostCenterVO>(mixlst, req);
         }
         #endregion

@@ -45,7 +45,7 @@ namespace DTO.Management.Accounts
             vo.CellPhone = req.CellPhone;
             vo.HomeAdrees = req.HomeAdrees;
             vo.WorkAdrees = req.WorkAdrees;
-            var msg = await _be.Persist(vo);
+            var msg = await _be.Persist(vo, vo.AddAcountByDefault);
             var model = mapper.Map<CustomerSupplierDTO>(vo);
             var res = new ResponseDTO { Message = msg, Model = model };
             return res;
@@ -93,7 +93,7 @@ namespace DTO.Management.Accounts
             vo.CellPhone = req.CellPhone;
             vo.HomeAdrees = req.HomeAdrees;
             vo.WorkAdrees = req.WorkAdrees;
-            var msg = await _be.Persist(vo);
+            var msg = await _be.Persist(vo, vo.AddAcountByDefault);
             var model = mapper.Map<CustomerSupplierDTO>(vo);
             var res = new ResponseDTO { Message = msg, Model = model };
             return res;

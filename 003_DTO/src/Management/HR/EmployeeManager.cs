@@ -54,7 +54,7 @@ namespace DTO.Management.HR
         [PermissionHandler("frmEmployeeItem", PermissionManager.ActionType.Add)]
         public async Task<EmployeeDTO> GetNewEmployee()
         {
-            EmployeeVO BO = await _be.GetNewEmployee();
+            EmployeeVO BO = await _be.GetNewEmployee(null);
 
             var model = mapper.Map<EmployeeDTO>(BO);
 
@@ -68,7 +68,7 @@ namespace DTO.Management.HR
         [PermissionHandler("frmEmployeeItem", PermissionManager.ActionType.Add)]
         public async Task<ResponseDTO> AddNewEmployee(EmployeeAdd employeeAdd)
         {
-            var EmployeeBO = await _be.GetNewEmployee();
+            var EmployeeBO = await _be.GetNewEmployee(null);
 
             // Code and Number keep the values GetNewEmployee generated unless the request supplies
             // a non-empty code or a positive number; zero or a negative number falls back to the

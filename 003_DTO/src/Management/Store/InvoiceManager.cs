@@ -359,7 +359,7 @@ namespace DTO.Management.Store
 
             // A new row gets the computed price; for an existing row the caller's price is kept
             // and only the tax is recalculated.
-            if (IsNewRow) req.ItemPrice = await _be.GetItemPrice(Invoice, Item, Unit);
+            if (IsNewRow) req.ItemPrice = await _be.GetItemPrice(Invoice, Item, Unit, false);
 
             invoiceItem.ItemPrice = req.ItemPrice;
 

@@ -195,7 +195,7 @@ namespace DTO.Management.Store
             IList<Guid> groupIdList = await CommonBE.GetIdListOptionalBy<StoreVO>(req.GroupCodeList, nameof(req.GroupCodeList)
                 , $"AND entity.Kind = '{StoreVO.Kinds.ItemGroup}'");
 
-            var voList = await _be.GetItemListBy(groupIdList, req.Text);
+            var voList = await _be.GetItemListBy(groupIdList, req.Text, nameof(req.GroupCodeList));
 
             return mapper.MapPagedResult<ItemDTO, ItemVO>(voList, req);
         }

@@ -109,7 +109,7 @@ namespace DTO.Management.Store
             foreach (var row in req.OrderItems)
             {
                 var orderItem = new Data.VO.Store.OrderItemVO();
-                orderItem.Item = await CommonBE.GetEntityOrThrowByCode<Data.VO.Store.ItemVO>(row.ItemCode);
+                orderItem.Item = await CommonBE.GetEntityOrThrowByCode<Data.VO.Store.ItemVO>(row.ItemCode, nameof(row.ItemCode));
                 UpdateOrderRowDetailsDTO data1 = new UpdateOrderRowDetailsDTO()
                 {
                     ItemCode = row.ItemCode,
@@ -248,7 +248,7 @@ namespace DTO.Management.Store
                 {
                     // ایجاد ردیف جدید
                     orderItem = new Data.VO.Store.OrderItemVO();
-                    orderItem.Item = await CommonBE.GetEntityOrThrowByCode<Data.VO.Store.ItemVO>(orderItemEdit.ItemCode);
+                    orderItem.Item = await CommonBE.GetEntityOrThrowByCode<Data.VO.Store.ItemVO>(orderItemEdit.ItemCode, nameof(orderItemEdit.ItemCode));
                     UpdateOrderRowDetailsDTO data1 = new UpdateOrderRowDetailsDTO()
                     {
                         ItemCode = orderItemEdit.ItemCode,
@@ -379,11 +379,11 @@ namespace DTO.Management.Store
             {
                 // A currency code that does not resolve leaves currencyId null. The forced Value
                 // read in the call below then throws InvalidOperationException.
-                currencyId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CurrencyVO>(req.CurrencyCode);
+                currencyId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CurrencyVO>(req.CurrencyCode, nameof(req.CurrencyCode));
             }
             var fullDataEntity = await _be.GetOrderListBy(fromDate, toDate,req.DueDate, items,storeId, exchangeRateId, exchangeRatePackageId,
                 req.Kind, branch, currencyId!.Value, costCenter, req.ClientName, req.BookNumber, req.Document, req.Note, users, property,req.OrderType,req.StatusList ,
-                req.UseTime, req.FromTime, req.ToTime);
+                req.UseTime, req.FromTime, req.ToTime, null);
             return mapper.MapPagedResult<OrderDTO, OrderVO>(fullDataEntity, req);
    
 
@@ -423,7 +423,7 @@ namespace DTO.Management.Store
                 customerSupplier = await new CustomerSupplierDAO().GetCustomerSupplierBy(id.Value);
             }
             // An item code that cannot be found throws here, before any unit, price or tax lookup.
-            var itemId = await CommonBE.GetIdOrExceptionBy<ItemVO>(req.ItemCode);
+            var itemId = await CommonBE.GetIdOrExceptionBy<ItemVO>(req.ItemCode, nameof(req.ItemCode));
 
             Data.VO.Store.ItemVO item = await new ItemBE().GetItemById(itemId);
             Data.VO.Store.ItemAttributeVO unit = await new ItemUnitDAO().GetMainUnit(item);
@@ -456,7 +456,7 @@ namespace DTO.Management.Store
             // done.
             if (IsNewRow)
             {
-               req.ItemPrice = await _be.GetItemPrice(data, item, unit);
+               req.ItemPrice = await _be.GetItemPrice(data, item, unit, false);
             }
 
             orderItem.ItemPrice = req.ItemPrice;
