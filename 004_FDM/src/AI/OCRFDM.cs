@@ -1,3 +1,4 @@
+using Data.Services.AI;
 using Business.AI.OCR;
 using Data.DAO.Commons;
 using System;

@@ -1,3 +1,4 @@
+using Data.DAO.CRM;
 using Business.CRM;
 using Data.Search.CRM;
 using Data.VO.Accounts.Representative;

@@ -1,3 +1,4 @@
+using Business;
 using Business.Commons;
 using Data.Manager;
 

@@ -1,3 +1,4 @@
+using Business.Construction;
 using Data.DAO.Construction;
 using Data.VO.Construction;
 

@@ -1,3 +1,4 @@
+using Data.DAO.Revision;
 using Data;
 using Data.VO.Revision;
 using System;

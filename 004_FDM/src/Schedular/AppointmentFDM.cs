@@ -1,3 +1,5 @@
+using Data.DAO.Schedular;
+using Data.VO.Schedular;
 using Business.Schedular;
 using System;
 using System.Collections.Generic;

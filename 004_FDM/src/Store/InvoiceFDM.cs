@@ -1,3 +1,5 @@
+using Data.Services.AI;
+using Data.DAO.Revision;
 using Data;
 using Data.DAO.Settings;
 using Data.DAO.Store;

@@ -1,3 +1,4 @@
+using Data.Services.AI;
 using System;
 using System.Collections.Generic;
 using System.Data;
