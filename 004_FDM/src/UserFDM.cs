@@ -8,14 +8,11 @@ namespace FDM
     using Data.VO;
     using Data.VO.Store;
     using Data.VO.HR.HRCommon;
-    using Data.VO.HR.Payroll;
     using Data.VO.Commons;
     using Data.DAO.Commons;
     using Business.Store;
     using System;
     using Data.DAO.HR.HRCommon;
-    using Data.VO.LocalService;   
-    using Data.VO.Carts;
     using Data.VO.Accounts;
     using Data.VO.Store.StockTransfer;
     using Data.VO.UserAccess;
@@ -24,21 +21,11 @@ namespace FDM
     using Data.VO.Maintenance;
     using Data.DAO.Maintenance;
     using Data.DAO.Settings;
-    using Data.DAO.Commons.Printers;
     using System.Net.Mail;
     using Data.DAO;
-    using Data.DAO.Commons.Peripherals;
-    using Data.VO.Settings.General.Accounting;
     using System.IO;
     using Business.Commons;
-    using Data.VO.AutoCompleteProperties;
     using Data.DAO.Accounts;
-    using Data.DAO.Settings.RestaurantReservationPortal;
-    using Business.Settings.RestaurantReservationPortal;
-    using Data.VO.Accounts.Voucher;
-    using Business.Report.Log;
-    using Data.VO.Log.PrintLog;
-    using Data.DAO.Log.PrintLog;
 
     /// <summary>
     /// Screen-facing wrapper over user business and data objects; most methods create a fresh BE or
@@ -49,7 +36,7 @@ namespace FDM
         /// <summary>
         /// Only search.Code is passed on; FromCode and ToCode are ignored here.
         /// </summary>
-        public async Task<IList<UserVO>> GetUsersBy(df search)
+        public async Task<IList<UserVO>> GetUsersBy(Search search)
         {
             return await new UserBE().GetBy(search.Code);
         }
@@ -109,7 +96,7 @@ namespace FDM
         /// <summary>
         /// As with GetUsersBy, only the Code of the search object is forwarded.
         /// </summary>
-        public async Task<IList<StoreVO>> GetGroupsForUser(df search, StoreVO.Kinds Kind, UserVO user)
+        public async Task<IList<StoreVO>> GetGroupsForUser(Search search, StoreVO.Kinds Kind, UserVO user)
         {
             return await new UserBE().GetGroupsForUser(search.Code, Kind, user);
         }
@@ -120,7 +107,7 @@ namespace FDM
         /// <summary>
         /// Search criteria for the user screens; only Code is read by this class.
         /// </summary>
-        public class df : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
             public int ToCode { get; set; }

@@ -12,7 +12,7 @@ namespace DTO.Management
             // A null source means the lookup by code found nothing, so the error reports which
             // code could not be resolved instead of mapping null.
             if (source == null)
-                throw new Business.BEException(propertyName + " : " + code, Business.BEException.MessageNumber.CanNotBeResolvedByID);
+                throw new Business.BEException(propertyName + " : " + code, Business.BEException.MessageNumber.ObjectDoesnotExsit);
 
             var result = mapper.Map<TDestination>(source);
             if (result == null)
@@ -44,7 +44,7 @@ namespace DTO.Management
         }
 
         public static PagedResultDTO MapPagedResult<TDestination, T>(this IMapper mapper, IList<T> source, PagedBase pagedRequest)
-            where TDestination : DTOBase, new()
+            where TDestination : BaseDTO, new()
             where T : AppBaseEntity
         {
             IList<T> pageItems;

@@ -12,7 +12,6 @@ using Business.Store;
 using Business.Commons;
 using Data.DAO.RealEstate;
 using Business;
-using Data.VO.HR.Payroll;
 using Data.VO.Commons;
 using Data.VO.Store;
 using Business.HR;
@@ -330,13 +329,13 @@ namespace FDM.Accounts
 
         public async Task<IList<CostCenterVO>> GetCostCenters(string text)
         {
-            return await new CostCenterDAO().GetBy(text);
+            return await new CostCenterDAO().GetBy(text, CostCenterVO.ObjectKinds.CostCenter);
         }
         public async Task<IList<DocumentVO>> GetEmployeeDocument(string text)
         {
             // The node type is fixed at Detail, so only detail-level employee documents are
             // listed.
-            return await new DocumentDAO().GetEmployeeDocumentsBy(AccountVO.NodeTypes.Detail, text);
+            return await new DocumentDAO().GetEmployeeDocumentsBy(AccountVO.NodeTypes.Sub, text);
         }
         public async Task<IList<ItemSerialNumberVO>> GetItemSerialNumbers(string text, Guid itemId, List<Guid> serialNumberIds)
         {
@@ -449,7 +448,7 @@ namespace FDM.Accounts
 
         public async Task<IList<CustomerSupplierVO>> GetCustomerBalance(IList<CustomerSupplierVO> customerList)
         {
-            return await new CustomerSupplierBE().GetCustomerBalance(customerList);
+            return await new CustomerSupplierBE().GetCustomerBalance(customerList, null);
         }
         public async Task<IList<TaskVO>> GetTasksBy(string text)
         {

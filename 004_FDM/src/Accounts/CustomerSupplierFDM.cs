@@ -6,13 +6,8 @@ namespace FDM.Accounts
     using System.Data;
     using Business.Accounts;
     using Business.Accounts.Representative;
-    using Business.Construction;
-    using Business.Documents;
-    using Business.FileManagement;
     using Business.RealEstate;
-    using Business.RealEstate.WayBills;
     using Business.Settings;
-    using Business.Ticket;
     using Data;
     using Data.DAO.Accounts;
     using Data.VO.Accounts;
@@ -20,12 +15,8 @@ namespace FDM.Accounts
     using Data.VO.Commons;
     using Data.VO.Construction;
     using Data.VO.CRM;
-    using Data.VO.Documents;
     using Data.VO.RealEstate;
-    using Data.VO.RealEstate.WayBills;
-    using Data.VO.Ticket;
     using FDM;
-    using Fiscal;
 
     /// <summary>
     /// FDM.Accounts.CustomerSupplierFDM
@@ -36,7 +27,7 @@ namespace FDM.Accounts
         /// <summary>
         /// Searching class for filtering.
         /// </summary>
-        public class CustomerSupplierSearch : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             /// <summary>
             /// Gets/sets FromCode for filtering.
@@ -80,7 +71,7 @@ namespace FDM.Accounts
         /// <param name="search">Search parameters (search string, filter string, start item number, max item number.</param>
         /// <returns>All customers from a database</returns>
         /// <date>17.03.2008</date>
-        public async System.Threading.Tasks.Task<IList<CustomerSupplierVO>> GetCustomerSupplyListBy(CustomerSupplierSearch search)
+        public async System.Threading.Tasks.Task<IList<CustomerSupplierVO>> GetCustomerSupplyListBy(Search search)
         {
             // Only Code, ParentId, Kind, To, RepIds, CustomerId and IncludeLeads are forwarded;
             // From, FromCode and ToCode set on the search have no effect on this query.

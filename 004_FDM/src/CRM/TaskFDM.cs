@@ -1,9 +1,8 @@
-using Business.CRM;
 using Data.DAO.CRM;
+using Business.CRM;
 using Data.Search.CRM;
 using Data.VO.Accounts.Representative;
 using Data.VO.CRM;
-using Data.VO.FileContents;
 
 namespace FDM.CRM;
 

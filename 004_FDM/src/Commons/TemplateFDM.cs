@@ -4,19 +4,9 @@ using Data;
 using Data.DAO.Accounts;
 using Data.DAO.BankReconciliation;
 using Data.DAO.Commons;
-using Data.DAO.Lanyards;
-using Data.DAO.PrintingQueue;
-using Data.IDAO;
-using Data.Tools;
 using Data.VO.Accounts;
 using Data.VO.BankReconciliation;
 using Data.VO.Commons;
-using Data.VO.Lanyard;
-using Data.VO.NameCard;
-using Data.VO.PrintingQueue;
-using Data.VO.Stock;
-using Data.VO.Students;
-using Data.VO.Users;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -29,7 +19,7 @@ namespace FDM.Commons
     /// </summary>
     public class TemplateFDM
     {
-        public async Task<IList<TemplateVO>> GetBy(String str, TemplateVO.Kinds kind = TemplateVO.Kinds.Pdf, Boolean isEditable = false)
+        public async Task<IList<TemplateVO>> GetBy(String str, TemplateVO.Kinds kind = TemplateVO.Kinds.All, Boolean isEditable = false)
         {
             return await new TemplateBE().GetBy(str, kind, isEditable);
         }

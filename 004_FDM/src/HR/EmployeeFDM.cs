@@ -4,7 +4,6 @@ using Data;
 using Data.DAO.HR;
 using Data.DAO.HR.Vacation;
 using Data.VO.HR;
-using Data.VO.HR.EmployeeCommon;
 using Data.VO.HR.HRCommon;
 using Data.VO.HR.Salary;
 using Data.VO.HR.Vacation;
@@ -126,7 +125,7 @@ namespace FDM.HR
         /// record's outcome is reported in the returned string.
         /// </summary>
         public async Task<string> ImportFromExcel(DataTable list,
-                                                       CommonMethods.ExcelRecordMessages excelRecordMessages)
+                                                       Data.CommonMethods.ExcelRecordMessages excelRecordMessages)
         {
             return await new EmployeeBE()
                 .ImportFromExcel(

@@ -1,5 +1,5 @@
-using Data;
 using Data.DAO.Revision;
+using Data;
 using Data.VO.Revision;
 using System;
 using System.Collections.Generic;

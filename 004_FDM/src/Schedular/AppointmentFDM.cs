@@ -1,6 +1,6 @@
-using Business.Schedular;
 using Data.DAO.Schedular;
 using Data.VO.Schedular;
+using Business.Schedular;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,3 +1,5 @@
+using Data.Services.AI;
+using Data.DAO.Revision;
 using Data;
 using Data.DAO.Settings;
 using Data.DAO.Store;
@@ -17,28 +19,20 @@ using Business.SaudiRSD;
 using Business.Accounts;
 using Data.VO.Accounts;
 using Data.DAO.Accounts;
-using Data.VO.Sales;
 using Data.VO.Store.StockTransfer;
 using Data.VO.Accounts.Representative;
 using Data.VO.HR;
-using Data.VO.Store.InventoryItemSizes;
 using System.Collections;
 using Data.CommonMethods;
 using Business.Store.Manufacturing;
 using Data.VO.Store.Manufacturing;
 using Business.Commons.NgeniusPaymentMachine;
-using Data.VO.MetaData;
 using Data.DAO.School;
-using Data.DAO.Revision;
 using Business.AI.OCR.OCRInventory;
-using Data.Services.AI;
 using Data.Services.Inventory;
 using System.Data;
 using Data.CommonMethods;
 using Data.VO.Commons.Excel;
-using FDM.DataStructuring;
-using Data.VO.Mobile.Service;
-using Data.VO.Store.InventoryItemSizes;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,7 +40,6 @@ using System.Data;
 using System.Threading.Tasks;
 using Data;
 using Data.VO.Store;
-using Data.Services.AI;
 using static Data.VO.Store.InvoiceItemMovementVO;
 using Data.VO.Settings;
 using Data.Search.Store;
@@ -57,7 +50,6 @@ using AIFDM = FDM.AI;
 using Data.VO.Accounts.Representative;
 using static Data.VO.Accounts.VoucherVO;
 using Data.VO.Accounts;
-using Data.VO.Accounts.AutomaticVoucherRowFormula;
 
 namespace FDM.Store
 {
@@ -85,7 +77,7 @@ namespace FDM.Store
         /// here has no effect on reports that do not pass it along. Collection members start empty
         /// rather than null, so callers can add to them without creating the list first.
         /// </summary>
-        public class fi : Data.BaseFromToSearch
+        public class fi : BaseFromToSearch
         {
             public IList<Guid> ItemIds { get; set; } = new List<Guid>();
             public bool DueDate { get; set; }
@@ -477,9 +469,9 @@ namespace FDM.Store
 
             if (kind == InvoiceVO.Kinds.Sale)
             {
-                return await be.GetTaxsBy("", TaxVO.TaxKinds.Sales);
+                return await be.GetTaxsBy("", TaxVO.TaxKinds.SaleTax);
             }
-            return await be.GetTaxsBy("", TaxVO.TaxKinds.Purchase);
+            return await be.GetTaxsBy("", TaxVO.TaxKinds.PurchaseTax);
         }
 
         public async Task<string> GetItemBalanceNotification(InvoiceItemVO invoiceItem, InvoiceVO.Kinds invoiceKind)
@@ -764,7 +756,7 @@ namespace FDM.Store
             decimal accountCredit = 0;
             // The balance comes from TeacherDAO even though the subject is a customer or supplier;
             // the out parameters carry the two account totals.
-            new TeacherDAO().GetCustomerSupplyAccountBalance(customerSupplier, out accountDebit, out accountCredit);
+            new TeacherDAO().GetCustomerSupplyAccountBalance(customerSupplier, ref accountDebit, ref accountCredit);
             sum = accountCredit - accountDebit;
             return sum;
         }

@@ -1,10 +1,10 @@
+using Data.Services.AI;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using Business.Accounts;
-using Business.Accounting;
 using Business.AI.OCR.OCRInventory;
 using Business.Store;
 using Data;
@@ -20,7 +20,6 @@ using System.Collections;
 using Data.DAO.Accounts;
 using Data.DAO.Store;
 using Data.Search;
-using Data.Services.AI;
 using Data.VO.Store.Reports;
 
 
@@ -96,7 +95,7 @@ namespace FDM.Store
             /// it.
             /// </summary>
             public OrderWorksheetVO.ItemSupplierVisibility ItemSupplierVisibility { get; set; } =
-                OrderWorksheetVO.ItemSupplierVisibility.DisplayAll;
+                OrderWorksheetVO.ItemSupplierVisibility.All;
             public string ClientName { get; set; }
             public string BankName { get; set; }
             public string Note { get; set; }
@@ -123,7 +122,7 @@ namespace FDM.Store
         {
             // Fetches every item in the group: an empty name filter, inactive items excluded, the
             // All filter, and no further narrowing.
-            return await new ItemBE().GetBy(groupId, "", false, ItemVO.Filters.All, null, null, null, null, null);
+            return await new ItemBE().GetBy(groupId, "", false, ItemVO.Filters.None, null, null, null, null, null);
         }
 
         #endregion
@@ -299,8 +298,8 @@ namespace FDM.Store
             // The tax kind is the opposite of the order type: Input orders get OutputTax and every
             // other type gets InputTax. An empty name filter returns every tax of that kind.
             if (orderType == OrderVO.OrderTypes.Input)
-                return await be.GetTaxsBy("", TaxVO.TaxKinds.OutputTax);
-            return await be.GetTaxsBy("", TaxVO.TaxKinds.InputTax);
+                return await be.GetTaxsBy("", TaxVO.TaxKinds.SaleTax);
+            return await be.GetTaxsBy("", TaxVO.TaxKinds.PurchaseTax);
         }
 
         public async Task<IList<OrderItemVO>> GetOrderItemStatusBy(mv search)

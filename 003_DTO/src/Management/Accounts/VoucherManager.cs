@@ -1,10 +1,8 @@
 using Business;
 using Business.Accounts;
-using Business.CommonMethods;
 using Business.Commons;
 using Data;
 using Data.CommonMethods;
-using Data.Models;
 using Data.VO.Accounts;
 using DTO.Common.Permission;
 using DTO.Models;
@@ -227,7 +225,7 @@ namespace DTO.Management.Accounts
             var voucher = await new VoucherBE().GetVoucherByCode(req.Code, req.VoucherKind, voucherProperties);
             // A missing voucher is reported with its code; Edit and Get have no such check and
             // would fail on the null voucher.
-            if (voucher == null) throw new BEException("Code : " + req.Code, BEException.MessageNumber.MessageWasNotFound);
+            if (voucher == null) throw new BEException("Code : " + req.Code, BEException.MessageNumber.ObjectDoesnotExsit);
 
             // The voucher goes to the recycle bin, and IsDeleted is read back from the same object
             // for the response.
@@ -250,13 +248,13 @@ namespace DTO.Management.Accounts
             var toDate = req.ToDate.ValidateFuture(10, true);
 
             // User, properties, branch and beneficiary entity are passed as null, and the
-            // exclusion list is empty, so only the request filters narrow the list.
-            var objects = await _be.GetVoucherListBy(text: req.Text, fromDate: fromDate, toDate: toDate,
+            // user list is empty, so only the request filters narrow the list.
+            var objects = await _be.GetVoucherListBy(code: req.Text, from: fromDate, to: toDate,
                 fromCode: req.FromCode, toCode: req.ToCode, specialNumber: req.SpecialNumber, bookNumber: req.BookNumber,
                 document: req.Document, user: null, voucherKind: req.VoucherKind, voucherType: req.VoucherType,
-                isPosted: req.IsPosted, voucherProperties: null, branch: null,
-                exceptionIds: new List<Guid>(),
-                beneficiaryName: req.BeneficiaryName,beneficiary:null);
+                isPosted: req.IsPosted, voucherProperty: null, branch: null,
+                userIds: new List<Guid>(),
+                beneficiaryName: req.BeneficiaryName,customerSupplier:null);
 
             return mapper.MapPagedResult<VoucherDTO, VoucherVO>(objects, req);
         }

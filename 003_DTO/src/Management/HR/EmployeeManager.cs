@@ -1,13 +1,11 @@
 namespace DTO.Management.HR
 {
     using Common;
-    using Common.Permission;
+    using DTO.Common.Permission;
     using Data.VO.HR;
     using DTO.Models;
     using DTO.Models.HR;
     using System;
-    using System.Collections.Generic;
-    using System.Threading.Tasks;
 
     /// <summary>
     /// Each public method is gated by a PermissionHandler on "frmEmployeeItem" with the action
@@ -56,7 +54,7 @@ namespace DTO.Management.HR
         [PermissionHandler("frmEmployeeItem", PermissionManager.ActionType.Add)]
         public async Task<EmployeeDTO> GetNewEmployee()
         {
-            EmployeeVO BO = await _be.GetNewEmployee();
+            EmployeeVO BO = await _be.GetNewEmployee(null);
 
             var model = mapper.Map<EmployeeDTO>(BO);
 
@@ -70,7 +68,7 @@ namespace DTO.Management.HR
         [PermissionHandler("frmEmployeeItem", PermissionManager.ActionType.Add)]
         public async Task<ResponseDTO> AddNewEmployee(EmployeeAdd employeeAdd)
         {
-            var EmployeeBO = await _be.GetNewEmployee();
+            var EmployeeBO = await _be.GetNewEmployee(null);
 
             // Code and Number keep the values GetNewEmployee generated unless the request supplies
             // a non-empty code or a positive number; zero or a negative number falls back to the
@@ -134,7 +132,7 @@ namespace DTO.Management.HR
             // A missing code is reported as RecordNotFound with the code in the text.
             if (Id == null)
             {
-                throw new Business.BEException("Code : " + employeeEdit.Code, Business.BEException.MessageNumber.RecordNotFound);
+                throw new Business.BEException("Code : " + employeeEdit.Code, Business.BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             var employeeBO = await _be.GetEmployeeBy(Id.Value);
@@ -189,7 +187,7 @@ namespace DTO.Management.HR
 
             if (Id == null)
             {
-                throw new Business.BEException("Code : " + req.Code, Business.BEException.MessageNumber.RecordNotFound);
+                throw new Business.BEException("Code : " + req.Code, Business.BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             var EmployeeBO = await _be.GetEmployeeBy(Id.Value);

@@ -16,7 +16,6 @@ using FluentFTP;
 using System.Collections;
 using System.ComponentModel;
 using System.Linq.Expressions;
-using static Business.Main;
 using static Data.VO.Store.ItemVO;
 using static Data.VO.Store.StoreVO;
 using static DTO.Common.Permission.PermissionManager;
@@ -30,7 +29,7 @@ namespace DTO.Management.Store
     {
         Business.Store.ItemBE _be = new Business.Store.ItemBE();
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.Add)]
+        [PermissionHandler("frmItem", ActionType.Add)]
         public async Task<ItemDTO> GetNewItem(ItemNew req)
         {
             // Rejected before any lookup so a missing code gives a required-value error, not a
@@ -38,13 +37,13 @@ namespace DTO.Management.Store
             if (string.IsNullOrEmpty(req.ItemGroupCode))
             {
                 throw new BEException("ItemGroupCode",
-                    BEException.MessageNumber.ConstraintValueIsRequired);
+                    BEException.MessageNumber.FieldIsRequired);
             }
             var itemGroupVO = await new StoreDAO().GetByCode(StoreVO.Kinds.ItemGroup, req.ItemGroupCode);
             if (itemGroupVO == null)
             {
                 throw new BEException("ItemGroupCode : " + req.ItemGroupCode,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             // The blank item comes from the business layer for the group's id, so group-based
@@ -55,7 +54,7 @@ namespace DTO.Management.Store
             return result;
         }
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.Add)]
+        [PermissionHandler("frmItem", ActionType.Add)]
         public async Task<ResponseDTO> AddNewItem(ItemAdd req)
         {
 
@@ -63,7 +62,7 @@ namespace DTO.Management.Store
             if (gourpVO == null)
             {
                 throw new BEException("Group code : " + req.ItemGroupCode,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
             // Start from the same blank item GetNewItem returns, then overlay the request fields
             // so defaults survive for anything not sent.
@@ -93,14 +92,14 @@ namespace DTO.Management.Store
             };
         }
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.Edit)]
+        [PermissionHandler("frmItem", ActionType.Edit)]
         public async Task<ResponseDTO> EditItemBy(ItemEdit req)
         {
             var vo = await CommonBE.GetEntityByCode<ItemVO>(req.Code);
             if (vo == null)
             {
                 throw new BEException("Code : " + req.Code,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             // Code is written back with the value used for the lookup, so it never changes here.
@@ -140,28 +139,28 @@ namespace DTO.Management.Store
             };
         }
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.View)]
+        [PermissionHandler("frmItem", ActionType.View)]
         public async Task<ItemDTO> GetItemBy(ItemGet req)
         {
             var vo = await CommonBE.GetEntityByCode<ItemVO>(req.Code);
             if (vo == null)
             {
                 throw new BEException("Code : " + req.Code,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             var result = mapper.Map<ItemDTO>(vo);
             return result;
         }
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItem, ActionType.Delete)]
+        [PermissionHandler("frmItem", ActionType.Delete)]
         public async Task<ResponseDTO> DeleteItemBy(ItemGet req)
         {
             var vo = await CommonBE.GetEntityByCode<ItemVO>(req.Code);
             if (vo == null)
             {
                 throw new BEException("Code : " + req.Code,
-                    BEException.MessageNumber.RecordCode_NotExists);
+                    BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             // The model is built from the loaded item after deletion, so the response can still
@@ -184,7 +183,7 @@ namespace DTO.Management.Store
         }
 
 
-        [PermissionHandler(GeneralSetting.FormKey.frmItemIndex, ActionType.View)]
+        [PermissionHandler("frmItemIndex", ActionType.View)]
         public async Task<PagedResultDTO> GetItemListBy(ItemSearch req)
         {
             // A list holding one empty entry is cleared first, so a blank filter from the caller
@@ -196,7 +195,7 @@ namespace DTO.Management.Store
             IList<Guid> groupIdList = await CommonBE.GetIdListOptionalBy<StoreVO>(req.GroupCodeList, nameof(req.GroupCodeList)
                 , $"AND entity.Kind = '{StoreVO.Kinds.ItemGroup}'");
 
-            var voList = await _be.GetItemListBy(groupIdList, req.Text);
+            var voList = await _be.GetItemListBy(groupIdList, req.Text, nameof(req.GroupCodeList));
 
             return mapper.MapPagedResult<ItemDTO, ItemVO>(voList, req);
         }

@@ -7,10 +7,10 @@ using Data;
 using Data.CommonMethods;
 using Data.DAO.Accounts;
 using Data.DAO.Store;
+using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Store;
 using DTO.Common.Permission;
-using DTO.Common.Purge;
 using DTO.Models;
 using DTO.Models.Store;
 using System.Linq;
@@ -98,8 +98,8 @@ namespace DTO.Management.Store
 
             // Customer orders look up the Customer kind and every other order type looks up
             // Supplier. Only individual nodes qualify, so a group code resolves to nothing.
-            var customerSupplierKind = req.OrderType==OrderTypes.Customer ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Individual}'");
+            var customerSupplierKind = req.OrderType==OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
+            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
             if (customerSupplierId !=null)
             {
                 entity.CustomerSupplier = await new CustomerSupplierDAO().GetCustomerSupplierBy(customerSupplierId.Value);
@@ -109,7 +109,7 @@ namespace DTO.Management.Store
             foreach (var row in req.OrderItems)
             {
                 var orderItem = new Data.VO.Store.OrderItemVO();
-                orderItem.Item = await CommonBE.GetEntityOrThrowByCode<Data.VO.Store.ItemVO>(row.ItemCode);
+                orderItem.Item = await CommonBE.GetEntityOrThrowByCode<Data.VO.Store.ItemVO>(row.ItemCode, nameof(row.ItemCode));
                 UpdateOrderRowDetailsDTO data1 = new UpdateOrderRowDetailsDTO()
                 {
                     ItemCode = row.ItemCode,
@@ -214,8 +214,8 @@ namespace DTO.Management.Store
             // only rows still listed can be matched below.
             entity.OrderItems = entity.OrderItems.Where(x => req.OrderItems.Any(y => y.Id == x.Id)).ToList();
 
-            var customerSupplierKind = req.OrderType == OrderTypes.Customer ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Individual}'");
+            var customerSupplierKind = req.OrderType == OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
+            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
             if (customerSupplierId != null )
             {
                 // The customer or supplier is reloaded only when none is set or the resolved Id
@@ -248,7 +248,7 @@ namespace DTO.Management.Store
                 {
                     // ایجاد ردیف جدید
                     orderItem = new Data.VO.Store.OrderItemVO();
-                    orderItem.Item = await CommonBE.GetEntityOrThrowByCode<Data.VO.Store.ItemVO>(orderItemEdit.ItemCode);
+                    orderItem.Item = await CommonBE.GetEntityOrThrowByCode<Data.VO.Store.ItemVO>(orderItemEdit.ItemCode, nameof(orderItemEdit.ItemCode));
                     UpdateOrderRowDetailsDTO data1 = new UpdateOrderRowDetailsDTO()
                     {
                         ItemCode = orderItemEdit.ItemCode,
@@ -379,11 +379,11 @@ namespace DTO.Management.Store
             {
                 // A currency code that does not resolve leaves currencyId null. The forced Value
                 // read in the call below then throws InvalidOperationException.
-                currencyId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CurrencyVO>(req.CurrencyCode);
+                currencyId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CurrencyVO>(req.CurrencyCode, nameof(req.CurrencyCode));
             }
             var fullDataEntity = await _be.GetOrderListBy(fromDate, toDate,req.DueDate, items,storeId, exchangeRateId, exchangeRatePackageId,
                 req.Kind, branch, currencyId!.Value, costCenter, req.ClientName, req.BookNumber, req.Document, req.Note, users, property,req.OrderType,req.StatusList ,
-                req.UseTime, req.FromTime, req.ToTime);
+                req.UseTime, req.FromTime, req.ToTime, null);
             return mapper.MapPagedResult<OrderDTO, OrderVO>(fullDataEntity, req);
    
 
@@ -415,15 +415,15 @@ namespace DTO.Management.Store
         /// </exception>
         private async Task<OrderItemVO> GetRowDetailsVO(UpdateOrderRowDetailsDTO req, bool IsNewRow = true)
         {
-            var type = req.Type == OrderTypes.Customer ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var id = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{type}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Individual}'");
+            var type = req.Type == OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
+            var id = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{type}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
             Data.VO.Accounts.CustomerSupplierVO? customerSupplier = null;
             if (id != null)
             {
                 customerSupplier = await new CustomerSupplierDAO().GetCustomerSupplierBy(id.Value);
             }
             // An item code that cannot be found throws here, before any unit, price or tax lookup.
-            var itemId = await CommonBE.GetIdOrExceptionBy<ItemVO>(req.ItemCode);
+            var itemId = await CommonBE.GetIdOrExceptionBy<ItemVO>(req.ItemCode, nameof(req.ItemCode));
 
             Data.VO.Store.ItemVO item = await new ItemBE().GetItemById(itemId);
             Data.VO.Store.ItemAttributeVO unit = await new ItemUnitDAO().GetMainUnit(item);
@@ -456,17 +456,17 @@ namespace DTO.Management.Store
             // done.
             if (IsNewRow)
             {
-               req.ItemPrice = await _be.GetItemPrice(data, item, unit);
+               req.ItemPrice = await _be.GetItemPrice(data, item, unit, false);
             }
 
             orderItem.ItemPrice = req.ItemPrice;
-            // Supplier orders use the Juridical default tax and customer orders use the Acceptive
-            // one.
-            var taxKind = req.Type == OrderTypes.Supplier ? Data.VO.Accounts.TaxVO.TaxKinds.Juridical : Data.VO.Accounts.TaxVO.TaxKinds.Acceptive;
+            // Purchase orders use the default purchase tax and sale orders the default sale
+            // tax.
+            var taxKind = req.Type == OrderTypes.Purchase ? Data.VO.Accounts.TaxVO.TaxKinds.PurchaseTax : Data.VO.Accounts.TaxVO.TaxKinds.SaleTax;
             var tax =  await new TaxDAO().GetDefaultTax(taxKind);
-            // The last argument is true only for items whose tax kind is TaxIncluded. The row
+            // The last argument is true only for items whose tax kind is Inclusive. The row
             // returned by InsertTaxForItem replaces the local row.
-            orderItem = await _be.InsertTaxForItem(orderItemList, item, 0, tax, item.TaxKind == ItemVO.TaxKinds.TaxIncluded);
+            orderItem = await _be.InsertTaxForItem(orderItemList, item, 0, tax, item.TaxKind == ItemVO.TaxKinds.Inclusive);
             return orderItem;
         }
 
