@@ -1,5 +1,8 @@
 using Data;
 
+// The DAOs share one static session, which must not be used by two tests at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests.Data;
 
 /// <summary>

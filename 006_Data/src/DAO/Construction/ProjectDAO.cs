@@ -248,15 +248,15 @@ namespace Data.DAO.Construction
         }
 
         /// <summary>
-        /// Builds HQL text only and does not run it. The Sub node type is inlined as a quoted
-        /// literal rather than bound as a parameter.
+        /// Builds HQL text only and does not run it. The Sub node type is inlined as its stored
+        /// number rather than bound as a parameter.
         /// </summary>
         public static async Task<string> GetProjects()
         {
             var query = $@"
             SELECT project.Id,project.Code,project.Number,project.LocalName,project.EnglishName, project.CostCenterMandatory
             FROM ProjectVO as project
-            WHERE project.NodeType ='{ProjectVO.NodeTypes.Sub}'";
+            WHERE project.NodeType = {(int)ProjectVO.NodeTypes.Sub}";
 
             return query;
         }

@@ -144,12 +144,12 @@ namespace Data.DAO.RealEstate
                     $"SELECT Max(rentPrice.Price) " +
                     $"FROM RentPriceVO as rentPrice " +
                     $"WHERE rentPrice.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND rentPrice.RentalKind = '{RentPriceVO.RentalKinds.Yearly}'" +
+                    $"AND rentPrice.RentalKind = {(int)RentPriceVO.RentalKinds.Yearly}" +
                     $"), COALESCE(" +
                     $"(SELECT MAX(CAST(lease.Id as string)) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(CAST(lu.LeaseParent.Id as string)) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -157,7 +157,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.Code) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.Code) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -165,7 +165,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.RentalKind) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.RentalKind) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -173,7 +173,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.StartDate) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.StartDate) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -181,7 +181,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.EndDate) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.EndDate) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -189,7 +189,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.RentalValue) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.RentalValue) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -197,7 +197,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.Tenant.LocalName) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.Tenant.LocalName) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -205,7 +205,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.Tenant.EnglishName) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.Tenant.EnglishName) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -213,7 +213,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.Tenant.CellPhone) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.Tenant.CellPhone) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -221,7 +221,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.Tenant.LandPhone) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.Tenant.LandPhone) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -229,7 +229,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.Tenant.Email) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.Tenant.Email) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))," +
@@ -237,7 +237,7 @@ namespace Data.DAO.RealEstate
                     $"(SELECT MAX(lease.UnitCount) " +
                     $"FROM LeaseVO as lease " +
                     $"WHERE lease.RealEstateUnit.Id = realEstateUnit.Id " +
-                    $"AND lease.Status = '{LeaseVO.Statuses.Running}'" +
+                    $"AND lease.Status = {(int)LeaseVO.Statuses.Running}" +
                     $"),(SELECT MAX(lu.LeaseParent.UnitCount) " +
                     $"FROM LeaseUnitVO as lu " +
                     $"WHERE lu.Unit.Id = realEstateUnit.Id))");

@@ -1,4 +1,5 @@
 using Data.Mapping;
+using Data.VO.Accounts;
 using Data.VO.Store;
 
 namespace Data.VO.Maintenance
@@ -19,6 +20,14 @@ namespace Data.VO.Maintenance
         public virtual decimal CustomerAmount { get; set; }
         public virtual decimal InsuranceAmount { get; set; }
         public virtual InvoiceItemVO InvoiceItem { get; set; }
+        /// <summary>Set once the item went to an invoice line; cleared when that invoice is deleted.</summary>
+        public virtual bool IsInvoiced { get; set; }
+        /// <summary>Only items marked to be invoiced go to the job's invoices.</summary>
+        public virtual bool ToBeInvoiced { get; set; }
+        public virtual TaxVO Tax { get; set; }
+        public virtual decimal PercentageTax { get; set; }
+        public virtual decimal TaxAmount { get; set; }
+        public virtual decimal DiscountedMoney { get; set; }
     }
 
     public class MaintenanceStageItemMap : EntityWithIdMapping<MaintenanceStageItemVO>
@@ -36,6 +45,12 @@ namespace Data.VO.Maintenance
             References(e => e.Item, "Item").Cascade.None();
             References(e => e.Store, "Store").Cascade.None();
             References(e => e.InvoiceItem, "InvoiceItem").Cascade.None();
+            Map(e => e.IsInvoiced);
+            Map(e => e.ToBeInvoiced);
+            References(e => e.Tax, "Tax").Cascade.None();
+            Map(e => e.PercentageTax);
+            Map(e => e.TaxAmount);
+            Map(e => e.DiscountedMoney);
         }
     }
 }

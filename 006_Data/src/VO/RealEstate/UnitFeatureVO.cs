@@ -8,6 +8,10 @@ namespace Data.VO.RealEstate
     {
         public virtual RealEstateUnitVO RealEstateUnit { get; set; }
         public virtual ClassificationVO UnitFeature { get; set; }
+        /// <summary>Whether the unit has the feature; every feature is listed, the selected ones are the unit's.</summary>
+        public virtual bool IsSelected { get; set; }
+        public virtual string Description { get; set; }
+        public virtual decimal Quantity { get; set; }
     }
 
     public class UnitFeatureMap : EntityWithIdMapping<UnitFeatureVO>
@@ -16,6 +20,9 @@ namespace Data.VO.RealEstate
         {
             References(e => e.RealEstateUnit, "RealEstateUnit").Not.Nullable();
             References(e => e.UnitFeature, "UnitFeature").Cascade.None();
+            Map(e => e.IsSelected);
+            Map(e => e.Description);
+            Map(e => e.Quantity);
         }
     }
 }

@@ -1,0 +1,6 @@
+namespace Data.DAO.CRM
+{
+    public class TaskEventDAO : RepositoryBase
+    {
+    }
+}

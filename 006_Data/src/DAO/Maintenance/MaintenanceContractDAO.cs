@@ -1,0 +1,6 @@
+namespace Data.DAO.Maintenance
+{
+    public class MaintenanceContractDAO : RepositoryBase
+    {
+    }
+}

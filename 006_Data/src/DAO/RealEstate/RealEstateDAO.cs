@@ -1,0 +1,6 @@
+namespace Data.DAO.RealEstate
+{
+    public class RealEstateDAO : RepositoryBase
+    {
+    }
+}
