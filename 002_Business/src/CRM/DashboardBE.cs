@@ -1,7 +1,6 @@
 using Business.ERP;
 using Data.CommonMethods;
 using Data.DAO.Settings;
-using Data.DTO.CRM.Dashboard;
 using Data.Services.Common;
 using Data.VO.Commons;
 

@@ -8,12 +8,8 @@ using Business.Tools;
 using Data.DAO.Accounts;
 using Data.DAO.CRM;
 using Data.DAO.HR;
-using Data.DAO.Inventory;
-using Data.DAO.InventoryTransaction;
-using Data.DAO.Tools;
-using Data.Search.Accounts;
+using Data.DAO.Commons;
 using Data.Search.CRM;
-using Data.Search.Tools;
 using Data.VO;
 using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
@@ -123,8 +119,8 @@ namespace Business.CRM
         public async Task<TaskVO> NewTask()
         {
             TaskVO task = new TaskVO();
-            task.Number = await this.GetNextUniqueNumber(_dao, task, task.Number);
-            task.Code = await this.GetNextUniqueCode(_dao, task, task.Code);
+            task.Number = await _dao.GetNextUniqueNumber(task, task.Number);
+            task.Code = await _dao.GetNextUniqueCode(task, task.Code);
             task.DueDate = null;
             task.TaskEventList = new List<TaskEventVO>();
             return task;

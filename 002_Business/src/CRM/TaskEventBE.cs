@@ -3,18 +3,13 @@ using Business.Tools;
 using Data.DAO.Accounts;
 using Data.DAO.CRM;
 using Data.DAO.HR;
-using Data.DAO.Inventory;
-using Data.DAO.Tools;
-using Data.Search.Accounts;
+using Data.DAO.Commons;
 using Data.Search.CRM;
-using Data.Search.HR;
-using Data.Search.Tools;
 using Data.VO;
 using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
 using Data.VO.CRM;
 using Data.VO.HR;
-using IISSiteUpdater;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NHibernate.Mapping;
@@ -136,8 +131,8 @@ namespace Business.CRM
             string whereCondition = $"task.Id = '{taskParent.Id}'";
             // The code lookup takes the condition with a leading "AND" plus a full "Where" clause.
             // The number lookup below takes the bare condition.
-            taskEvent.Code = await this.GetNextUniqueCode(_dao, taskEvent, taskEvent.Code, "AND " + whereCondition, $"Where task.Id = '{taskParent.Id}'", leftJoin);
-            taskEvent.Number = await this.GetNextUniqueNumber(_dao, taskEvent, taskEvent.Number, whereCondition, leftJoin);
+            taskEvent.Code = await _dao.GetNextUniqueCode(taskEvent, taskEvent.Code, "AND " + whereCondition, $"Where task.Id = '{taskParent.Id}'", leftJoin);
+            taskEvent.Number = await _dao.GetNextUniqueNumber(taskEvent, taskEvent.Number, whereCondition, leftJoin);
             taskEvent.TaskParent = taskParent;
             taskEvent.ItemSequence = taskParent.TaskEventList.Count + 1;
             taskEvent.Status = TaskEventVO.EventStatus.Open;

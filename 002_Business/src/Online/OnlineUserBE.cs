@@ -33,7 +33,7 @@ namespace Business.Online
 			}
 
 			var user = await new UserBE().OnlineUserLogIn(userOnline);
-			OnlineUserSessionManager.LogIn(userOnline, user);
+			OnlineUserSessionManager.LogIn(userOnline, user, AppBaseEntity.IsAutoTranslater, AppBaseEntity.Fraction);
 			return userOnline;
 		}
 
@@ -45,7 +45,7 @@ namespace Business.Online
 				EnableLogIn = CommonVO.ToggleOption.Enable
 			};
 			var user = userId == null ? await new UserBE().OnlineUserLogIn(userOnline) : new UserVO() { Id = userId.Value };
-			OnlineUserSessionManager.LogIn(userOnline, user);
+			OnlineUserSessionManager.LogIn(userOnline, user, AppBaseEntity.IsAutoTranslater, AppBaseEntity.Fraction);
 			return userOnline;
 		}
 

@@ -43,8 +43,8 @@ namespace Business.Online
             webMenuList.Add(new WebMenuVO
             {
                 PageId = "Home",
-                PageRoute = WebMenuVO.PageRoutes.HomePage,
-                PageAccessType = WebMenuVO.PageAccessTypes.Public_Only,
+                PageRoute = WebMenuVO.PageRoutes.Home,
+                PageAccessType = WebMenuVO.PageAccessTypes.Public,
                 LocalizationKey = "HomePage",
                 IconCssClass = "icon home-icon"
             });
@@ -56,7 +56,7 @@ namespace Business.Online
             {
                 PageId = "Accounting",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Accounting",
                 IconCssClass = "fa-solid fa-circle-dollar-to-slot"
             };
@@ -67,7 +67,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Accounting_GroupVouchers",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Vouchers",
                 IconCssClass = "fa-solid fa-file-invoice"
             };
@@ -78,8 +78,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Accounting_ChequeList",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageRoute = WebMenuVO.PageRoutes.ChequeList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Cheque,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Cheque",
                 IconCssClass = "fa-solid fa-money-check-dollar"
             };
@@ -90,8 +90,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Accounting_VoucherList",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageRoute = WebMenuVO.PageRoutes.VoucherList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Voucher,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Voucher",
                 IconCssClass = "fa-solid fa-file-invoice-dollar"
             };
@@ -103,7 +103,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Accounting_GroupReports",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Reports",
                 IconCssClass = "fa-solid fa-chart-line"
             };
@@ -115,7 +115,7 @@ namespace Business.Online
                 PageId = "Accounting_TrialBalance",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
                 PageRoute = WebMenuVO.PageRoutes.TrialBalance,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "TrialBalance",
                 IconCssClass = "fa-solid fa-scale-balanced"
             };
@@ -127,7 +127,7 @@ namespace Business.Online
                 PageId = "Accounting_Ledger",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
                 PageRoute = WebMenuVO.PageRoutes.Ledger,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Ledger",
                 IconCssClass = "fa-solid fa-book"
             };
@@ -139,7 +139,7 @@ namespace Business.Online
                 PageId = "Accounting_GeneralLedger",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
                 PageRoute = WebMenuVO.PageRoutes.GeneralLedger,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "GeneralLedger",
                 IconCssClass = "fa-solid fa-book-open"
             };
@@ -151,7 +151,7 @@ namespace Business.Online
                 PageId = "Accounting_BalanceSheet",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
                 PageRoute = WebMenuVO.PageRoutes.BalanceSheet,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "BalanceSheet",
                 IconCssClass = "fa-solid fa-balance-scale"
             };
@@ -163,7 +163,7 @@ namespace Business.Online
                 PageId = "Accounting_IncomeStatement",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
                 PageRoute = WebMenuVO.PageRoutes.IncomeStatement,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "IncomeStatement",
                 IconCssClass = "fa-solid fa-file-invoice"
             };
@@ -174,8 +174,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Accounting_VoucherFollowupReport",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageRoute = WebMenuVO.PageRoutes.VoucherFollowupReport,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.VoucherFollowup,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "VoucherFollowup",
                 IconCssClass = "fa-solid fa-clipboard-check"
             };
@@ -187,7 +187,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Accounting_GroupCustomerSupplier",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "CustomerSupplier",
                 IconCssClass = "fa-solid fa-users"
             };
@@ -200,9 +200,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Accounting_CustomerList",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageRoute = WebMenuVO.PageRoutes.CustomerSupplierList,
+                PageRoute = WebMenuVO.PageRoutes.CustomerSupplier,
                 PageMode = CustomerSupplierVO.Kinds.Customer.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Customer",
                 IconCssClass = "fa-solid fa-user"
             };
@@ -213,9 +213,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Accounting_SupplierList",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageRoute = WebMenuVO.PageRoutes.CustomerSupplierList,
+                PageRoute = WebMenuVO.PageRoutes.CustomerSupplier,
                 PageMode = CustomerSupplierVO.Kinds.Supplier.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Supplier",
                 IconCssClass = "fa-solid fa-truck"
             };
@@ -227,7 +227,7 @@ namespace Business.Online
             {
                 PageId = "Inventory",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Inventory",
                 IconCssClass = "fa-solid fa-warehouse"
             };
@@ -238,7 +238,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Inventory_GroupPointOfSale",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "PointOfSale",
                 IconCssClass = "fa-solid fa-cash-register"
             };
@@ -249,8 +249,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_CashUpList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.CashUpList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.CashUp,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "CashUp",
                 IconCssClass = "fa-solid fa-money-bill-1"
             };
@@ -261,7 +261,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Inventory_GroupReports",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Reports",
                 IconCssClass = "fa-solid fa-chart-line"
             };
@@ -273,7 +273,7 @@ namespace Business.Online
                 PageId = "Inventory_ItemAnalysis",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.ItemAnalysis,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "ItemAnalysis",
                 IconCssClass = "fa-solid fa-chart-pie"
             };
@@ -285,7 +285,7 @@ namespace Business.Online
                 PageId = "Inventory_ItemBalance",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.ItemBalance,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "ItemBalance",
                 IconCssClass = "fa-solid fa-balance-scale"
             };
@@ -297,7 +297,7 @@ namespace Business.Online
                 PageId = "Inventory_SerialNumber",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.SerialNumber,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "SerialNumber",
                 IconCssClass = "fa-solid fa-barcode"
             };
@@ -309,7 +309,7 @@ namespace Business.Online
                 PageId = "Inventory_ItemExpiryDate",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.ItemExpiryDate,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "ItemExpiryDate",
                 IconCssClass = "fa-solid fa-calendar-xmark"
             };
@@ -320,7 +320,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Inventory_GroupInvoices",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Invoices",
                 IconCssClass = "fa-solid fa-file-invoice-dollar"
             };
@@ -331,8 +331,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_InvoiceList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.InvoiceList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Invoice,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Invoice",
                 IconCssClass = "fa-solid fa-file-invoice"
             };
@@ -344,7 +344,7 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_GroupInvoiceReports",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Reports",
                 IconCssClass = "fa-solid fa-chart-column"
             };
@@ -356,7 +356,7 @@ namespace Business.Online
                 PageId = "Inventory_VoidedInvoiceItem",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.VoidedInvoiceItem,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "VoidedInvoiceItem",
                 IconCssClass = "fa-solid fa-clipboard-list"
             };
@@ -368,7 +368,7 @@ namespace Business.Online
                 PageId = "Inventory_GeneralInventory",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.GeneralInventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "GeneralInventory",
                 IconCssClass = "fa-solid fa-boxes-stacked"
             };
@@ -380,7 +380,7 @@ namespace Business.Online
                 PageId = "Inventory_PerpetualInvoices",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.PerpetualInvoices,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "PerpetualInvoices",
                 IconCssClass = "fa-solid fa-file-lines"
             };
@@ -392,7 +392,7 @@ namespace Business.Online
                 PageId = "Inventory_ItemMovement",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.ItemMovement,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "ItemMovement",
                 IconCssClass = "fa-solid fa-arrows-up-down"
             };
@@ -404,7 +404,7 @@ namespace Business.Online
                 PageId = "Inventory_ItemMovementDetails",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.ItemMovementDetails,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "ItemMovementDetails",
                 IconCssClass = "fa-solid fa-list-check"
             };
@@ -416,7 +416,7 @@ namespace Business.Online
                 PageId = "Inventory_TotalItemMovement",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.TotalItemMovement,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "TotalItemMovement",
                 IconCssClass = "fa-solid fa-chart-column"
             };
@@ -427,8 +427,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_SubscriptionReport",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.SubscriptionReport,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Subscription,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Subscription",
                 IconCssClass = "fa-solid fa-calendar-check"
             };
@@ -440,7 +440,7 @@ namespace Business.Online
                 PageId = "Inventory_GeneralItemUnits",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.GeneralItemUnits,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "GeneralItemUnits",
                 IconCssClass = "fa-solid fa-cubes"
             };
@@ -452,7 +452,7 @@ namespace Business.Online
                 PageId = "Inventory_InvoiceVoucher",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.InvoiceVoucher,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "InvoiceVoucher",
                 IconCssClass = "fa-solid fa-file-invoice"
             };
@@ -463,8 +463,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_InvoiceOrderReport",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.InvoiceOrderReport,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.InvoiceOrder,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "InvoiceOrder",
                 IconCssClass = "fa-solid fa-file-lines"
             };
@@ -476,7 +476,7 @@ namespace Business.Online
                 PageId = "Inventory_InvoiceAging",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.InvoiceAging,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "InvoiceAging",
                 IconCssClass = "fa-solid fa-clock-rotate-left"
             };
@@ -489,7 +489,7 @@ namespace Business.Online
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.ConvertedInvoice,
                 PageMode = InvoiceVO.Kinds.DeliveryNote.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "DeliveryNotesSource",
                 IconCssClass = "fa-solid fa-arrow-right-arrow-left"
             };
@@ -502,7 +502,7 @@ namespace Business.Online
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.ConvertedInvoice,
                 PageMode = InvoiceVO.Kinds.GoodsReceiptNote.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "GoodsReceiptNoteSource",
                 IconCssClass = "fa-solid fa-rotate"
             };
@@ -514,7 +514,7 @@ namespace Business.Online
                 PageId = "Inventory_InvoicePaymentSummary",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.InvoicePaymentSummary,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "InvoicePaymentSummary",
                 IconCssClass = "fa-solid fa-money-check-dollar"
             };
@@ -525,7 +525,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Inventory_GroupOrders",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Orders",
                 IconCssClass = "fa-solid fa-cart-shopping"
             };
@@ -536,8 +536,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_OrderList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.OrderList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Order,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Orders",
                 IconCssClass = "fa-solid fa-cart-shopping"
             };
@@ -549,7 +549,7 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_GroupOrderReports",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Reports",
                 IconCssClass = "fa-solid fa-chart-column"
             };
@@ -561,7 +561,7 @@ namespace Business.Online
                 PageId = "Inventory_OrderItemStatus",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.OrderItemStatus,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "OrderSaleByStatus",
                 IconCssClass = "fa-solid fa-clipboard-list"
             };
@@ -572,7 +572,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Inventory_GroupStockTransfers",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "StockTransfer",
                 IconCssClass = "fa-solid fa-truck-moving"
             };
@@ -583,8 +583,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_StockTransferList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.StockTransferList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.StockTransfer,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "StockTransfer",
                 IconCssClass = "fa-solid fa-exchange-alt"
             };
@@ -596,7 +596,7 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_GroupStockTransferReports",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Reports",
                 IconCssClass = "fa-solid fa-chart-column"
             };
@@ -608,7 +608,7 @@ namespace Business.Online
                 PageId = "Inventory_StockAdjustment",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
                 PageRoute = WebMenuVO.PageRoutes.StockAdjustment,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "StockAdjustment",
                 IconCssClass = "fa-solid fa-clipboard-check"
             };
@@ -619,7 +619,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Inventory_GroupGeneral",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "General",
                 IconCssClass = "fa-solid fa-layer-group"
             };
@@ -631,8 +631,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_ItemList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.ItemList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Item,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Items",
                 IconCssClass = "fa-solid fa-list"
             };
@@ -643,8 +643,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_StoreList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.StoreList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Store,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Store",
                 IconCssClass = "fa-solid fa-store"
             };
@@ -655,8 +655,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_GroupList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.GroupList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Group,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Group",
                 IconCssClass = "fa-solid fa-layer-group"
             };
@@ -667,9 +667,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_ItemAttribute_ColorList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.ItemAttributeList,
+                PageRoute = WebMenuVO.PageRoutes.ItemAttribute,
                 PageMode = ItemAttributeVO.Kinds.Color.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Color",
                 IconCssClass = "fa-solid fa-palette"
             };
@@ -680,9 +680,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_ItemAttribute_SizeList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.ItemAttributeList,
+                PageRoute = WebMenuVO.PageRoutes.ItemAttribute,
                 PageMode = ItemAttributeVO.Kinds.Size.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Size",
                 IconCssClass = "fa-solid fa-ruler"
             };
@@ -693,9 +693,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_ItemAttribute_UnitList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.ItemAttributeList,
+                PageRoute = WebMenuVO.PageRoutes.ItemAttribute,
                 PageMode = ItemAttributeVO.Kinds.Unit.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Unit",
                 IconCssClass = "fa-solid fa-box"
             };
@@ -706,9 +706,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_ItemAttribute_ClassList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.ItemAttributeList,
-                PageMode = ItemAttributeVO.Kinds.Class.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.ItemAttribute,
+                PageMode = ItemAttributeVO.Kinds.ItemClass.ToString(),
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "ItemClass",
                 IconCssClass = "fa-solid fa-tags"
             };
@@ -719,8 +719,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_PricePlanList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.PricePlanList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.PricePlan,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "PricePlan",
                 IconCssClass = "fa-solid fa-tag"
             };
@@ -731,8 +731,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_ShelfQuantityList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageRoute = WebMenuVO.PageRoutes.ShelfQuantityList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.ShelfQuantity,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "ShelfQuantity",
                 IconCssClass = "fa-solid fa-border-all"
             };
@@ -744,7 +744,7 @@ namespace Business.Online
             {
                 PageId = "RealEstate",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageAccessType = WebMenuVO.PageAccessTypes.Mange_Only,
+                PageAccessType = WebMenuVO.PageAccessTypes.Private,
                 LocalizationKey = "RealEstate",
                 IconCssClass = "fa-solid fa-building"
             };
@@ -757,8 +757,8 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "RealEstate_RealEstateList",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageRoute = WebMenuVO.PageRoutes.RealEstateList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.RealEstate,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "RealEstate",
                 IconCssClass = "fa-solid fa-building-columns"
             };
@@ -770,8 +770,8 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "RealEstate_Unit",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageRoute = WebMenuVO.PageRoutes.Unit,
-                PageAccessType = WebMenuVO.PageAccessTypes.Mange_Only,
+                PageRoute = WebMenuVO.PageRoutes.RealEstateUnite,
+                PageAccessType = WebMenuVO.PageAccessTypes.Private,
                 LocalizationKey = "RealEstateUnit",
                 IconCssClass = "fa-solid fa-door-open"
             };
@@ -782,7 +782,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "RealEstate_GroupGeneral",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageAccessType = WebMenuVO.PageAccessTypes.Mange_Only,
+                PageAccessType = WebMenuVO.PageAccessTypes.Private,
                 LocalizationKey = "General",
                 IconCssClass = "fa-solid fa-layer-group"
             };
@@ -793,9 +793,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "RealEstate_RealEstateTemplateList",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageRoute = WebMenuVO.PageRoutes.RealEstateTemplateList,
+                PageRoute = WebMenuVO.PageRoutes.RealEstateTemplate,
                 PageMode = RealEstateTemplateVO.Kinds.PropertyType.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "PropertyType",
                 IconCssClass = "fa-solid fa-file-lines"
             };
@@ -806,9 +806,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "General_ClassificationList_LeaseUnit",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageRoute = WebMenuVO.PageRoutes.ClassificationList,
+                PageRoute = WebMenuVO.PageRoutes.Classification,
                 PageMode = Data.VO.Commons.ClassificationVO.ClassificationTypes.Lease_Unit.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "UnitsClassification",
                 IconCssClass = "fa-solid fa-tags"
             };
@@ -819,7 +819,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "RealEstate_GroupLeases",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageAccessType = WebMenuVO.PageAccessTypes.Mange_Only,
+                PageAccessType = WebMenuVO.PageAccessTypes.Private,
                 LocalizationKey = "Leases",
                 IconCssClass = "fa-solid fa-file-contract"
             };
@@ -830,9 +830,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "RealEstate_LeaseList",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageRoute = WebMenuVO.PageRoutes.LeaseList,
+                PageRoute = WebMenuVO.PageRoutes.Lease,
                 PageMode = Data.VO.Commons.CommonVO.ViewMode.Lease.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Lease",
                 IconCssClass = "fa-solid fa-handshake"
             };
@@ -843,8 +843,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "RealEstate_LeaseRequestList",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageRoute = WebMenuVO.PageRoutes.LeaseRequestList,
-                PageAccessType = WebMenuVO.PageAccessTypes.Mange_Only,
+                PageRoute = WebMenuVO.PageRoutes.LeaseRequest,
+                PageAccessType = WebMenuVO.PageAccessTypes.Private,
                 LocalizationKey = "LeaseRequest",
                 IconCssClass = "fa-solid fa-file-circle-plus"
             };
@@ -855,7 +855,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "RealEstate_GroupReports",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Reports",
                 IconCssClass = "fa-solid fa-chart-line"
             };
@@ -868,7 +868,7 @@ namespace Business.Online
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
                 PageRoute = WebMenuVO.PageRoutes.LeaseReport,
                 PageMode = Data.VO.Commons.CommonVO.ViewMode.Report.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "LeaseReport",
                 IconCssClass = "fa-solid fa-handshake"
             };
@@ -879,8 +879,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "RealEstate_LeasePaymentsReport",
                 ProjectModule = WebMenuVO.ProjectModules.RealEstate,
-                PageRoute = WebMenuVO.PageRoutes.LeasePaymentReport,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.LeasePaymentsReport,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "LeasePaymentsReport",
                 IconCssClass = "fa-solid fa-file-invoice-dollar"
             };
@@ -892,7 +892,7 @@ namespace Business.Online
             {
                 PageId = "Maintenance",
                 ProjectModule = WebMenuVO.ProjectModules.Maintenance,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Maintenance",
                 IconCssClass = "fa-solid fa-wrench"
             };
@@ -903,7 +903,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Maintenance_GroupRequests",
                 ProjectModule = WebMenuVO.ProjectModules.Maintenance,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Requests",
                 IconCssClass = "fa-solid fa-info-circle"
             };
@@ -914,8 +914,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Maintenance_MaintenanceRequestList",
                 ProjectModule = WebMenuVO.ProjectModules.Maintenance,
-                PageRoute = WebMenuVO.PageRoutes.MaintenanceRequestList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.MaintenanceRequest,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "MaintenanceRequest",
                 IconCssClass = "fa-solid fa-screwdriver-wrench"
             };
@@ -926,7 +926,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Maintenance_GroupJobs",
                 ProjectModule = WebMenuVO.ProjectModules.Maintenance,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Jobs",
                 IconCssClass = "fa-solid fa-briefcase"
             };
@@ -937,8 +937,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Maintenance_MaintenanceJobList",
                 ProjectModule = WebMenuVO.ProjectModules.Maintenance,
-                PageRoute = WebMenuVO.PageRoutes.MaintenanceJobList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.MaintenanceJob,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "MaintenanceJob",
                 IconCssClass = "fa-solid fa-tools"
             };
@@ -950,7 +950,7 @@ namespace Business.Online
             {
                 PageId = "HR",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "HR",
                 IconCssClass = "fa-solid fa-users"
             };
@@ -961,7 +961,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "HR_GroupHRPayroll",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "HRAndPayroll",
                 IconCssClass = "fa-solid fa-user-gear"
             };
@@ -972,9 +972,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_HRDictionaryList_Department",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.HRDictionaryList,
+                PageRoute = WebMenuVO.PageRoutes.HRDictionary,
                 PageMode = HRDictionaryVO.EntityKinds.Department.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Department",
                 IconCssClass = "fa-solid fa-building"
             };
@@ -985,9 +985,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_HRDictionaryList_Profession",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.HRDictionaryList,
+                PageRoute = WebMenuVO.PageRoutes.HRDictionary,
                 PageMode = HRDictionaryVO.EntityKinds.Profession.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Profession",
                 IconCssClass = "fa-solid fa-briefcase"
             };
@@ -998,9 +998,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_HRDictionaryList_Skills",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.HRDictionaryList,
+                PageRoute = WebMenuVO.PageRoutes.HRDictionary,
                 PageMode = HRDictionaryVO.EntityKinds.Skills.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Skills",
                 IconCssClass = "fa-solid fa-star"
             };
@@ -1011,9 +1011,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_HRDictionaryList_DocumentType",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.HRDictionaryList,
+                PageRoute = WebMenuVO.PageRoutes.HRDictionary,
                 PageMode = HRDictionaryVO.EntityKinds.DocumentType.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "DocumentType",
                 IconCssClass = "fa-solid fa-file"
             };
@@ -1024,9 +1024,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_HRDictionaryList_Allowance",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.HRDictionaryList,
+                PageRoute = WebMenuVO.PageRoutes.HRDictionary,
                 PageMode = HRDictionaryVO.EntityKinds.Allowance.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Allowance",
                 IconCssClass = "fa-solid fa-hand-holding-dollar"
             };
@@ -1037,9 +1037,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_HRDictionaryList_Deduction",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.HRDictionaryList,
+                PageRoute = WebMenuVO.PageRoutes.HRDictionary,
                 PageMode = HRDictionaryVO.EntityKinds.Deduction.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Deduction",
                 IconCssClass = "fa-solid fa-hand-holding-hand"
             };
@@ -1050,9 +1050,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_HRDictionaryList_OnceOffAllowance",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.HRDictionaryList,
+                PageRoute = WebMenuVO.PageRoutes.HRDictionary,
                 PageMode = HRDictionaryVO.EntityKinds.OnceOffAllowance.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "OnceOffAllowance",
                 IconCssClass = "fa-solid fa-circle-plus"
             };
@@ -1063,9 +1063,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_HRDictionaryList_OnceOffDeduction",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.HRDictionaryList,
+                PageRoute = WebMenuVO.PageRoutes.HRDictionary,
                 PageMode = HRDictionaryVO.EntityKinds.OnceOffDeduction.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "OnceOffDeduction",
                 IconCssClass = "fa-solid fa-circle-minus"
             };
@@ -1076,8 +1076,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_EmployeeList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.EmployeeList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Employee,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Employee",
                 IconCssClass = "fa-solid fa-user-tie"
             };
@@ -1088,7 +1088,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "HR_GroupSalary",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Salary",
                 IconCssClass = "fa-solid fa-money-bill-wave"
             };
@@ -1099,8 +1099,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_SalaryElementList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.SalaryElementList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.SalaryElement,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "SalaryElements",
                 IconCssClass = "fa-solid fa-list"
             };
@@ -1111,9 +1111,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_SalaryOnceOff_AllowanceList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.SalaryOnceOffList,
-                PageMode = Data.VO.HR.Salary.SalaryOnceOffVO.Kinds.Allowance.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.SalaryOnceOff,
+                PageMode = Data.VO.HR.Salary.SalaryOnceOffVO.Kinds.OnceOffAllowance.ToString(),
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "OnceOffAllowance",
                 IconCssClass = "fa-solid fa-hand-holding-dollar"
             };
@@ -1124,9 +1124,9 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_SalaryOnceOff_DeductionList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.SalaryOnceOffList,
-                PageMode = Data.VO.HR.Salary.SalaryOnceOffVO.Kinds.Deduction.ToString(),
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.SalaryOnceOff,
+                PageMode = Data.VO.HR.Salary.SalaryOnceOffVO.Kinds.OnceOffDeduction.ToString(),
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "OnceOffDeduction",
                 IconCssClass = "fa-solid fa-hand-holding-hand"
             };
@@ -1137,8 +1137,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_SalaryCalculationList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.SalaryCalculationList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.SalaryCalculation,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "SalaryCalculation",
                 IconCssClass = "fa-solid fa-calculator"
             };
@@ -1150,7 +1150,7 @@ namespace Business.Online
                 PageId = "HR_SalaryDetailReport",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
                 PageRoute = WebMenuVO.PageRoutes.SalaryDetailReport,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "SalaryDetailReport",
                 IconCssClass = "fa-solid fa-receipt"
             };
@@ -1161,8 +1161,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_SalaryMonthlyReport",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.SalaryMonthlyReport,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.SalaryMonthly,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "SalaryMonthlyReport",
                 IconCssClass = "fa-solid fa-calendar-days"
             };
@@ -1173,7 +1173,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "HR_GroupVacation",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Vacation",
                 IconCssClass = "fa-solid fa-umbrella-beach"
             };
@@ -1184,8 +1184,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_VacationList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.VacationList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Vacation,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Vacation",
                 IconCssClass = "fa-solid fa-list"
             };
@@ -1196,8 +1196,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_VacationCalculationList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.VacationCalculationList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.VacationCalculation,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "VacationCalculation",
                 IconCssClass = "fa-solid fa-calculator"
             };
@@ -1208,8 +1208,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_VacationOrderList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.VacationOrderList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.VacationOrder,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "VacationOrder",
                 IconCssClass = "fa-solid fa-list-check"
             };
@@ -1220,8 +1220,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_VacationBalanceList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.VacationBalanceList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.VacationBalanceReport,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "VacationBalanceReport",
                 IconCssClass = "fa-solid fa-scale-balanced"
             };
@@ -1232,8 +1232,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_VacationRequestList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.VacationRequestList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.VacationRequest,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "VacationRequest",
                 IconCssClass = "fa-solid fa-file-circle-plus"
             };
@@ -1244,8 +1244,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_EndOfServiceList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.EndOfServiceList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.EndOfService,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "EndOfService",
                 IconCssClass = "fa-solid fa-user-xmark"
             };
@@ -1256,7 +1256,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "HR_GroupTimeSheet",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "TimeSheet",
                 IconCssClass = "fa-solid fa-business-time"
             };
@@ -1268,7 +1268,7 @@ namespace Business.Online
                 PageId = "HR_AttendanceEmployeeSummary",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
                 PageRoute = WebMenuVO.PageRoutes.AttendanceEmployeeSummary,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "AttendanceEmployeeSummary",
                 IconCssClass = "fa-solid fa-chart-simple"
             };
@@ -1279,8 +1279,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_AttendanceShiftEmployeeList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.AttendanceShiftEmployeeList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.AttendanceShiftEmployee,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "AttendanceShiftEmployee",
                 IconCssClass = "fa-solid fa-clock"
             };
@@ -1292,7 +1292,7 @@ namespace Business.Online
                 PageId = "HR_AttendanceEmployeeReport",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
                 PageRoute = WebMenuVO.PageRoutes.AttendanceEmployeeReport,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "AttendanceEmployeeReport",
                 IconCssClass = "fa-solid fa-file-lines"
             };
@@ -1303,8 +1303,8 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "HR_TimeSheetEmployeeList",
                 ProjectModule = WebMenuVO.ProjectModules.HR,
-                PageRoute = WebMenuVO.PageRoutes.TimeSheetEmployeeList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.TimeSheetEmployee,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "TimeSheetEmployee",
                 IconCssClass = "fa-solid fa-table-list"
             };
@@ -1329,8 +1329,8 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Settings_MenuList",
                 ProjectModule = WebMenuVO.ProjectModules.Settings,
-                PageRoute = WebMenuVO.PageRoutes.MenuList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Menu,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Menu",
                 IconCssClass = "fa-solid fa-bars"
             };
@@ -1341,8 +1341,8 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Settings_UserList",
                 ProjectModule = WebMenuVO.ProjectModules.Settings,
-                PageRoute = WebMenuVO.PageRoutes.UserList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.User,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Users",
                 IconCssClass = "fa-solid fa-users-rectangle"
             };
@@ -1353,8 +1353,8 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Settings_OnlineUserList",
                 ProjectModule = WebMenuVO.ProjectModules.Settings,
-                PageRoute = WebMenuVO.PageRoutes.OnlineUserList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.OnlineUser,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "OnlineUsers",
                 IconCssClass = "fa-solid fa-users"
             };
@@ -1366,7 +1366,7 @@ namespace Business.Online
                 PageId = "Settings_RecycleBin",
                 ProjectModule = WebMenuVO.ProjectModules.Settings,
                 PageRoute = WebMenuVO.PageRoutes.RecycleBin,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "RecycleBin",
                 IconCssClass = "fa-solid fa-recycle"
             };
@@ -1377,7 +1377,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Settings_GroupGeneral",
                 ProjectModule = WebMenuVO.ProjectModules.Settings,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "General",
                 IconCssClass = "fa-solid fa-sliders"
             };
@@ -1389,7 +1389,7 @@ namespace Business.Online
                 PageId = "Settings_CompanySetting",
                 ProjectModule = WebMenuVO.ProjectModules.Settings,
                 PageRoute = WebMenuVO.PageRoutes.CompanySetting,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "CompanySetting",
                 IconCssClass = "fa-solid fa-building-user"
             };
@@ -1400,7 +1400,7 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "Settings_GroupAI",
                 ProjectModule = WebMenuVO.ProjectModules.Settings,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "AI",
                 IconCssClass = "fa-solid fa-brain"
             };
@@ -1412,7 +1412,7 @@ namespace Business.Online
                 PageId = "Settings_OCR",
                 ProjectModule = WebMenuVO.ProjectModules.Settings,
                 PageRoute = WebMenuVO.PageRoutes.OCR,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "OCR",
                 IconCssClass = "fa-solid fa-file-image"
             };
@@ -1424,7 +1424,7 @@ namespace Business.Online
             {
                 PageId = "General",
                 ProjectModule = WebMenuVO.ProjectModules.General,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "General",
                 IconCssClass = "fa-solid fa-layer-group"
             };
@@ -1435,8 +1435,8 @@ namespace Business.Online
                 Parent = menu,
                 PageId = "General_DocumentList",
                 ProjectModule = WebMenuVO.ProjectModules.General,
-                PageRoute = WebMenuVO.PageRoutes.DocumentList,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageRoute = WebMenuVO.PageRoutes.Document,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "Document",
                 IconCssClass = "fa-solid fa-file-text"
             };
@@ -1703,7 +1703,7 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Maintenance_MaintenanceRequestList",
                 ProjectModule = WebMenuVO.ProjectModules.Maintenance,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "MaintenanceRequestGroup",
                 IconCssClass = "fa-solid fa-screwdriver-wrench"
             };
@@ -1719,9 +1719,9 @@ namespace Business.Online
                     Id = item.Id,
                     Parent = groupParentRequest,
                     ProjectModule = WebMenuVO.ProjectModules.Maintenance,
-                    PageRoute = WebMenuVO.PageRoutes.MaintenanceRequestList,
+                    PageRoute = WebMenuVO.PageRoutes.MaintenanceRequest,
                     PageMode = item.Id.ToString(),
-                    PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                    PageAccessType = WebMenuVO.PageAccessTypes.Both,
                     LocalName = item.LocalName,
                     EnglishName = item.EnglishName,
                     IconCssClass = "fa-solid fa-screwdriver-wrench",
@@ -1766,7 +1766,7 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Maintenance_MaintenanceJobList",
                 ProjectModule = WebMenuVO.ProjectModules.Maintenance,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "MaintenanceJobGroup",
                 IconCssClass = "fa-solid fa-briefcase"
             };
@@ -1780,9 +1780,9 @@ namespace Business.Online
                     Id = item.Id,
                     Parent = groupParentJob,
                     ProjectModule = WebMenuVO.ProjectModules.Maintenance,
-                    PageRoute = WebMenuVO.PageRoutes.MaintenanceJobList,
+                    PageRoute = WebMenuVO.PageRoutes.MaintenanceJob,
                     PageMode = item.Id.ToString(),
-                    PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                    PageAccessType = WebMenuVO.PageAccessTypes.Both,
                     LocalName = item.LocalName,
                     EnglishName = item.EnglishName,
                     IconCssClass = "fa-solid fa-tools",
@@ -1845,7 +1845,7 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Accounting_VoucherList",
                 ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "VoucherGroup",
                 IconCssClass = "fa-solid fa-file-invoice-dollar"
             };
@@ -1859,9 +1859,9 @@ namespace Business.Online
                     Id = item.Id,
                     Parent = groupParentVoucher,
                     ProjectModule = WebMenuVO.ProjectModules.Accounting,
-                    PageRoute = WebMenuVO.PageRoutes.VoucherList,
+                    PageRoute = WebMenuVO.PageRoutes.Voucher,
                     PageMode = item.Id.ToString(),
-                    PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                    PageAccessType = WebMenuVO.PageAccessTypes.Both,
                     LocalName = item.LocalName,
                     EnglishName = item.EnglishName,
                     IconCssClass = "fa-solid fa-file-invoice-dollar",
@@ -1905,7 +1905,7 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_OrderList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "OrderGroup",
                 IconCssClass = "fa-solid fa-cart-shopping"
             };
@@ -1919,9 +1919,9 @@ namespace Business.Online
                     Id = item.Id,
                     Parent = groupParentInvoice,
                     ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                    PageRoute = WebMenuVO.PageRoutes.OrderList,
+                    PageRoute = WebMenuVO.PageRoutes.Order,
                     PageMode = item.Id.ToString(),
-                    PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                    PageAccessType = WebMenuVO.PageAccessTypes.Both,
                     LocalName = item.LocalName,
                     EnglishName = item.EnglishName,
                     IconCssClass = "fa-solid fa-cart-shopping",
@@ -1966,7 +1966,7 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_InvoiceList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "InvoiceGroup",
                 IconCssClass = "fa-solid fa-file-invoice"
             };
@@ -1980,9 +1980,9 @@ namespace Business.Online
                     Id = item.Id,
                     Parent = groupParentInvoice,
                     ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                    PageRoute = WebMenuVO.PageRoutes.InvoiceList,
+                    PageRoute = WebMenuVO.PageRoutes.Invoice,
                     PageMode = item.Id.ToString(),
-                    PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                    PageAccessType = WebMenuVO.PageAccessTypes.Both,
                     LocalName = item.LocalName,
                     EnglishName = item.EnglishName,
                     IconCssClass = "fa-solid fa-file-invoice",
@@ -2027,7 +2027,7 @@ namespace Business.Online
                 Parent = parent,
                 PageId = "Inventory_CashUpList",
                 ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                PageAccessType = WebMenuVO.PageAccessTypes.Both,
                 LocalizationKey = "CashUpGroup",
                 IconCssClass = "fa-solid fa-money-bill-1"
             };
@@ -2043,9 +2043,9 @@ namespace Business.Online
                     Id = Guid.NewGuid(),
                     Parent = groupParentCashup,
                     ProjectModule = WebMenuVO.ProjectModules.Inventory,
-                    PageRoute = WebMenuVO.PageRoutes.CashUpList,
+                    PageRoute = WebMenuVO.PageRoutes.CashUp,
                     PageMode = item.Id.ToString(),
-                    PageAccessType = WebMenuVO.PageAccessTypes.For_All,
+                    PageAccessType = WebMenuVO.PageAccessTypes.Both,
                     LocalName = item.LocalName,
                     EnglishName = item.EnglishName,
                     IconCssClass = "fa-solid fa-money-bill-1",
@@ -2115,7 +2115,7 @@ namespace Business.Online
         {
             var currentWebProject = WebMenuVO.GetCurrentWebProject();
 
-            if (currentWebProject == WebMenuVO.ProjectModules.None)
+            if (currentWebProject == WebMenuVO.ProjectModules.Main)
             {
                 return webMenuList;
             }
@@ -2774,7 +2774,7 @@ namespace Business.Online
         {
             IList<WebMenuVO.PageRoutes> excludePages = [
             WebMenuVO.PageRoutes.OnlinePublicHomePage,
-            WebMenuVO.PageRoutes.HomePage,
+            WebMenuVO.PageRoutes.Home,
             WebMenuVO.PageRoutes.PasswordSetting,
             WebMenuVO.PageRoutes.EmployeeSelfServiceProfile,
             WebMenuVO.PageRoutes.EmployeeSelfServiceUpdate

@@ -62,7 +62,7 @@ namespace Business.RealEstate
         public async Task<string> CheckOutLease(LeaseVO lease)
         {
 
-            lease.Status = LeaseVO.Statuses.CheckedOut;
+            lease.Status = LeaseVO.Statuses.Finished;
             lease = await SetLeaseUnitTo(lease);
             return await Persist(lease);
         }
@@ -75,12 +75,12 @@ namespace Business.RealEstate
             InitializeCreationTracking(lease);
             // The status is read from the database by Id, not from the object passed in.
             lease.Status = await _dao.GetleaseStatus(lease.Id);
-            if (lease.Status == LeaseVO.Statuses.Approved)
+            if (lease.Status == LeaseVO.Statuses.Running)
             {
                 return "lease " + lease.Code + " has been created Already";
             }
 
-            lease.Status = LeaseVO.Statuses.Approved;
+            lease.Status = LeaseVO.Statuses.Running;
             lease = await SetLeaseUnitTo(lease);
             return await Persist(lease);
         }
@@ -176,14 +176,14 @@ namespace Business.RealEstate
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.ExitExpired && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Expired && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.ExitExpired && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Expired && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.ExitExpired;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Expired;
                     leaseReportList.Add(leaseReport);
                 }
 
@@ -195,14 +195,14 @@ namespace Business.RealEstate
                 count = 0;
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Approved && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Finished && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Approved && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Finished && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.Approved;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Finished;
                     leaseReportList.Add(leaseReport);
                 }
 
@@ -215,14 +215,14 @@ namespace Business.RealEstate
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Posted && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Renew && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Posted && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Renew && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.Posted;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Renew;
                     leaseReportList.Add(leaseReport);
                 }
 
@@ -249,11 +249,11 @@ namespace Business.RealEstate
             // remove from posted and add to exit expired
             foreach (var gr in leaseReportList.GroupBy(leaseRep => leaseRep.Month))
             {
-                if (gr.Any(x => x.Kind == LeaseReportVO.Kinds.Posted))
+                if (gr.Any(x => x.Kind == LeaseReportVO.Kinds.Renew))
                 {
 
-                    var postedCount = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Posted).Count;
-                    var exitExpired = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.ExitExpired);
+                    var postedCount = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Renew).Count;
+                    var exitExpired = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Expired);
 
                     if (exitExpired != null)
                     {
@@ -473,11 +473,11 @@ namespace Business.RealEstate
             {
                 status = setStatus.Value;
             }
-            else if (lease.Status == LeaseVO.Statuses.New)
+            else if (lease.Status == LeaseVO.Statuses.Inprogress)
             {
                 status = RealEstateUnitVO.Statuses.Reseved;
             }
-            else if (lease.Status == LeaseVO.Statuses.Approved)
+            else if (lease.Status == LeaseVO.Statuses.Running)
             {
                 status = RealEstateUnitVO.Statuses.Rental;
             }
@@ -783,7 +783,7 @@ namespace Business.RealEstate
         /// </summary>
         public async Task<LeaseVO> LeaseClone(LeaseVO lease, bool checlRealEstateUnitIsAvailable = true)
         {
-            if (lease.Status != LeaseVO.Statuses.CheckedOut)
+            if (lease.Status != LeaseVO.Statuses.Finished)
             {
                 throw new BEException(lease.Code, BEException.MessageNumber.LeaseNotFinalized);
             }
@@ -816,7 +816,7 @@ namespace Business.RealEstate
             newLease.Insurance = lease.Insurance;
             newLease.OtherFee = lease.OtherFee;
             newLease.RentalKind = lease.RentalKind;
-            newLease.Kind = LeaseVO.Kinds.Ongoing;
+            newLease.Kind = LeaseVO.Kinds.Renew;
             newLease.IsMultiUnits = lease.IsMultiUnits;
             newLease.ManagementTaxAccount = lease.ManagementTaxAccount;
             newLease.ManagementTaxAmount = lease.ManagementTaxAmount;
@@ -869,7 +869,7 @@ namespace Business.RealEstate
             await CreateLeaseEntryVoucher(lease);
             // The checkout voucher is built only once. If it already has an Id, it is not touched
             // again on later saves.
-            if (lease.Status == LeaseVO.Statuses.CheckedOut)
+            if (lease.Status == LeaseVO.Statuses.Finished)
             {
                 if (lease.EntryVoucherCheckOut == null || lease.EntryVoucherCheckOut.Id == Guid.Empty)
                 {
@@ -921,7 +921,7 @@ namespace Business.RealEstate
                 return;
             }
 
-            if (lease.Status != LeaseVO.Statuses.Approved)
+            if (lease.Status != LeaseVO.Statuses.Running)
             {
                 return;
             }
@@ -1087,7 +1087,7 @@ namespace Business.RealEstate
                 return;
             }
 
-            if (lease.Status != LeaseVO.Statuses.Approved)
+            if (lease.Status != LeaseVO.Statuses.Running)
             {
                 return;
             }
@@ -1516,7 +1516,7 @@ namespace Business.RealEstate
         /// </summary>
         private async Task CreateCheckOutEntryVoucher(LeaseVO lease, RealEstateSettingVO realEstateSetting)
         {
-            if (lease.Status == LeaseVO.Statuses.New)
+            if (lease.Status == LeaseVO.Statuses.Inprogress)
             {
                 return;
             }
@@ -1785,7 +1785,7 @@ namespace Business.RealEstate
 
             var amortizationParent = new AmortizationVO();
 
-            if (lease.Status == LeaseVO.Statuses.Approved && lease.UnearnedRevenueAmount != 0)
+            if (lease.Status == LeaseVO.Statuses.Running && lease.UnearnedRevenueAmount != 0)
             {
                 if (lease.Amortization == null)
                 {
@@ -1839,7 +1839,7 @@ namespace Business.RealEstate
 
 
 
-            else if (lease.Status == LeaseVO.Statuses.CheckedOut && lease.UnearnedRevenueAmount != 0 && lease.Amortization != null)
+            else if (lease.Status == LeaseVO.Statuses.Finished && lease.UnearnedRevenueAmount != 0 && lease.Amortization != null)
             {
                 lease.Amortization.IsStopped = true;
                 lease.Amortization.StoppedDate = (DateTime)lease.CheckOutDate;
@@ -1864,7 +1864,7 @@ namespace Business.RealEstate
 
             var amortizationParent = new AmortizationVO();
 
-            if (lease.Status == LeaseVO.Statuses.Approved && lease.ManagementRevenueValue != 0)
+            if (lease.Status == LeaseVO.Statuses.Running && lease.ManagementRevenueValue != 0)
             {
                 if (lease.ManagementRevenueAmortization == null)
                 {
@@ -1932,7 +1932,7 @@ namespace Business.RealEstate
 
             }
 
-            else if (lease.Status == LeaseVO.Statuses.CheckedOut && lease.UnearnedRevenueAmount != 0 && lease.ManagementRevenueAmortization != null)
+            else if (lease.Status == LeaseVO.Statuses.Finished && lease.UnearnedRevenueAmount != 0 && lease.ManagementRevenueAmortization != null)
             {
                 lease.ManagementRevenueAmortization.IsStopped = true;
                 lease.ManagementRevenueAmortization.StoppedDate = (DateTime)lease.CheckOutDate;
@@ -1946,7 +1946,7 @@ namespace Business.RealEstate
         /// </summary>
         private async Task<LeaseVO> CreateLeaseEntryVoucher(LeaseVO lease)
         {
-            if (lease.Status != LeaseVO.Statuses.Approved)
+            if (lease.Status != LeaseVO.Statuses.Running)
             {
                 return lease;
             }
@@ -1992,7 +1992,7 @@ namespace Business.RealEstate
             // For an Ongoing (renewed) lease whose previous insurance was not returned, the
             // insurance credit line is left out. The insurance is taken to be carried over from
             // the earlier lease.
-            if (lease.Kind == LeaseVO.Kinds.Ongoing && !lease.IsPreviousInsuranceReturn)
+            if (lease.Kind == LeaseVO.Kinds.Renew && !lease.IsPreviousInsuranceReturn)
             {
                 isAllowedToPay = false;
             }
@@ -2313,7 +2313,7 @@ namespace Business.RealEstate
             Guid realEstateUnitId;
 
             // CheckOutDate is kept only for checked-out leases. Any other status clears it.
-            if (lease.Status != LeaseVO.Statuses.CheckedOut)
+            if (lease.Status != LeaseVO.Statuses.Finished)
             {
                 lease.CheckOutDate = null;
             }
@@ -2345,7 +2345,7 @@ namespace Business.RealEstate
 
             // These accounts are required only on approval, because approval is the point where
             // the entry voucher is posted against them.
-            if (lease.Status == LeaseVO.Statuses.Approved)
+            if (lease.Status == LeaseVO.Statuses.Running)
             {
                 if (lease.TenantAccount == null)
                 {
@@ -2395,7 +2395,7 @@ namespace Business.RealEstate
             bool checkUnitAvailibilty = lease.Id == Guid.Empty;
             if (checkUnitAvailibilty)
             {
-                checkUnitAvailibilty = await _dao.IsRealEstateUnitAvailable(lease.RealEstateUnit) != RealEstateUnitVO.Statuses.Available;
+                checkUnitAvailibilty = await _dao.getRealEstateUnitStatus(lease.RealEstateUnit) != RealEstateUnitVO.Statuses.Available;
             }
             if (checkUnitAvailibilty)
             {
@@ -2406,7 +2406,7 @@ namespace Business.RealEstate
             {
                 foreach (var leaseUnit in lease.LeaseUnits)
                 {
-                    if (await _dao.IsRealEstateUnitAvailable(leaseUnit.Unit) != RealEstateUnitVO.Statuses.Available)
+                    if (await _dao.getRealEstateUnitStatus(leaseUnit.Unit) != RealEstateUnitVO.Statuses.Available)
                     {
                         throw new BEException(leaseUnit.Unit.Code + "," + leaseUnit.Unit.Name, BEException.MessageNumber.RealEstateUnitIsNotAvailable);
                     }
@@ -2897,14 +2897,14 @@ namespace Business.RealEstate
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.ExitExpired && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Expired && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.ExitExpired && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Expired && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.ExitExpired;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Expired;
                     leaseReportList.Add(leaseReport);
                 }
 
@@ -2917,40 +2917,40 @@ namespace Business.RealEstate
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Approved && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Finished && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Approved && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Finished && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.Approved;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Finished;
                     leaseReportList.Add(leaseReport);
                 }
             }
 
 
-            var leaseStauts = await _dao.GetLeaseExpiryStatus(from, to, realEstateIdList, branch, nameof(LeaseVO.StartDate), true, LeaseVO.Kinds.Ongoing, "");
+            var leaseStauts = await _dao.GetLeaseExpiryStatus(from, to, realEstateIdList, branch, nameof(LeaseVO.StartDate), true, LeaseVO.Kinds.Renew, "");
             foreach (object[] i in leaseStauts)
             {
                 count = 0;
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Posted && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Renew && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Posted && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Renew && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.Posted;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Renew;
                     leaseReportList.Add(leaseReport);
                 }
 
             }
 
-            var allStatus = await _dao.GetLeaseExpiryStatus(from, to, realEstateIdList, branch, nameof(LeaseVO.StartDate), true, LeaseVO.Kinds.Ongoing, "");
+            var allStatus = await _dao.GetLeaseExpiryStatus(from, to, realEstateIdList, branch, nameof(LeaseVO.StartDate), true, LeaseVO.Kinds.Renew, "");
             foreach (object[] i in allStatus)
             {
                 count = 0;
@@ -2973,10 +2973,10 @@ namespace Business.RealEstate
             // remove from posted and add to exit expired
             foreach (var gr in leaseReportList.GroupBy(leaseRep => leaseRep.Month))
             {
-                if (gr.Any(x => x.Kind == LeaseReportVO.Kinds.Posted))
+                if (gr.Any(x => x.Kind == LeaseReportVO.Kinds.Renew))
                 {
-                    var postedCount = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Posted).Count;
-                    var exitExpired = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.ExitExpired);
+                    var postedCount = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Renew).Count;
+                    var exitExpired = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Expired);
 
                     if (exitExpired != null)
                     {
@@ -2997,13 +2997,13 @@ namespace Business.RealEstate
         /// </summary>
         public async Task<string> AutoRenewLeaseList(IList<LeaseVO> leaseList)
         {
-            leaseList = leaseList.Where(x => x.AutoRenew && x.Status == LeaseVO.Statuses.Approved).ToList();
+            leaseList = leaseList.Where(x => x.AutoRenew && x.Status == LeaseVO.Statuses.Running).ToList();
             var realEstateSetting = await new RealEstateSettingDAO().GetRealEstateSetting();
             int count = 0;
 
             foreach (var item in leaseList)
             {
-                LeaseVO lease = await new LeaseDAO().GetLeaseByAsync(item.Id);
+                LeaseVO lease = await new LeaseDAO().GetLeaseBy(item.Id);
                 lease.RealEstateSetting = realEstateSetting;
                 await CheckOutLease(lease);
                 LeaseVO newLease = await LeaseClone(lease);
@@ -3022,7 +3022,7 @@ namespace Business.RealEstate
         /// </summary>
         public void CheckIfUserCanAutoRenewLease(LeaseVO lease)
         {
-            if (lease.Status != LeaseVO.Statuses.Approved)
+            if (lease.Status != LeaseVO.Statuses.Running)
             {
                 lease.AutoRenew = false;
                 throw new BEException("AutoRenew", BEException.MessageNumber.LeaseNotFinalized);

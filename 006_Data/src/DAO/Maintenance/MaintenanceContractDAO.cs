@@ -1,6 +1,127 @@
+using System;
+using System.Threading.Tasks;
+using Data.VO.Maintenance;
+using NHibernate;
+
 namespace Data.DAO.Maintenance
 {
+    /// <summary>
+    /// Data access for maintenance contracts: a contract with its lists, numbering per contract
+    /// property, duplicate checks, its requests, and the links of invoices and vouchers to it.
+    /// </summary>
     public class MaintenanceContractDAO : RepositoryBase
     {
+        /// <summary>The contract with its property, order request and lists loaded; null when no contract has the id.</summary>
+        public async Task<MaintenanceContractVO> GetMaintenanceContractById(Guid maintenanceContractId)
+        {
+            var contract = await Session.CreateQuery(@"
+            FROM MaintenanceContractVO as contract
+                LEFT JOIN FETCH contract.MaintenanceContractProperty
+                LEFT JOIN FETCH contract.Customer
+                LEFT JOIN FETCH contract.OrderRequest
+            WHERE contract.Id = :id")
+                .SetParameter("id", maintenanceContractId)
+                .UniqueResultAsync<MaintenanceContractVO>();
+            if (contract != null)
+            {
+                foreach (var list in new object[] { contract.ContractKinds, contract.ContractConditions, contract.ContractOrders, contract.ContractInvoices, contract.ContractVouchers, contract.InstallmentList, contract.OrderRequest?.OrderItems })
+                    await NHibernateUtil.InitializeAsync(list);
+            }
+            return contract;
+        }
+
+        private async Task<MaintenanceContractVO> GetMaintenanceContractByNumber(int number, Guid maintenanceContractPropertyId)
+        {
+            var id = await Session.CreateQuery("SELECT contract.Id FROM MaintenanceContractVO as contract WHERE contract.Number = :number AND contract.MaintenanceContractProperty.Id = :propertyId")
+                .SetParameter("number", number)
+                .SetParameter("propertyId", maintenanceContractPropertyId)
+                .SetMaxResults(1)
+                .UniqueResultAsync<Guid?>();
+            return id == null ? null : await GetMaintenanceContractById(id.Value);
+        }
+
+        /// <summary>The highest contract number of the property; 0 when it has none.</summary>
+        public async Task<int> GetLastNumber(Guid maintenanceContractPropertyId)
+        {
+            return await Session.CreateQuery("SELECT MAX(contract.Number) FROM MaintenanceContractVO as contract WHERE contract.MaintenanceContractProperty.Id = :propertyId")
+                .SetParameter("propertyId", maintenanceContractPropertyId)
+                .UniqueResultAsync<int>();
+        }
+
+        public async Task<MaintenanceContractVO> getFirst(Guid maintenanceContractPropertyId)
+        {
+            var number = await Session.CreateQuery("SELECT MIN(contract.Number) FROM MaintenanceContractVO as contract WHERE contract.MaintenanceContractProperty.Id = :propertyId")
+                .SetParameter("propertyId", maintenanceContractPropertyId)
+                .UniqueResultAsync<int>();
+            return await GetMaintenanceContractByNumber(number, maintenanceContractPropertyId);
+        }
+
+        public async Task<MaintenanceContractVO> getLast(Guid maintenanceContractPropertyId)
+            => await GetMaintenanceContractByNumber(await GetLastNumber(maintenanceContractPropertyId), maintenanceContractPropertyId);
+
+        /// <summary>The code of the property's contract with the highest number; null when it has none.</summary>
+        public async Task<string> GetLastMaintenanceContractCode(Guid maintenanceContractPropertyId)
+        {
+            return await Session.CreateQuery(@"
+            SELECT MAX(contract.Code) FROM MaintenanceContractVO as contract
+            WHERE contract.MaintenanceContractProperty.Id = :propertyId
+            AND contract.Number = (SELECT MAX(contract2.Number) FROM MaintenanceContractVO as contract2 WHERE contract2.MaintenanceContractProperty.Id = :propertyId)")
+                .SetParameter("propertyId", maintenanceContractPropertyId)
+                .UniqueResultAsync<string>();
+        }
+
+        public async Task<bool> isCodeExist(MaintenanceContractVO maintenanceContract)
+        {
+            return await Session.CreateQuery("SELECT COUNT(contract.Id) FROM MaintenanceContractVO as contract WHERE contract.Code = :code AND contract.Id <> :id")
+                .SetParameter("code", maintenanceContract.Code)
+                .SetParameter("id", maintenanceContract.Id)
+                .UniqueResultAsync<long>() > 0;
+        }
+
+        /// <summary>Whether another contract of the same property holds the number.</summary>
+        public async Task<bool> isNumberExist(MaintenanceContractVO maintenanceContract)
+        {
+            return await Session.CreateQuery(@"
+            SELECT COUNT(contract.Id) FROM MaintenanceContractVO as contract
+            WHERE contract.Number = :number AND contract.MaintenanceContractProperty.Id = :propertyId AND contract.Id <> :id")
+                .SetParameter("number", maintenanceContract.Number)
+                .SetParameter("propertyId", maintenanceContract.MaintenanceContractProperty?.Id ?? Guid.Empty)
+                .SetParameter("id", maintenanceContract.Id)
+                .UniqueResultAsync<long>() > 0;
+        }
+
+        /// <summary>How many maintenance requests were made under the contract.</summary>
+        public async Task<int> IsContractHasAnyRequest(Guid maintenanceContractId)
+        {
+            return (int)await Session.CreateQuery("SELECT COUNT(request.Id) FROM MaintenanceRequestVO as request WHERE request.MaintenanceContract.Id = :id")
+                .SetParameter("id", maintenanceContractId)
+                .UniqueResultAsync<long>();
+        }
+
+        /// <summary>The link of an invoice to its contract, with the contract; null when the invoice is no contract's.</summary>
+        public async Task<MaintenanceContractInvoiceVO> getMaintenanceContractInvoice(Guid invoiceId)
+        {
+            return await Session.CreateQuery(@"
+            FROM MaintenanceContractInvoiceVO as link
+                JOIN FETCH link.MaintenanceContract as contract
+                LEFT JOIN FETCH contract.ContractInvoices
+            WHERE link.MaintenanceInvoice.Id = :id")
+                .SetParameter("id", invoiceId)
+                .SetMaxResults(1)
+                .UniqueResultAsync<MaintenanceContractInvoiceVO>();
+        }
+
+        /// <summary>The link of a voucher to its contract, with the contract; null when the voucher is no contract's.</summary>
+        public async Task<MaintenanceContractVoucherVO> getMaintenanceContractVoucherByVoucherId(Guid voucherId)
+        {
+            return await Session.CreateQuery(@"
+            FROM MaintenanceContractVoucherVO as link
+                JOIN FETCH link.MaintenanceContract as contract
+                LEFT JOIN FETCH contract.ContractVouchers
+            WHERE link.MaintenanceVoucher.Id = :id")
+                .SetParameter("id", voucherId)
+                .SetMaxResults(1)
+                .UniqueResultAsync<MaintenanceContractVoucherVO>();
+        }
     }
 }

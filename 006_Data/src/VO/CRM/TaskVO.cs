@@ -86,6 +86,7 @@ namespace Data.VO.CRM
     public class RepresentativeInvolvedVO : AppBaseEntity
     {
         public virtual TaskEventVO TaskEvent { get; set; }
+        public virtual int ItemSequence { get; set; }
         public virtual RepresentativeVO Representative { get; set; }
     }
 
@@ -94,6 +95,7 @@ namespace Data.VO.CRM
         public RepresentativeInvolvedMap()
         {
             References(e => e.TaskEvent, "TaskEvent").Not.Nullable();
+            Map(e => e.ItemSequence);
             References(e => e.Representative, "Representative").Not.LazyLoad();
         }
     }

@@ -59,7 +59,9 @@ namespace Data.VO.Maintenance
             [DescriptionResourceKey("DocumentVO_Statuses_Expired")]
             Expired,
             [DescriptionResourceKey("DocumentVO_Statuses_Cancel")]
-            Cancel
+            Cancel,
+            /// <summary>A request closed by the maintenance job made from it.</summary>
+            Finished
         }
 
         public virtual Statuses Status { get; set; }

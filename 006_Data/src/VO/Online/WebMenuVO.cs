@@ -370,7 +370,17 @@ namespace Data.VO.Online
             OCR,
             [PageUserKind(OnlineUserVO.OnlineUserKind.Management)]
             [PageProject(ProjectModules.Settings)]
-            RecycleBin
+            RecycleBin,
+            // Pages the website settings and the route lists test by name; this program has no page for them.
+            MaintenanceRequestsDetails,
+            OwnerRequestsDetails,
+            WorkRequestForm,
+            ManagementDashboard,
+            OnlinePublicHomePage,
+            PasswordSetting,
+            EmployeeSelfServiceProfile,
+            EmployeeSelfServiceUpdate,
+            ProfileView
         }
         public virtual string Code { get; set; }
         public virtual int Number { get; set; }

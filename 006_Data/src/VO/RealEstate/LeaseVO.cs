@@ -85,6 +85,8 @@ namespace Data.VO.RealEstate
             EntryVoucher,
             [DescriptionResourceKey("Invoice")]
             Invoice,
+            /// <summary>A lease without rent to post: no entry voucher, order request or invoice is made for it.</summary>
+            FreeRent,
         }
 
         #endregion Enums

@@ -30,6 +30,8 @@ namespace Data.VO.RealEstate
         public virtual ManagementRevenueKinds ManagementRevenueKind { get; set; }
         public virtual decimal ManagementRevenueValue { get; set; }
         public virtual AccountVO PropertyOwner { get; set; }
+        /// <summary>The owner as a supplier, beside the owner's account; leases pass both on.</summary>
+        public virtual CustomerSupplierVO CustomerSupplierOwner { get; set; }
         public virtual AccountVO PropertyRevenue { get; set; }
         public virtual AccountVO UnearnedRevenue { get; set; }
         public virtual AccountVO TenantInsurance { get; set; }
@@ -74,6 +76,7 @@ namespace Data.VO.RealEstate
             References(e => e.Contact, "Contact").Cascade.All();
             References(e => e.CostCenterMain, "CostCenterMain").Cascade.None();
             References(e => e.PropertyOwner, "PropertyOwner").Cascade.None();
+            References(e => e.CustomerSupplierOwner, "CustomerSupplierOwner").Cascade.None();
             References(e => e.PropertyRevenue, "PropertyRevenue").Cascade.None();
             References(e => e.UnearnedRevenue, "UnearnedRevenue").Cascade.None();
             References(e => e.TenantInsurance, "TenantInsurance").Cascade.None();
