@@ -22,7 +22,7 @@ namespace Business.Maintenance
            await validate(contractCancel);
             // Validation runs first, so the linked contract is only marked cancelled once the code
             // and number are unique and the contract is present.
-            contractCancel.MaintenanceContract.Status = MaintenanceContractVO.Statuses.Canceled;
+            contractCancel.MaintenanceContract.Status = MaintenanceContractVO.Statuses.Cancel;
             contractCancel.MaintenanceContract.CanceledDate = contractCancel.CanceledDate;
             return await _dao.MergeAsync(contractCancel);
         }
@@ -43,12 +43,12 @@ namespace Business.Maintenance
         {
             if (await _dao.IsCodeExist(contractCancel.GetType(), contractCancel.Id, contractCancel.Code))
             {
-                throw new BEException(contractCancel.Code, BEException.MessageNumber.Duplicate);
+                throw new BEException(contractCancel.Code, BEException.MessageNumber.CodeExist);
             }
 
             if (await _dao.isNumberExist(contractCancel))
             {
-                throw new BEException(contractCancel.Number.ToString(), BEException.MessageNumber.Duplicate);
+                throw new BEException(contractCancel.Number.ToString(), BEException.MessageNumber.NumerExist);
             }
 
             if (contractCancel.MaintenanceContract == null)

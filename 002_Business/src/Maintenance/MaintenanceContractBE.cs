@@ -132,7 +132,7 @@ namespace Business.Maintenance
                     amortizationParent = await beAmortization.GetNewAmortization(null);
                     amortizationParent.LocalName = maintenanceContract.LocalName;
                     amortizationParent.EnglishName = maintenanceContract.EnglishName;
-                    amortizationParent.NodeType = Data.VO.FixedAsset.AmortizationVO.NodeTypes.Item;
+                    amortizationParent.NodeType = Data.VO.FixedAsset.AmortizationVO.NodeTypes.Sub;
                     await beAmortization.Persist(amortizationParent);
                     amortizationParent = await beAmortization.GetAmortizationBy(amortizationParent.Code);
                 }
@@ -159,7 +159,7 @@ namespace Business.Maintenance
             if (maintenanceContract.CostCenter == null && maintenanceContract.Id == Guid.Empty && maintenanceContract.MaintenanceContractProperty.AutoCreateCostCenter) {
 
                 CostCenterBE costCenterBE = new CostCenterBE();
-                maintenanceContract.CostCenter = await costCenterBE.GetNew(maintenanceContract.MaintenanceContractProperty.ParentCostCenter);
+                maintenanceContract.CostCenter = await costCenterBE.GetNew(maintenanceContract.MaintenanceContractProperty.ParentCostCenter, Data.VO.Accounts.CostCenterVO.ObjectKinds.CostCenter);
                 maintenanceContract.CostCenter.LocalName = $"{maintenanceContract.Code} - {maintenanceContract.Number} - {maintenanceContract.Customer.LocalName}";
                 maintenanceContract.CostCenter.EnglishName = $"{maintenanceContract.Code} - {maintenanceContract.Number} - {maintenanceContract.Customer.EnglishName}";
                 await costCenterBE.validation(maintenanceContract.CostCenter);
@@ -247,7 +247,7 @@ namespace Business.Maintenance
 
             if (await _dao.isNumberExist(maintenanceContract))
             {
-                throw new BEException(maintenanceContract.Number.ToString(), BEException.MessageNumber.Duplicate);
+                throw new BEException(maintenanceContract.Number.ToString(), BEException.MessageNumber.NumerExist);
             }
             if (maintenanceContract.MaintenanceContractProperty == null)
             {
@@ -292,7 +292,7 @@ namespace Business.Maintenance
             // A maintenance kind may be attached only once, matched by its Id.
             if (maintenanceContract.ContractKinds.Any(o => o.MaintenanceKind.Id == maintenanceKind.Id))
             {
-                throw new BEException(maintenanceContract.Number.ToString(), BEException.MessageNumber.Duplicate);
+                throw new BEException(maintenanceContract.Number.ToString(), BEException.MessageNumber.NoDuplicate);
             }
             MaintenanceContractKindVO maintenanceContractKind = new MaintenanceContractKindVO();
             maintenanceContractKind.MaintenanceKind = maintenanceKind;

@@ -41,7 +41,7 @@ namespace Business.Maintenance
             property.Amortization = await new AmortizationBE().GetNewAmortization(null);
             property.Amortization.LocalName = property.LocalName;
             property.Amortization.EnglishName = property.EnglishName;
-            property.Amortization.NodeType = Data.VO.FixedAsset.AmortizationVO.NodeTypes.Item;
+            property.Amortization.NodeType = Data.VO.FixedAsset.AmortizationVO.NodeTypes.Sub;
         }
 
         async private Task validate(MaintenanceContractPropertyVO property)
@@ -59,11 +59,11 @@ namespace Business.Maintenance
             }
             if (await _dao.isCodeExist(property))
             {
-                throw new BEException(property.Code, BEException.MessageNumber.Duplicate);
+                throw new BEException(property.Code, BEException.MessageNumber.CodeExist);
             }
             if (await _dao.isNumberExist(property))
             {
-                throw new BEException(property.Number.ToString(), BEException.MessageNumber.Duplicate);
+                throw new BEException(property.Number.ToString(), BEException.MessageNumber.NumerExist);
             }
         }
         async public Task<MaintenanceContractPropertyVO> GetNew()

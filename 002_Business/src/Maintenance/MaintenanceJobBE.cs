@@ -208,7 +208,7 @@ public class MaintenanceJobBE
         // save Sale Invoice
         if (invoiceCustomer.InvoiceItems.Count > 0)
         {
-            invoiceCustomer.Type = InvoiceVO.InvoiceTypes.Invoice;
+            invoiceCustomer.Type = InvoiceVO.InvoiceTypes.Credit;
             invoiceCustomer.CustomerSupplier = maintenanceJob.Customer;
             invoiceCustomer.ClientName = maintenanceJob.Customer.Name;
             invoiceCustomer.ClientPhone = maintenanceJob.Customer.CellPhone;
@@ -239,7 +239,7 @@ public class MaintenanceJobBE
         // save Insurance Invoice
         if (invoiceInsurance.InvoiceItems.Count > 0)
         {
-            invoiceInsurance.Type = InvoiceVO.InvoiceTypes.Invoice;
+            invoiceInsurance.Type = InvoiceVO.InvoiceTypes.Credit;
 
             //company
             invoiceInsurance.CustomerSupplier = maintenanceJob.InsuranceCompany;
@@ -363,7 +363,7 @@ public class MaintenanceJobBE
         if (maintenanceJob.Id == Guid.Empty && maintenanceJob.MaintenanceJobProperty.AutoCreateCostCenter)
         {
             Accounts.CostCenterBE costCenterBE = new();
-            maintenanceJob.CostCenter = await costCenterBE.GetNew(maintenanceJob.MaintenanceJobProperty.ParentCostCenter, CostCenterVO.ObjectKinds.MaintenanceJob);
+            maintenanceJob.CostCenter = await costCenterBE.GetNew(maintenanceJob.MaintenanceJobProperty.ParentCostCenter, CostCenterVO.ObjectKinds.CostCenter);
             maintenanceJob.CostCenter.LocalName = maintenanceJob.Code + " - " + maintenanceJob.SpecialNumber;
             await costCenterBE.validation(maintenanceJob.CostCenter);
         }
@@ -390,22 +390,22 @@ public class MaintenanceJobBE
         }
         if (await _dao.isCodeExist(maintenanceJob))
         {
-            throw new BEException(maintenanceJob.Code, BEException.MessageNumber.AlredyExist);
+            throw new BEException(maintenanceJob.Code, BEException.MessageNumber.CodeExist);
         }
         if (await _dao.isNumberExist(maintenanceJob))
         {
-            throw new BEException(maintenanceJob.Number.ToString(), BEException.MessageNumber.AlredyExist);
+            throw new BEException(maintenanceJob.Number.ToString(), BEException.MessageNumber.NumerExist);
         }
         if (maintenanceJob.MaintenanceJobDetails.Count == 0)
         {
-            throw new BEException(maintenanceJob.Code, BEException.MessageNumber.NoItemInserted);
+            throw new BEException(maintenanceJob.Code, BEException.MessageNumber.GridIsEmpty);
         }
         // Detail rows without a MaintenanceKind are blank grid rows and are discarded here, before
         // the number is assigned and the rows are checked.
         maintenanceJob.MaintenanceJobDetails = maintenanceJob.MaintenanceJobDetails.Where(detail => detail.MaintenanceKind != null).ToList();
         if (maintenanceJob.MaintenanceJobDetails.Any(detail => detail.MaintenanceKind == null))
         {
-            throw new BEException(Data.CommonMethods.HelperName.MaintenanceKind, BEException.MessageNumber.NoItemInserted);
+            throw new BEException(Data.CommonMethods.HelperName.MaintenanceKind, BEException.MessageNumber.GridIsEmpty);
         }
         // A number is assigned here only for a new job that has none. This repeats the numbering
         // rule from GetNew.
@@ -648,7 +648,7 @@ public class MaintenanceJobBE
                 throw new BEException("PurchaseInvoice", BEException.MessageNumber.FieldIsNull);
             }
 
-            if (purchaseInvoice.Kind != InvoiceVO.Kinds.PurchaseInvoice)
+            if (purchaseInvoice.Kind != InvoiceVO.Kinds.Purchase)
             {
                 throw new BEException("Invoice must be a Purchase invoice", BEException.MessageNumber.FieldIsNull);
             }

@@ -35,13 +35,13 @@ namespace Business.Maintenance
             // An empty local name is reported with the duplicate-name exception type, since no
             // separate type is used here.
             if (string.IsNullOrEmpty(property.LocalName))
-                throw new BEException(property.Name, BEException.enTypeExecption.DuplicateName);
+                throw new BEException(property.Name, BEException.MessageNumber.NameIsExist);
             if (await _dao.IsExistName(property))
-                throw new BEException(property.Name, BEException.enTypeExecption.DuplicateName);
+                throw new BEException(property.Name, BEException.MessageNumber.NameIsExist);
             if (await _dao.isCodeExist(property))
-                throw new BEException(property.Code, BEException.enTypeExecption.DuplicateCode);
+                throw new BEException(property.Code, BEException.MessageNumber.CodeExist);
             if (await _dao.isNumberExist(property))
-                throw new BEException(property.Number.ToString(), BEException.enTypeExecption.DuplicateCode);
+                throw new BEException(property.Number.ToString(), BEException.MessageNumber.CodeExist);
         }
 
         //---------------------------------------------------------

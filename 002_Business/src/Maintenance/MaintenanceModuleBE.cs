@@ -42,13 +42,13 @@ namespace Business.Maintenance
             // Unlike job kinds, there is no name-uniqueness check for modules, only that the local
             // name is filled in.
             if (string.IsNullOrEmpty(maintenancekind.LocalName))
-                throw new BEException(maintenancekind.Name, BEException.enTypeExecption.DuplicateName);
+                throw new BEException(maintenancekind.Name, BEException.MessageNumber.NameIsExist);
 
             if (await _dao.isCodeExist(maintenancekind))
-                throw new BEException(maintenancekind.Code, BEException.enTypeExecption.DuplicateCode);
+                throw new BEException(maintenancekind.Code, BEException.MessageNumber.CodeExist);
 
             if (await _dao.isNumberExist(maintenancekind))
-                throw new BEException(maintenancekind.Number.ToString(), BEException.enTypeExecption.DuplicateCode);
+                throw new BEException(maintenancekind.Number.ToString(), BEException.MessageNumber.CodeExist);
 
         }
 

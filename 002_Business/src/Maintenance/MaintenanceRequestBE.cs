@@ -171,7 +171,7 @@ namespace Business.Maintenance
         /// </summary>
         private void maintenanceRequest_Contract(MaintenanceRequestVO maintenanceRequest)
         {
-            if(maintenanceRequest.MaintenanceContract == null || maintenanceRequest.MaintenanceContract.ContractKinds == null || maintenanceRequest.Status != MaintenanceContractVO.Statuses.Approval)
+            if(maintenanceRequest.MaintenanceContract == null || maintenanceRequest.MaintenanceContract.ContractKinds == null || maintenanceRequest.Status != MaintenanceContractVO.Statuses.Active)
             {
                 return;
             }
@@ -293,13 +293,13 @@ namespace Business.Maintenance
 
             if (await _dao.isCodeExist(maintenanceRequest))
             {
-                throw new BEException(maintenanceRequest.Code, MessageNumber.NumberIsExist);
+                throw new BEException(maintenanceRequest.Code, MessageNumber.NumerExist);
             }
             
             // A zero number is rejected as if it were already taken.
             if (maintenanceRequest.Number == 0 || await _dao.isNumberExist(maintenanceRequest))
             {
-                throw new BEException(maintenanceRequest.Number.ToString(), MessageNumber.NumberIsExist);
+                throw new BEException(maintenanceRequest.Number.ToString(), MessageNumber.NumerExist);
             }
 
             maintenanceRequest.RequestKinds = maintenanceRequest.RequestKinds.Where(o => o.MaintenanceKind != null && o.Quantity > 0).ToList();

@@ -49,12 +49,12 @@ namespace Business.Maintenance
 
             if (await _dao.isCodeExist(property))
             {
-                throw new BEException(property.Code, MessageNumber.NumberIsExist);
+                throw new BEException(property.Code, MessageNumber.NumerExist);
             }
 
             if (await _dao.isNumberExist(property))
             {
-                throw new BEException(property.Number.ToString(), MessageNumber.NumberIsExist);
+                throw new BEException(property.Number.ToString(), MessageNumber.NumerExist);
             }
         }
 
@@ -75,7 +75,7 @@ namespace Business.Maintenance
 
             maintenanceRequestProperty.LocalName = "طلب صيانة";
             maintenanceRequestProperty.EnglishName = "Maintenance Request";
-            maintenanceRequestProperty.IsDefault = MaintenanceRequestPropertyVO.Default.Yes;
+            maintenanceRequestProperty.IsDefault = 1;
             return await Persist(maintenanceRequestProperty);
         }
 

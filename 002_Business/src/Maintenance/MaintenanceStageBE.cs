@@ -18,16 +18,16 @@ public class MaintenanceStageBE
     async Task validate(MaintenanceStageVO Stage)
     {
         if (string.IsNullOrEmpty(Stage.LocalName))
-            throw new BEException(Stage.Name, BEException.ExceptionCodes.NameAlreadyExist);
+            throw new BEException(Stage.Name, BEException.MessageNumber.NameIsExist);
 
         if (await _dao.IsExistName(Stage))
-            throw new BEException(Stage.Name, BEException.ExceptionCodes.NameAlreadyExist);
+            throw new BEException(Stage.Name, BEException.MessageNumber.NameIsExist);
 
         if (await _dao.isCodeExist(Stage))
-            throw new BEException(Stage.Code, BEException.ExceptionCodes.CodeAlreadyExist);
+            throw new BEException(Stage.Code, BEException.MessageNumber.CodeExist);
 
         if (await _dao.isNumberExist(Stage))
-            throw new BEException(Stage.Number.ToString(), BEException.ExceptionCodes.CodeAlreadyExist);
+            throw new BEException(Stage.Number.ToString(), BEException.MessageNumber.CodeExist);
 
     }
     public async Task<MaintenanceStageVO> GetNew()

@@ -18,7 +18,6 @@ using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.FixedAsset;
 using Data.VO.HR;
-using Data.VO.MenuItems;
 using Data.VO.RealEstate;
 using Data.VO.Settings;
 using System;
@@ -764,7 +763,7 @@ namespace Business.RealEstate
                 // EndDateNotIncluded, throws DivideByZeroException.
                 lease.DailyRentalFee = lease.RentalValue / lease.DaysNumber;
                 lease.RealEstateUnit = await daoRealEstateUnit.GetRealEstateUnitByCode(dr["UnitCode"].ToString());
-                lease.Tenant = await daoCustomerSupplier.GetBy(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Detail, dr["TenantCode"].ToString());
+                lease.Tenant = await daoCustomerSupplier.GetBy(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Sub, dr["TenantCode"].ToString());
                 // The code from the sheet replaces the generated code. If it already exists,
                 // LeaseValidation assigns the next unique code.
                 lease.Code = Convert.ToString(dr["Code"]);
@@ -896,9 +895,9 @@ namespace Business.RealEstate
 
             // An unsaved tenant on a new lease is saved first, but only on the web platform, so
             // that the merge can reference it.
-            if (UserSessionManager.RuntimePlatform == RuntimePlatforms.WEB && lease.Tenant != null && lease.Tenant.Id == Guid.Empty && lease.Id == Guid.Empty)
+            if (UserSessionManager.RuntimePlatform == RuntimePlatforms.Web && lease.Tenant != null && lease.Tenant.Id == Guid.Empty && lease.Id == Guid.Empty)
             {
-                await new CustomerSupplierBE().Persist(lease.Tenant);
+                await new CustomerSupplierBE().Persist(lease.Tenant, true);
             }
 
             string msg = await _dao.MergeAsync(lease);
@@ -1159,7 +1158,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.EarnedRevenueAmount;
                 orderItem.Store = orderProperty.Store;
                 orderItem.Quantity = 1;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     orderItem.Tax = orderItem.Item.SaleTax;
                     if (orderItem.Tax != null)
@@ -1186,7 +1185,7 @@ namespace Business.RealEstate
                 orderItem.Quantity = 1;
                 // Taxed revenue items take the property sale tax when the unit type is taxed and
                 // the exempt tax item otherwise. A missing tax item throws.
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     if (lease.RealEstateUnit.UnitType.TaxKind == RealEstateTemplateVO.TaxKinds.Taxed)
                     {
@@ -1224,7 +1223,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.UnearnedRevenueAmount;
                 orderItem.Store = orderProperty.Store;
                 orderItem.Quantity = 1;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     if (lease.RealEstateUnit.UnitType.TaxKind == RealEstateTemplateVO.TaxKinds.Taxed)
                     {
@@ -1260,7 +1259,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.ManagementRevenueValue;
                 orderItem.Quantity = 1;
                 orderItem.Store = orderProperty.Store;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed && orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable && orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     orderItem.Tax = lease.RealEstateUnit.RealEstate.ManagementSaleTaxItem;
                     if (orderItem.Tax == null)
@@ -1288,7 +1287,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.Insurance;
                 orderItem.Store = orderProperty.Store;
                 orderItem.Quantity = 1;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     orderItem.Tax = orderItem.Item.SaleTax;
                     if (orderItem.Tax != null)
@@ -1315,7 +1314,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.OtherFee;
                 orderItem.Quantity = 1;
                 orderItem.Store = orderProperty.Store;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     orderItem.Tax = lease.RealEstateUnit.RealEstate.ManagementSaleTaxItem;
 
@@ -1538,9 +1537,9 @@ namespace Business.RealEstate
 
                 if (prop == null)
                 {
-                    prop = await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.JournalVoucher);
+                    prop = await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher);
                 }
-                lease.EntryVoucherCheckOut = await voucherBE.GetNewVoucher(VoucherVO.VoucherKinds.JournalVoucher, prop);
+                lease.EntryVoucherCheckOut = await voucherBE.GetNewVoucher(VoucherVO.VoucherKinds.EntryVoucher, prop);
             }
             else if (lease.EntryVoucherCheckOut.LocalTotal > 0 && lease.EntryVoucherCheckOut.LocalTotal == lease.BalanceCheckOut)
             {
@@ -1806,7 +1805,7 @@ namespace Business.RealEstate
                         amortizationParent = await beAmortization.GetNewAmortization(null);
                         amortizationParent.LocalName = lease.RealEstateUnit.RealEstate.LocalName;
                         amortizationParent.EnglishName = lease.RealEstateUnit.RealEstate.EnglishName;
-                        amortizationParent.NodeType = AmortizationVO.NodeTypes.Root;
+                        amortizationParent.NodeType = AmortizationVO.NodeTypes.Main;
                         amortizationParent.RealEstate = lease.RealEstateUnit.RealEstate;
                         await beAmortization.Persist(amortizationParent);
                         amortizationParent = await beAmortization.GetAmortizationBy(amortizationParent.Code);
@@ -1883,7 +1882,7 @@ namespace Business.RealEstate
                         amortizationParent.LocalName = lease.RealEstateUnit.RealEstate.LocalName;
                         amortizationParent.EnglishName = lease.RealEstateUnit.RealEstate.EnglishName;
 
-                        amortizationParent.NodeType = AmortizationVO.NodeTypes.Root;
+                        amortizationParent.NodeType = AmortizationVO.NodeTypes.Main;
                         amortizationParent.RealEstate = lease.RealEstateUnit.RealEstate;
                         await beAmortization.Persist(amortizationParent);
                         amortizationParent = await beAmortization.GetAmortizationBy(amortizationParent.Code);
@@ -1965,10 +1964,10 @@ namespace Business.RealEstate
                 var prop = (await _daoRealEstateSetting.GetRealEstateSetting()).EntryVoucherProperty;
                 if (prop == null)
                 {
-                    prop = await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.JournalVoucher);
+                    prop = await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher);
                 }
 
-                lease.EntryVoucher = await voucherBE.GetNewVoucher(VoucherVO.VoucherKinds.JournalVoucher, prop);
+                lease.EntryVoucher = await voucherBE.GetNewVoucher(VoucherVO.VoucherKinds.EntryVoucher, prop);
             }
 
 
@@ -2036,7 +2035,7 @@ namespace Business.RealEstate
                 voucherItem.Account = lease.PropertyOwner;
 
 
-                if (voucherItem.Account.AccountType == AccountVO.AccountTypes.CU || voucherItem.Account.AccountType == AccountVO.AccountTypes.SU)
+                if (voucherItem.Account.AccountType == AccountVO.AccountTypes.AccountsReceivable || voucherItem.Account.AccountType == AccountVO.AccountTypes.AccountsPayable)
                 {
                     voucherItem.CustomerSupplier = lease.RealEstateUnit.RealEstate.CustomerSupplierOwner;
                 }
@@ -2275,7 +2274,7 @@ namespace Business.RealEstate
         {
             if (lease.RealEstateUnit.RealEstate.Kind == RealEstateVO.Kinds.Investment)
             {
-                if (lease.PropertyOwner.AccountType == AccountVO.AccountTypes.CU || lease.PropertyOwner.AccountType == AccountVO.AccountTypes.SU)
+                if (lease.PropertyOwner.AccountType == AccountVO.AccountTypes.AccountsReceivable || lease.PropertyOwner.AccountType == AccountVO.AccountTypes.AccountsPayable)
                 {
                     return new KeyValuePair<AccountVO, CustomerSupplierVO>(lease.PropertyOwner, lease.RealEstateUnit.RealEstate.CustomerSupplierOwner);
                 }
@@ -3154,7 +3153,7 @@ namespace Business.RealEstate
 
             string invoiceNote = $"invoice for additional fees {leaseAdditionalFees.Count}";
 
-            InvoiceVO invoice = await invoiceBE.GetNewInvoice(InvoiceVO.Kinds.Sales, null);
+            InvoiceVO invoice = await invoiceBE.GetNewInvoice(InvoiceVO.Kinds.Sale, null);
             invoice.Type = InvoiceVO.InvoiceTypes.Cash;
             invoice.CustomerSupplier = lease.Tenant;
             invoice.AccountDebit = await new CustomerSupplierBE().GetCustomerSupplierAccoun(lease.Tenant);
@@ -3269,7 +3268,7 @@ namespace Business.RealEstate
 
             var tax = leaseAdditionalFee.AdditionalFee.Item.SaleTax != null ?
                 leaseAdditionalFee.AdditionalFee.Item.SaleTax :
-                await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Sales);
+                await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.SaleTax);
 
             leaseAdditionalFee.Tax = tax.PercentageTax * leaseAdditionalFee.Amount / 100;
             leaseAdditionalFee.AmountIncludeTax = leaseAdditionalFee.Tax + leaseAdditionalFee.Amount;
@@ -3288,7 +3287,7 @@ namespace Business.RealEstate
 
             var tax = leaseAdditionalFee.AdditionalFee.Item.SaleTax != null ?
                 leaseAdditionalFee.AdditionalFee.Item.SaleTax :
-                await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Sales);
+                await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.SaleTax);
 
             leaseAdditionalFee.Amount = leaseAdditionalFee.AmountIncludeTax / (1 + tax.PercentageTax / 100);
             leaseAdditionalFee.Tax = leaseAdditionalFee.AmountIncludeTax - leaseAdditionalFee.Amount;

@@ -42,7 +42,7 @@ namespace Business.RealEstate
                 lease.Tenant = await B.getCustomerSupplierByTenantName(leaseRequest.TenantName);
             if (lease.Tenant == null)
             {
-                lease.Tenant = await B.GetNewCustSupp();
+                lease.Tenant = await B.GetNewCustSupp(null, Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer);
                 lease.Tenant.LocalName = leaseRequest.TenantName;
                 lease.Tenant.CellPhone = leaseRequest.TenantCellPhone;
                 lease.Tenant.Email = leaseRequest.TenantEmail;

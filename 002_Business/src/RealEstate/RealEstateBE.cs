@@ -49,10 +49,10 @@ namespace Business.RealEstate
             {
                 CostCenterBE be = new CostCenterBE();
                 // CostCenterMain is null at this point, so the new cost centre gets a null parent.
-                var costCenter = await be.GetNew(realEstate.CostCenterMain);
+                var costCenter = await be.GetNew(realEstate.CostCenterMain, Data.VO.Accounts.CostCenterVO.ObjectKinds.CostCenter);
                 costCenter.LocalName = realEstate.LocalName;
                 costCenter.EnglishName = realEstate.EnglishName;
-                costCenter.Type = Data.VO.Accounts.CostCenterVO.NodeTypes.PostingAccount;
+                costCenter.Type = Data.VO.Accounts.CostCenterVO.NodeTypes.Sub;
                 costCenter.Parent = realEstate.CostCenterMain;
                 await be.validation(costCenter);
                 realEstate.CostCenterMain = costCenter;
@@ -69,7 +69,7 @@ namespace Business.RealEstate
             if (realEstate.NodeType == RealEstateVO.NodeTypes.MasterAccount && realEstate.Parent == null)
                 throw new BEException(realEstate.Name, BEException.MessageNumber.ParentCanNotBeSameAccount);
             if (await dao.isCodeExist(realEstate))
-                throw new BEException(realEstate.Name, BEException.MessageNumber.CentralActivityIsExist);
+                throw new BEException(realEstate.Name, BEException.MessageNumber.CodeExist);
             if (string.IsNullOrEmpty(realEstate.LocalName))
                 throw new BEException(realEstate.Code, BEException.MessageNumber.LocalNameIsRequired);
         }
@@ -80,7 +80,7 @@ namespace Business.RealEstate
             // Only PostingAccount nodes are checked for children before deletion.
             if (realEstate.NodeType == RealEstateVO.NodeTypes.PostingAccount &&
                 await dao.GetChildren(realEstate))
-                throw new BEException(realEstate.Name, BEException.MessageNumber.ChildrenIsExist);
+                throw new BEException(realEstate.Name, BEException.MessageNumber.CanNOTDeleteHaveDependencies);
             return await dao.DeleteAsync(realEstate);
         }
 

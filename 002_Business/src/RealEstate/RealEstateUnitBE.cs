@@ -85,10 +85,10 @@ namespace Business.RealEstate
 			if (realEstateUnit.CostCenter == null && realEstateUnit.CreateCostCenter)
 			{
 				var costCenterBE = new CostCenterBE();
-				var costCenter = await costCenterBE.GetNew(realEstateUnit.RealEstate.CostCenterMain);
+				var costCenter = await costCenterBE.GetNew(realEstateUnit.RealEstate.CostCenterMain, CostCenterVO.ObjectKinds.CostCenter);
 				costCenter.LocalName = realEstateUnit.LocalName + " - " + realEstateUnit.RealEstate.LocalName;
 				costCenter.EnglishName = realEstateUnit.EnglishName + " - " + realEstateUnit.RealEstate.EnglishName;
-				costCenter.Type = CostCenterVO.NodeTypes.NotDefined;
+				costCenter.Type = CostCenterVO.NodeTypes.Sub;
 				costCenter.Parent = realEstateUnit.RealEstate.CostCenterMain;
 				await costCenterBE.validation(costCenter);
 				realEstateUnit.CostCenter = costCenter;
@@ -128,7 +128,7 @@ namespace Business.RealEstate
 		{
 			if (realEstateUnit.RealEstate == null)
 			{
-				throw new BEException(realEstateUnit.Name, BEException.MessageNumber.ParentCodeIsNull);
+				throw new BEException(realEstateUnit.Name, BEException.MessageNumber.SelectParent);
 			}
 			
 			if (string.IsNullOrEmpty(realEstateUnit.Name))
@@ -169,7 +169,7 @@ namespace Business.RealEstate
 
 		private static async Task loadUnitFeatures(RealEstateUnitVO realEstateUnit)
 		{
-			var featureList = await new ClassificationDAO().GetClassificationBy(string.Empty, ClassificationVO.ClassificationTypes.UnitFeatures, Data.VO.Accounts.AccountVO.NodeTypes.NotDefined);
+			var featureList = await new ClassificationDAO().GetClassificationBy(string.Empty, ClassificationVO.ClassificationTypes.UnitFeatures, Data.VO.Accounts.AccountVO.NodeTypes.Sub);
 			if (realEstateUnit.UnitFeatures == null)
 			{
 				realEstateUnit.UnitFeatures = new List<UnitFeatureVO>();

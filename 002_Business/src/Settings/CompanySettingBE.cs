@@ -1,9 +1,7 @@
 using System.Text.Json;
 using Business.Accounts;
-using Business.SqlScripting.Settings;
 using Business.Store;
 using Data;
-using Data.BaseDAO;
 using Data.DAO.Settings;
 using Data.Emailing;
 using Data.Emailing.Reminder;

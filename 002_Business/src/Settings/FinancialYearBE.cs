@@ -59,16 +59,16 @@ namespace Business.Settings
                  financialYear.FinancialYearEnd >= fis.FinancialYearStart && financialYear.FinancialYearStart <= fis.FinancialYearEnd)
                 {
                     if (financialYear.Id != fis.Id)
-                        throw new BEException(financialYear.Name, BEException.MessageNumber.FinancialYearPeriodIsExist);
+                        throw new BEException(financialYear.Name, BEException.MessageNumber.FinancialYearRange);
                 }
             }
             // Start must be strictly before end.
             if (financialYear.FinancialYearStart >= financialYear.FinancialYearEnd)
-                throw new BEException(financialYear.Name, BEException.MessageNumber.SearchDateValidation);
+                throw new BEException(financialYear.Name, BEException.MessageNumber.FinancialYearStartBigger);
 
             // Only one financial-kind year may be current, excluding this one.
-            if (financialYear.Kind == FinancialYearVO.Kinds.Financial && financialYears.Count(o => o.IsCurrent == true && financialYear.Id != o.Id) > 0)
-                throw new BEException(financialYear.Name, BEException.MessageNumber.CounterIsCurrent);
+            if (financialYear.Kind == FinancialYearVO.Kinds.FinancialYear && financialYears.Count(o => o.IsCurrent == true && financialYear.Id != o.Id) > 0)
+                throw new BEException(financialYear.Name, BEException.MessageNumber.FinancialYearOneCurrent);
 
             if (await _dao.isCodeExisted(financialYear))
                 throw new BEException(financialYear.Code, BEException.MessageNumber.CodeExist);

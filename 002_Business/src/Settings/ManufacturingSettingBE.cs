@@ -1,6 +1,4 @@
-using Data.DAO.Masters;
 using Data.DAO.Settings;
-using Data.VO.Masters;
 using Data.VO.Settings;
 
 namespace Business.Settings

@@ -1,10 +1,7 @@
-using Data.BaseDAO;
 using Data.DAO;
-using Data.Settings;
 using Data.VO;
 using Data.VO.Settings;
 using Data.VO.Store;
-using SourceAFIS;
 using System.Security.Policy;
 using Data.DAO.Settings;
 using Data.DAO.Store;
@@ -29,7 +26,7 @@ namespace Business.Settings
             {
                 // Falls back to the default sales invoice property when none is set for the
                 // school.
-                invoiceProperty = await new InvoicePropertiesDAO().GetInvoicePropertyDefault(InvoiceVO.Kinds.Sales);
+                invoiceProperty = await new InvoicePropertiesDAO().GetInvoicePropertyDefault(InvoiceVO.Kinds.Sale);
             } 
             return invoiceProperty;
         }

@@ -76,7 +76,7 @@ namespace Business.UserAccess
 
             if ((await dao.GetChildren(menu)).Count > 0)
             {
-                throw new BEException(menu.Name, BEException.ExceptionTypes.Children_Exist);
+                throw new BEException(menu.Name, BEException.MessageNumber.CanNOTDeleteHaveDependencies);
             }
 
             return await dao.DeleteAsync(menu);
@@ -95,7 +95,7 @@ namespace Business.UserAccess
 
             if (menu.MenuType != MenuVO.MenuTypes.Page && menu.Parent is null)
             {
-                throw new BEException(menu.Name, BEException.ExceptionTypes.Parent_Not_Found);
+                throw new BEException(menu.Name, BEException.MessageNumber.SelectParent);
             }
 
             if (menu.MenuType != MenuVO.MenuTypes.Item)

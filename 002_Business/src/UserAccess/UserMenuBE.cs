@@ -130,7 +130,7 @@ namespace Business.UserAccess
                 if (currentUser.UserMenu.Any(o => o.Menu is not null && o.Menu.Id == currentMenu.Id) is false)
                 {
                     currentUser.UserMenu.Add(userMenu);
-                    await userBE.Persist(currentUser);
+                    await userBE.Persist(currentUser, null);
                 }
 
             }

@@ -15,7 +15,9 @@ namespace Data.VO.Maintenance
         public enum InvoiceFors
         {
             Customer,
-            Insurance
+            Insurance,
+            /// <summary>A purchase invoice of the job's own costs, linked to the job.</summary>
+            Job
         }
         public virtual InvoiceFors InvoiceFor { get; set; }
         public virtual MaintenanceJobVO MaintenanceJob { get; set; }

@@ -9,8 +9,8 @@ namespace Data.VO.RealEstate
         public virtual string TenantCellPhone { get; set; }
         public virtual string TenantEmail { get; set; }
         public virtual RentPriceVO.RentalKinds RentalKind { get; set; }
-        public virtual DateTime StartDate { get; set; }
-        public virtual DateTime EndDate { get; set; }
+        public virtual DateTime? StartDate { get; set; }
+        public virtual DateTime? EndDate { get; set; }
         public virtual RealEstateUnitVO RealEstateUnit { get; set; }
     }
 }
