@@ -79,4 +79,23 @@ public class RealEstateTests
         Assert.Equal(lease.Code, unit.Lease.Code);
         Assert.Equal(lease.Tenant.LocalName, unit.Lease.Tenant.LocalName);
     }
+
+    [Fact]
+    public async Task A_lease_s_payments_add_up_by_kind_with_returned_cheques_apart()
+    {
+        TestDatabase.Connect();
+        var dao = new LeaseDAO();
+        var lease = await SaveLease(dao);
+        var cash = new VoucherVO { Lease = lease, VoucherType = VoucherVO.VoucherTypes.Cash, LocalTotal = 500 };
+        var pdc = new VoucherVO { Lease = lease, VoucherType = VoucherVO.VoucherTypes.PDC, LocalTotal = 700 };
+        pdc.VoucherCheques.Add(new VoucherChequeVO { VoucherMain = pdc, LocalAmount = 400, AmountPaid = 100 });
+        pdc.VoucherCheques.Add(new VoucherChequeVO { VoucherMain = pdc, LocalAmount = 300, chequeStatus = VoucherChequeVO.ChequeStatuses.Returned });
+        await dao.PersistAsync(cash);
+        await dao.PersistAsync(pdc);
+        RepositoryBase.SessionClear();
+
+        var row = (object[])Assert.Single(await dao.getLeasePayments(new List<Guid> { lease.Id }));
+        // id, cash count and total, cheques, returned cheques, PDCs with the amount left, collected cheques.
+        Assert.Equal(new decimal[] { 1, 500, 1, 400, 1, 300, 1, 300, 1, 100 }, row.Skip(1).Select(Convert.ToDecimal));
+    }
 }
