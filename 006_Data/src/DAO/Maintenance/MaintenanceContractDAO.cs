@@ -1,4 +1,5 @@
 using System;
+using Data.DAO.Commons;
 using System.Threading.Tasks;
 using Data.VO.Maintenance;
 using NHibernate;
@@ -70,13 +71,7 @@ namespace Data.DAO.Maintenance
                 .UniqueResultAsync<string>();
         }
 
-        public async Task<bool> isCodeExist(MaintenanceContractVO maintenanceContract)
-        {
-            return await Session.CreateQuery("SELECT COUNT(contract.Id) FROM MaintenanceContractVO as contract WHERE contract.Code = :code AND contract.Id <> :id")
-                .SetParameter("code", maintenanceContract.Code)
-                .SetParameter("id", maintenanceContract.Id)
-                .UniqueResultAsync<long>() > 0;
-        }
+        public Task<bool> isCodeExist(MaintenanceContractVO maintenanceContract) => this.IsCodeExist<MaintenanceContractVO>(maintenanceContract.Id, maintenanceContract.Code);
 
         /// <summary>Whether another contract of the same property holds the number.</summary>
         public async Task<bool> isNumberExist(MaintenanceContractVO maintenanceContract)

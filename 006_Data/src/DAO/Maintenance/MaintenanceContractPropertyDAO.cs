@@ -1,4 +1,5 @@
 using System;
+using Data.DAO.Commons;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Data.VO.Maintenance;
@@ -46,13 +47,7 @@ namespace Data.DAO.Maintenance
                 .UniqueResultAsync<long>() > 0;
         }
 
-        public async Task<bool> isCodeExist(MaintenanceContractPropertyVO property)
-        {
-            return await Session.CreateQuery("SELECT COUNT(property.Id) FROM MaintenanceContractPropertyVO as property WHERE property.Code = :code AND property.Id <> :id")
-                .SetParameter("code", property.Code)
-                .SetParameter("id", property.Id)
-                .UniqueResultAsync<long>() > 0;
-        }
+        public Task<bool> isCodeExist(MaintenanceContractPropertyVO property) => this.IsCodeExist<MaintenanceContractPropertyVO>(property.Id, property.Code);
 
         public async Task<bool> isNumberExist(MaintenanceContractPropertyVO property)
         {

@@ -1,4 +1,5 @@
 using System;
+using Data.DAO.Commons;
 using System.Threading.Tasks;
 using Data.VO.Maintenance;
 using NHibernate;
@@ -83,13 +84,7 @@ namespace Data.DAO.Maintenance
         }
 
         /// <summary>Whether another job holds the code.</summary>
-        public async Task<bool> isCodeExist(MaintenanceJobVO maintenanceJob)
-        {
-            return await Session.CreateQuery("SELECT COUNT(job.Id) FROM MaintenanceJobVO as job WHERE job.Code = :code AND job.Id <> :id")
-                .SetParameter("code", maintenanceJob.Code)
-                .SetParameter("id", maintenanceJob.Id)
-                .UniqueResultAsync<long>() > 0;
-        }
+        public Task<bool> isCodeExist(MaintenanceJobVO maintenanceJob) => this.IsCodeExist<MaintenanceJobVO>(maintenanceJob.Id, maintenanceJob.Code);
 
         /// <summary>Whether another job of the same property holds the number.</summary>
         public async Task<bool> isNumberExist(MaintenanceJobVO maintenanceJob)

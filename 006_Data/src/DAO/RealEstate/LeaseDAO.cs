@@ -1,4 +1,5 @@
 using System;
+using Data.DAO.Commons;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -69,13 +70,7 @@ namespace Data.DAO.RealEstate
                 .UniqueResultAsync<LeaseVO.Statuses>();
         }
 
-        public async Task<bool> isCodeExist(LeaseVO lease)
-        {
-            return await Session.CreateQuery("SELECT COUNT(lease.Id) FROM LeaseVO as lease WHERE lease.Code = :code AND lease.Id <> :id")
-                .SetParameter("code", lease.Code)
-                .SetParameter("id", lease.Id)
-                .UniqueResultAsync<long>() > 0;
-        }
+        public Task<bool> isCodeExist(LeaseVO lease) => this.IsCodeExist<LeaseVO>(lease.Id, lease.Code);
 
         public async Task<bool> isNumberExist(LeaseVO lease)
         {
@@ -86,10 +81,7 @@ namespace Data.DAO.RealEstate
         }
 
         /// <summary>The highest lease number plus one; 1 when there is no lease.</summary>
-        public async Task<int> GetLastNumber()
-        {
-            return await Session.CreateQuery("SELECT MAX(lease.Number) FROM LeaseVO as lease").UniqueResultAsync<int>() + 1;
-        }
+        public Task<int> GetLastNumber() => this.GetLastNumber<LeaseVO>();
 
         /// <summary>The unit the lease is stored with, so a lease moved to another unit can free the old one.</summary>
         public async Task<Guid> GetRealEstateUnit(LeaseVO lease)

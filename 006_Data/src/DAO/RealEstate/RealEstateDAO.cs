@@ -1,4 +1,5 @@
 using System;
+using Data.DAO.Commons;
 using System.Collections;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -20,18 +21,9 @@ namespace Data.DAO.RealEstate
             realEstate.Landlord, realEstate.NodeType, contact.CellPhone";
 
         /// <summary>The highest property number plus one; 1 when there is none.</summary>
-        public async Task<int> GetLastNumber()
-        {
-            return await Session.CreateQuery("SELECT MAX(realEstate.Number) FROM RealEstateVO as realEstate").UniqueResultAsync<int>() + 1;
-        }
+        public Task<int> GetLastNumber() => this.GetLastNumber<RealEstateVO>();
 
-        public async Task<bool> isCodeExist(RealEstateVO realEstate)
-        {
-            return await Session.CreateQuery("SELECT COUNT(realEstate.Id) FROM RealEstateVO as realEstate WHERE realEstate.Code = :code AND realEstate.Id <> :id")
-                .SetParameter("code", realEstate.Code)
-                .SetParameter("id", realEstate.Id)
-                .UniqueResultAsync<long>() > 0;
-        }
+        public Task<bool> isCodeExist(RealEstateVO realEstate) => this.IsCodeExist<RealEstateVO>(realEstate.Id, realEstate.Code);
 
         /// <summary>Whether any property or unit stands under the property.</summary>
         public async Task<bool> GetChildren(RealEstateVO realEstate)
