@@ -18,7 +18,6 @@ using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.FixedAsset;
 using Data.VO.HR;
-using Data.VO.MenuItems;
 using Data.VO.RealEstate;
 using Data.VO.Settings;
 using System;
@@ -62,7 +61,7 @@ namespace Business.RealEstate
         public async Task<string> CheckOutLease(LeaseVO lease)
         {
 
-            lease.Status = LeaseVO.Statuses.CheckedOut;
+            lease.Status = LeaseVO.Statuses.Finished;
             lease = await SetLeaseUnitTo(lease);
             return await Persist(lease);
         }
@@ -75,12 +74,12 @@ namespace Business.RealEstate
             InitializeCreationTracking(lease);
             // The status is read from the database by Id, not from the object passed in.
             lease.Status = await _dao.GetleaseStatus(lease.Id);
-            if (lease.Status == LeaseVO.Statuses.Approved)
+            if (lease.Status == LeaseVO.Statuses.Running)
             {
                 return "lease " + lease.Code + " has been created Already";
             }
 
-            lease.Status = LeaseVO.Statuses.Approved;
+            lease.Status = LeaseVO.Statuses.Running;
             lease = await SetLeaseUnitTo(lease);
             return await Persist(lease);
         }
@@ -176,14 +175,14 @@ namespace Business.RealEstate
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.ExitExpired && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Expired && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.ExitExpired && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Expired && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.ExitExpired;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Expired;
                     leaseReportList.Add(leaseReport);
                 }
 
@@ -195,14 +194,14 @@ namespace Business.RealEstate
                 count = 0;
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Approved && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Finished && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Approved && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Finished && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.Approved;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Finished;
                     leaseReportList.Add(leaseReport);
                 }
 
@@ -215,14 +214,14 @@ namespace Business.RealEstate
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Posted && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Renew && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Posted && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Renew && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.Posted;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Renew;
                     leaseReportList.Add(leaseReport);
                 }
 
@@ -249,11 +248,11 @@ namespace Business.RealEstate
             // remove from posted and add to exit expired
             foreach (var gr in leaseReportList.GroupBy(leaseRep => leaseRep.Month))
             {
-                if (gr.Any(x => x.Kind == LeaseReportVO.Kinds.Posted))
+                if (gr.Any(x => x.Kind == LeaseReportVO.Kinds.Renew))
                 {
 
-                    var postedCount = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Posted).Count;
-                    var exitExpired = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.ExitExpired);
+                    var postedCount = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Renew).Count;
+                    var exitExpired = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Expired);
 
                     if (exitExpired != null)
                     {
@@ -473,11 +472,11 @@ namespace Business.RealEstate
             {
                 status = setStatus.Value;
             }
-            else if (lease.Status == LeaseVO.Statuses.New)
+            else if (lease.Status == LeaseVO.Statuses.Inprogress)
             {
                 status = RealEstateUnitVO.Statuses.Reseved;
             }
-            else if (lease.Status == LeaseVO.Statuses.Approved)
+            else if (lease.Status == LeaseVO.Statuses.Running)
             {
                 status = RealEstateUnitVO.Statuses.Rental;
             }
@@ -764,7 +763,7 @@ namespace Business.RealEstate
                 // EndDateNotIncluded, throws DivideByZeroException.
                 lease.DailyRentalFee = lease.RentalValue / lease.DaysNumber;
                 lease.RealEstateUnit = await daoRealEstateUnit.GetRealEstateUnitByCode(dr["UnitCode"].ToString());
-                lease.Tenant = await daoCustomerSupplier.GetBy(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Detail, dr["TenantCode"].ToString());
+                lease.Tenant = await daoCustomerSupplier.GetBy(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Sub, dr["TenantCode"].ToString());
                 // The code from the sheet replaces the generated code. If it already exists,
                 // LeaseValidation assigns the next unique code.
                 lease.Code = Convert.ToString(dr["Code"]);
@@ -783,7 +782,7 @@ namespace Business.RealEstate
         /// </summary>
         public async Task<LeaseVO> LeaseClone(LeaseVO lease, bool checlRealEstateUnitIsAvailable = true)
         {
-            if (lease.Status != LeaseVO.Statuses.CheckedOut)
+            if (lease.Status != LeaseVO.Statuses.Finished)
             {
                 throw new BEException(lease.Code, BEException.MessageNumber.LeaseNotFinalized);
             }
@@ -816,7 +815,7 @@ namespace Business.RealEstate
             newLease.Insurance = lease.Insurance;
             newLease.OtherFee = lease.OtherFee;
             newLease.RentalKind = lease.RentalKind;
-            newLease.Kind = LeaseVO.Kinds.Ongoing;
+            newLease.Kind = LeaseVO.Kinds.Renew;
             newLease.IsMultiUnits = lease.IsMultiUnits;
             newLease.ManagementTaxAccount = lease.ManagementTaxAccount;
             newLease.ManagementTaxAmount = lease.ManagementTaxAmount;
@@ -869,7 +868,7 @@ namespace Business.RealEstate
             await CreateLeaseEntryVoucher(lease);
             // The checkout voucher is built only once. If it already has an Id, it is not touched
             // again on later saves.
-            if (lease.Status == LeaseVO.Statuses.CheckedOut)
+            if (lease.Status == LeaseVO.Statuses.Finished)
             {
                 if (lease.EntryVoucherCheckOut == null || lease.EntryVoucherCheckOut.Id == Guid.Empty)
                 {
@@ -896,9 +895,9 @@ namespace Business.RealEstate
 
             // An unsaved tenant on a new lease is saved first, but only on the web platform, so
             // that the merge can reference it.
-            if (UserSessionManager.RuntimePlatform == RuntimePlatforms.WEB && lease.Tenant != null && lease.Tenant.Id == Guid.Empty && lease.Id == Guid.Empty)
+            if (UserSessionManager.RuntimePlatform == RuntimePlatforms.Web && lease.Tenant != null && lease.Tenant.Id == Guid.Empty && lease.Id == Guid.Empty)
             {
-                await new CustomerSupplierBE().Persist(lease.Tenant);
+                await new CustomerSupplierBE().Persist(lease.Tenant, true);
             }
 
             string msg = await _dao.MergeAsync(lease);
@@ -921,7 +920,7 @@ namespace Business.RealEstate
                 return;
             }
 
-            if (lease.Status != LeaseVO.Statuses.Approved)
+            if (lease.Status != LeaseVO.Statuses.Running)
             {
                 return;
             }
@@ -1087,7 +1086,7 @@ namespace Business.RealEstate
                 return;
             }
 
-            if (lease.Status != LeaseVO.Statuses.Approved)
+            if (lease.Status != LeaseVO.Statuses.Running)
             {
                 return;
             }
@@ -1159,7 +1158,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.EarnedRevenueAmount;
                 orderItem.Store = orderProperty.Store;
                 orderItem.Quantity = 1;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     orderItem.Tax = orderItem.Item.SaleTax;
                     if (orderItem.Tax != null)
@@ -1186,7 +1185,7 @@ namespace Business.RealEstate
                 orderItem.Quantity = 1;
                 // Taxed revenue items take the property sale tax when the unit type is taxed and
                 // the exempt tax item otherwise. A missing tax item throws.
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     if (lease.RealEstateUnit.UnitType.TaxKind == RealEstateTemplateVO.TaxKinds.Taxed)
                     {
@@ -1224,7 +1223,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.UnearnedRevenueAmount;
                 orderItem.Store = orderProperty.Store;
                 orderItem.Quantity = 1;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     if (lease.RealEstateUnit.UnitType.TaxKind == RealEstateTemplateVO.TaxKinds.Taxed)
                     {
@@ -1260,7 +1259,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.ManagementRevenueValue;
                 orderItem.Quantity = 1;
                 orderItem.Store = orderProperty.Store;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed && orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable && orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     orderItem.Tax = lease.RealEstateUnit.RealEstate.ManagementSaleTaxItem;
                     if (orderItem.Tax == null)
@@ -1288,7 +1287,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.Insurance;
                 orderItem.Store = orderProperty.Store;
                 orderItem.Quantity = 1;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     orderItem.Tax = orderItem.Item.SaleTax;
                     if (orderItem.Tax != null)
@@ -1315,7 +1314,7 @@ namespace Business.RealEstate
                 orderItem.ItemPrice = lease.OtherFee;
                 orderItem.Quantity = 1;
                 orderItem.Store = orderProperty.Store;
-                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxed)
+                if (orderItem.Item.TaxKind == ItemVO.TaxKinds.Taxable)
                 {
                     orderItem.Tax = lease.RealEstateUnit.RealEstate.ManagementSaleTaxItem;
 
@@ -1516,7 +1515,7 @@ namespace Business.RealEstate
         /// </summary>
         private async Task CreateCheckOutEntryVoucher(LeaseVO lease, RealEstateSettingVO realEstateSetting)
         {
-            if (lease.Status == LeaseVO.Statuses.New)
+            if (lease.Status == LeaseVO.Statuses.Inprogress)
             {
                 return;
             }
@@ -1538,9 +1537,9 @@ namespace Business.RealEstate
 
                 if (prop == null)
                 {
-                    prop = await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.JournalVoucher);
+                    prop = await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher);
                 }
-                lease.EntryVoucherCheckOut = await voucherBE.GetNewVoucher(VoucherVO.VoucherKinds.JournalVoucher, prop);
+                lease.EntryVoucherCheckOut = await voucherBE.GetNewVoucher(VoucherVO.VoucherKinds.EntryVoucher, prop);
             }
             else if (lease.EntryVoucherCheckOut.LocalTotal > 0 && lease.EntryVoucherCheckOut.LocalTotal == lease.BalanceCheckOut)
             {
@@ -1785,7 +1784,7 @@ namespace Business.RealEstate
 
             var amortizationParent = new AmortizationVO();
 
-            if (lease.Status == LeaseVO.Statuses.Approved && lease.UnearnedRevenueAmount != 0)
+            if (lease.Status == LeaseVO.Statuses.Running && lease.UnearnedRevenueAmount != 0)
             {
                 if (lease.Amortization == null)
                 {
@@ -1806,7 +1805,7 @@ namespace Business.RealEstate
                         amortizationParent = await beAmortization.GetNewAmortization(null);
                         amortizationParent.LocalName = lease.RealEstateUnit.RealEstate.LocalName;
                         amortizationParent.EnglishName = lease.RealEstateUnit.RealEstate.EnglishName;
-                        amortizationParent.NodeType = AmortizationVO.NodeTypes.Root;
+                        amortizationParent.NodeType = AmortizationVO.NodeTypes.Main;
                         amortizationParent.RealEstate = lease.RealEstateUnit.RealEstate;
                         await beAmortization.Persist(amortizationParent);
                         amortizationParent = await beAmortization.GetAmortizationBy(amortizationParent.Code);
@@ -1839,7 +1838,7 @@ namespace Business.RealEstate
 
 
 
-            else if (lease.Status == LeaseVO.Statuses.CheckedOut && lease.UnearnedRevenueAmount != 0 && lease.Amortization != null)
+            else if (lease.Status == LeaseVO.Statuses.Finished && lease.UnearnedRevenueAmount != 0 && lease.Amortization != null)
             {
                 lease.Amortization.IsStopped = true;
                 lease.Amortization.StoppedDate = (DateTime)lease.CheckOutDate;
@@ -1864,7 +1863,7 @@ namespace Business.RealEstate
 
             var amortizationParent = new AmortizationVO();
 
-            if (lease.Status == LeaseVO.Statuses.Approved && lease.ManagementRevenueValue != 0)
+            if (lease.Status == LeaseVO.Statuses.Running && lease.ManagementRevenueValue != 0)
             {
                 if (lease.ManagementRevenueAmortization == null)
                 {
@@ -1883,7 +1882,7 @@ namespace Business.RealEstate
                         amortizationParent.LocalName = lease.RealEstateUnit.RealEstate.LocalName;
                         amortizationParent.EnglishName = lease.RealEstateUnit.RealEstate.EnglishName;
 
-                        amortizationParent.NodeType = AmortizationVO.NodeTypes.Root;
+                        amortizationParent.NodeType = AmortizationVO.NodeTypes.Main;
                         amortizationParent.RealEstate = lease.RealEstateUnit.RealEstate;
                         await beAmortization.Persist(amortizationParent);
                         amortizationParent = await beAmortization.GetAmortizationBy(amortizationParent.Code);
@@ -1932,7 +1931,7 @@ namespace Business.RealEstate
 
             }
 
-            else if (lease.Status == LeaseVO.Statuses.CheckedOut && lease.UnearnedRevenueAmount != 0 && lease.ManagementRevenueAmortization != null)
+            else if (lease.Status == LeaseVO.Statuses.Finished && lease.UnearnedRevenueAmount != 0 && lease.ManagementRevenueAmortization != null)
             {
                 lease.ManagementRevenueAmortization.IsStopped = true;
                 lease.ManagementRevenueAmortization.StoppedDate = (DateTime)lease.CheckOutDate;
@@ -1946,7 +1945,7 @@ namespace Business.RealEstate
         /// </summary>
         private async Task<LeaseVO> CreateLeaseEntryVoucher(LeaseVO lease)
         {
-            if (lease.Status != LeaseVO.Statuses.Approved)
+            if (lease.Status != LeaseVO.Statuses.Running)
             {
                 return lease;
             }
@@ -1965,10 +1964,10 @@ namespace Business.RealEstate
                 var prop = (await _daoRealEstateSetting.GetRealEstateSetting()).EntryVoucherProperty;
                 if (prop == null)
                 {
-                    prop = await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.JournalVoucher);
+                    prop = await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher);
                 }
 
-                lease.EntryVoucher = await voucherBE.GetNewVoucher(VoucherVO.VoucherKinds.JournalVoucher, prop);
+                lease.EntryVoucher = await voucherBE.GetNewVoucher(VoucherVO.VoucherKinds.EntryVoucher, prop);
             }
 
 
@@ -1992,7 +1991,7 @@ namespace Business.RealEstate
             // For an Ongoing (renewed) lease whose previous insurance was not returned, the
             // insurance credit line is left out. The insurance is taken to be carried over from
             // the earlier lease.
-            if (lease.Kind == LeaseVO.Kinds.Ongoing && !lease.IsPreviousInsuranceReturn)
+            if (lease.Kind == LeaseVO.Kinds.Renew && !lease.IsPreviousInsuranceReturn)
             {
                 isAllowedToPay = false;
             }
@@ -2036,7 +2035,7 @@ namespace Business.RealEstate
                 voucherItem.Account = lease.PropertyOwner;
 
 
-                if (voucherItem.Account.AccountType == AccountVO.AccountTypes.CU || voucherItem.Account.AccountType == AccountVO.AccountTypes.SU)
+                if (voucherItem.Account.AccountType == AccountVO.AccountTypes.AccountsReceivable || voucherItem.Account.AccountType == AccountVO.AccountTypes.AccountsPayable)
                 {
                     voucherItem.CustomerSupplier = lease.RealEstateUnit.RealEstate.CustomerSupplierOwner;
                 }
@@ -2275,7 +2274,7 @@ namespace Business.RealEstate
         {
             if (lease.RealEstateUnit.RealEstate.Kind == RealEstateVO.Kinds.Investment)
             {
-                if (lease.PropertyOwner.AccountType == AccountVO.AccountTypes.CU || lease.PropertyOwner.AccountType == AccountVO.AccountTypes.SU)
+                if (lease.PropertyOwner.AccountType == AccountVO.AccountTypes.AccountsReceivable || lease.PropertyOwner.AccountType == AccountVO.AccountTypes.AccountsPayable)
                 {
                     return new KeyValuePair<AccountVO, CustomerSupplierVO>(lease.PropertyOwner, lease.RealEstateUnit.RealEstate.CustomerSupplierOwner);
                 }
@@ -2313,7 +2312,7 @@ namespace Business.RealEstate
             Guid realEstateUnitId;
 
             // CheckOutDate is kept only for checked-out leases. Any other status clears it.
-            if (lease.Status != LeaseVO.Statuses.CheckedOut)
+            if (lease.Status != LeaseVO.Statuses.Finished)
             {
                 lease.CheckOutDate = null;
             }
@@ -2345,7 +2344,7 @@ namespace Business.RealEstate
 
             // These accounts are required only on approval, because approval is the point where
             // the entry voucher is posted against them.
-            if (lease.Status == LeaseVO.Statuses.Approved)
+            if (lease.Status == LeaseVO.Statuses.Running)
             {
                 if (lease.TenantAccount == null)
                 {
@@ -2395,7 +2394,7 @@ namespace Business.RealEstate
             bool checkUnitAvailibilty = lease.Id == Guid.Empty;
             if (checkUnitAvailibilty)
             {
-                checkUnitAvailibilty = await _dao.IsRealEstateUnitAvailable(lease.RealEstateUnit) != RealEstateUnitVO.Statuses.Available;
+                checkUnitAvailibilty = await _dao.getRealEstateUnitStatus(lease.RealEstateUnit) != RealEstateUnitVO.Statuses.Available;
             }
             if (checkUnitAvailibilty)
             {
@@ -2406,7 +2405,7 @@ namespace Business.RealEstate
             {
                 foreach (var leaseUnit in lease.LeaseUnits)
                 {
-                    if (await _dao.IsRealEstateUnitAvailable(leaseUnit.Unit) != RealEstateUnitVO.Statuses.Available)
+                    if (await _dao.getRealEstateUnitStatus(leaseUnit.Unit) != RealEstateUnitVO.Statuses.Available)
                     {
                         throw new BEException(leaseUnit.Unit.Code + "," + leaseUnit.Unit.Name, BEException.MessageNumber.RealEstateUnitIsNotAvailable);
                     }
@@ -2897,14 +2896,14 @@ namespace Business.RealEstate
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.ExitExpired && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Expired && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.ExitExpired && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Expired && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.ExitExpired;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Expired;
                     leaseReportList.Add(leaseReport);
                 }
 
@@ -2917,40 +2916,40 @@ namespace Business.RealEstate
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Approved && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Finished && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Approved && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Finished && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.Approved;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Finished;
                     leaseReportList.Add(leaseReport);
                 }
             }
 
 
-            var leaseStauts = await _dao.GetLeaseExpiryStatus(from, to, realEstateIdList, branch, nameof(LeaseVO.StartDate), true, LeaseVO.Kinds.Ongoing, "");
+            var leaseStauts = await _dao.GetLeaseExpiryStatus(from, to, realEstateIdList, branch, nameof(LeaseVO.StartDate), true, LeaseVO.Kinds.Renew, "");
             foreach (object[] i in leaseStauts)
             {
                 count = 0;
                 leaseReport = new LeaseReportVO();
                 leaseReport.StartDate = Convert.ToDateTime(i[count++]);
 
-                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Posted && o.Month.Equals(leaseReport.Month)))
+                if (leaseReportList.Any(o => o.Kind == LeaseReportVO.Kinds.Renew && o.Month.Equals(leaseReport.Month)))
                 {
-                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Posted && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
+                    leaseReportList.First(o => o.Kind == LeaseReportVO.Kinds.Renew && o.Month.Equals(leaseReport.Month)).Count += Convert.ToInt32(i[count++]);
                 }
                 else
                 {
                     leaseReport.Count = Convert.ToInt32(i[count++]);
-                    leaseReport.Kind = LeaseReportVO.Kinds.Posted;
+                    leaseReport.Kind = LeaseReportVO.Kinds.Renew;
                     leaseReportList.Add(leaseReport);
                 }
 
             }
 
-            var allStatus = await _dao.GetLeaseExpiryStatus(from, to, realEstateIdList, branch, nameof(LeaseVO.StartDate), true, LeaseVO.Kinds.Ongoing, "");
+            var allStatus = await _dao.GetLeaseExpiryStatus(from, to, realEstateIdList, branch, nameof(LeaseVO.StartDate), true, LeaseVO.Kinds.Renew, "");
             foreach (object[] i in allStatus)
             {
                 count = 0;
@@ -2973,10 +2972,10 @@ namespace Business.RealEstate
             // remove from posted and add to exit expired
             foreach (var gr in leaseReportList.GroupBy(leaseRep => leaseRep.Month))
             {
-                if (gr.Any(x => x.Kind == LeaseReportVO.Kinds.Posted))
+                if (gr.Any(x => x.Kind == LeaseReportVO.Kinds.Renew))
                 {
-                    var postedCount = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Posted).Count;
-                    var exitExpired = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.ExitExpired);
+                    var postedCount = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Renew).Count;
+                    var exitExpired = gr.FirstOrDefault(x => x.Kind == LeaseReportVO.Kinds.Expired);
 
                     if (exitExpired != null)
                     {
@@ -2997,13 +2996,13 @@ namespace Business.RealEstate
         /// </summary>
         public async Task<string> AutoRenewLeaseList(IList<LeaseVO> leaseList)
         {
-            leaseList = leaseList.Where(x => x.AutoRenew && x.Status == LeaseVO.Statuses.Approved).ToList();
+            leaseList = leaseList.Where(x => x.AutoRenew && x.Status == LeaseVO.Statuses.Running).ToList();
             var realEstateSetting = await new RealEstateSettingDAO().GetRealEstateSetting();
             int count = 0;
 
             foreach (var item in leaseList)
             {
-                LeaseVO lease = await new LeaseDAO().GetLeaseByAsync(item.Id);
+                LeaseVO lease = await new LeaseDAO().GetLeaseBy(item.Id);
                 lease.RealEstateSetting = realEstateSetting;
                 await CheckOutLease(lease);
                 LeaseVO newLease = await LeaseClone(lease);
@@ -3022,7 +3021,7 @@ namespace Business.RealEstate
         /// </summary>
         public void CheckIfUserCanAutoRenewLease(LeaseVO lease)
         {
-            if (lease.Status != LeaseVO.Statuses.Approved)
+            if (lease.Status != LeaseVO.Statuses.Running)
             {
                 lease.AutoRenew = false;
                 throw new BEException("AutoRenew", BEException.MessageNumber.LeaseNotFinalized);
@@ -3154,7 +3153,7 @@ namespace Business.RealEstate
 
             string invoiceNote = $"invoice for additional fees {leaseAdditionalFees.Count}";
 
-            InvoiceVO invoice = await invoiceBE.GetNewInvoice(InvoiceVO.Kinds.Sales, null);
+            InvoiceVO invoice = await invoiceBE.GetNewInvoice(InvoiceVO.Kinds.Sale, null);
             invoice.Type = InvoiceVO.InvoiceTypes.Cash;
             invoice.CustomerSupplier = lease.Tenant;
             invoice.AccountDebit = await new CustomerSupplierBE().GetCustomerSupplierAccoun(lease.Tenant);
@@ -3269,7 +3268,7 @@ namespace Business.RealEstate
 
             var tax = leaseAdditionalFee.AdditionalFee.Item.SaleTax != null ?
                 leaseAdditionalFee.AdditionalFee.Item.SaleTax :
-                await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Sales);
+                await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.SaleTax);
 
             leaseAdditionalFee.Tax = tax.PercentageTax * leaseAdditionalFee.Amount / 100;
             leaseAdditionalFee.AmountIncludeTax = leaseAdditionalFee.Tax + leaseAdditionalFee.Amount;
@@ -3288,7 +3287,7 @@ namespace Business.RealEstate
 
             var tax = leaseAdditionalFee.AdditionalFee.Item.SaleTax != null ?
                 leaseAdditionalFee.AdditionalFee.Item.SaleTax :
-                await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Sales);
+                await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.SaleTax);
 
             leaseAdditionalFee.Amount = leaseAdditionalFee.AmountIncludeTax / (1 + tax.PercentageTax / 100);
             leaseAdditionalFee.Tax = leaseAdditionalFee.AmountIncludeTax - leaseAdditionalFee.Amount;
