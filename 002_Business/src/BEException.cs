@@ -1,11 +1,9 @@
-using TorveLio.Extensions;
 using Data;
 using Data.DAO.Commons;
 using Data.VO;
 using NHibernate.Persister.Entity;
 using System;
 
-using Compatibility;
 using System.Text.RegularExpressions;
 
 namespace Business
@@ -137,6 +135,41 @@ namespace Business
             FieldIsRequired = 123,
             ParentMustBeMain = 124,
             ItemOrStoreAlreadyExist = 125,
+            // Catalogue messages of MessageBE that had no name here.
+            MustBeOneUnitWithConversionRate = 11,
+            UserNameIsRequired = 15,
+            NoItemInserted = 18,
+            NoClientSelected = 20,
+            StoreIsNull = 21,
+            UnitIsNull = 25,
+            DebitCreditNotEqual = 28,
+            AcountIsNull = 29,
+            OppositeAccountIsNull = 30,
+            NoRowToSave = 31,
+            DiscountAccountIsNull = 32,
+            DebitCreditZero = 33,
+            ChequesAmountDifferent = 34,
+            ClassNotSelected = 35,
+            NameIsEmpty = 37,
+            DepreciationDateInRange = 39,
+            DepreciationAmountGreaterThanFixedAsset = 40,
+            DepreciatedAmountGreatherThanOriginalAmount = 41,
+            CanNotDeleteMiddleDepreciation = 42,
+            AssetIsSold = 43,
+            WrongPercentageValue = 44,
+            ColorIsNull = 46,
+            SizeIsNull = 47,
+            StockTransferStoreToEqualStoreFrom = 48,
+            LeaseNotFinalized = 49,
+            LeaseWithoutRealEstateUnit = 50,
+            MandatoryDepartment = 52,
+            EmployeeIDAlreadyExists = 53,
+            SalaryCalculatedForMonth = 56,
+            NoSerialNumberOrQuantityWrongSelected = 57,
+            DepreciationPercentageMustNotZero = 58,
+            NullAccountIsNotAllowedSerialNumbers = 61,
+            InvoiceVoucheraccouontNeedMoreThanOneAccount = 63,
+            InvoicesAmountLBiggerThenVoucherAmount = 64,
         }
     }
 }

@@ -3,7 +3,6 @@ using Data.DAO.Commons;
 using NHibernate;
 using NHibernate.Linq;
 using System.Linq.Expressions;
-using DataExtensions;
 using Data;
 
 namespace Business

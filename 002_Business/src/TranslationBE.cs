@@ -1,4 +1,3 @@
-using TorveLio.Extensions;
 using Data.DAO;
 using Data.VO;
 using System.Collections.Generic;

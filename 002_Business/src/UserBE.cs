@@ -191,7 +191,7 @@ namespace Business
                 throw new BEException(user.Name, BEException.MessageNumber.InValidEmailAddress);
             
             if (user.Code == string.Empty)
-                    throw new BEException(string.Empty, BEException.MessageNumber.BarcodeIsEmpty);
+                    throw new BEException(string.Empty, BEException.MessageNumber.FieldIsRequired);
 
             if(string.IsNullOrEmpty(user.UserName)) 
                 throw new BEException(user.Name, BEException.MessageNumber.UserNameIsRequired);
@@ -867,7 +867,7 @@ namespace Business
         public async Task<string> Delete(UserVO user)
         {
             if (user.UserType == UserVO.UserTypes.Administrator)
-                throw new BEException(user.Name, BEException.MessageNumber.AdministratorDelete);
+                throw new BEException(user.Name, BEException.MessageNumber.CanNOTDeleteDefaultProperty);
 
             user.UserMenu = await new UserMenuDAO().GetMenuItems(user, false);
 
@@ -998,7 +998,7 @@ namespace Business
         
         private async Task SetUserLoginDetails(UserVO user)
         {
-            CurrencyVO.Types localCurrency = CurrencyVO.Types.Primary;
+            CurrencyVO.Types localCurrency = CurrencyVO.Types.Local;
             ArrayList arrayList = await GetUserLogin(localCurrency, user.Id);
             
             user.Company = (BranchVO)arrayList[0];
@@ -1006,7 +1006,7 @@ namespace Business
             int Fraction = (int)arrayList[2];
             user.Branch = (BranchVO)arrayList[3];
             
-            CommonMethods.UserSessionManager.LogIn(user, IsAutoTranslater, Fraction);
+            Data.CommonMethods.UserSessionManager.LogIn(user, IsAutoTranslater, Fraction);
 
             AppBaseEntity.IsAutoTranslater = IsAutoTranslater;
             AppBaseEntity.Fraction = Fraction;

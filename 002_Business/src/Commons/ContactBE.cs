@@ -21,7 +21,7 @@ namespace Business.Commons
         {
             // Rejects a null or empty name; an all-blank name still passes because only
             // IsNullOrEmpty is checked.
-            if (string.IsNullOrEmpty(contact.Name)) { throw new BEException(contact.Name, BEException.exceptionCode.EmptyMandatoryFiled); }
+            if (string.IsNullOrEmpty(contact.Name)) { throw new BEException(contact.Name, BEException.MessageNumber.FieldIsRequired); }
         }
 
          /// <summary>

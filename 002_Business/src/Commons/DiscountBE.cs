@@ -61,8 +61,8 @@ namespace Business.Commons
         {
             // The Id is passed so that an existing discount is not counted as a duplicate of
             // itself.
-            if (await _dao.IsCodeExist(discount.GetType(), discount.Id, discount.Code)) { throw new BEException(discount.Code.ToString(), BEException.exceptionCode.DuplicatedCode); }
-            if (string.IsNullOrEmpty(discount.Name)) { throw new BEException(discount.Name, BEException.exceptionCode.EmptyMandatoryFiled); }
+            if (await _dao.IsCodeExist(discount.GetType(), discount.Id, discount.Code)) { throw new BEException(discount.Code.ToString(), BEException.MessageNumber.CodeExist); }
+            if (string.IsNullOrEmpty(discount.Name)) { throw new BEException(discount.Name, BEException.MessageNumber.FieldIsRequired); }
         }
         public async Task<string> Persist(IList<StoreVO> itemGroupList, DiscountVO discount,List<Guid> groupIds)
         {

@@ -9,14 +9,14 @@ using System.Threading.Tasks;
 namespace Business.Commons
 {
     /// <summary>
-    /// Uploads and downloads report files against one fixed FTP host, opening a new connection for
+    /// Uploads and downloads report files against the FTP host of the settings (ServiceAddresses), opening a new connection for
     /// each call and disconnecting before it returns or throws.
     /// </summary>
     public class FTPServerBE
     {
-        private const string host = "ftp://203.0.113.10";
-        private const string username = "<FTP_USERNAME>";
-        private const string password = "<FTP_PASSWORD>";
+        private static string host => ServiceAddresses.FtpHost;
+        private static string username => ServiceAddresses.FtpUser;
+        private static string password => ServiceAddresses.FtpPassword;
 
         private async Task<string> UploadReportToFTPServer(string filePath, string remotePath, Stream? fileStream = null, bool isReportOverwrite = false, Action<string, double> OnUploadProgress = null,Func<string> OnFileExist = null)
         {

@@ -34,7 +34,7 @@ namespace Business.Commons
             var encoded = HttpUtility.UrlEncode(text);
             // sl=auto lets the service detect the source language; tl is the target code such as
             // "en" or "ar".
-            var url = $"https://translate.googleapis.com/translate_a/single?client=gtx&sl=auto&tl={targetLang}&dt=t&q={encoded}";
+            var url = $"{ServiceAddresses.TranslateUrl}?client=gtx&sl=auto&tl={targetLang}&dt=t&q={encoded}";
 
             try
             {

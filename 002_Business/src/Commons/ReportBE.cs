@@ -14,9 +14,9 @@ namespace Business.Commons
 {
     public class ReportBE
     {
-        private string host = "ftp://203.0.113.10";
-        private string username = "<ftp-username>";
-        private string password = "<ftp-password>";
+        private string host = ServiceAddresses.FtpHost;
+        private string username = ServiceAddresses.FtpUser;
+        private string password = ServiceAddresses.FtpPassword;
 
         public async Task<string> Persist(ReportVO report)
         {

@@ -100,7 +100,7 @@ namespace Business.Commons
             // The code must be unique across rows of this type apart from the template's own Id; a
             // clash throws before any write.
             if (await dao.IsCodeExist(template.GetType(), template.Id, template.Code, nameof(template.Code)))
-                throw new BEException(template.Code + "", BEException.MessageNumber.CodeIsExists);
+                throw new BEException(template.Code + "", BEException.MessageNumber.CodeExist);
 
             if (string.IsNullOrEmpty(template.Name))
                 throw new BEException(template.Name, BEException.MessageNumber.FieldIsNull);

@@ -22,8 +22,8 @@ namespace Business.UAETax
             if (branch is null)
                 throw new ArgumentNullException(nameof(branch));
 
-            if (branch.Provider == BranchVO.Providers.A)
-                return new MimeRia.MimeRiaProvider(null);
+            if (branch.Provider == BranchVO.Providers.MimeRia)
+                return new MimeRia.MimeRiaProvider(Commons.ServiceAddresses.UAEInvoicingUrl);
 
             throw new NotSupportedException(
                 $"UAE e-invoicing provider '{branch.Provider}' is not supported.");

@@ -21,6 +21,9 @@ namespace Data.DAO;
 
 public class UserDAO : RepositoryBase
 {
+    /// <summary>Detaches the entity from the shared session, so later changes to it are not written.</summary>
+    public static void Evict(object entity) => Session.Evict(entity);
+
     #region By Dialog
 
     /// <summary>

@@ -79,12 +79,12 @@ namespace Business.Commons.Reminder
             else
             {
                 if (string.IsNullOrEmpty(reminder.EntityName))
-                    throw new BEException((reminder.EntityName), BEException.MessageNumber.EntityNameIsEmpty);
+                    throw new BEException((reminder.EntityName), BEException.MessageNumber.FieldIsRequired);
 
                 // Before/after reminders need at least one recurring entry; other date-based kinds
                 // may have none.
                 if (reminder.TriggerKind == TriggerKinds.beforeAfter && reminder.ReminderRecurrings.Count == 0)
-                    throw new BEException((reminder.EntityName), BEException.MessageNumber.EnterReccurringByTheDate);
+                    throw new BEException((reminder.EntityName), BEException.MessageNumber.FieldIsRequired);
 
                 // Day offsets above 255 are rejected, e.g. DaysBefore 256 fails.
                 if (reminder.ReminderRecurrings.Any(o => o.DaysBefore > 255 || o.DaysAfter > 255))

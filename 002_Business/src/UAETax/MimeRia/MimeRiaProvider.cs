@@ -1,8 +1,6 @@
 using Business.UAETax.Interfaces;
 using Business.UAETax.MimeRia.Models;
 using Data.DAO.Settings;
-using Data.EINVOICE.VeriFoneProvider.Models.PaymentService;
-using Data.EINVOICE.VeriFoneProvider.Models.ValidationRequest;
 using Data.Services.Common;
 using Data.VO.Accounts;
 using Data.VO.Commons;
@@ -330,14 +328,14 @@ namespace Business.UAETax.MimeRia
         }
 
         // --- payment type mapping ---------------------------------------------
-        // The shared InvoiceVO.InvoiceTypes enum is { Cash, Credit, Transfer }.
+        // The shared InvoiceVO.InvoiceTypes enum has Cash, Credit and CreditCard among others.
         // Map it to the UAE provider payment type codes.
         private static PaymentTypes MapPaymentType(InvoiceTypes invoiceType)
             => invoiceType switch
             {
                 InvoiceTypes.Cash => PaymentTypes.InCash,
                 InvoiceTypes.Credit => PaymentTypes.CreditTransfer,
-                InvoiceTypes.Transfer => PaymentTypes.BankCard,
+                InvoiceTypes.CreditCard => PaymentTypes.BankCard,
                 _ => PaymentTypes.InCash
             };
 

@@ -445,11 +445,13 @@ namespace Data.Emailing.Reminder
                     string sid = Uri.EscapeDataString(smsSetting.SmsSenderName ?? "");
                     string mno = Uri.EscapeDataString(toNumbers.ToString());
                     string text = Uri.EscapeDataString(smsBodyContent ?? "");
-                    string smsContent = $"http://203.0.113.10:8080/websmpp/websms?user={user}&pass={pass}&sid={sid}&mno={mno}&type=3&text={text}";
+                    // The gateway address is the company setting SmsUrl.
+                    string gateway = (await companyDAO.getCompanySetting()).SmsUrl;
+                    string smsContent = $"{gateway}?user={user}&pass={pass}&sid={sid}&mno={mno}&type=3&text={text}";
                     // A right-to-left user interface selects the other type value. The only
                     // difference from the default URL is type=4 instead of type=3.
                     if (AppBaseEntity.RightToLeft)
-                        smsContent = $"http://203.0.113.10:8080/websmpp/websms?user={user}&pass={pass}&sid={sid}&mno={mno}&type=4&text={text}";
+                        smsContent = $"{gateway}?user={user}&pass={pass}&sid={sid}&mno={mno}&type=4&text={text}";
                     // This is a blocking synchronous request inside an async method. The response
                     // text is read but never examined, so a rejection by the gateway goes
                     // unnoticed.
