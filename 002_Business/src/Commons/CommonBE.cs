@@ -1,7 +1,5 @@
 using Business.HR;
-using Business.Payroll;
 using Business.Store;
-using CommonMethods;
 using Data;
 using Data.CommonMethods;
 using Data.DAO.Accounts;
@@ -922,11 +920,11 @@ namespace Business.Commons
             {
                 if (taxDefault == null && orderType == OrderVO.OrderTypes.Purchase)
                 {
-                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Purchase);
+                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.PurchaseTax);
                 }
                 else if (taxDefault == null && orderType == OrderVO.OrderTypes.Sales)
                 {
-                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Sales);
+                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.SaleTax);
                 }
                 taxItem = taxDefault;
             }

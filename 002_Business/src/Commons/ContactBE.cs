@@ -6,12 +6,9 @@ using Data.CommonMethods;
 using Data.DAO.Commons;
 using Data.VO.Accounts;
 using Data.VO.Commons;
-using Data.VO.Sales;
 using Data.VO.Store;
 using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
-using static Data.VO.Commons.ApplicationServiceVO;
-using Data.VO.BankTransfers.WATransfer;
 
 namespace Business.Commons
 {

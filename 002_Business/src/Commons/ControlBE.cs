@@ -1,20 +1,15 @@
 using Business.Tools;
 using Data.DAO.Accounts;
 using Data.DAO.Commons;
-using Data.DAO.Reports;
 using Data.DAO.Store;
 using Data.VO.Accounts;
 using Data.VO.Commons;
-using Data.VO.Commons.QueryOption;
 using Data.VO.Reports;
 using Data.VO.Store;
-using iTextSharp.text.pdf;
-using iTextSharp.text;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Dynamic;
 using System.Threading.Tasks;
 
 namespace Business.Commons

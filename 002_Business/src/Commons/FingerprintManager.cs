@@ -1,4 +1,3 @@
-using Business.BusinessEntities;
 using Data.Manager;
 using SourceAFIS;
 using System;

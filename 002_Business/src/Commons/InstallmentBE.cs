@@ -276,8 +276,8 @@ namespace Business.Commons
             string where = $"Where lease <> null";
             installment.Lease = lease;
             installment.Code = await _dao.GetNextUniqueCode(installment, installment.Code, $"AND {whereCondition}", where,
-                leftJoin: leftJoin);
-            installment.Number = await _dao.GetNextUniqueNumber(installment, installment.Number, whereCondition, leftJoin: leftJoin);
+                leftjoin: leftJoin);
+            installment.Number = await _dao.GetNextUniqueNumber(installment, installment.Number, whereCondition, leftjoin: leftJoin);
             return installment;
         }
 
@@ -299,8 +299,8 @@ namespace Business.Commons
             string where = $"Where maintenance <> NULL AND property.Id = '{maintenanceContract.MaintenanceContractProperty.Id}'";
             installment.MaintenanceContract = maintenanceContract;
             installment.Code = await _dao.GetNextUniqueCode(installment, installment.Code, $"AND {whereCondition}", where,
-                leftJoin: leftJoin);
-            installment.Number = await _dao.GetNextUniqueNumber(installment, installment.Number, whereCondition, leftJoin: leftJoin);
+                leftjoin: leftJoin);
+            installment.Number = await _dao.GetNextUniqueNumber(installment, installment.Number, whereCondition, leftjoin: leftJoin);
             return installment;
         }
 
@@ -321,8 +321,8 @@ namespace Business.Commons
             installment.Invoice = invoice;
 
             installment.Code = await _dao.GetNextUniqueCode(installment, installment.Code, $"AND {whereCondition}", where,
-                leftJoin: leftJoin);
-            installment.Number = await _dao.GetNextUniqueNumber(installment, installment.Number, whereCondition, leftJoin: leftJoin);
+                leftjoin: leftJoin);
+            installment.Number = await _dao.GetNextUniqueNumber(installment, installment.Number, whereCondition, leftjoin: leftJoin);
             return installment;
 
         }
@@ -436,7 +436,7 @@ namespace Business.Commons
             decimal amount = voucher.Installment.Amount;
             // An input voucher is matched on the credit side of its lines, and any other kind on
             // the debit side.
-            var amountMatches = voucher.VoucherKind == VoucherVO.VoucherKinds.Input
+            var amountMatches = voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt
                 ? voucher.VoucherItems.Any(x => x.InputCredit == amount)
                 : voucher.VoucherItems.Any(x => x.InputDebit == amount);
             if (!amountMatches)
@@ -446,7 +446,7 @@ namespace Business.Commons
            
             // The installment is marked as cashed only after the amount check passes. A failed
             // check throws and leaves the status unchanged.
-            voucher.Installment.Status = SearchParameterVO.CashedUp.Yes;
+            voucher.Installment.Status = SearchParameterVO.CashedUp.Collected;
             // Notes that are already set on the voucher or the installment are kept. Only empty
             // notes receive the generated text.
             if (string.IsNullOrEmpty(voucher.Note))

@@ -1,6 +1,5 @@
 using Data.DAO.Commons;
 using Data.VO.Commons;
-using Resources;
 using System;
 using System.Threading.Tasks;
 
@@ -20,7 +19,7 @@ namespace Business.Commons
             // empty local name is never rejected as a duplicate.
             if (!string.IsNullOrEmpty(nationality.LocalName) && await dao.IsExistName(nationality))
             {
-                throw new BEException(nationality.Name, Messages.X_IS_ALREADY_EXIST);
+                throw new BEException(nationality.Name, BEException.MessageNumber.NameIsExist);
 
             }
             // Only new records (empty Id) get a number; existing ones keep theirs so edits never

@@ -57,7 +57,7 @@ namespace Business.Commons
 
                 // A sold asset throws, which stops RunTasks for all remaining tasks.
                 if(depreciation.FixedAsset.IsSold)
-                    throw new BEException(depreciation.FixedAsset.Name, Resources.Messages.THIS_IS_ALREADY_WITHDRAWN);
+                    throw new BEException(depreciation.FixedAsset.Name, BEException.MessageNumber.NoDuplicate);
 
                 depreciation.DepreciationDate = task.TaskDate;
                 depreciation = beFixedAsset.checkLastDepreciationDate( depreciation);
@@ -99,7 +99,7 @@ namespace Business.Commons
                 }
 
                 if (depreciation.Amortization.IsStopped)
-                    throw new BEException(depreciation.Amortization.Name, Resources.Messages.THIS_IS_ALREADY_WITHDRAWN);
+                    throw new BEException(depreciation.Amortization.Name, BEException.MessageNumber.NoDuplicate);
 
                 beAmortization = new AmortizationBE();
                 depreciation.DepreciationDate = task.TaskDate;

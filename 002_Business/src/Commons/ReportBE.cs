@@ -1,7 +1,6 @@
 using Data.DAO.Commons;
 using Data.VO.Commons;
 using FluentFTP;
-using Resources;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -31,7 +30,7 @@ namespace Business.Commons
             // Rows without a LocalName are dropped before validation and saving.
             reports = reports.Where(o => o.LocalName != null).ToList();
             if (reports.Any(o => o.ReportPath == null))
-                throw new BEException(string.Empty, Messages.MUST_SELECT_AT_LEAST_ONE_TYPE_X_FROM_REPORT_LIST_TABLE);
+                throw new BEException(string.Empty, BEException.MessageNumber.FieldIsNull);
 
             // New rows get consecutive numbers starting at the last number, e.g. last number 7
             // gives three new rows 7, 8 and 9.

@@ -35,7 +35,7 @@ namespace Business.Commons
 
             // Each branch returns, so only one query runs per reminder. Branch order does not
             // matter as long as the kinds stay distinct.
-            if (reporting.ReportingKind is ReminderVO.ReportingKinds.Invoices)
+            if (reporting.ReportingKind is ReminderVO.ReportingKinds.InvoiceList)
             {
                 // Empty lists, empty strings and nulls leave those filters open. Only the period,
                 // store kind and branch narrow the result.
@@ -43,7 +43,7 @@ namespace Business.Commons
                 reporting.Branch, null, new List<Guid>(), "", "", "", "", new List<Guid>(), new List<Guid>(), null, null, null, null, null, Guid.Empty, null, false,
                 dateFrom, endDate, new List<InvoiceVO.InvoiceTypes>(), false, false, 0, 0, null, null);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.CashupList)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.CashUpList)
             {
                 // The zeros are passed as-is, the same as in the other paged queries below.
                 return await new Business.Accounts.Cashup.CashUpBE().GetCashupBy(dateFrom, endDate, 0, 0, "", new List<Guid>(), reporting.Branch);
@@ -56,16 +56,16 @@ namespace Business.Commons
                 return await new Data.DAO.Store.InvoiceItemMovementDAO().GetGeneralInventory(dateFrom, endDate, new List<Guid>(), null,
                  null, null, reporting.Branch, qualities, new List<Guid>(), isShowQuantityRunningBalance: true);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.InvoiceItemReport || reporting.ReportingKind is ReminderVO.ReportingKinds.ItemMovement)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemInventory || reporting.ReportingKind is ReminderVO.ReportingKinds.ItemMovementDetails)
             {
                 return await new Business.Store.InvoiceItemMovementBE().GetItemMovementBy(dateFrom, endDate, null, null, 0, 0, null, "", "", null, null, null, new List<Guid>(), null, "", new List<Guid>(),
                    reporting.Branch);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemReport)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemAnalysis)
             {
                 return await new Data.DAO.Store.InvoiceItemMovementDAO().GetItemAnalysis(dateFrom, endDate, new List<Guid>(), null, null, null, reporting.Branch);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.PerpetualInvoices)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TrackPerpetualinvoice)
             {
                 // This call differs from the Invoices call by passing the main currency Id and
                 // true in place of one null. It also passes nulls where that call passes empty
@@ -80,17 +80,17 @@ namespace Business.Commons
                 // dateFrom and the reminder's branch are not used.
                 return await new Data.DAO.Store.InvoiceItemMovementDAO().GetItemsForStockAdjustment(endDate, new List<Guid>(), null, new List<Guid>(), null, null, new List<string>());
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.StockTransfer)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.StockTransferList)
             {
                 return await new Business.Store.StockTransferBE().GetBySearch(dateFrom, endDate, 0, 0, null, null, defaultCurrency.Id, "", "", reporting.Branch);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.SerialNoReport)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.SerialNumberReport)
             {
                 // No branch is passed, so serial numbers come from purchase invoices across all
                 // branches.
-                return await new Business.Store.ItemSerialNumberBE().GetItemSerialNumberBySearch(dateFrom, endDate, InvoiceVO.Kinds.PurchaseInvoice);
+                return await new Business.Store.ItemSerialNumberBE().GetItemSerialNumberBySearch(dateFrom, endDate, InvoiceVO.Kinds.Purchase);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemMovementSummary)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TotalItemMovementReport)
             {
                 return await new Business.Store.InvoiceItemMovementBE().GetItemMovementSummaryBy(dateFrom, endDate, new List<Guid>(), null, null, null, reporting.Branch, InvoiceVO.Kinds.Store);
             }
@@ -105,11 +105,11 @@ namespace Business.Commons
                 // This query takes only the period, with no branch filter.
                 return await new Data.DAO.Store.InvoiceItemSubscriptionDAO().GetInvoiceItemSubscriptionBy(dateFrom, endDate);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.GeneralItemUnitsReport)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.GeneralInventoryItemUnits)
             {
                 return await new Business.Store.InvoiceItemMovementBE().GetGeneralItemUnitsReport(dateFrom, endDate, new List<Guid>(), null, new List<Guid>(), null, reporting.Branch, new List<string>());
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.VoidInvoiceItemList)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.VoidedInvoiceItemList)
             {
                 return await new Business.Store.InvoiceBE().GetInvocieItemVoidListBy(dateFrom, endDate, new List<Guid>(), null, null, null, null, new List<Guid>(), new List<InvoiceVO.Kinds>(), new List<InvoiceVO.InvoiceTypes>(), new List<Guid>(), false, dateFrom, endDate);
             }
@@ -124,7 +124,7 @@ namespace Business.Commons
                     Branch = reporting.Branch
                 });
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.InvoiceVoucher)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.InvoiceVoucherReport)
             {
                 return await new Business.Store.InvoiceVoucherBE().GetInvoiceVouchersReportBy(InvoiceVoucherVO.DateSearch.Indexed,
                     dateFrom, endDate, InvoiceVO.Kinds.Store, reporting.Branch, null, null, "", "", "", "", null);
@@ -144,7 +144,7 @@ namespace Business.Commons
             {
                 return await new Business.Store.InvoiceVoucherBE().GetInvoicePaymentSummary(InvoiceVoucherVO.DateSearch.DueDate, dateFrom, endDate, InvoiceVO.Kinds.Store, reporting.Branch, defaultCurrency.Id);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.DeliveryNote ||
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.DeliveryNotes ||
                 reporting.ReportingKind is ReminderVO.ReportingKinds.GoodsReceiptNote)
             {
                 return await new Business.Store.InvoiceBE().GetImportedInvoiceBy(InvoiceVO.Kinds.Perpetual, null, dateFrom, endDate, null, null, defaultCurrency.Id, reporting.Branch);
@@ -154,14 +154,14 @@ namespace Business.Commons
                 // This query takes only the period, with no branch filter.
                 return await new Data.DAO.Store.ItemExpiryDateInDAO().GetItemExpiryDateInList(dateFrom, endDate);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TrialBalance)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TrialBalanceReport)
             {
                 // The first two flags are false here. The balance sheet calls below pass true as
                 // the first flag.
                 return await new Business.Accounts.TrialBalanceBE().GetGeneralTrialBalance(false, false, defaultCurrency, reporting.Branch,
                     100, dateFrom, endDate, null);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.GeneralLedger)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.GeneralLedgerReport)
             {
                 return await new Business.Accounts.TeacherBE().GetGeneralLedgerBy(null,
     new List<Guid>(),
@@ -169,7 +169,7 @@ namespace Business.Commons
     new List<Guid>(),
     dateFrom, endDate, defaultCurrency, 0, 0, reporting.Branch);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.BalanceSheet)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.BalanceSheetReport)
             {
                 // The balance sheet type list is passed first, and the income statement types are
                 // passed as the last argument.
@@ -191,33 +191,33 @@ namespace Business.Commons
             {
                 return await new Business.Accounts.AccountBE().GetAccountAgingReportBy(null, dateFrom, endDate, null, defaultCurrency.Id, reporting.Branch);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.CustomerSupplierBalance)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.CustomerSupplierBalancesReport)
             {
                 return await new Business.Accounts.TrialBalanceBE().GetCustomerSupplierBalanceBy(dateFrom, endDate, new(), new(), true,
                     CustomerSupplierVO.Kinds.Customer, reporting.Branch, defaultCurrency);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.BalanceSheet_IncomeStatement)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.IncomeStatementReport)
             {
                 // Only the income statement account types are passed here, plus a trailing 1 that
                 // the plain balance sheet call does not pass.
                 return await new Business.Accounts.TrialBalanceBE().BalanceSheet(true, false, defaultCurrency, reporting.Branch,
                      100, dateFrom, endDate, AccountTypes_Report.getAccountTypesIncomeStatment(), null, null, 1);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.CashFlow)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.CashFlowReport)
             {
                 return await new Business.Accounts.CashFlowBE().GetCashFlowAsync("", dateFrom, endDate, reporting.Branch, defaultCurrency);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemTaxReturn)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemTaxReturnReport)
             {
                 // This is the same movement query as the item movement kinds, except that null
                 // replaces one empty-string argument.
                 return await new Business.Store.InvoiceItemMovementBE().GetItemMovementBy(dateFrom, endDate, null, null, 0, 0, null, "", "", null, null, null, new List<Guid>(), null, null, new List<Guid>(), reporting.Branch);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TaxReturnTotal)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TaxReturnTotalReport)
             {
                 return await new Business.Accounts.TrialBalanceBE().GetTaxReturnTotalBy(defaultCurrency, reporting.Branch, dateFrom, endDate);
             }
-            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.Reconciliation)
+            else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ReconciliationList)
             {
                 return await new Data.DAO.BankReconciliation.ReconciliationDAO().GetReconciliationBy(dateFrom, endDate, 0, 0, Guid.Empty, reporting.Branch);
             }
@@ -267,43 +267,43 @@ namespace Business.Commons
             return formID switch
             {
                 "frmGeneralInventory" => ReminderVO.ReportingKinds.GeneralInventory,
-                "frmInvoiceIndex" => ReminderVO.ReportingKinds.Invoices,
-                "frmItemAnalysis" => ReminderVO.ReportingKinds.ItemReport,
-                "frmPerpetualInvoices" => ReminderVO.ReportingKinds.PerpetualInvoices,
+                "frmInvoiceIndex" => ReminderVO.ReportingKinds.InvoiceList,
+                "frmItemAnalysis" => ReminderVO.ReportingKinds.ItemAnalysis,
+                "frmPerpetualInvoices" => ReminderVO.ReportingKinds.TrackPerpetualinvoice,
                 "frmStockAdjustment" => ReminderVO.ReportingKinds.StockAdjustment,
-                "frmStockTransferIndex" => ReminderVO.ReportingKinds.StockTransfer,
-                "frmSerialNumberReport" => ReminderVO.ReportingKinds.SerialNoReport,
-                "frmItemMovementDetails" => ReminderVO.ReportingKinds.ItemMovement,
-                "frmItemMovementSummary" => ReminderVO.ReportingKinds.ItemMovementSummary,
+                "frmStockTransferIndex" => ReminderVO.ReportingKinds.StockTransferList,
+                "frmSerialNumberReport" => ReminderVO.ReportingKinds.SerialNumberReport,
+                "frmItemMovementDetails" => ReminderVO.ReportingKinds.ItemMovementDetails,
+                "frmItemMovementSummary" => ReminderVO.ReportingKinds.TotalItemMovementReport,
                 "frmItemBalance" => ReminderVO.ReportingKinds.ItemBalance,
                 "frmSubscriptionReport" => ReminderVO.ReportingKinds.SubscriptionReport,
-                "frmGeneralItemUnitsReport" => ReminderVO.ReportingKinds.GeneralItemUnitsReport,
-                "frmVoidedInvoiceItemList" => ReminderVO.ReportingKinds.VoidInvoiceItemList,
+                "frmGeneralItemUnitsReport" => ReminderVO.ReportingKinds.GeneralInventoryItemUnits,
+                "frmVoidedInvoiceItemList" => ReminderVO.ReportingKinds.VoidedInvoiceItemList,
                 "InvoiceAdditionalCostReport" => ReminderVO.ReportingKinds.InvoiceAdditionalCostReport,
-                "frmInvoiceVoucherReport" => ReminderVO.ReportingKinds.InvoiceVoucher,
+                "frmInvoiceVoucherReport" => ReminderVO.ReportingKinds.InvoiceVoucherReport,
                 "frmInvoiceOrderReport" => ReminderVO.ReportingKinds.InvoiceOrderReport,
                 "frmInvoiceAgingReport" => ReminderVO.ReportingKinds.InvoiceAgingReport,
                 "frmInvoicePaymentSummary" => ReminderVO.ReportingKinds.InvoicePaymentSummary,
                 "frmConvertedInvoice" => mode switch
                 {
-                    "frmConvertedInvoice_DeliveryNote" => ReminderVO.ReportingKinds.DeliveryNote,
+                    "frmConvertedInvoice_DeliveryNote" => ReminderVO.ReportingKinds.DeliveryNotes,
                     "frmConvertedInvoice_GoodsReceiptNote" => ReminderVO.ReportingKinds.GoodsReceiptNote,
                     _ => null,
                 },
                 "frmItemExpiryDateReport" => ReminderVO.ReportingKinds.ItemExpiryDateReport,
-                "frmTrialBalance" => ReminderVO.ReportingKinds.TrialBalance,
-                "frmGeneralLedger" => ReminderVO.ReportingKinds.GeneralLedger,
-                "frmBalanceSheet" => ReminderVO.ReportingKinds.BalanceSheet,
+                "frmTrialBalance" => ReminderVO.ReportingKinds.TrialBalanceReport,
+                "frmGeneralLedger" => ReminderVO.ReportingKinds.GeneralLedgerReport,
+                "frmBalanceSheet" => ReminderVO.ReportingKinds.BalanceSheetReport,
                 "frmVoucherFollowupReport" => ReminderVO.ReportingKinds.VoucherFollowupReport,
                 "frmUserTracker" => ReminderVO.ReportingKinds.UserTracker,
                 "frmAccountAgingReport" => ReminderVO.ReportingKinds.AccountAgingReport,
-                "frmCustomerSupplierBalance" => ReminderVO.ReportingKinds.CustomerSupplierBalance,
-                "frmBalanceSheet_IncomeStatement" => ReminderVO.ReportingKinds.BalanceSheet_IncomeStatement,
-                "frmCashFlow" => ReminderVO.ReportingKinds.CashFlow,
-                "frmItemTaxReturn" => ReminderVO.ReportingKinds.ItemTaxReturn,
-                "frmTaxReturnTotal" => ReminderVO.ReportingKinds.TaxReturnTotal,
-                "frmReconciliationIndex" => ReminderVO.ReportingKinds.Reconciliation,
-                "frmCashUpIndex" => ReminderVO.ReportingKinds.CashupList,
+                "frmCustomerSupplierBalance" => ReminderVO.ReportingKinds.CustomerSupplierBalancesReport,
+                "frmBalanceSheet_IncomeStatement" => ReminderVO.ReportingKinds.IncomeStatementReport,
+                "frmCashFlow" => ReminderVO.ReportingKinds.CashFlowReport,
+                "frmItemTaxReturn" => ReminderVO.ReportingKinds.ItemTaxReturnReport,
+                "frmTaxReturnTotal" => ReminderVO.ReportingKinds.TaxReturnTotalReport,
+                "frmReconciliationIndex" => ReminderVO.ReportingKinds.ReconciliationList,
+                "frmCashUpIndex" => ReminderVO.ReportingKinds.CashUpList,
                 _ => null,
             };
         }

@@ -1,18 +1,13 @@
 using Data.DAO.Accounts;
 using Data.DAO.Commons;
-using Data.RelationshipHelper;
-using Data.SearchCriteria.Commons;
 using Data.VO;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Business.Tools;
-using Business.Tools.Generics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Business.Tools.Accounts;
-using Business.Tools.Commons;
 
 namespace Business.Commons
 {
@@ -26,7 +21,7 @@ namespace Business.Commons
         {
             CurrencyDAO currencyDAO = new CurrencyDAO();
             if (scheduleRecurring.Currency == null)
-                scheduleRecurring.Currency = await currencyDAO.GetCurrencyBy(CurrencyVO.Types.Base);
+                scheduleRecurring.Currency = await currencyDAO.GetCurrencyBy(CurrencyVO.Types.Local);
 
             CurrencyDAO currencyDAO1 = new CurrencyDAO();
             int Fraction = currencyDAO1.GetFraction(scheduleRecurring.Currency.Id);

@@ -2,7 +2,6 @@ using Data;
 using Data.DAO;
 using Data.DAO.Commons;
 using Data.VO.Commons;
-using Microsoft.Web.Administration;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,7 @@ using Data;
 using Data.VO.Accounts;
 using Data.VO.Store;
 using System;
-using static Data.CommonMethods;
+using Data.CommonMethods;
 using VD = VeriFonePayment;
 namespace Business.Commons
 {

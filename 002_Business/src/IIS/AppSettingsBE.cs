@@ -39,7 +39,7 @@ public class AppSettingsBE
         return runtimePlatform switch
         {
             RuntimePlatforms.API => "appsettings.json",
-            RuntimePlatforms.WebAPP => "appsettings.WebCommon.json",
+            RuntimePlatforms.Web => "appsettings.WebCommon.json",
             _ => throw new InvalidOperationException("Unsupported environment for AppSettingsBE")
         };
     }

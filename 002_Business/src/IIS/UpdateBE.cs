@@ -35,12 +35,12 @@ public class UpdateBE
             case RuntimePlatforms.API:
                 siteType = IISSiteType.API;
                 break;
-            case RuntimePlatforms.WebAPP:
+            case RuntimePlatforms.Web:
                 siteType = IISSiteType.Web;
                 // get project
                 webProjectModule = GetCurrentWebProject();
                 if (
-                    !(webProjectModule == ProjectModules.MainWebApp))
+                    !(webProjectModule == ProjectModules.Main))
                 {
                     throw new NotSupportedException(
                         $"Web Project Module '{webProjectModule}' is not supported.");
@@ -70,7 +70,7 @@ public class UpdateBE
             File.Delete(downloadFilePath);
         }
 
-        updateDownload.Status = UpdateDownloadVO.UpdateStatus.Downloading;
+        updateDownload.Status = UpdateDownloadVO.UpdateStatus.DownloadProcessing;
         progressCallback(updateDownload);
 
         var ftbBE = new FTPServerBE();
@@ -86,9 +86,9 @@ public class UpdateBE
 
 
 
-        updateDownload.Status = UpdateDownloadVO.UpdateStatus.Downloaded;
+        updateDownload.Status = UpdateDownloadVO.UpdateStatus.DownloadCompleted;
         progressCallback(updateDownload);
-        updateDownload.Status = UpdateDownloadVO.UpdateStatus.Extracting;
+        updateDownload.Status = UpdateDownloadVO.UpdateStatus.ExtractingZIPFile;
         progressCallback(updateDownload);
 
 
@@ -101,7 +101,7 @@ public class UpdateBE
             Directory.Delete(extractPath, true);
 
         System.IO.Compression.ZipFile.ExtractToDirectory(zipFilePath, extractPath, true); // Overwrite files
-        updateDownload.Status = UpdateDownloadVO.UpdateStatus.Extracted;
+        updateDownload.Status = UpdateDownloadVO.UpdateStatus.SetIISSettings;
         progressCallback(updateDownload);
 
         // add the site data to the IISServerSoftware
@@ -118,7 +118,7 @@ public class UpdateBE
             SourceDirectory = extractPath
         };
         iISSiteConfiguration.SaveToJsonFile(destenDirectory);
-        updateDownload.Status = UpdateDownloadVO.UpdateStatus.Prepared;
+        updateDownload.Status = UpdateDownloadVO.UpdateStatus.DownloadUpdater;
         progressCallback(updateDownload);
 
         // updating software is IISSiteUpdater.exe
@@ -137,11 +137,11 @@ public class UpdateBE
                         });
 
 
-        updateDownload.Status = UpdateDownloadVO.UpdateStatus.Updating;
+        updateDownload.Status = UpdateDownloadVO.UpdateStatus.ReplacingFiles;
         progressCallback(updateDownload);
         // run IISSiteUpdater.exe
         OpenFileAsAdministrator(localFile);
-        updateDownload.Status = UpdateDownloadVO.UpdateStatus.Updated;
+        updateDownload.Status = UpdateDownloadVO.UpdateStatus.Finished;
 
     }
 
@@ -217,7 +217,7 @@ public class UpdateBE
         if (webProjectModule == null)
             throw new ArgumentNullException(nameof(webProjectModule));
         string folderName;
-        if (webProjectModule == ProjectModules.MainWebApp)
+        if (webProjectModule == ProjectModules.Main)
         {
             folderName = "Main";
         }

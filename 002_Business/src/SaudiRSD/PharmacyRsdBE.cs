@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
-using Data.VO.Stock;
 using Newtonsoft.Json;
 using Data.VO.Store;
 using Data.VO.SaudiRSD;
@@ -310,7 +309,7 @@ namespace Business.SaudiRSD
                             // one, and only that column is updated.
                             if (!string.IsNullOrEmpty(temp.RSDNotificationId))
                             {
-                                    await dao.UpdateAsync(temp, nameof(InvoiceVO.RSDNotificationId), temp.RSDNotificationId, default);
+                                    await dao.UpdateAsync(temp, nameof(InvoiceVO.RSDNotificationId), temp.RSDNotificationId);
                             }
                         }
                     }

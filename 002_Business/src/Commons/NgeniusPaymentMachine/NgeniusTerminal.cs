@@ -8,8 +8,6 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Text.Json;
 using System.Threading.Tasks;
-using Data.Properties.General;
-using Data.VO.Common;
 using Business.Store;
 using Data.CommonMethods;
 

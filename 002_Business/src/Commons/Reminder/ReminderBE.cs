@@ -33,7 +33,7 @@ namespace Business.Commons.Reminder
             var res = new ReminderVO();
             if (reminder != null)
             {
-                res.TriggerKind = TriggerKinds.cronSchedule;
+                res.TriggerKind = TriggerKinds.Reporting;
                 res.Branch = reminder.Branch;
                 res.Report = reminder.Report;
                 res.ReportingKind = reminder.ReportingKind;
@@ -53,7 +53,7 @@ namespace Business.Commons.Reminder
         {
             // Cron reminders need a name, a reporting kind, a report, at least one receiver and a
             // cron expression; all other kinds need an entity name and bounded day offsets.
-            if (reminder.TriggerKind == TriggerKinds.cronSchedule)
+            if (reminder.TriggerKind == TriggerKinds.Reporting)
             {
 
 
@@ -83,7 +83,7 @@ namespace Business.Commons.Reminder
 
                 // Before/after reminders need at least one recurring entry; other date-based kinds
                 // may have none.
-                if (reminder.TriggerKind == TriggerKinds.beforeAfter && reminder.ReminderRecurrings.Count == 0)
+                if (reminder.TriggerKind == TriggerKinds.Date && reminder.ReminderRecurrings.Count == 0)
                     throw new BEException((reminder.EntityName), BEException.MessageNumber.FieldIsRequired);
 
                 // Day offsets above 255 are rejected, e.g. DaysBefore 256 fails.

@@ -1,5 +1,4 @@
 using Business.Commons.Diagram.Bind;
-using Business.Commons.Selection.Store;
 using Data;
 using Data.VO.CRM;
 using Data.VO.Commons.Diagram;
@@ -86,7 +85,7 @@ namespace Business.Commons.Diagram.Draw
             {
                 var bediagramStore = new DiagramStoreBE();
                 var invoice = (InvoiceVO)(object)entity;
-                diagram.Kind = DiagramVO.DiagramKinds.StoreInvoice;
+                diagram.Kind = DiagramVO.DiagramKinds.Invoice;
                 diagram.Value = invoice;
                 diagram.Photo = "POS.png";
                 // Orders are found through the invoice item Ids, so an invoice with no items gets
@@ -136,19 +135,19 @@ namespace Business.Commons.Diagram.Draw
                     case InvoiceVO.Kinds.GoodsReceiptNote:
                         diagram.Text = "Goods Receipt Note";
                         break;
-                    case InvoiceVO.Kinds.ItemOpening:
+                    case InvoiceVO.Kinds.ItemOpeningBalance:
                         diagram.Text = "Item Opening Balance";
                         break;
-                    case InvoiceVO.Kinds.Consumption:
+                    case InvoiceVO.Kinds.ItemConsumption:
                         diagram.Text = "Item Consumption";
                         break;
-                    case InvoiceVO.Kinds.ReturnConsumption:
+                    case InvoiceVO.Kinds.ReturnItemConsumption:
                         diagram.Text = "Return Item Consumption";
                         break;
-                    case InvoiceVO.Kinds.SaleReturnSale:
+                    case InvoiceVO.Kinds.Sale_ReturnSale:
                         diagram.Text = "Sale & Return Sale";
                         break;
-                    case InvoiceVO.Kinds.PurchaseReturnPurchase:
+                    case InvoiceVO.Kinds.Purchase_ReturnPurchase:
                         diagram.Text = "Purchase & Return Purchase";
                         break;
                     case InvoiceVO.Kinds.Transfer:
@@ -217,7 +216,7 @@ namespace Business.Commons.Diagram.Draw
             {
                 var bediagramStore = new DiagramStoreBE();
                 var order = (OrderVO)(object)entity;
-                diagram.Kind = DiagramVO.DiagramKinds.StoreOrder;
+                diagram.Kind = DiagramVO.DiagramKinds.Order;
                 diagram.Value = order;
 
                 // Check the kind of order
