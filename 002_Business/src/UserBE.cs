@@ -975,6 +975,18 @@ namespace Business
             return groups;
         }
 
+        /// <summary>
+        /// Users whose user name, number or name contains the text (of the current user's branch when
+        /// it has one), less the excluded ids; with addBlank an empty entry comes first.
+        /// </summary>
+        public async Task<IList<UserVO>> GetUserBy(string searchText, IList<Guid> excludedIds = null, bool addBlank = false)
+        {
+            var list = (await new UserDAO().GetUsers(searchText)).Where(u => excludedIds == null || !excludedIds.Contains(u.Id)).ToList();
+            if (addBlank)
+                list.Insert(0, new UserVO());
+            return list;
+        }
+
         public async Task<UserVO> GetUserBy(string username, string password)
         {
             try

@@ -725,4 +725,11 @@ public static class ExtensionMethods {
         
         return CronExpressionDescriptor.ExpressionDescriptor.GetDescription(cronScheduleService.CronExpression, option);
     }
+
+    /// <summary>True when the text equals one of the values (ordinal comparison).</summary>
+    public static bool EqualsAny(this string value, params string[] values) => values.Contains(value);
+
+    /// <summary>True when the flags value shares at least one set bit with the given flags.</summary>
+    public static bool HasAnyFlag<T>(this T value, T flags) where T : struct, Enum
+        => (Convert.ToInt64(value) & Convert.ToInt64(flags)) != 0;
 }

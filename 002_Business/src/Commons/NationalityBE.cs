@@ -54,5 +54,17 @@ namespace Business.Commons
             return await daoNationality.GetNewByName( arabicNationality,  nationality);
 
         }
-    }
+    
+        /// <summary>
+        /// Nationalities whose code or name contains the text; with addBlank an empty entry comes
+        /// first, so a selection can be left without a nationality.
+        /// </summary>
+        public async Task<IList<NationalityVO>> GetNationalityBy(string searchText, bool addBlank = false)
+        {
+            var list = await new NationalityDAO().GetAllNationality(searchText);
+            if (addBlank)
+                list.Insert(0, new NationalityVO());
+            return list;
+        }
+}
 }

@@ -68,7 +68,7 @@ namespace Business.Commons
             {
                 case SearchKinds.AccountGroupsOnly:
                     {
-                        base.ProcessEntity<T, AccountVO>();
+                        ProcessEntity<T, AccountVO>();
                         // This is the only account case that forwards ids, so a caller's id list
                         // narrows or extends this lookup alone. The other account kinds pass null
                         // or take no id argument.
@@ -77,7 +77,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.AccountOnly:
                     {
-                        base.ProcessEntity<T, AccountVO>();
+                        ProcessEntity<T, AccountVO>();
                         // The DAO result is re-sorted here, so the order the DAO returns does not
                         // matter.
                         IList<AccountVO> items = await new AccountDAO().GetBy(Data.VO.Accounts.AccountVO.NodeTypes.All, searchText, null);
@@ -88,7 +88,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.AccountOnlyNodesOnly:
                     {
-                        base.ProcessEntity<T, AccountVO>();
+                        ProcessEntity<T, AccountVO>();
                         IList<AccountVO> items = await new AccountDAO().GetBy(searchText);
                         // Uses the same string ordering as AccountOnly, so both account lists sort
                         // alike.
@@ -96,12 +96,12 @@ namespace Business.Commons
                     }
                 case SearchKinds.Currency:
                     {
-                        base.ProcessEntity<T, CurrencyVO>();
+                        ProcessEntity<T, CurrencyVO>();
                         return await new CurrencyDAO().GetBy(searchText) as IList<T>;
                     }
                 case SearchKinds.CustomerSupplierBaseOnCustomerSupplierBalanceConfig:
                     {
-                        base.ProcessEntity<T, Data.VO.Accounts.CustomerSupplierVO>();
+                        ProcessEntity<T, Data.VO.Accounts.CustomerSupplierVO>();
                         // A null account is sent as Guid.Empty, so the lookup still runs when no
                         // account is given. Kinds.All and NodeTypes.All are passed here, while the
                         // CustomerSupplier and Supplier cases below ask for LeaveOnly.
@@ -122,7 +122,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.CustomerSupplier:
                     {
-                        base.ProcessEntity<T, Data.VO.Accounts.CustomerSupplierVO>();
+                        ProcessEntity<T, Data.VO.Accounts.CustomerSupplierVO>();
                         // This result is returned without the "as IList<T>" cast, so for this to
                         // compile the DAO call must already yield IList<T>. The Representative and
                         // Supplier cases do the same.
@@ -130,19 +130,19 @@ namespace Business.Commons
                     }
                 case SearchKinds.Representative:
                     {
-                        base.ProcessEntity<T, RepresentativeVO>();
+                        ProcessEntity<T, RepresentativeVO>();
                         return await new RepresentativeDAO().GetAll(searchText, Data.VO.Accounts.AccountVO.NodeTypes.All, null, RepresentativeVO.Kinds.Representative, branch);
                     }
                 case SearchKinds.Supplier:
                     {
-                        base.ProcessEntity<T, Data.VO.Accounts.CustomerSupplierVO>();
+                        ProcessEntity<T, Data.VO.Accounts.CustomerSupplierVO>();
                         // Differs from CustomerSupplier only in Kinds.Supplier. Both pass itemId
                         // and limit results to LeaveOnly nodes.
                         return await new CustomerSupplierDAO().GetCustomerSuppliersBy(searchText, Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier, Data.VO.Accounts.CustomerSupplierVO.NodeTypes.LeaveOnly, itemId);
                     }
                 case SearchKinds.CustomerSupplierBaseOnSupplierBalanceConfig:
                     {
-                        base.ProcessEntity<T, Data.VO.Accounts.CustomerSupplierVO>();
+                        ProcessEntity<T, Data.VO.Accounts.CustomerSupplierVO>();
                         // Same as the customer balance-config lookup except for Kinds.Supplier. No
                         // balance step is taken here, whatever ShowBalance is set to.
                         IList<Data.VO.Accounts.CustomerSupplierVO> cs = await new Business.Accounts.CustomerSupplierBE().GetCustomerSupplierListBy(searchText, account != null ? account.Id : Guid.Empty, Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier, Data.VO.Accounts.CustomerSupplierVO.NodeTypes.All, true, null);
@@ -150,32 +150,32 @@ namespace Business.Commons
                     }
                 case SearchKinds.ReceiptCostCenterOnly:
                     {
-                        base.ProcessEntity<T, CostCenterVO>();
+                        ProcessEntity<T, CostCenterVO>();
                         // LeaveOnly here versus All in CostCenterAll. Both pass ObjectKinds.None.
                         IList<CostCenterVO> item = await new CostCenterDAO().GetCostCenters(searchText, CostCenterVO.NodeTypes.LeaveOnly, CostCenterVO.ObjectKinds.None);
                         return item as IList<T>;
                     }
                 case SearchKinds.CostCenterAll:
                     {
-                        base.ProcessEntity<T, CostCenterVO>();
+                        ProcessEntity<T, CostCenterVO>();
                         IList<CostCenterVO> item = await new CostCenterDAO().GetCostCenters(searchText, CostCenterVO.NodeTypes.All, CostCenterVO.ObjectKinds.None);
                         return item as IList<T>;
                     }
                 case SearchKinds.CostCenterConstruction:
                     {
-                        base.ProcessEntity<T, CostCenterVO>();
+                        ProcessEntity<T, CostCenterVO>();
                         IList<CostCenterVO> item = await new CostCenterDAO().GetBy(searchText, CostCenterVO.ObjectKinds.None);
                         return item as IList<T>;
                     }
                 case SearchKinds.Project:
                     {
-                        base.ProcessEntity<T, ProjectVO>();
+                        ProcessEntity<T, ProjectVO>();
                         IList<ProjectVO> item = await new ProjectDAO().GetProjects(searchText, ProjectVO.NodeTypes.LeaveOnly);
                         return item as IList<T>;
                     }
                 case SearchKinds.User:
                     {
-                        base.ProcessEntity<T, UserVO>();
+                        ProcessEntity<T, UserVO>();
                         // A non-empty seenUserList is returned as is and the database is not
                         // queried, so searchText is ignored in that case. A null or empty list
                         // falls back to the search.
@@ -187,7 +187,7 @@ namespace Business.Commons
 
                 case SearchKinds.MailTemplate:
                     {
-                        base.ProcessEntity<T, TemplateVO>();
+                        ProcessEntity<T, TemplateVO>();
                         // Guid.Empty is passed as the first argument, and only Mail templates are
                         // returned.
                         IList<TemplateVO> item = await new TemplateDAO().GetBy(Guid.Empty, searchText, TemplateVO.Kinds.Mail);
@@ -196,13 +196,13 @@ namespace Business.Commons
 
                 case SearchKinds.Branch:
                     {
-                        base.ProcessEntity<T, Data.VO.Commons.BranchVO>();
+                        ProcessEntity<T, Data.VO.Commons.BranchVO>();
                         IList<Data.VO.Commons.BranchVO> item = await new Data.DAO.Commons.BranchDAO().GetBy(searchText, Data.VO.Commons.BranchVO.Types.Branch);
                         return item as IList<T>;
                     }
                 case SearchKinds.StoreOnly:
                     {
-                        base.ProcessEntity<T, StoreVO>();
+                        ProcessEntity<T, StoreVO>();
                         // StoreOnly and Store both use Kinds.Item. They differ only in LeaveOnly
                         // versus All nodes.
                         IList<StoreVO> item = await new StoreDAO().GetStoreBy(searchText, StoreVO.NodeTypes.LeaveOnly, StoreVO.Kinds.Item);
@@ -210,13 +210,13 @@ namespace Business.Commons
                     }
                 case SearchKinds.Store:
                     {
-                        base.ProcessEntity<T, StoreVO>();
+                        ProcessEntity<T, StoreVO>();
                         IList<StoreVO> item = await new StoreDAO().GetStoreBy(searchText, StoreVO.NodeTypes.All, StoreVO.Kinds.Item);
                         return item as IList<T>;
                     }
                 case SearchKinds.SoreMaintenance:
                     {
-                        base.ProcessEntity<T, StoreVO>();
+                        ProcessEntity<T, StoreVO>();
                         // SoreMaintenance and StoreCustody both use Kinds.MaintenanceStore. They
                         // differ only in LeaveOnly versus All nodes.
                         IList<StoreVO> item = await new StoreDAO().GetStoreBy(searchText, StoreVO.NodeTypes.LeaveOnly, StoreVO.Kinds.MaintenanceStore);
@@ -224,13 +224,13 @@ namespace Business.Commons
                     }
                 case SearchKinds.StoreCustody:
                     {
-                        base.ProcessEntity<T, StoreVO>();
+                        ProcessEntity<T, StoreVO>();
                         IList<StoreVO> item = await new StoreDAO().GetStoreBy(searchText, StoreVO.NodeTypes.All, StoreVO.Kinds.MaintenanceStore);
                         return item as IList<T>;
                     }
                 case SearchKinds.StoreForItemQuery:
                     {
-                        base.ProcessEntity<T, StoreVO>();
+                        ProcessEntity<T, StoreVO>();
                         // Goes through StoreBE rather than StoreDAO, asks for Kinds.Asset, and
                         // passes its arguments in kind-then-node order.
                         IList<StoreVO> item = await new Business.Store.StoreBE().GetStoreBy(searchText, StoreVO.Kinds.Asset, StoreVO.NodeTypes.All);
@@ -238,7 +238,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.ItemAttribute:
                     {
-                        base.ProcessEntity<T, ItemAttributeVO>();
+                        ProcessEntity<T, ItemAttributeVO>();
                         // The Type and TypeProperties attribute kinds share this DAO call and pass
                         // null as the last argument.
                         IList<ItemAttributeVO> items = await new Data.DAO.Store.ItemAttributeDAO().GetBy(ItemAttributeVO.Kinds.Type, searchText, null);
@@ -246,13 +246,13 @@ namespace Business.Commons
                     }
                 case SearchKinds.ItemAttributeProperites:
                     {
-                        base.ProcessEntity<T, ItemAttributeVO>();
+                        ProcessEntity<T, ItemAttributeVO>();
                         IList<ItemAttributeVO> items = await new Data.DAO.Store.ItemAttributeDAO().GetBy(ItemAttributeVO.Kinds.TypeProperties, searchText, null);
                         return items as IList<T>;
                     }
                 case SearchKinds.ItemSimple:
                     {
-                        base.ProcessEntity<T, ItemVO>();
+                        ProcessEntity<T, ItemVO>();
                         // ItemSimple, ItemLikeApproved and Item2 all pass Guid.Empty, false,
                         // filter and the two group lists. They differ only in the last two
                         // arguments.
@@ -261,14 +261,14 @@ namespace Business.Commons
                     }
                 case SearchKinds.ItemLikeApproved:
                     {
-                        base.ProcessEntity<T, ItemVO>();
+                        ProcessEntity<T, ItemVO>();
                         var id = Guid.Empty;
                         // Same as ItemSimple except that true is passed as the last argument.
                         return await new ItemBE().GetBy(id, searchText, false, filter, invoiceItemGroups, orderItemGroups, null, true) as IList<T>;
                     }
                 case SearchKinds.Item2:
                     {
-                        base.ProcessEntity<T, ItemVO>();
+                        ProcessEntity<T, ItemVO>();
                         var id = Guid.Empty;
                         // Same as ItemSimple except that ServiceOptions.Sellable is passed in the
                         // second-to-last position.
@@ -276,31 +276,31 @@ namespace Business.Commons
                     }
                 case SearchKinds.Bank:
                     {
-                        base.ProcessEntity<T, Data.VO.Accounts.BankVO>();
+                        ProcessEntity<T, Data.VO.Accounts.BankVO>();
                         var items = await new Data.DAO.Accounts.BankDAO().GetBanks(searchText);
                         return items as IList<T>;
                     }
                 case SearchKinds.Tax2:
                     {
-                        base.ProcessEntity<T, TaxVO>();
+                        ProcessEntity<T, TaxVO>();
                         var item = await new Data.DAO.Accounts.TaxDAO().GetTaxsBy(searchText, TaxVO.TaxKinds.Tax);
                         return item as IList<T>;
                     }
                 case SearchKinds.SourceWiseProperties:
                     {
-                        base.ProcessEntity<T, VoucherPropertiesVO>();
+                        ProcessEntity<T, VoucherPropertiesVO>();
                         var voucherProperties = await new Data.DAO.Accounts.VoucherPropertiesDAO().GetBy(searchText);
                         return voucherProperties as IList<T>;
                     }
                 case SearchKinds.InvoiceProperty:
                     {
-                        base.ProcessEntity<T, InvoicePropertiesVO>();
+                        ProcessEntity<T, InvoicePropertiesVO>();
                         var items1 = await new InvoicePropertiesDAO().GetBy(searchText, false);
                         return items1 as IList<T>;
                     }
                 case SearchKinds.SupplierProperty:
                     {
-                        base.ProcessEntity<T, InvoicePropertiesVO>();
+                        ProcessEntity<T, InvoicePropertiesVO>();
                         // Goes through CommonBE rather than InvoicePropertiesDAO, although it is
                         // processed as InvoicePropertiesVO.
                         var items1 = await new CommonBE().GetPropertAll(searchText);
@@ -308,7 +308,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.RealEstate:
                     {
-                        base.ProcessEntity<T, RealEstateVO>();
+                        ProcessEntity<T, RealEstateVO>();
                         // Passing null for the node type here, versus LeaveOnly in RealEstate2, is
                         // the only difference between the two kinds.
                         var item = await new RealEstateBE().GetAllForDropDownList(searchText, true, null);
@@ -316,31 +316,31 @@ namespace Business.Commons
                     }
                 case SearchKinds.RealEstate2:
                     {
-                        base.ProcessEntity<T, RealEstateVO>();
+                        ProcessEntity<T, RealEstateVO>();
                         var item = await new RealEstateBE().GetAllForDropDownList(searchText, true, RealEstateVO.NodeTypes.LeaveOnly);
                         return item as IList<T>;
                     }
                 case SearchKinds.RealEstateTemplate:
                     {
-                        base.ProcessEntity<T, RealEstateTemplateVO>();
+                        ProcessEntity<T, RealEstateTemplateVO>();
                         var item = await new RealEstateTemplateDAO().GetBy(searchText, RealEstateTemplateVO.Kinds.RealEstate);
                         return item as IList<T>;
                     }
                 case SearchKinds.Nationality:
                     {
-                        base.ProcessEntity<T, NationalityVO>();
+                        ProcessEntity<T, NationalityVO>();
                         var item = await new NationalityDAO().GetAllNationality(searchText);
                         return item as IList<T>;
                     }
                 case SearchKinds.RealEstateUnit:
                     {
-                        base.ProcessEntity<T, RealEstateUnitVO>();
+                        ProcessEntity<T, RealEstateUnitVO>();
                         var item = await new RealEstateBE().GetRealEstateUnit(searchText);
                         return item as IList<T>;
                     }
                 case SearchKinds.RealEstateUnitRequestable:
                     {
-                        base.ProcessEntity<T, RealEstateUnitVO>();
+                        ProcessEntity<T, RealEstateUnitVO>();
                         // Only units with status Free are requested. A null ids is replaced by an
                         // empty list, so the call never receives null for that argument. The
                         // remaining arguments are fixed empty, zero or null values.
@@ -349,7 +349,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.PropertyAllowanceHRDictionary:
                     {
-                        base.ProcessEntity<T, HRDictionaryVO>();
+                        ProcessEntity<T, HRDictionaryVO>();
                         // All HR dictionary kinds share this call and differ only in EntityKinds.
                         // Each passes NodeTypes.All.
                         var item = await new HRDictionaryBE().GetBy(searchText, HRDictionaryVO.EntityKinds.PropertyAllowance, Data.VO.Accounts.AccountVO.NodeTypes.All);
@@ -357,37 +357,37 @@ namespace Business.Commons
                     }
                 case SearchKinds.PropertyDeductionHRDictionary:
                     {
-                        base.ProcessEntity<T, HRDictionaryVO>();
+                        ProcessEntity<T, HRDictionaryVO>();
                         var item = await new HRDictionaryBE().GetBy(searchText, HRDictionaryVO.EntityKinds.PropertyDeduction, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return item as IList<T>;
                     }
                 case SearchKinds.LeaveTypeHRDictionary:
                     {
-                        base.ProcessEntity<T, HRDictionaryVO>();
+                        ProcessEntity<T, HRDictionaryVO>();
                         var item = await new HRDictionaryBE().GetBy(searchText, HRDictionaryVO.EntityKinds.LeaveType, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return item as IList<T>;
                     }
                 case SearchKinds.EducationHRDictionary:
                     {
-                        base.ProcessEntity<T, HRDictionaryVO>();
+                        ProcessEntity<T, HRDictionaryVO>();
                         var item = await new HRDictionaryBE().GetBy(searchText, HRDictionaryVO.EntityKinds.Education, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return item as IList<T>;
                     }
                 case SearchKinds.ShiftHRDictionary:
                     {
-                        base.ProcessEntity<T, HRDictionaryVO>();
+                        ProcessEntity<T, HRDictionaryVO>();
                         var item = await new HRDictionaryBE().GetBy(searchText, HRDictionaryVO.EntityKinds.Shift, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return item as IList<T>;
                     }
                 case SearchKinds.LanguageHRDictionary:
                     {
-                        base.ProcessEntity<T, HRDictionaryVO>();
+                        ProcessEntity<T, HRDictionaryVO>();
                         var item = await new HRDictionaryBE().GetBy(searchText, HRDictionaryVO.EntityKinds.Language, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return item as IList<T>;
                     }
                 case SearchKinds.Employee:
                     {
-                        base.ProcessEntity<T, EmployeeVO>();
+                        ProcessEntity<T, EmployeeVO>();
                         // An empty id list, false, false and null are passed, so the search text
                         // is the only filter supplied from here.
                         var item = await new EmployeeBE().GetEmployeeListBy(searchText, new List<Guid>(), false, false, null);
@@ -395,7 +395,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.EmployeeDocuments:
                     {
-                        base.ProcessEntity<T, EmployeeVO>();
+                        ProcessEntity<T, EmployeeVO>();
                         // Returned as EmployeeVO after base.ProcessEntity is called with
                         // EmployeeVO, although the lookup goes through DocumentDAO. The call asks
                         // for LeaveOnly nodes.
@@ -404,7 +404,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.MaintenanceModule:
                     {
-                        base.ProcessEntity<T, MaintenanceModuleVO>();
+                        ProcessEntity<T, MaintenanceModuleVO>();
                         // MaintenanceModule asks for ModuleTypes.LeaveOnly, and
                         // MaintenanceModuleAll asks for ModuleTypes.Equipment. Both pass
                         // NodeTypes.All.
@@ -413,25 +413,25 @@ namespace Business.Commons
                     }
                 case SearchKinds.MaintenanceModuleAll:
                     {
-                        base.ProcessEntity<T, MaintenanceModuleVO>();
+                        ProcessEntity<T, MaintenanceModuleVO>();
                         var items = await new MaintenanceModuleDAO().GetBy(searchText, MaintenanceModuleVO.ModuleTypes.Equipment, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return items as IList<T>;
                     }
                 case SearchKinds.MaintenanceRequestProperty:
                     {
-                        base.ProcessEntity<T, MaintenanceRequestPropertyVO>();
+                        ProcessEntity<T, MaintenanceRequestPropertyVO>();
                         var items = await new MaintenanceRequestPropertyDAO().GetMaintenanceRequestsBy(searchText);
                         return items as IList<T>;
                     }
                 case SearchKinds.MaintenanceRequest:
                     {
-                        base.ProcessEntity<T, MaintenanceRequestVO>();
+                        ProcessEntity<T, MaintenanceRequestVO>();
                         var items = await new MaintenanceRequestBE().GetMaintenanceRequestsBy_ForSelect(searchText);
                         return items as IList<T>;
                     }
                 case SearchKinds.Unit:
                     {
-                        base.ProcessEntity<T, ClassificationVO>();
+                        ProcessEntity<T, ClassificationVO>();
                         // The classification kinds share this DAO call. Each case fixes its own
                         // ClassificationType and node type, so the case name alone does not show
                         // which classification type is queried.
@@ -440,7 +440,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.ItemBrand:
                     {
-                        base.ProcessEntity<T, ClassificationVO>();
+                        ProcessEntity<T, ClassificationVO>();
                         // ItemBrand and ReceiptCostCenter both query ServiceContract
                         // classifications. They differ only in LeaveOnly versus All nodes.
                         var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.ServiceContract, Data.VO.Accounts.AccountVO.NodeTypes.LeaveOnly);
@@ -448,13 +448,13 @@ namespace Business.Commons
                     }
                 case SearchKinds.ReceiptCostCenter:
                     {
-                        base.ProcessEntity<T, ClassificationVO>();
+                        ProcessEntity<T, ClassificationVO>();
                         var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.ServiceContract, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return items as IList<T>;
                     }
                 case SearchKinds.ItemType:
                     {
-                        base.ProcessEntity<T, ClassificationVO>();
+                        ProcessEntity<T, ClassificationVO>();
                         // ItemType and ItemClass both query ItemClass classifications. They differ
                         // only in LeaveOnly versus All nodes.
                         var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.ItemClass, Data.VO.Accounts.AccountVO.NodeTypes.LeaveOnly);
@@ -462,7 +462,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.ItemCategory:
                     {
-                        base.ProcessEntity<T, ClassificationVO>();
+                        ProcessEntity<T, ClassificationVO>();
                         // ItemCategory queries ItemType classifications with all nodes.
                         var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.ItemType, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return items as IList<T>;
@@ -470,19 +470,19 @@ namespace Business.Commons
 
                 case SearchKinds.ItemClass:
                     {
-                        base.ProcessEntity<T, ClassificationVO>();
+                        ProcessEntity<T, ClassificationVO>();
                         var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.ItemClass, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return items as IList<T>;
                     }
                 case SearchKinds.Vacation:
                     {
-                        base.ProcessEntity<T, VacationVO>();
+                        ProcessEntity<T, VacationVO>();
                         var vacation = await new VacationDAO().GetBy(searchText);
                         return vacation as IList<T>;
                     }
                 case SearchKinds.VactionRequest:
                     {
-                        base.ProcessEntity<T, VacationRequestVO>();
+                        ProcessEntity<T, VacationRequestVO>();
                         // searchText is not used here. The request list is fetched with Guid.Empty
                         // as the employee id, so typed text does not narrow it.
                         var vacation = await new VacationRequestDAO().GetVacationRequestByEmployee(Guid.Empty);
@@ -490,7 +490,7 @@ namespace Business.Commons
                     }
                 case SearchKinds.OnceOffCalculationSettingAllowance:
                     {
-                        base.ProcessEntity<T, OnceOffCalculationSettingVO>();
+                        ProcessEntity<T, OnceOffCalculationSettingVO>();
                         // Allowance and Deduction use separate DAO methods, and both filter by
                         // searchText.
                         var onceOff = await new OnceOffCalculationSettingDAO().GetOnceOffCalculation_AllowanceBy(searchText);
@@ -498,13 +498,13 @@ namespace Business.Commons
                     }
                 case SearchKinds.OnceOffCalculationSettingDeduction:
                     {
-                        base.ProcessEntity<T, OnceOffCalculationSettingVO>();
+                        ProcessEntity<T, OnceOffCalculationSettingVO>();
                         var onceOff = await new OnceOffCalculationSettingDAO().GetOnceOffCalculation_DeductionBy(searchText);
                         return onceOff as IList<T>;
                     }
                 case SearchKinds.OnceOffCalculationSettingSalary:
                     {
-                        base.ProcessEntity<T, OnceOffCalculationSettingVO>();
+                        ProcessEntity<T, OnceOffCalculationSettingVO>();
                         // searchText is not used here. Only settings of type Salary are returned,
                         // whatever the user types.
                         var onceOff = await new OnceOffCalculationSettingDAO().GetOnceOffCalculationBy(OnceOffCalculationSettingVO.Types.Salary);
@@ -512,14 +512,14 @@ namespace Business.Commons
                     }
                 case SearchKinds.OnceOffCalculationSettingTransaction:
                     {
-                        base.ProcessEntity<T, OnceOffCalculationSettingVO>();
+                        ProcessEntity<T, OnceOffCalculationSettingVO>();
                         // An empty id list is passed alongside the search text.
                         var onceOff = await new OnceOffCalculationSettingDAO().GetOnceOffCalculation(searchText, new List<Guid>());
                         return onceOff as IList<T>;
                     }
                 case SearchKinds.Task:
                     {
-                        base.ProcessEntity<T, TaskVO>();
+                        ProcessEntity<T, TaskVO>();
                         // Only the Text field of the search object is set, so the other TaskSH
                         // criteria keep their defaults.
                         var task = await new TaskBE().GetTaskList(new TaskSH { Text = searchText });
@@ -528,14 +528,14 @@ namespace Business.Commons
                     }
                 case SearchKinds.JobHRDictionary:
                     {
-                        base.ProcessEntity<T, HRDictionaryVO>();
+                        ProcessEntity<T, HRDictionaryVO>();
                         var item = await new HRDictionaryBE().GetBy(searchText, HRDictionaryVO.EntityKinds.Job, Data.VO.Accounts.AccountVO.NodeTypes.All);
                         return item as IList<T>;
                     }
 
                 case SearchKinds.WebMenu:
                     {
-                        base.ProcessEntity<T, WebMenuVO>();
+                        ProcessEntity<T, WebMenuVO>();
                         // As with Task, only the Text field of the search object is set.
                         var item = await new WebMenuBE().GetWebMenuList(new WebMenuSH { Text = searchText });
                         return item as IList<T>;

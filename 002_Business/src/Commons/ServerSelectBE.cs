@@ -3,11 +3,19 @@ using System.Linq.Expressions;
 using Data;
 
 using Business.Accounts;
+using Business.Accounts.Representative;
+using Business.CRM;
+using Business.HR;
+using Business.HR.HRCommon;
+using Business.HR.Vacation;
+using Business.Maintenance;
+using Business.Online;
 using Business.RealEstate;
+using Business.Store;
+using HRCommon = Data.VO.HR.HRCommon;
 
 using Data.DAO.Store;
 using Data.Search;
-using Data.Store;
 using Data.VO;
 using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
@@ -29,7 +37,7 @@ namespace Business.Commons;
 /// Dispatches search, tree-building and selection requests by SearchKinds to the matching business
 /// class; each case builds a new business object per call.
 /// </summary>
-public class ServerSelectBE
+public partial class ServerSelectBE
 {
      /// <summary>
      /// Returns null for kinds with no case, for Voucher, and for RealEstate when fieldNames does
@@ -41,7 +49,7 @@ public class ServerSelectBE
     {
         switch (kind)
         {
-            case SearchKinds.Account:
+            case SearchKinds.Accounts:
                 {
                     var list = await new AccountBE().GetAccountBy(searchText, lstId: ids);
 
@@ -96,7 +104,7 @@ public class ServerSelectBE
                 {
                     // A blank entry is offered only when the current user is the system
                     // administrator.
-                    var list = await new CurrencyBE().GetCurrencyBy(searchText, ids, addBlank: AppSettings.User.Id.ToGuid() == AppSettings.cSystemAdminUserId);
+                    var list = await new CurrencyBE().GetCurrencyBy(searchText, ids, addBlank: UserSessionManager.CurrentUser?.UserType == UserVO.UserTypes.Administrator);
                     return (IList<T>)list;
                 }
             case SearchKinds.Nationality:
@@ -104,7 +112,7 @@ public class ServerSelectBE
                     var list = await new NationalityBE().GetNationalityBy(searchText, addBlank: true);
                     return (IList<T>)list;
                 }
-            case SearchKinds.RealEstateUnit:
+            case SearchKinds.RealEstateUnitSub:
                 {
                     var list = await new RealEstateUnitBE().GetRealEstateUnitBy(searchText);
                     return (IList<T>)list;
@@ -114,12 +122,12 @@ public class ServerSelectBE
                     var list = await new RepresentativeBE().GetRepresentativeBy(searchText, null, addBlank: true);
                     return (IList<T>)list;
                 }
-            case SearchKinds.CostCenter:
+            case SearchKinds.CostCentersAll:
                 {
                     var list = await new CostCenterBE().GetCostCenterBy(searchText, null);
                     return (IList<T>)list;
                 }
-            case SearchKinds.Project:
+            case SearchKinds.ProjectMainAndSubs:
                 {
                     var list = await new ProjectBE().GetProjectBy(searchText);
                     return (IList<T>)list;
@@ -135,14 +143,14 @@ public class ServerSelectBE
                 {
                     throw new NotImplementedException("This Operation has not been implemented");
                 }
-            case SearchKinds.RealEstate:
+            case SearchKinds.RealEstateMainSub:
                 {
                     #region RealEstate
 
                     // Real estate is searched only when the caller names a RealEstate or
                     // RealEstateId field; otherwise the case breaks out and the method returns
                     // null.
-                    if (fieldNames != null && fieldNames.Any(f => f.EqualsAny(nameof(ItemVO.RealEstate), nameof(ItemVO.RealEstateId))))
+                    if (fieldNames != null && fieldNames.Any(f => f.EqualsAny("RealEstate", "RealEstateId")))
                     {
                         var returnedList = await new RealEstateBE().GetRealEstateBy(searchText,
                             excludedIds: ids);
@@ -158,7 +166,7 @@ public class ServerSelectBE
                     var list = await new ItemAttributeBE().GetItemAttributeListBy(searchText);
                     return (IList<T>)list;
                 }
-            case SearchKinds.BankAccount:
+            case SearchKinds.Bank:
                 {
                     var list = await new BankBE().GetBankBy(searchText);
                     return (IList<T>)list;
@@ -180,7 +188,7 @@ public class ServerSelectBE
                 }
             case SearchKinds.InvoiceProperty:
                 {
-                    var list = await new InvoicePropertiesBE().GetInvoicePropertiesList(AppSettings.User.GsbsId, searchClearedItems: SearchClearedItems.Hide);
+                    var list = await new InvoicePropertiesBE().GetInvoicePropertiesList(UserSessionManager.CurrentUser?.Branch?.Id, searchClearedItems: SearchClearedItems.Hide);
 
                     return (IList<T>)list;
                 }
@@ -202,7 +210,7 @@ public class ServerSelectBE
 
                     return (IList<T>)list;
                 }
-            case SearchKinds.HrDictionary:
+            case SearchKinds.HRDictionary:
                 {
                     var list = await new HRDictionaryBE().GetHrDictionaryBy(searchText, type, searchClearedItems: SearchClearedItems.Hide);
 
@@ -251,17 +259,17 @@ public class ServerSelectBE
             case SearchKinds.HRDocument:
                 {
                     // Falls back to the current user's branch when no branch is given.
-                    var list = await new DocumentBE().GetDocumentBy(searchText, filter: (HRCommon.DocumentFilter)filter, branchId: branch?.Id ?? AppSettings.User.BranchId);
+                    var list = await new DocumentBE().GetDocumentBy(searchText, filter: (HRCommon.DocumentFilter)filter, branchId: branch?.Id ?? UserSessionManager.CurrentUser?.Branch?.Id);
 
                     return (IList<T>)list;
                 }
-            case SearchKinds.VacationRequests:
+            case SearchKinds.VacationRequest:
                 {
                     var list = await new VacationRequestBE().GetVacationRequestBy(searchText);
 
                     return (IList<T>)list;
                 }
-            case SearchKinds.Vacations:
+            case SearchKinds.Vacation:
                 {
                     var list = await new VacationBE().GetVacationBy(searchText, employeeId: objectId);
 
@@ -285,13 +293,13 @@ public class ServerSelectBE
 
                     return (IList<T>)list;
                 }
-            case SearchKinds.User:
+            case SearchKinds.Users:
                 {
                     var list = await new UserBE().GetUserBy(searchText, excludedIds: ids, addBlank: true);
 
                     return (IList<T>)list;
                 }
-            case SearchKinds.Branch:
+            case SearchKinds.branch:
                 {
                     var list = await new BranchBE().GetBranchBy(searchText);
 
@@ -349,7 +357,7 @@ public class ServerSelectBE
     {
         switch (kind)
         {
-            case SearchKinds.RealEstate:
+            case SearchKinds.RealEstateMainSub:
                 // Checked first so the double cast on the next line cannot fail; T must be exactly
                 // RealEstateVO, not a subclass.
                 ProcessEntity<T, RealEstateVO>();
@@ -358,7 +366,7 @@ public class ServerSelectBE
                 return (IList<T>)(object)CommonMethod.BuildTreeFromList((RealEstateVO)null, (IList<RealEstateVO>)(object)list, (i, p) => i.Parent == p || (p != null && i.Parent != null && i.Parent.Id == p.Id));
             case SearchKinds.Site:
                 return list;
-            case SearchKinds.HrDictionary:
+            case SearchKinds.HRDictionary:
                 ProcessEntity<T, HRDictionaryVO>();
                 return (IList<T>)(object)CommonMethod.BuildTreeFromList((HRDictionaryVO)null, (IList<HRDictionaryVO>)(object)list, (i, p) => i.Parent == p || (p != null && i.Parent != null && i.Parent.Id == p.Id));
         }
@@ -387,13 +395,13 @@ public class ServerSelectBE
                 return await new CurrencyBE().GetCurrencyBy(search.SearchText, true);
             case SearchKinds.Item:
                 return await new ItemDAO().GetItemBy(search.SearchText);
-            case SearchKinds.Account:
+            case SearchKinds.Accounts:
                 return (await new AccountBE().GetAccountBy(search.SearchText)).OrderBy(o => o.Code.ToString().Trim()).ToList();
             case SearchKinds.CustomerSupplier:
                 return (await new CustomerSupplierBE().GetCustomerByFilters(search.SearchText)).OrderBy(o => o.Code.ToString().Trim()).ToList();
             case SearchKinds.Employee:
                 return (await new EmployeeBE().GetEmployeeBy(search.SearchText)).OrderBy(o => o.Code.ToString().Trim()).ToList();
-            case SearchKinds.User:
+            case SearchKinds.Users:
                 return (await new UserBE().GetUserBy(search.SearchText)).OrderBy(o => o.Code.ToString().Trim()).ToList();
         }
 
@@ -449,7 +457,7 @@ public class ServerSelectBE
     {
         switch (searchKind)
         {
-            case SearchKinds.RealEstate:
+            case SearchKinds.RealEstateMainSub:
                 // Guid.Empty is passed as the id, so no single record is singled out.
                 var realEstateList = await new RealEstateBE().GetRealEstateListBy(searchText, Guid.Empty);
                 // The "All" entry is inserted at position 0 of this list, ahead of the real

@@ -118,5 +118,11 @@ namespace Business.Commons
             }
             return "Saved";
         }
-    }
+    
+        /// <summary>The templates of every kind (Sub nodes) whose code, number or name contains the text.</summary>
+        public async Task<IList<TemplateVO>> GetTemplateBy(string text)
+        {
+            return await dao.GetTemplateBy(text, Data.VO.Accounts.AccountVO.NodeTypes.Sub);
+        }
+}
 }

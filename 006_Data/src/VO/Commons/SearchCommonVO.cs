@@ -176,7 +176,32 @@ namespace Data.VO.Commons
         /// </summary>
         Task,
         TaskType,
-        WebMenu
+        WebMenu,
+        // Kinds the selection lookups of ServerSelectBE dispatch on that no member above names.
+        CustomerSupplier,
+        Site,
+        Store,
+        Attribute,
+        Vat,
+        Voucher,
+        Template,
+        Classification,
+        RealEstateContractTemplate,
+        MaintenanceModule,
+        MaintenanceRequestServiceType,
+        SalesPerson,
+        HREmployee,
+        HRDocument,
+        Techinician,
+        PartnerType,
+        UserGroup,
+        Patient
+    }
+    /// <summary>Whether a lookup lists the records that were cleared (set aside) or hides them.</summary>
+    public enum SearchClearedItems
+    {
+        Show,
+        Hide
     }
     /// <summary>
     /// SelectionKinds has no explicit values, so Account is 0, Customer is 1 and Supplier is 2.

@@ -1,8 +1,0 @@
-using Data.VO.Accounts;
-
-namespace Business.Commons
-{
-    public partial class ServerSelectBE
-    {
-    }
-}
