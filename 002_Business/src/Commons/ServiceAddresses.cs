@@ -10,7 +10,7 @@ namespace Business.Commons
         public static string FtpHost { get; set; } = "ftp://127.0.0.1";
         public static string FtpUser { get; set; } = "enterprise";
         public static string FtpPassword { get; set; } = "enterprise";
-        public static string UAEInvoicingUrl { get; set; } = "http://127.0.0.1:5090/api/v1/ae/";
-        public static string TranslateUrl { get; set; } = "http://127.0.0.1:5091/translate_a/single";
+        public static string UAEInvoicingUrl { get; set; } = "http://127.0.0.1:5095/api/v1/ae/";
+        public static string TranslateUrl { get; set; } = "http://127.0.0.1:5096/translate_a/single";
     }
 }
