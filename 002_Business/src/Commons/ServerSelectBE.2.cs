@@ -12,7 +12,6 @@ using Data.DAO.Accounts;
 using Data.DAO.Accounts.Representative;
 using Data.DAO.Commons;
 using Data.DAO.Construction;
-using Data.DAO.CRM;
 using Data.DAO.HR;
 using Data.DAO.HR.HRCommon;
 using Data.DAO.HR.Vacation;
@@ -44,6 +43,9 @@ namespace Business.Commons
 {
     public partial class ServerSelectBE
     {
+        // The customer/supplier setting Get loads on its first call and keeps for later calls.
+        private CustomerSupplierSettingVO customerSupplierSetting;
+
         /// <summary>
         /// Returns the selection list for one search kind. Each case first calls base.ProcessEntity
         /// with the concrete VO type it queries, then returns the result through an "as
@@ -72,7 +74,7 @@ namespace Business.Commons
                         // This is the only account case that forwards ids, so a caller's id list
                         // narrows or extends this lookup alone. The other account kinds pass null
                         // or take no id argument.
-                        var itemsTemp = await new AccountDAO().GetBy(Data.VO.Accounts.AccountVO.NodeTypes.LeaveOnly, searchText, ids);
+                        var itemsTemp = await new AccountDAO().GetBy(Data.VO.Accounts.AccountVO.NodeTypes.Sub, searchText, ids);
                         return itemsTemp as IList<T>;
                     }
                 case SearchKinds.AccountOnly:
@@ -126,7 +128,7 @@ namespace Business.Commons
                         // This result is returned without the "as IList<T>" cast, so for this to
                         // compile the DAO call must already yield IList<T>. The Representative and
                         // Supplier cases do the same.
-                        return await new CustomerSupplierDAO().GetCustomerSuppliersBy(searchText, Data.VO.Accounts.CustomerSupplierVO.Kinds.All, Data.VO.Accounts.CustomerSupplierVO.NodeTypes.LeaveOnly, itemId);
+                        return await new CustomerSupplierDAO().GetCustomerSuppliersBy(searchText, Data.VO.Accounts.CustomerSupplierVO.Kinds.All, Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub, itemId);
                     }
                 case SearchKinds.Representative:
                     {
@@ -138,7 +140,7 @@ namespace Business.Commons
                         ProcessEntity<T, Data.VO.Accounts.CustomerSupplierVO>();
                         // Differs from CustomerSupplier only in Kinds.Supplier. Both pass itemId
                         // and limit results to LeaveOnly nodes.
-                        return await new CustomerSupplierDAO().GetCustomerSuppliersBy(searchText, Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier, Data.VO.Accounts.CustomerSupplierVO.NodeTypes.LeaveOnly, itemId);
+                        return await new CustomerSupplierDAO().GetCustomerSuppliersBy(searchText, Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier, Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub, itemId);
                     }
                 case SearchKinds.CustomerSupplierBaseOnSupplierBalanceConfig:
                     {
@@ -152,10 +154,10 @@ namespace Business.Commons
                     {
                         ProcessEntity<T, CostCenterVO>();
                         // LeaveOnly here versus All in CostCenterAll. Both pass ObjectKinds.None.
-                        IList<CostCenterVO> item = await new CostCenterDAO().GetCostCenters(searchText, CostCenterVO.NodeTypes.LeaveOnly, CostCenterVO.ObjectKinds.None);
+                        IList<CostCenterVO> item = await new CostCenterDAO().GetCostCenters(searchText, CostCenterVO.NodeTypes.Sub, CostCenterVO.ObjectKinds.None);
                         return item as IList<T>;
                     }
-                case SearchKinds.CostCenterAll:
+                case SearchKinds.CostCentersAll:
                     {
                         ProcessEntity<T, CostCenterVO>();
                         IList<CostCenterVO> item = await new CostCenterDAO().GetCostCenters(searchText, CostCenterVO.NodeTypes.All, CostCenterVO.ObjectKinds.None);
@@ -167,13 +169,13 @@ namespace Business.Commons
                         IList<CostCenterVO> item = await new CostCenterDAO().GetBy(searchText, CostCenterVO.ObjectKinds.None);
                         return item as IList<T>;
                     }
-                case SearchKinds.Project:
+                case SearchKinds.ProjectMainAndSubs:
                     {
                         ProcessEntity<T, ProjectVO>();
                         IList<ProjectVO> item = await new ProjectDAO().GetProjects(searchText, ProjectVO.NodeTypes.LeaveOnly);
                         return item as IList<T>;
                     }
-                case SearchKinds.User:
+                case SearchKinds.Users:
                     {
                         ProcessEntity<T, UserVO>();
                         // A non-empty seenUserList is returned as is and the database is not
@@ -194,7 +196,7 @@ namespace Business.Commons
                         return item as IList<T>;
                     }
 
-                case SearchKinds.Branch:
+                case SearchKinds.branch:
                     {
                         ProcessEntity<T, Data.VO.Commons.BranchVO>();
                         IList<Data.VO.Commons.BranchVO> item = await new Data.DAO.Commons.BranchDAO().GetBy(searchText, Data.VO.Commons.BranchVO.Types.Branch);
@@ -306,7 +308,7 @@ namespace Business.Commons
                         var items1 = await new CommonBE().GetPropertAll(searchText);
                         return items1 as IList<T>;
                     }
-                case SearchKinds.RealEstate:
+                case SearchKinds.RealEstateMainSub:
                     {
                         ProcessEntity<T, RealEstateVO>();
                         // Passing null for the node type here, versus LeaveOnly in RealEstate2, is
@@ -332,7 +334,7 @@ namespace Business.Commons
                         var item = await new NationalityDAO().GetAllNationality(searchText);
                         return item as IList<T>;
                     }
-                case SearchKinds.RealEstateUnit:
+                case SearchKinds.RealEstateUnitSub:
                     {
                         ProcessEntity<T, RealEstateUnitVO>();
                         var item = await new RealEstateBE().GetRealEstateUnit(searchText);
@@ -399,7 +401,7 @@ namespace Business.Commons
                         // Returned as EmployeeVO after base.ProcessEntity is called with
                         // EmployeeVO, although the lookup goes through DocumentDAO. The call asks
                         // for LeaveOnly nodes.
-                        var item = await new DocumentDAO().GetEmployeeDocumentsBy(Data.VO.Accounts.AccountVO.NodeTypes.LeaveOnly, searchText);
+                        var item = await new DocumentDAO().GetEmployeeDocumentsBy(Data.VO.Accounts.AccountVO.NodeTypes.Sub, searchText);
                         return item as IList<T>;
                     }
                 case SearchKinds.MaintenanceModule:
@@ -435,7 +437,7 @@ namespace Business.Commons
                         // The classification kinds share this DAO call. Each case fixes its own
                         // ClassificationType and node type, so the case name alone does not show
                         // which classification type is queried.
-                        var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.Unit, Data.VO.Accounts.AccountVO.NodeTypes.LeaveOnly);
+                        var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.Unit, Data.VO.Accounts.AccountVO.NodeTypes.Sub);
                         return items as IList<T>;
                     }
                 case SearchKinds.ItemBrand:
@@ -443,7 +445,7 @@ namespace Business.Commons
                         ProcessEntity<T, ClassificationVO>();
                         // ItemBrand and ReceiptCostCenter both query ServiceContract
                         // classifications. They differ only in LeaveOnly versus All nodes.
-                        var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.ServiceContract, Data.VO.Accounts.AccountVO.NodeTypes.LeaveOnly);
+                        var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.ServiceContract, Data.VO.Accounts.AccountVO.NodeTypes.Sub);
                         return items as IList<T>;
                     }
                 case SearchKinds.ReceiptCostCenter:
@@ -457,7 +459,7 @@ namespace Business.Commons
                         ProcessEntity<T, ClassificationVO>();
                         // ItemType and ItemClass both query ItemClass classifications. They differ
                         // only in LeaveOnly versus All nodes.
-                        var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.ItemClass, Data.VO.Accounts.AccountVO.NodeTypes.LeaveOnly);
+                        var items = await new ClassificationDAO().GetClassificationBy(searchText, ClassificationVO.ClassificationTypes.ItemClass, Data.VO.Accounts.AccountVO.NodeTypes.Sub);
                         return items as IList<T>;
                     }
                 case SearchKinds.ItemCategory:
@@ -480,7 +482,7 @@ namespace Business.Commons
                         var vacation = await new VacationDAO().GetBy(searchText);
                         return vacation as IList<T>;
                     }
-                case SearchKinds.VactionRequest:
+                case SearchKinds.VacationRequest:
                     {
                         ProcessEntity<T, VacationRequestVO>();
                         // searchText is not used here. The request list is fetched with Guid.Empty

@@ -1,15 +1,7 @@
-using Binding.Common;
-using Binding.Common.Support;
 using Business;
 using Business.Accounts;
-using Business.ConstructionManagement;
 using Business.Online;
-using Business.Online.Debts;
-using Business.QuickSearch;
 using Business.RealEstate;
-using Business.RealEstate.Contract;
-using Business.RealEstate.ElectricMeter;
-using Business.UnitedHealthSystemPOS;
 using Data;
 using Data.Search;
 using System;

@@ -20,11 +20,7 @@ using Data.DAO.Maintenance;
 using Data.DAO.RealEstate;
 using Data.DAO.Store;
 using Data.Search;
-using Data.Search.Accounts;
-using Data.Search.Commons;
 using Data.Search.CRM;
-using Data.Search.HR;
-using Data.Search.Maintenance;
 using Data.Search.Settings;
 using Data.Search.Store;
 using Data.VO.Accounts;
@@ -38,9 +34,7 @@ using Data.VO.Maintenance;
 using Data.VO.Online;
 using Data.VO.RealEstate;
 using Data.VO.Settings;
-using Data.VO.Settings.SalesSetting;
 using Data.VO.Store;
-using Data.VO.Store.FloorplanApp;
 using static Data.VO.Accounts.AccountVO;
 using static Data.VO.Accounts.CustomerSupplierVO;
 using static Data.VO.Accounts.TaxVO;
@@ -79,7 +73,7 @@ namespace Business.Commons
                 case Data.VO.Commons.SearchKinds.Accounts:
                     // The sort on the trimmed string form of Code is ordinal text order, not
                     // numeric order. For example, codes 10 and 9 come out as "10" before "9".
-                    return (await new AccountDAO().GetBy(AccountVO.NodeTypes.Leaf, search.Text, null))
+                    return (await new AccountDAO().GetBy(AccountVO.NodeTypes.Sub, search.Text, null))
                         .OrderBy(o => o.Code.ToString().Trim())
                         .ToList();
 
@@ -111,16 +105,16 @@ namespace Business.Commons
                     // The sales and purchase floorplan cases differ only in the Kinds value,
                     // Customer here and Supplier below. Both are narrowed by search.ItemId.
                     return await new CustomerSupplierDAO()
-                        .GetCustomerSuppliersBy(search.Text, Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Leaf, search.ItemId);
+                        .GetCustomerSuppliersBy(search.Text, Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Sub, search.ItemId);
 
                 case Data.VO.Commons.SearchKinds.CustomerSupplierFloorplanPurchase:
                     return await new CustomerSupplierDAO()
-                        .GetCustomerSuppliersBy(search.Text, Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier, CustomerSupplierVO.NodeTypes.Leaf, search.ItemId);
+                        .GetCustomerSuppliersBy(search.Text, Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier, CustomerSupplierVO.NodeTypes.Sub, search.ItemId);
 
 
                 case Data.VO.Commons.SearchKinds.Representative:
                     return await new RepresentativeDAO().
-                        GetAll(search.Text, AccountVO.NodeTypes.Leaf, null, RepresentativeVO.Kinds.All, search.Branch);
+                        GetAll(search.Text, AccountVO.NodeTypes.Sub, null, RepresentativeVO.Kinds.All, search.Branch);
 
                 case Data.VO.Commons.SearchKinds.CustomersByBranch:
                     // This case passes Kinds.Supplier even though its name and variable say
@@ -137,8 +131,8 @@ namespace Business.Commons
 
                 #region Accountings Profiles
 
-                case Data.VO.Commons.SearchKinds.CostCenter:
-                    return await new CostCenterDAO().GetCostCenters(search.Text, CostCenterVO.NodeTypes.Leaf, CostCenterVO.ObjectKinds.Normal);
+                case Data.VO.Commons.SearchKinds.CostCentersAll:
+                    return await new CostCenterDAO().GetCostCenters(search.Text, CostCenterVO.NodeTypes.Sub, CostCenterVO.ObjectKinds.Normal);
 
                 case Data.VO.Commons.SearchKinds.CostCenterWithHR:
                     return await new CostCenterDAO().GetCostCenters(search.Text, CostCenterVO.NodeTypes.Account, CostCenterVO.ObjectKinds.Normal);
@@ -150,7 +144,7 @@ namespace Business.Commons
 
                 #region Construction
 
-                case Data.VO.Commons.SearchKinds.Project:
+                case Data.VO.Commons.SearchKinds.ProjectMainAndSubs:
                     return await new ProjectDAO().GetProjects(search.Text, ProjectVO.NodeTypes.Leaf);
 
                 #endregion
@@ -176,7 +170,7 @@ namespace Business.Commons
 
                 #region Store
 
-                case Data.VO.Commons.SearchKinds.Branch:
+                case Data.VO.Commons.SearchKinds.branch:
                     return await new BranchDAO().GetBy(search.Text, BranchVO.
                         Types.Branch);
 
@@ -260,7 +254,7 @@ namespace Business.Commons
 
                 #region Real Estate
 
-                case Data.VO.Commons.SearchKinds.RealEstate:
+                case Data.VO.Commons.SearchKinds.RealEstateMainSub:
                     return await new RealEstateBE().GetAllForDropDownList(search.Text, true);
 
                 case Data.VO.Commons.SearchKinds.CommissionRealEstates:
@@ -272,7 +266,7 @@ namespace Business.Commons
                 case Data.VO.Commons.SearchKinds.Nationality:
                     return await new NationalityDAO().GetAllNationality(search.Text);
 
-                case Data.VO.Commons.SearchKinds.RealEstateUnit:
+                case Data.VO.Commons.SearchKinds.RealEstateUnitSub:
                     return await new RealEstateBE().GetRealEstateUnit(search.Text);
 
                 case Data.VO.Commons.SearchKinds.CreateRealEstateUnitRequestUnits:
@@ -286,19 +280,19 @@ namespace Business.Commons
                 #region HR
 
                 case Data.VO.Commons.SearchKinds.OccupationsHR:
-                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.Occupation, nodeType: AccountVO.NodeTypes.Leaf);
+                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.Occupation, nodeType: AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.TitlesHR:
-                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.Title, nodeType: AccountVO.NodeTypes.Leaf);
+                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.Title, nodeType: AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.NationalitiesHR:
-                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.Nationality, nodeType: AccountVO.NodeTypes.Leaf);
+                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.Nationality, nodeType: AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.WorkShiftHR:
-                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.WorkShift, nodeType: AccountVO.NodeTypes.Leaf);
+                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.WorkShift, nodeType: AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.BonuseDeductionHR:
-                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.AllowanceDeduction, nodeType: AccountVO.NodeTypes.Leaf);
+                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.AllowanceDeduction, nodeType: AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.Employee:
                     // An empty branch id list is passed, and status is left null. What an empty
@@ -309,16 +303,16 @@ namespace Business.Commons
                     return await new DocumentDAO().GetEmployeeDocumentsBy(AccountVO.NodeTypes.Account, search.Text);
 
                 case Data.VO.Commons.SearchKinds.VacationType:
-                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.VacationType, nodeType: AccountVO.NodeTypes.Leaf);
+                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.VacationType, nodeType: AccountVO.NodeTypes.Sub);
                 #endregion
 
                 #region Maintenance
 
                 case Data.VO.Commons.SearchKinds.MntRequestTaskType:
-                    return await new MaintenanceModuleDAO().GetBy(search.Text, MaintenanceModuleVO.ModuleTypes.Request, AccountVO.NodeTypes.Leaf);
+                    return await new MaintenanceModuleDAO().GetBy(search.Text, MaintenanceModuleVO.ModuleTypes.Request, AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.MntWorkOrderTaskType:
-                    return await new MaintenanceModuleDAO().GetBy(search.Text, MaintenanceModuleVO.ModuleTypes.Order, AccountVO.NodeTypes.Leaf);
+                    return await new MaintenanceModuleDAO().GetBy(search.Text, MaintenanceModuleVO.ModuleTypes.Order, AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.MaintenanceRequest:
                     return await new MaintenanceRequestPropertyDAO().GetMaintenanceRequestsBy(search.Text);
@@ -338,19 +332,19 @@ namespace Business.Commons
                 case Data.VO.Commons.SearchKinds.CommissionsScheme:
                     // CommissionsScheme and CommissionsType query the same classification type.
                     // They differ only in node type, Leaf here and Account below.
-                    return await new ClassificationDAO().GetClassificationBy(search.Text, ClassificationVO.ClassificationTypes.CommissionsType, AccountVO.NodeTypes.Leaf);
+                    return await new ClassificationDAO().GetClassificationBy(search.Text, ClassificationVO.ClassificationTypes.CommissionsType, AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.CommissionsType:
                     return await new ClassificationDAO().GetClassificationBy(search.Text, ClassificationVO.ClassificationTypes.CommissionsType, AccountVO.NodeTypes.Account);
 
                 case Data.VO.Commons.SearchKinds.Parking:
-                    return await new ClassificationDAO().GetClassificationBy(search.Text, ClassificationVO.ClassificationTypes.Parking, AccountVO.NodeTypes.Leaf);
+                    return await new ClassificationDAO().GetClassificationBy(search.Text, ClassificationVO.ClassificationTypes.Parking, AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.Item_Classification:
                     return await new ClassificationDAO().GetClassificationBy(search.Text, ClassificationVO.ClassificationTypes.Item, AccountVO.NodeTypes.Account);
 
                 case Data.VO.Commons.SearchKinds.Item_Classification_Leaf:
-                    return await new ClassificationDAO().GetClassificationBy(search.Text, ClassificationVO.ClassificationTypes.Item, AccountVO.NodeTypes.Leaf);
+                    return await new ClassificationDAO().GetClassificationBy(search.Text, ClassificationVO.ClassificationTypes.Item, AccountVO.NodeTypes.Sub);
 
                 #endregion
 
@@ -395,7 +389,7 @@ namespace Business.Commons
                         Text = search.Text
                     });
                 case Data.VO.Commons.SearchKinds.EvaluationMeasureItem:
-                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.MeasureItem, nodeType: AccountVO.NodeTypes.Leaf);
+                    return await new HRDictionaryBE().GetBy(text: search.Text, entityKind: Data.VO.HR.HRDictionaryVO.EntityKinds.MeasureItem, nodeType: AccountVO.NodeTypes.Sub);
 
                 case Data.VO.Commons.SearchKinds.WebMenuBE:
                     // Only the typed text is carried over into the new WebMenuSH, as with the task
