@@ -14,5 +14,10 @@ namespace Business
             MessageDAO messageDAO = new MessageDAO();
             return message + "\n" + messageDAO.GetMessage(messageNumber);
         }
+
+        public string GetMessage(string message, BEException.MessageNumber messageNumber)
+        {
+            return GetMessage(message, (int)messageNumber);
+        }
     }
 }
