@@ -59,7 +59,7 @@ namespace Business.Commons
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemInventory || reporting.ReportingKind is ReminderVO.ReportingKinds.ItemMovementDetails)
             {
                 return await new Business.Store.InvoiceItemMovementBE().GetItemMovementBy(dateFrom, endDate, null, null, 0, 0, null, "", "", null, null, null, new List<Guid>(), null, "", new List<Guid>(),
-                   reporting.Branch);
+                   reporting.Branch, new List<Guid>(), null, null, InvoiceVO.MovementFilters.ByDelivery);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemAnalysis)
             {
@@ -82,13 +82,13 @@ namespace Business.Commons
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.StockTransferList)
             {
-                return await new Business.Store.StockTransferBE().GetBySearch(dateFrom, endDate, 0, 0, null, null, defaultCurrency.Id, "", "", reporting.Branch);
+                return await new Business.Store.StockTransferBE().GetBySearch(dateFrom, endDate, 0, 0, null, null, defaultCurrency.Id, "", "", reporting.Branch, new List<Guid>(), null, new List<Guid>(), null, null);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.SerialNumberReport)
             {
                 // No branch is passed, so serial numbers come from purchase invoices across all
                 // branches.
-                return await new Business.Store.ItemSerialNumberBE().GetItemSerialNumberBySearch(dateFrom, endDate, InvoiceVO.Kinds.Purchase);
+                return await new Business.Store.ItemSerialNumberBE().GetItemSerialNumberBySearch(dateFrom, endDate, InvoiceVO.Kinds.Purchase, new List<Guid>(), "", "", new List<Guid>(), ItemSerialNumberVO.Statuses.All);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TotalItemMovementReport)
             {
@@ -131,7 +131,7 @@ namespace Business.Commons
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.InvoiceOrderReport)
             {
-                return await new Business.Store.InvoiceBE().GetInvoiceOrderReport(dateFrom, endDate, new List<Guid>(), null, null, null, null, reporting.Branch, defaultCurrency.Id);
+                return await new Business.Store.InvoiceBE().GetInvoiceOrderReport(dateFrom, endDate, new List<Guid>(), null, null, null, null, reporting.Branch, defaultCurrency.Id, null, "", "", "", "", new List<Guid>(), null, null, null);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.InvoiceAgingReport)
             {
@@ -152,7 +152,7 @@ namespace Business.Commons
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemExpiryDateReport)
             {
                 // This query takes only the period, with no branch filter.
-                return await new Data.DAO.Store.ItemExpiryDateInDAO().GetItemExpiryDateInList(dateFrom, endDate);
+                return await new Data.DAO.Store.ItemExpiryDateInDAO().GetItemExpiryDateInList(dateFrom, endDate, null, "");
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TrialBalanceReport)
             {
@@ -167,19 +167,19 @@ namespace Business.Commons
     new List<Guid>(),
     new List<Guid>(),
     new List<Guid>(),
-    dateFrom, endDate, defaultCurrency, 0, 0, reporting.Branch);
+    dateFrom, endDate, defaultCurrency, 0, 0, reporting.Branch, null, false, CostCenterVO.RangeKinds.All, false, Guid.Empty);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.BalanceSheetReport)
             {
                 // The balance sheet type list is passed first, and the income statement types are
                 // passed as the last argument.
                 return await new Accounts.TrialBalanceBE().BalanceSheet(true, false, defaultCurrency, reporting.Branch,
-                    100, dateFrom, endDate, AccountTypes_Report.getAccountTypesBalanceSheet(), null, AccountTypes_Report.getAccountTypesIncomeStatment());
+                    100, dateFrom, endDate, AccountTypes_Report.getAccountTypesBalanceSheet(), null, AccountTypes_Report.getAccountTypesIncomeStatment(), 0, new List<Guid>());
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.VoucherFollowupReport)
             {
                 // The follow-up list takes only the period, so every branch is included.
-                return await new Data.DAO.Accounts.FollowupDAO().GetBy(dateFrom, endDate);
+                return await new Data.DAO.Accounts.FollowupDAO().GetBy(dateFrom, endDate, null, null, null, null);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.UserTracker)
             {
@@ -189,29 +189,29 @@ namespace Business.Commons
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.AccountAgingReport)
             {
-                return await new Business.Accounts.AccountBE().GetAccountAgingReportBy(null, dateFrom, endDate, null, defaultCurrency.Id, reporting.Branch);
+                return await new Business.Accounts.AccountBE().GetAccountAgingReportBy(null, dateFrom, endDate, null, defaultCurrency.Id, reporting.Branch, null, 4, 30);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.CustomerSupplierBalancesReport)
             {
-                return await new Business.Accounts.TrialBalanceBE().GetCustomerSupplierBalanceBy(dateFrom, endDate, new(), new(), true,
-                    CustomerSupplierVO.Kinds.Customer, reporting.Branch, defaultCurrency);
+                return await new Business.Accounts.TrialBalanceBE().GetCustomerSupplierBalanceBy(dateFrom, endDate, new List<Guid>(), new List<Guid>(), true,
+                    CustomerSupplierVO.Kinds.Customer, reporting.Branch, defaultCurrency, new List<Guid>(), new List<Guid>());
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.IncomeStatementReport)
             {
                 // Only the income statement account types are passed here, plus a trailing 1 that
                 // the plain balance sheet call does not pass.
                 return await new Business.Accounts.TrialBalanceBE().BalanceSheet(true, false, defaultCurrency, reporting.Branch,
-                     100, dateFrom, endDate, AccountTypes_Report.getAccountTypesIncomeStatment(), null, null, 1);
+                     100, dateFrom, endDate, AccountTypes_Report.getAccountTypesIncomeStatment(), null, null, 1, new List<Guid>());
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.CashFlowReport)
             {
-                return await new Business.Accounts.CashFlowBE().GetCashFlowAsync("", dateFrom, endDate, reporting.Branch, defaultCurrency);
+                return await new Business.Accounts.CashFlowBE().GetCashFlowAsync("", dateFrom, endDate, reporting.Branch, defaultCurrency, null, false, false);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemTaxReturnReport)
             {
                 // This is the same movement query as the item movement kinds, except that null
                 // replaces one empty-string argument.
-                return await new Business.Store.InvoiceItemMovementBE().GetItemMovementBy(dateFrom, endDate, null, null, 0, 0, null, "", "", null, null, null, new List<Guid>(), null, null, new List<Guid>(), reporting.Branch);
+                return await new Business.Store.InvoiceItemMovementBE().GetItemMovementBy(dateFrom, endDate, null, null, 0, 0, null, "", "", null, null, null, new List<Guid>(), null, null, new List<Guid>(), reporting.Branch, new List<Guid>(), null, null, InvoiceVO.MovementFilters.ByDelivery);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TaxReturnTotalReport)
             {
@@ -219,7 +219,7 @@ namespace Business.Commons
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ReconciliationList)
             {
-                return await new Data.DAO.BankReconciliation.ReconciliationDAO().GetReconciliationBy(dateFrom, endDate, 0, 0, Guid.Empty, reporting.Branch);
+                return await new Data.DAO.BankReconciliation.ReconciliationDAO().GetReconciliationBy(dateFrom, endDate, 0, 0, Guid.Empty, reporting.Branch, new List<Guid>(), new List<Guid>(), "");
             }
 
             // Any kind without a branch above ends here. The message names the kind by its
