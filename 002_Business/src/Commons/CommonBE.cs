@@ -810,7 +810,7 @@ namespace Business.Commons
                 }
                 else if (itemPrice == 0M)
                 {
-                    request.OrderItems[currentRowHandle].ItemPrice = await orderBE.GetItemPrice(request.Order, itemCurrent1, secondaryUnit);
+                    request.OrderItems[currentRowHandle].ItemPrice = await orderBE.GetItemPrice(request.Order, itemCurrent1, secondaryUnit, false);
                 }
                 else
                 {
@@ -1082,7 +1082,7 @@ namespace Business.Commons
 
                 if (itemSpecialOffer.SalePriceKind == ItemSpecialOfferVO.SalePriceKinds.SystemPrice)
                 {
-                    orderItems[rowHandle].ItemPrice = await be.GetItemPrice(orderParent, itemSpecialOffer.ItemSpecial);
+                    orderItems[rowHandle].ItemPrice = await be.GetItemPrice(orderParent, itemSpecialOffer.ItemSpecial, null, false);
                 }
                 else if (itemSpecialOffer.SalePriceKind == ItemSpecialOfferVO.SalePriceKinds.SpecialPrice)
                 {
