@@ -3,7 +3,6 @@ using Data.DAO.Commons;
 using NHibernate;
 using NHibernate.Linq;
 using System.Linq.Expressions;
-using DataExtensions;
 using Data;
 
 namespace Business
@@ -14,6 +13,11 @@ namespace Business
         {
             MessageDAO messageDAO = new MessageDAO();
             return message + "\n" + messageDAO.GetMessage(messageNumber);
+        }
+
+        public string GetMessage(string message, BEException.MessageNumber messageNumber)
+        {
+            return GetMessage(message, (int)messageNumber);
         }
     }
 }

@@ -1,7 +1,5 @@
 using Business.HR;
-using Business.Payroll;
 using Business.Store;
-using CommonMethods;
 using Data;
 using Data.CommonMethods;
 using Data.DAO.Accounts;
@@ -812,7 +810,7 @@ namespace Business.Commons
                 }
                 else if (itemPrice == 0M)
                 {
-                    request.OrderItems[currentRowHandle].ItemPrice = await orderBE.GetItemPrice(request.Order, itemCurrent1, secondaryUnit);
+                    request.OrderItems[currentRowHandle].ItemPrice = await orderBE.GetItemPrice(request.Order, itemCurrent1, secondaryUnit, false);
                 }
                 else
                 {
@@ -922,11 +920,11 @@ namespace Business.Commons
             {
                 if (taxDefault == null && orderType == OrderVO.OrderTypes.Purchase)
                 {
-                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Purchase);
+                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.PurchaseTax);
                 }
                 else if (taxDefault == null && orderType == OrderVO.OrderTypes.Sales)
                 {
-                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Sales);
+                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.SaleTax);
                 }
                 taxItem = taxDefault;
             }
@@ -1084,7 +1082,7 @@ namespace Business.Commons
 
                 if (itemSpecialOffer.SalePriceKind == ItemSpecialOfferVO.SalePriceKinds.SystemPrice)
                 {
-                    orderItems[rowHandle].ItemPrice = await be.GetItemPrice(orderParent, itemSpecialOffer.ItemSpecial);
+                    orderItems[rowHandle].ItemPrice = await be.GetItemPrice(orderParent, itemSpecialOffer.ItemSpecial, null, false);
                 }
                 else if (itemSpecialOffer.SalePriceKind == ItemSpecialOfferVO.SalePriceKinds.SpecialPrice)
                 {

@@ -1,6 +1,5 @@
 using Data.DAO.Commons;
 using Data.VO.Commons;
-using Resources;
 using System;
 using System.Threading.Tasks;
 
@@ -20,7 +19,7 @@ namespace Business.Commons
             // empty local name is never rejected as a duplicate.
             if (!string.IsNullOrEmpty(nationality.LocalName) && await dao.IsExistName(nationality))
             {
-                throw new BEException(nationality.Name, Messages.X_IS_ALREADY_EXIST);
+                throw new BEException(nationality.Name, BEException.MessageNumber.NameIsExist);
 
             }
             // Only new records (empty Id) get a number; existing ones keep theirs so edits never
@@ -55,5 +54,17 @@ namespace Business.Commons
             return await daoNationality.GetNewByName( arabicNationality,  nationality);
 
         }
-    }
+    
+        /// <summary>
+        /// Nationalities whose code or name contains the text; with addBlank an empty entry comes
+        /// first, so a selection can be left without a nationality.
+        /// </summary>
+        public async Task<IList<NationalityVO>> GetNationalityBy(string searchText, bool addBlank = false)
+        {
+            var list = await new NationalityDAO().GetAllNationality(searchText);
+            if (addBlank)
+                list.Insert(0, new NationalityVO());
+            return list;
+        }
+}
 }

@@ -2,7 +2,6 @@ using Data;
 using Data.DAO;
 using Data.DAO.Commons;
 using Data.VO.Commons;
-using Microsoft.Web.Administration;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -100,7 +99,7 @@ namespace Business.Commons
             // The code must be unique across rows of this type apart from the template's own Id; a
             // clash throws before any write.
             if (await dao.IsCodeExist(template.GetType(), template.Id, template.Code, nameof(template.Code)))
-                throw new BEException(template.Code + "", BEException.MessageNumber.CodeIsExists);
+                throw new BEException(template.Code + "", BEException.MessageNumber.CodeExist);
 
             if (string.IsNullOrEmpty(template.Name))
                 throw new BEException(template.Name, BEException.MessageNumber.FieldIsNull);
@@ -119,5 +118,11 @@ namespace Business.Commons
             }
             return "Saved";
         }
-    }
+    
+        /// <summary>The templates of every kind (Sub nodes) whose code, number or name contains the text.</summary>
+        public async Task<IList<TemplateVO>> GetTemplateBy(string text)
+        {
+            return await dao.GetTemplateBy(text, Data.VO.Accounts.AccountVO.NodeTypes.Sub);
+        }
+}
 }
