@@ -5,7 +5,6 @@ using FDM.Online;
 using Microsoft.AspNetCore.Components;
 using WebCommon.Base;
 using WebCommon.Services.Page;
-using WebControls.Controls.PopupForm;
 using WebControls.Controls.ToolStrip;
 using static Data.VO.Online.WebMenuVO;
 

@@ -19,7 +19,6 @@ namespace WebAccounting.Components.Pages
     using WebControls.Services;
     using static Data.VO.Online.WebMenuVO;
     using static WebControls.Controls.ToolStrip.ToolStrip;
-    using static WebControls.WebControlsBase;
 
     [PageInfo(PageRoutes.Cheques)]
     public partial class PageChequeList : PageBase

@@ -7,9 +7,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq.Expressions;
 using System.Text.Json;
 using WebControls.Controls;
-using WebControls.Tools;
-using WebControls.Validation;
-using WebControls.Validation.Runtime;
 using WebCommon.Controls;
 using Data;
 

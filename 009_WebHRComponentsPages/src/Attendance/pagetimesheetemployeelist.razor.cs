@@ -18,9 +18,6 @@ using WebCommon.Base;
 using WebCommon.Extinctions;
 using WebCommon.Helpers.FormManager;
 using WebCommon.Services.Page;
-using WebControls.Components.Grid;
-using WebControls.Components.ToolStrip;
-using WebControls.Components.ToolStrip.Strips;
 using WebControls.Controls.ToolStrip;
 using WebControls.Services;
 

@@ -12,7 +12,6 @@ using WebCommon.Controls;
 using WebCommon.Extinctions;
 using WebCommon.Services.Page;
 using WebControls.Controls;
-using WebControls.Controls.AlertControl;
 using WebControls.Controls.Card;
 using WebControls.Controls.ToolStrip;
 using WebControls.Services;

@@ -17,7 +17,6 @@ using WebCommon.Interface.Printer;
 using WebCommon.Interface.Window;
 using WebCommon.Services;
 using WebCommon.Services.Page;
-using WebControls.Components;
 using WebControls.Services;
 using System.Text.Json;
 using System.Xml.Serialization;

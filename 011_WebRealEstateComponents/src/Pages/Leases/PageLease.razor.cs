@@ -21,7 +21,6 @@ using WebCommon.Base;
 using WebCommon.Extinctions;
 using WebCommon.Services.Page;
 using WebControls.Base;
-using WebControls.Controls.Select.CustomerSupplierSelect;
 using WebControls.Controls.ToolStrip;
 using WebControls.Extinctions;
 using static Data.VO.Online.WebMenuVO;

@@ -6,9 +6,7 @@ using DevExpress.Blazor;
 using FDM.Accounts;
 using Microsoft.AspNetCore.Components;
 using WebCommon.Base;
-using WebControls.Converter;
 using WebControls.Controls;
-using WebControls.FunctionPage;
 using WebCommon.Controls;
 
 namespace WebAccounting.Components.Pages.Vouchers.Voucher
