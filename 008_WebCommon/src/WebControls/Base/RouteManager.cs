@@ -3,12 +3,11 @@ using System.Text.RegularExpressions;
 using Data.VO.Online;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.WebUtilities;
-using WebCommon.Services.Page;
 using static Data.VO.Online.WebMenuVO;
 
 namespace WebControls.Base
 {
-    /// <summary>The address of a page: the route of the component whose PageInfo names it, with the
+    /// <summary>The address of a page: the route of the component whose page attribute (PageInfo) names it, with the
     /// page mode and the Id (or "New") put in its {PageMode} and {Id}. A page no component routes to
     /// gets /Project/Groups/Page/Mode/Id from its PageProject.</summary>
     public static class RouteManager
@@ -19,10 +18,10 @@ namespace WebControls.Base
         {
             var assemblies = AppDomain.CurrentDomain.GetAssemblies();
             if (routes.Count != assemblies.Length)
-                routes = (assemblies.Length, assemblies.Where(a => a == typeof(PageInfo).Assembly || a.GetReferencedAssemblies().Any(n => n.Name == typeof(PageInfo).Assembly.GetName().Name))
+                routes = (assemblies.Length, assemblies.Where(a => a.GetReferencedAssemblies().Any(n => n.Name == typeof(RouteAttribute).Assembly.GetName().Name))
                     .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.OfType<Type>().ToArray(); } })
-                    .SelectMany(t => t.GetCustomAttributes<PageInfo>().Where(p => p.PageRoute != null)
-                        .SelectMany(p => t.GetCustomAttributes<RouteAttribute>().Select(r => (Route: p.PageRoute.Value, r.Template))))
+                    .SelectMany(t => t.GetCustomAttributes(true).Select(a => a.GetType().GetProperty("PageRoute")?.GetValue(a)).OfType<PageRoutes>()
+                        .SelectMany(route => t.GetCustomAttributes<RouteAttribute>().Select(r => (Route: route, r.Template))))
                     .ToLookup(x => x.Route, x => x.Template));
             return routes.Templates;
         }
