@@ -3,6 +3,7 @@ using Data.DAO;
 
 namespace Tests.Data;
 
+[Collection("Database")]
 public class CoreTests
 {
     [Fact]
