@@ -6,7 +6,6 @@ using Data.DAO.Store;
 using Data.CommonMethods;
 using NHibernate.Linq;
 using System.Collections.Generic;
-using Service;
 using System.Threading.Tasks;
 
 namespace Business.Store

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Data;
-using Service;
 using NHibernate;
 using Data.VO;
 using Data.VO.Store;

@@ -1,6 +1,5 @@
 using Business.Accounts;
 using Business.Commons;
-using Business.Construction;
 using Business.Store.Manufacturing;
 using Data.CommonMethods;
 using Data.DAO.Commons;
@@ -9,7 +8,6 @@ using Data.VO.Accounts;
 using Data.VO.Construction;
 using Data.VO.Store;
 using Data.VO.Store.Manufacturing;
-using Data.VO.Users;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +16,6 @@ using static Data.VO.Store.InvoiceVO;
 using static Data.VO.System.AppSetting;
 using static Data.VO.Users.ProductNumberVO;
 using _VO = Data.VO.Store;
-using LoginVO = Data.VO.Users.LoginVO;
 using VO = Data.VO.Store;
 
 namespace Business.Store

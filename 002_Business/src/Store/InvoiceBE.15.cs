@@ -19,14 +19,8 @@ using Business.Tools;
 using Data.DAO.Accounts;
 using Data.DAO.Store;
 using System.Collections;
-using Business.Integration.Zatca;
 using Data.Search.Store;
 using Data.Services.Inventory;
-using Data.VO.Commons.Notifications;
-using GenericEqualityComparer;
-using DeepCloner.Core;
-using Data.VO.Commons.ExportDownload.Excel;
-using Data.VO.Commons.ExportDownload.Pdf;
 
 namespace Business.Store
 {

@@ -1,21 +1,14 @@
 using Business.Accounts;
 using Business.Commons;
-using Business.Middleware;
 using Data;
-using Data.ApplicationPermissions;
 using Data.DAO.Accounts;
 using Data.DAO.Commons;
-using Data.DAO.Hr;
 using Data.DAO.School;
 using Data.DAO.Settings;
-using Data.DAO.Sys;
 using Data.DAO.Store;
-using Data.Search.Accounts;
 using Data.Search.Store;
-using Data.Search.Sys;
 using Data.VO.Accounts;
 using Data.VO.Commons;
-using Data.VO.Hr;
 using Data.VO.School;
 using Data.VO.Settings;
 using Data.VO.Store;
@@ -31,7 +24,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
-using Utilities;
 
 namespace Business.Store
 {

@@ -1,16 +1,12 @@
 using Business.Accounts;
 using Data;
 using Data.DAO.Accounts;
-using Data.DAO.Core;
 using Data.DAO.Store;
 using Data.VO.Accounts;
 using Data.VO.Commons;
-using Data.VO.Core;
-using Data.VO.Qd;
 using Data.VO.Store;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Plugins;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -18,7 +14,6 @@ using System.Linq;
 using System.Runtime.InteropServices.JavaScript;
 using System.Threading.Tasks;
 using System.Web;
-using Utilities;
 
 namespace Business.Store
 {

@@ -5,9 +5,7 @@ using System.Linq;
 using Data.DAO.Commons;
 using Data.DAO.Store;
 using Data.VO.Commons;
-using Data.DAO.Zatca;
 using Data.VO.Store;
-using Data.VO.Zatca;
 using Data.VO.Accounts;
 using System.Threading.Tasks;
 

@@ -1,6 +1,4 @@
 using Business.Accounts;
-using Business.Contracts;
-using Business.Tools.ZATCA;
 using Business.Tools;
 using Data;
 using Data.CommonMethods;

@@ -23,7 +23,6 @@ using Data.VO.Commons;
 using Data.VO.Store;
 using Data.VO.Store.Reports;
 using Data.VO.Store.StockTransfer;
-using Data.VO.Store.StuffBeef;
 using static Data.VO.Commons.CommonMessages;
 
 namespace Business.Store

@@ -1,7 +1,6 @@
 using Data;
 using Data.DAO.Accounts;
 using Data.DAO.Commons;
-using Data.DAO.Service.Commmon;
 using Data.DAO.Store.StockTransfer ;
 using Data.VO.Accounts;
 using Data.VO.Store.StockTransfer;

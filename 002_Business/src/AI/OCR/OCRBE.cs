@@ -1,13 +1,7 @@
 using Data.DAO.Settings;
-using Data.Models;
 using Data.Services;
 using Data.Services.AI;
-using Data.Services.AI.OCR;
-using Data.Services.Production.Customer;
-using Data.Services.Production.Order;
-using Data.Services.Settings;
 using Data.VO.Store;
-using Helper;
 using Newtonsoft.Json;
 using NHibernate;
 using System;

@@ -1,4 +1,3 @@
-using Data.DTO.MasterBill;
 using System.Collections.Generic;
 
 namespace Business.AI.OCR

@@ -1,6 +1,5 @@
 using Business.Tools;
 using Data;
-using Data.Core.DTO;
 using Data.DAO.Accounts;
 using Data.DAO.Commons;
 using Data.DAO.Store;
