@@ -60,7 +60,7 @@ namespace Business.Store
                 // invoice argument.
                 invoiceItem.Invoice = invoice;
 
-                if (invoice.Kind == Kinds.Supplier && !string.IsNullOrEmpty(invoice.ClientName))
+                if (invoice.Kind == Kinds.Purchase && !string.IsNullOrEmpty(invoice.ClientName))
                 {
                     invoiceItem.Item.LatestSupplier = invoice.ClientName;
                 }
@@ -142,7 +142,7 @@ namespace Business.Store
                 // Subscription flag is read below.
                 invoiceItem.Item.ItemClass = await invoiceItem.Item.ItemClass.UnproxyAsync();
 
-                if (invoice.Kind != Kinds.CustomerReturn)
+                if (invoice.Kind != Kinds.ReturnSale)
                 {
                     if (invoiceItem.Item.ItemClass.Subscription && invoiceItem.InvoiceItemSubscription != null && invoiceItem.InvoiceItemSubscription.Subscriber == null)
                     {
@@ -182,7 +182,7 @@ namespace Business.Store
 
                 if (invoiceItem.Item.IsSerialNumberActive)
                 {
-                    if (invoice.Kind == Kinds.Supplier || invoice.Kind == Kinds.CustomerReturn || invoice.Kind == Kinds.Production)
+                    if (invoice.Kind == Kinds.Purchase || invoice.Kind == Kinds.ReturnSale || invoice.Kind == Kinds.Production)
                     {
                         if (invoiceItem.ItemSerialNumbersIn != null)
                         {
@@ -211,7 +211,7 @@ namespace Business.Store
                             }
                         }
                     }
-                    else if (invoice.Kind == Kinds.Customer || invoice.Kind == Kinds.SupplierReturn || invoice.Kind == Kinds.Packing)
+                    else if (invoice.Kind == Kinds.Sale || invoice.Kind == Kinds.ReturnPurchase || invoice.Kind == Kinds.Packing)
                     {
                         // The empty check runs before blank entries are filtered out. A list made
                         // only of blanks passes here and is then caught by the count comparison.
@@ -231,7 +231,7 @@ namespace Business.Store
                     }
                 }
 
-                if (invoice.Kind == Kinds.Customer || invoice.Kind == Kinds.SupplierReturn || invoice.Kind == Kinds.Packing)
+                if (invoice.Kind == Kinds.Sale || invoice.Kind == Kinds.ReturnPurchase || invoice.Kind == Kinds.Packing)
                 {
                     if (invoiceItem.Item.UseExpiryDate && invoiceItem.ItemExpiryDateOut == null)
                     {
@@ -247,7 +247,7 @@ namespace Business.Store
                 }
 
                 // A price equal to the cost price is allowed. Only a strictly lower price fails.
-                if (invoice.Kind == Kinds.Customer && invoice.InvoiceProperty.ValidateSalePriceMoreCost &&
+                if (invoice.Kind == Kinds.Sale && invoice.InvoiceProperty.ValidateSalePriceMoreCost &&
                     invoiceItem.ItemPrice != invoiceItem.Item.CostPrice && invoiceItem.ItemPrice < invoiceItem.Item.CostPrice)
                 {
                     throw new BEException($"{invoiceItem.ItemPrice} < {invoiceItem.Item.CostPrice}",
@@ -334,9 +334,9 @@ namespace Business.Store
                 throw new BEException("", BEException.MessageNumber.WrongPercentageValue);
             }
 
-            if (invoice.Type == InvoiceVO.InvoiceTypes.Purchase ||
-                invoice.Type == InvoiceVO.InvoiceTypes.Sales ||
-                invoice.Type == InvoiceVO.InvoiceTypes.SalesReturn)
+            if (invoice.Type == InvoiceVO.InvoiceTypes.Credit ||
+                invoice.Type == InvoiceVO.InvoiceTypes.Credit ||
+                invoice.Type == InvoiceVO.InvoiceTypes.Credit)
             {
                 if (invoice.AccountCredit == null)
                 {
@@ -345,7 +345,7 @@ namespace Business.Store
             }
 
             if (!invoice.InvoiceProperty.IgnoreClientCreditValidation &&
-           invoice.Type == InvoiceVO.InvoiceTypes.Sales && invoice.CustomerSupplier == null)
+           invoice.Type == InvoiceVO.InvoiceTypes.Credit && invoice.CustomerSupplier == null)
             {
                 throw new BEException(invoice.Code, BEException.MessageNumber.NoClientSelected);
             }
@@ -384,7 +384,7 @@ namespace Business.Store
             if (invoice.Type != InvoiceVO.InvoiceTypes.StockTransfer
                 && invoice.Kind != Kinds.Packing && invoice.Type != InvoiceVO.InvoiceTypes.PurchaseOrder && invoice.Kind != Kinds.Production
 
-                && invoice.AccountDebit == null && invoice.Kind != Kinds.OpenningInventory)
+                && invoice.AccountDebit == null && invoice.Kind != Kinds.ItemOpeningBalance)
             {
                 throw new BEException("", BEException.MessageNumber.NoInvoiceId);
             }
@@ -438,7 +438,7 @@ namespace Business.Store
 
             if (!invoice.InvoiceOnHold)
             {
-                if (invoiceItem.Invoice != null && (invoiceItem.Invoice.Kind == Kinds.Customer || invoiceItem.Invoice.Kind == Kinds.POS))
+                if (invoiceItem.Invoice != null && (invoiceItem.Invoice.Kind == Kinds.Sale || invoiceItem.Invoice.Kind == Kinds.Sale))
                 {
                     if (invoiceItem.Invoice.Type != InvoiceTypes.POSReturn && invoiceItem.Item.NoSaleZeroBalance)
                     {

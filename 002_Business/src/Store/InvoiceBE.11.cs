@@ -356,7 +356,7 @@ namespace Business.Store
         async Task<bool> performLastEntryPriceCalc(InvoiceVO invoice)
         {
 
-            if (invoice.Kind == InvoiceVO.Kinds.PurchaseInvoice)
+            if (invoice.Kind == InvoiceVO.Kinds.Purchase)
             {
                 if (invoice.GoodsReceiptNote == null || invoice.GoodsReceiptNote.Count == 0)
                 {

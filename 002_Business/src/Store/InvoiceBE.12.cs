@@ -126,7 +126,7 @@ namespace Business.Store
         private async Task<bool> performAveragePriceCalc(Data.VO.Store.InvoiceVO invoice)
         {
             if (invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchase ||
-                    invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.PurchaseWithCost)
+                    invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchase)
             {
                 if (invoice.GoodsReceiptNote == null || invoice.GoodsReceiptNote.Count == 0)
                 {
@@ -140,7 +140,7 @@ namespace Business.Store
                 }
                 return true;
             }
-            else if (invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.PIQ)
+            else if (invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.GoodsReceiptNote)
             {
                 if (invoice.InvoiceProperty.CreateDeliveryEntry
                     && invoice.InvoiceProperty.DeliveryTempAccount != null)

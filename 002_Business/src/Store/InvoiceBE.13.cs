@@ -289,7 +289,7 @@ namespace Business.Store
             VoucherBE beVoucher = new VoucherBE();
             VoucherItemVO Voucheritem = null;
             invoice = await GetInvoiceVoucher(invoice);
-            if (invoice.Kind == InvoiceVO.Kinds.PurchaseInvoice)
+            if (invoice.Kind == InvoiceVO.Kinds.Purchase)
             {
                 invoice.Voucher.MovementType = MovementTypes.SpecialCredit;
             }
@@ -336,7 +336,7 @@ namespace Business.Store
                     invoice.Voucher.VoucherItems.Add(Voucheritem);
                     void_add = true;  //Avoid duplication
                 }
-                else if (invoice.Kind == InvoiceVO.Kinds.PurchaseInvoice)
+                else if (invoice.Kind == InvoiceVO.Kinds.Purchase)
                 {
                     invoice.Voucher.VoucherItems.Add(Voucheritem);
                     void_add = true;
@@ -355,7 +355,7 @@ namespace Business.Store
                     }
                 }
                 else
-                if (invoice.Kind != InvoiceVO.Kinds.PurchaseInvoice && invoiceSettings != null && invoiceSettings.InventorySystem == InvoiceSettingsVO.InventorySystems.Perpetual)
+                if (invoice.Kind != InvoiceVO.Kinds.Purchase && invoiceSettings != null && invoiceSettings.InventorySystem == InvoiceSettingsVO.InventorySystems.Perpetual)
                 {
                     // Return sales, and invoices with no temporary account, debit the stock
                     // account line by line. Otherwise the net amounts are gathered into Total.
@@ -401,7 +401,7 @@ namespace Business.Store
             // below.
             Voucheritem.InputCredit = invoice.InvoiceTotalNet;
             Voucheritem.VoucherMain = invoice.Voucher;
-            Voucheritem.CustomerSupplier = invoice.Type == InvoiceVO.InvoiceTypes.Cashe ? null : invoice.CustomerSupplier;
+            Voucheritem.CustomerSupplier = invoice.Type == InvoiceVO.InvoiceTypes.Cash ? null : invoice.CustomerSupplier;
             // Indexing InvoiceItems[0] requires the invoice to have at least one item.
             Voucheritem.Note = createInvoiceNote(invoice.KindDescrption, invoice.Code, invoice.InvoiceItems[0]);
             invoice.Voucher.VoucherItems.Add(Voucheritem);
@@ -536,7 +536,7 @@ namespace Business.Store
             Total.VoucherMain = invoice.Voucher;
             invoice.Voucher.VoucherItems.Add(Total);
             InvoiceItemVO Item = null;
-            if (invoice.Type == InvoiceVO.InvoiceTypes.Petty)
+            if (invoice.Type == InvoiceVO.InvoiceTypes.Cash)
             {
                 Voucheritem = new VoucherItemVO();
                 Voucheritem.Account = invoice.AccountDebit;
@@ -592,7 +592,7 @@ namespace Business.Store
                 Voucheritem.Account = invoice.AccountDebit;
                 Voucheritem.InputDebit = invoice.InvoiceTotalNet;
                 // Cash and bank invoices carry no customer on the debit line.
-                Voucheritem.CustomerSupplier = invoice.Type == InvoiceVO.InvoiceTypes.Cashe || invoice.Type == InvoiceVO.InvoiceTypes.Bank ? null : invoice.CustomerSupplier;
+                Voucheritem.CustomerSupplier = invoice.Type == InvoiceVO.InvoiceTypes.Cash || invoice.Type == InvoiceVO.InvoiceTypes.CreditCard ? null : invoice.CustomerSupplier;
 
                 Voucheritem.VoucherMain = invoice.Voucher;
                 invoice.Voucher.VoucherItems.Add(Voucheritem);

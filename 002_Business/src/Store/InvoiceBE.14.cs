@@ -163,22 +163,22 @@ namespace Business.Store
                 invoice.TotalRecords = Convert.ToInt32(data[index++]);
                 switch (invoice.Kind)
                 {
-                    case InvoiceVO.Kinds.Sales:
+                    case InvoiceVO.Kinds.Sale:
                         SaleList.Add(invoice);
                         break;
-                    case InvoiceVO.Kinds.SalesBack:
+                    case InvoiceVO.Kinds.ReturnSale:
                         SaleReturnList.Add(invoice);
                         break;
-                    case InvoiceVO.Kinds.Buy:
+                    case InvoiceVO.Kinds.Purchase:
                         BuyList.Add(invoice);
                         break;
-                    case InvoiceVO.Kinds.BuyBack:
+                    case InvoiceVO.Kinds.ReturnPurchase:
                         BuyReturnList.Add(invoice);
                         break;
-                    case InvoiceVO.Kinds.Import:
+                    case InvoiceVO.Kinds.GoodsReceiptNote:
                         importedList.Add(invoice);
                         break;
-                    case InvoiceVO.Kinds.Export:
+                    case InvoiceVO.Kinds.DeliveryNote:
                         exportedList.Add(invoice);
                         break;
                 }
@@ -209,9 +209,9 @@ namespace Business.Store
                 invoice.PaymentStatus = (InvoiceVO.PaymentStatuses)data[index++];
                 invoice.TotalRecords = Convert.ToInt32(data[index++]);
                 // Only Sales and SalesBack rows are kept. The result is [Sales, SalesBack].
-                if (invoice.Kind == InvoiceVO.Kinds.Sales)
+                if (invoice.Kind == InvoiceVO.Kinds.Sale)
                     SaleList.Add(invoice);
-                else if (invoice.Kind == InvoiceVO.Kinds.SalesBack)
+                else if (invoice.Kind == InvoiceVO.Kinds.ReturnSale)
                     buyist.Add(invoice);
             }
             arrayListBykind.Add(SaleList);
@@ -234,9 +234,9 @@ namespace Business.Store
                 invoice.IsImported = Convert.ToBoolean(data[index++]);
                 invoice.TotalRecords = Convert.ToInt32(data[index++]);
                 // Only Import and Export rows are kept. The result is [Import, Export].
-                if (invoice.Kind == InvoiceVO.Kinds.Import)
+                if (invoice.Kind == InvoiceVO.Kinds.GoodsReceiptNote)
                     importedList.Add(invoice);
-                else if (invoice.Kind == InvoiceVO.Kinds.Export)
+                else if (invoice.Kind == InvoiceVO.Kinds.DeliveryNote)
                     exportedList.Add(invoice);
             }
             arrayListBykind.Add(importedList);
@@ -263,9 +263,9 @@ namespace Business.Store
                 invoice.Kind = (InvoiceVO.Kinds)data[index++];
                 invoice.IsImported = Convert.ToBoolean(data[index++]);
                 invoice.TotalRecords = Convert.ToInt32(data[index++]);
-                if (invoice.Kind == InvoiceVO.Kinds.Import)
+                if (invoice.Kind == InvoiceVO.Kinds.GoodsReceiptNote)
                     importedList.Add(invoice);
-                else if (invoice.Kind == InvoiceVO.Kinds.Export)
+                else if (invoice.Kind == InvoiceVO.Kinds.DeliveryNote)
                     exportedList.Add(invoice);
             }
             arrayList.Add(importedList);

@@ -160,11 +160,11 @@ namespace Business.Store
             switch (kind)
             {
                 case InvoiceVO.Kinds.Sale:
-                case InvoiceVO.Kinds.SaleReturn:
+                case InvoiceVO.Kinds.ReturnSale:
                     invoiceItems[rowHandle].ItemAccount = itemcurrent.SaleAccount;
                     break;
                 case InvoiceVO.Kinds.Purchase:
-                case InvoiceVO.Kinds.PurchaseReturn:
+                case InvoiceVO.Kinds.ReturnPurchase:
                     invoiceItems[rowHandle].ItemAccount = itemcurrent.CostAccount;
                     break;
             }
@@ -203,7 +203,7 @@ namespace Business.Store
                 switch (kind)
                 {
                     case InvoiceVO.Kinds.Sale:
-                    case InvoiceVO.Kinds.SaleReturn:
+                    case InvoiceVO.Kinds.ReturnSale:
                         if (itemcurrent.SaleTax != null)
                         {
                             tax = itemcurrent.SaleTax;
@@ -211,7 +211,7 @@ namespace Business.Store
                         break;
 
                     case InvoiceVO.Kinds.Purchase:
-                    case InvoiceVO.Kinds.PurchaseReturn:
+                    case InvoiceVO.Kinds.ReturnPurchase:
                         if (itemcurrent.PurchaseTax != null)
                         {
                             tax = itemcurrent.PurchaseTax;
@@ -401,7 +401,7 @@ namespace Business.Store
             foreach (ItemVO selectedItem in request.ItemList)
             {
                 InvoiceItemVO invoiceItem = new InvoiceItemVO();
-                if (invoice.InvoiceProperty.OrderImportType == Data.VO.Store.InvoicePropertiesVO.OrderImportTypes.TransactionConversions && invoice.Orders != null)
+                if (invoice.InvoiceProperty.OrderImportType == Data.VO.Store.InvoicePropertiesVO.OrderImportTypes.Manual && invoice.Orders != null)
                 {
                     OrderItemVO orderItem = invoice.Orders
                         .SelectMany(o => o.OrderItems)
@@ -532,7 +532,7 @@ namespace Business.Store
         {
             // Service invoices and rows with no item or store are never blocked. The balance check
             // runs only for items flagged NoSaleZeroBalance.
-            if (invoiceItem?.Invoice != null && invoiceItem.Invoice.Type == InvoiceVO.InvoiceTypes.ServiceInvoice)
+            if (invoiceItem?.Invoice != null && invoiceItem.Invoice.Type == InvoiceVO.InvoiceTypes.ServicesInvoice)
                 return true;
 
             if (invoiceItem?.Item == null || invoiceItem?.Store == null)

@@ -181,13 +181,13 @@ namespace Business.Store
 
             // Outgoing kinds warn when the current balance is at or below the store's minimum
             // quantity; for example a balance of 5 with a minimum of 5 gives a warning.
-            if ((invoiceKind == InvoiceVO.Kinds.Sales || invoiceKind == InvoiceVO.Kinds.StoreOutput)
+            if ((invoiceKind == InvoiceVO.Kinds.Sale || invoiceKind == InvoiceVO.Kinds.DeliveryNote)
                 && itemStoreBalance != null && itemBalance <= itemStoreBalance?.QuantityMinimum)
                 msg = "The Quantity of the " + invoiceItem.Item!.Name + " is less than :" + itemBalance;
 
             // Purchases give a message whenever a store balance record exists, regardless of the
             // quantity.
-            if (invoiceKind == InvoiceVO.Kinds.Purchases && itemStoreBalance != null)
+            if (invoiceKind == InvoiceVO.Kinds.Purchase && itemStoreBalance != null)
                 msg = "The Quantity of the " + invoiceItem.Item!.Name + " is more than :" + itemBalance;
 
             #endregion

@@ -61,13 +61,13 @@ namespace Business.Store
             if (invoice.Voucher is null)
             {
                 // A new voucher takes the default properties for sales vouchers.
-                voucherProperties = await voucherDao.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.Sales);
+                voucherProperties = await voucherDao.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.InvoiceVoucher);
                 if (voucherProperties is null)
                 {
                    await createDwfualtInvoiceProperty();
 
                 }
-                invoice.Voucher = await todoBE.GetNewVoucher(VoucherVO.VoucherKinds.Sales, voucherProperties);
+                invoice.Voucher = await todoBE.GetNewVoucher(VoucherVO.VoucherKinds.InvoiceVoucher, voucherProperties);
                 invoice.Voucher.VoucherProperty = voucherProperties;
                 invoice.Voucher.BookNumber = invoice.BookNumber;
             }
@@ -83,7 +83,7 @@ namespace Business.Store
                 }
                 else
                 {
-                    invoice.Voucher = await todoBE.GetNewVoucher(VoucherVO.VoucherKinds.Sales, voucherProperties);
+                    invoice.Voucher = await todoBE.GetNewVoucher(VoucherVO.VoucherKinds.InvoiceVoucher, voucherProperties);
                     invoice.Voucher.VoucherProperty = voucherProperties;
                     invoice.Voucher.VoucherItems = new List<VoucherItemVO>();
                 }

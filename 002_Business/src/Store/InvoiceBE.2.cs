@@ -80,7 +80,7 @@ namespace Business.Store
                 }
             }
             costCenterCodes = costCenterCodes.Distinct().ToList();
-            var costCenters = await new CostCenterDAO().GetBy(CostCenterVO.NodeTypes.NONE, costCenterCodes);
+            var costCenters = await new CostCenterDAO().GetBy(CostCenterVO.NodeTypes.Sub, costCenterCodes);
             storeCodes = storeCodes.Distinct().ToList();
             var stores = await new StoreDAO().GetListBy(StoreVO.Kinds.All, storeCodes);
 
@@ -94,9 +94,9 @@ namespace Business.Store
             taxCodes = taxCodes.Distinct().ToList();
             var taxs = await new TaxDAO().GetTaxsBy(taxCodes, true);
             customerCodes = customerCodes.Distinct().ToList();
-            customerSupplierKind = CustomerSupplierVO.Kinds.NONE;
+            customerSupplierKind = CustomerSupplierVO.Kinds.None;
 
-            if (invoice.Kind == InvoiceVO.Kinds.Sales || invoice.Kind == InvoiceVO.Kinds.Buy)
+            if (invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.Purchase)
                 customerSupplierKind = CustomerSupplierVO.Kinds.Supplier;
             var customerSuppliers = await new CustomerSupplierDAO().GetCustomerSuppliersBy(customerCodes, true, customerSupplierKind);
             IList<ItemVO> items = null;
@@ -236,12 +236,12 @@ namespace Business.Store
                         }
                         // A free-text client name is used only when the client code matched no
                         // party and the invoice is not Normal.
-                        if (currentInvoice.CustomerSupplier == null && currentInvoice.Type != InvoiceTypes.Normal && string.IsNullOrEmpty(currentInvoice.ClientName))
+                        if (currentInvoice.CustomerSupplier == null && currentInvoice.Type != InvoiceTypes.Cash && string.IsNullOrEmpty(currentInvoice.ClientName))
                             currentInvoice.ClientName = Convert.ToString(dr["clientName"]);
                         // For Normal invoices the party's account is resolved once per invoice,
                         // with account reset for each group. It falls back to the parent party's
                         // account when the party has none.
-                        if (currentInvoice.CustomerSupplier != null && currentInvoice.Type == InvoiceTypes.Normal && account == null)
+                        if (currentInvoice.CustomerSupplier != null && currentInvoice.Type == InvoiceTypes.Cash && account == null)
                         {
                             if (currentInvoice.CustomerSupplier.Account != null)
                             {
@@ -256,7 +256,7 @@ namespace Business.Store
                             }
                             // Sales returns and purchases post the party to the debit side. All
                             // other kinds post it to the credit side.
-                            if (currentInvoice.Kind == InvoiceVO.Kinds.SalesReturn || currentInvoice.Kind == InvoiceVO.Kinds.Buy)
+                            if (currentInvoice.Kind == InvoiceVO.Kinds.ReturnSale || currentInvoice.Kind == InvoiceVO.Kinds.Purchase)
                                 currentInvoice.AccountDebit = account;
                             else
                                 currentInvoice.AccountCredit = account;
@@ -420,19 +420,19 @@ namespace Business.Store
                 // A zero or negative remaining balance counts as settled, so overpaid invoices are
                 // settled too. This check comes first, so a paid amount does not matter once
                 // nothing remains.
-                if (list[i].RemainingBalance <= 0 && list[i].PaymentStatus != InvoiceVO.PaymentStatuses.Settled)
+                if (list[i].RemainingBalance <= 0 && list[i].PaymentStatus != InvoiceVO.PaymentStatuses.Completely)
                 {
-                    await _dao.UpdateAsync(vo, "PaymentStatus", InvoiceVO.PaymentStatuses.Settled);
+                    await _dao.UpdateAsync(vo, "PaymentStatus", InvoiceVO.PaymentStatuses.Completely);
                     counter++;
                 }
-               else if (list[i].AmountPaid > 0 && list[i].RemainingBalance > 0 && list[i].PaymentStatus != InvoiceVO.PaymentStatuses.Partial)
+               else if (list[i].AmountPaid > 0 && list[i].RemainingBalance > 0 && list[i].PaymentStatus != InvoiceVO.PaymentStatuses.Partially)
                 {
-                    await _dao.UpdateAsync(vo, "PaymentStatus", InvoiceVO.PaymentStatuses.Partial);
+                    await _dao.UpdateAsync(vo, "PaymentStatus", InvoiceVO.PaymentStatuses.Partially);
                     counter++;
                 }
-                else if (list[i].AmountPaid == 0 && list[i].PaymentStatus != InvoiceVO.PaymentStatuses.NotPaid)
+                else if (list[i].AmountPaid == 0 && list[i].PaymentStatus != InvoiceVO.PaymentStatuses.Unpaid)
                 {
-                    await _dao.UpdateAsync(vo, "PaymentStatus", InvoiceVO.PaymentStatuses.NotPaid);
+                    await _dao.UpdateAsync(vo, "PaymentStatus", InvoiceVO.PaymentStatuses.Unpaid);
                     counter++;
                 }
             }

@@ -108,8 +108,8 @@ namespace Business.Store
             // Only outgoing kinds look up existing serial numbers, and they must already be in the
             // system; other kinds create new ones.
             if (invoiceKind == InvoiceVO.Kinds.Sale
-             || invoiceKind == InvoiceVO.Kinds.PurchaseReturn
-             || invoiceKind == InvoiceVO.Kinds.SaleServiceCenter)
+             || invoiceKind == InvoiceVO.Kinds.ReturnPurchase
+             || invoiceKind == InvoiceVO.Kinds.Sale)
             {
                 var serialNumberList = dataTable.AsEnumerable()
                     .Where(row => !string.IsNullOrEmpty(row["SerialNumber"].ToString()))
@@ -160,8 +160,8 @@ namespace Business.Store
                 if (item.Item != null && item.Item.IsSerialNumberActive)
                 {
                     if (invoiceKind == InvoiceVO.Kinds.Sale
-                     || invoiceKind == InvoiceVO.Kinds.PurchaseReturn
-                     || invoiceKind == InvoiceVO.Kinds.SaleServiceCenter)
+                     || invoiceKind == InvoiceVO.Kinds.ReturnPurchase
+                     || invoiceKind == InvoiceVO.Kinds.Sale)
                     {
                         item.ItemSerialNumbersOut ??= new List<ItemSerialNumberVO>();
                         // Entries with an empty Id are dropped, so only serial numbers that
@@ -246,8 +246,8 @@ namespace Business.Store
                     itemSerialNumber.ManufacturingDate = Convert.ToDateTime(row["ManufacturingDate"]);
 
                     if (invoiceItem.Invoice.Kind == InvoiceVO.Kinds.Sale
-                     || invoiceItem.Invoice.Kind == InvoiceVO.Kinds.PurchaseReturn
-                     || invoiceItem.Invoice.Kind == InvoiceVO.Kinds.SaleServiceCenter)
+                     || invoiceItem.Invoice.Kind == InvoiceVO.Kinds.ReturnPurchase
+                     || invoiceItem.Invoice.Kind == InvoiceVO.Kinds.Sale)
                     {
                         // dbSerialNumbers is non-null here because it was fetched, and checked to
                         // be non-empty, for exactly these three kinds.

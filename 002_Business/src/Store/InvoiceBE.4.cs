@@ -201,7 +201,7 @@ namespace Business.Store
         {
             switch (salePricePolicy)
             {
-                case ItemVO.SalePricePolicies.CustomerPricePolicies:
+                case ItemVO.SalePricePolicies.None:
                     return default(decimal);
                 case ItemVO.SalePricePolicies.CostPrice:
                     return item.CostPrice;
@@ -213,9 +213,9 @@ namespace Business.Store
                     return item.SpecialPrice;
                 case ItemVO.SalePricePolicies.WholesalePrice:
                     return item.WholesalePrice;
-                case ItemVO.SalePricePolicies.Price4:
+                case ItemVO.SalePricePolicies.WholesalePriceHalf:
                     return item.WholesalePrice;
-                case ItemVO.SalePricePolicies.AveragePrice:
+                case ItemVO.SalePricePolicies.Average:
                     return item.AveragePrice;
                 case ItemVO.SalePricePolicies.LastEntryPrice:
                     return item.LastEntryPrice;
@@ -476,9 +476,9 @@ namespace Business.Store
             // kind exists.
             if (invoice == null && invoiceId == Guid.Empty)
             {
-                var t = taxs.SingleOrDefault(o => o.IsDefault && o.TaxKind == TaxVO.TaxKinds.Adder);
-                if (invoice == null && invoiceId == Guid.Empty && (invoiceProperty.InvoiceKind == InvoiceVO.Kinds.Purchase || invoiceProperty.InvoiceKind == InvoiceVO.Kinds.SaleReturn))
-                    t = taxs.SingleOrDefault(o => o.IsDefault && o.TaxKind == TaxVO.TaxKinds.Deductible);
+                var t = taxs.SingleOrDefault(o => o.IsDefault && o.TaxKind == TaxVO.TaxKinds.SaleTax);
+                if (invoice == null && invoiceId == Guid.Empty && (invoiceProperty.InvoiceKind == InvoiceVO.Kinds.Purchase || invoiceProperty.InvoiceKind == InvoiceVO.Kinds.ReturnSale))
+                    t = taxs.SingleOrDefault(o => o.IsDefault && o.TaxKind == TaxVO.TaxKinds.PurchaseTax);
             }
             // Both locks default to off and are turned on only by non-null values from the user
             // rows; a later row overrides an earlier one.
@@ -498,7 +498,7 @@ namespace Business.Store
             Data.VO.Settings.InvoiceSettingsVO invoiceSettings = null;
             // Invoice settings are read from the last list, and only for sale and service-sale
             // kinds.
-            if (kind == InvoiceVO.Kinds.Sale || kind == InvoiceVO.Kinds.ServiceSales)
+            if (kind == InvoiceVO.Kinds.Sale || kind == InvoiceVO.Kinds.Sale)
             {
                 var obj = ((IList)dataObjectList[dataObjectList.Count - 1])[0];
                 if (obj is Data.VO.Settings.InvoiceSettingsVO vo)

@@ -200,7 +200,7 @@ namespace Business.Store
             var skipPricePolicyIfPriorityIsZero = await new ItemSettingDAO().IsSkipPricePolicyIfPriorityZero();
             decimal price = 0;
             // The customer's own policy applies only when it differs from Default.
-            if (invoice.CustomerSupplier != null && invoice.CustomerSupplier.PricePolicy != CustomerSupplierVO.PricePolicies.Default)
+            if (invoice.CustomerSupplier != null && invoice.CustomerSupplier.PricePolicy != CustomerSupplierVO.PricePolicies.None)
             {
                 price = await GetitemPriceFromCustomerCard(invoice.Kind, invoice.CustomerSupplier, item, secondaryUnit);
                 if (!skipPricePolicyIfPriorityIsZero && price == 0)
@@ -216,7 +216,7 @@ namespace Business.Store
 
             // Items forced to a special price, and van sale orders, skip the item card and go
             // straight to the invoice settings' policy.
-            if (item.SalePricePolicy != ItemVO.SalePricePolicies.ForceToSpecialPrice && invoice.Kind != InvoiceVO.Kinds.VanSaleOrder)
+            if (item.SalePricePolicy != ItemVO.SalePricePolicies.SpecialPrice && invoice.Kind != InvoiceVO.Kinds.VanSaleOrder)
             {
                price = GetitemPriceFromItemCard(invoice.Kind, item, secondaryUnit, invoice);
                 
@@ -296,11 +296,11 @@ namespace Business.Store
                 return item.WholesalePrice;
             }
             InvoiceVO.Kinds kind = order.OrderType == OrderVO.OrderTypes.Demand ? InvoiceVO.Kinds.Sale : InvoiceVO.Kinds.Purchase;
-            if (order.CustomerSupplier != null && order.CustomerSupplier.PricePolicy != CustomerSupplierVO.PricePolicies.Default)
+            if (order.CustomerSupplier != null && order.CustomerSupplier.PricePolicy != CustomerSupplierVO.PricePolicies.None)
             {
                 return await GetitemPriceFromCustomerCard(kind, order.CustomerSupplier, item, secondaryUnit);
             }
-            if (item.SalePricePolicy != ItemVO.SalePricePolicies.ForceToSpecialPrice)
+            if (item.SalePricePolicy != ItemVO.SalePricePolicies.SpecialPrice)
             {
                 return GetitemPriceFromItemCard(kind, item, secondaryUnit);
             }
@@ -316,16 +316,16 @@ namespace Business.Store
             decimal price = 0;
             switch (pricePolicy)
             {
-                case CustomerSupplierVO.PricePolicies.Card:
+                case CustomerSupplierVO.PricePolicies.FromItemCard:
                     // Card prices are already per unit, so they are not scaled again.
                     price = GetitemPriceFromItemCard(kind, item, secondaryUnit);
                     ignoreConventionRate = true;
                     break;
-                case CustomerSupplierVO.PricePolicies.LastEntryQuantity:
+                case CustomerSupplierVO.PricePolicies.LastEntryPrice:
                     // This reads the last price recorded for this invoice kind and item.
                     price = await _dao.GetLastEntryPrice(kind, item);
                     break;
-                case CustomerSupplierVO.PricePolicies.Cost:
+                case CustomerSupplierVO.PricePolicies.CostPrice:
                     price = item.CostPrice;
                     break;
                 case CustomerSupplierVO.PricePolicies.SalePrice:
@@ -339,20 +339,20 @@ namespace Business.Store
                     // below.
                     getItemPurchasePrice(item, secondaryUnit, ref price);
                     break;
-                case CustomerSupplierVO.PricePolicies.Wholesale:
+                case CustomerSupplierVO.PricePolicies.WholesalePrice:
                     price = item.WholesalePrice;
                     ignoreConventionRate = true;
                     break;
-                case CustomerSupplierVO.PricePolicies.WholesaleHalf:
+                case CustomerSupplierVO.PricePolicies.WholesalePriceHalf:
                     price = item.WholesalePriceHalf;
                     break;
                 case CustomerSupplierVO.PricePolicies.LastEntryPrice:
                     price = item.LastEntryPrice;
                     break;
-                case CustomerSupplierVO.PricePolicies.Special:
+                case CustomerSupplierVO.PricePolicies.SpecialPrice:
                     price = item.SpecialPrice;
                     break;
-                case CustomerSupplierVO.PricePolicies.AveragePrice:
+                case CustomerSupplierVO.PricePolicies.Average:
                     price = item.AveragePrice;
                     break;
             }
@@ -379,18 +379,18 @@ namespace Business.Store
         {
             bool ignoreConventionRate = false;
             decimal price = 0;
-            if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.Card)
+            if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.FromItemCard)
             {
                 price = GetitemPriceFromItemCard(kind, item, secondaryUnit);
                 ignoreConventionRate = true;
             }
-            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.LastEntryQuantity)
+            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.LastEntryPrice)
             {
                 // This uses the last price this customer paid for the item, not the last entry
                 // price.
                 price = await _dao.GetLastSalePrice(customerSupplier, item);
             }
-            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.Cost)
+            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.CostPrice)
             {
                 price = item.CostPrice;
             }
@@ -398,11 +398,11 @@ namespace Business.Store
             {
                 price = item.SalePrice;
             }
-            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.Wholesale)
+            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.WholesalePrice)
             {
                 price = item.WholesalePrice;
             }
-            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.WholesaleHalf)
+            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.WholesalePriceHalf)
             {
                 price = item.WholesalePriceHalf;
             }
@@ -416,7 +416,7 @@ namespace Business.Store
             }
             else
             {
-                if (kind == InvoiceVO.Kinds.Sale || kind == InvoiceVO.Kinds.Demand || kind == InvoiceVO.Kinds.PosInvoice)
+                if (kind == InvoiceVO.Kinds.Sale || kind == InvoiceVO.Kinds.Sale || kind == InvoiceVO.Kinds.Sale)
                 {
                     // The special price is looked up for this customer and unit. If none is found,
                     // the item's own SpecialPrice is used.
@@ -432,7 +432,7 @@ namespace Business.Store
                         ignoreConventionRate = true;
                     }
                 }
-                else if (kind == InvoiceVO.Kinds.Purchase || kind == InvoiceVO.Kinds.Supply || kind == InvoiceVO.Kinds.PosReturnInvoice)
+                else if (kind == InvoiceVO.Kinds.Purchase || kind == InvoiceVO.Kinds.Purchase || kind == InvoiceVO.Kinds.ReturnSale)
                 {
                     // This branch has no item-level fallback. A zero goes straight to
                     // SpecialPriceNotDefinedPolicy.
@@ -445,14 +445,14 @@ namespace Business.Store
                 // Kinds outside both lists also arrive here with a zero price.
                 if (price == 0)
                 {
-                    if (customerSupplier.SpecialPriceNotDefinedPolicy == CustomerSupplierVO.SpecialPriceNotDefinedPolicies.ItemCard)
+                    if (customerSupplier.SpecialPriceNotDefinedPolicy == CustomerSupplierVO.SpecialPriceNotDefinedPolicies.FromItemCard)
                     {
                         // A card price is per unit, so scaling is turned off even if it was left
                         // on.
                         price = GetitemPriceFromItemCard(kind, item, secondaryUnit);
                         ignoreConventionRate = true;
                     }
-                    else if (customerSupplier.SpecialPriceNotDefinedPolicy == CustomerSupplierVO.SpecialPriceNotDefinedPolicies.LastSalePrice)
+                    else if (customerSupplier.SpecialPriceNotDefinedPolicy == CustomerSupplierVO.SpecialPriceNotDefinedPolicies.LatestPrice)
                     {
                         // A last sale price is per base unit, so it is scaled below.
                         price = await _dao.GetLastSalePrice(customerSupplier, item);

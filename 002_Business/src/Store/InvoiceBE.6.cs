@@ -56,7 +56,7 @@ namespace Business.Store
             {
                 // An Original-type currency always has a rate of 1; any other currency takes its
                 // current price.
-                if (invoice.Currency.Type == CurrencyVO.Types.Original)
+                if (invoice.Currency.Type == CurrencyVO.Types.Main)
                     invoice.CurrencyEquivalent = 1;
                 else
                     invoice.CurrencyEquivalent = invoice.Currency.Price;
@@ -72,15 +72,15 @@ namespace Business.Store
                 {
                     tax = invoiceProperty.DefaultTax;
                 }
-                else if (invoiceProperty.InvoiceKind == InvoiceVO.Kinds.Purchase || invoiceProperty.InvoiceKind == InvoiceVO.Kinds.ReturnSales)
+                else if (invoiceProperty.InvoiceKind == InvoiceVO.Kinds.Purchase || invoiceProperty.InvoiceKind == InvoiceVO.Kinds.ReturnSale)
                 {
 
-                    tax = await daoTax.GetDefaultTax(TaxVO.TaxKinds.SALES);
+                    tax = await daoTax.GetDefaultTax(TaxVO.TaxKinds.SaleTax);
 
                 }
                 else
                 {
-                    tax = await daoTax.GetDefaultTax(TaxVO.TaxKinds.STORE);
+                    tax = await daoTax.GetDefaultTax(TaxVO.TaxKinds.PurchaseTax);
 
                 }
             }
@@ -211,7 +211,7 @@ namespace Business.Store
             // Contracting invoices mark their linked notes as imported. Non-contracting invoices
             // do so only when the return type is OriginalInvoice, which also marks the invoice
             // itself.
-            if ((invoice.Kind == InvoiceVO.Kinds.Sales && invoice.Type == InvoiceVO.InvoiceTypes.Sales_with_Contraction) || (invoice.Kind == InvoiceVO.Kinds.Purchase && invoice.Type == InvoiceVO.InvoiceTypes.Purchase_with_Contraction))
+            if ((invoice.Kind == InvoiceVO.Kinds.Sale && invoice.Type == InvoiceVO.InvoiceTypes.Sales_with_Contraction) || (invoice.Kind == InvoiceVO.Kinds.Purchase && invoice.Type == InvoiceVO.InvoiceTypes.Purchase_with_Contraction))
             {
                 for (int i = 0; i < invoice.GoodsReceiptNote.Count; i++)
                 {
@@ -226,7 +226,7 @@ namespace Business.Store
                     }
                 }
             }
-            else if (invoice.InvoiceProperty.ReturnType == InvoicePropertiesVO.ReturnTypes.OriginalInvoice)
+            else if (invoice.InvoiceProperty.ReturnType == InvoicePropertiesVO.ReturnTypes.GRN_DeliveryNote)
             {
                 invoice.IsImported = true;
 
@@ -244,12 +244,12 @@ namespace Business.Store
 
             // Outgoing kinds reduce stock and incoming kinds increase it; a kind in neither list
             // posts no stock movement.
-            if (invoice.Kind == (InvoiceVO.Kinds.Sales) || invoice.Kind == (InvoiceVO.Kinds.ReturnPurchase) || invoice.Kind == (InvoiceVO.Kinds.DispatchOrder) || invoice.Kind == InvoiceVO.Kinds.DeliveryNote)
+            if (invoice.Kind == (InvoiceVO.Kinds.Sale) || invoice.Kind == (InvoiceVO.Kinds.ReturnPurchase) || invoice.Kind == (InvoiceVO.Kinds.DispatchOrder) || invoice.Kind == InvoiceVO.Kinds.DeliveryNote)
             {
                 invoice = await ItemMovemenPost(invoice, ItemMovmentTypes.Decrease);
             }
 
-            if (invoice.Kind == (InvoiceVO.Kinds.Purchase) || invoice.Kind == (InvoiceVO.Kinds.ReturnSales) || invoice.Kind == (InvoiceVO.Kinds.ReceiptOrder) || invoice.Kind == InvoiceVO.Kinds.GoodReceiptNote || invoice.Kind == (InvoiceVO.Kinds.ImportOrder))
+            if (invoice.Kind == (InvoiceVO.Kinds.Purchase) || invoice.Kind == (InvoiceVO.Kinds.ReturnSale) || invoice.Kind == (InvoiceVO.Kinds.GoodsReceiptNote) || invoice.Kind == InvoiceVO.Kinds.GoodsReceiptNote || invoice.Kind == (InvoiceVO.Kinds.ImportOrder))
             {
 
                 invoice = await ItemMovemenPost(invoice, ItemMovmentTypes.Increase);
@@ -269,14 +269,14 @@ namespace Business.Store
             // cannot drift from the items.
             invoice.InvoiceTotal = invoice.InvoiceItems.Sum(o => o.Total);
             invoice.DiscountedMoney = invoice.InvoiceItems.Sum(o => o.DiscountedMoney);
-            if (invoice.Kind == InvoiceVO.Kinds.Sales || invoice.Kind == InvoiceVO.Kinds.ReturnPurchase || invoice.Kind == InvoiceVO.Kinds.ImportOrder)
+            if (invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.ReturnPurchase || invoice.Kind == InvoiceVO.Kinds.ImportOrder)
             {
-                if (invoice.Type == InvoiceVO.InvoiceTypes.Normal || invoice.Type == InvoiceVO.InvoiceTypes.Normal_External || invoice.Type == InvoiceVO.InvoiceTypes.Storage_Account || invoice.Type == InvoiceVO.InvoiceTypes.Sales_with_Contraction || invoice.Type == InvoiceVO.InvoiceTypes.Normal_Internal || invoice.Type == InvoiceVO.InvoiceTypes.POS)
+                if (invoice.Type == InvoiceVO.InvoiceTypes.Cash || invoice.Type == InvoiceVO.InvoiceTypes.Credit || invoice.Type == InvoiceVO.InvoiceTypes.Storage_Account || invoice.Type == InvoiceVO.InvoiceTypes.Sales_with_Contraction || invoice.Type == InvoiceVO.InvoiceTypes.CreditCard || invoice.Type == InvoiceVO.InvoiceTypes.MultiPayment)
                 {
                     await Teacherset2Debit(invoice);
                     if (invoiceSettings.InventorySystem == InvoiceSettingsVO.InventorySystems.Perpetual)
                     {
-                        if (invoice.Kind == InvoiceVO.Kinds.Sales)
+                        if (invoice.Kind == InvoiceVO.Kinds.Sale)
                         {
                             await TeacherPerpetual_Sale(invoice,invoiceSettings);
                         }
@@ -291,13 +291,13 @@ namespace Business.Store
             }
             else if (invoice.Kind == InvoiceVO.Kinds.Purchase || invoice.Kind == InvoiceVO.Kinds.DispatchOrder)
             {
-                if (invoice.Type == InvoiceVO.InvoiceTypes.Normal || invoice.Type == InvoiceVO.InvoiceTypes.Normal_External || invoice.Type == InvoiceVO.InvoiceTypes.Storage_Account || invoice.Type == InvoiceVO.InvoiceTypes.Purchase_with_Contraction)
+                if (invoice.Type == InvoiceVO.InvoiceTypes.Cash || invoice.Type == InvoiceVO.InvoiceTypes.Credit || invoice.Type == InvoiceVO.InvoiceTypes.Storage_Account || invoice.Type == InvoiceVO.InvoiceTypes.Purchase_with_Contraction)
                 {
                     await Teacherset2Credit(invoice);
 
                 }
             }
-            else if (invoice.Kind == InvoiceVO.Kinds.ReturnSales)
+            else if (invoice.Kind == InvoiceVO.Kinds.ReturnSale)
             {
                 if (invoice.Type != InvoiceVO.InvoiceTypes.Opening_Balance)
                 {
@@ -309,7 +309,7 @@ namespace Business.Store
 
                 }
             }
-            else if (invoice.Kind == InvoiceVO.Kinds.GoodReceiptNote)
+            else if (invoice.Kind == InvoiceVO.Kinds.GoodsReceiptNote)
             {
                 invoice = await Teacher_GoodsReceiptNote(invoice);
             }
@@ -539,7 +539,7 @@ namespace Business.Store
             // Sales and purchase-return invoices debit retention, advance and VAT and credit the
             // customer on AccountDebit; purchases and sales returns mirror this against
             // AccountCredit. Each pair uses the same amount, so every pair balances.
-            if (invoice.Kind == InvoiceVO.Kinds.Sales || invoice.Kind == InvoiceVO.Kinds.ReturnPurchase)
+            if (invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.ReturnPurchase)
             {
                 addVoucherItem(ref invoice, invoice.AccountRetention, null, invoice.ContractingRetention, "Retention", TrialBalanceVO.Styles.Debit);
                 addVoucherItem(ref invoice, invoice.AccountDebit,invoice.CustomerSupplier, invoice.ContractingRetention, "Retention", TrialBalanceVO.Styles.Credit);
@@ -555,7 +555,7 @@ namespace Business.Store
                 var beVoucher = new VoucherBE();
                 await beVoucher.PersistVoucher(invoice.Voucher);
             }
-            else if (invoice.Kind == InvoiceVO.Kinds.Purchase || invoice.Kind == InvoiceVO.Kinds.ReturnSales)
+            else if (invoice.Kind == InvoiceVO.Kinds.Purchase || invoice.Kind == InvoiceVO.Kinds.ReturnSale)
             {
                 addVoucherItem(ref invoice, invoice.AccountRetention, null, invoice.ContractingRetention, "Retention", TrialBalanceVO.Styles.Credit);
                 addVoucherItem(ref invoice, invoice.AccountCredit,invoice.CustomerSupplier, invoice.ContractingRetention, "Retention", TrialBalanceVO.Styles.Debit);
@@ -596,7 +596,7 @@ namespace Business.Store
             creditItem.Account = account;
             // The customer or supplier is attached only on non-Normal invoice types and only when
             // one is given.
-            if (invoice.Type != InvoiceVO.InvoiceTypes.Normal&& customer!=null)            
+            if (invoice.Type != InvoiceVO.InvoiceTypes.Cash&& customer!=null)            
                 creditItem.CustomerSupplier = customer;
             
             creditItem.Note = note;

@@ -241,7 +241,7 @@ namespace Business.Store
             // once.
             IList<Data.VO.Store.InvoiceVoucherVO> invoiceVouchers = new List<Data.VO.Store.InvoiceVoucherVO>();
             //تحقق من نوع الفاتورة
-            if (invoice.Id != Guid.Empty && invoice.Type == Data.VO.Store.InvoiceVO.InvoiceTypes.Sale && invoice.InvoiceVouchers != null && invoice.InvoiceVouchers.Count > 0)
+            if (invoice.Id != Guid.Empty && invoice.Type == Data.VO.Store.InvoiceVO.InvoiceTypes.Credit && invoice.InvoiceVouchers != null && invoice.InvoiceVouchers.Count > 0)
             {
                 // Only saved sale invoices with linked vouchers are handled; otherwise an empty
                 // string is returned.

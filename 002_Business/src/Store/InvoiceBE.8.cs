@@ -232,7 +232,7 @@ public partial class InvoiceBE
                 return "No setting has been completed for ZATCA";
             }
 
-            if (invoice.Kind == InvoiceVO.Kinds.Sales || invoice.Kind == InvoiceVO.Kinds.ReturnSales)
+            if (invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.ReturnSale)
             {
                 if (company.ZatcaEnable)
                 {
@@ -450,13 +450,13 @@ public partial class InvoiceBE
         if (invoice == null) return;
         switch (invoice.Kind)
         {
-            case InvoiceVO.Kinds.Sales:
+            case InvoiceVO.Kinds.Sale:
                 await new PharmacyRsdBE().PharmacySale(invoice);
                 break;
             case InvoiceVO.Kinds.Purchase:
                 await new PharmacyRsdBE().PharmacyPurchase(invoice);
                 break;
-            case InvoiceVO.Kinds.ReturnSales:
+            case InvoiceVO.Kinds.ReturnSale:
                 await new PharmacyRsdBE().PharmacyReturnSale(invoice);
                 break;
             case InvoiceVO.Kinds.ReturnPurchase:

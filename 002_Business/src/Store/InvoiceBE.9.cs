@@ -100,7 +100,7 @@ namespace Business.Store
                 
 
                 // Sale returns store negative points so they offset what the original sale earned.
-                if (invoice.Kind == InvoiceVO.Kinds.SellReturn)
+                if (invoice.Kind == InvoiceVO.Kinds.ReturnSale)
                     invoice.LoyaltyPoint.PointsIn = -invoice.LoyaltyPoint.PointsIn;
                 // A zero result detaches the loyalty record so no empty point row is saved.
                 if (invoice.LoyaltyPoint.PointsIn == 0)
@@ -227,7 +227,7 @@ namespace Business.Store
             if (invoice == null) return "";
             // For by-item returns, an order or quotation already imported into another invoice
             // cannot be deleted.
-            if (invoice.InvoiceProperty.ReturnType == InvoicePropertiesVO.ReturnTypes.ByItem)
+            if (invoice.InvoiceProperty.ReturnType == InvoicePropertiesVO.ReturnTypes.None)
             {
                 if (invoice.Kind == InvoiceVO.Kinds.Order || invoice.Kind == InvoiceVO.Kinds.Quotation)
                 {
@@ -249,7 +249,7 @@ namespace Business.Store
 
             // A purchase or sale-return line that later sales drew stock from cannot be removed,
             // or those sales would lose their cost source.
-            if (invoice.Kind == InvoiceVO.Kinds.Buy || invoice.Kind == InvoiceVO.Kinds.SellReturn)
+            if (invoice.Kind == InvoiceVO.Kinds.Purchase || invoice.Kind == InvoiceVO.Kinds.ReturnSale)
             {
                 foreach (InvoiceItemVO invoiceItem in invoice.InvoiceItems)
                 {
@@ -278,7 +278,7 @@ namespace Business.Store
 
             VoucherPropertiesVO voucherProp = new VoucherPropertiesVO();
             voucherProp.SpecialNumber = 1;
-            voucherProp.VoucherKind = VoucherVO.VoucherKinds.Invoice;
+            voucherProp.VoucherKind = VoucherVO.VoucherKinds.InvoiceVoucher;
             voucherProp.LocalName = "فاتورة";
             voucherProp.EnglishName = "Invoice Voucher";
             voucherProp.BookNumber = "A";
@@ -288,7 +288,7 @@ namespace Business.Store
             voucherProp.IsPost = true;
             // The next id number is read before the default is persisted, so it has to run first.
             voucherProp.IdNumber = await new VoucherPropertiesDAO().getLastIdNumber();
-            voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.LocalCurrency);
+            voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Local);
             await voucherPropertiesBE.Persist(voucherProp);
         }
 
@@ -392,8 +392,8 @@ namespace Business.Store
         {
             decimal itemPrice = 0;
 
-            if (kind == InvoiceVO.Kinds.Sell
-                || kind == InvoiceVO.Kinds.SellReturn || kind == InvoiceVO.Kinds.Order)
+            if (kind == InvoiceVO.Kinds.Sale
+                || kind == InvoiceVO.Kinds.ReturnSale || kind == InvoiceVO.Kinds.Order)
             {
                 // Orders under a return-only property are priced at zero.
                 if (kind == InvoiceVO.Kinds.Order && invoice != null && invoice.InvoiceProperty.IsReturnOnly)
@@ -408,11 +408,11 @@ namespace Business.Store
 
                 switch (item.SalePricePolicy)
                 {
-                    case ItemVO.SalePricePolicies.DefaultSalePrice:
+                    case ItemVO.SalePricePolicies.SalePrice:
                         getItemSalePrice(item, secondaryUnit, ref itemPrice);
                         priceCalulated = true;
                         break;
-                    case ItemVO.SalePricePolicies.DefaultPurchasePrice:
+                    case ItemVO.SalePricePolicies.PurchasePrice:
                         getItemPurchasePrice(item, secondaryUnit, ref itemPrice);
                         priceCalulated = true;
                         break;
@@ -428,7 +428,7 @@ namespace Business.Store
                     case Data.VO.Store.ItemVO.SalePricePolicies.CostPrice:
                         itemPrice = item.CostPrice;
                         break;
-                    case Data.VO.Store.ItemVO.SalePricePolicies.AveragePrice:
+                    case Data.VO.Store.ItemVO.SalePricePolicies.Average:
                         itemPrice = item.AveragePrice;
                         break;
                     case Data.VO.Store.ItemVO.SalePricePolicies.LastEntryPrice:
@@ -666,7 +666,7 @@ namespace Business.Store
 
             if (invoiceItem.Item.PerpetualItemAccount)
             {
-                if (invoiceItem.Invoice.Kind == InvoiceVO.Kinds.BuyReturn)
+                if (invoiceItem.Invoice.Kind == InvoiceVO.Kinds.ReturnPurchase)
                 {
                     return invoiceItem.Item.PurchaseReturnAccount;
                 }
@@ -726,7 +726,7 @@ namespace Business.Store
                 {
                     // Undoing a sale or purchase return adds the quantity back to the balance; the
                     // other kinds take it out. Service and direct invoices do not affect stock.
-                    if (invoice.Kind == InvoiceVO.Kinds.Sell || invoice.Kind == InvoiceVO.Kinds.BuyReturn)
+                    if (invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.ReturnPurchase)
                     {
 
                         invoiceItem.Item.TotalBalance += invoiceItem.MainQuantity;

@@ -77,7 +77,7 @@ namespace Business.Store
                 }
             }
             // في فاتورة رصيد اول المدة يجب حذف الحركة في الرصيد
-            if (invoice.Kind == InvoiceVO.Kinds.OpeningBalance)
+            if (invoice.Kind == InvoiceVO.Kinds.ItemOpeningBalance)
             {
                 foreach (var item in invoice.InvoiceItems)
                 {
@@ -89,7 +89,7 @@ namespace Business.Store
                 }
             }
             // في حالة ارجاع الشراء او المبيعات او الفاتورة فك الارتباط مع التسلسلي
-            if (invoice.Kind == InvoiceVO.Kinds.Purchases || invoice.Kind == InvoiceVO.Kinds.Sales || invoice.Kind == InvoiceVO.Kinds.DeliveryNote)
+            if (invoice.Kind == InvoiceVO.Kinds.Purchase || invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.DeliveryNote)
             {
                 foreach (var item in invoice.InvoiceItems)
                 {

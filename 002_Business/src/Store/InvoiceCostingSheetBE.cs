@@ -114,7 +114,7 @@ namespace Business.Store
                 return false;
             }
 
-            if (currentItem.Invoice.Kind != InvoiceVO.Kinds.Sales)
+            if (currentItem.Invoice.Kind != InvoiceVO.Kinds.Sale)
             {
                 return false;
             }

@@ -383,7 +383,7 @@ namespace Business.Store
             // a start date exists; otherwise Count is left as edited.
             if (current.InvoiceItemSubscription?.SubscriptionFromDate != null &&
                 item.ItemClass.SubscriptionEffectKind ==
-                    Data.VO.Store.ItemAttributeVO.SubscriptionEffectKinds.AffectOnCountOrDays)
+                    Data.VO.Store.ItemAttributeVO.SubscriptionEffectKinds.Count)
             {
                 var fromDate = current.InvoiceItemSubscription.SubscriptionFromDate.Value;
                 double count = Convert.ToDouble(editingValue);
@@ -414,7 +414,7 @@ namespace Business.Store
 
             decimal itemPriceBase = current.ItemPrice;
             if (invoice.InvoiceProperty.MarkupCalcOf ==
-                InvoicePropertiesVO.MarkupCalcsOf.CalculateSalesPriceBasedOnInvoiceItemCost)
+                InvoicePropertiesVO.MarkupCalcsOf.CostPrice)
             {
                 itemPriceBase = current.ItemCost;
             }
@@ -470,7 +470,7 @@ namespace Business.Store
 
             // Item cost overrides the tax-inclusive TaxedPrice when the markup is cost-based.
             if (invoice.InvoiceProperty.MarkupCalcOf ==
-                InvoicePropertiesVO.MarkupCalcsOf.CalculateSalesPriceBasedOnInvoiceItemCost)
+                InvoicePropertiesVO.MarkupCalcsOf.CostPrice)
             {
                 itemPrice = current.ItemCost;
             }

@@ -248,7 +248,7 @@ namespace Business.Store
             // Transfer headers come as an extra first result set only for ManufactureItem or no
             // kind. The index then moves past it, so every later set is read one position further
             // on.
-            if (kind == InvoiceVO.Kinds.ManufactureItem || kind == null)
+            if (kind == InvoiceVO.Kinds.Transfer || kind == null)
             {
                 foreach (object[] stockTransfer in ((IList)spResult[indexInvoiceMovementTransfer]))
                 {
@@ -499,9 +499,9 @@ namespace Business.Store
                 invoice.Item.AveragePrice = Convert.ToDecimal(invoiceItemMovement[106]);
                 // Return amounts are negated only when the caller asked for a cash-return kind.
                 // For any other filter, returns keep the signs the query gave them.
-                if (invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.PurchaseReturn || invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.SaleReturn)
+                if (invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.ReturnPurchase || invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.ReturnSale)
                 {
-                    if (kind == InvoiceVO.Kinds.PurchaseReturnCash || kind == InvoiceVO.Kinds.SaleReturnCash)
+                    if (kind == InvoiceVO.Kinds.ReturnPurchase || kind == InvoiceVO.Kinds.ReturnSale)
                     {
                         invoice.InvoiceItem.ItemPrice = -invoice.InvoiceItem.ItemPrice;
                         // Profit is negated only when positive, so after this it is never above
@@ -772,20 +772,20 @@ namespace Business.Store
 
                 // totalQuantity counts sales as the quantity out and returns as the negative of
                 // the quantity in. Other kinds leave it at its default.
-                if (invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.Sale || invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.SaleCash)
+                if (invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.Sale || invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.Sale)
                 {
                     invoice.totalQuantity = invoice.MainQuantityOut;
                 }
-                else if (invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.PurchaseReturn || invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.SaleReturn)
+                else if (invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.ReturnPurchase || invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.ReturnSale)
                 {
                     invoice.totalQuantity = -invoice.MainQuantityIn;
                 }
 
                 // As in the detailed report, return amounts are negated only when the caller asked
                 // for a cash-return kind.
-                if (invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.PurchaseReturn || invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.SaleReturn)
+                if (invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.ReturnPurchase || invoice.InvoiceItem.Invoice.Kind == InvoiceVO.Kinds.ReturnSale)
                 {
-                    if (kind == InvoiceVO.Kinds.PurchaseReturnCash || kind == InvoiceVO.Kinds.SaleReturnCash)
+                    if (kind == InvoiceVO.Kinds.ReturnPurchase || kind == InvoiceVO.Kinds.ReturnSale)
                     {
                         invoice.InvoiceItem.ItemPrice = -invoice.InvoiceItem.ItemPrice;
                         invoice.InvoiceItem.ItemProfit = -invoice.InvoiceItem.ItemProfit;

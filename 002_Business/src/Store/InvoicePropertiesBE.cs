@@ -26,7 +26,7 @@ namespace Business.Store
                 invoiceProperty.AutoNumber = await dao.getLastNumber();
 
                 invoiceProperty.Code = invoiceProperty.AutoNumber.ToString();
-                invoiceProperty.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency);
+                invoiceProperty.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main);
 
                 invoiceProperty.InvoicePropertyGrid = new List<InvoicePropertyGridVO>();
                 invoiceProperty.InvoiceDefaultValueList = new List<InvoiceDefaultValueVO>();
@@ -65,7 +65,7 @@ namespace Business.Store
 
                 // Tips need a tip item, and any tip item set, active or not, must have a sale
                 // account.
-                if (property.ActivateTips == InvoicePropertiesVO.FeeTypes.Activated && property.TipItem == null)
+                if (property.ActivateTips == InvoicePropertiesVO.FeeTypes.Tip && property.TipItem == null)
                     throw new BEException("Tip Item", BEException.MessageNumber.FieldIsNull);
 
                 if (property.TipItem != null && property.TipItem.SaleAccount == null)
@@ -203,7 +203,7 @@ namespace Business.Store
                         IsPost = true,
                         LocalName = "فاتورة مبيع",
                         EnglishName = "Sale Invoice",
-                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                         BookNumber = "A",
                         Code = "1",
                         AutoNumber = 1
@@ -218,7 +218,7 @@ namespace Business.Store
                         IsPost = true,
                         LocalName = "فاتورة شراء",
                         EnglishName = "Purchase Invoice",
-                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                         BookNumber = "A",
                         Code = "1",
                         AutoNumber = 1
@@ -227,13 +227,13 @@ namespace Business.Store
 
                     invoiceProperty = new InvoicePropertiesVO()
                     {
-                        InvoiceKind = InvoiceVO.Kinds.SaleReturn,
+                        InvoiceKind = InvoiceVO.Kinds.ReturnSale,
                         IsDefault = 1,
                         IdNumber = 3,
                         IsPost = true,
                         LocalName = "مرتجع مبيع",
                         EnglishName = "Sale Return",
-                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                         BookNumber = "A",
                         Code = "1",
                         AutoNumber = 1
@@ -242,13 +242,13 @@ namespace Business.Store
 
                     invoiceProperty = new InvoicePropertiesVO()
                     {
-                        InvoiceKind = InvoiceVO.Kinds.PurchaseReturn,
+                        InvoiceKind = InvoiceVO.Kinds.ReturnPurchase,
                         IsDefault = 1,
                         IdNumber = 4,
                         IsPost = true,
                         LocalName = "مرتجع شراء",
                         EnglishName = "Purchase Return",
-                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                         BookNumber = "A",
                         Code = "1",
                         AutoNumber = 1
@@ -263,7 +263,7 @@ namespace Business.Store
                         IsPost = true,
                         LocalName = "مذكرة تسليم",
                         EnglishName = "Delivery Note",
-                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                         BookNumber = "A",
                         Code = "1",
                         AutoNumber = 1
@@ -272,13 +272,13 @@ namespace Business.Store
 
                     invoiceProperty = new InvoicePropertiesVO()
                     {
-                        InvoiceKind = InvoiceVO.Kinds.ReceivedNote,
+                        InvoiceKind = InvoiceVO.Kinds.GoodsReceiptNote,
                         IsDefault = 1,
                         IdNumber = 6,
                         IsPost = true,
                         LocalName = "مذكرة استلام",
                         EnglishName = "Received Note",
-                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                         BookNumber = "A",
                         Code = "1",
                         AutoNumber = 1
@@ -293,7 +293,7 @@ namespace Business.Store
                         IsPost = true,
                         LocalName = "رصيد المادة",
                         EnglishName = "Item Opening Balance",
-                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                         BookNumber = "A",
                         Code = "1",
                         AutoNumber = 1
@@ -312,7 +312,7 @@ namespace Business.Store
                         IsPointOfSale = true,
                         LocalName = "نقطة مبيع",
                         EnglishName = "Point Of Sale",
-                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                        Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                         BookNumber = "A",
                         Code = "POS1",
                         AutoNumber = 1
@@ -367,7 +367,7 @@ namespace Business.Store
                     IsTouchScreen = true,
                     LocalName = "نقطة مبيع لمس",
                     EnglishName = "Point Of Sale- Touch",
-                    Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                    Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                     BookNumber = "A",
                     Code = "POS-Touch1",
                     AutoNumber = 1
@@ -404,7 +404,7 @@ namespace Business.Store
                     IsPost = true,
                     LocalName = "رصيد المادة",
                     EnglishName = "Item Opening Balance",
-                    Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.MainCurrency),
+                    Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main),
                     BookNumber = "A",
                     Code = "1",
                     AutoNumber = 1

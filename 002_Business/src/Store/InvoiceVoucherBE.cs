@@ -83,15 +83,15 @@ namespace Business.Store
                 {
                     // Dictionary.Add throws on a repeated key, so the query must return at most
                     // one row per invoice id.
-                    pairs.Add((Guid)resultDataObj[0], PaymentStatuses.paid);
+                    pairs.Add((Guid)resultDataObj[0], PaymentStatuses.Completely);
                 }
                 else if ((decimal)resultDataObj[2] > 0)
                 {
-                    pairs.Add((Guid)resultDataObj[0], PaymentStatuses.partPaid);
+                    pairs.Add((Guid)resultDataObj[0], PaymentStatuses.Partially);
                 }
                 else
                 {
-                    pairs.Add((Guid)resultDataObj[0], PaymentStatuses.notPaid);
+                    pairs.Add((Guid)resultDataObj[0], PaymentStatuses.Unpaid);
                 }
             }
 
@@ -282,9 +282,9 @@ namespace Business.Store
                 // kind must have a value here, because reading .Value on a null kind throws. For
                 // box kinds, return invoices are shown as negative amounts so that they reduce the
                 // totals.
-                if (kind.Value == Kinds.saleBox || kind.Value == Kinds.BuyBox)
+                if (kind.Value == Kinds.Sale_ReturnSale || kind.Value == Kinds.Purchase_ReturnPurchase)
                 {
-                    if (invoiceVoucherReport.Kind == Kinds.returnBuy || invoiceVoucherReport.Kind == Kinds.returnSale)
+                    if (invoiceVoucherReport.Kind == Kinds.ReturnPurchase || invoiceVoucherReport.Kind == Kinds.ReturnSale)
                     {
                         invoiceVoucherReport.InvoiceTotalNet = -(invoiceVoucherReport.InvoiceTotalNet);
                         invoiceVoucherReport.InvoiceTaxTotal = -(invoiceVoucherReport.InvoiceTaxTotal);
@@ -352,13 +352,13 @@ namespace Business.Store
                 {
                     // Voucher kinds other than receivable and payable leave MovementType at its
                     // default.
-                    if (invoiceVoucherReport.Voucher.VoucherKind == VoucherVO.VoucherKinds.receivable)
+                    if (invoiceVoucherReport.Voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
                     {
-                        invoiceVoucherReport.MovementType = MovementTypes.receivable;
+                        invoiceVoucherReport.MovementType = MovementTypes.Receipt;
                     }
-                    else if (invoiceVoucherReport.Voucher.VoucherKind == VoucherVO.VoucherKinds.payable)
+                    else if (invoiceVoucherReport.Voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
                     {
-                        invoiceVoucherReport.MovementType = MovementTypes.payable;
+                        invoiceVoucherReport.MovementType = MovementTypes.Payment;
                     }
                 }
                 invoiceVoucherReport.Voucher.Note = Convert.ToString(objects[b++]);
@@ -542,10 +542,10 @@ namespace Business.Store
                 // returnBuy and a sale to returnSale. Any other kind is passed through unchanged.
                 InvoiceVO.Kinds invoiceKind = voucher.InvoiceVouchers[0].Invoice.Kind;
 
-                if (invoiceKind == InvoiceVO.Kinds.buy)
-                    invoiceKind = InvoiceVO.Kinds.returnBuy;
-                else if (invoiceKind == InvoiceVO.Kinds.sale)
-                    invoiceKind = InvoiceVO.Kinds.returnSale;
+                if (invoiceKind == InvoiceVO.Kinds.Purchase)
+                    invoiceKind = InvoiceVO.Kinds.ReturnPurchase;
+                else if (invoiceKind == InvoiceVO.Kinds.Sale)
+                    invoiceKind = InvoiceVO.Kinds.ReturnSale;
 
                 foreach (InvoiceVoucherVO invoiceVoucher in voucher.InvoiceVouchers)
                 {
@@ -611,11 +611,11 @@ namespace Business.Store
 
                             // Payable vouchers carry the total on the debit side and receivable
                             // vouchers on the credit side of the first line.
-                            if (voucher.VoucherKind == VoucherVO.VoucherKinds.payable)
+                            if (voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
                             {
                                 voucherItemList[0].InputDebit = invoiceVoucherList.Sum(o => o.AmountPaid);
                             }
-                            else if (voucher.VoucherKind == VoucherVO.VoucherKinds.receivable)
+                            else if (voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
                             {
                                 voucherItemList[0].InputCredit = invoiceVoucherList.Sum(o => o.AmountPaid);
                             }
@@ -636,12 +636,12 @@ namespace Business.Store
                             voucher.IsPayFromInvoice = true;
                             invoiceVoucher.AmountPaid = invoiceVoucher.AmountLeft;
 
-                            voucherItemsAmount = invoiceVoucherList.Where(o => o.Invoice.Kind != InvoiceVO.Kinds.returnBuy || o.Invoice.Kind != InvoiceVO.Kinds.returnSale).Sum(o => o.AmountPaid);
-                            if (voucher.VoucherKind == VoucherVO.VoucherKinds.payable)
+                            voucherItemsAmount = invoiceVoucherList.Where(o => o.Invoice.Kind != InvoiceVO.Kinds.ReturnPurchase || o.Invoice.Kind != InvoiceVO.Kinds.ReturnSale).Sum(o => o.AmountPaid);
+                            if (voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
                             {
                                 voucherItemList[0].InputDebit = voucherItemsAmount;
                             }
-                            else if (voucher.VoucherKind == VoucherVO.VoucherKinds.receivable)
+                            else if (voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
                             {
                                 voucherItemList[0].InputCredit = voucherItemsAmount;
                             }
@@ -650,8 +650,8 @@ namespace Business.Store
                         {
                             // Return lines hold negative amounts, so their sum is negated to give
                             // a positive figure.
-                            decimal invoiceReturnPayAmount = -invoiceVoucherList.Where(o => o.Invoice.Kind == InvoiceVO.Kinds.returnBuy || o.Invoice.Kind == InvoiceVO.Kinds.returnSale).Sum(o => o.AmountPaid);
-                            decimal invoicePayAmount = invoiceVoucherList.Where(o => o.Invoice.Kind != InvoiceVO.Kinds.returnBuy & o.Invoice.Kind != InvoiceVO.Kinds.returnSale).Sum(o => o.AmountPaid);
+                            decimal invoiceReturnPayAmount = -invoiceVoucherList.Where(o => o.Invoice.Kind == InvoiceVO.Kinds.ReturnPurchase || o.Invoice.Kind == InvoiceVO.Kinds.ReturnSale).Sum(o => o.AmountPaid);
+                            decimal invoicePayAmount = invoiceVoucherList.Where(o => o.Invoice.Kind != InvoiceVO.Kinds.ReturnPurchase & o.Invoice.Kind != InvoiceVO.Kinds.ReturnSale).Sum(o => o.AmountPaid);
 
                             // This is the part of the entered voucher amount not yet used by
                             // invoice payments. For example, voucher lines of 1000 with 600
@@ -660,7 +660,7 @@ namespace Business.Store
 
                             // A return line takes the unallocated amount, negated and less its
                             // earlier payment, when that amount covers what is left on it.
-                            if ((invoiceVoucher.Invoice.Kind == InvoiceVO.Kinds.returnBuy || invoiceVoucher.Invoice.Kind == InvoiceVO.Kinds.returnSale)
+                            if ((invoiceVoucher.Invoice.Kind == InvoiceVO.Kinds.ReturnPurchase || invoiceVoucher.Invoice.Kind == InvoiceVO.Kinds.ReturnSale)
                                 && voucherPayAmount >= invoiceVoucher.AmountLeft)
                             {
                                 invoiceVoucher.AmountPaid = -voucherPayAmount - invoiceVoucher.AmountPrevious;
@@ -689,12 +689,12 @@ namespace Business.Store
                         if (voucher.IsPayFromInvoice && voucher.VoucherItems.Count > 0)
                         {
                             invoiceVoucher.AmountPaid = 0;
-                            voucherItemsAmount = invoiceVoucherList.Where(o => o.Invoice.Kind != InvoiceVO.Kinds.returnBuy || o.Invoice.Kind != InvoiceVO.Kinds.returnSale).Sum(o => o.AmountPaid);
-                            if (voucher.VoucherKind == VoucherVO.VoucherKinds.payable)
+                            voucherItemsAmount = invoiceVoucherList.Where(o => o.Invoice.Kind != InvoiceVO.Kinds.ReturnPurchase || o.Invoice.Kind != InvoiceVO.Kinds.ReturnSale).Sum(o => o.AmountPaid);
+                            if (voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
                             {
                                 voucherItemList[0].InputDebit = voucherItemsAmount;
                             }
-                            else if (voucher.VoucherKind == VoucherVO.VoucherKinds.receivable)
+                            else if (voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
                             {
                                 voucherItemList[0].InputCredit = voucherItemsAmount;
                             }

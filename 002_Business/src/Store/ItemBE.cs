@@ -55,14 +55,14 @@ namespace Business.Store
 
             // Gift, Discount and Alternative are mutually exclusive. Hidden-item marking and
             // moving run after every kind.
-            if (itemcurrent.SpecialOfferKind == Data.VO.Store.ItemVO.SpecialOfferKinds.Gift)
+            if (itemcurrent.SpecialOfferKind == Data.VO.Store.ItemVO.SpecialOfferKinds.Special)
             {
                 // Appends one blank row per offer and marks the rows starting at the 0-based
                 // rowHandle as in-invoice. The loop stops early if it runs past the end of the
                 // list.
                 ConfigureSpecialItems(invoiceItems, itemcurrent.ItemSpecialOffers, itemcurrent, rowHandle);
 
-                if (itemcurrent.SpecialQuantityKind == Data.VO.Store.ItemVO.SpecialQuantityKinds.Single)
+                if (itemcurrent.SpecialQuantityKind == Data.VO.Store.ItemVO.SpecialQuantityKinds.Equal)
                 {
                     // With a Single quantity kind, gifts are added only when the quantity exactly
                     // equals SpecialQuantity. Any other quantity removes gifts already attached to
@@ -76,7 +76,7 @@ namespace Business.Store
                         DeductItemSpecialOffers(invoiceItems, itemcurrent, parentRow);
                     }
                 }
-                else if (itemcurrent.SpecialQuantityKind == Data.VO.Store.ItemVO.SpecialQuantityKinds.Multi)
+                else if (itemcurrent.SpecialQuantityKind == Data.VO.Store.ItemVO.SpecialQuantityKinds.Every)
                 {
                     // The number of whole bundles in the quantity, truncated. For example,
                     // quantity 7 with SpecialQuantity 3 gives 2 repetitions.
@@ -173,7 +173,7 @@ namespace Business.Store
 
             var calculations = new Calculations();
 
-            if (itemcurrent.SpecialQuantityKind == Data.VO.Store.ItemVO.SpecialQuantityKinds.Multi)
+            if (itemcurrent.SpecialQuantityKind == Data.VO.Store.ItemVO.SpecialQuantityKinds.Every)
             {
                 // Both operands are cast to byte before dividing, so this is integer division on
                 // values truncated to byte. For example, quantity 5 and SpecialQuantity 2 give 2,
@@ -206,7 +206,7 @@ namespace Business.Store
                 }
 
             }
-            else if (itemcurrent.SpecialQuantityKind == Data.VO.Store.ItemVO.SpecialQuantityKinds.Single && itemcurrent.SpecialQuantity == itemcurrentQuantity)
+            else if (itemcurrent.SpecialQuantityKind == Data.VO.Store.ItemVO.SpecialQuantityKinds.Equal && itemcurrent.SpecialQuantity == itemcurrentQuantity)
             {
                 invoiceItems[rowHandle].Discount = itemcurrent.Discount;
             }
@@ -267,9 +267,9 @@ namespace Business.Store
                     invoiceItems[rowHandle].HideSpecialOfferInInvoice = itemSpecialOffer.ItemParent.HideSpecialOfferInInvoice;
 
                     // Prices other than Default and Fixed leave ItemPrice untouched.
-                    if (itemSpecialOffer.SalePriceKind == Data.VO.Store.ItemSpecialOfferVO.SalePriceKinds.Default)
+                    if (itemSpecialOffer.SalePriceKind == Data.VO.Store.ItemSpecialOfferVO.SalePriceKinds.None)
                         invoiceItems[rowHandle].ItemPrice = await beInvoice.GetItemPrice(invoice, itemSpecialOffer.ItemSpecial);
-                    else if (itemSpecialOffer.SalePriceKind == Data.VO.Store.ItemSpecialOfferVO.SalePriceKinds.Fixed)
+                    else if (itemSpecialOffer.SalePriceKind == Data.VO.Store.ItemSpecialOfferVO.SalePriceKinds.Amount)
                         invoiceItems[rowHandle].ItemPrice = itemSpecialOffer.SalePrice;
 
                     invoiceItems[rowHandle].Store = mainStore;
@@ -418,7 +418,7 @@ namespace Business.Store
                 // Serial-number lookup applies only to sales and output invoices. A hit sets
                 // InsertItemSerialNumber for the caller.
                 if (item == null && !string.IsNullOrWhiteSpace(code) &&
-                    (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sales || request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Output))
+                    (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sale || request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.DeliveryNote))
                 {
                     item = await new Data.DAO.Store.ItemSerialNumberDAO().GetItemSerialNumberBySerailNumber(code);
                     if (item != null)
@@ -480,7 +480,7 @@ namespace Business.Store
 
             // In Same import mode, only items present on the attached orders may be added. The
             // first order line per item id supplies the price and the source link.
-            if (request.Invoice.InvoiceProperty.OrderImportType == Data.VO.Store.InvoicePropertiesVO.OrderImportTypes.Same &&
+            if (request.Invoice.InvoiceProperty.OrderImportType == Data.VO.Store.InvoicePropertiesVO.OrderImportTypes.Automatically &&
                 request.Invoice.Orders != null)
             {
                 orderItemsByItemId = request.Invoice.Orders
@@ -651,7 +651,7 @@ namespace Business.Store
 
                     // With the enforcement flag on, a sale price below cost removes the row. An
                     // equal price is allowed.
-                    if (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sales &&
+                    if (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sale &&
                         request.Invoice.InvoiceProperty.EnforceInsertSalePriceMoreCost &&
                         currentInvoiceItem.ItemPrice != itemCurrent.CostPrice &&
                         currentInvoiceItem.ItemPrice < itemCurrent.CostPrice)
@@ -661,10 +661,10 @@ namespace Business.Store
                     }
                     else
                     {
-                        if (itemCurrent.UseColor == true && request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchases)
+                        if (itemCurrent.UseColor == true && request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchase)
                             currentInvoiceItem.ItemColor = itemCurrent.Color;
 
-                        if (itemCurrent.UseSize == true && request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchases)
+                        if (itemCurrent.UseSize == true && request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchase)
                             currentInvoiceItem.ItemSize = itemCurrent.Size;
 
                         request.InvoiceItems[request.RowHandle] = invoiceBE.InsertTaxForItem(
@@ -693,7 +693,7 @@ namespace Business.Store
 
                         if (request.IncludeSpecialItems)
                         {
-                            if (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sales || request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.SalesReturns)
+                            if (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sale || request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.ReturnSale)
                             {
                                 if ((request.InvoiceSettings?.IsSpecialOfferEnable == true) && invoiceItem.Item != null && invoiceItem.Item.IsSpecialOfferEnable)
                                 {
@@ -704,7 +704,7 @@ namespace Business.Store
                             }
                         }
 
-                        if (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sales || request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.SalesReturns)
+                        if (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sale || request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.ReturnSale)
                         {
                             if (request.Invoice.InvoiceProperty.IsMixMatchEnable)
                             {
@@ -830,7 +830,7 @@ namespace Business.Store
                 }
 
                 if (item == null && !string.IsNullOrWhiteSpace(code) &&
-                    (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sales || request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Output))
+                    (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sale || request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.DeliveryNote))
                 {
                     item = await new Data.DAO.Store.ItemSerialNumberDAO().GetItemSerialNumberBySerailNumber(code);
                     if (item != null)
@@ -903,7 +903,7 @@ namespace Business.Store
                     }
                 }
 
-                if (request.Invoice.InvoiceProperty.OrderImportType == Data.VO.Store.InvoicePropertiesVO.OrderImportTypes.Same && request.Invoice.Orders != null)
+                if (request.Invoice.InvoiceProperty.OrderImportType == Data.VO.Store.InvoicePropertiesVO.OrderImportTypes.Automatically && request.Invoice.Orders != null)
                 {
                     // The first order line for the item is used. An order line with a null Item
                     // throws here.
@@ -974,7 +974,7 @@ namespace Business.Store
 
                         ItemPriceRound(request.InvoiceItems[request.RowHandle], request.Invoice);
 
-                        if (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sales &&
+                        if (request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Sale &&
                             request.Invoice.InvoiceProperty.EnforceInsertSalePriceMoreCost &&
                             request.InvoiceItems[request.RowHandle].ItemPrice != itemCurrent.CostPrice &&
                             request.InvoiceItems[request.RowHandle].ItemPrice < itemCurrent.CostPrice)
@@ -984,10 +984,10 @@ namespace Business.Store
                         }
                         else
                         {
-                            if (itemCurrent.UseColor == true && request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchases)
+                            if (itemCurrent.UseColor == true && request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchase)
                                 request.InvoiceItems[request.RowHandle].ItemColor = itemCurrent.Color;
 
-                            if (itemCurrent.UseSize == true && request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchases)
+                            if (itemCurrent.UseSize == true && request.Invoice.Kind == Data.VO.Store.InvoiceVO.Kinds.Purchase)
                                 request.InvoiceItems[request.RowHandle].ItemSize = itemCurrent.Size;
 
                             request.InvoiceItems[request.RowHandle] = new InvoiceBE().InsertTaxForItem(request.InvoiceItems, itemCurrent, request.RowHandle, request.TaxDefault, request.IsTaxable);
@@ -1283,7 +1283,7 @@ namespace Business.Store
         /// </summary>
         private async Task<bool> CheckItemBalanceAsync(Data.VO.Store.InvoiceItemVO invoiceItem)
         {
-            if (invoiceItem?.Invoice != null && invoiceItem.Invoice.Type == Data.VO.Store.InvoiceVO.InvoiceTypes.Transfer)
+            if (invoiceItem?.Invoice != null && invoiceItem.Invoice.Type == Data.VO.Store.InvoiceVO.InvoiceTypes.StockTransfer)
                 return true;
 
             if (invoiceItem?.Item == null || invoiceItem.Store == null)
@@ -1364,7 +1364,7 @@ namespace Business.Store
         /// </summary>
         private async Task HandleShelfTransactionAsync(Data.VO.Store.InvoiceVO invoice, Data.VO.Store.InvoiceItemVO invoiceItem)
         {
-            if (invoice.Kind != Data.VO.Store.InvoiceVO.Kinds.Sales ||
+            if (invoice.Kind != Data.VO.Store.InvoiceVO.Kinds.Sale ||
                 invoiceItem.Item == null ||
                 invoiceItem.Store == null ||
                 !invoice.InvoiceProperty.EnableShelf ||
@@ -1467,7 +1467,7 @@ namespace Business.Store
                 BarCode = item.Code,
             });
             // The same getter is used with the ItemType kind to pick a default item class.
-            item.ItemClass = await daoItemAttribute.getFirstUnit(ItemAttributeVO.Kinds.ItemType);
+            item.ItemClass = await daoItemAttribute.getFirstUnit(ItemAttributeVO.Kinds.ItemClass);
 
             item.NoSaleZeroBalance = itemSetting.NoSaleZeroBalance;
 
@@ -1783,7 +1783,7 @@ namespace Business.Store
             {
                 invoice = await beInvoice.GetNewInvoice(invoiceProperty);
                 invoice.InvoiceDate = invoiceDate;
-                invoice.Type = InvoiceVO.InvoiceTypes.ItemOpeningBalance;
+                invoice.Type = InvoiceVO.InvoiceTypes.Opening_Balance;
                 invoice.InvoiceItems.Clear();
             }
             return invoice;
@@ -1800,7 +1800,7 @@ namespace Business.Store
                 throw new BEException(item.Code, BEException.MessageNumber.BarCodeLength);
 
             // A Multi offer divides by SpecialQuantity during invoicing, so zero is rejected here.
-            if (item.SpecialQuantityKind == SpecialQuantityKinds.Multi && item.SpecialQuantity == 0)
+            if (item.SpecialQuantityKind == SpecialQuantityKinds.Every && item.SpecialQuantity == 0)
                 throw new BEException(item.Code, BEException.MessageNumber.MustBeGreaterThanZero);
 
             if (item.IsSerialNumberActive)
@@ -2016,12 +2016,12 @@ namespace Business.Store
                 invoiceItem.Item.ItemBalances = await new Data.DAO.Store.ItemBalanceDAO().GetItemBalancesByItemId(invoiceItem.Item.Id);
             }
 
-            if ((invoiceKind == Data.VO.Store.InvoiceVO.Kinds.Sales || invoiceKind == Data.VO.Store.InvoiceVO.Kinds.PurchasesReturns) && itemStoreBalance != null)
+            if ((invoiceKind == Data.VO.Store.InvoiceVO.Kinds.Sale || invoiceKind == Data.VO.Store.InvoiceVO.Kinds.ReturnPurchase) && itemStoreBalance != null)
             {
                 if (itemBalance <= itemStoreBalance?.QuantityMinimum)
                     msg = "The Quantity of the " + invoiceItem.Item.Name + " is less than :" + itemBalance;
             }
-            else if (invoiceKind == Data.VO.Store.InvoiceVO.Kinds.Purchases && itemStoreBalance != null)
+            else if (invoiceKind == Data.VO.Store.InvoiceVO.Kinds.Purchase && itemStoreBalance != null)
             {
                 msg = "The Quantity of the " + invoiceItem.Item.Name + " is more than :" + itemBalance;
             }
@@ -2045,7 +2045,7 @@ namespace Business.Store
             IList<ItemAttributeVO> UnitList = new List<ItemAttributeVO>();
             UnitList = await daoUnit.GetBy(ItemAttributeVO.Kinds.Unit);
 
-            IList<ItemAttributeVO> itemClassList = await daoUnit.GetBy(ItemAttributeVO.Kinds.ItemType);
+            IList<ItemAttributeVO> itemClassList = await daoUnit.GetBy(ItemAttributeVO.Kinds.ItemClass);
 
             var customerSupplierList = await getSuppliersByCode(dataTable);
 
@@ -2077,7 +2077,7 @@ namespace Business.Store
                 else
                     item.ItemGroup = groupList.First(o => o.Code == Convert.ToString(dr["GroupCode"]) && o.Kind == StoreVO.Kinds.Group);
 
-                item.ItemClass = itemClassList.First(o => o.Code == Convert.ToInt16(dr["ClassNumber"]) && o.Kind == ItemAttributeVO.Kinds.ItemType);
+                item.ItemClass = itemClassList.First(o => o.Code == Convert.ToInt16(dr["ClassNumber"]) && o.Kind == ItemAttributeVO.Kinds.ItemClass);
 
                 var unit = new ItemUnitVO();
                 unit.Unit = UnitList.First(o => o.Code == Convert.ToInt32(dr["UnitNumber"]) && o.Kind == ItemAttributeVO.Kinds.Unit);
@@ -2343,7 +2343,7 @@ namespace Business.Store
             ItemPriceChangeVO itemPriceChange = new ItemPriceChangeVO
             {
                 Number = new Random(999999).Next(),
-                Status = ItemPriceChangeVO.Statuses.Pending,
+                Status = ItemPriceChangeVO.Statuses.Scheduled,
                 EffectDate = DateTime.Now,
                 ItemPriceChangeDetails = new List<ItemPriceChangeDetailVO>()
             };
@@ -2525,18 +2525,18 @@ namespace Business.Store
             if (item == null) throw new Exception("the model is null");
 
             if (item.SaleTax == null && item.Id == Guid.Empty)
-                item.SaleTax = await new Data.DAO.Accounts.TaxDAO().GetDefaultTax(Data.VO.Accounts.TaxVO.TaxKinds.Sales);
+                item.SaleTax = await new Data.DAO.Accounts.TaxDAO().GetDefaultTax(Data.VO.Accounts.TaxVO.TaxKinds.SaleTax);
             else if (item.SaleTax != null && item.SalePrice > 0 && !isSalePriceIncludeTaxFocused)
                 item.SalePriceIncludeTax = ((item.SaleTax.PercentageTax * item.SalePrice) / 100) + item.SalePrice;
             else if (item.SalePrice > 0 && !isSalePriceIncludeTaxFocused && item.SaleTax != null)
             {
                 if (item.Id == Guid.Empty)
-                    item.SaleTax = await new Data.DAO.Accounts.TaxDAO().GetDefaultTax(Data.VO.Accounts.TaxVO.TaxKinds.Sales);
+                    item.SaleTax = await new Data.DAO.Accounts.TaxDAO().GetDefaultTax(Data.VO.Accounts.TaxVO.TaxKinds.SaleTax);
                 item.SalePriceIncludeTax = ((item.SaleTax.PercentageTax * item.SalePrice) / 100) + item.SalePrice;
             }
 
             if (item.PurchaseTax == null && item.Id == Guid.Empty)
-                item.PurchaseTax = await new Data.DAO.Accounts.TaxDAO().GetDefaultTax(Data.VO.Accounts.TaxVO.TaxKinds.Purchases);
+                item.PurchaseTax = await new Data.DAO.Accounts.TaxDAO().GetDefaultTax(Data.VO.Accounts.TaxVO.TaxKinds.PurchaseTax);
         }
 
         public async Task<string> ItemCardBalanceRecalculation()
@@ -2773,7 +2773,7 @@ namespace Business.Store
                 if (addOns.Item.SaleTax != null)
                     percentageTax = addOns.Item.SaleTax.PercentageTax;
                 else
-                    percentageTax = new Data.DAO.Accounts.TaxDAO().GetDefaultTaxPercentage(Data.VO.Accounts.TaxVO.TaxKinds.Sales);
+                    percentageTax = new Data.DAO.Accounts.TaxDAO().GetDefaultTaxPercentage(Data.VO.Accounts.TaxVO.TaxKinds.SaleTax);
             }
             else
             {
@@ -2804,7 +2804,7 @@ namespace Business.Store
                 if (addOns.Item.SaleTax != null)
                     percentageTax = addOns.Item.SaleTax.PercentageTax;
                 else
-                    percentageTax = new Data.DAO.Accounts.TaxDAO().GetDefaultTaxPercentage(Data.VO.Accounts.TaxVO.TaxKinds.Sales);
+                    percentageTax = new Data.DAO.Accounts.TaxDAO().GetDefaultTaxPercentage(Data.VO.Accounts.TaxVO.TaxKinds.SaleTax);
             }
             else
             {

@@ -247,7 +247,7 @@ namespace Business.Store
                 // The trailing columns depend on the request type. Request rows continue with the
                 // fulfilling order item, and all other types continue with the stock transfer
                 // item. The query must return the matching shape.
-                if (requestType == OrderPropertiesVO.RequestTypes.Request)
+                if (requestType == OrderPropertiesVO.RequestTypes.OrderRequest)
                 {
                     vo.OrderItem = new()
                     {
@@ -452,7 +452,7 @@ namespace Business.Store
             // Each code list is de-duplicated so that every lookup runs once against the database,
             // rather than once per row.
             costCenterCodes = costCenterCodes.Distinct().ToList();
-            IList<CostCenterVO> costCenters = await new CostCenterDAO().GetBy(CostCenterVO.NodeTypes.CostCenter, costCenterCodes);
+            IList<CostCenterVO> costCenters = await new CostCenterDAO().GetBy(CostCenterVO.NodeTypes.Sub, costCenterCodes);
 
             storeCodes = storeCodes.Distinct().ToList();
             IList<StoreVO> stores = await new StoreDAO().GetListBy(StoreVO.Kinds.Store, storeCodes);
@@ -465,7 +465,7 @@ namespace Business.Store
             IList<TaxVO> taxs = await new TaxDAO().GetTaxsBy(taxCodes);
 
             customerCodes = customerCodes.Distinct().ToList();
-            CustomerSupplierVO.Kinds kind = CustomerSupplierVO.Kinds.none;
+            CustomerSupplierVO.Kinds kind = CustomerSupplierVO.Kinds.None;
             // Purchase invoices restrict the lookup to customers; for any other type, the kind
             // none is passed.
             if (order.OrderType == OrderVO.OrderTypes.Purchase_Invoice)
@@ -1259,7 +1259,7 @@ namespace Business.Store
                 }
                 else if (vo.Kind == OrderVO.Kinds.Store && vo.OrderType == OrderVO.OrderTypes.Purchase_Invoice)
                 {
-                    if (vo.OrderProperty.RequestType == OrderPropertiesVO.RequestTypes.Request)
+                    if (vo.OrderProperty.RequestType == OrderPropertiesVO.RequestTypes.OrderRequest)
                     {
                         salesRequsetApproved.Add(vo);
                     }
@@ -1270,7 +1270,7 @@ namespace Business.Store
                 }
                 else if (vo.Kind == OrderVO.Kinds.Store && vo.OrderType == OrderVO.OrderTypes.Sales_Invoice)
                 {
-                    if (vo.OrderProperty.RequestType == OrderPropertiesVO.RequestTypes.Request)
+                    if (vo.OrderProperty.RequestType == OrderPropertiesVO.RequestTypes.OrderRequest)
                     {
                         salesRequsetPending.Add(vo);
                     }
@@ -1307,7 +1307,7 @@ namespace Business.Store
                 }
                 else if (vo.Kind == OrderVO.Kinds.Store)
                 {
-                    if (vo.OrderProperty.RequestType == OrderPropertiesVO.RequestTypes.Request)
+                    if (vo.OrderProperty.RequestType == OrderPropertiesVO.RequestTypes.OrderRequest)
                     {
                         transferRequestApproved.Add(vo);
                     }
@@ -1743,10 +1743,10 @@ namespace Business.Store
             if (isCompanyTaxable)
             {
                 // The tax kind none is equaled to inclusive
-                TaxVO.TaxKinds kind = TaxVO.TaxKinds.none;
+                TaxVO.TaxKinds kind = TaxVO.TaxKinds.SaleTax;
                 if (orderProperty.OrderType == OrderVO.OrderTypes.Purchase_Invoice)
                 {
-                    kind = TaxVO.TaxKinds.Input;
+                    kind = TaxVO.TaxKinds.PurchaseTax;
                 }
                 IList<TaxVO> taxs = await new TaxDAO().GetTaxsBy("", kind);
                 arrayList.Add(taxs);
@@ -1794,15 +1794,15 @@ namespace Business.Store
                 }
             }
 
-            if (taxOrder == null && currentItem.TaxKind == ItemVO.TaxKinds.Inclusive)
+            if (taxOrder == null && currentItem.TaxKind == ItemVO.TaxKinds.Taxable)
             {
                 if (taxDefault == null && orderType == OrderVO.OrderTypes.Purchase_Invoice)
                 {
-                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Input);
+                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.PurchaseTax);
                 }
                 else if (taxDefault == null && orderType == OrderVO.OrderTypes.Sales_Invoice)
                 {
-                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.Output);
+                    taxDefault = await new TaxDAO().GetDefaultTax(TaxVO.TaxKinds.SaleTax);
                 }
 
                 taxOrder = taxDefault;
@@ -1830,7 +1830,7 @@ namespace Business.Store
         /// </summary>
         public OrderItemVO insertTaxForOrder(TaxVO tax, OrderItemVO orderItem, bool isTaxable)
         {
-            if (!isTaxable || orderItem.Item.TaxKind == ItemVO.TaxKinds.None)
+            if (!isTaxable || orderItem.Item.TaxKind == ItemVO.TaxKinds.NonTaxable)
             {
                 orderItem.Tax = null;
                 orderItem.PercentageTax = 0;

@@ -242,7 +242,7 @@ namespace Business.Store
                     property = await dao.GetById(property.Id);
 
             // Rows with no RequestType are set to Local after every save.
-            await dao.UpdateWhereAsync(property, "RequestType", OrderPropertiesVO.RequestTypes.Local, "RequestType IS NULL");
+            await dao.UpdateWhereAsync(property, "RequestType", OrderPropertiesVO.RequestTypes.OrderRequest, "RequestType IS NULL");
 
             return msg;
         }

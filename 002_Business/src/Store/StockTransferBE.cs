@@ -207,8 +207,8 @@ namespace Business.Store
             {
                 // A new voucher takes the default stock-transfer voucher property. Book number and
                 // document below come from that property, not from the transfer.
-                voucherProperty = await daoVP.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.StockTransfer, null);
-                stockTransfer.Voucher = await beVoucher.GetNewVoucher(VoucherVO.VoucherKinds.StockTransfer, voucherProperty);
+                voucherProperty = await daoVP.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher, null);
+                stockTransfer.Voucher = await beVoucher.GetNewVoucher(VoucherVO.VoucherKinds.EntryVoucher, voucherProperty);
             }
             stockTransfer.Voucher.Currency = stockTransfer.Currency;
             stockTransfer.Voucher.CurrencyEquivalent = stockTransfer.CurrencyEquivalent;
@@ -241,7 +241,7 @@ namespace Business.Store
                 voucherItem.Account = stockTransfer.AccountDebit;
                 // The customer or supplier is attached only when the debit account is of the
                 // Customer or Supplier type. The credit line below follows the same rule.
-                if(stockTransfer.AccountDebit.AccountType == AccountVO.AccountTypes.Customer || stockTransfer.AccountDebit.AccountType == AccountVO.AccountTypes.Supplier)
+                if(stockTransfer.AccountDebit.AccountType == AccountVO.AccountTypes.AccountsReceivable || stockTransfer.AccountDebit.AccountType == AccountVO.AccountTypes.AccountsPayable)
                     voucherItem.CustomerSupplier = stockTransfer.CustomerSupplier;
 
                 voucherItem.InputDebit = stockTransfer.Total;
@@ -251,7 +251,7 @@ namespace Business.Store
 
                 voucherItem = new VoucherItemVO();
                 voucherItem.Account = stockTransfer.AccountCredit;
-                if (stockTransfer.AccountCredit.AccountType == AccountVO.AccountTypes.Customer || stockTransfer.AccountCredit.AccountType == AccountVO.AccountTypes.Supplier)
+                if (stockTransfer.AccountCredit.AccountType == AccountVO.AccountTypes.AccountsReceivable || stockTransfer.AccountCredit.AccountType == AccountVO.AccountTypes.AccountsPayable)
                     voucherItem.CustomerSupplier = stockTransfer.CustomerSupplier;
 
                 voucherItem.InputCredit = stockTransfer.Total;

@@ -29,7 +29,7 @@ namespace Business.Store
             property.Code = Convert.ToString(property.IdNumber);
             property.LocalName = "مناقلة مواد " + property.Code;
             property.EnglishName = "Stock Transfer " + property.Code;
-            property.Currency =await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Sypian) ;
+            property.Currency =await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Local) ;
             property.AutoNumber = 1;
             property.IsDefault = 0;
             property.SpecialNumber = 1;

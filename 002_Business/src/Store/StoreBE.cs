@@ -31,7 +31,7 @@ namespace Business.Store
         private async Task itemGroupRootSave(StoreVO store)
         {
             // Plain stores are skipped; only other kinds push their root down to their items.
-            if (store.Kind == StoreVO.Kinds.store) { return; }
+            if (store.Kind == StoreVO.Kinds.Store) { return; }
             await GetAllSubGroups(store);
         }
 
@@ -41,7 +41,7 @@ namespace Business.Store
         /// </summary>
         public async Task GetAllSubGroups(StoreVO group)
         {
-            if (group.Type == StoreVO.NodeTypes.file)
+            if (group.Type == StoreVO.NodeTypes.Leaf)
             {
                 IList<ItemVO> items = await new ItemDAO().GetItemsBy_ReadyOnly(group.Id);
                 StoreVO rootParent = await dao.GetRootParent(group);
@@ -50,7 +50,7 @@ namespace Business.Store
                     await dao.UpdateAsync(item, "ItemGroupRoot", rootParent);
                 }
             }
-            if (group.Type == StoreVO.NodeTypes.folder)
+            if (group.Type == StoreVO.NodeTypes.Node)
             {
                 foreach (StoreVO child in await dao.GetAllChildrenByParentId(group.Id))
                 {
@@ -80,10 +80,10 @@ namespace Business.Store
                 store.Number = await dao.GetLastNumber(store.Kind);
             }
             // A shelf needs a parent, and a folder shelf cannot sit under another shelf.
-            if (store.Kind == StoreVO.Kinds.shelf)
+            if (store.Kind == StoreVO.Kinds.Shelf)
             {
-                if (store.Parent == null) { throw new BEException(store.Type == StoreVO.NodeTypes.file ? "parent" : "store", BEException.MessageNumber.FieldIsNull); }
-                if (store.Parent.Kind == StoreVO.Kinds.shelf && store.Type == StoreVO.NodeTypes.folder) { throw new BEException("type", BEException.MessageNumber.SelectType); }
+                if (store.Parent == null) { throw new BEException(store.Type == StoreVO.NodeTypes.Leaf ? "parent" : "store", BEException.MessageNumber.FieldIsNull); }
+                if (store.Parent.Kind == StoreVO.Kinds.Shelf && store.Type == StoreVO.NodeTypes.Node) { throw new BEException("type", BEException.MessageNumber.SelectType); }
 
             }
 
@@ -101,10 +101,10 @@ namespace Business.Store
             store.Kind = kind;
             // Only a folder parent is attached; a file parent is not set as Parent, though it
             // still decides the shelf type.
-            if (parent?.Type == StoreVO.NodeTypes.folder) { store.Parent = parent; }
-            if (kind == StoreVO.Kinds.shelf)
+            if (parent?.Type == StoreVO.NodeTypes.Node) { store.Parent = parent; }
+            if (kind == StoreVO.Kinds.Shelf)
             {
-                if (parent.Kind == StoreVO.Kinds.store) { store.Type = StoreVO.NodeTypes.folder; } else { store.Type = StoreVO.NodeTypes.file; }
+                if (parent.Kind == StoreVO.Kinds.Store) { store.Type = StoreVO.NodeTypes.Node; } else { store.Type = StoreVO.NodeTypes.Leaf; }
             }
             return store;
         }
@@ -168,7 +168,7 @@ namespace Business.Store
         {
             // A null or empty code list returns an empty list without querying.
             if (storeCodeList == null || storeCodeList.Count == 0) { return new List<StoreVO>(); }
-            IList listTemp = await new StoreDAO().GetStoreListBy(storeCodeList, StoreVO.Kinds.store);
+            IList listTemp = await new StoreDAO().GetStoreListBy(storeCodeList, StoreVO.Kinds.Store);
             IList<StoreVO> list = new List<StoreVO>();
             Int32 index = 0;
             foreach (object[] objects in listTemp)
@@ -258,9 +258,9 @@ namespace Business.Store
                     shelfItem.Shelf.Parent.Parent.ArgbColor = Convert.ToInt32(objects[index++]);
                     // When the grandparent is a folder that is not a store and the parent is not a
                     // store either, the parent is used as the grouping node instead.
-                    if (shelfItem.Shelf.Parent.Parent.Kind != StoreVO.Kinds.store &&
-                        shelfItem.Shelf.Parent.Parent.Type == StoreVO.NodeTypes.folder &&
-                        shelfItem.Shelf.Parent.Kind != StoreVO.Kinds.store
+                    if (shelfItem.Shelf.Parent.Parent.Kind != StoreVO.Kinds.Store &&
+                        shelfItem.Shelf.Parent.Parent.Type == StoreVO.NodeTypes.Node &&
+                        shelfItem.Shelf.Parent.Kind != StoreVO.Kinds.Store
                         )
                     {
                         shelfItem.Shelf.Parent.Parent = shelfItem.Shelf.Parent;  
@@ -294,14 +294,14 @@ namespace Business.Store
         /// </summary>
         private async Task<IList<ShelfItemVO>> AddEmptyShelveListWithStore(IList<ShelfItemVO> shelfItemList)
         {
-            IList<StoreVO> shlveStoreVOList = (await dao.GetMainBy(string.Empty,StoreVO.Kinds.shelf)).Where(x=>x.Type==StoreVO.NodeTypes.file).ToList();
+            IList<StoreVO> shlveStoreVOList = (await dao.GetMainBy(string.Empty,StoreVO.Kinds.Shelf)).Where(x=>x.Type==StoreVO.NodeTypes.Leaf).ToList();
             foreach (StoreVO shelf in shlveStoreVOList)
             {
                 ShelfItemVO shelfItem = new ShelfItemVO();
                 shelfItem.Shelf = shelf;
                 // For a shelf directly under a store, the store becomes its own grandparent so the
                 // sort key below is never null for these entries.
-                if (shelf.Parent.Kind == StoreVO.Kinds.store)
+                if (shelf.Parent.Kind == StoreVO.Kinds.Store)
                 {
                     shelfItem.Shelf.Parent.Parent= shelf.Parent;
                 }

@@ -173,7 +173,7 @@ namespace Business.Store.Manufacturing
             colorList = await daoUnit.GetBy(ItemAttributeVO.Kinds.Color, string.Empty,null);
 
             IList<ItemAttributeVO> sizeList = new List<ItemAttributeVO>();
-            sizeList = await daoUnit.GetBy(ItemAttributeVO.Kinds.Model, string.Empty,null); // Size
+            sizeList = await daoUnit.GetBy(ItemAttributeVO.Kinds.Size, string.Empty,null); // Size
 
             // Stages are fetched only for the codes that appear in the sheet, rather than loading
             // every stage.

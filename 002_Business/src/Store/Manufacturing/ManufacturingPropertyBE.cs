@@ -68,7 +68,7 @@ namespace Business.Store.Manufacturing
             property.LocalName = "فاتورة شراء التصنيع";
             property.EnglishName = "Manufacturing purchase invoice";
             property.InvoicePurchaseProperty = await _dao.getFirstInvoiceProperty(InvoiceVO.Kinds.Purchase);
-            property.InvoiceSaleProperty = await _dao.getFirstInvoiceProperty(InvoiceVO.Kinds.Sales);
+            property.InvoiceSaleProperty = await _dao.getFirstInvoiceProperty(InvoiceVO.Kinds.Sale);
             await Persist(property);
         }
 

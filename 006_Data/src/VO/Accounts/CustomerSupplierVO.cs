@@ -27,7 +27,9 @@ namespace Data.VO.Accounts
             [DescriptionResourceKey("CustomerSupplierVO_Customer")]
             Customer = 0,
             [DescriptionResourceKey("CustomerSupplierVO_Supplier")]
-            Supplier = 1
+            Supplier = 1,
+            // A lookup filter: customers and suppliers alike.
+            None
         }
         [DescriptionResourceClass(typeof(Data.VO.Resources.LocalResources))]
         public enum NodeTypes

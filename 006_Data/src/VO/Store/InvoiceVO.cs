@@ -101,6 +101,20 @@ namespace Data.VO.Store
             GoodsReceiptNote = 6, // this is only for invoice const field in return purchase invoice
             [DescriptionResourceKey("InvoiceVO_InvoiceTypes_MultiPayment")]
             MultiPayment,
+            // The types below are tested apart by the posting and validation of the invoice.
+            Sales_with_Contraction,
+            Purchase_with_Contraction,
+            Storage_Account,
+            Opening_Balance,
+            SalesOrder,
+            PurchaseOrder,
+            StockTransfer,
+            ServicesInvoice,
+            DirectInvoice,
+            TransferAssetConfirm,
+            ReceiveAssetConfirm,
+            InternalPurchase,
+            POSReturn,
         }
 
         [DescriptionResourceClass(typeof(LocalResources))]
@@ -130,6 +144,14 @@ namespace Data.VO.Store
             Purchase_ReturnPurchase,
             [DescriptionResourceKey("Transfer")]
             Transfer,
+            // The kinds below are tested apart by the posting and validation of the invoice.
+            Order,
+            Quotation,
+            VanSaleOrder,
+            Production,
+            Packing,
+            DispatchOrder,
+            ImportOrder,
         }
 
         [DescriptionResourceClass(typeof(LocalResources))]

@@ -108,7 +108,8 @@ public class OrderPropertiesVO : AppBaseEntity
         [DescriptionResourceKey("OrderRequest")]
         OrderRequest = 0,
         [DescriptionResourceKey("TransferRequest")]
-        TransferRequest = 1
+        TransferRequest = 1,
+        QuotationRequest
     }
 
     [DescriptionResourceClass(typeof(LocalResources))]
