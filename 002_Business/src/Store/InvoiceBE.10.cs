@@ -298,7 +298,7 @@ namespace Business.Store
                 {
                     throw new BEException($"Row: {invoiceItem.ItemSequence} \nProject ", BEException.MessageNumber.FieldIsNull);
                 }
-                if (invoiceItem.Project?.CostCenterMandatory == Data.VO.Commons.CommonVO.ToggleOption.Yes && invoiceItem.CostCenter == null)
+                if (invoiceItem.Project?.CostCenterMandatory == true && invoiceItem.CostCenter == null)
                 {
                     throw new BEException($"Row: {invoiceItem.ItemSequence} \nCost Center ", BEException.MessageNumber.FieldIsNull);
                 }

@@ -93,7 +93,7 @@ namespace Business.Store
             // The voucher header mirrors the invoice's currency, kind, date and branch, so these
             // must be set on the invoice before this call.
             invoice.Voucher.Currency = invoice.Currency;
-            invoice.Voucher.MovementType = invoice.Kind;
+            invoice.Voucher.MovementType = (Data.VO.Accounts.MovementTypes)Enum.Parse(typeof(Data.VO.Accounts.MovementTypes), invoice.Kind.ToString());
             invoice.Voucher.VoucherDate = invoice.InvoiceDate;
             invoice.Voucher.Branch = invoice.Branch;
             invoice.Voucher.Invoice = invoice;

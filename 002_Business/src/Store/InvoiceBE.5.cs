@@ -321,7 +321,7 @@ namespace Business.Store
                     price = GetitemPriceFromItemCard(kind, item, secondaryUnit);
                     ignoreConventionRate = true;
                     break;
-                case CustomerSupplierVO.PricePolicies.LastEntryPrice:
+                case CustomerSupplierVO.PricePolicies.LatestPrice:
                     // This reads the last price recorded for this invoice kind and item.
                     price = await _dao.GetLastEntryPrice(kind, item);
                     break;
@@ -384,7 +384,7 @@ namespace Business.Store
                 price = GetitemPriceFromItemCard(kind, item, secondaryUnit);
                 ignoreConventionRate = true;
             }
-            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.LastEntryPrice)
+            else if (customerSupplier.PricePolicy == CustomerSupplierVO.PricePolicies.LatestPrice)
             {
                 // This uses the last price this customer paid for the item, not the last entry
                 // price.

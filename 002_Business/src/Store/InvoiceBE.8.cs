@@ -19,7 +19,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using static Business.Store.OrderBE;
-using static Business.Store.OrderBE.TableNground;
 using InvoiceVO = Data.VO.Store.InvoiceVO;
 
 

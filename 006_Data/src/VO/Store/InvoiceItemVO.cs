@@ -100,7 +100,7 @@ public class InvoiceItemVO : AppBaseEntity
     public virtual IList<InvoiceItemCostingSheetLinkVO> CostingSheetPurchaseLinks { get; set; } = new List<InvoiceItemCostingSheetLinkVO>();
     public virtual IList<InvoiceItemCostingSheetLinkVO> CostingSheetSaleLinks { get; set; } = new List<InvoiceItemCostingSheetLinkVO>();
     public virtual IList<OrderItemVO> OrderItemSourceList { get; set; } = new List<OrderItemVO>();
-    public virtual List<GradeFeeItemVO> PricePlans { get; set; } = new List<GradeFeeItemVO>();
+    public virtual IList<GradeFeeItemVO> PricePlans { get; set; } = new List<GradeFeeItemVO>();
     public virtual List<Guid> ItemExpiryDateInIds { get; set; }
 
     /// <summary>The purchase quantity not yet linked to sale rows of a costing sheet.</summary>

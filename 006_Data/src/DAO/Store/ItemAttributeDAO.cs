@@ -1,0 +1,99 @@
+using System.Collections;
+using Data.VO.Store;
+
+namespace Data.DAO.Store;
+
+/// <summary>Item attributes: units, colours, sizes and classes, told apart by Kind; Code is a number a kind.</summary>
+public class ItemAttributeDAO : RepositoryBase
+{
+    public async Task<ItemAttributeVO> GetBy(Guid id) => await Session.GetAsync<ItemAttributeVO>(id);
+
+    /// <summary>The attributes of the kind whose name or code contains the text, limited to the ids when given.</summary>
+    public async Task<IList<ItemAttributeVO>> GetBy(ItemAttributeVO.Kinds kind, string code = "", IList<Guid> ids = null)
+    {
+        return await Session.CreateQuery(@"
+            FROM ItemAttributeVO as attribute
+            WHERE attribute.Kind = :kind
+            AND (attribute.LocalName LIKE :text OR attribute.EnglishName LIKE :text OR STR(attribute.Code) LIKE :text)
+            AND (attribute.Id IN (:ids) OR 1 = :allIds)
+            ORDER BY attribute.Code")
+            .SetParameter("kind", kind)
+            .SetParameter("text", "%" + (code ?? "") + "%")
+            .SetParameterList("ids", (ids ?? new List<Guid>()).DefaultIfEmpty(Guid.Empty).ToList())
+            .SetParameter("allIds", ids == null ? 1 : 0)
+            .ListAsync<ItemAttributeVO>();
+    }
+
+    public Task<IList<ItemAttributeVO>> GetBy(string code, ItemAttributeVO.Kinds kind) => GetBy(kind, code);
+
+    public Task<IList<ItemAttributeVO>> GetAttributeBy(ItemAttributeVO.Kinds kind) => GetBy(kind);
+
+    public Task<IList<ItemAttributeVO>> GetByKind(ItemAttributeVO.Kinds kind) => GetBy(kind);
+
+    /// <summary>The attribute of the kind with this code, or null when the code is not a number or not found.</summary>
+    public async Task<ItemAttributeVO> GetByCode(string code, ItemAttributeVO.Kinds kind)
+    {
+        if (!int.TryParse(code, out var number))
+            return null;
+        return await Session.CreateQuery("FROM ItemAttributeVO as attribute WHERE attribute.Kind = :kind AND attribute.Code = :code")
+            .SetParameter("kind", kind)
+            .SetParameter("code", number)
+            .SetMaxResults(1)
+            .UniqueResultAsync<ItemAttributeVO>();
+    }
+
+    /// <summary>The attribute of the kind with the lowest code.</summary>
+    public async Task<ItemAttributeVO> getFirstUnit(ItemAttributeVO.Kinds kind)
+    {
+        return await Session.CreateQuery("FROM ItemAttributeVO as attribute WHERE attribute.Kind = :kind ORDER BY attribute.Code")
+            .SetParameter("kind", kind)
+            .SetMaxResults(1)
+            .UniqueResultAsync<ItemAttributeVO>();
+    }
+
+    /// <summary>The next code of the kind: the highest plus 1, or 1.</summary>
+    public async Task<int> GetLastCode(ItemAttributeVO.Kinds kind)
+    {
+        var last = await Session.CreateQuery("SELECT MAX(attribute.Code) FROM ItemAttributeVO as attribute WHERE attribute.Kind = :kind")
+            .SetParameter("kind", kind)
+            .UniqueResultAsync<int?>();
+        return (last ?? 0) + 1;
+    }
+
+    public async Task<bool> isCodeExist(ItemAttributeVO attribute)
+    {
+        return await Session.CreateQuery("SELECT COUNT(*) FROM ItemAttributeVO as attribute WHERE attribute.Kind = :kind AND attribute.Code = :code AND attribute.Id <> :id")
+            .SetParameter("kind", attribute.Kind)
+            .SetParameter("code", attribute.Code)
+            .SetParameter("id", attribute.Id)
+            .UniqueResultAsync<long>() > 0;
+    }
+
+    public async Task<bool> isNameExist(ItemAttributeVO attribute)
+    {
+        return await Session.CreateQuery("SELECT COUNT(*) FROM ItemAttributeVO as attribute WHERE attribute.Kind = :kind AND attribute.LocalName = :name AND attribute.Id <> :id")
+            .SetParameter("kind", attribute.Kind)
+            .SetParameter("name", attribute.LocalName)
+            .SetParameter("id", attribute.Id)
+            .UniqueResultAsync<long>() > 0;
+    }
+
+    /// <summary>True when an invoice row of the item uses the unit.</summary>
+    public async Task<bool> HasUnitTransactions_ForItem(ItemUnitVO itemUnit)
+    {
+        return await Session.CreateQuery("SELECT COUNT(*) FROM InvoiceItemVO as invoiceItem WHERE invoiceItem.Item.Id = :itemId AND invoiceItem.Unit.Id = :unitId")
+            .SetParameter("itemId", itemUnit.Item.Id)
+            .SetParameter("unitId", itemUnit.Unit.Id)
+            .UniqueResultAsync<long>() > 0;
+    }
+
+    /// <summary>Rows of id, code, kind and names of every unit.</summary>
+    public async Task<IList> GetUnitAll()
+    {
+        return await Session.CreateQuery(@"
+            SELECT attribute.Id, attribute.Code, attribute.Kind, attribute.LocalName, attribute.EnglishName
+            FROM ItemAttributeVO as attribute WHERE attribute.Kind = :kind ORDER BY attribute.Code")
+            .SetParameter("kind", ItemAttributeVO.Kinds.Unit)
+            .ListAsync();
+    }
+}
