@@ -52,7 +52,7 @@ namespace Business.Store
         /// Prepares the sales voucher that carries the accounting entry for the invoice. It reuses
         /// the existing voucher or creates one, then copies the invoice header onto it.
         /// </summary>
-        private async Task<InvoiceVO> createInvoiceVoucher(InvoiceVO invoice)
+        private async Task<InvoiceVO> GetInvoiceVoucher(InvoiceVO invoice)
         {
             var voucherDao = new VoucherPropertiesDAO();
             VoucherPropertiesVO voucherProperties = new VoucherPropertiesVO();

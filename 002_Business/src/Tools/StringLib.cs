@@ -4,14 +4,14 @@ using System.Threading.Tasks;
 
 namespace Business.Tools
 {
-    public class StringLib
+    public static class StringLib
     {
         /// <summary>
         /// Increments the last run of digits in place and keeps the text around it, so "INV-0099-A"
         /// becomes "INV-100-A"; the run's leading zeros are not kept. Null or empty input gives
         /// "0001".
         /// </summary>
-        public static string GetLastDigit(string code)
+        public static string GetLastDigit(this string code)
         {
             if (code == null || string.IsNullOrEmpty(code))
                 return "0001";
@@ -37,7 +37,7 @@ namespace Business.Tools
         }
 
         [Obsolete("Use the synchronous GetLastDigit method instead. This async method does not provide any async benefits and uses a different implementation.")]
-        public static async Task<string> GetLastDigitAsync(string code)
+        public static async Task<string> GetLastDigitAsync(this string code)
         {
             if (code == null || string.IsNullOrEmpty(code))
                 return "0001";

@@ -43,10 +43,10 @@ namespace Data.DAO
         }
 
         /// <summary>Runs the work in a transaction of the shared session: committed when it ends, rolled back when it throws.</summary>
-        public async Task<TResult> ExecuteUpdateWithSessionAsync<TResult>(Func<ISession, CancellationToken, Task<TResult>> work, CancellationToken cancellationToken = default)
+        public async Task<TResult> ExecuteUpdateWithSessionAsync<TResult>(Func<ISession, CancellationToken, Task<TResult>> work, CancellationToken cancellationToken = default, System.Data.IsolationLevel isolationLevel = System.Data.IsolationLevel.Unspecified)
         {
             var session = Session;
-            using var transaction = session.BeginTransaction();
+            using var transaction = session.BeginTransaction(isolationLevel);
             try
             {
                 var result = await work(session, cancellationToken);
