@@ -52,6 +52,10 @@ public class InvoiceItemVO : AppBaseEntity
     public virtual decimal TaxAmount { get; set; }
     public virtual decimal TotalNetExcludingTax { get; set; }
     public virtual decimal ItemPriceIncludingTax { get; set; }
+    /// <summary>The row's value for the average price: price times quantity less discount, in the invoice currency.</summary>
+    public virtual decimal TotalForAveragePrice { get { return ItemPrice * Quantity - DiscountedMoney; } }
+    /// <summary>Not stored: set by the movement reports while they fill Total.</summary>
+    public virtual bool GetTotal { get; set; }
     /// <summary>Price times quantity, before discount and tax.</summary>
     public virtual decimal TotalExcludeTax { get { return ItemPrice * Quantity; } }
     public virtual DateTime? ExpiryDate { get; set; }

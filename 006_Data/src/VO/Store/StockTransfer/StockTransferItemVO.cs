@@ -19,6 +19,10 @@ public class StockTransferItemVO : AppBaseEntity
     public virtual StockTransferVO StockTransfer { get; set; }
     public virtual OrderItemVO RequestItemSource { get; set; }
     public virtual IList<InvoiceItemMovementVO> InvoiceItemMovements { get; set; } = new List<InvoiceItemMovementVO>();
+    /// <summary>Not stored: filled by the movement reports.</summary>
+    public virtual ItemAttributeVO ItemColor { get; set; }
+    public virtual ItemAttributeVO ItemSize { get; set; }
+    public virtual decimal Total { get { return ItemPrice * Quantity; } }
 }
 
 public class StockTransferItemMap : EntityWithIdMapping<StockTransferItemVO>
