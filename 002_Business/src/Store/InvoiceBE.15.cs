@@ -367,7 +367,7 @@ namespace Business.Store
             return await _dao.UpdateAsync(invoice,"Status",invoice.Status);
         }
 
-        public async Task QuickInsertItem(InvoiceVO invoice, int rowIndex, ItemVO item, StoreVO mainStore, ItemAttributeVO secondaryUnit)
+        public async Task QuickInsertItem(InvoiceVO invoice, int rowIndex, ItemVO item, StoreVO mainStore, ItemAttributeVO secondaryUnit = null)
         {
             if (item == null)
                 return;
@@ -381,7 +381,7 @@ namespace Business.Store
 
         public async Task InsertItem(InventoryRequestInsertItem request)
         {
-            InvoiceVO invoice = request.Model;
+            InvoiceVO invoice = (InvoiceVO)request.Model;
 
             if (request.ItemList == null || request.ItemList.Count == 0)
                 return;

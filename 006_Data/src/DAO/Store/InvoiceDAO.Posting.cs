@@ -271,3 +271,47 @@ public partial class InvoiceDAO
         return new List<IList> { await GetInvoiceskindsByConvertStatus(from, to), items };
     }
 }
+
+public partial class InvoiceDAO
+{
+    /// <summary>
+    /// Rows of the invoices to display: row id, item code and names, the item group's service
+    /// option, quantity, note; then the invoice's id, code, time and status.
+    /// </summary>
+    public async Task<IList> GetInvoiceListDisplay(Data.Search.Store.InvoiceDisplaySH search)
+    {
+        return await Session.CreateQuery(@"
+            SELECT invoiceItem.Id, item.Code, item.LocalName, item.EnglishName, itemGroup.ServiceOption, invoiceItem.Quantity, invoiceItem.Note,
+                   invoice.Id, invoice.Code, invoice.InvoiceTime, invoice.Status
+            FROM InvoiceItemVO as invoiceItem JOIN invoiceItem.Invoice as invoice JOIN invoiceItem.Item as item JOIN item.ItemGroup as itemGroup
+            WHERE invoice.InvoiceTime BETWEEN :from AND :to AND (invoice.Status IN (:statuses) OR 1 = :allStatuses)
+            ORDER BY invoice.InvoiceTime, invoiceItem.ItemSequence")
+            .SetParameter("from", search.From).SetParameter("to", search.To)
+            .SetParameterList("statuses", search.StatusList.DefaultIfEmpty(InvoiceVO.Statuses.Pending).ToList())
+            .SetParameter("allStatuses", search.StatusList.Count == 0 ? 1 : 0)
+            .ListAsync();
+    }
+
+    /// <summary>
+    /// Rows of the costing-sheet links: link id; the sale row's id, quantity, price, item id, code
+    /// and names, invoice id, code and date; the same of the purchase row, then its item account's names.
+    /// </summary>
+    public async Task<IList> GetInvoiceItemCostingSheetReportList(Data.Search.Store.InvoiceItemCostingSheetSH search)
+    {
+        return await Session.CreateQuery(@"
+            SELECT link.Id,
+                   sale.Id, sale.Quantity, sale.ItemPrice, saleItem.Id, saleItem.Code, saleItem.LocalName, saleItem.EnglishName, saleInvoice.Id, saleInvoice.Code, saleInvoice.InvoiceDate,
+                   purchase.Id, purchase.Quantity, purchase.ItemPrice, purchaseItem.Id, purchaseItem.Code, purchaseItem.LocalName, purchaseItem.EnglishName, purchaseInvoice.Id, purchaseInvoice.Code, purchaseInvoice.InvoiceDate,
+                   account.LocalName, account.EnglishName
+            FROM InvoiceItemCostingSheetLinkVO as link
+            JOIN link.SaleInvoiceItem as sale JOIN sale.Item as saleItem JOIN sale.Invoice as saleInvoice
+            JOIN link.PurchaseInvoiceItem as purchase JOIN purchase.Item as purchaseItem JOIN purchase.Invoice as purchaseInvoice
+            LEFT JOIN purchase.ItemAccount as account
+            WHERE saleInvoice.InvoiceDate BETWEEN :from AND :to AND (saleItem.Id IN (:itemIds) OR 1 = :allItems)
+            ORDER BY saleInvoice.InvoiceDate")
+            .SetParameter("from", search.From).SetParameter("to", search.To)
+            .SetParameterList("itemIds", search.ItemIds.DefaultIfEmpty(Guid.Empty).ToList())
+            .SetParameter("allItems", search.ItemIds.Count == 0 ? 1 : 0)
+            .ListAsync();
+    }
+}
