@@ -13,8 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using static Data.VO.Store.InvoiceVO;
-using static Data.VO.System.AppSetting;
-using static Data.VO.Users.ProductNumberVO;
 using _VO = Data.VO.Store;
 using VO = Data.VO.Store;
 

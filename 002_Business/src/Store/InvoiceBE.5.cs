@@ -170,7 +170,7 @@ namespace Business.Store
         /// Wholesale pricing wins over every policy. Otherwise the customer's policy is tried, then
         /// the item card, then the invoice settings' policy.
         /// </summary>
-        public async Task<decimal> GetItemPrice(InvoiceVO invoice, ItemVO item, ItemAttributeVO secondaryUnit, bool isWholesalePrice, OrderVO order = null, StockTransferPropertyVO stockTransferProperty = null)
+        public async Task<decimal> GetItemPrice(InvoiceVO invoice, ItemVO item, ItemAttributeVO secondaryUnit = null, bool isWholesalePrice = false, OrderVO order = null, StockTransferPropertyVO stockTransferProperty = null)
         {
             if (isWholesalePrice)
             {

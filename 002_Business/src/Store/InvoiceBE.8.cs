@@ -142,7 +142,7 @@ public partial class InvoiceBE
             {
                 (invoice.CustomerSupplier.Name,"person_name"),
                 (invoice.Code, "code"),
-                (CommonMethods.UserSessionManager.CurrentUser?.Company?.Name, "company_name")
+                (Data.CommonMethods.UserSessionManager.CurrentUser?.Company?.Name, "company_name")
             });
     }
 

@@ -1,3 +1,4 @@
+using Data.DAO;
 using Business.Accounts;
 using Business.Tools;
 using Data;

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Data;
 using Data.DAO.Store;
 using KellermanSoftware.CompareNetObjects;
-using static Data.CommonMethods.Common;
 using Data.VO.RealEstate;
 using Data.DAO.RealEstate;
 using ClosedXML.Excel;

@@ -1,3 +1,4 @@
+using Data.VO.Commons;
 using Data.VO.Store;
 using System.Collections.Generic;
 using System.Linq;

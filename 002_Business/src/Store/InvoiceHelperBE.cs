@@ -117,7 +117,7 @@ namespace Business.Store
                 ? current.Total
                 : current.TotalGross;
 
-            decimal discount = (decimal)calc.FormulaCalculation(formula, moneyOrPrice, useTotal: false);
+            decimal discount = (decimal)calc.FormulaCalculation(formula, moneyOrPrice, isPercentage: false);
             decimal totalGross = current.TotalGross;
             // The discount is worked out on Total or TotalGross, depending on
             // IsDiscountInclusiveTax, then rescaled onto TotalGross. Example: 10 off a Total of
@@ -135,7 +135,7 @@ namespace Business.Store
             var calc = new Calculations();
             string formula = current.DiscountPercentage;
             decimal moneyOrPrice = current.TotalExcludeTax;
-            current.Discount = Convert.ToString(calc.FormulaCalculation(formula, moneyOrPrice, useTotal: true));
+            current.Discount = Convert.ToString(calc.FormulaCalculation(formula, moneyOrPrice, isPercentage: true));
             current.DiscountedMoney = Convert.ToDecimal(current.Discount);
         }
 

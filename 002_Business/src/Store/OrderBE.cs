@@ -23,7 +23,6 @@ using Data.VO.Commons;
 using Data.VO.Store;
 using Data.VO.Store.Reports;
 using Data.VO.Store.StockTransfer;
-using static Data.VO.Commons.CommonMessages;
 
 namespace Business.Store
 {
@@ -350,7 +349,7 @@ namespace Business.Store
             }
             if (order.Id == Guid.Empty)
             {
-                order.Id = NHListener.AuditableListener.entityId;
+                order.Id = AuditableListener.entityId;
             }
             foreach (FileVO item in order.Files)
             {

@@ -525,7 +525,7 @@ namespace Business.Store
         /// fields come from the group's first row. Rows that fail are collected in
         /// UnProcessRecords, saved to a dated file, and left out of the success count.
         /// </summary>
-        public async Task<string> ImportFromExcel(DataTable dataTable, CommonMethods.ExcelRecordMessages excelRecordMessages)
+        public async Task<string> ImportFromExcel(DataTable dataTable, Data.CommonMethods.ExcelRecordMessages excelRecordMessages)
         {
             // Fully blank rows are removed. CopyToDataTable throws when no rows remain.
             dataTable = dataTable.Rows.Cast<DataRow>()

@@ -182,7 +182,7 @@ namespace Business.Store
             }
             return list;
         }
-        public async Task<IList<StoreVO>> GetStoreBy(string code, StoreVO.Kinds kind ,StoreVO.NodeTypes nodeType )
+        public async Task<IList<StoreVO>> GetStoreBy(string code = "", StoreVO.Kinds kind = StoreVO.Kinds.Store, StoreVO.NodeTypes nodeType = StoreVO.NodeTypes.Node)
         {
             IList listTemp = await dao.GetStoreBy(code, kind, nodeType );
             Int32 index = 0;

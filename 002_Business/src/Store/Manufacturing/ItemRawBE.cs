@@ -13,9 +13,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using static Data.Client;
 using static Data.DAO.Commons.QueryExtension;
-using static Business.Properties.Settings;
 using System.Diagnostics.Metrics;
 using static Data.DAO.Store.Manufacturing.ItemRawDAO;
 

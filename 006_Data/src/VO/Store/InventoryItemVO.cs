@@ -7,6 +7,8 @@ public class InventoryItemVO : AppBaseEntity
 {
     public virtual ItemVO Item { get; set; }
     public virtual string InputCode { get; set; }
+    public virtual string Note { get; set; }
+    public virtual string Reference { get; set; }
     public virtual int ItemSequence { get; set; }
     public virtual decimal Quantity { get; set; }
     public virtual decimal ItemPrice { get; set; }

@@ -6,8 +6,8 @@ namespace Data.VO.Store;
 /// <summary>The subscription period and subscriber that a subscription item's invoice row sells.</summary>
 public class InvoiceItemSubscriptionVO : AppBaseEntity
 {
-    public virtual DateTime SubscriptionFromDate { get; set; }
-    public virtual DateTime SubscriptionToDate { get; set; }
+    public virtual DateTime? SubscriptionFromDate { get; set; }
+    public virtual DateTime? SubscriptionToDate { get; set; }
     public virtual CustomerSupplierVO Subscriber { get; set; }
     public virtual InvoiceItemVO InvoiceItem { get; set; }
 }
