@@ -616,7 +616,7 @@ namespace Business.Store
             // movements are not counted twice.
             if (invoice.IsPost)
             {
-                await InvoiceUnPost(invoice, DoingBack: true, isUpdateItemCost: false, isSendmsg: false);
+                await InvoiceUnPost(invoice, toBeSavedLater: true);
             }
 
             invoice.InvoiceProfit = 0;
