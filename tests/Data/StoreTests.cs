@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Text;
 using Data;
 using Data.DAO;
@@ -93,6 +94,13 @@ public class StoreTests
         Assert.Equal(13m, (await movements.GetItemsOldBalanceBy(new[] { item.Id }, sale.Id))[item.Id]);
         Assert.Equal(-4m, (await movements.GetItemsOldBalanceBy(new[] { item.Id }, purchase.Id))[item.Id]);
         Assert.True(await new ItemDAO().ItemHasMovement(item.Id));
+        // The item movement report: the posted rows of the item, in and out, by date.
+        var report = await movements.GetItemMovementBy(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), InvoiceVO.Kinds.Sale_ReturnSale, null, 0, 0, item,
+            "", "", null, null, null, null, null, "", null, null, null, null, null, InvoiceVO.MovementFilters.ByInvoice);
+        Assert.Equal(new[] { (0m, 4m, sale.Code) }, ((IList)report[0]).Cast<object[]>().Select(o => ((decimal)o[0], (decimal)o[2], (string)o[20])));
+        var all = await movements.GetItemMovementBy(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), null, null, 0, 0, item,
+            "", "", null, null, null, null, null, "", null, null, null, null, null, InvoiceVO.MovementFilters.ByDelivery);
+        Assert.Equal(new[] { 10m, 3m, -4m }, ((IList)all[1]).Cast<object[]>().Select(o => (decimal)o[0] - (decimal)o[2]).OrderByDescending(o => o));
     }
 
     static List<(int Tag, string Value)> ReadTlv(string base64)
