@@ -2,6 +2,7 @@ using System.Collections;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Store;
+using Data.VO.Store.Reports;
 
 namespace Data.DAO.Store;
 
@@ -169,5 +170,81 @@ public partial class OrderDAO
                 ("requestId", requestId), ("allRequests", requestId == Guid.Empty ? 1 : 0),
                 ("fulfillingId", isOrder ? orderId : itemTransferId), ("allFulfilling", (isOrder ? orderId : itemTransferId) == Guid.Empty ? 1 : 0)
             });
+    }
+}
+
+public partial class OrderDAO
+{
+    /// <summary>
+    /// The purchase worksheet, 18 result sets: 0 the items (code, names, last purchase quantity
+    /// and date, main unit code and names, group code and names, supplier id, code, names and
+    /// classification names); 1 the quantity still pending on open purchase orders; 2 the
+    /// actual balance at toDate; 3 the minimum quantity; 4-10 the quantity sold on each of the
+    /// seven days before toDate; 11-17 that sold in each of the seven weeks before it. Sets 1-17
+    /// are rows of item code (then input code for sales) and quantity.
+    /// </summary>
+    public async Task<IList> GetOrderWorksheetBy(DateTime fromDate, DateTime toDate, BranchVO branch, CustomerSupplierVO supplier, IList<Guid> itemIds,
+        Guid? itemGroup, ClassificationVO classification, Guid? storeId, OrderWorksheetVO.ItemSupplierVisibility itemSupplierVisibility)
+    {
+        var itemFilter = new List<(string Name, object Value)>
+        {
+            ("supplierId", supplier?.Id ?? Guid.Empty), ("allSuppliers", supplier == null ? 1 : 0),
+            ("itemIds", OrAll(itemIds, Guid.Empty)), ("allItems", All(itemIds)),
+            ("itemGroupId", itemGroup ?? Guid.Empty), ("allItemGroups", itemGroup == null ? 1 : 0),
+            ("classificationId", classification?.Id ?? Guid.Empty), ("allClassifications", classification == null ? 1 : 0),
+            ("withSupplier", itemSupplierVisibility == OrderWorksheetVO.ItemSupplierVisibility.ShowItemSupplier ? 1 : 0),
+            ("withoutSupplier", itemSupplierVisibility == OrderWorksheetVO.ItemSupplierVisibility.ShowNoneItemSupplier ? 1 : 0)
+        };
+        const string itemWhere = @"(supplier.Id = :supplierId OR 1 = :allSuppliers) AND (item.Id IN (:itemIds) OR 1 = :allItems)
+            AND (item.ItemGroup.Id = :itemGroupId OR 1 = :allItemGroups) AND (supplier.Classification.Id = :classificationId OR 1 = :allClassifications)
+            AND (supplier.Id IS NOT NULL OR 0 = :withSupplier) AND (supplier.Id IS NULL OR 0 = :withoutSupplier)";
+        List<(string Name, object Value)> With(params (string, object)[] more) => itemFilter.Concat(more).ToList();
+        var sets = new List<IList>
+        {
+            await RunHQLAsync($@"
+                SELECT item.Code, item.LocalName, item.EnglishName, item.LastPurchaseQuantity, item.LastPurchaseDate, unit.Code, unit.LocalName, unit.EnglishName,
+                       itemGroup.Code, itemGroup.LocalName, itemGroup.EnglishName, supplier.Id, supplier.Code, supplier.LocalName, supplier.EnglishName,
+                       classification.LocalName, classification.EnglishName
+                FROM ItemVO as item LEFT JOIN item.Units as itemUnit WITH itemUnit.ConversionRate = 1 LEFT JOIN itemUnit.Unit as unit
+                LEFT JOIN item.ItemGroup as itemGroup LEFT JOIN item.Supplier as supplier LEFT JOIN supplier.Classification as classification
+                WHERE {itemWhere} ORDER BY item.Code", itemFilter),
+            await RunHQLAsync($@"
+                SELECT item.Code, SUM(orderItem.Quantity - orderItem.QuantityDelivered)
+                FROM OrderItemVO as orderItem JOIN orderItem.OrderParent as orderParent JOIN orderItem.Item as item LEFT JOIN item.Supplier as supplier
+                WHERE {itemWhere} AND orderParent.OrderType = :purchase AND orderParent.IsDeleted = :isDeleted AND orderParent.Status NOT IN (:closed)
+                AND (orderParent.Branch.Id = :branchId OR 1 = :allBranches)
+                GROUP BY item.Code",
+                With(("purchase", OrderVO.OrderTypes.Purchase), ("isDeleted", false), ("closed", Closed), ("branchId", branch?.Id ?? Guid.Empty), ("allBranches", branch == null ? 1 : 0))),
+            await RunHQLAsync($@"
+                SELECT item.Code, SUM(movement.MainQuantityIn - movement.MainQuantityOut)
+                FROM InvoiceItemMovementVO as movement JOIN movement.Item as item LEFT JOIN item.Supplier as supplier
+                LEFT JOIN movement.InvoiceItem as invoiceItem LEFT JOIN invoiceItem.Invoice as invoice
+                WHERE {itemWhere} AND (invoice.Id IS NULL OR invoice.IsPost = :isPost) AND movement.MovementDate <= :to
+                AND (movement.Store.Id = :storeId OR 1 = :allStores)
+                GROUP BY item.Code",
+                With(("isPost", true), ("to", toDate), ("storeId", storeId ?? Guid.Empty), ("allStores", storeId == null ? 1 : 0))),
+            await RunHQLAsync($@"
+                SELECT item.Code, SUM(balance.QuantityMinimum)
+                FROM ItemBalanceVO as balance JOIN balance.Item as item LEFT JOIN item.Supplier as supplier
+                WHERE {itemWhere} AND (balance.Store.Id = :storeId OR 1 = :allStores)
+                GROUP BY item.Code",
+                With(("storeId", storeId ?? Guid.Empty), ("allStores", storeId == null ? 1 : 0)))
+        };
+        async Task<IList> Sold(DateTime first, DateTime last) => await RunHQLAsync($@"
+            SELECT item.Code, MAX(invoiceItem.InputCode), SUM(invoiceItem.MainQuantity)
+            FROM InvoiceItemVO as invoiceItem JOIN invoiceItem.Invoice as invoice JOIN invoiceItem.Item as item LEFT JOIN item.Supplier as supplier
+            WHERE {itemWhere} AND invoice.Kind = :sale AND invoice.IsPost = :isPost AND invoice.InvoiceDate BETWEEN :first AND :last
+            AND (invoice.Branch.Id = :branchId OR 1 = :allBranches) AND (invoiceItem.Store.Id = :storeId OR 1 = :allStores)
+            GROUP BY item.Code",
+            With(("sale", InvoiceVO.Kinds.Sale), ("isPost", true), ("first", first), ("last", last),
+                 ("branchId", branch?.Id ?? Guid.Empty), ("allBranches", branch == null ? 1 : 0), ("storeId", storeId ?? Guid.Empty), ("allStores", storeId == null ? 1 : 0)));
+        for (int day = 1; day <= 7; day++)
+            sets.Add(await Sold(toDate.Date.AddDays(-day), toDate.Date.AddDays(-day + 1).AddTicks(-1)));
+        for (int week = 0; week < 7; week++)
+        {
+            var last = toDate.Date.AddDays(-(week * 7 + 1));
+            sets.Add(await Sold(last.AddDays(-6), last.AddDays(1).AddTicks(-1)));
+        }
+        return sets;
     }
 }
