@@ -12,12 +12,16 @@ namespace Business.AI.OCR
     /// Wraps the two-call pipeline: the OCR model turns the file into page-tagged markdown, then
     /// the chat model turns that markdown into JSON shaped by the prompt given to the constructor.
     /// </summary>
-    public class MistralOcrBE
+    public partial class MistralOcrBE
     {
         #region Fields
 
-        private const string OcrEndpoint = "https://api.mistral.ai/v1/ocr";
-        private const string ChatEndpoint = "https://api.mistral.ai/v1/chat/completions";
+        /// <summary>
+        /// The address of the OCR service (the AI setting's OCRAddress); without one, the vendor's.
+        /// </summary>
+        public string ServiceAddress { get; set; }
+        private string OcrEndpoint => (string.IsNullOrWhiteSpace(ServiceAddress) ? "https://api.mistral.ai" : ServiceAddress.TrimEnd('/')) + "/v1/ocr";
+        private string ChatEndpoint => (string.IsNullOrWhiteSpace(ServiceAddress) ? "https://api.mistral.ai" : ServiceAddress.TrimEnd('/')) + "/v1/chat/completions";
         private const string OcrModel = "mistral-ocr-latest";
         private const string ChatModel = "mistral-large-latest";
 

@@ -97,7 +97,7 @@ namespace Business.AI.OCR
 
             // A new instance per call carries the prompt built for T; the HttpClient it uses is
             // static and shared.
-            MistralOcrBE MistralOcrBE = new MistralOcrBE(aiPrompt);
+            MistralOcrBE MistralOcrBE = new MistralOcrBE(aiPrompt) { ServiceAddress = s?.OCRAddress };
 
             return await MistralOcrBE.GetOCR(file, apiKey);
         }

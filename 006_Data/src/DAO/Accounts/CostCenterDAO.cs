@@ -204,7 +204,7 @@ namespace Data.DAO.Accounts
             return await Session.Query<CostCenterVO>().Where(x => x.Number == number && x.ObjectKind == objectKind).FirstOrDefaultAsync();
         }
 
-        public async Task<CostCenterVO> GetCostCenterByCode(string code, CostCenterVO.ObjectKinds objectKind)
+        public async Task<CostCenterVO> GetCostCenterByCode(string code, CostCenterVO.ObjectKinds objectKind = CostCenterVO.ObjectKinds.CostCenter)
         {
             return await Session.Query<CostCenterVO>().Where(x => x.Code == code && x.ObjectKind == objectKind).FirstOrDefaultAsync();
         }

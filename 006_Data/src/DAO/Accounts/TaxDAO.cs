@@ -242,7 +242,7 @@ namespace Data.DAO.Accounts
         /// Matches an exact list of codes. With readOnly, the loaded entities are marked read-only,
         /// so the session does not flush changes to them.
         /// </summary>
-        public async Task<IList<TaxVO>> GetTaxsBy(List<string> taxCodes, bool readOnly)
+        public async Task<IList<TaxVO>> GetTaxsBy(List<string> taxCodes, bool readOnly = false)
         {
             return await Session.CreateQuery(@"
 			FROM TaxVO as tax

@@ -5,6 +5,8 @@ namespace Data.VO.Settings
     public class AISettingVO : AppBaseEntity
     {
         public virtual string OCRAPIKey { get; set; }
+        /// <summary>The address of the OCR service; empty for the vendor's own.</summary>
+        public virtual string OCRAddress { get; set; }
     }
     public class AISettingMap : EntityBaseMapping<AISettingVO>
     {
@@ -13,6 +15,7 @@ namespace Data.VO.Settings
             Cache.NonStrictReadWrite();
             // Keys longer than 500 characters do not fit this column.
             Map(e => e.OCRAPIKey).Length(500);
+            Map(e => e.OCRAddress).Length(500);
         }
     }
 
