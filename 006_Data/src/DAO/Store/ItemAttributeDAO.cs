@@ -60,20 +60,16 @@ public class ItemAttributeDAO : RepositoryBase
         return (last ?? 0) + 1;
     }
 
-    public async Task<bool> isCodeExist(ItemAttributeVO attribute)
-    {
-        return await Session.CreateQuery("SELECT COUNT(*) FROM ItemAttributeVO as attribute WHERE attribute.Kind = :kind AND attribute.Code = :code AND attribute.Id <> :id")
-            .SetParameter("kind", attribute.Kind)
-            .SetParameter("code", attribute.Code)
-            .SetParameter("id", attribute.Id)
-            .UniqueResultAsync<long>() > 0;
-    }
+    public Task<bool> isCodeExist(ItemAttributeVO attribute) => Exists(attribute, "Code", attribute.Code);
 
-    public async Task<bool> isNameExist(ItemAttributeVO attribute)
+    public Task<bool> isNameExist(ItemAttributeVO attribute) => Exists(attribute, "LocalName", attribute.LocalName);
+
+    /// <summary>True when another attribute of the same kind has the value.</summary>
+    private async Task<bool> Exists(ItemAttributeVO attribute, string field, object value)
     {
-        return await Session.CreateQuery("SELECT COUNT(*) FROM ItemAttributeVO as attribute WHERE attribute.Kind = :kind AND attribute.LocalName = :name AND attribute.Id <> :id")
+        return await Session.CreateQuery($"SELECT COUNT(*) FROM ItemAttributeVO as attribute WHERE attribute.Kind = :kind AND attribute.{field} = :value AND attribute.Id <> :id")
             .SetParameter("kind", attribute.Kind)
-            .SetParameter("name", attribute.LocalName)
+            .SetParameter("value", value)
             .SetParameter("id", attribute.Id)
             .UniqueResultAsync<long>() > 0;
     }
