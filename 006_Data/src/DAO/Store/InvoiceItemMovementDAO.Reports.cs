@@ -281,3 +281,139 @@ public partial class InvoiceItemMovementDAO
         return new List<IList> { rows };
     }
 }
+
+public partial class InvoiceItemMovementDAO
+{
+    /// <summary>
+    /// Per item and store, the balance before the period, the quantity in and out during it, and
+    /// the item's group, main unit and the three prices named: rows of item id, code, names, group
+    /// names, store id, code and names, unit id and names, opening balance, in, out, prices.
+    /// </summary>
+    private async Task<List<object[]>> Balances(DateTime from, DateTime to, IList<Guid> itemIds, Guid? store, IList<Guid> groupIds, Guid? itemClass,
+        BranchVO branch, IList<string> prices, string condition = "", List<(string Name, object Value)> more = null)
+    {
+        var (where, parameters) = StockFilter(new DateTime(1900, 1, 1), to, itemIds, store, groupIds, itemClass, branch);
+        parameters.Add(("periodFrom", from));
+        parameters.AddRange(more ?? new());
+        var rows = await RunHQLAsync($@"
+            SELECT item.Id, item.Code, item.LocalName, item.EnglishName, itemGroup.LocalName, itemGroup.EnglishName,
+                   store.Id, store.Code, store.LocalName, store.EnglishName, unit.Id, unit.LocalName, unit.EnglishName,
+                   SUM(CASE WHEN movement.MovementDate < :periodFrom THEN movement.MainQuantityIn - movement.MainQuantityOut ELSE 0 END),
+                   SUM(CASE WHEN movement.MovementDate >= :periodFrom THEN movement.MainQuantityIn ELSE 0 END),
+                   SUM(CASE WHEN movement.MovementDate >= :periodFrom THEN movement.MainQuantityOut ELSE 0 END),
+                   {PriceColumn(prices, 0)}, {PriceColumn(prices, 1)}, {PriceColumn(prices, 2)}
+            {StockJoins} LEFT JOIN movement.Unit as unit
+            WHERE {where} {condition}
+            GROUP BY item.Id, item.Code, item.LocalName, item.EnglishName, itemGroup.LocalName, itemGroup.EnglishName,
+                     store.Id, store.Code, store.LocalName, store.EnglishName, unit.Id, unit.LocalName, unit.EnglishName,
+                     {PriceColumn(prices, 0)}, {PriceColumn(prices, 1)}, {PriceColumn(prices, 2)}
+            ORDER BY item.Code, store.Code", parameters);
+        return rows.Cast<object[]>().ToList();
+    }
+
+    private static InvoiceItemMovementVO Movement(object[] row) => new()
+    {
+        Item = new ItemVO
+        {
+            Id = (Guid)row[0], Code = Convert.ToString(row[1]), LocalName = Convert.ToString(row[2]), EnglishName = Convert.ToString(row[3]),
+            ItemGroup = new StoreVO { LocalName = Convert.ToString(row[4]), EnglishName = Convert.ToString(row[5]) }
+        },
+        Store = row[6] == null ? null : new StoreVO { Id = (Guid)row[6], Code = Convert.ToString(row[7]), LocalName = Convert.ToString(row[8]), EnglishName = Convert.ToString(row[9]) },
+        Unit = row[10] == null ? null : new ItemAttributeVO { Id = (Guid)row[10], LocalName = Convert.ToString(row[11]), EnglishName = Convert.ToString(row[12]) },
+        MainQuantityIn = Convert.ToDecimal(row[14]),
+        MainQuantityOut = Convert.ToDecimal(row[15]),
+        SalePrice = Convert.ToDecimal(row[16]), PurchasePrice = Convert.ToDecimal(row[17]), Price3 = Convert.ToDecimal(row[18])
+    };
+
+    /// <summary>
+    /// The general inventory: a row an item and store with MainQuantityBalance the balance before
+    /// the period, its quantity in and out, and BalanceAfter the balance at its end; BalanceTotal
+    /// is the running total of BalanceAfter when asked. Items without movement in the period are
+    /// listed only with balanceBefore; balanceAfter keeps only the rows that end with stock. A
+    /// movement type limits the invoices to that kind.
+    /// </summary>
+    public async Task<IList<InvoiceItemMovementVO>> GetGeneralInventory(DateTime from, DateTime to, IList<Guid> itemIds, Guid? store, Guid? itemGroup,
+        Guid? itemClass, BranchVO branch, IList<string> itemPrices, IList<Guid> groupIds, bool balanceBefore = false, bool balanceAfter = false,
+        MovementTypes? movementType = null, bool isShowQuantityRunningBalance = false)
+    {
+        var kind = movementType != null && Enum.TryParse<InvoiceVO.Kinds>(movementType.ToString(), out var k) ? k : (InvoiceVO.Kinds?)null;
+        var rows = await Balances(from, to, itemIds, store, groupIds, itemClass, branch, itemPrices,
+            "AND (itemGroup.Id = :itemGroupId OR 1 = :allItemGroups) AND (invoice.Kind = :kind OR 1 = :allKinds)",
+            new() { ("itemGroupId", itemGroup ?? Guid.Empty), ("allItemGroups", itemGroup == null ? 1 : 0), ("kind", kind ?? default), ("allKinds", kind == null ? 1 : 0) });
+        var list = new List<InvoiceItemMovementVO>();
+        decimal running = 0;
+        foreach (var row in rows)
+        {
+            var movement = Movement(row);
+            movement.MainQuantityBalance = Convert.ToDecimal(row[13]);
+            movement.BalanceAfter = movement.MainQuantityBalance + movement.MainQuantityIn - movement.MainQuantityOut;
+            if (!balanceBefore && movement.MainQuantityIn == 0 && movement.MainQuantityOut == 0) continue;
+            if (balanceAfter && movement.BalanceAfter == 0) continue;
+            if (isShowQuantityRunningBalance) movement.BalanceTotal = running += movement.BalanceAfter;
+            list.Add(movement);
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// The stock adjustment sheet: a row an item and store with BalanceAfter (and
+    /// MainQuantityBalance) its balance at the date, for the actual balance to be entered; only
+    /// the rows with stock unless all are asked.
+    /// </summary>
+    public async Task<IList<InvoiceItemMovementVO>> GetItemsForStockAdjustment(DateTime to, IList<Guid> itemIds, Guid? store, IList<Guid> groupIds,
+        Guid? itemClass, BranchVO branch, IList<string> itemPrices, bool showAll = true)
+    {
+        var list = new List<InvoiceItemMovementVO>();
+        foreach (var row in await Balances(to.AddDays(1), to.AddDays(1), itemIds, store, groupIds, itemClass, branch, itemPrices))
+        {
+            var movement = Movement(row);
+            movement.MainQuantityIn = movement.MainQuantityOut = 0;
+            movement.MainQuantityBalance = movement.BalanceAfter = Convert.ToDecimal(row[13]);
+            if (showAll || movement.BalanceAfter != 0)
+                list.Add(movement);
+        }
+        return list;
+    }
+
+    /// <summary>
+    /// Item analysis of the period, a row an item: quantity bought (in) and sold (out) on posted
+    /// invoices, SalePrice the sales total, PurchasePrice the cost of what was sold (at the
+    /// rows' cost or the item's last purchase price), and totalQuantity the quantity sold or,
+    /// by total, the sales total.
+    /// </summary>
+    public async Task<IList<InvoiceItemMovementVO>> GetItemAnalysis(DateTime from, DateTime to, IList<Guid> itemIds, Guid? store, Guid? itemGroup,
+        Guid? itemClass, BranchVO branch, InvoiceItemVO.ItemAnalysisKinds analysisKind = InvoiceItemVO.ItemAnalysisKinds.Quantity,
+        InvoiceItemVO.ItemCostPriceKinds costPriceKind = InvoiceItemVO.ItemCostPriceKinds.CostPrice, IList<Guid> groupIds = null, CostCenterVO costCenter = null)
+    {
+        var (where, parameters) = StockFilter(from, to, itemIds, store, groupIds, itemClass, branch);
+        parameters.AddRange(new (string, object)[]
+        {
+            ("itemGroupId", itemGroup ?? Guid.Empty), ("allItemGroups", itemGroup == null ? 1 : 0),
+            ("costCenterId", costCenter?.Id ?? Guid.Empty), ("allCostCenters", costCenter == null ? 1 : 0),
+            ("sale", InvoiceVO.Kinds.Sale), ("purchase", InvoiceVO.Kinds.Purchase)
+        });
+        var cost = costPriceKind == InvoiceItemVO.ItemCostPriceKinds.LastPurchasePrice ? "item.LastEntryPrice * movement.MainQuantityOut" : "invoiceItem.CostPrice * invoiceItem.Quantity";
+        var rows = await RunHQLAsync($@"
+            SELECT item.Id, item.Code, item.LocalName, item.EnglishName, itemGroup.LocalName, itemGroup.EnglishName,
+                   SUM(CASE WHEN invoice.Kind = :purchase THEN movement.MainQuantityIn ELSE 0 END),
+                   SUM(CASE WHEN invoice.Kind = :sale THEN movement.MainQuantityOut ELSE 0 END),
+                   SUM(CASE WHEN invoice.Kind = :sale THEN invoiceItem.TotalNetExcludingTax ELSE 0 END),
+                   SUM(CASE WHEN invoice.Kind = :sale THEN {cost} ELSE 0 END)
+            {StockJoins}
+            WHERE {where} AND invoice.Id IS NOT NULL AND (itemGroup.Id = :itemGroupId OR 1 = :allItemGroups)
+            AND (invoiceItem.CostCenter.Id = :costCenterId OR 1 = :allCostCenters)
+            GROUP BY item.Id, item.Code, item.LocalName, item.EnglishName, itemGroup.LocalName, itemGroup.EnglishName
+            ORDER BY item.Code", parameters);
+        return rows.Cast<object[]>().Select(row => new InvoiceItemMovementVO
+        {
+            Item = new ItemVO
+            {
+                Id = (Guid)row[0], Code = Convert.ToString(row[1]), LocalName = Convert.ToString(row[2]), EnglishName = Convert.ToString(row[3]),
+                ItemGroup = new StoreVO { LocalName = Convert.ToString(row[4]), EnglishName = Convert.ToString(row[5]) }
+            },
+            MainQuantityIn = Convert.ToDecimal(row[6]), MainQuantityOut = Convert.ToDecimal(row[7]),
+            SalePrice = Convert.ToDecimal(row[8]), PurchasePrice = Convert.ToDecimal(row[9]),
+            totalQuantity = analysisKind == InvoiceItemVO.ItemAnalysisKinds.Total ? Convert.ToDecimal(row[8]) : Convert.ToDecimal(row[7])
+        }).ToList();
+    }
+}

@@ -1560,5 +1560,8 @@ ORDER BY addon.ItemSequence ASC
                 .ListAsync<ItemQRVO>();
             return result;
         }
+
+        /// <summary>The items whose code or name matches the text, as GetItemsByCode finds them in every group.</summary>
+        public Task<IList<ItemVO>> GetItemBy(string text) => GetItemsByCode(text, Guid.Empty);
     }
 }

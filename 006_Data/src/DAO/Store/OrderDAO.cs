@@ -201,4 +201,33 @@ public partial class OrderDAO : RepositoryBase
             .ListAsync();
         return new List<IList> { orders, transfers };
     }
+
+    /// <summary>The ids of the customer's orders, whose client account moves with the customer's.</summary>
+    public async Task<IList> GetOrdersForTransferBy(Data.VO.Accounts.CustomerSupplierVO customerSupplier)
+    {
+        return await Session.CreateQuery("SELECT orderParent.Id FROM OrderVO as orderParent WHERE orderParent.CustomerSupplier.Id = :customerId")
+            .SetParameter("customerId", customerSupplier.Id)
+            .ListAsync();
+    }
+
+    const string OrderLinkColumns = "orderParent.Id, orderParent.Code, orderParent.OrderDate, orderParent.Status, orderParent.Kind, orderParent.OrderType";
+
+    /// <summary>Rows of the order rows made from the requested rows: row id, request row id, then the order's link columns.</summary>
+    public async Task<IList> GetOrderListByRequestItemList(IList<Guid> requestItemIds)
+    {
+        return await RunHQLAsync($@"
+            SELECT orderItem.Id, orderItem.RequestItemSource.Id, {OrderLinkColumns}
+            FROM OrderItemVO as orderItem JOIN orderItem.OrderParent as orderParent WHERE orderItem.RequestItemSource.Id IN (:ids)",
+            new() { ("ids", requestItemIds.DefaultIfEmpty(Guid.Empty).ToList()) });
+    }
+
+    /// <summary>Rows of the requested rows the order rows came from: request row id, then its order's link columns.</summary>
+    public async Task<IList> GetRequestByOrderItemList(IList<Guid> orderItemIds)
+    {
+        return await RunHQLAsync($@"
+            SELECT request.Id, {OrderLinkColumns}
+            FROM OrderItemVO as orderItem JOIN orderItem.RequestItemSource as request JOIN request.OrderParent as orderParent
+            WHERE orderItem.Id IN (:ids)",
+            new() { ("ids", orderItemIds.DefaultIfEmpty(Guid.Empty).ToList()) });
+    }
 }

@@ -187,4 +187,11 @@ public class StoreDAO : RepositoryBase
             .SetParameter("id", shelfItem.Id)
             .UniqueResultAsync<long>() > 0;
     }
+
+    public async Task<IList<StoreVO>> GetStore(IList<Guid> ids)
+    {
+        return await Session.CreateQuery("FROM StoreVO as store WHERE store.Id IN (:ids)")
+            .SetParameterList("ids", ids.DefaultIfEmpty(Guid.Empty).ToList())
+            .ListAsync<StoreVO>();
+    }
 }
