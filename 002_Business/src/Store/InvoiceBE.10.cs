@@ -1,6 +1,5 @@
 using Business.Accounts;
 using Business.Commons;
-using Business.Construction;
 using Business.Store.Manufacturing;
 using Data.CommonMethods;
 using Data.DAO.Commons;
@@ -9,16 +8,12 @@ using Data.VO.Accounts;
 using Data.VO.Construction;
 using Data.VO.Store;
 using Data.VO.Store.Manufacturing;
-using Data.VO.Users;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using static Data.VO.Store.InvoiceVO;
-using static Data.VO.System.AppSetting;
-using static Data.VO.Users.ProductNumberVO;
 using _VO = Data.VO.Store;
-using LoginVO = Data.VO.Users.LoginVO;
 using VO = Data.VO.Store;
 
 namespace Business.Store
@@ -63,7 +58,7 @@ namespace Business.Store
                 // invoice argument.
                 invoiceItem.Invoice = invoice;
 
-                if (invoice.Kind == Kinds.Supplier && !string.IsNullOrEmpty(invoice.ClientName))
+                if (invoice.Kind == Kinds.Purchase && !string.IsNullOrEmpty(invoice.ClientName))
                 {
                     invoiceItem.Item.LatestSupplier = invoice.ClientName;
                 }
@@ -145,7 +140,7 @@ namespace Business.Store
                 // Subscription flag is read below.
                 invoiceItem.Item.ItemClass = await invoiceItem.Item.ItemClass.UnproxyAsync();
 
-                if (invoice.Kind != Kinds.CustomerReturn)
+                if (invoice.Kind != Kinds.ReturnSale)
                 {
                     if (invoiceItem.Item.ItemClass.Subscription && invoiceItem.InvoiceItemSubscription != null && invoiceItem.InvoiceItemSubscription.Subscriber == null)
                     {
@@ -185,7 +180,7 @@ namespace Business.Store
 
                 if (invoiceItem.Item.IsSerialNumberActive)
                 {
-                    if (invoice.Kind == Kinds.Supplier || invoice.Kind == Kinds.CustomerReturn || invoice.Kind == Kinds.Production)
+                    if (invoice.Kind == Kinds.Purchase || invoice.Kind == Kinds.ReturnSale || invoice.Kind == Kinds.Production)
                     {
                         if (invoiceItem.ItemSerialNumbersIn != null)
                         {
@@ -214,7 +209,7 @@ namespace Business.Store
                             }
                         }
                     }
-                    else if (invoice.Kind == Kinds.Customer || invoice.Kind == Kinds.SupplierReturn || invoice.Kind == Kinds.Packing)
+                    else if (invoice.Kind == Kinds.Sale || invoice.Kind == Kinds.ReturnPurchase || invoice.Kind == Kinds.Packing)
                     {
                         // The empty check runs before blank entries are filtered out. A list made
                         // only of blanks passes here and is then caught by the count comparison.
@@ -234,7 +229,7 @@ namespace Business.Store
                     }
                 }
 
-                if (invoice.Kind == Kinds.Customer || invoice.Kind == Kinds.SupplierReturn || invoice.Kind == Kinds.Packing)
+                if (invoice.Kind == Kinds.Sale || invoice.Kind == Kinds.ReturnPurchase || invoice.Kind == Kinds.Packing)
                 {
                     if (invoiceItem.Item.UseExpiryDate && invoiceItem.ItemExpiryDateOut == null)
                     {
@@ -250,7 +245,7 @@ namespace Business.Store
                 }
 
                 // A price equal to the cost price is allowed. Only a strictly lower price fails.
-                if (invoice.Kind == Kinds.Customer && invoice.InvoiceProperty.ValidateSalePriceMoreCost &&
+                if (invoice.Kind == Kinds.Sale && invoice.InvoiceProperty.ValidateSalePriceMoreCost &&
                     invoiceItem.ItemPrice != invoiceItem.Item.CostPrice && invoiceItem.ItemPrice < invoiceItem.Item.CostPrice)
                 {
                     throw new BEException($"{invoiceItem.ItemPrice} < {invoiceItem.Item.CostPrice}",
@@ -301,7 +296,7 @@ namespace Business.Store
                 {
                     throw new BEException($"Row: {invoiceItem.ItemSequence} \nProject ", BEException.MessageNumber.FieldIsNull);
                 }
-                if (invoiceItem.Project?.CostCenterMandatory == Data.VO.Commons.CommonVO.ToggleOption.Yes && invoiceItem.CostCenter == null)
+                if (invoiceItem.Project?.CostCenterMandatory == true && invoiceItem.CostCenter == null)
                 {
                     throw new BEException($"Row: {invoiceItem.ItemSequence} \nCost Center ", BEException.MessageNumber.FieldIsNull);
                 }
@@ -337,9 +332,9 @@ namespace Business.Store
                 throw new BEException("", BEException.MessageNumber.WrongPercentageValue);
             }
 
-            if (invoice.Type == InvoiceVO.InvoiceTypes.Purchase ||
-                invoice.Type == InvoiceVO.InvoiceTypes.Sales ||
-                invoice.Type == InvoiceVO.InvoiceTypes.SalesReturn)
+            if (invoice.Type == InvoiceVO.InvoiceTypes.Credit ||
+                invoice.Type == InvoiceVO.InvoiceTypes.Credit ||
+                invoice.Type == InvoiceVO.InvoiceTypes.Credit)
             {
                 if (invoice.AccountCredit == null)
                 {
@@ -348,7 +343,7 @@ namespace Business.Store
             }
 
             if (!invoice.InvoiceProperty.IgnoreClientCreditValidation &&
-           invoice.Type == InvoiceVO.InvoiceTypes.Sales && invoice.CustomerSupplier == null)
+           invoice.Type == InvoiceVO.InvoiceTypes.Credit && invoice.CustomerSupplier == null)
             {
                 throw new BEException(invoice.Code, BEException.MessageNumber.NoClientSelected);
             }
@@ -387,7 +382,7 @@ namespace Business.Store
             if (invoice.Type != InvoiceVO.InvoiceTypes.StockTransfer
                 && invoice.Kind != Kinds.Packing && invoice.Type != InvoiceVO.InvoiceTypes.PurchaseOrder && invoice.Kind != Kinds.Production
 
-                && invoice.AccountDebit == null && invoice.Kind != Kinds.OpenningInventory)
+                && invoice.AccountDebit == null && invoice.Kind != Kinds.ItemOpeningBalance)
             {
                 throw new BEException("", BEException.MessageNumber.NoInvoiceId);
             }
@@ -441,7 +436,7 @@ namespace Business.Store
 
             if (!invoice.InvoiceOnHold)
             {
-                if (invoiceItem.Invoice != null && (invoiceItem.Invoice.Kind == Kinds.Customer || invoiceItem.Invoice.Kind == Kinds.POS))
+                if (invoiceItem.Invoice != null && (invoiceItem.Invoice.Kind == Kinds.Sale || invoiceItem.Invoice.Kind == Kinds.Sale))
                 {
                     if (invoiceItem.Invoice.Type != InvoiceTypes.POSReturn && invoiceItem.Item.NoSaleZeroBalance)
                     {

@@ -7,14 +7,9 @@ using System.Threading.Tasks;
 using System.Linq;
 using System.Collections.Generic;
 using Data.DAO.Store;
-using Data.StoreProcedures;
 using Data.VO.Commons;
 using Data.DAO.Settings;
 using Data.VO.RealEstate;
-using Data.DAO.UserManagement;
-using Data.DAO.Directory;
-using Data.VO.UserManagement;
-using Data.VO.Directory;
 using Data.CommonMethods;
 using static Data.VO.Store.InvoiceVO;
 using DocumentFormat.OpenXml.Wordprocessing;
@@ -361,7 +356,7 @@ namespace Business.Store
         async Task<bool> performLastEntryPriceCalc(InvoiceVO invoice)
         {
 
-            if (invoice.Kind == InvoiceVO.Kinds.PurchaseInvoice)
+            if (invoice.Kind == InvoiceVO.Kinds.Purchase)
             {
                 if (invoice.GoodsReceiptNote == null || invoice.GoodsReceiptNote.Count == 0)
                 {

@@ -19,14 +19,8 @@ using Business.Tools;
 using Data.DAO.Accounts;
 using Data.DAO.Store;
 using System.Collections;
-using Business.Integration.Zatca;
 using Data.Search.Store;
 using Data.Services.Inventory;
-using Data.VO.Commons.Notifications;
-using GenericEqualityComparer;
-using DeepCloner.Core;
-using Data.VO.Commons.ExportDownload.Excel;
-using Data.VO.Commons.ExportDownload.Pdf;
 
 namespace Business.Store
 {
@@ -166,11 +160,11 @@ namespace Business.Store
             switch (kind)
             {
                 case InvoiceVO.Kinds.Sale:
-                case InvoiceVO.Kinds.SaleReturn:
+                case InvoiceVO.Kinds.ReturnSale:
                     invoiceItems[rowHandle].ItemAccount = itemcurrent.SaleAccount;
                     break;
                 case InvoiceVO.Kinds.Purchase:
-                case InvoiceVO.Kinds.PurchaseReturn:
+                case InvoiceVO.Kinds.ReturnPurchase:
                     invoiceItems[rowHandle].ItemAccount = itemcurrent.CostAccount;
                     break;
             }
@@ -209,7 +203,7 @@ namespace Business.Store
                 switch (kind)
                 {
                     case InvoiceVO.Kinds.Sale:
-                    case InvoiceVO.Kinds.SaleReturn:
+                    case InvoiceVO.Kinds.ReturnSale:
                         if (itemcurrent.SaleTax != null)
                         {
                             tax = itemcurrent.SaleTax;
@@ -217,7 +211,7 @@ namespace Business.Store
                         break;
 
                     case InvoiceVO.Kinds.Purchase:
-                    case InvoiceVO.Kinds.PurchaseReturn:
+                    case InvoiceVO.Kinds.ReturnPurchase:
                         if (itemcurrent.PurchaseTax != null)
                         {
                             tax = itemcurrent.PurchaseTax;
@@ -373,7 +367,7 @@ namespace Business.Store
             return await _dao.UpdateAsync(invoice,"Status",invoice.Status);
         }
 
-        public async Task QuickInsertItem(InvoiceVO invoice, int rowIndex, ItemVO item, StoreVO mainStore, ItemAttributeVO secondaryUnit)
+        public async Task QuickInsertItem(InvoiceVO invoice, int rowIndex, ItemVO item, StoreVO mainStore, ItemAttributeVO secondaryUnit = null)
         {
             if (item == null)
                 return;
@@ -387,7 +381,7 @@ namespace Business.Store
 
         public async Task InsertItem(InventoryRequestInsertItem request)
         {
-            InvoiceVO invoice = request.Model;
+            InvoiceVO invoice = (InvoiceVO)request.Model;
 
             if (request.ItemList == null || request.ItemList.Count == 0)
                 return;
@@ -407,7 +401,7 @@ namespace Business.Store
             foreach (ItemVO selectedItem in request.ItemList)
             {
                 InvoiceItemVO invoiceItem = new InvoiceItemVO();
-                if (invoice.InvoiceProperty.OrderImportType == Data.VO.Store.InvoicePropertiesVO.OrderImportTypes.TransactionConversions && invoice.Orders != null)
+                if (invoice.InvoiceProperty.OrderImportType == Data.VO.Store.InvoicePropertiesVO.OrderImportTypes.Manual && invoice.Orders != null)
                 {
                     OrderItemVO orderItem = invoice.Orders
                         .SelectMany(o => o.OrderItems)
@@ -538,7 +532,7 @@ namespace Business.Store
         {
             // Service invoices and rows with no item or store are never blocked. The balance check
             // runs only for items flagged NoSaleZeroBalance.
-            if (invoiceItem?.Invoice != null && invoiceItem.Invoice.Type == InvoiceVO.InvoiceTypes.ServiceInvoice)
+            if (invoiceItem?.Invoice != null && invoiceItem.Invoice.Type == InvoiceVO.InvoiceTypes.ServicesInvoice)
                 return true;
 
             if (invoiceItem?.Item == null || invoiceItem?.Store == null)

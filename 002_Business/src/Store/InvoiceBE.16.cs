@@ -1,21 +1,14 @@
 using Business.Accounts;
 using Business.Commons;
-using Business.Middleware;
 using Data;
-using Data.ApplicationPermissions;
 using Data.DAO.Accounts;
 using Data.DAO.Commons;
-using Data.DAO.Hr;
 using Data.DAO.School;
 using Data.DAO.Settings;
-using Data.DAO.Sys;
 using Data.DAO.Store;
-using Data.Search.Accounts;
 using Data.Search.Store;
-using Data.Search.Sys;
 using Data.VO.Accounts;
 using Data.VO.Commons;
-using Data.VO.Hr;
 using Data.VO.School;
 using Data.VO.Settings;
 using Data.VO.Store;
@@ -31,7 +24,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading.Tasks;
-using Utilities;
 
 namespace Business.Store
 {
@@ -189,13 +181,13 @@ namespace Business.Store
 
             // Outgoing kinds warn when the current balance is at or below the store's minimum
             // quantity; for example a balance of 5 with a minimum of 5 gives a warning.
-            if ((invoiceKind == InvoiceVO.Kinds.Sales || invoiceKind == InvoiceVO.Kinds.StoreOutput)
+            if ((invoiceKind == InvoiceVO.Kinds.Sale || invoiceKind == InvoiceVO.Kinds.DeliveryNote)
                 && itemStoreBalance != null && itemBalance <= itemStoreBalance?.QuantityMinimum)
                 msg = "The Quantity of the " + invoiceItem.Item!.Name + " is less than :" + itemBalance;
 
             // Purchases give a message whenever a store balance record exists, regardless of the
             // quantity.
-            if (invoiceKind == InvoiceVO.Kinds.Purchases && itemStoreBalance != null)
+            if (invoiceKind == InvoiceVO.Kinds.Purchase && itemStoreBalance != null)
                 msg = "The Quantity of the " + invoiceItem.Item!.Name + " is more than :" + itemBalance;
 
             #endregion

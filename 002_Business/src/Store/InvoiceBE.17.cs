@@ -1,16 +1,12 @@
 using Business.Accounts;
 using Data;
 using Data.DAO.Accounts;
-using Data.DAO.Core;
 using Data.DAO.Store;
 using Data.VO.Accounts;
 using Data.VO.Commons;
-using Data.VO.Core;
-using Data.VO.Qd;
 using Data.VO.Store;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Plugins;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -18,7 +14,6 @@ using System.Linq;
 using System.Runtime.InteropServices.JavaScript;
 using System.Threading.Tasks;
 using System.Web;
-using Utilities;
 
 namespace Business.Store
 {
@@ -57,7 +52,7 @@ namespace Business.Store
         /// Prepares the sales voucher that carries the accounting entry for the invoice. It reuses
         /// the existing voucher or creates one, then copies the invoice header onto it.
         /// </summary>
-        private async Task<InvoiceVO> createInvoiceVoucher(InvoiceVO invoice)
+        private async Task<InvoiceVO> GetInvoiceVoucher(InvoiceVO invoice)
         {
             var voucherDao = new VoucherPropertiesDAO();
             VoucherPropertiesVO voucherProperties = new VoucherPropertiesVO();
@@ -66,13 +61,13 @@ namespace Business.Store
             if (invoice.Voucher is null)
             {
                 // A new voucher takes the default properties for sales vouchers.
-                voucherProperties = await voucherDao.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.Sales);
+                voucherProperties = await voucherDao.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.InvoiceVoucher);
                 if (voucherProperties is null)
                 {
                    await createDwfualtInvoiceProperty();
 
                 }
-                invoice.Voucher = await todoBE.GetNewVoucher(VoucherVO.VoucherKinds.Sales, voucherProperties);
+                invoice.Voucher = await todoBE.GetNewVoucher(VoucherVO.VoucherKinds.InvoiceVoucher, voucherProperties);
                 invoice.Voucher.VoucherProperty = voucherProperties;
                 invoice.Voucher.BookNumber = invoice.BookNumber;
             }
@@ -88,7 +83,7 @@ namespace Business.Store
                 }
                 else
                 {
-                    invoice.Voucher = await todoBE.GetNewVoucher(VoucherVO.VoucherKinds.Sales, voucherProperties);
+                    invoice.Voucher = await todoBE.GetNewVoucher(VoucherVO.VoucherKinds.InvoiceVoucher, voucherProperties);
                     invoice.Voucher.VoucherProperty = voucherProperties;
                     invoice.Voucher.VoucherItems = new List<VoucherItemVO>();
                 }
@@ -98,7 +93,7 @@ namespace Business.Store
             // The voucher header mirrors the invoice's currency, kind, date and branch, so these
             // must be set on the invoice before this call.
             invoice.Voucher.Currency = invoice.Currency;
-            invoice.Voucher.MovementType = invoice.Kind;
+            invoice.Voucher.MovementType = (Data.VO.Accounts.MovementTypes)Enum.Parse(typeof(Data.VO.Accounts.MovementTypes), invoice.Kind.ToString());
             invoice.Voucher.VoucherDate = invoice.InvoiceDate;
             invoice.Voucher.Branch = invoice.Branch;
             invoice.Voucher.Invoice = invoice;

@@ -1,23 +1,13 @@
 using Business.Accounts;
-using Business.Administrative;
 using Business.Commons;
-using Business.Contracts;
 using Data;
 using Data.CommonMethods;
-using Data.DAO.Administrative;
-using Data.DAO.BOT;
 using Data.DAO.Commons;
-using Data.DAO.Hotel;
 using Data.DAO.Settings;
 using Data.DAO.Store;
-using Data.Entities.Settings;
-using Data.UserContext;
-using Data.VO.Administrative;
 using Data.VO.Commons;
-using Data.VO.Membership;
 using Data.VO.Settings;
 using Data.VO.Store;
-using Integration.Zatca;
 using NHibernate;
 using NHibernate.Criterion;
 using System.Diagnostics;
@@ -251,7 +241,7 @@ namespace Business.Store
             // once.
             IList<Data.VO.Store.InvoiceVoucherVO> invoiceVouchers = new List<Data.VO.Store.InvoiceVoucherVO>();
             //تحقق من نوع الفاتورة
-            if (invoice.Id != Guid.Empty && invoice.Type == Data.VO.Store.InvoiceVO.InvoiceTypes.Sale && invoice.InvoiceVouchers != null && invoice.InvoiceVouchers.Count > 0)
+            if (invoice.Id != Guid.Empty && invoice.Type == Data.VO.Store.InvoiceVO.InvoiceTypes.Credit && invoice.InvoiceVouchers != null && invoice.InvoiceVouchers.Count > 0)
             {
                 // Only saved sale invoices with linked vouchers are handled; otherwise an empty
                 // string is returned.

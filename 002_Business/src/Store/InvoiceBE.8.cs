@@ -1,20 +1,12 @@
 using Business.Accounts;
 using Business.Commons;
 using Business.SaudiRSD;
-using Business.Services;
-using CronExpressionDescriptor;
 using Data;
 using Data.CommonMethods;
 using Data.DAO.Accounts;
-using Data.DAO.AM;
 using Data.DAO.Commons;
 using Data.DAO.Settings;
 using Data.DAO.Store;
-using Data.DAO.Store.Query;
-using Data.DAO.Store.Query.Invoice;
-using Data.Grid;
-using Data.Grid.Store;
-using Data.Settings.Sys_Info_Services;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Settings;
@@ -27,7 +19,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using static Business.Store.OrderBE;
-using static Business.Store.OrderBE.TableNground;
 using InvoiceVO = Data.VO.Store.InvoiceVO;
 
 
@@ -151,7 +142,7 @@ public partial class InvoiceBE
             {
                 (invoice.CustomerSupplier.Name,"person_name"),
                 (invoice.Code, "code"),
-                (CommonMethods.UserSessionManager.CurrentUser?.Company?.Name, "company_name")
+                (Data.CommonMethods.UserSessionManager.CurrentUser?.Company?.Name, "company_name")
             });
     }
 
@@ -240,7 +231,7 @@ public partial class InvoiceBE
                 return "No setting has been completed for ZATCA";
             }
 
-            if (invoice.Kind == InvoiceVO.Kinds.Sales || invoice.Kind == InvoiceVO.Kinds.ReturnSales)
+            if (invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.ReturnSale)
             {
                 if (company.ZatcaEnable)
                 {
@@ -458,13 +449,13 @@ public partial class InvoiceBE
         if (invoice == null) return;
         switch (invoice.Kind)
         {
-            case InvoiceVO.Kinds.Sales:
+            case InvoiceVO.Kinds.Sale:
                 await new PharmacyRsdBE().PharmacySale(invoice);
                 break;
             case InvoiceVO.Kinds.Purchase:
                 await new PharmacyRsdBE().PharmacyPurchase(invoice);
                 break;
-            case InvoiceVO.Kinds.ReturnSales:
+            case InvoiceVO.Kinds.ReturnSale:
                 await new PharmacyRsdBE().PharmacyReturnSale(invoice);
                 break;
             case InvoiceVO.Kinds.ReturnPurchase:

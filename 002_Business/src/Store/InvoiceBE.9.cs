@@ -1,6 +1,5 @@
+using Data.DAO;
 using Business.Accounts;
-using Business.Contracts;
-using Business.Tools.ZATCA;
 using Business.Tools;
 using Data;
 using Data.CommonMethods;
@@ -102,7 +101,7 @@ namespace Business.Store
                 
 
                 // Sale returns store negative points so they offset what the original sale earned.
-                if (invoice.Kind == InvoiceVO.Kinds.SellReturn)
+                if (invoice.Kind == InvoiceVO.Kinds.ReturnSale)
                     invoice.LoyaltyPoint.PointsIn = -invoice.LoyaltyPoint.PointsIn;
                 // A zero result detaches the loyalty record so no empty point row is saved.
                 if (invoice.LoyaltyPoint.PointsIn == 0)
@@ -229,7 +228,7 @@ namespace Business.Store
             if (invoice == null) return "";
             // For by-item returns, an order or quotation already imported into another invoice
             // cannot be deleted.
-            if (invoice.InvoiceProperty.ReturnType == InvoicePropertiesVO.ReturnTypes.ByItem)
+            if (invoice.InvoiceProperty.ReturnType == InvoicePropertiesVO.ReturnTypes.None)
             {
                 if (invoice.Kind == InvoiceVO.Kinds.Order || invoice.Kind == InvoiceVO.Kinds.Quotation)
                 {
@@ -251,7 +250,7 @@ namespace Business.Store
 
             // A purchase or sale-return line that later sales drew stock from cannot be removed,
             // or those sales would lose their cost source.
-            if (invoice.Kind == InvoiceVO.Kinds.Buy || invoice.Kind == InvoiceVO.Kinds.SellReturn)
+            if (invoice.Kind == InvoiceVO.Kinds.Purchase || invoice.Kind == InvoiceVO.Kinds.ReturnSale)
             {
                 foreach (InvoiceItemVO invoiceItem in invoice.InvoiceItems)
                 {
@@ -280,7 +279,7 @@ namespace Business.Store
 
             VoucherPropertiesVO voucherProp = new VoucherPropertiesVO();
             voucherProp.SpecialNumber = 1;
-            voucherProp.VoucherKind = VoucherVO.VoucherKinds.Invoice;
+            voucherProp.VoucherKind = VoucherVO.VoucherKinds.InvoiceVoucher;
             voucherProp.LocalName = "فاتورة";
             voucherProp.EnglishName = "Invoice Voucher";
             voucherProp.BookNumber = "A";
@@ -290,7 +289,7 @@ namespace Business.Store
             voucherProp.IsPost = true;
             // The next id number is read before the default is persisted, so it has to run first.
             voucherProp.IdNumber = await new VoucherPropertiesDAO().getLastIdNumber();
-            voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.LocalCurrency);
+            voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Local);
             await voucherPropertiesBE.Persist(voucherProp);
         }
 
@@ -394,8 +393,8 @@ namespace Business.Store
         {
             decimal itemPrice = 0;
 
-            if (kind == InvoiceVO.Kinds.Sell
-                || kind == InvoiceVO.Kinds.SellReturn || kind == InvoiceVO.Kinds.Order)
+            if (kind == InvoiceVO.Kinds.Sale
+                || kind == InvoiceVO.Kinds.ReturnSale || kind == InvoiceVO.Kinds.Order)
             {
                 // Orders under a return-only property are priced at zero.
                 if (kind == InvoiceVO.Kinds.Order && invoice != null && invoice.InvoiceProperty.IsReturnOnly)
@@ -410,11 +409,11 @@ namespace Business.Store
 
                 switch (item.SalePricePolicy)
                 {
-                    case ItemVO.SalePricePolicies.DefaultSalePrice:
+                    case ItemVO.SalePricePolicies.SalePrice:
                         getItemSalePrice(item, secondaryUnit, ref itemPrice);
                         priceCalulated = true;
                         break;
-                    case ItemVO.SalePricePolicies.DefaultPurchasePrice:
+                    case ItemVO.SalePricePolicies.PurchasePrice:
                         getItemPurchasePrice(item, secondaryUnit, ref itemPrice);
                         priceCalulated = true;
                         break;
@@ -430,7 +429,7 @@ namespace Business.Store
                     case Data.VO.Store.ItemVO.SalePricePolicies.CostPrice:
                         itemPrice = item.CostPrice;
                         break;
-                    case Data.VO.Store.ItemVO.SalePricePolicies.AveragePrice:
+                    case Data.VO.Store.ItemVO.SalePricePolicies.Average:
                         itemPrice = item.AveragePrice;
                         break;
                     case Data.VO.Store.ItemVO.SalePricePolicies.LastEntryPrice:
@@ -668,7 +667,7 @@ namespace Business.Store
 
             if (invoiceItem.Item.PerpetualItemAccount)
             {
-                if (invoiceItem.Invoice.Kind == InvoiceVO.Kinds.BuyReturn)
+                if (invoiceItem.Invoice.Kind == InvoiceVO.Kinds.ReturnPurchase)
                 {
                     return invoiceItem.Item.PurchaseReturnAccount;
                 }
@@ -728,7 +727,7 @@ namespace Business.Store
                 {
                     // Undoing a sale or purchase return adds the quantity back to the balance; the
                     // other kinds take it out. Service and direct invoices do not affect stock.
-                    if (invoice.Kind == InvoiceVO.Kinds.Sell || invoice.Kind == InvoiceVO.Kinds.BuyReturn)
+                    if (invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.ReturnPurchase)
                     {
 
                         invoiceItem.Item.TotalBalance += invoiceItem.MainQuantity;

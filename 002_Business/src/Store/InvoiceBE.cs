@@ -2,58 +2,33 @@ using System.Collections;
 using System.Data;
 using Data.DAO.Store;
 using KellermanSoftware.CompareNetObjects;
-using static Data.CommonMethods.Common;
-using Data.VO.Generic;
 using Data.VO.RealEstate;
-using Data.VO.Users;
 using Data.DAO.RealEstate;
 using ClosedXML.Excel;
 using Data.CommonMethods;
 using Business.Commons;
 using Data.VO.Commons.Excel;
 using Data.VO.Commons;
-using Data.Commons;
-using Business.Commons.Interface;
-using Data.VO.Generic.Excel;
 using Newtonsoft.Json;
 using RepositoryBase = Data.DAO.RepositoryBase;
 using InvoiceItemVO = Data.VO.Store.InvoiceItemVO;
-using InvoiceItemTaxVO = Data.VO.Store.InvoiceItemTaxVO;
 using InvoiceVO = Data.VO.Store.InvoiceVO;
 using ItemAttributeVO = Data.VO.Store.ItemAttributeVO;
 using ItemBalanceVO = Data.VO.Store.ItemBalanceVO;
-using ItemLotSpecificationVO = Data.VO.Store.ItemLotSpecificationVO;
-using ItemLotVO = Data.VO.Store.ItemLotVO;
 using ItemSerialNumberVO = Data.VO.Store.ItemSerialNumberVO;
 using ItemUnitVO = Data.VO.Store.ItemUnitVO;
 using ItemVO = Data.VO.Store.ItemVO;
-using JournalRowVO = Data.VO.Store.JournalRowVO;
-using JournalVO = Data.VO.Store.JournalVO;
 using InvoiceItemMovementVO = Data.VO.Store.InvoiceItemMovementVO;
 
 using AccountVO = Data.VO.Accounts.AccountVO;
 using BranchVO = Data.VO.Commons.BranchVO;
-using CountryVO = Data.VO.Commons.CountryVO;
-using CurrencyVO = Data.VO.Commons.CurrencyVO;
-using PropertyVO = Data.VO.RealEstate.PropertyVO;
-using PropertyInsuranceTypeVO = Data.VO.RealEstate.PropertyInsuranceTypeVO;
-using PropertyTransferHistoryVO = Data.VO.RealEstate.PropertyTransferHistoryVO;
-using PaymentRecordVO = Data.VO.Store.PaymentRecordVO;
-using Data.DAO.Users;
-using Business.Commons.PostingExecuters;
-using Business.Commons.PostingExecuters.Factory;
 using Data.DAO.Accounts;
 using Data.VO.Accounts;
 using Data.VO.Maintenance;
 using Data.DAO.Maintenance;
 
-using Data.DAO.Accounts.Execptions;
 using Business.Accounts;
 using Data.DAO.Commons;
-using Business.Users;
-using Data.VO.Contract;
-using Data.DAO.Accontants;
-using Data.DAO.Logs;
 using Business.ERP;
 using Data.VO.Settings;
 using Data.DAO.Settings;
@@ -101,7 +76,7 @@ namespace Business.Store
                 }
             }
             // في فاتورة رصيد اول المدة يجب حذف الحركة في الرصيد
-            if (invoice.Kind == InvoiceVO.Kinds.OpeningBalance)
+            if (invoice.Kind == InvoiceVO.Kinds.ItemOpeningBalance)
             {
                 foreach (var item in invoice.InvoiceItems)
                 {
@@ -113,7 +88,7 @@ namespace Business.Store
                 }
             }
             // في حالة ارجاع الشراء او المبيعات او الفاتورة فك الارتباط مع التسلسلي
-            if (invoice.Kind == InvoiceVO.Kinds.Purchases || invoice.Kind == InvoiceVO.Kinds.Sales || invoice.Kind == InvoiceVO.Kinds.DeliveryNote)
+            if (invoice.Kind == InvoiceVO.Kinds.Purchase || invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.DeliveryNote)
             {
                 foreach (var item in invoice.InvoiceItems)
                 {

@@ -1,3 +1,4 @@
+using Data.VO.Commons;
 using Data.VO.Store;
 using System.Collections.Generic;
 using System.Linq;
@@ -114,7 +115,7 @@ namespace Business.Store
                 return false;
             }
 
-            if (currentItem.Invoice.Kind != InvoiceVO.Kinds.Sales)
+            if (currentItem.Invoice.Kind != InvoiceVO.Kinds.Sale)
             {
                 return false;
             }

@@ -1,13 +1,7 @@
 using Data.DAO.Settings;
-using Data.Models;
 using Data.Services;
 using Data.Services.AI;
-using Data.Services.AI.OCR;
-using Data.Services.Production.Customer;
-using Data.Services.Production.Order;
-using Data.Services.Settings;
 using Data.VO.Store;
-using Helper;
 using Newtonsoft.Json;
 using NHibernate;
 using System;
@@ -103,7 +97,7 @@ namespace Business.AI.OCR
 
             // A new instance per call carries the prompt built for T; the HttpClient it uses is
             // static and shared.
-            MistralOcrBE MistralOcrBE = new MistralOcrBE(aiPrompt);
+            MistralOcrBE MistralOcrBE = new MistralOcrBE(aiPrompt) { ServiceAddress = s?.OCRAddress };
 
             return await MistralOcrBE.GetOCR(file, apiKey);
         }

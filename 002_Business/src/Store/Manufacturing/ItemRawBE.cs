@@ -1,12 +1,9 @@
 using Business.Tools;
 using Data;
 using Data.CommonMethods;
-using Data.Core.DTO;
 using Data.DAO.Commons;
 using Data.DAO.Store;
 using Data.DAO.Store.Manufacturing;
-using Data.DataContext;
-using Data.Properties;
 using Data.VO;
 using Data.VO.Store;
 using Data.VO.Store.Manufacturing;
@@ -16,10 +13,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
-using static Data.Client;
 using static Data.DAO.Commons.QueryExtension;
-using Expressive.Operators;
-using static Business.Properties.Settings;
 using System.Diagnostics.Metrics;
 using static Data.DAO.Store.Manufacturing.ItemRawDAO;
 
@@ -177,7 +171,7 @@ namespace Business.Store.Manufacturing
             colorList = await daoUnit.GetBy(ItemAttributeVO.Kinds.Color, string.Empty,null);
 
             IList<ItemAttributeVO> sizeList = new List<ItemAttributeVO>();
-            sizeList = await daoUnit.GetBy(ItemAttributeVO.Kinds.Model, string.Empty,null); // Size
+            sizeList = await daoUnit.GetBy(ItemAttributeVO.Kinds.Size, string.Empty,null); // Size
 
             // Stages are fetched only for the codes that appear in the sheet, rather than loading
             // every stage.
