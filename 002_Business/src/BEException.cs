@@ -170,6 +170,15 @@ namespace Business
             NullAccountIsNotAllowedSerialNumbers = 61,
             InvoiceVoucheraccouontNeedMoreThanOneAccount = 63,
             InvoicesAmountLBiggerThenVoucherAmount = 64,
+            InvoicesAmountLBiggerThenInvoiceAmount = 65,
+            CantSaveWithNoSubAccount = 60,
+            PropertyNotSelected = 38,
+            AccountCreditIsNull = 19,
+            AccountDebitIsNull = 26,
+            ParentCanNotBeTheSameItem = 126,
+            AccountAllocatorOutOfPercentageLimt = 127,
+            TransactionIsRefused = 128,
+            RecordLocked = 129,
         }
     }
 }

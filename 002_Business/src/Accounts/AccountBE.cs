@@ -164,7 +164,7 @@ namespace Business.Accounts
             #region check if account selected itself as parent
             if (account.Parent is not null && account.Id == account.Parent.Id)
             {
-                throw new BEException(account.Code.ToString(), BEException.MessageNumber.SelectItSelfAsParent);
+                throw new BEException(account.Code.ToString(), BEException.MessageNumber.ParentCanNotBeTheSameItem);
             }
             #endregion
             if (string.IsNullOrEmpty(account.LocalName))
@@ -235,7 +235,7 @@ namespace Business.Accounts
             {
                 if (account.Type != AccountVO.NodeTypes.Sub)
                 {
-                    throw new BEException(account.Name, BEException.MessageNumber.NodeTypeNotAllowedToAdd);
+                    throw new BEException(account.Name, BEException.MessageNumber.SelectType);
                 }
                 else if (account.AccountSubAllocations.Count == 0)
                 {
@@ -299,7 +299,7 @@ namespace Business.Accounts
             // account has children. The entity is reloaded by id before the delete.
             if(account.CashFlow != AccountVO.CashFlows.None)
             {
-                throw new BEException(account.Name, BEException.MessageNumber.CantRemoveAccountCashFlowNotNull);
+                throw new BEException(account.Name, BEException.MessageNumber.AccountCanNotDeleted);
             }
             #endregion
             
@@ -693,5 +693,9 @@ namespace Business.Accounts
         }
 
 
+
+        /// <summary>Accounts whose code or name contains the text, less the excluded ids.</summary>
+        public async Task<IList<AccountVO>> GetAccountBy(string searchText, IList<Guid> lstId = null)
+            => (await new AccountDAO().GetBy(searchText ?? string.Empty)).Where(a => lstId == null || !lstId.Contains(a.Id)).ToList();
     }
 }

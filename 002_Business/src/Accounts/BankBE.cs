@@ -76,5 +76,9 @@ namespace Business.Accounts
             bank.Code = bank.Number.ToString();
             return bank;
         }
+
+        /// <summary>Banks whose code, name or note contains the text.</summary>
+        public async Task<IList<BankVO>> GetBankBy(string searchText)
+            => await new BankDAO().GetBanks(searchText ?? string.Empty);
     }
 }

@@ -447,5 +447,9 @@ namespace Business.Accounts
 
             return costCenters;
         }
+
+        /// <summary>Cost centres of every kind whose code or name contains the text, less the excluded ids.</summary>
+        public async Task<IList<CostCenterVO>> GetCostCenterBy(string searchText, IList<Guid> excludedIds)
+            => await Data.IndexedObjects.IndexedObjectServices<CostCenterVO>.GetBy(searchText, excludedIds);
     }
 }

@@ -108,5 +108,16 @@ namespace Business.Accounts
         {
             return await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local);
         }
+
+        /// <summary>Currencies whose code or name contains the text, less the excluded ids; with addBlank an empty entry comes first.</summary>
+        public async Task<IList<CurrencyVO>> GetCurrencyBy(string code, IList<Guid> excludedIds, bool addBlank = false)
+        {
+            var list = (await GetCurrencyBy(code)).Where(c => excludedIds == null || !excludedIds.Contains(c.Id)).ToList();
+            if (addBlank)
+                list.Insert(0, new CurrencyVO());
+            return list;
+        }
+
+        public Task<IList<CurrencyVO>> GetCurrencyBy(string code, bool addBlank) => GetCurrencyBy(code, null, addBlank);
     }
 }

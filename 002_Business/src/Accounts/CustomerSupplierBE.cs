@@ -1423,5 +1423,12 @@ namespace Business.Accounts
 
             return customerSupplier;
         }
+
+        /// <summary>
+        /// Sub customers and suppliers whose code, name or phone contains the text, and the one of the
+        /// id, that meet the predicate.
+        /// </summary>
+        public async Task<IList<CustomerSupplierVO>> GetCustomerByFilters(string searchText, Guid id = default, System.Linq.Expressions.Expression<Func<CustomerSupplierVO, bool>> predicate = null)
+            => await new CustomerSupplierDAO().GetBy(searchText, id, predicate);
     }
 }

@@ -54,7 +54,7 @@ namespace Business.Accounts
             // Exactly 100 is accepted; only values above it are rejected.
             if (tax.PercentageTax > 100)
             {
-                throw new BEException(tax.Name, BEException.MessageNumber.TaxPercentageMustBeLessThanOrEqualTo100);
+                throw new BEException(tax.Name, BEException.MessageNumber.WrongPercentageValue);
             }
         }
         public async Task<string> Delete(TaxVO tax)
@@ -62,5 +62,12 @@ namespace Business.Accounts
             TaxDAO dao = new TaxDAO();
             return await dao.DeleteAsync(tax);
         }
+
+        /// <summary>
+        /// Taxes whose code or name contains the text. Taxes have no cleared mark, so both
+        /// searchClearedItems values list them all.
+        /// </summary>
+        public async Task<IList<TaxVO>> GetTaxBy(string searchText, Data.VO.Commons.SearchClearedItems searchClearedItems = Data.VO.Commons.SearchClearedItems.Show)
+            => await new TaxDAO().getTaxs(searchText ?? string.Empty);
     }
 }

@@ -1073,7 +1073,7 @@ namespace Business.Accounts
                 {
                     if (voucherItem.CustomerSupplier == null)
                     {
-                        throw new BEException(voucherItem.Account.CodeName + "\n Row: " + index.ToString(), BEException.MessageNumber.RequestNotProcessed);
+                        throw new BEException(voucherItem.Account.CodeName + "\n Row: " + index.ToString(), BEException.MessageNumber.NoClientSelected);
                     }
                 }
                 if (voucherItem.Account.AccountType != AccountTypes.AccountsPayable && voucherItem.Account.AccountType != AccountTypes.AccountsReceivable && voucherItem.CustomerSupplier != null)
@@ -2036,7 +2036,7 @@ namespace Business.Accounts
             {
                 if (teacher.Customer == null)
                 {
-                    throw new BEException(teacher.Account.CodeName + "\n Row: ", BEException.MessageNumber.RequestNotProcessed);
+                    throw new BEException(teacher.Account.CodeName + "\n Row: ", BEException.MessageNumber.NoClientSelected);
                 }
             }
             if (teacher.Account.AccountType != AccountTypes.AccountsPayable && teacher.Account.AccountType != AccountTypes.AccountsReceivable && teacher.Customer != null)

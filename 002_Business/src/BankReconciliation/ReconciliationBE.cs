@@ -38,12 +38,12 @@ namespace Business.BankReconciliation
             // The difference must lie strictly inside ±0.05. For example, 0.04 passes, while 0.05
             // and -0.05 are rejected.
             if (reconciliation.Difference >= (decimal)0.05 || reconciliation.Difference <= (decimal)-0.05)
-                throw new BEException($"{reconciliation.Difference}", BEException.MessageNumber._01_1);
+                throw new BEException($"{reconciliation.Difference}", BEException.MessageNumber.AmountMustBeEqualTo);
 
             // The ending balance must equal the cleared balance exactly, with no tolerance, unlike
             // the check on Difference.
             if (reconciliation.EndingBalance != reconciliation.ClearedBalance)
-                throw new BEException($"{reconciliation.ClearedBalance}", BEException.MessageNumber._01_1);
+                throw new BEException($"{reconciliation.ClearedBalance}", BEException.MessageNumber.AmountMustBeEqualTo);
 
             // This null check comes after the balance checks. A missing account is therefore
             // reported only when the balances already agree.

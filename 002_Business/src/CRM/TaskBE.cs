@@ -179,5 +179,10 @@ namespace Business.CRM
                 task.TaskEventList[i].ItemSequence = i + 1;
             }
         }
+
+        /// <summary>Tasks whose code or name contains the text, of the representative given (all with none).</summary>
+        public async Task<IList<TaskVO>> GetTaskBy(string searchText, Guid? representativeId = null)
+            => await Data.IndexedObjects.IndexedObjectServices<TaskVO>.GetBy(searchText, condition: "AND (entity.Representative.Id = :representativeId OR 1 = :allRepresentatives)",
+                parameters: new (string, object)[] { ("representativeId", representativeId ?? Guid.Empty), ("allRepresentatives", representativeId == null ? 1 : 0) });
     }
 }

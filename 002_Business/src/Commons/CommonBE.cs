@@ -86,7 +86,7 @@ namespace Business.Commons
                 CurrentProp.ImageIco = (byte[])Row[i++];
                 CurrentProp.Document = "frmInvoice";
                 CurrentProp.Code = "Invoice";
-                CurrentProp.PropertType = FloorPlanVO.PropertTypes.properties;
+                CurrentProp.PropertType = FloorPlanVO.PropertTypes.Invoice;
                 CurrentProp.InvoiceKind = (InvoiceVO.Kinds)Row[i++];
                 CurrentProp.IsPointOfSale = Convert.ToBoolean(Row[i++]);
                 if (CurrentProp.IsPointOfSale)
@@ -123,7 +123,7 @@ namespace Business.Commons
                     CurrentProp.Code = "Opening Balance";
                 }
 
-                if ((VoucherVO.VoucherKinds)Row[i++] == VoucherVO.VoucherKinds.BalanceEntry)
+                if ((VoucherVO.VoucherKinds)Row[i++] == VoucherVO.VoucherKinds.EntryVoucher)
                 {
                     CurrentProp.Document = "frmEntryVoucher";
                     CurrentProp.Code = "Entry Balance";
@@ -362,7 +362,7 @@ namespace Business.Commons
                     CurrentProp.Code = "Opening Balance";
                 }
 
-                if ((VoucherVO.VoucherKinds)Row[i++] == VoucherVO.VoucherKinds.BalanceEntry)
+                if ((VoucherVO.VoucherKinds)Row[i++] == VoucherVO.VoucherKinds.EntryVoucher)
                 {
                     CurrentProp.Document = "frmEntryVoucher";
                     CurrentProp.Code = "Entry Balance";
@@ -916,7 +916,7 @@ namespace Business.Commons
             // Items taxed by value with no own tax fall back to the default tax for the order
             // type, loaded here when the caller passed none. Any other order type gets no default,
             // so its tax is cleared below.
-            if (taxItem == null && itemCurrent.TaxKind == ItemVO.TaxKinds.Value)
+            if (taxItem == null && itemCurrent.TaxKind == ItemVO.TaxKinds.Taxable)
             {
                 if (taxDefault == null && orderType == OrderVO.OrderTypes.Purchase)
                 {
@@ -948,7 +948,7 @@ namespace Business.Commons
         {
             // Items taxed by percentage, or orders that are not taxable, keep no tax reference and
             // a zero rate. The resolved tax is ignored in that case.
-            if (!isTaxable || orderItem.Item.TaxKind == ItemVO.TaxKinds.Percentage)
+            if (!isTaxable || orderItem.Item.TaxKind == ItemVO.TaxKinds.NonTaxable)
             {
                 orderItem.Tax = null;
                 orderItem.PercentageTax = 0;
@@ -987,9 +987,9 @@ namespace Business.Commons
 
             // Recurring offers fire only when the quantity equals SpecialQuantity exactly. Any
             // other quantity removes gifts added earlier for this item and parent row.
-            if (itemCurrent.SpecialOfferKind == ItemVO.SpecialOfferKinds.SpecialItems)
+            if (itemCurrent.SpecialOfferKind == ItemVO.SpecialOfferKinds.Special)
             {
-                if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Recurring && itemCurrent.SpecialQuantity == itemCurrentQuantity)
+                if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Equal && itemCurrent.SpecialQuantity == itemCurrentQuantity)
                 {
                     await AddSpecialItemsRecurringAsync(
                         orderItems,
@@ -1001,12 +1001,12 @@ namespace Business.Commons
                         isTaxable,
                         parentRow);
                 }
-                else if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Recurring &&
+                else if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Equal &&
                          itemCurrentQuantity != itemCurrent.SpecialQuantity)
                 {
                     DeductItemSpecialOffers(orderItems, itemCurrent, parentRow);
                 }
-                else if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Multiple)
+                else if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Every)
                 {
                     // Multiple offers add one set of gifts per full SpecialQuantity: 7 with
                     // SpecialQuantity 3 gives 2 sets. Earlier gifts are removed first so they are
@@ -1031,7 +1031,7 @@ namespace Business.Commons
                     }
                 }
             }
-            else if (itemCurrent.SpecialOfferKind == ItemVO.SpecialOfferKinds.SpecialItemDiscount)
+            else if (itemCurrent.SpecialOfferKind == ItemVO.SpecialOfferKinds.Discount)
             {
                 ApplySpecialItemDiscount(itemCurrent, orderItems, itemCurrentQuantity, rowHandle - 1);
             }
@@ -1080,11 +1080,11 @@ namespace Business.Commons
                 orderItems[rowHandle].Quantity = itemSpecialOffer.Quantity;
                 orderItems[rowHandle].Discount = itemSpecialOffer.Discount;
 
-                if (itemSpecialOffer.SalePriceKind == ItemSpecialOfferVO.SalePriceKinds.SystemPrice)
+                if (itemSpecialOffer.SalePriceKind == ItemSpecialOfferVO.SalePriceKinds.None)
                 {
                     orderItems[rowHandle].ItemPrice = await be.GetItemPrice(orderParent, itemSpecialOffer.ItemSpecial, null, false);
                 }
-                else if (itemSpecialOffer.SalePriceKind == ItemSpecialOfferVO.SalePriceKinds.SpecialPrice)
+                else if (itemSpecialOffer.SalePriceKind == ItemSpecialOfferVO.SalePriceKinds.Amount)
                 {
                     orderItems[rowHandle].ItemPrice = itemSpecialOffer.SalePrice;
                 }
@@ -1130,7 +1130,7 @@ namespace Business.Commons
 
         private static void ApplySpecialItemDiscount(ItemVO itemCurrent, IList<OrderItemVO> orderItems, decimal itemCurrentQuantity, int rowHandle)
         {
-            if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Multiple)
+            if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Every)
             {
                 var dStr = "0";
                 var percentageString = string.Empty;
@@ -1144,7 +1144,7 @@ namespace Business.Commons
                 var number = Convert.ToDouble(dStr);
                 orderItems[rowHandle].Discount = number == 0 ? string.Empty : $"{number}{percentageString}";
             }
-            else if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Recurring && itemCurrent.SpecialQuantity == itemCurrentQuantity)
+            else if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Equal && itemCurrent.SpecialQuantity == itemCurrentQuantity)
             {
                 orderItems[rowHandle].Discount = itemCurrent.Discount;
             }

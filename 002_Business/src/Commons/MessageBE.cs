@@ -1240,12 +1240,48 @@ namespace Business.Commons
             }
 
 
-            // Last entry in the catalogue. A new message is added by copying one of these blocks
+            // A new message is added by copying one of these blocks
             // with an unused number and filling in both texts.
             msg = new Data.VO.Commons.MessageVO();
             msg.Number = 125;
             msg.LocalName = "هذا الصنف أو المستودع موجود مسبقًا، يرجى اختيار آخر.";
             msg.EnglishName = "This item or store already exists, please choose another.";
+            if (await dao.isNumerExist(msg.Number))
+            {
+                await dao.PersistAsync(msg);
+            }
+
+            msg = new Data.VO.Commons.MessageVO();
+            msg.Number = 126;
+            msg.LocalName = "لا يمكن أن يكون الأب هو العنصر نفسه، يرجى اختيار أب آخر";
+            msg.EnglishName = "The parent can not be the item itself, please select another parent";
+            if (await dao.isNumerExist(msg.Number))
+            {
+                await dao.PersistAsync(msg);
+            }
+
+            msg = new Data.VO.Commons.MessageVO();
+            msg.Number = 127;
+            msg.LocalName = "يجب أن يكون مجموع نسب التوزيع 100%";
+            msg.EnglishName = "The allocation percentages must total 100 %";
+            if (await dao.isNumerExist(msg.Number))
+            {
+                await dao.PersistAsync(msg);
+            }
+
+            msg = new Data.VO.Commons.MessageVO();
+            msg.Number = 128;
+            msg.LocalName = "تم رفض المعاملة، وصل رصيد العميل إلى حد الائتمان";
+            msg.EnglishName = "The transaction is refused, the customer's balance has reached the credit limit";
+            if (await dao.isNumerExist(msg.Number))
+            {
+                await dao.PersistAsync(msg);
+            }
+
+            msg = new Data.VO.Commons.MessageVO();
+            msg.Number = 129;
+            msg.LocalName = "السجل مقفل لهذا التاريخ ولا يمكن تعديله";
+            msg.EnglishName = "The record is locked for this date and can not be changed";
             if (await dao.isNumerExist(msg.Number))
             {
                 await dao.PersistAsync(msg);

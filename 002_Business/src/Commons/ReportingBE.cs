@@ -39,7 +39,7 @@ namespace Business.Commons
             {
                 // Empty lists, empty strings and nulls leave those filters open. Only the period,
                 // store kind and branch narrow the result.
-                return await new Data.DAO.Store.InvoiceDAO().GetInvoicesBySearch(dateFrom, endDate, false, new List<Guid>(), null, null, null, InvoiceVO.Kinds.Store,
+                return await new Data.DAO.Store.InvoiceDAO().GetInvoicesBySearch(dateFrom, endDate, false, new List<Guid>(), null, null, null, null,
                 reporting.Branch, null, new List<Guid>(), "", "", "", "", new List<Guid>(), new List<Guid>(), null, null, null, null, null, Guid.Empty, null, false,
                 dateFrom, endDate, new List<InvoiceVO.InvoiceTypes>(), false, false, 0, 0, null, null);
             }
@@ -70,7 +70,7 @@ namespace Business.Commons
                 // This call differs from the Invoices call by passing the main currency Id and
                 // true in place of one null. It also passes nulls where that call passes empty
                 // strings.
-                return await new Data.DAO.Store.InvoiceDAO().GetInvoicesBySearch(dateFrom, endDate, false, new List<Guid>(), null, null, null, InvoiceVO.Kinds.Store,
+                return await new Data.DAO.Store.InvoiceDAO().GetInvoicesBySearch(dateFrom, endDate, false, new List<Guid>(), null, null, null, null,
                     reporting.Branch, defaultCurrency.Id, new List<Guid>(), null, null, null, null, new List<Guid>(), new List<Guid>(), null, null, null, null, true, Guid.Empty, null, false,
                     dateFrom, endDate, new List<InvoiceVO.InvoiceTypes>(), null, false, 0, 0, null, null);
             }
@@ -92,7 +92,7 @@ namespace Business.Commons
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.TotalItemMovementReport)
             {
-                return await new Business.Store.InvoiceItemMovementBE().GetItemMovementSummaryBy(dateFrom, endDate, new List<Guid>(), null, null, null, reporting.Branch, InvoiceVO.Kinds.Store);
+                return await new Business.Store.InvoiceItemMovementBE().GetItemMovementSummaryBy(dateFrom, endDate, new List<Guid>(), null, null, null, reporting.Branch, null);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemBalance)
             {
@@ -119,15 +119,15 @@ namespace Business.Commons
                 // default.
                 return await new Business.Store.InvoiceBE().GetInvoiceItemCostingSheetReportList(new()
                 {
-                    FromDate = dateFrom,
-                    ToDate = endDate,
+                    From = dateFrom,
+                    To = endDate,
                     Branch = reporting.Branch
                 });
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.InvoiceVoucherReport)
             {
                 return await new Business.Store.InvoiceVoucherBE().GetInvoiceVouchersReportBy(InvoiceVoucherVO.DateSearch.Indexed,
-                    dateFrom, endDate, InvoiceVO.Kinds.Store, reporting.Branch, null, null, "", "", "", "", null);
+                    dateFrom, endDate, null, reporting.Branch, null, null, "", "", "", "", null);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.InvoiceOrderReport)
             {
@@ -138,16 +138,16 @@ namespace Business.Commons
                 // This runs on due dates, not the indexed date used by the voucher report above.
                 // Invoices are selected by when they fall due within the period.
                 return await new Business.Store.InvoiceVoucherBE().GetInvoiceVouchersAgingReportBy(InvoiceVoucherVO.DateSearch.DueDate,
-                    dateFrom, endDate, InvoiceVO.Kinds.Store, reporting.Branch, defaultCurrency.Id, null, "", "", "", "", null, 30, 4);
+                    dateFrom, endDate, null, reporting.Branch, defaultCurrency.Id, null, "", "", "", "", null, 30, 4);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.InvoicePaymentSummary)
             {
-                return await new Business.Store.InvoiceVoucherBE().GetInvoicePaymentSummary(InvoiceVoucherVO.DateSearch.DueDate, dateFrom, endDate, InvoiceVO.Kinds.Store, reporting.Branch, defaultCurrency.Id);
+                return await new Business.Store.InvoiceVoucherBE().GetInvoicePaymentSummary(InvoiceVoucherVO.DateSearch.DueDate, dateFrom, endDate, null, reporting.Branch, defaultCurrency.Id);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.DeliveryNotes ||
                 reporting.ReportingKind is ReminderVO.ReportingKinds.GoodsReceiptNote)
             {
-                return await new Business.Store.InvoiceBE().GetImportedInvoiceBy(InvoiceVO.Kinds.Perpetual, null, dateFrom, endDate, null, null, defaultCurrency.Id, reporting.Branch);
+                return await new Business.Store.InvoiceBE().GetImportedInvoiceBy(reporting.ReportingKind is ReminderVO.ReportingKinds.GoodsReceiptNote ? InvoiceVO.Kinds.GoodsReceiptNote : InvoiceVO.Kinds.DeliveryNote, null, dateFrom, endDate, null, null, defaultCurrency.Id, reporting.Branch);
             }
             else if (reporting.ReportingKind is ReminderVO.ReportingKinds.ItemExpiryDateReport)
             {

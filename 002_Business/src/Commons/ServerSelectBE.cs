@@ -1,3 +1,4 @@
+using Business.Construction;
 using System.Collections;
 using System.Linq.Expressions;
 using Data;
@@ -63,16 +64,13 @@ public partial class ServerSelectBE
                     #region ItemVO
 
                     // Services, Labor, and any filter carrying the HasInternalSerial flag go
-                    // through GetItemByFilter; everything else goes through GetItemBy, which alone
-                    // receives addFormulaQuantity.
+                    // through GetItemByFilter; everything else goes through GetItemBy.
                     if (filter != ItemVO.Filters.Services && filter != ItemVO.Filters.Labor && filter.HasAnyFlag(ItemVO.Filters.HasInternalSerial) == false)
                     {
                         var returnedList = await new ItemBE().GetItemBy(searchText,
                             excludedIds: ids,
-                            id: itemId,
-                            account: account,
                             filter: filter,
-                            objectId: objectId, parentId: parentId, addFormulaQuantity: addFormulaQuantity);
+                            parentId: parentId);
 
                         return (IList<T>)returnedList;
                     }
@@ -80,10 +78,8 @@ public partial class ServerSelectBE
                     {
                         var returnedList = await new ItemBE().GetItemByFilter(searchText,
                             excludedIds: ids,
-                            id: itemId,
-                            account: account,
                             filter: filter,
-                            objectId: objectId, parentId: parentId);
+                            parentId: parentId);
 
                         return (IList<T>)returnedList;
                     }
@@ -173,7 +169,7 @@ public partial class ServerSelectBE
                 }
             case SearchKinds.Store:
                 {
-                    var list = await new StoreBE().GetStoreBy(searchText, objectId, null);
+                    var list = await new StoreBE().GetStoreBy(searchText);
                     return (IList<T>)list;
                 }
             case SearchKinds.Vat:

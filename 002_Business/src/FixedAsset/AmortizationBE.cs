@@ -250,7 +250,7 @@ namespace Business.FixedAsset
                     if (amort.IsStopped)
                     {
                         // A stopped amortization stops the whole batch, not just its own row.
-                        throw new BEException(amort.Name, BEException.MessageNumber.AmortIsStopped);
+                        throw new BEException(amort.Name, BEException.MessageNumber.AssetIsSold);
                     }
                     amort.Depreciations = amort.Depreciations.Where(o => ((EntityBase)o).Id != Guid.Empty).ToList();
                     DepreciationVO depreciation = new DepreciationVO();
@@ -387,7 +387,7 @@ namespace Business.FixedAsset
         {
             if (depreciation.Amortization.IsStopped)
             {
-                throw new BEException(depreciation.Amortization.Name, BEException.MessageNumber.AmortIsStopped);
+                throw new BEException(depreciation.Amortization.Name, BEException.MessageNumber.AssetIsSold);
             }
 
             depreciation.Amortization.Depreciations = depreciation.Amortization.Depreciations.Where(o => ((EntityBase)o).Id != Guid.Empty).ToList();
@@ -598,7 +598,7 @@ namespace Business.FixedAsset
         {
             if (amort.Parent != null && ((EntityBase)amort).Id == ((EntityBase)amort.Parent).Id)
             {
-                throw new BEException(amort.Code, BEException.MessageNumber.CantSetTowsSameParent);
+                throw new BEException(amort.Code, BEException.MessageNumber.ParentCanNotBeTheSameItem);
             }
 
             if (string.IsNullOrEmpty(((AppBaseEntity)amort).LocalName))
@@ -608,7 +608,7 @@ namespace Business.FixedAsset
 
             if (amort.NodeType == AmortizationVO.NodeTypes.Sub && amort.Parent == null)
             {
-                throw new BEException(amort.Name, BEException.MessageNumber.CantSetTowsSameParent);
+                throw new BEException(amort.Name, BEException.MessageNumber.SelectParent);
             }
 
             if (amort.Depreciations.Sum(o => o.DepreciationAmount) > amort.Amount)

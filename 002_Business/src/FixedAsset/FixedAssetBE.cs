@@ -177,7 +177,7 @@ namespace Business.FixedAsset
                 throw new BEException(fix.Name, BEException.MessageNumber.CanNOTDeleteHaveDependencies);
             // Any recorded depreciation blocks deletion, whether or not it has a voucher.
             if (fix.Depreciations != null && fix.Depreciations.Count > 0)
-                throw new BEException(fix.Name, BEException.MessageNumber.FixedAssetHasDepreciationbutNoVoucher);
+                throw new BEException(fix.Name, BEException.MessageNumber.CanNOTDeleteHaveDependencies);
 
         }
 
@@ -195,7 +195,7 @@ namespace Business.FixedAsset
             // comparison uses the date only.
             DateTime lastDate = depreciation.FixedAsset.Depreciations.OrderBy(x => x.DepreciationDate).ToList()[depreciation.FixedAsset.Depreciations.Count - 1].DepreciationDate;
             if (depreciation.DepreciationDate.Date != lastDate.Date)
-                throw new BEException(depreciation.FixedAsset.Name, BEException.MessageNumber.FixedAssetHasDepreciationbutNoVoucher);
+                throw new BEException(depreciation.FixedAsset.Name, BEException.MessageNumber.CanNotDeleteMiddleDepreciation);
         }
 
         public async Task<string> Persist(IList<FixedAssetVO> fixedAssetList, DateTime calcToDate)
@@ -330,13 +330,13 @@ namespace Business.FixedAsset
         private async Task validation(FixedAssetVO fixedAsset)
         {
             if (fixedAsset.Parent != null && fixedAsset.Id == fixedAsset.Parent.Id)
-                throw new BEException(fixedAsset.Code, BEException.MessageNumber.InvalidAssignedParent);
+                throw new BEException(fixedAsset.Code, BEException.MessageNumber.ParentCanNotBeTheSameItem);
             if (fixedAsset.NodeType == NodeTypes.Sub && fixedAsset.DepreciationAnnualPercentage <= 0)
                 throw new BEException(fixedAsset.Code, BEException.MessageNumber.MustBeGreaterThanZero);
             if (string.IsNullOrEmpty(fixedAsset.LocalName))
                 throw new BEException(fixedAsset.Code, BEException.MessageNumber.FieldIsRequired);
             if (fixedAsset.NodeType == NodeTypes.Sub && fixedAsset.Parent == null)
-                throw new BEException(fixedAsset.Name, BEException.MessageNumber.InvalidAssignedParent);
+                throw new BEException(fixedAsset.Name, BEException.MessageNumber.SelectParent);
             // Total depreciation, including the opening entry, may not exceed the purchase amount.
             if (fixedAsset.Depreciations.Sum(o => o.DepreciationAmount) > fixedAsset.Amount)
                 throw new BEException(fixedAsset.Amount.ToString(), BEException.MessageNumber.DepreciationAmountGreaterThanFixedAsset);

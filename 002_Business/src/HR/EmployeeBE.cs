@@ -6,7 +6,6 @@ using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using AE.EmiratesId.IdCard.DataModels;
-using AE.EmiratesId.IdCard.VerifiedData;
 using Business.Accounts;
 using Business.Commons;
 using Business.Online;
@@ -564,5 +563,21 @@ namespace Business.HR
         
 
 
+
+        /// <summary>
+        /// Employees whose code or name contains the text, and the one of the id, less the excluded ids:
+        /// with Active those still in service, with Resigned those whose service has ended.
+        /// </summary>
+        public async Task<IList<EmployeeVO>> GetEmployeeBy(string searchText, IList<Guid> excludedIds = null, Guid id = default, EmployeeFilters filter = EmployeeFilters.None)
+        {
+            var active = filter.HasFlag(EmployeeFilters.Active);
+            var resigned = filter.HasFlag(EmployeeFilters.Resigned);
+            var condition = active == resigned ? "" : active ? "AND entity.ServiceEndDate IS NULL" : "AND entity.ServiceEndDate IS NOT NULL";
+            return await Data.IndexedObjects.IndexedObjectServices<EmployeeVO>.GetBy(searchText, excludedIds, id, condition);
+        }
+
+        /// <summary>The employees of the filter, as GetEmployeeBy lists them.</summary>
+        public Task<IList<EmployeeVO>> GetEmployeeByFilter(string searchText, IList<Guid> excludedIds = null, Guid id = default, EmployeeFilters filter = EmployeeFilters.None)
+            => GetEmployeeBy(searchText, excludedIds, id, filter);
     }
 }

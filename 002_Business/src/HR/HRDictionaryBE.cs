@@ -360,4 +360,18 @@ public class HRDictionaryBE
         return await _dao.GetLast<HRDictionaryVO>(whereCondition, "", "Number");
     }
 
+
+    /// <summary>
+    /// HR dictionary entries whose code or name contains the text; with a once-off calculation type,
+    /// only the once-off elements of its kind (deduction or allowance). Entries have no cleared mark,
+    /// so both searchClearedItems values list them all.
+    /// </summary>
+    public async Task<IList<HRDictionaryVO>> GetHrDictionaryBy(string searchText, OnceOffCalculationSettingVO.Types? type, Data.VO.Commons.SearchClearedItems searchClearedItems = Data.VO.Commons.SearchClearedItems.Show)
+    {
+        if (type == null)
+            return await Data.IndexedObjects.IndexedObjectServices<HRDictionaryVO>.GetBy(searchText);
+        var kind = new OnceOffCalculationSettingVO { Type = type.Value }.EntityKind == OnceOffCalculationSettingVO.EntityKinds.Deduction
+            ? HRDictionaryVO.EntityKinds.OnceOffDeduction : HRDictionaryVO.EntityKinds.OnceOffAllowance;
+        return await Data.IndexedObjects.IndexedObjectServices<HRDictionaryVO>.GetBy(searchText, condition: "AND entity.EntityKind = :kind", parameters: ("kind", kind));
+    }
 }

@@ -251,7 +251,7 @@ namespace Business.Maintenance
             }
             if (maintenanceContract.MaintenanceContractProperty == null)
             {
-                throw new BEException(maintenanceContract.Code, BEException.MessageNumber.MockEmptyMaintenanceContractProperty);
+                throw new BEException(maintenanceContract.Code, BEException.MessageNumber.PropertyNotSelected);
             }
             if (maintenanceContract.OrderRequest != null && maintenanceContract.OrderRequest.UserEdited == null)
             {

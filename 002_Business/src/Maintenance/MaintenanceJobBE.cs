@@ -224,7 +224,7 @@ public class MaintenanceJobBE
             }
             invoiceCustomer.IsLocked = true;
             invoiceCustomer.Note = invoiceNote;
-            await invoiceBE.Persist(invoiceCustomer, persistDependencies: true);
+            await invoiceBE.Persist(invoiceCustomer, isAutoSave: true);
             // The invoice is read back by code so its items carry the Ids assigned on save.
             // setInvoiceItem_maintenanceStageItem needs those Ids to swap in the stored rows.
             invoiceCustomer = await new Data.DAO.Store.InvoiceDAO().GetInvoiceByCode(invoiceCustomer.Code, invoiceCustomer.InvoiceProperty);
@@ -258,7 +258,7 @@ public class MaintenanceJobBE
 
             invoiceInsurance.IsLocked = true;
             invoiceInsurance.Note = invoiceNote;
-            await invoiceBE.Persist(invoiceInsurance, persistDependencies: true);
+            await invoiceBE.Persist(invoiceInsurance, isAutoSave: true);
             invoiceInsurance = await new Data.DAO.Store.InvoiceDAO().GetInvoiceByCode(invoiceInsurance.Code, invoiceInsurance.InvoiceProperty);
 
             MaintenanceJobInvoiceVO maintenanceJobInvoice = new ();

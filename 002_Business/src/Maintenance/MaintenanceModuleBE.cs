@@ -37,7 +37,7 @@ namespace Business.Maintenance
             // A module may not be its own parent; only the direct parent is compared, so longer
             // cycles are not caught here.
             if (maintenancekind.Parent != null && maintenancekind.Id == maintenancekind.Parent.Id)
-                throw new BEException(maintenancekind.Code.ToString(), BEException.enTypeExecption.SameParent);
+                throw new BEException(maintenancekind.Code.ToString(), BEException.MessageNumber.ParentCanNotBeTheSameItem);
 
             // Unlike job kinds, there is no name-uniqueness check for modules, only that the local
             // name is filled in.
@@ -83,5 +83,9 @@ namespace Business.Maintenance
             return await _dao.DeleteAsync(maintenanceModule);
         }
         //---------------------------------------------------------
+
+        /// <summary>Maintenance modules of every type whose code or name contains the text.</summary>
+        public async Task<IList<MaintenanceModuleVO>> GetMaintenanceModuleBy(string searchText)
+            => await Data.IndexedObjects.IndexedObjectServices<MaintenanceModuleVO>.GetBy(searchText);
     }
 }

@@ -268,7 +268,7 @@ namespace Business.Maintenance
         {
             if (maintenanceRequest.MaintenanceRequestProperty == null)
             {
-                throw new BEException(maintenanceRequest.Code, MessageNumber.NoMaintenanceRequestPropertySelected);
+                throw new BEException(maintenanceRequest.Code, MessageNumber.PropertyNotSelected);
             }
 
             if(maintenanceRequest.MaintenanceElement == null)
@@ -517,5 +517,9 @@ namespace Business.Maintenance
             }
             return maintenanceRequests;
         }
+
+        /// <summary>Maintenance requests whose code or name contains the text.</summary>
+        public async Task<IList<MaintenanceRequestVO>> GetMaintenanceRequestBy(string searchText)
+            => await Data.IndexedObjects.IndexedObjectServices<MaintenanceRequestVO>.GetBy(searchText);
     }
 }

@@ -112,5 +112,9 @@ namespace Business.Maintenance
 
             return currentCulture;
         }
+
+        /// <summary>Maintenance request properties whose code or name contains the text.</summary>
+        public async Task<IList<MaintenanceRequestPropertyVO>> GetMaintenanceRequestPropertyBy(string searchText)
+            => await new MaintenanceRequestPropertyDAO().GetMaintenanceRequestsBy(searchText ?? string.Empty);
     }
 }

@@ -1815,9 +1815,9 @@ namespace Business.Online
 
             var allowedVoucherKindList = new List<Data.VO.Accounts.VoucherVO.VoucherKinds>
             {
-                Data.VO.Accounts.VoucherVO.VoucherKinds.Cash,
-                Data.VO.Accounts.VoucherVO.VoucherKinds.Cheque,
-                Data.VO.Accounts.VoucherVO.VoucherKinds.BankTransfer
+                Data.VO.Accounts.VoucherVO.VoucherKinds.Receipt,
+                Data.VO.Accounts.VoucherVO.VoucherKinds.Payment,
+                Data.VO.Accounts.VoucherVO.VoucherKinds.EntryVoucher
             };
 
             // An empty filter string is passed, so the properties of the whole management context
@@ -2662,9 +2662,9 @@ namespace Business.Online
             {
                 var allowedVoucherKindList = new List<Data.VO.Accounts.VoucherVO.VoucherKinds>
             {
-                Data.VO.Accounts.VoucherVO.VoucherKinds.Cash,
-                Data.VO.Accounts.VoucherVO.VoucherKinds.Cheque,
-                Data.VO.Accounts.VoucherVO.VoucherKinds.BankTransfer
+                Data.VO.Accounts.VoucherVO.VoucherKinds.Receipt,
+                Data.VO.Accounts.VoucherVO.VoucherKinds.Payment,
+                Data.VO.Accounts.VoucherVO.VoucherKinds.EntryVoucher
             };
 
                 var allList = await Data.DAO.Accounts.VoucherPropertiesDAO.GetBy(
@@ -2805,5 +2805,12 @@ namespace Business.Online
 
             return filteredPageRouteList;
         }
+
+        /// <summary>
+        /// Web menu entries whose code or name contains the text. Entries have no cleared mark, so both
+        /// searchClearedItems values list them all.
+        /// </summary>
+        public async Task<IList<WebMenuVO>> GetWebMenuBy(string searchText, Data.VO.Commons.SearchClearedItems searchClearedItems = Data.VO.Commons.SearchClearedItems.Show)
+            => await Data.IndexedObjects.IndexedObjectServices<WebMenuVO>.GetBy(searchText);
     }
 }

@@ -2185,7 +2185,7 @@ namespace Business.RealEstate
                 {
                     lease.EntryVoucher = null;
                 }
-                throw new BEException(voucherCode, BEException.MessageNumber.AccountAndCustomerSuppliersRequired);
+                throw new BEException(voucherCode, BEException.MessageNumber.AcountIsNull);
             }
             if (lease.EntryVoucher.VoucherItems.Count == 0)
             {
@@ -2331,7 +2331,7 @@ namespace Business.RealEstate
 
             if (lease.Tenant == null)
             {
-                throw new BEException(lease.Code, BEException.MessageNumber.LeaseWithoutCustomer);
+                throw new BEException(lease.Code, BEException.MessageNumber.NoClientSelected);
 
             }
 

@@ -64,14 +64,14 @@ namespace Business.RealEstate
 
             // Rejects a node that is its own parent. Deeper cycles are not checked here.
             if (realEstate.Parent != null && realEstate.Id == realEstate.Parent.Id)
-                throw new BEException(realEstate.Code, BEException.MessageNumber.ParentCanNotBeSameAccount);
+                throw new BEException(realEstate.Code, BEException.MessageNumber.ParentCanNotBeTheSameItem);
             // A MasterAccount node must have a parent.
             if (realEstate.NodeType == RealEstateVO.NodeTypes.MasterAccount && realEstate.Parent == null)
-                throw new BEException(realEstate.Name, BEException.MessageNumber.ParentCanNotBeSameAccount);
+                throw new BEException(realEstate.Name, BEException.MessageNumber.SelectParent);
             if (await dao.isCodeExist(realEstate))
                 throw new BEException(realEstate.Name, BEException.MessageNumber.CodeExist);
             if (string.IsNullOrEmpty(realEstate.LocalName))
-                throw new BEException(realEstate.Code, BEException.MessageNumber.LocalNameIsRequired);
+                throw new BEException(realEstate.Code, BEException.MessageNumber.NameIsEmpty);
         }
 
         public async Task<string> Delete(RealEstateVO realEstate)
@@ -192,5 +192,9 @@ namespace Business.RealEstate
 
 
 
+
+        /// <summary>Real estates whose code or name contains the text, less the excluded ids.</summary>
+        public async Task<IList<RealEstateVO>> GetRealEstateBy(string searchText, IList<Guid> excludedIds = null)
+            => (await new RealEstateDAO().GetAll(searchText ?? string.Empty)).Where(r => excludedIds == null || !excludedIds.Contains(r.Id)).ToList();
     }
 }

@@ -36,5 +36,9 @@ namespace Business.RealEstate
                 template.Number = await dao.GetLastNumber();
             return await dao.PersistAsync(template);
         }
+
+        /// <summary>Contract templates whose code or name contains the text.</summary>
+        public async Task<IList<RealEstateTemplateVO>> GetRealEstateTemplateBy(string searchText)
+            => await new RealEstateTemplateDAO().GetBy(searchText ?? string.Empty);
     }
 }

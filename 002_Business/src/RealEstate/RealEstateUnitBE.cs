@@ -265,5 +265,9 @@ namespace Business.RealEstate
 
 			return realDatesEstateUnitsLabel;
 		}
+
+        /// <summary>Real estate units whose code or name contains the text.</summary>
+        public async Task<IList<RealEstateUnitVO>> GetRealEstateUnitBy(string searchText)
+            => await Data.IndexedObjects.IndexedObjectServices<RealEstateUnitVO>.GetBy(searchText);
 	}
 }

@@ -74,7 +74,7 @@ namespace Business.Settings
                 throw new BEException(financialYear.Code, BEException.MessageNumber.CodeExist);
 
             if (string.IsNullOrEmpty(financialYear.LocalName))
-                throw new BEException(financialYear.Code, BEException.MessageNumber.NameRequired);
+                throw new BEException(financialYear.Code, BEException.MessageNumber.NameIsEmpty);
         }
 
         public async Task<string> Delete(FinancialYearVO financialYear)

@@ -15,7 +15,7 @@ namespace Business.Settings
             // This check only refuses when more than one row already exists.
             if (await voucherSettingsDAO.GetRowsCount() > 1)
             {
-                throw new BEException("", BEException.MessageNumber.MoreThanTenant);
+                throw new BEException("", BEException.MessageNumber.OnlyOneIsDefault);
             }
             string result = await voucherSettingsDAO.PersistAsync(voucherSettings);
             // The global auto-post flag and the lease settings are refreshed only after a

@@ -69,7 +69,7 @@ namespace Business.Store
 
                 if (invoiceItem.ItemPrice < 0)
                 {
-                    throw new BEException(invoiceItem.Item?.Name, BEException.MessageNumber.PriceNeedsToBeGreaterThanZero);
+                    throw new BEException(invoiceItem.Item?.Name, BEException.MessageNumber.MustBeGreaterThanZero);
                 }
 
                 if (!string.IsNullOrEmpty(invoiceItem.Note) && invoiceItem.Note.Length > 255)
@@ -204,7 +204,7 @@ namespace Business.Store
                                 if (await daoItemSerialNumber.isSerialNumberExist(invoiceItem.Id, itemSerialNummbers))
                                 {
                                     throw new BEException(
-                                        $"{invoiceItem.Item.Name}", BEException.MessageNumber.ItemExist);
+                                        $"{invoiceItem.Item.Name}", BEException.MessageNumber.ItemOrStoreAlreadyExist);
                                 }
                             }
                         }
@@ -296,7 +296,7 @@ namespace Business.Store
                 {
                     throw new BEException($"Row: {invoiceItem.ItemSequence} \nProject ", BEException.MessageNumber.FieldIsNull);
                 }
-                if (invoiceItem.Project?.CostCenterMandatory == true && invoiceItem.CostCenter == null)
+                if (invoiceItem.Project?.CostCenterMandatory == Data.VO.Commons.CommonVO.ToggleOption.Yes && invoiceItem.CostCenter == null)
                 {
                     throw new BEException($"Row: {invoiceItem.ItemSequence} \nCost Center ", BEException.MessageNumber.FieldIsNull);
                 }
@@ -322,7 +322,7 @@ namespace Business.Store
 
             if (invoice.InvoiceItems.Count == 0)
             {
-                throw new BEException("", BEException.MessageNumber.ItemIsNull);
+                throw new BEException("", BEException.MessageNumber.NoItemInserted);
             }
 
             // Any row with a tax percentage over 100 rejects the whole invoice. Exactly 100 is
@@ -338,7 +338,7 @@ namespace Business.Store
             {
                 if (invoice.AccountCredit == null)
                 {
-                    throw new BEException("", BEException.MessageNumber.NoInvoiceId);
+                    throw new BEException("", BEException.MessageNumber.AccountCreditIsNull);
                 }
             }
 
@@ -366,7 +366,7 @@ namespace Business.Store
             if (invoice.Type != InvoiceVO.InvoiceTypes.SalesOrder && invoice.Type != InvoiceVO.InvoiceTypes.PurchaseOrder && invoice.TotalGross == 0
                 && invoice.Kind != Kinds.Packing && invoice.Kind != Kinds.Production)
             {
-                throw new BEException("", BEException.MessageNumber.TotalGrossIsZero);
+                throw new BEException("", BEException.MessageNumber.MustBeGreaterThanZero);
             }
 
             if (invoice.InvoiceItems.Any(o => o.Unit == null))
@@ -376,7 +376,7 @@ namespace Business.Store
 
             if (invoice.Kind == Kinds.Packing && invoice.Kind == Kinds.Production && invoice.AccountCredit == null)
             {
-                throw new BEException("", BEException.MessageNumber.NoInvoiceId);
+                throw new BEException("", BEException.MessageNumber.AccountCreditIsNull);
             }
 
             if (invoice.Type != InvoiceVO.InvoiceTypes.StockTransfer
@@ -384,7 +384,7 @@ namespace Business.Store
 
                 && invoice.AccountDebit == null && invoice.Kind != Kinds.ItemOpeningBalance)
             {
-                throw new BEException("", BEException.MessageNumber.NoInvoiceId);
+                throw new BEException("", BEException.MessageNumber.AccountDebitIsNull);
             }
 
             // This runs before ClientName is filled from CustomerSupplier further down, so a

@@ -239,7 +239,7 @@ namespace Business.Store
                                 // available balance in main units.
                                 if (!invoice.InvoiceOnHold && invoiceItem.Id == Guid.Empty && invItemBalance < invoiceItem.MainQuantity)
                                 {
-                                    throw new BEException(invoiceItem.Item.Name + " Balance : " + invItemBalance.ToString(), BEException.ExceptionTypes.INVENTORY_ITEM_BALANCE);
+                                    throw new BEException(invoiceItem.Item.Name + " Balance : " + invItemBalance.ToString(), BEException.MessageNumber.NoQuantityInStock);
                                 }
 
                                 if (invoiceItem.Id != Guid.Empty)
@@ -251,7 +251,7 @@ namespace Business.Store
                                     {
                                         if (invoiceItem.Invoice.IsPost)
                                         {
-                                            throw new BEException(invoiceItem.Item.Name, BEException.ExceptionTypes.INVENTORY_ITEM_BALANCE);
+                                            throw new BEException(invoiceItem.Item.Name, BEException.MessageNumber.NoQuantityInStock);
                                         }
 
                                     }
@@ -266,7 +266,7 @@ namespace Business.Store
                                 {
                                     if (invoiceItem.Invoice.IsDeleted)
                                     {
-                                        throw new BEException(invoiceItem.Item.Name, BEException.ExceptionTypes.INVENTORY_ITEM_BALANCE);
+                                        throw new BEException(invoiceItem.Item.Name, BEException.MessageNumber.NoQuantityInStock);
                                     }
                                 }
                             }

@@ -15,6 +15,7 @@ using Newtonsoft.Json;
 using NHibernate.Criterion;
 using Data.DAO.Commons;
 using Data.DAO;
+using VeriFonePayment;
 
 namespace Business.Store
 {
@@ -296,7 +297,7 @@ namespace Business.Store
                 // export, and the caller sees that change.
                 invoice.InvoiceItems = invoice.InvoiceItems.Where(o => o.Item != null).ToList();
                 if (invoice.InvoiceItems.Count == 0)
-                    throw new BEException("", BEException.MessageNumber.ThereIsNoDataToExport);
+                    throw new BEException("", BEException.MessageNumber.GridIsEmpty);
                 var worksheet = workbook.Worksheets.Add("Invoice Items List");
                 worksheet.Cell("A1").Value = "invoiceCode";
                 worksheet.Cell("B1").Value = "BookNumber";

@@ -155,7 +155,7 @@ namespace Business.Store
             string msg = "";
             if (invoiceItem.Store == null)
             {
-                throw new BEException("", BEException.eType.EmptyStore);
+                throw new BEException("", BEException.MessageNumber.StoreIsNull);
             }
             InvoiceItemMovementDAO daoInvoiceItemMovement = new InvoiceItemMovementDAO();
 

@@ -68,15 +68,15 @@ namespace Business.Store
 
                 if (string.IsNullOrEmpty(Convert.ToString(dr["ItemCode"])))
                 {
-                    throw new BEException(Convert.ToString(dr["invoiceCode"]), BEException.Reasons.CodeItemDoesnotExist);
+                    throw new BEException(Convert.ToString(dr["invoiceCode"]), BEException.MessageNumber.ObjectDoesnotExsit);
                 }
                 if (string.IsNullOrEmpty(Convert.ToString(dr["StoreCode"])))
                 {
-                    throw new BEException(Convert.ToString(dr["invoiceCode"]), BEException.Reasons.NoStoreChoosen);
+                    throw new BEException(Convert.ToString(dr["invoiceCode"]), BEException.MessageNumber.StoreIsNull);
                 }
                 if (string.IsNullOrEmpty(Convert.ToString(dr["UnitCode"])))
                 {
-                    throw new BEException(Convert.ToString(dr["invoiceCode"]), BEException.Reasons.UnitNotFound);
+                    throw new BEException(Convert.ToString(dr["invoiceCode"]), BEException.MessageNumber.UnitIsNull);
                 }
             }
             costCenterCodes = costCenterCodes.Distinct().ToList();
@@ -89,7 +89,7 @@ namespace Business.Store
             // later, per row.
             if (stores.Count == 0)
             {
-                throw new BEException("Please Add Stores", BEException.Reasons.NoStoreChoosen);
+                throw new BEException("Please Add Stores", BEException.MessageNumber.StoreIsNull);
             }
             taxCodes = taxCodes.Distinct().ToList();
             var taxs = await new TaxDAO().GetTaxsBy(taxCodes, true);
@@ -181,7 +181,7 @@ namespace Business.Store
                         msg.Append($"\n, {currentCode}");
                     }
                 }
-                throw new BEException(msg.ToString(), BEException.Reasons.CodeItemDoesnotExist);
+                throw new BEException(msg.ToString(), BEException.MessageNumber.ObjectDoesnotExsit);
             }
             AccountVO account;
             InvoiceVO currentInvoice;
@@ -266,12 +266,12 @@ namespace Business.Store
                         invoiceItem.Item = items.FirstOrDefault(o => o.Code == Convert.ToString(dr["ItemCode"]));
                         if (invoiceItem.Item == null)
                         {
-                            throw new BEException(Convert.ToString(dr["ItemCode"]), BEException.Reasons.CodeItemDoesnotExist);
+                            throw new BEException(Convert.ToString(dr["ItemCode"]), BEException.MessageNumber.ObjectDoesnotExsit);
                         }
                         invoiceItem.Store = stores.FirstOrDefault(o => o.Code == Convert.ToString(dr["StoreCode"]));
                         if (invoiceItem.Store == null)
                         {
-                            throw new BEException(Convert.ToString(dr["StoreCode"]), BEException.Reasons.NoStoreChoosen);
+                            throw new BEException(Convert.ToString(dr["StoreCode"]), BEException.MessageNumber.ObjectDoesnotExsit);
                         }
                         invoiceItem.CostCenter = costCenters.FirstOrDefault(o => o.Code == Convert.ToString(dr["CostCenterCode"]));
                         invoiceItem.Tax = taxs.FirstOrDefault(o => o.Code == Convert.ToString(dr["TaxCode"]));
@@ -280,7 +280,7 @@ namespace Business.Store
                         // the item aborts the whole import.
                         if (invoiceItem.Unit == null || invoiceItem.Item.Units.FirstOrDefault(o => o.Unit.Id == invoiceItem.Unit.Id) == null)
                         {
-                            throw new BEException($"Unit Code:{invoiceItem.Unit?.Code} for Invoice: {currentInvoice.Code}, Item: {invoiceItem.Item.Code}: {invoiceItem.Item.Name}", BEException.Reasons.UnitNotFound);
+                            throw new BEException($"Unit Code:{invoiceItem.Unit?.Code} for Invoice: {currentInvoice.Code}, Item: {invoiceItem.Item.Code}: {invoiceItem.Item.Name}", BEException.MessageNumber.ObjectDoesnotExsit);
                         }
                         invoiceItem.Quantity = Convert.ToDecimal(dr["ItemQuantity"]);
                         invoiceItem.ItemPrice = Convert.ToDecimal(dr["ItemPrice"]);

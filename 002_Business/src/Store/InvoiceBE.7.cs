@@ -308,7 +308,7 @@ namespace Business.Store
             // voucher code.
             if ((invoice.Voucher != null) && !(await beVoucher.voucherUnpost(invoice.Voucher)))
             {
-                throw new BEException(invoice.Voucher.Code.ToString(), (int)BEException.ExceptionCodes.LinkedWithOtherData);
+                throw new BEException(invoice.Voucher.Code.ToString(), (int)BEException.MessageNumber.CanNOTDeleteHaveDependencies);
             }
             // Stock lines are reverted only for an invoice that was posted.
             if (invoice.IsPost)

@@ -256,7 +256,7 @@ namespace Business.Store
                 {
                     Int64 sourceMoves = await dao.GetInvoiceItemSourceCountBy(invoiceItem);
                     if (sourceMoves > 0)
-                        throw new BEException(invoice.Code, BEException.MessageNumber.ItemHasSourceMovement);
+                        throw new BEException(invoice.Code, BEException.MessageNumber.ItemHasMovement);
                 }
             }
 
@@ -560,7 +560,7 @@ namespace Business.Store
             // stock.
             if (qnt > 0)
             {
-                throw new BEException((invoiceItem.Item.Code + " : " + invoiceItem.Item.Name), BEException.MessageNumber.ItemCountNotEnough);
+                throw new BEException((invoiceItem.Item.Code + " : " + invoiceItem.Item.Name), BEException.MessageNumber.NoQuantityInStock);
             }
 
             return ret;

@@ -704,13 +704,13 @@ namespace Business.Store
                                                                                  , Guid? itemClass
                                                                                  , BranchVO branch
                                                                                  , InvoiceVO.Kinds? kind
-                                                                                 , IList<Guid> userIds
-                                                                                 , IList<Guid> representativeIdList
-                                                                                 , InvoicePropertiesVO invoiceProperty
-                                                                                 , IList<Guid> groupIds
-                                                                                 , IList<InvoiceVO.InvoiceTypes> invoiceTypes
-                                                                                 , string clientName
-                                                                                 , CustomerSupplierVO customerSupplier)
+                                                                                 , IList<Guid> userIds = null
+                                                                                 , IList<Guid> representativeIdList = null
+                                                                                 , InvoicePropertiesVO invoiceProperty = null
+                                                                                 , IList<Guid> groupIds = null
+                                                                                 , IList<InvoiceVO.InvoiceTypes> invoiceTypes = null
+                                                                                 , string clientName = null
+                                                                                 , CustomerSupplierVO customerSupplier = null)
         {
             IList spResult = await new InvoiceItemMovementDAO().GetItemMovementSummaryBy
                 (from, to, itemIds, store, itemGroup, itemClass, branch, kind, userIds, representativeIdList, invoiceProperty, groupIds, invoiceTypes, clientName, customerSupplier);

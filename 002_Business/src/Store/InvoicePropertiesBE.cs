@@ -58,10 +58,10 @@ namespace Business.Store
 
 
                 if (property.AutoFollowup && property.UserFollowup == null)
-                    throw new BEException(property.Code, BEException.MessageNumber.UserFollowupIsNotFound);
+                    throw new BEException(property.Code, BEException.MessageNumber.UserNameIsRequired);
 
                 if (await dao.CheckCode(property))
-                    throw new BEException(property.Code, BEException.MessageNumber.InvoiceCodeFound);
+                    throw new BEException(property.Code, BEException.MessageNumber.CodeExist);
 
                 // Tips need a tip item, and any tip item set, active or not, must have a sale
                 // account.
@@ -78,7 +78,7 @@ namespace Business.Store
                 // Only one default may exist for the checks that CheckIsUniqueDefault applies.
                 // IsDefault uses 1 for true.
                 if (property.IsDefault == 1 && await dao.CheckIsUniqueDefault(property))
-                    throw new BEException(property.Code, BEException.MessageNumber.DefaltIsFound);
+                    throw new BEException(property.Code, BEException.MessageNumber.OnlyOneIsDefault);
 
                 // A default touch-screen property is always forced to be point of sale. Any
                 // default property is never manufacturing.
@@ -421,7 +421,7 @@ namespace Business.Store
             public async Task<string> Delete(InvoicePropertiesVO invoiceProp)
             {
                 if (invoiceProp.IsDefault == 1)
-                    throw new BEException(invoiceProp.Name, BEException.MessageNumber.CannotDeleteDefault);
+                    throw new BEException(invoiceProp.Name, BEException.MessageNumber.CanNOTDeleteDefaultProperty);
 
                 return await dao.DeleteAsync(invoiceProp);
             }
@@ -488,5 +488,13 @@ namespace Business.Store
 
                 }
             }
+
+        /// <summary>
+        /// The invoice properties of no branch and of the branch given (all with none). Properties have
+        /// no cleared mark, so both searchClearedItems values list them all.
+        /// </summary>
+        public async Task<IList<InvoicePropertiesVO>> GetInvoicePropertiesList(Guid? branchId, Data.VO.Commons.SearchClearedItems searchClearedItems = Data.VO.Commons.SearchClearedItems.Show)
+            => await Data.IndexedObjects.IndexedObjectServices<InvoicePropertiesVO>.GetBy(string.Empty, condition: "AND (entity.Branch IS NULL OR entity.Branch.Id = :branchId OR 1 = :allBranches)",
+                parameters: new (string, object)[] { ("branchId", branchId ?? Guid.Empty), ("allBranches", branchId == null ? 1 : 0) });
         }
 }

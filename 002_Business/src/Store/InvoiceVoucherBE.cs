@@ -23,7 +23,7 @@ namespace Business.Store
             // before any query runs, even when a ready-made list is passed in.
             if (customerSupplier == null)
             {
-                throw new BEException("", BEException.ExceptionKinds.customerSupplierIsRequired);
+                throw new BEException("", BEException.MessageNumber.NoClientSelected);
             }
 
             List<InvoiceVoucherVO> invoiceVoucherList = new List<InvoiceVoucherVO>();
@@ -165,7 +165,7 @@ namespace Business.Store
         /// </summary>
         public async Task<IList<InvoiceVoucherVO>> GetInvoiceVouchersAgingReportBy(InvoiceVoucherVO.DateSearch dateSearch, DateTime from, DateTime to, InvoiceVO.Kinds? kind,
             BranchVO branch, Guid? currency, CostCenterVO costCenter, string clientName, string bookNumber, string document, string note, PaymentStatuses? paymentStatus,
-            int daysPeriodAging, int countPeriod, Data.VO.Accounts.Representative.RepresentativeVO representative)
+            int daysPeriodAging, int countPeriod, Data.VO.Accounts.Representative.RepresentativeVO representative = null)
         {
             IList<InvoiceVoucherVO> invoiceVouchers = new List<InvoiceVoucherVO>();
 
@@ -239,8 +239,8 @@ namespace Business.Store
         /// balance.
         /// </summary>
         public async Task<IList<InvoiceVoucherReportVO>> GetInvoicePaymentSummary(InvoiceVoucherVO.DateSearch dateSearch, DateTime from, DateTime to, InvoiceVO.Kinds? kind,
-            BranchVO branch, Guid? currency, CostCenterVO costCenter, string clientName, string bookNumber, string document, string note, PaymentStatuses? paymentStatus, PaymentStatusReport? secondPaymentStatus,
-            IList<Guid> userIds, InvoiceVO.ReturnInvoiceViews returnInvoiceView, CustomerSupplierVO customerSupplier, VoucherVO.VoucherKinds? voucherKind)
+            BranchVO branch, Guid? currency, CostCenterVO costCenter = null, string clientName = null, string bookNumber = null, string document = null, string note = null, PaymentStatuses? paymentStatus = null, PaymentStatusReport? secondPaymentStatus = null,
+            IList<Guid> userIds = null, InvoiceVO.ReturnInvoiceViews returnInvoiceView = default, CustomerSupplierVO customerSupplier = null, VoucherVO.VoucherKinds? voucherKind = null)
         {
             IList<InvoiceVoucherReportVO> invoiceVoucherReportList = new List<InvoiceVoucherReportVO>();
 

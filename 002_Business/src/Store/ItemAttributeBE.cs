@@ -35,9 +35,9 @@ namespace Business.Store
         {
             ItemAttributeDAO dao = new ItemAttributeDAO();
             if (await dao.isCodeExist(item))
-                throw new BEException(item.Code.ToString(), (int)BEException.MessageNumber.CodeIsExist);
+                throw new BEException(item.Code.ToString(), (int)BEException.MessageNumber.CodeExist);
             if (item.LocalName == "")
-                throw new BEException(item.Code.ToString(), (int)BEException.MessageNumber.EmptyName);
+                throw new BEException(item.Code.ToString(), (int)BEException.MessageNumber.NameIsEmpty);
             if (await dao.isNameExist(item))
                 throw new BEException(item.Code.ToString(), BEException.MessageNumber.NameIsExist);
 
@@ -78,5 +78,9 @@ namespace Business.Store
             }
             return units;
         }
+
+        /// <summary>Item attributes of every kind whose code or name contains the text.</summary>
+        public async Task<IList<ItemAttributeVO>> GetItemAttributeListBy(string searchText)
+            => await Data.IndexedObjects.IndexedObjectServices<ItemAttributeVO>.GetBy(searchText);
     }
 }

@@ -1819,7 +1819,7 @@ namespace Business.Store
                 throw new BEException(item.Code, BEException.MessageNumber.SizeIsNull);
 
             if (string.IsNullOrEmpty(item.LocalName) || string.IsNullOrEmpty(item.EnglishName))
-                throw new BEException(item.Code, BEException.MessageNumber.NameIsNull);
+                throw new BEException(item.Code, BEException.MessageNumber.NameIsEmpty);
             if (itemSetting.NoDuplicateItemName == true)
             {
                 if (await _dao.IsNameExist(item))
@@ -1827,7 +1827,7 @@ namespace Business.Store
             }
 
             if (await daoItemUnit.IsBarCodeExist(item.Code, Guid.Empty, item.Id))
-                throw new BEException(item.Name, BEException.MessageNumber.RepeatedBarcode);
+                throw new BEException(item.Name, BEException.MessageNumber.CodeExist);
 
             if (await _dao.CheckNumber(item.Id, item.Number))
                 throw new BEException(item.Name, BEException.MessageNumber.NumerExist);
@@ -1836,12 +1836,12 @@ namespace Business.Store
                 throw new BEException(item.Name, BEException.MessageNumber.ClassNotSelected);
 
             if (item.ItemGroup == null)
-                throw new BEException(item.Name, BEException.MessageNumber.GroupNotSelected);
+                throw new BEException(item.Name, BEException.MessageNumber.GroupNotExist);
 
             if (item.PerpetualItemAccount == true)
             {
                 if (item.CostAccount == null || item.StockAccount == null)
-                    throw new BEException(item.Name, BEException.MessageNumber.AccountNotSelected);
+                    throw new BEException(item.Name, BEException.MessageNumber.CostOrStockAccountISNOTSelected);
             }
 
             if (item.ItemSequence == 0)
@@ -1850,7 +1850,7 @@ namespace Business.Store
             // Exactly one unit must have a conversion rate of 1. That unit is the main unit, and
             // other code relies on it with Single and First.
             if (item.Units.Where(o => o.ConversionRate == 1).ToList().Count > 1)
-                throw new BEException(item.Name, BEException.MessageNumber.MoreThanOneUnitInSameConversionRate);
+                throw new BEException(item.Name, BEException.MessageNumber.MustBeOneUnitWithConversionRate);
             if (item.Units.Where(o => o.ConversionRate == 1).ToList().Count < 1)
                 throw new BEException(item.Name, BEException.MessageNumber.MustBeOneUnitWithConversionRate);
 
@@ -1870,7 +1870,7 @@ namespace Business.Store
             foreach (ItemUnitVO unit in item.Units)
             {
                 if (item.Units.Count(o => o.BarCode.Equals(unit.BarCode)) > 1)
-                    throw new BEException(" Unit " + unit.Name + ", BarCode :" + unit.BarCode, BEException.MessageNumber.RepeatedBarcode);
+                    throw new BEException(" Unit " + unit.Name + ", BarCode :" + unit.BarCode, BEException.MessageNumber.CodeExist);
 
                 var isDuplicateBarCode = !seenBarCodeList.Add(unit.BarCode);
 
@@ -1878,10 +1878,10 @@ namespace Business.Store
                     isDuplicateBarCode = await daoItemUnit.IsBarCodeExist(unit.BarCode, unit.Id, item.Id);
 
                 if (isDuplicateBarCode)
-                    throw new BEException(" Unit " + unit.Name + ", BarCode :" + unit.BarCode, BEException.MessageNumber.RepeatedBarcode);
+                    throw new BEException(" Unit " + unit.Name + ", BarCode :" + unit.BarCode, BEException.MessageNumber.CodeExist);
 
                 if (unit.ConversionRate <= 0)
-                    throw new BEException(unit.BarCode + " : " + unit.Name, BEException.MessageNumber.TherIsItemUntZeroCount);
+                    throw new BEException(unit.BarCode + " : " + unit.Name, BEException.MessageNumber.MustBeGreaterThanZero);
             }
 
             if (itemSetting.EnforceSalePriceMoreCost == true)
@@ -2623,7 +2623,7 @@ namespace Business.Store
         public string ExportaddOnsListToExcel(string selectedFolderPath, IList<Data.VO.Store.AddOnsVO> addOnsList)
         {
             if (addOnsList == null || addOnsList.Count <= 0)
-                throw new BEException("addOnsList", BEException.MessageNumber.NoRecordIsDefined);
+                throw new BEException("addOnsList", BEException.MessageNumber.GridIsEmpty);
 
             using (var wb = new XLWorkbook())
             {
@@ -2818,5 +2818,16 @@ namespace Business.Store
             else
                 addOns.ItemPrice = amount;
         }
+
+        /// <summary>
+        /// Items whose code, name or barcode contains the text, of the group given by parentId (all with
+        /// none), of the filter, less the excluded ids: the lookup's list through GetBy.
+        /// </summary>
+        public async Task<IList<ItemVO>> GetItemBy(string searchText, IList<Guid> excludedIds = null, ItemVO.Filters filter = ItemVO.Filters.None, Guid? parentId = null)
+            => await GetBy(parentId ?? Guid.Empty, searchText ?? string.Empty, filter: filter, excludeIds: excludedIds);
+
+        /// <summary>The items of the filter (services, labour, serial items), as GetItemBy lists them.</summary>
+        public Task<IList<ItemVO>> GetItemByFilter(string searchText, IList<Guid> excludedIds = null, ItemVO.Filters filter = ItemVO.Filters.None, Guid? parentId = null)
+            => GetItemBy(searchText, excludedIds, filter, parentId);
     }
 }

@@ -436,15 +436,15 @@ namespace Business.Store
 
                 if (string.IsNullOrEmpty(Convert.ToString(dr["ItemCode"])))
                 {
-                    throw new BEException(Convert.ToString(dr["OrderCode"]), BEException.MessageNumber.ItemNotFound);
+                    throw new BEException(Convert.ToString(dr["OrderCode"]), BEException.MessageNumber.ObjectDoesnotExsit);
                 }
                 if (string.IsNullOrEmpty(Convert.ToString(dr["StoreCode"])))
                 {
-                    throw new BEException(Convert.ToString(dr["OrderCode"]), BEException.MessageNumber.StoreNotFound);
+                    throw new BEException(Convert.ToString(dr["OrderCode"]), BEException.MessageNumber.StoreIsNull);
                 }
                 if (string.IsNullOrEmpty(Convert.ToString(dr["UnitCode"])))
                 {
-                    throw new BEException(Convert.ToString(dr["OrderCode"]), BEException.MessageNumber.UnitNotFound);
+                    throw new BEException(Convert.ToString(dr["OrderCode"]), BEException.MessageNumber.UnitIsNull);
                 }
             }
 
@@ -457,7 +457,7 @@ namespace Business.Store
             IList<StoreVO> stores = await new StoreDAO().GetListBy(StoreVO.Kinds.Store, storeCodes);
             if (stores.Count == 0)
             {
-                throw new BEException("Please Add Stores", BEException.MessageNumber.StoreNotFound);
+                throw new BEException("Please Add Stores", BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
             taxCodes = taxCodes.Distinct().ToList();
@@ -609,13 +609,13 @@ namespace Business.Store
                     orderItem.Item = items.FirstOrDefault(o => o.Code == Convert.ToString(dr["ItemCode"]));
                     if (orderItem.Item == null)
                     {
-                        throw new BEException(Convert.ToString(dr["ItemCode"]), BEException.MessageNumber.ItemNotFound);
+                        throw new BEException(Convert.ToString(dr["ItemCode"]), BEException.MessageNumber.ObjectDoesnotExsit);
                     }
 
                     orderItem.Store = stores.FirstOrDefault(o => o.Code == Convert.ToString(dr["StoreCode"]));
                     if (orderItem.Store == null)
                     {
-                        throw new BEException(Convert.ToString(dr["StoreCode"]), BEException.MessageNumber.StoreNotFound);
+                        throw new BEException(Convert.ToString(dr["StoreCode"]), BEException.MessageNumber.ObjectDoesnotExsit);
                     }
 
                     orderItem.CostCenter = costCenters.FirstOrDefault(o => o.Code == Convert.ToString(dr["CostCenterCode"]));
@@ -627,7 +627,7 @@ namespace Business.Store
                     orderItem.Unit = units.FirstOrDefault(o => o.Code == Convert.ToInt32(dr["UnitCode"]));
                     if (orderItem.Unit == null)
                     {
-                        throw new BEException(Convert.ToString(dr["UnitCode"]), BEException.MessageNumber.UnitNotFound);
+                        throw new BEException(Convert.ToString(dr["UnitCode"]), BEException.MessageNumber.ObjectDoesnotExsit);
                     }
 
                     orderItem.Quantity = Convert.ToDecimal(dr["ItemQuantity"]);
@@ -709,12 +709,12 @@ namespace Business.Store
 
             if (order.AccountClient == null)
             {
-                throw new BEException(order.Code, BEException.MessageNumber.AccountClientIsNeeded);
+                throw new BEException(order.Code, BEException.MessageNumber.AddClient);
             }
 
             if (order.OrderItems.Count == 0)
             {
-                throw new BEException(order.Code, BEException.MessageNumber.ItemNotFound);
+                throw new BEException(order.Code, BEException.MessageNumber.NoItemInserted);
             }
 
             // A table order without a cost center takes the table's cost center. When the table
@@ -1375,7 +1375,7 @@ namespace Business.Store
                 order.OrderItems = order.OrderItems.Where(o => o.Item != null).ToList();
                 if (order.OrderItems.Count == 0)
                 {
-                    throw new BEException("", BEException.MessageNumber.ItemNotFound);
+                    throw new BEException("", BEException.MessageNumber.NoItemInserted);
                 }
                 var grn = workbook.Worksheets.Add("Order Items List");
                 grn.Cell("A1").Value = "OrderCode";

@@ -45,7 +45,7 @@ namespace Business.Store
             // Default templates, IsDefault equal to 1, can never be deleted.
             if (orderProp.IsDefault == 1)
             {
-                throw new BEException(orderProp.Name, BEException.MessageNumber.DeafultNotAllowedOperation);
+                throw new BEException(orderProp.Name, BEException.MessageNumber.CanNOTDeleteDefaultProperty);
             }
             return await dao.DeleteAsync(orderProp);
         }

@@ -385,11 +385,11 @@ namespace Business.Store
             // The code must be unique. The duplicate code itself is the message.
             if (await dao.isCodeExist(stockTransfer))
             {
-                throw new BEException(stockTransfer.Code);
+                throw new BEException(stockTransfer.Code, BEException.MessageNumber.CodeExist);
             }
             if (stockTransfer.TransferItems.Count == 0)
             {
-                throw new BEException("", BEException.MessageNumber.AddAtLeastOneRowToTableValidation);
+                throw new BEException("", BEException.MessageNumber.NoItemInserted);
             }
             if (stockTransfer.TransferItems.Any(o=>o.Unit == null))
             {
@@ -479,7 +479,7 @@ namespace Business.Store
             if (curItemBalance - invoiceItem.Quantity < 0)
             {
 
-                throw new BEException(invoiceItem.Item.Name, BEException.MessageNumber.TheBalanceNotSufficientForTheItemRequested);
+                throw new BEException(invoiceItem.Item.Name, BEException.MessageNumber.NoQuantityInStock);
             }
         }
         /// <summary>

@@ -50,7 +50,7 @@ namespace Business.Store
             {
                 throw new BEException(property.NameDisplay, BEException.MessageNumber.NameIsExist);
             }
-            if (await _dao.CheckCode(property)) { throw new BEException(property.Name, BEException.MessageNumber.ThisCodeAlreadyExist); }
+            if (await _dao.CheckCode(property)) { throw new BEException(property.Name, BEException.MessageNumber.CodeExist); }
             if (await _dao.CheckIsUniqueDefault(property)) { throw new BEException(property.Name, BEException.MessageNumber.OnlyOneIsDefault); }
             // A template without an id number gets the next one here, after the uniqueness checks
             // have already run.

@@ -65,15 +65,15 @@ namespace Business.Store
         {
 
             // A node cannot be its own parent.
-            if (store.Parent != null && store.Id == store.Parent.Id) { throw new BEException(store.Code.ToString(), BEException.MessageNumber.SametreeCanNotBaSib); }
+            if (store.Parent != null && store.Id == store.Parent.Id) { throw new BEException(store.Code.ToString(), BEException.MessageNumber.ParentCanNotBeTheSameItem); }
             if (string.IsNullOrEmpty(store.LocalName)) { throw new BEException(store.Name, BEException.MessageNumber.FieldIsRequired); }
-            if (await dao.isCodeExist(store)) { throw new BEException(store.Code.ToString(), BEException.MessageNumber.ThisCodeAlreadyExist); }
+            if (await dao.isCodeExist(store)) { throw new BEException(store.Code.ToString(), BEException.MessageNumber.CodeExist); }
 
             // The main-store check applies only to new records (empty Id); Number is assigned only
             // to new records as well.
             if (store.Id == Guid.Empty && await dao.isMainStoreExist(store))
             {
-                throw new BEException(store.Code.ToString(), BEException.MessageNumber.MainStoreExist);
+                throw new BEException(store.Code.ToString(), BEException.MessageNumber.OnlyOneIsDefault);
             }
             if (store.Id == Guid.Empty)
             {

@@ -16,10 +16,10 @@ namespace Data.IndexedObjects
     {
         public static async Task<IEnumerable> GetNeededSearchObjects(ServerSelectSH search, string condition = "", params (string Name, object Value)[] parameters)
         {
-            var hasCode = typeof(AppBaseEntityWithCode).IsAssignableFrom(typeof(T));
+            var hasCode = typeof(T).GetProperty("Code") != null;
             var query = RepositoryBase.Session.CreateQuery($@"
                 FROM {typeof(T).Name} as entity
-                WHERE (entity.LocalName LIKE :text OR entity.EnglishName LIKE :text {(hasCode ? "OR entity.Code LIKE :text" : "")}
+                WHERE (entity.LocalName LIKE :text OR entity.EnglishName LIKE :text {(hasCode ? "OR str(entity.Code) LIKE :text" : "")}
                     OR entity.Id IN (:ids))
                     {condition}")
                 .SetParameter("text", "%" + (search.SearchText ?? search.Text ?? "") + "%")
@@ -27,6 +27,16 @@ namespace Data.IndexedObjects
             foreach (var parameter in parameters)
                 query.SetParameter(parameter.Name, parameter.Value);
             return await query.ListAsync<T>();
+        }
+
+        /// <summary>
+        /// The same search for the business lookups, as a typed list: the records whose name or code
+        /// contains the text, or whose id is the one given, that meet the condition, less the excluded ids.
+        /// </summary>
+        public static async Task<IList<T>> GetBy(string text, IList<Guid> excludedIds = null, Guid id = default, string condition = "", params (string Name, object Value)[] parameters)
+        {
+            var list = (IList<T>)await GetNeededSearchObjects(new ServerSelectSH { SearchText = text ?? "", IdList = new List<Guid> { id } }, condition, parameters);
+            return excludedIds == null ? list : list.Where(e => !excludedIds.Contains(e.Id)).ToList();
         }
     }
 

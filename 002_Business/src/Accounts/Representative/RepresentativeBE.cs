@@ -277,5 +277,18 @@ namespace Business.Accounts.Representative
             return await _dao.DeleteAsync(representative);
         }
 
+
+        /// <summary>
+        /// Sub representatives whose code or name contains the text, less the excluded ids; with
+        /// addBlank an empty entry comes first. Representatives have no cleared mark, so both
+        /// searchClearedItems values list them all.
+        /// </summary>
+        public async Task<IList<RepresentativeVO>> GetRepresentativeBy(string searchText, IList<Guid> excludedIds = null, bool addBlank = false, SearchClearedItems searchClearedItems = SearchClearedItems.Show)
+        {
+            var list = (await new RepresentativeDAO().GetAll(searchText ?? string.Empty)).Where(r => excludedIds == null || !excludedIds.Contains(r.Id)).ToList();
+            if (addBlank)
+                list.Insert(0, new RepresentativeVO());
+            return list;
+        }
     }
 }

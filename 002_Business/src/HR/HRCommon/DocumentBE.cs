@@ -424,5 +424,10 @@ namespace Business.HR.HRCommon
                     foreach (var item in list) suppliers.Add(item);
            
         }
+
+        /// <summary>Documents whose code or name contains the text, of employees of the branch given (and of no employee); all with no branch.</summary>
+        public async Task<IList<DocumentVO>> GetDocumentBy(string searchText, DocumentFilter filter = DocumentFilter.None, Guid? branchId = null)
+            => await Data.IndexedObjects.IndexedObjectServices<DocumentVO>.GetBy(searchText, condition: "AND (entity.Employee IS NULL OR entity.Employee.Branch.Id = :branchId OR 1 = :allBranches)",
+                parameters: new (string, object)[] { ("branchId", branchId ?? Guid.Empty), ("allBranches", branchId == null ? 1 : 0) });
     }
 }

@@ -125,5 +125,10 @@ namespace Business.HR.HRCommon
             while (await _dao.IsCodeExist(onceOffCalculationSetting.GetType(), onceOffCalculationSetting.Id, onceOffCalculationSetting.Code, "Code"))
                 onceOffCalculationSetting.Code = Tools.StringLib.GetLastDigit(onceOffCalculationSetting.Code);
         }
+
+        /// <summary>Once-off calculation settings whose code or name contains the text, of the type given (all with none).</summary>
+        public async Task<IList<OnceOffCalculationSettingVO>> GetOnceOffCalculationSettingBy(string searchText, OnceOffCalculationSettingVO.Types? type)
+            => await Data.IndexedObjects.IndexedObjectServices<OnceOffCalculationSettingVO>.GetBy(searchText, condition: "AND (entity.Type = :type OR 1 = :allTypes)",
+                parameters: new (string, object)[] { ("type", type ?? default), ("allTypes", type == null ? 1 : 0) });
     }
 }

@@ -64,4 +64,13 @@ public class VacationBE
         SalaryOnceOffBE salaryOnceOffBE = new SalaryOnceOffBE();
         return await salaryOnceOffBE.AmountCalaculate(salaryOnceOffItem);
     }
+
+    /// <summary>
+    /// Vacation types whose code or name contains the text; with an employee, those whose balance has
+    /// been calculated for the employee.
+    /// </summary>
+    public async Task<IList<VacationVO>> GetVacationBy(string searchText, Guid employeeId = default)
+        => await Data.IndexedObjects.IndexedObjectServices<VacationVO>.GetBy(searchText, condition: @"AND (1 = :allEmployees OR entity.Id IN
+            (SELECT detail.VacationEmployee.Vacation.Id FROM VacationEmployeeDetailVO as detail WHERE detail.Employee.Id = :employeeId))",
+            parameters: new (string, object)[] { ("employeeId", employeeId), ("allEmployees", employeeId == Guid.Empty ? 1 : 0) });
 }

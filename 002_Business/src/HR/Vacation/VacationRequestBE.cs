@@ -110,5 +110,9 @@ namespace Business.HR.Vacation
             vacationOrder.LastVacationOrders = await new VacationOrderDAO().getLastVacationOrders(vacationOrder.Employee, vacationOrder.Vacation);
         }
 
+
+        /// <summary>Vacation requests whose code or name contains the text.</summary>
+        public async Task<IList<VacationRequestVO>> GetVacationRequestBy(string searchText)
+            => await Data.IndexedObjects.IndexedObjectServices<VacationRequestVO>.GetBy(searchText);
     }
 }

@@ -5,6 +5,7 @@ using Data.VO.Accounts.Representative;
 using Data.VO.Commons;
 using Data.VO.HR;
 using NHibernate;
+using NHibernate.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -732,6 +733,20 @@ namespace Data.DAO.Accounts
         /// Search that excludes one record by Id, for example the one being edited. Results are
         /// capped at 1000 and are read-only.
         /// </summary>
+        /// <summary>
+        /// Sub customers and suppliers whose code, name or phone contains the text, and the one of
+        /// the id, that meet the condition; by code, at most 1000.
+        /// </summary>
+        public async Task<IList<CustomerSupplierVO>> GetBy(string text, Guid id, System.Linq.Expressions.Expression<Func<CustomerSupplierVO, bool>> condition = null)
+        {
+            text ??= string.Empty;
+            var query = Session.Query<CustomerSupplierVO>().Where(c => c.Id == id || (c.NodeType == CustomerSupplierVO.NodeTypes.Sub
+                && (c.Code.Contains(text) || c.LocalName.Contains(text) || c.EnglishName.Contains(text) || c.CellPhone.Contains(text))));
+            if (condition != null)
+                query = query.Where(condition);
+            return await query.OrderBy(c => c.Code).Take(1000).ToListAsync();
+        }
+
         public async Task<IList<CustomerSupplierVO>> GetCustomerSuppliersBy(string code, CustomerSupplierVO.Kinds kind, CustomerSupplierVO.NodeTypes nodeType, Guid customerSupplierId)
         {
 

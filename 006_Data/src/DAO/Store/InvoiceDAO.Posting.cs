@@ -308,10 +308,12 @@ public partial class InvoiceDAO
             JOIN link.PurchaseInvoiceItem as purchase JOIN purchase.Item as purchaseItem JOIN purchase.Invoice as purchaseInvoice
             LEFT JOIN purchase.ItemAccount as account
             WHERE saleInvoice.InvoiceDate BETWEEN :from AND :to AND (saleItem.Id IN (:itemIds) OR 1 = :allItems)
+              AND (saleInvoice.Branch.Id = :branchId OR 1 = :allBranches)
             ORDER BY saleInvoice.InvoiceDate")
             .SetParameter("from", search.From).SetParameter("to", search.To)
             .SetParameterList("itemIds", search.ItemIds.DefaultIfEmpty(Guid.Empty).ToList())
             .SetParameter("allItems", search.ItemIds.Count == 0 ? 1 : 0)
+            .SetParameter("branchId", search.Branch?.Id ?? Guid.Empty).SetParameter("allBranches", search.Branch == null ? 1 : 0)
             .ListAsync();
     }
 }

@@ -22,6 +22,29 @@ public class InvoicePropertiesDAO : RepositoryBase
             .ListAsync<InvoicePropertiesVO>();
     }
 
+    /// <summary>
+    /// The properties whose code or name contains the text that the user may use: those assigned to
+    /// the user and those assigned to nobody (an administrator, or no user, sees them all), of no
+    /// branch or of the user's branch.
+    /// </summary>
+    public static async Task<IList<InvoicePropertiesVO>> GetBy(string text, UserVO user)
+    {
+        if (user?.UserType == UserVO.UserTypes.Admin)
+            user = null;
+        return await Session.CreateQuery(@"
+            FROM InvoicePropertiesVO as property
+            WHERE (property.Code LIKE :text OR property.LocalName LIKE :text OR property.EnglishName LIKE :text)
+            AND (property.Branch IS NULL OR property.Branch.Id = :branchId OR 1 = :allBranches)
+            AND (1 = :allUsers
+                OR property.Id IN (SELECT propertyUser.InvoiceProperty.Id FROM PropertyUserVO as propertyUser WHERE propertyUser.UserProperty.Id = :userId)
+                OR (SELECT COUNT(*) FROM PropertyUserVO as propertyUser WHERE propertyUser.InvoiceProperty.Id = property.Id) = 0)
+            ORDER BY property.IdNumber")
+            .SetParameter("text", "%" + (text ?? "") + "%")
+            .SetParameter("branchId", user?.Branch?.Id ?? Guid.Empty).SetParameter("allBranches", user?.Branch == null ? 1 : 0)
+            .SetParameter("userId", user?.Id ?? Guid.Empty).SetParameter("allUsers", user == null ? 1 : 0)
+            .ListAsync<InvoicePropertiesVO>();
+    }
+
     /// <summary>Rows of id, code, names and kind of the properties whose code contains the text.</summary>
     public async Task<IList> GetInvoicePropertiesBy(string code, bool isManufacturing)
     {

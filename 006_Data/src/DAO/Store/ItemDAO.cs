@@ -1110,6 +1110,18 @@ ORDER BY addon.ItemSequence ASC
                 case ItemVO.Filters.ManufacturingOnly:
                     filterClause = "AND itemClass.IsManufacturing = 1 AND itemClass.IsManufacturing IS NOT NULL AND (item.InActive = 0 OR item.InActive is NULL)";
                     break;
+                // Sale items are goods and sellable items; services and labour are the items of
+                // service-centre groups; the serial filter keeps the items that carry serial numbers.
+                case ItemVO.Filters.SaleItems:
+                    filterClause = $"AND item.ItemGroup.ServiceOption IN ({(int)StoreVO.ServiceOptions.Goods}, {(int)StoreVO.ServiceOptions.Sellable}) ";
+                    break;
+                case ItemVO.Filters.Services:
+                case ItemVO.Filters.Labor:
+                    filterClause = $"AND item.ItemGroup.ServiceOption = {(int)StoreVO.ServiceOptions.ServiceCenter} ";
+                    break;
+                case ItemVO.Filters.HasInternalSerial:
+                    filterClause = "AND item.IsSerialNumberActive = 1 ";
+                    break;
             }
             filterClause += "AND (item.InActive = 0 OR item.InActive is NULL)";
             return filterClause;

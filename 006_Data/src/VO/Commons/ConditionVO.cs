@@ -7,7 +7,7 @@ using Data.VO.Store;
 
 namespace Data.VO.Commons
 {
-    /// <summary>A numbered condition (term) of a lease, contract, invoice, enrollment or service end.</summary>
+    /// <summary>A numbered condition (term) of a lease, contract, invoice, order, enrollment or service end.</summary>
     public class ConditionVO : AppBaseEntity
     {
         public virtual int ItemSequence { get; set; }
@@ -15,6 +15,7 @@ namespace Data.VO.Commons
         public virtual LeaseVO Lease { get; set; }
         public virtual MaintenanceContractVO MaintenanceContract { get; set; }
         public virtual InvoiceVO Invoice { get; set; }
+        public virtual OrderVO OrderVO { get; set; }
         public virtual EnrollmentManagementVO EnrollmentManagement { get; set; }
         public virtual EmployeeServiceEndVO EmployeeServiceEnd { get; set; }
     }
@@ -28,6 +29,7 @@ namespace Data.VO.Commons
             References(e => e.Lease, "Lease").Cascade.None();
             References(e => e.MaintenanceContract, "MaintenanceContract").Cascade.None();
             References(e => e.Invoice, "Invoice").Cascade.None();
+            References(e => e.OrderVO, "OrderParent").Cascade.None();
             References(e => e.EnrollmentManagement, "EnrollmentManagement").Cascade.None();
             References(e => e.EmployeeServiceEnd, "EmployeeServiceEnd").Cascade.None();
         }

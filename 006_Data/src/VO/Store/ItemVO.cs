@@ -229,10 +229,16 @@ namespace Data.VO.Store
 
 
 
+        /// <summary>Which items a lookup lists; the lookups test the last ones as flags.</summary>
+        [Flags]
         public enum Filters
         {
             None,
-            ManufacturingOnly
+            ManufacturingOnly,
+            SaleItems,
+            Services = 4,
+            Labor = 8,
+            HasInternalSerial = 16,
         }
 
         [DescriptionResourceClass(typeof(LocalResources))]

@@ -9,7 +9,7 @@ namespace Data.VO.UserAccess
 {
     /// <summary>
     /// A user allowed to work with one property (voucher, invoice, order, stock transfer, request,
-    /// contract, job or stage property). A property with no such rows is open to every user.
+    /// contract, job, maintenance or manufacturing stage property). A property with no such rows is open to every user.
     /// </summary>
     public class PropertyUserVO : AppBaseEntity
     {
@@ -24,6 +24,7 @@ namespace Data.VO.UserAccess
         public virtual MaintenanceContractVO MaintenanceContract { get; set; }
         public virtual MaintenanceJobPropertyVO MaintenanceJobProperty { get; set; }
         public virtual MaintenanceStageVO MaintenanceStage { get; set; }
+        public virtual Store.Manufacturing.ManufacturingStageVO ManufacturingStage { get; set; }
     }
 
     public class PropertyUserMap : EntityWithIdMapping<PropertyUserVO>
@@ -41,6 +42,7 @@ namespace Data.VO.UserAccess
             References(e => e.MaintenanceContract, "MaintenanceContract").Cascade.None();
             References(e => e.MaintenanceJobProperty, "MaintenanceJobProperty").Cascade.None();
             References(e => e.MaintenanceStage, "MaintenanceStage").Cascade.None();
+            References(e => e.ManufacturingStage, "ManufacturingStage").Cascade.None();
         }
     }
 }

@@ -37,6 +37,7 @@ namespace Data.VO.Accounts.Cashup
         public virtual decimal ReturnOrderTotal { get; set; }
         public virtual int ReturnWithoutVoucherCount { get; set; }
         public virtual decimal ReturnWithoutVoucherTotal { get; set; }
+        public virtual decimal ReturnInvoicesTotal { get; set; }
 
         public virtual int PaymentCashCount { get; set; }
         public virtual decimal PaymentCashTotal { get; set; }
@@ -110,6 +111,7 @@ namespace Data.VO.Accounts.Cashup
             Map(e => e.ReturnOrderTotal);
             Map(e => e.ReturnWithoutVoucherCount);
             Map(e => e.ReturnWithoutVoucherTotal);
+            Map(e => e.ReturnInvoicesTotal);
             Map(e => e.PaymentCashCount);
             Map(e => e.PaymentCashTotal);
             Map(e => e.PaymentChequeCount);
