@@ -174,7 +174,7 @@ namespace FDM
         public async Task<VoucherSettingsVO> GetVoucherSettings() => await new VoucherSettingsDAO().GetVoucherSettings();
         public async Task<RealEstateSettingVO> GetRealEstateSetting() => await new RealEstateSettingDAO().GetRealEstateSetting();
         public async Task<decimal> GetItemPrice(InvoiceVO invoice, ItemVO item, ItemAttributeVO? secondaryUnit, bool isWholesalePrice) => await new Business.Store.InvoiceBE().GetItemPrice(invoice, item, secondaryUnit, isWholesalePrice);
-        public async Task<decimal> GetItemPrice(OrderVO order, ItemVO item, ItemAttributeVO? secondaryUnit, bool isWholesalePrice) => await new Business.Store.OrderBE().GetItemPrice(order, item, secondaryUnit, isWholesalePrice);
+        public async Task<decimal> GetItemPrice(OrderVO order, ItemVO item, ItemAttributeVO? secondaryUnit, bool isWholesalePrice = false) => await new Business.Store.OrderBE().GetItemPrice(order, item, secondaryUnit, isWholesalePrice);
         public async Task<ItemVO?> GetItemBybarcodeFormat(string? barCodeFormat) => await new ItemDAO().GetItemBybarcodeFormat(barCodeFormat);
         public async Task<IList<ItemAttributeVO>> GetItemAttribute(ItemAttributeVO.Kinds kind) => await new ItemAttributeDAO().GetByKind(kind);
         public async Task<IList<RealEstateUnitVO>> GetRealEstateUnit(string? search) => await new Business.RealEstate.RealEstateBE().GetRealEstateUnit(search);

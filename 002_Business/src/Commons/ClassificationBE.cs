@@ -16,5 +16,23 @@ namespace Business.Commons
                     || (c.EnglishName ?? string.Empty).Contains(text, StringComparison.OrdinalIgnoreCase))
                 .ToList();
         }
+
+        /// <summary>Saves the classification; its code must be free within its type.</summary>
+        public async Task<string> Persist(ClassificationVO classification)
+        {
+            var dao = new ClassificationDAO();
+            if (await dao.isCodeExist(classification))
+                throw new BEException(classification.Code, BEException.MessageNumber.CodeExist);
+            return await dao.PersistAsync(classification);
+        }
+
+        public async Task<string> Delete(ClassificationVO classification) => await new ClassificationDAO().DeleteAsync(classification);
+
+        /// <summary>An unsaved classification of the type, coded one past the type's last code.</summary>
+        public async Task<ClassificationVO> GetNew(ClassificationVO.ClassificationTypes classificationType)
+        {
+            int.TryParse(await new ClassificationDAO().GetLastCode(classificationType), out var lastCode);
+            return new ClassificationVO { ClassificationType = classificationType, Code = (lastCode + 1).ToString() };
+        }
     }
 }

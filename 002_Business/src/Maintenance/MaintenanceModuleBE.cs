@@ -12,6 +12,10 @@ namespace Business.Maintenance
     public class MaintenanceModuleBE
     {
         MaintenanceModuleDAO _dao = new MaintenanceModuleDAO();
+        public static MaintenanceModuleBE Instance
+        {
+            get { return new MaintenanceModuleBE(); }
+        }
         //---------------------------------------------------------
         public async Task<MaintenanceModuleVO> GetNew(MaintenanceModuleVO.ModuleTypes moduleType, MaintenanceModuleVO parent)
         {

@@ -22,6 +22,10 @@ namespace Business.Maintenance
     public class MaintenanceRequestBE
     {
         MaintenanceRequestDAO _dao = new MaintenanceRequestDAO();
+        public static MaintenanceRequestBE Instance
+        {
+            get { return new MaintenanceRequestBE(); }
+        }
 
         /// <summary>
         /// Returns an unsaved request with the next number and a free code, 50 blank kind rows with

@@ -15,7 +15,7 @@ namespace FDM.Commons
         /// <summary>
         /// Search criteria for the classification list. Code comes from BaseFromToSearch.
         /// </summary>
-        public class ClassificationSearch:BaseFromToSearch
+        public class Search:BaseFromToSearch
         {
             public int FromCode { get; set; }
             public int ToCode { get; set; }
@@ -52,7 +52,7 @@ namespace FDM.Commons
         /// <summary>
         /// Passes the search's Code and ClassificationType to the data layer.
         /// </summary>
-        public async Task<IList<ClassificationVO>> GetAllBy(ClassificationSearch search)
+        public async Task<IList<ClassificationVO>> GetAllBy(Search search)
         {
             return await new ClassificationDAO().GetAllBy(search.Code, search.ClassificationType);
         }

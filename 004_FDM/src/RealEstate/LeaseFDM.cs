@@ -136,7 +136,7 @@ namespace FDM.RealEstate
         /// <summary>
         /// Not awaited here; the caller receives the data layer's task directly.
         /// </summary>
-        public Task<IList> GetLeasePaymentInfo(List<Guid> ids) => new LeaseDAO().GetLeasePaymentInfo(ids);
+        public Task<IList> GetLeasePaymentInfo(List<Guid> ids) => new LeaseDAO().getLeasePayments(ids);
 
 
         /// <summary>

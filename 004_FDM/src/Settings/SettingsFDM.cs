@@ -28,7 +28,7 @@ namespace FDM.Settings
         /// Shared search criteria for transaction lists; each search method reads only a subset of
         /// these fields.
         /// </summary>
-        public class ro : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
 
@@ -122,7 +122,7 @@ namespace FDM.Settings
         /// Lists deleted transactions. Filters by CurrencyId, not Currency, and uses UserIds rather
         /// than User.
         /// </summary>
-        async public Task<IList<TransactionVO>> GetBy(ro search)
+        async public Task<IList<TransactionVO>> GetBy(Search search)
         {
             return await new TransactionBE().GetDeletedItems(search.From, search.To, search.CurrencyId, search.FromCode, search.ToCode, search.UserIds, search.VoucherKind, search.InvoiceKind, search.Branch, search.Note);
 
@@ -196,7 +196,7 @@ namespace FDM.Settings
         /// Filters by a single User and IsPosted, unlike GetBy, which uses UserIds. IsPosted is not
         /// nullable, so the filter is always set.
         /// </summary>
-        async public Task<IList<TransactionVO>> GetTransactionBy(ro search)
+        async public Task<IList<TransactionVO>> GetTransactionBy(Search search)
         {
             return await new TransactionDAO().GetTransactionBy(search.FromCode, search.ToCode, search.From, search.To, search.User, search.IsPosted, search.VoucherKind, search.InvoiceKind, search.InvoiceProperty, search.VoucherProperty, search.CashUpProperty, search.StockTransferProperty);
 

@@ -670,9 +670,9 @@ namespace FDM.Store
         {
             return await new ItemExpiryDateInDAO().GetItemExpiryDate(itemId, expiryDateIn, conversionRate);
         }
-        public async Task<IList<ItemQRVO>> GetItemQRBy(bool isShow)
+        public async Task<IList<ItemQRVO>> GetItemQRBy(bool isDefaultOnly)
         {
-            return await new ItemDAO().GetItemQRBy(isShow);
+            return await new ItemDAO().GetItemQRBy(isDefaultOnly);
         }
         public async Task<IList<ItemQRVO>> GetItemQRBy(string itemCode)
         {

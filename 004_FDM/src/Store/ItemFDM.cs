@@ -119,7 +119,7 @@ namespace FDM.Store
 
         public async Task<IList<StoreVO>> GetAllKindBy(StoreVO.Kinds kind,string str)
         {
-            return await new StoreDAO().GetAllKindBy(kind,str);
+            return await new StoreDAO().GetBy(kind, str);
         }
 
         public async Task<IList<ItemVO>> GetFavoriteItemByGroup(Guid groupId)

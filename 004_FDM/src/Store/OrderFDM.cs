@@ -113,7 +113,7 @@ namespace FDM.Store
         /// With isSubOnly set, the store lookup is asked for sub-stores only; the shelf facade
         /// calls this with Main kind and true.
         /// </summary>
-        public async Task<IList<StoreVO>> getStoreGroupBy(StoreVO.Kinds kind, bool isSubOnly = false)
+        public async Task<IList<StoreVO>> getStoreGroupBy(StoreVO.Kinds kind = StoreVO.Kinds.Store, bool isSubOnly = false)
         {
             return await new StoreDAO().GetForSearchCriteria(kind, isSubOnly);
         }

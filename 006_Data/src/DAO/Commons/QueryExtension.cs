@@ -15,6 +15,21 @@ namespace Data.DAO.Commons
     /// </summary>
     public static class QueryExtension
     {
+        /// <summary>
+        /// The conditions of the filters that are given (a value other than null), each value added
+        /// to the parameters under its name; a list query appends them to its WHERE clause.
+        /// </summary>
+        public static string Given(this List<(string Name, object Value)> parameters, params (object Value, string Condition, string Name)[] filters)
+        {
+            var where = "";
+            foreach (var (value, condition, name) in filters.Where(filter => filter.Value != null))
+            {
+                where += condition;
+                parameters.Add((name, value));
+            }
+            return where;
+        }
+
         public static async Task<T> GetEntityById<T>(this RepositoryBase repositoryBase, Guid id) where T : EntityBase
         {
 

@@ -1,7 +1,11 @@
 using System;
 using Data.DAO.Commons;
 using System.Threading.Tasks;
+using Data.VO.Accounts;
+using Data.VO.Accounts.Representative;
+using Data.VO.Commons;
 using Data.VO.Maintenance;
+using Data.VO.RealEstate;
 using NHibernate;
 
 namespace Data.DAO.Maintenance
@@ -31,7 +35,7 @@ namespace Data.DAO.Maintenance
             return contract;
         }
 
-        private async Task<MaintenanceContractVO> GetMaintenanceContractByNumber(int number, Guid maintenanceContractPropertyId)
+        public async Task<MaintenanceContractVO> GetMaintenanceContractByNumber(int number, Guid maintenanceContractPropertyId)
         {
             var id = await Session.CreateQuery("SELECT contract.Id FROM MaintenanceContractVO as contract WHERE contract.Number = :number AND contract.MaintenanceContractProperty.Id = :propertyId")
                 .SetParameter("number", number)
@@ -59,6 +63,80 @@ namespace Data.DAO.Maintenance
 
         public async Task<MaintenanceContractVO> getLast(Guid maintenanceContractPropertyId)
             => await GetMaintenanceContractByNumber(await GetLastNumber(maintenanceContractPropertyId), maintenanceContractPropertyId);
+
+        /// <summary>The property's contract with the next higher (lower) number; null at the end.</summary>
+        public Task<MaintenanceContractVO> getNext(int number, Guid maintenanceContractPropertyId) => GetNeighbour(number, maintenanceContractPropertyId, "MIN", ">");
+
+        public Task<MaintenanceContractVO> getPrevious(int number, Guid maintenanceContractPropertyId) => GetNeighbour(number, maintenanceContractPropertyId, "MAX", "<");
+
+        private async Task<MaintenanceContractVO> GetNeighbour(int number, Guid maintenanceContractPropertyId, string aggregate, string comparison)
+        {
+            var neighbour = await Session.CreateQuery($"SELECT {aggregate}(contract.Number) FROM MaintenanceContractVO as contract WHERE contract.MaintenanceContractProperty.Id = :propertyId AND contract.Number {comparison} :number")
+                .SetParameter("propertyId", maintenanceContractPropertyId)
+                .SetParameter("number", number)
+                .UniqueResultAsync<int?>();
+            return neighbour == null ? null : await GetMaintenanceContractByNumber(neighbour.Value, maintenanceContractPropertyId);
+        }
+
+        /// <summary>Contracts whose code or customer's name contains the text, by number.</summary>
+        public async Task<IList<MaintenanceContractVO>> GetMaintenanceContracts(string text)
+        {
+            return await Session.CreateQuery(@"
+            FROM MaintenanceContractVO as contract LEFT JOIN FETCH contract.Customer as customer
+            WHERE contract.Code LIKE :text OR customer.LocalName LIKE :text OR customer.EnglishName LIKE :text
+            ORDER BY contract.Number")
+                .SetParameter("text", $"%{text}%")
+                .ListAsync<MaintenanceContractVO>();
+        }
+
+        /// <summary>Loads the lists of the given contract in place.</summary>
+        public async Task LoadMaintenanceContract(MaintenanceContractVO maintenanceContract)
+        {
+            var contract = await GetMaintenanceContractById(maintenanceContract.Id);
+            if (contract == null)
+                return;
+            maintenanceContract.ContractKinds = contract.ContractKinds;
+            maintenanceContract.ContractConditions = contract.ContractConditions;
+            maintenanceContract.ContractOrders = contract.ContractOrders;
+            maintenanceContract.ContractInvoices = contract.ContractInvoices;
+            maintenanceContract.ContractVouchers = contract.ContractVouchers;
+            maintenanceContract.InstallmentList = contract.InstallmentList;
+            maintenanceContract.OrderRequest = contract.OrderRequest;
+        }
+
+        /// <summary>
+        /// The contract list: contracts whose date (the one the search names; check-out is the cancel
+        /// date) lies in the period and whose number lies between the codes (zero for toCode: no upper
+        /// bound); each filter left null or empty keeps all.
+        /// </summary>
+        public async Task<IList<MaintenanceContractVO>> GetMaintenanceContractsBy(DateTime from, DateTime to, int fromCode, int toCode, BranchVO branch, string code,
+            CostCenterVO costCenter, CustomerSupplierVO customer, LeaseVO.DateSearch dateSearch, CustomerSupplierVO insuranceCompany, CustomerSupplierVO maintenanceCompany,
+            MaintenanceModuleVO maintenanceElement, MaintenanceModuleVO maintenanceModel, RealEstateUnitVO realEstateUnit, RentPriceVO.RentalKinds? rentalKind,
+            RepresentativeVO representative, MaintenanceContractPropertyVO maintenanceContractProperty)
+        {
+            var date = dateSearch == LeaseVO.DateSearch.CheckOutDate ? nameof(MaintenanceContractVO.CanceledDate) : dateSearch.ToString();
+            var parameters = new List<(string Name, object Value)> { ("from", from), ("to", to), ("fromCode", fromCode), ("toCode", toCode == 0 ? int.MaxValue : toCode) };
+            var where = $"contract.{date} BETWEEN :from AND :to AND contract.Number BETWEEN :fromCode AND :toCode";
+            where += parameters.Given(
+                (string.IsNullOrEmpty(code) ? null : $"%{code}%", " AND (contract.Code LIKE :code OR customer.LocalName LIKE :code OR customer.EnglishName LIKE :code)", "code"),
+                (branch?.Id, " AND contract.Branch.Id = :branch", "branch"),
+                (costCenter?.Id, " AND contract.CostCenter.Id = :costCenter", "costCenter"),
+                (customer?.Id, " AND customer.Id = :customer", "customer"),
+                (insuranceCompany?.Id, " AND contract.InsuranceCompany.Id = :insuranceCompany", "insuranceCompany"),
+                (maintenanceCompany?.Id, " AND contract.MaintenanceCompany.Id = :maintenanceCompany", "maintenanceCompany"),
+                (maintenanceElement?.Id, " AND contract.MaintenanceElement.Id = :element", "element"),
+                (maintenanceModel?.Id, " AND contract.MaintenanceModel.Id = :model", "model"),
+                (realEstateUnit?.Id, " AND contract.RealEstateUnit.Id = :unit", "unit"),
+                (rentalKind, " AND contract.RentalKind = :rentalKind", "rentalKind"),
+                (representative?.Id, " AND contract.Representative.Id = :representative", "representative"),
+                (maintenanceContractProperty?.Id, " AND contract.MaintenanceContractProperty.Id = :property", "property"));
+            return await RunHQLAsync<MaintenanceContractVO>($@"
+            FROM MaintenanceContractVO as contract
+                LEFT JOIN FETCH contract.Customer as customer
+                LEFT JOIN FETCH contract.MaintenanceContractProperty
+            WHERE {where}
+            ORDER BY contract.Number", parameters);
+        }
 
         /// <summary>The code of the property's contract with the highest number; null when it has none.</summary>
         public async Task<string> GetLastMaintenanceContractCode(Guid maintenanceContractPropertyId)

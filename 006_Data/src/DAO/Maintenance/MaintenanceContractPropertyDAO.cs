@@ -36,6 +36,38 @@ namespace Data.DAO.Maintenance
                 .ListAsync<MaintenanceContractPropertyVO>();
         }
 
+        /// <summary>The property of the contract, or null.</summary>
+        public async Task<MaintenanceContractPropertyVO> GetMaintenanceContractPropertyByContractId(Guid maintenanceContractId)
+        {
+            return await Session.CreateQuery("SELECT contract.MaintenanceContractProperty FROM MaintenanceContractVO as contract WHERE contract.Id = :id")
+                .SetParameter("id", maintenanceContractId)
+                .UniqueResultAsync<MaintenanceContractPropertyVO>();
+        }
+
+        /// <summary>
+        /// The properties the user may use: those of the user's branch (every branch when the user
+        /// has none) given to the user or to nobody; an admin gets all.
+        /// </summary>
+        public async Task<IList<MaintenanceContractPropertyVO>> GetMaintenanceContractProperty(UserVO currentUser)
+        {
+            if (currentUser.UserType == UserVO.UserTypes.Admin)
+                currentUser = null;
+            return await Session.CreateQuery(@"
+                SELECT property
+                FROM MaintenanceContractPropertyVO as property
+                LEFT JOIN property.Branch as branch
+                WHERE (branch.Id = :branchId OR 1 = :AllBranchs)
+                    AND (property.Id IN (SELECT propertyUser.MaintenanceContractProperty.Id FROM PropertyUserVO as propertyUser WHERE propertyUser.UserProperty.Id = :user)
+                        OR 1 = :AllUsers
+                        OR (SELECT COUNT(*) FROM PropertyUserVO as propertyUser WHERE propertyUser.MaintenanceContractProperty.Id = property.Id) = 0)
+                ORDER BY property.Number")
+                .SetParameter("user", currentUser?.Id ?? Guid.Empty)
+                .SetParameter("AllUsers", currentUser == null ? 1 : 0)
+                .SetParameter("branchId", currentUser?.Branch?.Id ?? Guid.Empty)
+                .SetParameter("AllBranchs", currentUser?.Branch == null ? 1 : 0)
+                .ListAsync<MaintenanceContractPropertyVO>();
+        }
+
         /// <summary>Whether another property holds the local name as its local or English name.</summary>
         public async Task<bool> IsExistName(MaintenanceContractPropertyVO property)
         {

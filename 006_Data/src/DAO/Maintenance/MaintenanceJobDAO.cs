@@ -1,7 +1,11 @@
 using System;
 using Data.DAO.Commons;
 using System.Threading.Tasks;
+using Data.VO.Accounts;
+using Data.VO.Accounts.Representative;
+using Data.VO.Commons;
 using Data.VO.Maintenance;
+using Data.VO.RealEstate;
 using NHibernate;
 
 namespace Data.DAO.Maintenance
@@ -71,6 +75,37 @@ namespace Data.DAO.Maintenance
 
         public async Task<MaintenanceJobVO> getPrevious(int number, Guid maintenanceJobPropertyId)
             => await GetMaintenanceJobByNumber(number - 1, maintenanceJobPropertyId);
+
+        /// <summary>
+        /// The job list: jobs created in the period whose number lies between the codes (zero for
+        /// toCode: no upper bound), of the branch through their property (a property of no branch
+        /// serves all); the representative is the sender or the receiver; each filter left null or
+        /// empty keeps all.
+        /// </summary>
+        public async Task<IList<MaintenanceJobVO>> GetMaintenanceJobsBy(DateTime from, DateTime to, int fromCode, int toCode, BranchVO branch, string code,
+            CustomerSupplierVO customer, CustomerSupplierVO insuranceCompany, CustomerSupplierVO maintenanceCompany, RealEstateUnitVO realEstateUnit,
+            RepresentativeVO representative, MaintenanceJobPropertyVO maintenanceJobProperty, MaintenanceJobVO.Statuses? status, MaintenanceRequestVO.Priorities? priority)
+        {
+            var parameters = new List<(string Name, object Value)> { ("from", from), ("to", to), ("fromCode", fromCode), ("toCode", toCode == 0 ? int.MaxValue : toCode) };
+            var where = "job.CreatedDate BETWEEN :from AND :to AND job.Number BETWEEN :fromCode AND :toCode";
+            where += parameters.Given(
+                (string.IsNullOrEmpty(code) ? null : $"%{code}%", " AND (job.Code LIKE :code OR job.SpecialNumber LIKE :code OR customer.LocalName LIKE :code OR customer.EnglishName LIKE :code)", "code"),
+                (branch?.Id, " AND (jobProperty.Branch IS NULL OR jobProperty.Branch.Id = :branch)", "branch"),
+                (customer?.Id, " AND customer.Id = :customer", "customer"),
+                (insuranceCompany?.Id, " AND job.InsuranceCompany.Id = :insuranceCompany", "insuranceCompany"),
+                (maintenanceCompany?.Id, " AND job.MaintenanceCompany.Id = :maintenanceCompany", "maintenanceCompany"),
+                (realEstateUnit?.Id, " AND job.RealEstateUnit.Id = :unit", "unit"),
+                (representative?.Id, " AND (job.Sender.Id = :representative OR job.Receiver.Id = :representative)", "representative"),
+                (maintenanceJobProperty?.Id, " AND jobProperty.Id = :property", "property"),
+                (status, " AND job.Status = :status", "status"),
+                (priority, " AND job.Priority = :priority", "priority"));
+            return await RunHQLAsync<MaintenanceJobVO>($@"
+            FROM MaintenanceJobVO as job
+                LEFT JOIN FETCH job.Customer as customer
+                LEFT JOIN FETCH job.MaintenanceJobProperty as jobProperty
+            WHERE {where}
+            ORDER BY job.Number", parameters);
+        }
 
         /// <summary>The code of the property's job with the highest number; null when it has no job.</summary>
         public async Task<string> GetMaintenanceJobCode(Guid maintenanceJobPropertyId)

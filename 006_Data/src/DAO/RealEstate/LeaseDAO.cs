@@ -54,6 +54,19 @@ namespace Data.DAO.RealEstate
             return lease;
         }
 
+        /// <summary>The leases with the lowest and the highest number, and the lease of a number; null when there is none.</summary>
+        public async Task<LeaseVO> GetFirstLease() => await GetLeaseBy(await this.GetFirst<LeaseVO>());
+
+        public async Task<LeaseVO> GetLastLease() => await GetLeaseBy(await this.GetLast<LeaseVO>());
+
+        public async Task<LeaseVO> GetLeaseByNumber(int number)
+        {
+            return await GetLeaseBy(await Session.CreateQuery("SELECT lease.Id FROM LeaseVO as lease WHERE lease.Number = :number")
+                .SetParameter("number", number)
+                .SetMaxResults(1)
+                .UniqueResultAsync<Guid>());
+        }
+
         /// <summary>The lease that holds the code, or null; used to link imported vouchers to their lease.</summary>
         public async Task<LeaseVO> GetLeaseIdBy(string code)
         {

@@ -78,11 +78,12 @@ public class InvoicePropertiesDAO : RepositoryBase
     public async Task<Guid> GetInvoicePropertyDefaultId(InvoiceVO.Kinds kind, bool isPointOfSale = false)
         => (await GetInvoicePropertyDefault(kind, isPointOfSale))?.Id ?? Guid.Empty;
 
-    public async Task<InvoiceVO.Kinds> getInvoicePropertyType(Guid invoicePropertyId)
+    /// <summary>The invoice types (cash, credit...) the property allows.</summary>
+    public async Task<IList<InvoicePropertyTypeVO>> getInvoicePropertyType(Guid invoicePropertyId)
     {
-        return await Session.CreateQuery("SELECT property.InvoiceKind FROM InvoicePropertiesVO as property WHERE property.Id = :id")
+        return await Session.CreateQuery("FROM InvoicePropertyTypeVO as propertyType WHERE propertyType.InvoiceProperty.Id = :id")
             .SetParameter("id", invoicePropertyId)
-            .UniqueResultAsync<InvoiceVO.Kinds>();
+            .ListAsync<InvoicePropertyTypeVO>();
     }
 
     /// <summary>The default touch-screen point-of-sale property of sales, or null.</summary>

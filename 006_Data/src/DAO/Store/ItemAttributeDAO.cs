@@ -1,5 +1,6 @@
 using System.Collections;
 using Data.VO.Store;
+using NHibernate;
 
 namespace Data.DAO.Store;
 
@@ -81,6 +82,55 @@ public class ItemAttributeDAO : RepositoryBase
             .SetParameter("itemId", itemUnit.Item.Id)
             .SetParameter("unitId", itemUnit.Unit.Id)
             .UniqueResultAsync<long>() > 0;
+    }
+
+    /// <summary>The attribute of an invoice row that the kind names: its colour, size or unit, or its item's class.</summary>
+    private static string RowAttribute(ItemAttributeVO.Kinds kind) => kind switch
+    {
+        ItemAttributeVO.Kinds.Color => "invoiceItem.ItemColor",
+        ItemAttributeVO.Kinds.Size => "invoiceItem.ItemSize",
+        ItemAttributeVO.Kinds.Unit => "invoiceItem.Unit",
+        _ => "invoiceItem.Item.ItemClass"
+    };
+
+    /// <summary>Stock-entering rows (purchase, goods receipt, opening balance) of posted invoices of the item in the store (every store when none is given).</summary>
+    private const string InnerPurchasedRows = @"
+            FROM InvoiceItemVO as invoiceItem JOIN invoiceItem.Invoice as invoice
+            WHERE invoiceItem.Item.Id = :itemId AND invoice.IsPost = :isPost AND invoice.Kind IN (:kinds)
+            AND (invoiceItem.Store.Id = :storeId OR 1 = :allStores)";
+
+    private static IQuery InnerPurchased(IQuery query, Guid itemId, StoreVO store) => query
+        .SetParameter("itemId", itemId)
+        .SetParameter("isPost", true)
+        .SetParameterList("kinds", new[] { InvoiceVO.Kinds.Purchase, InvoiceVO.Kinds.GoodsReceiptNote, InvoiceVO.Kinds.ItemOpeningBalance })
+        .SetParameter("storeId", store?.Id ?? Guid.Empty)
+        .SetParameter("allStores", store == null ? 1 : 0);
+
+    /// <summary>The attributes of the kind that the item entered the store with, by code.</summary>
+    public async Task<IList<ItemAttributeVO>> GetItemAttributeInnerPurchased(ItemAttributeVO.Kinds kind, Guid itemId, StoreVO store)
+    {
+        return await InnerPurchased(Session.CreateQuery($@"
+            FROM ItemAttributeVO as attribute WHERE attribute.Id IN (SELECT {RowAttribute(kind)}.Id {InnerPurchasedRows})
+            ORDER BY attribute.Code"), itemId, store).ListAsync<ItemAttributeVO>();
+    }
+
+    public async Task<long> GetItemAttributeInnerPurchased_Count(ItemAttributeVO.Kinds kind, Guid itemId, StoreVO store)
+    {
+        return await InnerPurchased(Session.CreateQuery($"SELECT COUNT(DISTINCT {RowAttribute(kind)}.Id) {InnerPurchasedRows}"), itemId, store)
+            .UniqueResultAsync<long>();
+    }
+
+    /// <summary>The attribute of the kind on the row that brought the serial number of the item into the store, or null.</summary>
+    public ItemAttributeVO GetItemSerialNumberInAttribute(ItemAttributeVO.Kinds kind, Guid itemId, Guid storeId, string serialNo)
+    {
+        return Session.CreateQuery($@"
+            SELECT {RowAttribute(kind)} FROM ItemSerialNumberVO as serialNumber JOIN serialNumber.InvoiceItemIn as invoiceItem
+            WHERE serialNumber.SerialNumber = :serialNo AND invoiceItem.Item.Id = :itemId AND invoiceItem.Store.Id = :storeId")
+            .SetParameter("serialNo", serialNo)
+            .SetParameter("itemId", itemId)
+            .SetParameter("storeId", storeId)
+            .SetMaxResults(1)
+            .UniqueResult<ItemAttributeVO>();
     }
 
     /// <summary>Rows of id, code, kind and names of every unit.</summary>

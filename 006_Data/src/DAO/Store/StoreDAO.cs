@@ -1,5 +1,6 @@
 using System.Collections;
 using Data.Search.Store;
+using Data.VO.Commons;
 using Data.VO.Store;
 
 namespace Data.DAO.Store;
@@ -80,6 +81,39 @@ public class StoreDAO : RepositoryBase
             .SetParameter("type", nodeType)
             .SetParameter("code", (code ?? "") + "%")
             .ListAsync();
+    }
+
+    /// <summary>The nodes of the type and kind whose code starts with the text, by code; the type or kind All takes every one.</summary>
+    public async Task<IList<StoreVO>> GetStoreBy(string code, StoreVO.NodeTypes nodeType, StoreVO.Kinds kind)
+    {
+        return await Session.CreateQuery(@"
+            FROM StoreVO as store LEFT JOIN FETCH store.Parent
+            WHERE (store.Kind = :kind OR 1 = :allKinds) AND (store.Type = :type OR 1 = :allTypes) AND store.Code LIKE :code
+            ORDER BY store.Code")
+            .SetParameter("kind", kind)
+            .SetParameter("allKinds", kind == StoreVO.Kinds.All ? 1 : 0)
+            .SetParameter("type", nodeType)
+            .SetParameter("allTypes", nodeType == StoreVO.NodeTypes.All ? 1 : 0)
+            .SetParameter("code", (code ?? "") + "%")
+            .ListAsync<StoreVO>();
+    }
+
+    /// <summary>The nodes of the kind for a search list; isSubOnly keeps the leaves only.</summary>
+    public Task<IList<StoreVO>> GetForSearchCriteria(StoreVO.Kinds kind, bool isSubOnly)
+        => GetStoreBy(string.Empty, isSubOnly ? StoreVO.NodeTypes.Leaf : StoreVO.NodeTypes.All, kind);
+
+    /// <summary>The first node of the kind in the branch (any branch when none is given), the main one first.</summary>
+    public async Task<StoreVO> GetStoreFirstBy(BranchVO branch, StoreVO.Kinds kind)
+    {
+        return await Session.CreateQuery(@"
+            FROM StoreVO as store
+            WHERE store.Kind = :kind AND (store.Branch.Id = :branchId OR 1 = :allBranches)
+            ORDER BY store.IsMain DESC, store.Number")
+            .SetParameter("kind", kind)
+            .SetParameter("branchId", branch?.Id ?? Guid.Empty)
+            .SetParameter("allBranches", branch == null ? 1 : 0)
+            .SetMaxResults(1)
+            .UniqueResultAsync<StoreVO>();
     }
 
     public async Task<IList<StoreVO>> GetByBranch(Guid branchId, StoreVO.Kinds kind)
