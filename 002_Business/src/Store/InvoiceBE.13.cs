@@ -394,7 +394,7 @@ namespace Business.Store
             // Total is added even when no item added to it, in which case it is a line of 0.
             invoice.Voucher.VoucherItems.Add(Total);
 
-            Voucheritem = new VoucherItemVO();
+            Voucheritem = new VoucherItemVO { TeacherCredit = new TeacherVO() };
             Voucheritem.TeacherCredit.MovementNumber = movementNumber;
             Voucheritem.Account = invoice.AccountCredit;
             // The credit is the invoice total net. Discount is posted as its own credit line

@@ -65,6 +65,7 @@ namespace Business.Store
                 if (voucherProperties is null)
                 {
                    await createDwfualtInvoiceProperty();
+                   voucherProperties = await voucherDao.GetVoucherPropertyDefault(VoucherVO.VoucherKinds.InvoiceVoucher);
 
                 }
                 invoice.Voucher = await todoBE.GetNewVoucher(VoucherVO.VoucherKinds.InvoiceVoucher, voucherProperties);

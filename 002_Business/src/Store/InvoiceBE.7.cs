@@ -205,7 +205,7 @@ namespace Business.Store
             // left at its default.
             invoice.Voucher.VoucherItems.Add(voucherItemCredit);
 
-            voucherItem = new Data.VO.Accounts.VoucherItemVO();
+            voucherItem = new Data.VO.Accounts.VoucherItemVO { TeacherDebit = new Data.VO.Accounts.TeacherVO() };
             // The debit line keeps the movement number found earlier, which stays 0 for a voucher
             // that had no Id.
             voucherItem.TeacherDebit.MovementNumber = movementNumber;

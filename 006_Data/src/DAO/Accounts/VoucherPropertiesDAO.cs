@@ -117,8 +117,7 @@ namespace Data.DAO.Accounts
 
             if (voucher == null)
                 return 1;
-            voucher.IdNumber += 1;
-            return voucher.IdNumber;
+            return voucher.IdNumber + 1;
         }
 
         /// <summary>
