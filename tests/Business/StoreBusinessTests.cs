@@ -1,5 +1,6 @@
 using Business;
 using Business.Store;
+using Data.DAO.Accounts;
 using Data.DAO.Store;
 using Data.VO.Accounts;
 using Data.VO.Store;
@@ -10,14 +11,12 @@ namespace Tests.Business;
 [Collection("Database")]
 public class StoreBusinessTests
 {
-    /// <summary>An invoice property of the kind that posts, a store, an account, and an item with its main unit.</summary>
-    internal static async Task<(InvoicePropertiesVO Property, StoreVO Store, AccountVO Cash, ItemVO Item, ItemAttributeVO Unit, TaxVO Tax)> Catalog(InvoiceVO.Kinds kind)
+    internal record Goods(StoreVO Store, AccountVO Cash, AccountVO Trade, ItemVO Item, ItemAttributeVO Unit, TaxVO Tax);
+
+    /// <summary>A store, a cash and a trade account, a 15% tax, and an item of a class and group with its main unit.</summary>
+    internal static async Task<Goods> NewGoods()
     {
         var dao = new InvoiceDAO();
-        // Perpetual inventory posts the cost of a sale from the property's stock to its cost account.
-        var property = new InvoicePropertiesVO { Code = Unique("P"), LocalName = Unique("Property "), InvoiceKind = kind, IsPost = true,
-            AccountStock = await NewAccount("Stock"), AccountCost = await NewAccount("Cost"),
-            Currency = await new global::Data.DAO.Accounts.CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local) };
         var store = new StoreVO { Code = Unique("S"), LocalName = Unique("Store "), Kind = StoreVO.Kinds.Store, Type = StoreVO.NodeTypes.Leaf };
         var cash = await NewAccount("Cash");
         var unit = new ItemAttributeVO { Code = Random.Shared.Next(100_000, int.MaxValue), LocalName = Unique("Unit "), Kind = ItemAttributeVO.Kinds.Unit };
@@ -25,67 +24,114 @@ public class StoreBusinessTests
         var group = new StoreVO { Code = Unique("G"), LocalName = Unique("Group "), Kind = StoreVO.Kinds.ItemGroup, Type = StoreVO.NodeTypes.Leaf };
         var item = new ItemVO { Code = Unique("I"), LocalName = Unique("Item "), EnglishName = Unique("Item "), ItemClass = itemClass, ItemGroup = group };
         var tax = new TaxVO { Code = Unique("T"), LocalName = Unique("VAT "), PercentageTax = 15, AccountTax = cash };
-        foreach (var entity in new global::Data.AppBaseEntity[] { property, store, unit, itemClass, group, item, tax })
+        foreach (var entity in new global::Data.AppBaseEntity[] { store, unit, itemClass, group, item, tax })
             await dao.PersistAsync(entity);
         await dao.PersistAsync(new ItemUnitVO { Item = item, Unit = unit, ConversionRate = 1, BarCode = item.Code });
+        var goods = new Goods(store, cash, await NewAccount("Trade"), item, unit, tax);
         // The screens hand the business records read by an earlier request, not the session's own.
         global::Data.DAO.RepositoryBase.SessionClear();
-        return (property, store, cash, item, unit, tax);
+        return goods;
     }
 
-    /// <summary>A row as the invoice screen fills it: quantity and price, with its tax.</summary>
-    internal static InvoiceItemVO Row(InvoiceVO invoice, ItemVO item, ItemAttributeVO unit, StoreVO store, decimal quantity, decimal price, TaxVO tax)
+    /// <summary>
+    /// A new invoice of a property of its own that posts (perpetual inventory posts a sale's cost
+    /// from the property's stock to its cost account), paid in cash from the trade account.
+    /// </summary>
+    internal static async Task<InvoiceVO> NewInvoice(InvoiceVO.Kinds kind, Goods goods)
     {
-        decimal net = quantity * price, taxAmount = net * tax.PercentageTax / 100;
-        var row = new InvoiceItemVO { Invoice = invoice, Item = item, Unit = unit, Store = store, Quantity = quantity, MainQuantity = quantity, ItemPrice = price,
-            Tax = tax, PercentageTax = tax.PercentageTax, TaxAmount = taxAmount, TotalGross = net, TotalNetExcludingTax = net, TotalNet = net + taxAmount, Total = net + taxAmount };
+        var property = new InvoicePropertiesVO { Code = Unique("P"), LocalName = Unique("Property "), InvoiceKind = kind, IsPost = true,
+            AccountStock = await NewAccount("Stock"), AccountCost = await NewAccount("Cost"), Currency = await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local) };
+        await new InvoiceDAO().PersistAsync(property);
+        var invoice = await new InvoiceBE().GetNewInvoice(property);
+        invoice.Kind = kind;
+        (invoice.AccountDebit, invoice.AccountCredit) = kind == InvoiceVO.Kinds.Purchase ? (goods.Trade, goods.Cash) : (goods.Cash, goods.Trade);
+        return invoice;
+    }
+
+    /// <summary>A row as the invoice screen fills it: quantity and price, with its tax; a cash sale takes the total from the customer.</summary>
+    internal static InvoiceItemVO Row(InvoiceVO invoice, Goods goods, decimal quantity, decimal price)
+    {
+        decimal net = quantity * price, tax = net * goods.Tax.PercentageTax / 100;
+        var row = new InvoiceItemVO { Invoice = invoice, Item = goods.Item, Unit = goods.Unit, Store = goods.Store, Quantity = quantity, MainQuantity = quantity, ItemPrice = price,
+            Tax = goods.Tax, PercentageTax = goods.Tax.PercentageTax, TaxAmount = tax, TotalGross = net, TotalNetExcludingTax = net, TotalNet = net + tax, Total = net + tax };
         invoice.InvoiceItems.Add(row);
+        invoice.CustomerCashTaken += net + tax;
         return row;
+    }
+
+    static async Task<InvoiceVO> Save(InvoiceVO.Kinds kind, Goods goods, decimal quantity, decimal price)
+    {
+        var invoice = await NewInvoice(kind, goods);
+        Row(invoice, goods, quantity, price);
+        await new InvoiceBE().Persist(invoice);
+        return invoice;
     }
 
     [Fact]
     public async Task A_purchase_and_a_sale_saved_with_items_keep_their_totals_and_move_the_stock()
     {
-        var user = await NewUser();
-        LogIn(user);
-        var (purchases, store, cash, item, unit, tax) = await Catalog(InvoiceVO.Kinds.Purchase);
-        var (sales, _, _, _, _, _) = await Catalog(InvoiceVO.Kinds.Sale);
-        var trade = await NewAccount("Trade");
-        var be = new InvoiceBE();
-
-        var purchase = await be.GetNewInvoice(purchases);
-        purchase.Kind = InvoiceVO.Kinds.Purchase;
-        purchase.AccountDebit = trade;
-        purchase.AccountCredit = cash;
-        Row(purchase, item, unit, store, 10, 4, tax);
-        await be.Persist(purchase);
-
-        var sale = await be.GetNewInvoice(sales);
-        sale.Kind = InvoiceVO.Kinds.Sale;
-        sale.AccountDebit = cash;
-        sale.AccountCredit = trade;
-        Row(sale, item, unit, store, 4, 6, tax);
-        sale.CustomerCashTaken = 27.6m;
-        await be.Persist(sale);
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        await Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
+        var sale = await Save(InvoiceVO.Kinds.Sale, goods, 4, 6);
         global::Data.DAO.RepositoryBase.SessionClear();
 
         var read = await new InvoiceDAO().GetInvoiceById(sale.Id);
         Assert.Equal(24m, read.TotalGross);
         Assert.Equal(3.6m, read.InvoiceTaxTotal);
-        Assert.Equal(6m, await new InvoiceItemMovementDAO().GetItemBalanceBy(item, store));
+        Assert.True(read.IsPost);
+        Assert.Equal(6m, await new InvoiceItemMovementDAO().GetItemBalanceBy(goods.Item, goods.Store));
+    }
+
+    [Fact]
+    public async Task The_item_movement_report_lists_the_purchase_in_and_the_sale_out()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        var purchase = await Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
+        var sale = await Save(InvoiceVO.Kinds.Sale, goods, 4, 6);
+
+        var report = await new InvoiceItemMovementBE().GetItemMovementBy(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), null, null, 0, 0, goods.Item,
+            "", "", null, null, null, null, null, "", null, null, null, null, null, InvoiceVO.MovementFilters.ByInvoice);
+        Assert.Equal(new[] { (10m, 0m, purchase.Code), (0m, 4m, sale.Code) },
+            report.Select(o => (o.MainQuantityIn, o.MainQuantityOut, o.InvoiceItem.Invoice.Code)).OrderByDescending(o => o.Item1));
+    }
+
+    [Fact]
+    public async Task An_order_turned_into_an_invoice_has_its_delivered_and_remaining_quantity_updated()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        await Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
+        var orderProperty = new OrderPropertiesVO { Code = Unique("OP"), LocalName = Unique("Orders "), OrderType = OrderVO.OrderTypes.Sales };
+        await new OrderDAO().PersistAsync(orderProperty);
+        var order = new OrderVO { Code = Unique("O"), OrderProperty = orderProperty, OrderType = OrderVO.OrderTypes.Sales, AccountClient = goods.Cash,
+            Currency = await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local), OrderItems = new List<OrderItemVO>() };
+        order.OrderItems.Add(new OrderItemVO { OrderParent = order, Item = goods.Item, Unit = goods.Unit, Store = goods.Store, Quantity = 5, MainQuantity = 5, ItemPrice = 6 });
+        await new OrderBE().Persist(order);
+        // The invoice screen imports the order as saved.
+        order = await new OrderDAO().GetOrderById(order.Id);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var invoice = await NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        invoice.Orders = new List<OrderVO> { order };
+        // The row the order's item gives the invoice, three of the five ordered.
+        Row(invoice, goods, 3, 6).OrderItemSource = order.OrderItems[0];
+        await new InvoiceBE().Persist(invoice);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var orderItem = (await new OrderDAO().GetOrderById(order.Id)).OrderItems.Single();
+        Assert.Equal(3m, orderItem.QuantityDelivered);
+        Assert.Equal(2m, orderItem.QuantityLeft);
     }
 
     [Fact]
     public async Task An_invoice_with_no_items_is_refused()
     {
-        var user = await NewUser();
-        LogIn(user);
-        var (sales, _, cash, _, _, _) = await Catalog(InvoiceVO.Kinds.Sale);
-        var be = new InvoiceBE();
-        var sale = await be.GetNewInvoice(sales);
-        sale.AccountDebit = cash;
+        LogIn(await NewUser());
+        var sale = await NewInvoice(InvoiceVO.Kinds.Sale, await NewGoods());
 
-        var error = await Assert.ThrowsAsync<BEException>(() => be.Persist(sale));
+        var error = await Assert.ThrowsAsync<BEException>(() => new InvoiceBE().Persist(sale));
         Assert.Equal((int)BEException.MessageNumber.NoItemInserted, error.HResult);
         Assert.Equal("Please insert an item at least", error.DetailMessage);
     }
