@@ -35,6 +35,14 @@ internal static class BusinessSession
             // The company row that branch settings fall back on.
             if ((await new global::Data.DAO.Commons.BranchDAO().GetCompanyNameImageIco()).LocalName == null)
                 await currencies.PersistAsync(new global::Data.VO.Commons.BranchVO { Code = "Company", LocalName = "Company", EnglishName = "Company", Type = global::Data.VO.Commons.BranchVO.Types.Company });
+            // The default accounts that close a period's profit or loss in the trial balance.
+            foreach (var type in new[] { global::Data.VO.Accounts.AccountDefaultVO.DefaultAccountsTypes.PeriodProfit, global::Data.VO.Accounts.AccountDefaultVO.DefaultAccountsTypes.PeriodLoss })
+                if (await new global::Data.DAO.Accounts.AccountDefaultDAO().GetAccountByDefaultTypes(type) == null)
+                {
+                    var account = await NewAccount(type.ToString());
+                    account.Parent = await NewAccount("Profit and loss");
+                    await currencies.PersistAsync(new global::Data.VO.Accounts.AccountDefaultVO { DefaultAccountType = type, Account = account });
+                }
             catalogueSeeded = true;
         }
         var user = new UserVO { Code = Unique("U"), UserName = Unique("user"), LocalName = Unique("User "), UserType = UserVO.UserTypes.Admin };

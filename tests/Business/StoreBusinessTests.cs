@@ -37,9 +37,9 @@ public class StoreBusinessTests
     /// A new invoice of a property of its own that posts (perpetual inventory posts a sale's cost
     /// from the property's stock to its cost account), paid in cash from the trade account.
     /// </summary>
-    internal static async Task<InvoiceVO> NewInvoice(InvoiceVO.Kinds kind, Goods goods)
+    internal static async Task<InvoiceVO> NewInvoice(InvoiceVO.Kinds kind, Goods goods, bool pointOfSale = false)
     {
-        var property = new InvoicePropertiesVO { Code = Unique("P"), LocalName = Unique("Property "), InvoiceKind = kind, IsPost = true,
+        var property = new InvoicePropertiesVO { Code = Unique("P"), LocalName = Unique("Property "), InvoiceKind = kind, IsPost = true, IsPointOfSale = pointOfSale,
             AccountStock = await NewAccount("Stock"), AccountCost = await NewAccount("Cost"), Currency = await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local) };
         await new InvoiceDAO().PersistAsync(property);
         var invoice = await new InvoiceBE().GetNewInvoice(property);
@@ -56,12 +56,13 @@ public class StoreBusinessTests
             Tax = goods.Tax, PercentageTax = goods.Tax.PercentageTax, TaxAmount = tax, TotalGross = net, TotalNetExcludingTax = net, TotalNet = net + tax, Total = net + tax };
         invoice.InvoiceItems.Add(row);
         invoice.CustomerCashTaken += net + tax;
+        invoice.CashPaid += net + tax;
         return row;
     }
 
-    static async Task<InvoiceVO> Save(InvoiceVO.Kinds kind, Goods goods, decimal quantity, decimal price)
+    internal static async Task<InvoiceVO> Save(InvoiceVO.Kinds kind, Goods goods, decimal quantity, decimal price, bool pointOfSale = false)
     {
-        var invoice = await NewInvoice(kind, goods);
+        var invoice = await NewInvoice(kind, goods, pointOfSale);
         Row(invoice, goods, quantity, price);
         await new InvoiceBE().Persist(invoice);
         return invoice;

@@ -24,8 +24,9 @@ namespace Data.VO.Accounts
             References(e => e.Bank, "Bank").Cascade.None();
             References(e => e.Classification, "Classification").Cascade.None();
             References(e => e.VoucherMain, "VoucherMain").Index("VoucherChequeVO_VoucherMain").Cascade.None();
-            // The vouchers that collect the cheque refer to it through their Cheque column.
-            HasMany(e => e.Vouchers).KeyColumn("Cheque").Inverse().Cascade.None().OrderBy("VoucherDate");
+            // The vouchers that collect the cheque refer to it through their Cheque column; they
+            // are saved with the cheque (the voucher save leaves cheque vouchers to it).
+            HasMany(e => e.Vouchers).KeyColumn("Cheque").Inverse().Cascade.All().OrderBy("VoucherDate");
         }
     }
 }

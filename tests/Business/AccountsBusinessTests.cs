@@ -1,0 +1,119 @@
+using Business;
+using Business.Accounts;
+using Business.Accounts.Cashup;
+using Data.VO.Accounts.Cashup;
+using Data.VO.Store;
+using Data.DAO.Accounts;
+using Data.VO.Accounts;
+using static Tests.Business.BusinessSession;
+
+namespace Tests.Business;
+
+[Collection("Database")]
+public class AccountsBusinessTests
+{
+    /// <summary>A voucher property of its own that posts, in the local currency.</summary>
+    internal static async Task<VoucherPropertiesVO> NewVoucherProperty(VoucherVO.VoucherKinds kind)
+    {
+        var property = new VoucherPropertiesVO { Code = Unique("V"), LocalName = Unique("Vouchers "), EnglishName = Unique("Vouchers "), VoucherKind = kind, IsPost = true,
+            IdNumber = Random.Shared.Next(1000, int.MaxValue), Currency = await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local) };
+        await new VoucherPropertiesDAO().PersistAsync(property);
+        return property;
+    }
+
+    /// <summary>A new voucher of the kind with its lines: positive amounts debit, negative ones credit.</summary>
+    internal static async Task<VoucherVO> NewVoucher(VoucherVO.VoucherKinds kind, params (AccountVO Account, decimal Amount)[] lines)
+    {
+        var voucher = await new VoucherBE().GetNewVoucher(kind, await NewVoucherProperty(kind));
+        voucher.VoucherDate = DateTime.Today;
+        foreach (var (account, amount) in lines)
+            voucher.VoucherItems.Add(amount > 0 ? new VoucherItemVO { Account = account, InputDebit = amount } : new VoucherItemVO { Account = account, InputCredit = -amount });
+        return voucher;
+    }
+
+    [Fact]
+    public async Task A_posted_voucher_shows_in_the_trial_balance()
+    {
+        LogIn(await NewUser());
+        var (expenses, bank) = (await NewAccount("Expenses"), await NewAccount("Bank"));
+        var voucher = await NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (expenses, 250), (bank, -250));
+        await new VoucherBE().PersistVoucher(voucher);
+
+        var balance = await new TrialBalanceBE().GetGeneralTrialBalance(false, false, await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local), null, 100, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), null);
+        var rows = balance.Where(o => o.AccountCode == expenses.Code || o.AccountCode == bank.Code).ToDictionary(o => o.AccountCode);
+        Assert.Equal((250m, 0m), (rows[expenses.Code].BalanceDebit, rows[expenses.Code].BalanceCredit));
+        Assert.Equal((0m, 250m), (rows[bank.Code].BalanceDebit, rows[bank.Code].BalanceCredit));
+    }
+
+    [Fact]
+    public async Task A_voucher_whose_debits_and_credits_differ_is_refused()
+    {
+        LogIn(await NewUser());
+        var voucher = await NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (await NewAccount("Expenses"), 250), (await NewAccount("Bank"), -200));
+
+        var error = await Assert.ThrowsAsync<BEException>(() => new VoucherBE().PersistVoucher(voucher));
+        Assert.Equal((int)BEException.MessageNumber.DebitCreditNotEqual, error.HResult);
+    }
+
+    [Fact]
+    public async Task A_cheque_collected_in_full_by_its_cheque_voucher_is_marked_collected()
+    {
+        LogIn(await NewUser());
+        var (customer, chequesDue, bank) = (await NewAccount("Customer"), await NewAccount("Cheques due"), await NewAccount("Bank"));
+        var receipt = await NewVoucher(VoucherVO.VoucherKinds.Receipt, (chequesDue, 300), (customer, -300));
+        (receipt.OppositeAccount, receipt.DiscountAccount) = (chequesDue, await NewAccount("Discount"));
+        await new VoucherBE().PersistVoucher(receipt);
+        var cheque = new VoucherChequeVO { ChequeNumber = Unique("C"), LocalAmount = 300, VoucherMain = receipt, ChequeDate = DateTime.Today,
+            Bank = new BankVO { Code = Unique("B"), LocalName = Unique("Bank "), Account = bank }, Vouchers = new List<VoucherVO>() };
+        await new BankDAO().PersistAsync(cheque.Bank);
+
+        var be = new VoucherChequeBE();
+        var collection = await be.GetNewVoucherCheque(cheque);
+        collection.VoucherDate = DateTime.Today;
+        collection.VoucherItems[0].InputCredit = 300;
+        collection.VoucherItems[1].InputDebit = 300;
+        cheque.Vouchers.Add(collection);
+        await be.Persist(cheque, collection);
+
+        Assert.Equal(VoucherChequeVO.ChequeStatuses.Collected, cheque.chequeStatus);
+        Assert.Equal(0m, cheque.AmountLeft);
+    }
+
+    [Fact]
+    public async Task A_cash_up_takes_the_cashiers_cash_sales_and_posts_its_entry()
+    {
+        var cashier = await NewUser();
+        LogIn(cashier);
+        var goods = await StoreBusinessTests.NewGoods();
+        await StoreBusinessTests.Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
+        var sale = await StoreBusinessTests.Save(InvoiceVO.Kinds.Sale, goods, 4, 6, pointOfSale: true);
+        // The cashier's till account, which the cash sales debited, and shortage account.
+        (cashier.CashSale, cashier.CashShortage) = (goods.Cash, await NewAccount("Shortage"));
+        await new VoucherPropertiesDAO().PersistAsync(cashier);
+        var property = new CashUpPropertyVO { Code = Unique("CU"), LocalName = Unique("Cash-up "), IdNumber = Random.Shared.Next(1000, int.MaxValue),
+            AccountCash = await NewAccount("Drawer"), AccountShortage = await NewAccount("Shortage"), AccountSurplus = await NewAccount("Surplus") };
+        await new global::Data.DAO.Accounts.Cashup.CashUpPropertyDAO().PersistAsync(property);
+        // The default properties of the cash-up's entry voucher, as the settings define them.
+        if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucherCashUp) == null)
+        {
+            var entry = await NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucherCashUp);
+            entry.IsDefault = 1;
+            await new VoucherPropertiesDAO().PersistAsync(entry);
+        }
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var be = new CashUpBE();
+        var cashUp = await be.GetNewCashUp(property);
+        cashUp.Cashier = cashier;
+        await be.CashUpFor(cashUp);
+        Assert.Equal(new[] { sale.Id }, cashUp.Invoices.Select(o => o.Id));
+        Assert.Equal(27.6m, cashUp.CashTotal);
+        cashUp.AmountReceived = 27m;
+        await be.Persist(cashUp, false);
+
+        Assert.Equal(0.6m, cashUp.AmountShortage);
+        Assert.True(cashUp.Voucher.IsPost);
+        Assert.Equal(27.6m, cashUp.Voucher.VoucherItems.Sum(o => o.LocalDebit));
+        Assert.True((await new global::Data.DAO.Store.InvoiceDAO().GetInvoiceById(sale.Id)).IsCashedUp);
+    }
+}
