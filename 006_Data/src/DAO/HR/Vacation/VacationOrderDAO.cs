@@ -505,7 +505,7 @@ namespace Data.DAO.HR.Vacation
         }
 
         /// <summary>
-        /// Returns true when another order of the same employee starts or ends inside this order's
+        /// Returns true when another order of the same employee shares a day with this order's
         /// FromDate–ToDate range, with both ends inclusive. The order's own Id is excluded so that
         /// saving an existing order does not match itself.
         /// </summary>
@@ -521,8 +521,7 @@ namespace Data.DAO.HR.Vacation
             AND vacationOrder.Id <>: vacationOrderId
             AND
             (
-                    (vacationOrder.FromDate BETWEEN :fromDate AND :toDate)
-                    OR (vacationOrder.ToDate BETWEEN :fromDate AND :toDate)
+                    vacationOrder.FromDate <= :toDate AND vacationOrder.ToDate >= :fromDate
             )
 			")
             .SetParameter("employeeId", vacationOrder.Employee.Id)
