@@ -1,5 +1,7 @@
 using Business;
+using Business.HR.HRCommon;
 using Business.HR.Vacation;
+using Data.VO.HR.HRCommon;
 using Data.DAO;
 using Data.VO.HR;
 using Data.VO.HR.Vacation;
@@ -59,5 +61,28 @@ public class HRBusinessTests
         var overlapping = await NewOrder(employee, vacation, new DateTime(2031, 2, 5), new DateTime(2031, 2, 6));
         var error = await Assert.ThrowsAsync<BEException>(() => be.VacationOrderCalculataion(overlapping));
         Assert.Equal((int)BEException.MessageNumber.NoDuplicate, error.HResult);
+    }
+
+    [Fact]
+    public async Task An_end_of_service_amount_follows_the_working_days_formula_and_is_saved_with_its_allowance()
+    {
+        LogIn(await NewUser());
+        var (employee, _) = await EmployeeWithVacation(new DateTime(2030, 1, 1));
+        var element = new HRDictionaryVO { Code = Unique("E"), LocalName = Unique("End of service "), EntityKind = HRDictionaryVO.EntityKinds.OnceOffAllowance };
+        var formula = new OnceOffCalculationSettingVO { Code = Unique("F"), LocalName = Unique("Gratuity "), Element = element,
+            MathEquation = "[Working Days (End Of Service)] / 365 * 21" };
+        await new RepositoryBase().PersistAsync(element);
+        await new RepositoryBase().PersistAsync(formula);
+
+        var be = new EmployeeServiceEndBE();
+        var serviceEnd = await be.getNewEmployeeServiceEnd();
+        (serviceEnd.Employee, serviceEnd.StatusOnceOffCalculation, serviceEnd.ActualServiceEndDate) = (employee, formula, new DateTime(2031, 12, 31));
+        serviceEnd.Amount = await be.AmountCalaculate(serviceEnd);
+        Assert.Equal(42m, decimal.Round(serviceEnd.Amount, 2));
+        await be.Persist(serviceEnd);
+        RepositoryBase.SessionClear();
+
+        Assert.Equal(new DateTime(2031, 12, 31), (await new global::Data.DAO.HR.EmployeeDAO().GetEmployeeBy(employee.Id)).ServiceEndDate);
+        Assert.Equal(42m, decimal.Round(serviceEnd.SalaryOnceOff.SalaryOnceOffItems.Single().Amount, 2));
     }
 }
