@@ -43,6 +43,8 @@ internal static class BusinessSession
                     account.Parent = await NewAccount("Profit and loss");
                     await currencies.PersistAsync(new global::Data.VO.Accounts.AccountDefaultVO { DefaultAccountType = type, Account = account });
                 }
+            // The program these business calls run in: the web application.
+            UserSessionManager.RuntimePlatform = RuntimePlatforms.Web;
             catalogueSeeded = true;
         }
         var user = new UserVO { Code = Unique("U"), UserName = Unique("user"), LocalName = Unique("User "), UserType = UserVO.UserTypes.Admin };

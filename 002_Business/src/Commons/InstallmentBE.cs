@@ -407,12 +407,12 @@ namespace Business.Commons
                 }
                 else
                 {
-                    // Code and number are skipped here because they are assigned right below from
-                    // the running values.
-                    installment = await Validation(installment, appBaseEntity, CheckCodeNumber:false);
+                    // Code and number continue from the running values, so the validation does
+                    // not look them up.
                     code = code.GetLastDigit();
                     installment.Code = code;
                     installment.Number = ++number;
+                    installment = await Validation(installment, appBaseEntity, CheckCodeNumber:false);
                 }
                 // The element is written back because Validation may return the same object with
                 // its fields changed.
