@@ -1,0 +1,76 @@
+using Business;
+using Business.Maintenance;
+using Data.DAO;
+using Data.VO.Accounts;
+using Data.VO.Maintenance;
+using static Tests.Business.BusinessSession;
+
+namespace Tests.Business;
+
+[Collection("Database")]
+public class MaintenanceBusinessTests
+{
+    static int UniqueNumber() => Random.Shared.Next(1_000_000, int.MaxValue);
+
+    static MaintenanceModuleVO Module(MaintenanceModuleVO.ModuleTypes type, string name) =>
+        new() { Code = Unique("M"), Number = UniqueNumber(), LocalName = name, ModuleType = type };
+
+    /// <summary>
+    /// A new job of a workshop (that hides defects and parts) for a customer, with one engine line
+    /// at the stage given, whose stage item of 100 is paid by the customer with the amount given.
+    /// </summary>
+    static async Task<(MaintenanceJobVO Job, MaintenanceStageVO Repaired)> NewJob(decimal customerAmount)
+    {
+        var goods = await StoreBusinessTests.NewGoods();
+        var property = new MaintenanceJobPropertyVO { Code = Unique("P"), Number = UniqueNumber(), IdNumber = UniqueNumber(), LocalName = Unique("Workshop "),
+            HideMaintenanceDefective = true, HideMaintenancePart = true };
+        var customer = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Customer "), Kind = CustomerSupplierVO.Kinds.Customer };
+        var (element, model, kind) = (Module(MaintenanceModuleVO.ModuleTypes.MaintenanceElement, "Car"),
+            Module(MaintenanceModuleVO.ModuleTypes.MaintenanceModel, "Sedan"), Module(MaintenanceModuleVO.ModuleTypes.MaintenanceKind, "Engine"));
+        var received = new MaintenanceStageVO { Code = Unique("S"), Number = UniqueNumber(), LocalName = "Received" };
+        var repaired = new MaintenanceStageVO { Code = Unique("S"), Number = UniqueNumber(), LocalName = "Repaired" };
+        foreach (var entity in new object[] { property, customer, element, model, kind, received, repaired })
+            await new RepositoryBase().PersistAsync(entity);
+        RepositoryBase.SessionClear();
+
+        var job = await new MaintenanceJobBE().GetNew(property);
+        (job.MaintenanceElement, job.MaintenanceModel, job.Customer) = (element, model, customer);
+        var stage = new MaintenanceJobStageVO { MaintenanceStage = received };
+        stage.MaintenanceStageItems.Add(new MaintenanceStageItemVO { Item = goods.Item, Store = goods.Store, Quantity = 1, ItemPrice = 100, TotalNet = 100,
+            PaymentKind = MaintenanceStageItemVO.PaymentKinds.Customer, CustomerAmount = customerAmount });
+        job.MaintenanceJobDetails[0] = new MaintenanceJobDetailsVO { MaintenanceKind = kind, Quantity = 1, MaintenanceJobStage = stage };
+        return (job, repaired);
+    }
+
+    [Fact]
+    public async Task A_maintenance_job_is_saved_at_its_first_stage_and_moved_to_the_next()
+    {
+        LogIn(await NewUser());
+        var (job, repaired) = await NewJob(100);
+        var be = new MaintenanceJobBE();
+        await be.Persist(job);
+        RepositoryBase.SessionClear();
+
+        var read = await be.GetMaintenanceJobById(job.Id);
+        var line = read.MaintenanceJobDetails.Single(o => o.MaintenanceKind != null);
+        Assert.Equal("Received", line.MaintenanceJobStage.MaintenanceStage.LocalName);
+        Assert.Equal(100m, line.MaintenanceJobStage.MaintenanceStageItems.Where(o => o.Item != null).Sum(o => o.TotalNet));
+
+        // The screen saves the job it read in an earlier request.
+        RepositoryBase.SessionClear();
+        line.MaintenanceJobStage.MaintenanceStage = repaired;
+        await be.Persist(read);
+        RepositoryBase.SessionClear();
+        Assert.Equal("Repaired", (await be.GetMaintenanceJobById(job.Id)).MaintenanceJobDetails.Single(o => o.MaintenanceKind != null).MaintenanceJobStage.MaintenanceStage.LocalName);
+    }
+
+    [Fact]
+    public async Task A_stage_item_whose_customer_amount_is_above_its_total_is_refused()
+    {
+        LogIn(await NewUser());
+        var (job, _) = await NewJob(120);
+
+        var error = await Assert.ThrowsAsync<BEException>(() => new MaintenanceJobBE().Persist(job));
+        Assert.Equal((int)BEException.MessageNumber.AmountMustBeEqualTo, error.HResult);
+    }
+}
