@@ -56,8 +56,7 @@ public class MaintenanceBusinessTests
         Assert.Equal("Received", line.MaintenanceJobStage.MaintenanceStage.LocalName);
         Assert.Equal(100m, line.MaintenanceJobStage.MaintenanceStageItems.Where(o => o.Item != null).Sum(o => o.TotalNet));
 
-        // The screen saves the job it read in an earlier request.
-        RepositoryBase.SessionClear();
+        // The screen saves the job it read.
         line.MaintenanceJobStage.MaintenanceStage = repaired;
         await be.Persist(read);
         RepositoryBase.SessionClear();

@@ -95,6 +95,10 @@ namespace Data.DAO
             {
                 if (entity is EntityBase entityBase)
                     entityBase.IsOnHold = false;
+                // An entity the session still holds from its reading is merged as a detached copy, so
+                // lists the screen replaced (on it or on its rows) are taken as they are.
+                if (session.Contains(entity))
+                    session.Clear();
                 var merged = await session.MergeAsync(entity, ct);
                 if (entity is EntityBase original && merged is EntityBase stored)
                     original.Id = stored.Id;
