@@ -5,6 +5,8 @@ using Microsoft.AspNetCore.Components.Web;
 
 namespace DevExpress.Blazor
 {
+    public enum CheckType { Checkbox, Switch }
+
     /// <summary>A button: icon and text (or ChildContent, given the default content), raising Click.</summary>
     public class DxButton : DxComponent
     {

@@ -3,7 +3,7 @@ using System.Linq;
 using DevExpress.Blazor;
 using System.Threading.Tasks;
 using Data.CommonMethods;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using WebCommon.Base;
 using WebCommon.Services.Page;
 using WebControls.Extinctions;

@@ -47,7 +47,7 @@ public class SessionService(IHttpContextAccessor httpContextAccessor)
                                 OnlineUserSessionKey == OnlineUserSessionManager.PublicKey;
     public bool IsManagement => IsPrivateUser &&
                                 OnlineUserSessionManager.CurrentOnlineUser?.UserKind ==
-                                OnlineUserVO.OnlineUserKind.Managemant;
+                                OnlineUserVO.OnlineUserKind.Management;
 
     public bool IsEmployee => IsPrivateUser &&
                               OnlineUserSessionManager.CurrentOnlineUser?.UserKind ==
@@ -83,8 +83,8 @@ public class SessionService(IHttpContextAccessor httpContextAccessor)
 
             // The right-to-left flag follows the current UI culture of this request, so it is set
             // again each time the keys are sent.
-            UserSessionManager.CurrentUserSession.RightToLeft = System.Globalization.CultureInfo.CurrentUICulture.TextInfo.IsRightToLeft;
-            Data.AppBaseEntity.RightToLeft = System.Globalization.CultureInfo.CurrentUICulture.TextInfo.IsRightToLeft;
+            UserSessionManager.CurrentUserSession.RightToLeft = global::System.Globalization.CultureInfo.CurrentUICulture.TextInfo.IsRightToLeft;
+            Data.AppBaseEntity.RightToLeft = global::System.Globalization.CultureInfo.CurrentUICulture.TextInfo.IsRightToLeft;
         }
     }
 

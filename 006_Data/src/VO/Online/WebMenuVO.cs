@@ -380,7 +380,9 @@ namespace Data.VO.Online
             PasswordSetting,
             EmployeeSelfServiceProfile,
             EmployeeSelfServiceUpdate,
-            ProfileView
+            ProfileView,
+            // The web test page (WebCommon PageTest).
+            Test
         }
         public virtual string Code { get; set; }
         public virtual int Number { get; set; }

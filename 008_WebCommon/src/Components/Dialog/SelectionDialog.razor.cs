@@ -1,9 +1,7 @@
 using System.Collections;
-using Data.Commons;
 using Data.Search;
 using Data.VO.Commons;
 using DevExpress.Blazor;
-using Data.Exceptions;
 using FDM;
 using FDM.Commons;
 using Microsoft.AspNetCore.Components;
@@ -12,7 +10,6 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using WebCommon.Services;
 using WebCommon.Services.Components;
-using WebCommon.Services.Storage;
 using WebControls.Services;
 using WebControls.Controls;
 using WebControls.Extinctions;

@@ -11,6 +11,7 @@ using WebCommon.Extinctions;
 using WebCommon.Services;
 using WebControls;
 using WebControls.Extinctions;
+using CommonMethods = Data.CommonMethods;
 
     /// <summary>
     /// Shared layout for every page. It places the page Body inside a drawer with a logo header,
@@ -90,7 +91,7 @@ using WebControls.Extinctions;
                     __builder2.OpenComponent<Microsoft.AspNetCore.Components.Routing.NavLink>(33);
                     __builder2.AddComponentParameter(34, "class", "button-link hidden UserImage");
                     __builder2.AddAttribute(35, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) => {
-                        __builder3.OpenComponent<WebCommon.Components.UserImage>(36);
+                        __builder3.OpenComponent<WebCommon.Components.Layout.UserImage>(36);
                         __builder3.CloseComponent();
                     }
                     ));
@@ -199,7 +200,7 @@ using WebControls.Extinctions;
             __builder.CloseComponent();
             __builder.CloseElement();
             __builder.AddMarkupContent(95, "\r\n");
-            __builder.OpenComponent<WebCommon.CommonComponents>(96);
+            __builder.OpenComponent<WebCommon.Components.Layout.CommonComponents>(96);
             __builder.CloseComponent();
         }
 

@@ -129,7 +129,7 @@ namespace WebCommon.Components.Layout
 					if (MenuList == null || MenuList.Count == 0)
 					{
 						// If user in on other page than Index redirect back to it
-						if (!relativePath.Equals(WebControls.Base.RouteManager.GetRoute(WebMenuVO.PageRoutes.Index), StringComparison.OrdinalIgnoreCase) &&
+						if (!relativePath.Equals(WebControls.Base.RouteManager.GetRoute(WebMenuVO.PageRoutes.Home), StringComparison.OrdinalIgnoreCase) &&
 							!relativePath.Equals(WebControls.Base.RouteManager.GetRoute(WebMenuVO.PageRoutes.Home), StringComparison.OrdinalIgnoreCase))
 						{
 							NavigationManager.NavigateTo(WebControls.Base.RouteManager.GetRoute(WebMenuVO.PageRoutes.Home));

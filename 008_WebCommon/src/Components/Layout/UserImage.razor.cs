@@ -1,13 +1,8 @@
 using Data;
 using Data.CommonMethods;
-using Data.Extinctions;
-using Data.Extinctions.Cookies;
-using Data.Extinctions.NewtonSoftJson;
 using Data.Localization;
-using Data.VO.Books.Tenants;
 using Data.VO.Online;
-using Data.VO.Online.WebMenuVO;
-using Data.VO.Users;
+using static Data.VO.Online.WebMenuVO;
 using DevExpress.Blazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -260,7 +255,7 @@ public partial class UserImage : ComponentBase
     private void NavigateToSettings()
     {
         showUserMenu = false;
-        NavigationManager.NavigateTo(RouteManager.GetRoute(PageRoutes.WebsiteSelectales));
+        NavigationManager.NavigateTo(RouteManager.GetRoute(PageRoutes.WebsiteSettings));
     }
 
     private void OpenTranslationDialog()

@@ -9,7 +9,7 @@ using WebCommon.Services.Page;
 
 using Data.CommonMethods;
 using Data.VO.Online;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using WebCommon.Helper.Settings;
 using WebControls.Base;
 
@@ -23,7 +23,7 @@ namespace WebCommon.Components.Pages;
 [Index.ServerRenderMode]
 [Route("/")]
 [Route("/Home")]
-[PageInfo(PageRoutes.Index)]
+[PageInfo(PageRoutes.Home)]
 public class Index : PageBase
 {
     [Inject]
@@ -46,7 +46,7 @@ public class Index : PageBase
             if (SessionService.IsPrivateUser != true && SessionService.IsPublicUser != true)
             {
                 await SessionService.LoginAsPublicUser();
-                NavigationManager.NavigateTo(RouteManager.GetRoute(PageRoutes.Index), true);
+                NavigationManager.NavigateTo(RouteManager.GetRoute(PageRoutes.Home), true);
                 return;
             }
             WebsiteSettings = _fdm.GetWebsiteSettings();
@@ -73,7 +73,7 @@ public class Index : PageBase
                 {
                     // With no default private route, the private user is sent back to this same
                     // index page.
-                    NavigateTo(PageRoutes.Index, true);
+                    NavigateTo(PageRoutes.Home, true);
                 }
             }
 

@@ -13,7 +13,7 @@ using WebCommon.Services.Page;
 
 namespace WebCommon.Components.Pages
 {
-    [PageInfo(WebMenuVO.PageRoutes.LogIn, true)]
+    [PageInfo(WebMenuVO.PageRoutes.Login, true)]
     public partial class PageLogIn : PageBase
     {
         [Inject] private ILogger<PageLogIn> Logger { get; set; }
@@ -166,7 +166,7 @@ namespace WebCommon.Components.Pages
 
             // صفحه پیش‌فرض کاربر
             if (onlineUser.LoginAction.HasValue &&
-                onlineUser.LoginAction.Value != WebMenuVO.PageRoutes.LogIn)
+                onlineUser.LoginAction.Value != WebMenuVO.PageRoutes.Login)
             {
                 return WebControls.Base.RouteManager.GetRoute(onlineUser.LoginAction.Value);
             }
@@ -174,17 +174,17 @@ namespace WebCommon.Components.Pages
             if (SessionService.IsPrivateUser)
             {   
                     var defaultRoute2 = WebMenuHelper.GetDefaultPrivatePageRoute(_websiteSettings, SessionService);
-                    if (defaultRoute2!= null && defaultRoute2.Value.Item1 != WebMenuVO.PageRoutes.LogIn)
+                    if (defaultRoute2!= null && defaultRoute2.Value.Item1 != WebMenuVO.PageRoutes.Login)
                     {
-                        return WebControls.Base.RouteManager.GetRoute(defaultRoute2.Value.Item1, defaultRoute2.Value.Item2, Guid.TryParse(defaultRoute2.Value.Item2, out id));
+                        return WebControls.Base.RouteManager.GetRoute(defaultRoute2.Value.Item1, defaultRoute2.Value.Item2?.ToString(), Guid.TryParse(defaultRoute2.Value.Item2?.ToString(), out id));
                     }
             }
-            else if (SessionService.IsPublicUser && _websiteSettings.PublicPage != WebMenuVO.PageRoutes.LogIn)
+            else if (SessionService.IsPublicUser && _websiteSettings.PublicPage != WebMenuVO.PageRoutes.Login)
             {
                 return WebControls.Base.RouteManager.GetRoute(_websiteSettings.PublicPage, _websiteSettings.PagePublicMode);
             }
 
-            return WebControls.Base.RouteManager.GetRoute(WebMenuVO.PageRoutes.Main);
+            return WebControls.Base.RouteManager.GetRoute(WebMenuVO.PageRoutes.Home);
         }
 
         private bool IsLocalUrl(string url)

@@ -24,6 +24,7 @@ public class PageLogOut : PageBase, IDisposable
     [Inject] NavigationManager NavigationManager {  get; set; } = null!;
     [Inject] private IJSRuntime JS { get; set; } = null!;
     private WebsiteSettingsVO? _websiteSettings;
+    private readonly FDM.Online.WebsiteFDM _websiteFdm = new();
 
     protected override async Task OnInitializedAsync()
     {
@@ -70,12 +71,12 @@ public class PageLogOut : PageBase, IDisposable
 
             if (_websiteSettings?.PublicPage is not null)
             {
-                NavigateTo(_websiteSettings.PublicPage.Value, true);
+                NavigateTo(_websiteSettings.PublicPage, true);
                 NavigationManager.Refresh(true);
             }
             else
             {
-                NavigateTo(Data.VO.Online.WebMenuVO.PageRoutes.Main, true);
+                NavigateTo(Data.VO.Online.WebMenuVO.PageRoutes.Home, true);
                 NavigationManager.Refresh(true);
             }
 

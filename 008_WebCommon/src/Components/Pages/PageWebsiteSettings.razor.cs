@@ -506,7 +506,7 @@ namespace WebCommon.Components.Pages
                 if (SessionService.IsPrivateUser == false && SessionService.IsPublicUser == false)
                 {
                     await SessionService.LoginAsPublicUser();
-                    NavigationManager.NavigateTo(RouteManager.GetRoute(PageRoutes.PortalHome), true);
+                    NavigationManager.NavigateTo(RouteManager.GetRoute(PageRoutes.Home), true);
                     return;
                 }
 
@@ -580,7 +580,7 @@ namespace WebCommon.Components.Pages
             {
                 var status = UpdateDownload.Status;
 
-                if (status == UpdateDownloadVO.UpdateStatus.Download || status == UpdateDownloadVO.UpdateStatus.Unzip)
+                if (status == UpdateDownloadVO.UpdateStatus.DownloadProcessing || status == UpdateDownloadVO.UpdateStatus.ExtractingZIPFile)
                 {
                     return true;
                 }

@@ -1,7 +1,7 @@
 using DevExpress.Blazor;
 
 using Data.VO.Online;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -22,8 +22,8 @@ namespace WebCommon.Components.Pages
     public class PageDashboard : PageBase
     {
         /// <summary>
-        /// These fields are never assigned here, so each stays null and the matching LoadData call
-        /// in LoadDashboardData is skipped.
+        /// The widget of the signed-in user's kind, captured when it renders; the others stay null
+        /// and their LoadData calls are skipped.
         /// </summary>
         private DashboardWidgets.ManagementDashboard? managementDashboard;
         private DashboardWidgets.TenantDashboard? tenantDashboard;
@@ -31,6 +31,7 @@ namespace WebCommon.Components.Pages
         private DashboardWidgets.EmployeeDashboard? employeeDashboard;
 
         private bool IsLoading = true;
+        private bool IsOnlineUserSignedIn => IsPrivateUser;
         private string ErrorMessage = string.Empty;
 
         /// <summary>
@@ -62,6 +63,24 @@ namespace WebCommon.Components.Pages
                 IsLoading = false;
                 StateHasChanged();
             }
+        }
+
+        /// <summary>The widget exists only once the page has rendered, so its data is loaded then.</summary>
+        protected override async Task OnAfterRenderAsync(bool firstRender)
+        {
+            await base.OnAfterRenderAsync(firstRender);
+            if (!firstRender) return;
+            try { await LoadDashboardData(); }
+            catch (Exception ex) { ShowException(ex); }
+            StateHasChanged();
+        }
+
+        private void AddWidget<TWidget>(RenderTreeBuilder builder, Action<TWidget> capture) where TWidget : IComponent
+        {
+            builder.OpenComponent<TWidget>(21);
+            builder.AddComponentParameter(22, "PageBase", this);
+            builder.AddComponentReferenceCapture(23, widget => capture((TWidget)widget));
+            builder.CloseComponent();
         }
 
         private async Task LoadDashboardData()
@@ -157,6 +176,20 @@ namespace WebCommon.Components.Pages
             if (!IsOnlineUserSignedIn || IsLoading)
             {
                 builder.AddMarkupContent(18, "<div class=\"alert alert-info\">Please log in to view your dashboard.</div>");
+            }
+            else
+            {
+                switch (CurrentUserKind)
+                {
+                    case Data.VO.Online.OnlineUserVO.OnlineUserKind.Management:
+                        AddWidget<DashboardWidgets.ManagementDashboard>(builder, w => managementDashboard = w); break;
+                    case Data.VO.Online.OnlineUserVO.OnlineUserKind.Tenant:
+                        AddWidget<DashboardWidgets.TenantDashboard>(builder, w => tenantDashboard = w); break;
+                    case Data.VO.Online.OnlineUserVO.OnlineUserKind.Landlord:
+                        AddWidget<DashboardWidgets.LandlordDashboard>(builder, w => landlordDashboard = w); break;
+                    case Data.VO.Online.OnlineUserVO.OnlineUserKind.Employee:
+                        AddWidget<DashboardWidgets.EmployeeDashboard>(builder, w => employeeDashboard = w); break;
+                }
             }
 
             builder.CloseElement();

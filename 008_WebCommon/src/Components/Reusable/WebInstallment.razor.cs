@@ -153,7 +153,7 @@ namespace WebCommon.Components.Reusable
                 return false;
 
             // Cashed-up installments stay locked even when the component is editable.
-            return (installment.Status != CashedUp.Yes);
+            return (installment.Status != CashedUp.Collected);
         }
 
 

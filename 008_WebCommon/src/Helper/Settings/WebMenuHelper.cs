@@ -36,7 +36,7 @@ namespace WebCommon.Helper.Settings
         /// Roles are checked in a fixed order, so a user holding several roles gets the first
         /// match: management, then employee, landlord, tenant. Null means no role matched.
         /// </summary>
-        public static (PageRoutes, object)? GetDefaultPrivatePageRoute(WebsiteSettingsVO settings, SessionService sessionService)
+        public static (PageRoutes PageRoute, object PageMode)? GetDefaultPrivatePageRoute(WebsiteSettingsVO settings, SessionService sessionService)
         {
             if(sessionService.IsManagement)
             {
@@ -65,7 +65,7 @@ namespace WebCommon.Helper.Settings
         /// Private users always take the role-based result, even when it is null; the public page
         /// is never used as their fallback.
         /// </summary>
-        public static (PageRoutes, object)? GetDefaultPageRoute(WebsiteSettingsVO settings, SessionService sessionService)
+        public static (PageRoutes PageRoute, object PageMode)? GetDefaultPageRoute(WebsiteSettingsVO settings, SessionService sessionService)
         {
             if (sessionService.IsPrivateUser)
             {
@@ -74,7 +74,7 @@ namespace WebCommon.Helper.Settings
 
             // A public page equal to HomePage counts as no override, so null is returned and the
             // caller keeps its own default.
-            if(settings.PublicPage != PageRoutes.HomePage)
+            if(settings.PublicPage != PageRoutes.Home)
             {
                 return (settings.PublicPage, settings.PagePublicMode);
             }

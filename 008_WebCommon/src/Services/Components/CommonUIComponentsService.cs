@@ -1,5 +1,4 @@
 using System;
-using Data.VO.CommonUIComponentsVO;
 using WebCommon.Components.Dialog;
 using WebCommon.Components.Layout;
 using WebCommon.ReportBase;

@@ -34,7 +34,7 @@ public class PermissionService : IPermissionService
     /// </summary>
     /// <param name="pageBase">The current page base.</param>
     /// <param name="toolStripFilters">The tool strip filters to update.</param>
-    internal async void ApplyToolStripPermissionsAsync(PageBase pageBase, WebToolStripFilters toolStripFilters)
+    internal async Task ApplyToolStripPermissionsAsync(PageBase pageBase, WebToolStripFilters toolStripFilters)
     {
         var pageInfo = GetPageInfo(pageBase);
 
@@ -82,7 +82,7 @@ public class PermissionService : IPermissionService
     /// </summary>
     /// <param name="pageBase">The current page base.</param>
     /// <param name="toolStripCard">The tool strip card to update.</param>
-    internal async void ApplyToolStripPermissionsAsync(PageBase pageBase, WebToolStripItem toolStripCard)
+    internal async Task ApplyToolStripPermissionsAsync(PageBase pageBase, WebToolStripItem toolStripCard)
     {
         var pageInfo = GetPageInfo(pageBase);
         if (pageInfo is not null)

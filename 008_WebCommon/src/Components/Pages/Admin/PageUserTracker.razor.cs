@@ -19,7 +19,7 @@ namespace WebCommon.Components.Pages.Admin
     /// The page is reached by this route and listed in the menu under the PageInfo key; both must
     /// stay in step with the menu entry.
     /// </summary>
-    [PageInfo(WebMenuVO.PageRoutes.PageUserTracker)]
+    [PageInfo(WebMenuVO.PageRoutes.UserTracker)]
     [Route("/Accounting/Reports/UserTracker")]
     [InteractiveServerMode]
     public class PageUserTracker : PageBase

@@ -116,7 +116,7 @@ namespace WebCommon.Components.Pages.Commons
                         // rewritten to the entry's id so that a reload opens the saved entry
                         // instead of a blank new one.
                         ShowMessage(await _fdm.Persist(Classification), "Confirmation");
-                        await UpdateBrowserUrl(WebMenuVO.PageRoutes.Classification, Classification.Id, arg: ClassificationType);
+                        await UpdateBrowserUrl(WebMenuVO.PageRoutes.Classification, Classification.Id, pageMode: ClassificationType);
                         StateHasChanged();
                         return;
                     case ToolStrip.ToolStripButtonType.Delete:
@@ -126,10 +126,10 @@ namespace WebCommon.Components.Pages.Commons
                         ShowMessage(await _fdm.Delete(Classification), "Confirmation");
                         // After deleting, navigates to the route without an id, leaving the
                         // removed entry's page.
-                        NavigateTo(WebMenuVO.PageRoutes.Classification, arg: ClassificationType);
+                        NavigateTo(WebMenuVO.PageRoutes.Classification, PageMode: ClassificationType);
                         return;
                     case ToolStrip.ToolStripButtonType.New:
-                        NavigateToNew(WebMenuVO.PageRoutes.Classification, arg: ClassificationType);
+                        NavigateToNew(WebMenuVO.PageRoutes.Classification, PageMode: ClassificationType);
                         return;
                     case ToolStrip.ToolStripButtonType.List:
                         // The List button gets the current entry as its data source rather than

@@ -25,7 +25,7 @@ namespace WebCommon.Components.Pages.Commons
     {
         private IList<ClassificationVO> ClassificationList { get; set; } = new List<ClassificationVO>();
         private ClassificationFDM _fdm = new ClassificationFDM();
-        private Search Search = new Search();
+        private ClassificationSearch Search = new ClassificationSearch();
 
         private string Code { get; set; }
         private ITreeList TreeList { get; set; }
@@ -104,7 +104,7 @@ namespace WebCommon.Components.Pages.Commons
                 switch (e.ButtonType)
                 {
                     case ToolStrip.ToolStripButtonType.New:
-                        NavigateToNew(WebMenuVO.PageRoutes.Classification, arg: ClassificationType);
+                        NavigateToNew(WebMenuVO.PageRoutes.Classification, PageMode: ClassificationType);
                         return;
                     case ToolStrip.ToolStripButtonType.Edit:
                         Edit();
@@ -146,7 +146,7 @@ namespace WebCommon.Components.Pages.Commons
             // that render has already happened.
             if (TreeList.GetFocusedRowIndex() < 0) return;
             if (TreeList.GetDataItem(TreeList.GetFocusedRowIndex()) is ClassificationVO entity == false) return;
-            NavigateTo(WebMenuVO.PageRoutes.Classification, entity.Id, arg: ClassificationType);
+            NavigateTo(WebMenuVO.PageRoutes.Classification, entity.Id, PageMode: ClassificationType);
         }
 
         private async Task Delete()

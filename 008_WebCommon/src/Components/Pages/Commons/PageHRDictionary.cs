@@ -1,4 +1,3 @@
-using Accounts.FDM;
 using Data;
 using Data.CommonMethods;
 using Data.VO.Accounts;
@@ -15,7 +14,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using WebCommon.Base;
-using WebCommon.Components.Controls;
 using WebCommon.Services.Page;
 using WebControls.Controls;
 using WebControls.Controls.ToolStrip;
@@ -23,7 +21,7 @@ using WebCommon.Controls;
 
 namespace WebCommon.Components.Pages.Commons
 {
-    [PageInfo(Data.VO.Online.WebMenuVO.PageRoutes.PageHRDictionary)]
+    [PageInfo(Data.VO.Online.WebMenuVO.PageRoutes.HRDictionary)]
     [Route("/General/HRDictionary/{PageMode}/{Id}")]
     [PageHRDictionary.InteractiveServerWithoutPrerender]
     public class PageHRDictionary : PageBase
@@ -75,12 +73,12 @@ namespace WebCommon.Components.Pages.Commons
         public static HRDictionaryVO.EntityKinds? EntityKind { get; set; }
 
         /// <summary>
-        /// Visible برای EntityKind های Allowance, Deduction, Payroll, Contribution (2, 3, 4, 5)
+        /// Visible برای EntityKind های Allowance, Deduction, OnceOffAllowance, OnceOffDeduction (2, 3, 4, 5)
         /// </summary>
         private bool ShowAmountFields => EntityKind is HRDictionaryVO.EntityKinds.Allowance
             or HRDictionaryVO.EntityKinds.Deduction
-            or HRDictionaryVO.EntityKinds.Payroll
-            or HRDictionaryVO.EntityKinds.Contribution;
+            or HRDictionaryVO.EntityKinds.OnceOffAllowance
+            or HRDictionaryVO.EntityKinds.OnceOffDeduction;
 
         /// <summary>
         /// Visible برای EntityKind های Allowance, Deduction (2, 3)
@@ -99,7 +97,7 @@ namespace WebCommon.Components.Pages.Commons
         /// نمایش بخش پرسنل موقت - فقط برای Profession و NodeType.Detail
         /// </summary>
         private bool ShowOnceOffEmployees => HRDictionary.EntityKind == HRDictionaryVO.EntityKinds.Profession &&
-                                              HRDictionary.NodeType == AccountVO.NodeTypes.Detail;
+                                              HRDictionary.NodeType == AccountVO.NodeTypes.Sub;
         #endregion
 
         #region Events  #############################################################################################
@@ -157,7 +155,7 @@ namespace WebCommon.Components.Pages.Commons
                         // starts from what the data layer returns.
                         var result = await _fdm.Persist(HRDictionary);
                         ShowMessage(result, "Confirmation");
-                        NavigateTo(Data.VO.Online.WebMenuVO.PageRoutes.PageHRDictionary, EntityKind.ToString() , false);
+                        NavigateTo(Data.VO.Online.WebMenuVO.PageRoutes.HRDictionary, EntityKind.ToString() , false);
                         break;
                     }
                     case WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Delete:
@@ -169,7 +167,7 @@ namespace WebCommon.Components.Pages.Commons
 
                         var result = await _fdm.Delete(HRDictionary);
                         ShowMessage(result, "Confirmation");
-                        NavigateTo(Data.VO.Online.WebMenuVO.PageRoutes.PageHRDictionary, EntityKind.ToString() , false);
+                        NavigateTo(Data.VO.Online.WebMenuVO.PageRoutes.HRDictionary, EntityKind.ToString() , false);
                         break;
                     }
                     case WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Search:
@@ -239,7 +237,7 @@ namespace WebCommon.Components.Pages.Commons
             HRDictionary = dictionary;
             // The URL is rewritten to the new record's Id. A reload or a shared link then opens
             // that same record instead of the one first routed to.
-            await UpdateBrowserUrl(Data.VO.Online.WebMenuVO.PageRoutes.PageHRDictionary, dictionary.Id, EntityKind.ToString());
+            await UpdateBrowserUrl(Data.VO.Online.WebMenuVO.PageRoutes.HRDictionary, dictionary.Id, EntityKind.ToString());
             // Called explicitly because the record changed inside an awaited toolstrip callback,
             // and the new state must be rendered.
             StateHasChanged();

@@ -11,7 +11,6 @@ using Microsoft.AspNetCore.Components.Web;
 using WebCommon.Base;
 using WebCommon.Extinctions;
 using WebCommon.Services.Page;
-using WebCommon.Types;
 using WebControls.Controls.Grid;
 using WebControls.Controls.ToolStrip;
 using static Data.VO.HR.HRDictionaryVO;
@@ -21,8 +20,8 @@ using static WebControls.Controls.ToolStrip.WebToolStripFilters;
 
 namespace WebCommon.Components.Pages.Commons;
 
-[PageInfo(PageRoutes.PageHRDictionaryList)]
-[Route($"/General/{nameof(HRDictionaryTypes.HRDictionary)}/{{PageMode}}")]
+[PageInfo(PageRoutes.HRDictionary)]
+[Route($"/General/{nameof(PageRoutes.HRDictionary)}/{{PageMode}}")]
 [PageHRDictionaryList.ServerRenderModeAttribute]
 public class PageHRDictionaryList : PageBase
 {
@@ -145,7 +144,7 @@ public class PageHRDictionaryList : PageBase
             switch (e.ButtonType)
             {
                 case ToolStripButtonType.New:
-                    NavigateToNew(PageRoutes.PageHRDictionaryList, entityKind: EntityKind);
+                    NavigateToNew(PageRoutes.HRDictionary, PageMode: EntityKind);
                     break;
                 case ToolStripButtonType.Edit:
                     Edit();
@@ -177,7 +176,7 @@ public class PageHRDictionaryList : PageBase
         if (item == null)
             return;
 
-        NavigateTo(PageRoutes.PageHRDictionaryList, item.Id, entityKind: EntityKind);
+        NavigateTo(PageRoutes.HRDictionary, item.Id, PageMode: EntityKind);
     }
 
     private async Task Delete()

@@ -117,13 +117,13 @@ namespace WebCommon.Components.Pages.DashboardWidgets
             builder.AddMarkupContent(49, "<h3><i class=\"fas fa-bolt\"></i> Quick Actions</h3>\r\n        ");
             builder.OpenElement(50, "div");
             builder.AddAttribute(51, "class", "quick-actions");
-            AddQuickAction(builder, 52, "My Properties", WebMenuVO.PageRoutes.RealEstates, "fas fa-building");
+            AddQuickAction(builder, 52, "My Properties", WebMenuVO.PageRoutes.RealEstate, "fas fa-building");
             builder.AddMarkupContent(53, "\r\n            ");
-            AddQuickAction(builder, 54, "Add Tenant", WebMenuVO.PageRoutes.Tenants, "fas fa-user-plus");
+            AddQuickAction(builder, 54, "Add Tenant", WebMenuVO.PageRoutes.CustomerSupplier, "fas fa-user-plus");
             builder.AddMarkupContent(55, "\r\n            ");
-            AddQuickAction(builder, 56, "View Leases", WebMenuVO.PageRoutes.Leases, "fas fa-file-signature");
+            AddQuickAction(builder, 56, "View Leases", WebMenuVO.PageRoutes.Lease, "fas fa-file-signature");
             builder.AddMarkupContent(57, "\r\n            ");
-            AddQuickAction(builder, 58, "Reports", WebMenuVO.PageRoutes.Reports, "fas fa-chart-bar");
+            AddQuickAction(builder, 58, "Reports", WebMenuVO.PageRoutes.LeaseReport, "fas fa-chart-bar");
             builder.CloseElement();
             builder.CloseElement();
 
@@ -317,7 +317,7 @@ namespace WebCommon.Components.Pages.DashboardWidgets
             var leases = await leaseFDM.GetMainLeaseReportBy(new LeaseFDM.Search
             {
                 RealEstateIds = realEstateIds,
-                Status = LeaseVO.Statuses.Main
+                Status = LeaseVO.Statuses.Running
             });
 
             LandlordTenants = leases.Select(l => new LandlordTenantRow

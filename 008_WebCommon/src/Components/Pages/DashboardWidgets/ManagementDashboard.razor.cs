@@ -66,9 +66,9 @@ public class ManagementDashboard : ComponentBase
         builder.AddMarkupContent(22, "<h3><i class=\"fas fa-bolt\"></i> Quick Actions</h3>");
         builder.OpenElement(23, "div");
         builder.AddAttribute(24, "class", "quick-actions");
-        AddQuickAction(builder, 30, "Users", "fas fa-user", Data.VO.Online.WebMenuVO.PageRoutes.Users);
+        AddQuickAction(builder, 30, "Users", "fas fa-user", Data.VO.Online.WebMenuVO.PageRoutes.User);
         AddQuickAction(builder, 40, "Settings", "fas fa-cog", Data.VO.Online.WebMenuVO.PageRoutes.Settings);
-        AddQuickAction(builder, 50, "Vouchers", "fas fa-file-invoice", Data.VO.Online.WebMenuVO.PageRoutes.Vouchers);
+        AddQuickAction(builder, 50, "Vouchers", "fas fa-file-invoice", Data.VO.Online.WebMenuVO.PageRoutes.Voucher);
         AddQuickAction(builder, 60, "Trial Balance", "fas fa-balance-scale", Data.VO.Online.WebMenuVO.PageRoutes.TrialBalance);
         builder.CloseElement();
         builder.CloseElement();
@@ -156,8 +156,8 @@ public class ManagementDashboard : ComponentBase
             .Select(g => new FinancialSummaryVO
             {
                 Month = new DateTime(g.Key.Year, g.Key.Month, 1).ToString("MMM"),
-                Revenue = g.Where(v => v.VoucherKind == Data.VO.Accounts.VoucherVO.VoucherKinds.Receive).Sum(v => v.LocalTotal),
-                Expenses = g.Where(v => v.VoucherKind == Data.VO.Accounts.VoucherVO.VoucherKinds.Pay).Sum(v => v.LocalTotal)
+                Revenue = g.Where(v => v.VoucherKind == Data.VO.Accounts.VoucherVO.VoucherKinds.Receipt).Sum(v => v.LocalTotal),
+                Expenses = g.Where(v => v.VoucherKind == Data.VO.Accounts.VoucherVO.VoucherKinds.Payment).Sum(v => v.LocalTotal)
             }).ToList();
     }
 
@@ -166,8 +166,8 @@ public class ManagementDashboard : ComponentBase
         var customerFDM = new CustomerSupplierFDM();
         var repFDM = new FDM.Accounts.Representative.RepresentativeFDM();
 
-        var tenants = await customerFDM.GetAll(Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer, Data.VO.Accounts.CustomerSupplierVO.NodeTypes.SubAccount);
-        var landlords = await repFDM.GetAll(Data.VO.Accounts.AccountVO.NodeTypes.SubAccount, Data.VO.Accounts.Representative.RepresentativeVO.Kinds.Owner);
+        var tenants = await customerFDM.GetAll(Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer, Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub);
+        var landlords = await repFDM.GetAll(Data.VO.Accounts.AccountVO.NodeTypes.Sub, Data.VO.Accounts.Representative.RepresentativeVO.Kinds.Owner);
 
         // Tenants come first, then landlords. The Type text is what the grid shows and filters on.
         TenantLandlordList = tenants.Select(t => new TenantLandlordRow { Name = t.Name, Type = "Tenant" })

@@ -83,7 +83,7 @@ namespace WebCommon.Components.Pages.DashboardWidgets
             builder.AddMarkupContent(32, "<h3><i class=\"fas fa-tools\"></i> Maintenance Requests</h3>");
             builder.OpenElement(33, "div");
             builder.AddAttribute(34, "class", "mb-2");
-            AddButton(builder, 35, "New Request", () => NavigateTo(PageRoutes.MaintenanceMyRequests), "fas fa-plus", "btn-add");
+            AddButton(builder, 35, "New Request", () => NavigateTo(PageRoutes.MaintenanceRequest), "fas fa-plus", "btn-add");
             builder.CloseElement();
             builder.OpenComponent<DxGrid>(36);
             builder.AddAttribute(37, "Data", MaintenanceRequests);
@@ -106,10 +106,10 @@ namespace WebCommon.Components.Pages.DashboardWidgets
             builder.AddAttribute(44, "class", "quick-actions");
             // The lease id is read at click time. With no lease the id is null, and the page opens
             // without one.
-            AddButton(builder, 45, "View Lease", () => NavigateTo(PageRoutes.RealEstateLeaseCrud, TenantLeaseInfo?.Id), "fas fa-file-signature", "mb-2");
-            AddButton(builder, 46, "Make Payment", () => NavigateTo(PageRoutes.AccountsVoucherList), "fas fa-money-bill", "mb-2");
-            AddButton(builder, 47, "Documents", () => NavigateTo(PageRoutes.GeneralAttachmentList), "fas fa-folder-open", "mb-2");
-            AddButton(builder, 48, "Maintenance", () => NavigateTo(PageRoutes.MaintenanceMyRequests), "fas fa-tools", "mb-2");
+            AddButton(builder, 45, "View Lease", () => NavigateTo(PageRoutes.Lease, TenantLeaseInfo?.Id), "fas fa-file-signature", "mb-2");
+            AddButton(builder, 46, "Make Payment", () => NavigateTo(PageRoutes.Voucher), "fas fa-money-bill", "mb-2");
+            AddButton(builder, 47, "Documents", () => NavigateTo(PageRoutes.Document), "fas fa-folder-open", "mb-2");
+            AddButton(builder, 48, "Maintenance", () => NavigateTo(PageRoutes.MaintenanceRequest), "fas fa-tools", "mb-2");
             builder.CloseElement();
             builder.CloseElement();
 
@@ -192,7 +192,7 @@ namespace WebCommon.Components.Pages.DashboardWidgets
             var leaseReports = await leaseFdm.GetMainLeaseReportBy(new LeaseFDM.Search
             {
                 Tenant = tenant,
-                Status = LeaseVO.Statuses.Active
+                Status = LeaseVO.Statuses.Running
             });
 
             // Only one lease is shown. If several are active, the first in the order returned is
@@ -211,7 +211,7 @@ namespace WebCommon.Components.Pages.DashboardWidgets
                 CustomerSupplier = tenant,
                 From = DateTime.Now.AddYears(-1),
                 To = DateTime.Now,
-                VoucherKind = VoucherVO.VoucherKinds.Invoice
+                VoucherKind = VoucherVO.VoucherKinds.InvoiceVoucher
             });
 
             TenantPaymentHistory = vouchers

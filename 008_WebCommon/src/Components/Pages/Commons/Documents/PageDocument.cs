@@ -6,10 +6,8 @@ using Data.VO.HR.HRCommon;
 using Data.VO.Online;
 using DevExpress.Blazor;
 using DevExpress.XtraPrinting.Shape.Native;
-using FDM.Accounts.Commons;
 using FDM.HR;
 using FDM.HR.HRCommon;
-using FDM.Users;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
@@ -17,14 +15,11 @@ using Microsoft.AspNetCore.Components.Web;
 using System.Threading.Tasks;
 using WebCommon.Base;
 using WebCommon.Controls;
-using WebCommon.Controls.WebControls;
 using WebCommon.Services.Page;
 using WebControls.Controls;
 using WebControls.Controls.ToolStrip;
 using static Data.VO.HR.HRCommon.DocumentVO;
-using static WebCommon.Controls.WebControls.WebSearchDialog;
 using WebCommon.Components.Reusable;
-using Data.Exceptions;
 using Data.Localization;
 using WebControls;
 using DevExpress.Data.Async;
@@ -36,7 +31,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
     /// Detail page for one document. The route Id selects an existing record, and the Kind and
     /// KindId query values name the owner a new document is created for and the page to return to.
     /// </summary>
-    [PageInfo(WebMenuVO.PageRoutes.DocumentList)]
+    [PageInfo(WebMenuVO.PageRoutes.Document)]
     [Route("/General/Document/{Id}")]
     [PageDocument.InteractiveServerNoPrerender]
     public class PageDocument : PageBase
@@ -117,7 +112,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
                     Document = await Fdm.GetEmployeeDocumentBy(gId);
                     // Only a document of NodeType Node has children. This matches the Visible
                     // condition on the sub-documents tab.
-                    if (Document.NodeType == AccountVO.NodeTypes.Node)
+                    if (Document.NodeType == AccountVO.NodeTypes.Sub)
                     {
                         await LoadSubDocuments();
                     }
@@ -166,7 +161,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
             {
                 // A malformed or partial query (for example Kind=Employee with KindId missing)
                 // leaves the new-document page for the list.
-                NavigateTo(WebMenuVO.PageRoutes.DocumentList);
+                NavigateTo(WebMenuVO.PageRoutes.Document);
                 return;
             }
         }
@@ -243,7 +238,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
                 {
                     case DocumentVO.Kinds.Employee:
                         if (_employee is not null)
-                            NavigateTo(WebMenuVO.PageRoutes.EmployeeItem, _employee.Id);
+                            NavigateTo(WebMenuVO.PageRoutes.Employee, _employee.Id);
                         else
                         {
                             return false;
@@ -255,7 +250,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
             }
             else
             {
-                NavigateTo(WebMenuVO.PageRoutes.DocumentList);
+                NavigateTo(WebMenuVO.PageRoutes.Document);
             }
 
             return true;
@@ -280,7 +275,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
 
                 // After deletion this record no longer exists, so the user goes back to the list
                 // instead of staying on a dead page.
-                NavigateTo(WebMenuVO.PageRoutes.DocumentList);
+                NavigateTo(WebMenuVO.PageRoutes.Document);
             }
             catch (Exception ex)
             {
@@ -411,7 +406,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
                 tabs.AddComponentParameter(25, "Text", Resources.Documents);
                 // The tab is hidden rather than disabled for leaf documents, because they cannot
                 // hold sub-documents.
-                tabs.AddComponentParameter(26, "Visible", Document.NodeType == AccountVO.NodeTypes.Node);
+                tabs.AddComponentParameter(26, "Visible", Document.NodeType == AccountVO.NodeTypes.Sub);
                 tabs.AddAttribute(27, "ChildContent", (RenderFragment)BuildSubDocumentsTab);
                 tabs.CloseComponent();
             }));
@@ -562,7 +557,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
             builder.AddComponentParameter(76, "ColSpanMd", 6);
             // Once the status is Cancelled, the status combo is locked and it can no longer be
             // changed from this page.
-            builder.AddComponentParameter(77, "ReadOnly", !CanEdit || Document.Status == DocumentVO.Statuses.Cancelled);
+            builder.AddComponentParameter(77, "ReadOnly", !CanEdit || Document.Status == DocumentVO.Statuses.Cancel);
             builder.AddComponentParameter(78, "Value", Document.Status);
             builder.AddComponentParameter(79, "ValueChanged", EventCallback.Factory.Create<DocumentVO.Statuses>(this, value => Document.Status = value));
             builder.CloseComponent();

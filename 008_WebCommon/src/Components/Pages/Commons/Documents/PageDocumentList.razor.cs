@@ -1,4 +1,3 @@
-using Business.Web.Report.Web;
 using System;
     using System.Collections.Generic;
 using System.Linq;
@@ -14,17 +13,13 @@ using WebControls.Controls.ToolStrip;
 using WebControls.Extinctions;
 using WebControls.Services;
     using Business.Commons;
-    using Business.Details;
 using Data;
-using Data.BO.SubAccounts.SAJournalVoucherBO;
 using Data.CommonMethods;
 using Data.Localization;
-using Data.Model;
 using Data.VO;
 using Data.VO.Accounts;
-using Data.VO.HR.Employees;
 using Data.VO.HR.HRCommon;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using WebCommon.Extinctions;
 
 namespace WebCommon.Components.Pages.Commons.Documents;
@@ -50,7 +45,7 @@ public partial class PageDocumentList : PageBase
 
     public PageDocumentList()
     {
-        FormID = nameof(FormIDs.frmDocumentList);
+        FormID = FormIDList.FrmDocumentList;
     }
 
     protected override async Task OnInitializedAsync()
@@ -98,7 +93,7 @@ public partial class PageDocumentList : PageBase
 
     private async Task LoadTreeData()
     {
-        DocumentTreeList = await _fdm.GetDocumentsBy(AccountVO.NodeTypes.GROUP);
+        DocumentTreeList = await _fdm.GetDocumentsBy(AccountVO.NodeTypes.Main, "");
 
         // The "All" entry keeps Id at the Guid default, which is the value the SelectNode call
         // below matches, so it is selected after every load.
@@ -162,7 +157,7 @@ public partial class PageDocumentList : PageBase
     {
         if (dataItem is DocumentVO item)
         {
-            return item.NodeType == AccountVO.NodeTypes.GROUP ? "fa fa-folder tree-icon-folder" : "fa fa-file tree-icon-file";
+            return item.NodeType == AccountVO.NodeTypes.Main ? "fa fa-folder tree-icon-folder" : "fa fa-file tree-icon-file";
         }
         return "fa fa-file";
     }

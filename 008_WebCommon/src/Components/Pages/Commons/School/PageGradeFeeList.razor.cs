@@ -14,7 +14,8 @@ using static WebControls.Controls.ToolStrip.ToolStrip;
 
 namespace WebCommon.Components.Pages.Commons.School
 {
-    [PageInfo(WebMenuVO.PageRoutes.SchoolGradeFeeList)]
+    [PageInfo(WebMenuVO.PageRoutes.GradeFee)]
+    [PageInfo(WebMenuVO.PageRoutes.PricePlan)]
     [Route("/School/GradeFee/SchoolGradeFee")]
     [Route("/Inventory/General/PricePlan")]
     public partial class PageGradeFeeList : PageBase
@@ -134,10 +135,10 @@ namespace WebCommon.Components.Pages.Commons.School
             if (pageInfo.PageRoute is not null)
                 switch (pageInfo.PageRoute)
                 {
-                    case WebMenuVO.PageRoutes.SchoolGradeFeeList:
+                    case WebMenuVO.PageRoutes.GradeFee:
                         Kind = GradeFeeVO.Kinds.Group;
                         return;
-                    case WebMenuVO.PageRoutes.InventoryGeneralPricePlan:
+                    case WebMenuVO.PageRoutes.PricePlan:
                         Kind = GradeFeeVO.Kinds.Individual;
                         return;
                     default: break;
@@ -188,9 +189,9 @@ namespace WebCommon.Components.Pages.Commons.School
                         // The new entry opens under the same route as the list, so it is created
                         // with the same kind.
                         if (Kind is GradeFeeVO.Kinds.Individual)
-                            NavigateToNew(WebMenuVO.PageRoutes.InventoryGeneralPricePlan);
+                            NavigateToNew(WebMenuVO.PageRoutes.PricePlan);
                         else
-                            NavigateToNew(WebMenuVO.PageRoutes.SchoolGradeFeeList);
+                            NavigateToNew(WebMenuVO.PageRoutes.GradeFee);
                         break;
                     case ToolStripButtonType.Edit:
                         await Edit();
@@ -230,9 +231,9 @@ namespace WebCommon.Components.Pages.Commons.School
             // The edit page is reached through the route that matches the current kind, with the
             // row's Id passed along.
             if (Kind == GradeFeeVO.Kinds.Individual)
-                NavigateTo(WebMenuVO.PageRoutes.InventoryGeneralPricePlan, model.Id);
+                NavigateTo(WebMenuVO.PageRoutes.PricePlan, model.Id);
             else
-                NavigateTo(WebMenuVO.PageRoutes.SchoolGradeFeeList, model.Id);
+                NavigateTo(WebMenuVO.PageRoutes.GradeFee, model.Id);
         }
         /// <summary>
         /// Delete the selected row from the grid

@@ -1,0 +1,15 @@
+using DevExpress.Blazor;
+
+namespace WebControls.Controls.Grid
+{
+    /// <summary>A grid column that numbers the rows shown, from 1.</summary>
+    public class RowNumberColumn : DxGridDataColumn
+    {
+        public RowNumberColumn()
+        {
+            Width = "40px";
+            AllowSort = false;
+            CellDisplayTemplate = context => b => b.AddContent(0, context.VisibleIndex + 1);
+        }
+    }
+}
