@@ -127,7 +127,7 @@ namespace WebCommon.ReportBase
         {
             try
             {
-                var printers = PrinterSettings.InstalledPrinters.Cast<string>().ToList();
+                var printers = ReportHelper.InstalledPrinters();
                 if (Grid.GetFocusedRowIndex() < 0)
                 {
                     return;

@@ -12,6 +12,11 @@ namespace WebCommon.ReportBase
 {
     public class ReportHelper
     {
+        /// <summary>The server's printers; none where there is no Windows print spooler, which the
+        /// printer list of System.Drawing reads.</summary>
+        public static IList<string> InstalledPrinters() =>
+            OperatingSystem.IsWindows() ? System.Drawing.Printing.PrinterSettings.InstalledPrinters.Cast<string>().ToList() : [];
+
         /// <summary>
         /// Runs before every layout load so the stored layouts can be read back using types from
         /// these assemblies.

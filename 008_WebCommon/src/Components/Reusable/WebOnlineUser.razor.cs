@@ -11,14 +11,14 @@ public partial class WebOnlineUser
     [Parameter]
     public EventCallback<OnlineUserVO> OnlineUserChanged { get; set; }
 
-    private bool EnableOnlineUser => OnlineUser?.EnableLogIn == Data.VO.Commons.CommonVO.ToggleOption.ON;
+    private bool EnableOnlineUser => OnlineUser?.EnableLogIn == Data.VO.Commons.CommonVO.ToggleOption.Enable;
 
     private async Task OnEnableChanged(bool enable)
     {
         if (enable)
         {
             OnlineUser ??= new OnlineUserVO();
-            OnlineUser.EnableLogIn = enable ? Data.VO.Commons.CommonVO.ToggleOption.ON : Data.VO.Commons.CommonVO.ToggleOption.OFF;
+            OnlineUser.EnableLogIn = enable ? Data.VO.Commons.CommonVO.ToggleOption.Enable : Data.VO.Commons.CommonVO.ToggleOption.Disable;
         }
         else
         {
@@ -30,7 +30,7 @@ public partial class WebOnlineUser
             }
             else
             {
-                OnlineUser!.EnableLogIn = enable ? Data.VO.Commons.CommonVO.ToggleOption.ON : Data.VO.Commons.CommonVO.ToggleOption.OFF;
+                OnlineUser!.EnableLogIn = enable ? Data.VO.Commons.CommonVO.ToggleOption.Enable : Data.VO.Commons.CommonVO.ToggleOption.Disable;
             }
         }
         // The parent receives null after an unsaved record is dropped, so it must accept a null
