@@ -79,6 +79,3 @@ public static class Start
         await new SetupFDM().AdminPersist(admin);
     }
 }
-
-/// <summary>The type whose assembly holds WebCommon's own components (its pages and the root App).</summary>
-internal static class Program { }

@@ -30,7 +30,7 @@ namespace WebCommon.Controls
 				// Locks the field when the signed-in user is itself the kind of record being
 				// searched, for example a hospital user on a Hospital search. Any exception thrown
 				// while reading the session is swallowed, so the field then stays enabled.
-				if ((SearchKind == Data.VO.Commons.SearchKinds.Branch && Data.CommonMethods.UserSessionManager.CurrentUser.Branch != null) ||
+				if ((SearchKind == Data.VO.Commons.SearchKinds.branch && Data.CommonMethods.UserSessionManager.CurrentUser.Branch != null) ||
 					(SearchKind == Data.VO.Commons.SearchKinds.Hospital && Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser.UserKind == Data.VO.Online.OnlineUserVO.OnlineUserKind.Hospital) ||
 					(SearchKind == Data.VO.Commons.SearchKinds.Doctor && Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser.UserKind == Data.VO.Online.OnlineUserVO.OnlineUserKind.Doctor) ||
 					(SearchKind == Data.VO.Commons.SearchKinds.Pharmacy && Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser.UserKind == Data.VO.Online.OnlineUserVO.OnlineUserKind.Pharmacy))

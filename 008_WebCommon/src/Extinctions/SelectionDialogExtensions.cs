@@ -45,6 +45,18 @@ public static class SelectionDialogExtensions
         selectionDialog.OpenSelection();
         return await tcs.Task;
     }
+    /// <summary>Lets the user pick one of the given rows; the task ends with the row picked.</summary>
+    public static async Task<T> OpenSingleSelectionAsync<T>(this SelectionDialog selectionDialog, IList<T> rows)
+        where T : class
+    {
+        var tcs = new TaskCompletionSource<T>();
+        selectionDialog.Data = rows;
+        selectionDialog.IsMultiSelect = false;
+        selectionDialog.OnSingleSelection = EventCallback.Factory.Create<object>(selectionDialog, selection => tcs.SetResult(selection as T));
+        selectionDialog.OpenSelection();
+        return await tcs.Task;
+    }
+
     /// <summary>
     /// A null selection resolves to an empty list, never to null.
     /// </summary>

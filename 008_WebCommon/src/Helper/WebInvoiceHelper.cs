@@ -95,7 +95,7 @@ public class WebInvoiceHelper
         // A pipe-separated scan with no definitions on the item returns the line unchanged.
         if (IsPipeSeparatedQr(qrCode) && (itemQRList == null || itemQRList.Count == 0))
         {
-            itemQRList = await fdm.GetItemQRBy(isDefaultOnly: true);
+            itemQRList = await fdm.GetItemQRBy(isShow: true);
             return invoiceItem;
         }
 
@@ -206,7 +206,7 @@ public class WebInvoiceHelper
             case nameof(Data.VO.Store.InvoiceItemVO.CostCenter):
                 if (hasRowHandle)
                 {
-                    invoiceItem.CostCenter = await fdm.GetCostCenterBy(Data.VO.Accounts.CostCenterVO.ObjectKinds.ProductAccount, value);
+                    invoiceItem.CostCenter = await fdm.GetCostCenterBy(Data.VO.Accounts.CostCenterVO.ObjectKinds.CostCenter, value);
                 }
                 break;
             case nameof(Data.VO.Store.InvoiceItemVO.ItemColor):
@@ -288,7 +288,7 @@ public class WebInvoiceHelper
                 case "CostCenter":
                     if (!string.IsNullOrEmpty(value))
                     {
-                        invoiceItem.CostCenter = await fdm.GetCostCenterBy(Data.VO.Accounts.CostCenterVO.ObjectKinds.ProductAccount, value);
+                        invoiceItem.CostCenter = await fdm.GetCostCenterBy(Data.VO.Accounts.CostCenterVO.ObjectKinds.CostCenter, value);
                     }
                     break;
                 case "ItemColor":
@@ -346,7 +346,7 @@ public class WebInvoiceHelper
         }
     }
 
-    public static async Task<(IList<Data.VO.Store.InvoiceItemVO>, bool)> InsertItemAsync(PageBase page, DevExpress.Blazor.DxGrid Grid, Data.VO.Store.InvoiceVO invoice, bool insertItemSerialNumber, int rowHandle, decimal itemPrice, decimal itemQuantity, Data.VO.Store.ItemAttributeVO secondaryUnit, Data.VO.Store.StoreVO mainStore, Data.VO.Accounts.TaxVO taxDefault, bool isTaxable, Data.VO.Settings.InvoiceSettingsVO invoiceSettings, string code, bool isConvertFromOrder = false, bool includeSpecialItems = true, Data.VO.Store.ItemVO itemParam = null, RowRefKinds rowRefKind = RowRefKinds.None, Data.VO.Store.ItemVO.Filters filter = Data.VO.Store.ItemVO.Filters.None, Business.Store.ItemInsertAddOnsTypes addOnsType = Business.Store.ItemInsertAddOnsTypes.None, Func<Business.Store.ItemInsertSelectionRequest, Task<IList<Data.VO.Store.ItemVO>>> selectItemsAsync = null, Func<Business.Store.ItemInsertSelectionRequest, Task<Data.VO.Store.InvoiceItemVO>> selectParentInvoiceItemAsync = null, Func<string, Task> notifyAsync = null)
+    public static async Task<(IList<Data.VO.Store.InvoiceItemVO>, bool)> InsertItemAsync(PageBase page, DevExpress.Blazor.DxGrid Grid, Data.VO.Store.InvoiceVO invoice, bool insertItemSerialNumber, int rowHandle, decimal itemPrice, decimal itemQuantity, Data.VO.Store.ItemAttributeVO secondaryUnit, Data.VO.Store.StoreVO mainStore, Data.VO.Accounts.TaxVO taxDefault, bool isTaxable, Data.VO.Settings.InvoiceSettingsVO invoiceSettings, string code, bool isConvertFromOrder = false, bool includeSpecialItems = true, Data.VO.Store.ItemVO itemParam = null, RowRefKinds rowRefKind = RowRefKinds.None, Data.VO.Store.ItemVO.Filters filter = Data.VO.Store.ItemVO.Filters.None, Business.Store.ItemInsertAddOnsTypes addOnsType = Business.Store.ItemInsertAddOnsTypes.New, Func<Business.Store.ItemInsertSelectionRequest, Task<IList<Data.VO.Store.ItemVO>>> selectItemsAsync = null, Func<Business.Store.ItemInsertSelectionRequest, Task<Data.VO.Store.InvoiceItemVO>> selectParentInvoiceItemAsync = null, Func<string, Task> notifyAsync = null)
     {
         ItemBE itemBE = new();
         // Use GetFocusedRowIndex() to ensure we're working with the actual current row
@@ -370,7 +370,7 @@ public class WebInvoiceHelper
             RowRefKind = rowRefKind,
             Filter = filter,
             AddOnsType = addOnsType,
-            SelectItemsAsync = async _ => await page.SelectionDialog.OpenMultiSelectionAsync<Data.VO.Store.ItemVO>(SearchKinds.Items) ?? [],
+            SelectItemsAsync = async _ => await page.SelectionDialog.OpenMultiSelectionAsync<Data.VO.Store.ItemVO>(SearchKinds.Item) ?? [],
             SelectParentInvoiceItemAsync = async _ => await ChooseItemAsync(page, invoice.InvoiceItems?.Where(x => x.Item != null && x.Item.ItemGroup?.ServiceOption != Data.VO.Store.StoreVO.ServiceOptions.ServiceCenter).ToList() ?? []),
             NotifyAsync = async message =>
             {
@@ -498,7 +498,7 @@ public class WebInvoiceHelper
         // MarkupCalcOf picks cost or price as the base. The result is not rounded, and
         // NewSalesPrice is left untouched when the option is disabled or the markup is empty or
         // not a number.
-        decimal baseValue = invoice.InvoiceProperty.MarkupCalcOf == Data.VO.Store.InvoicePropertiesVO.MarkupCalcsOf.Cost
+        decimal baseValue = invoice.InvoiceProperty.MarkupCalcOf == Data.VO.Store.InvoicePropertiesVO.MarkupCalcsOf.CostPrice
             ? invoiceItem.ItemCost
             : invoiceItem.ItemPrice;
         // Check if markup contains percentage
@@ -672,7 +672,7 @@ public class WebInvoiceHelper
     {
         // Cancel keeps the row with quantity 0 and Canceled status. Delete removes it, and only
         // when it has an item.
-        if (invoice.InvoiceProperty.RemoveRowKind == Data.VO.Store.InvoicePropertiesVO.RemoveRowKinds.Cancel)
+        if (invoice.InvoiceProperty.RemoveRowKind == Data.VO.Store.InvoicePropertiesVO.RemoveRowKinds.Avoid)
         {
             invoiceItems[rowHandle].Quantity = 0;
             invoiceItems[rowHandle].RowStatus = Data.VO.Store.InvoiceItemVO.RowStatuses.Canceled;
@@ -838,8 +838,8 @@ public class WebInvoiceHelper
 
         return invoice.Kind switch
         {
-            Data.VO.Store.InvoiceVO.Kinds.Purchases => invoice.AccountDebit,
-            Data.VO.Store.InvoiceVO.Kinds.Sales => invoice.AccountCredit,
+            Data.VO.Store.InvoiceVO.Kinds.Purchase => invoice.AccountDebit,
+            Data.VO.Store.InvoiceVO.Kinds.Sale => invoice.AccountCredit,
             _ => null
         };
     }

@@ -195,7 +195,10 @@ namespace Data.VO.Commons
         Techinician,
         PartnerType,
         UserGroup,
-        Patient
+        Patient,
+        // Kinds the web selection dialog and selectors name: hotel chains and hotels (with leads), the
+        // employees beside their department tree, and the entities of the hospital, doctor and pharmacy users.
+        Chain, ChainWithLeads, Hotel, HotelWithLeads, EmployeeTree, Hospital, Doctor, Pharmacy
     }
     /// <summary>Whether a lookup lists the records that were cleared (set aside) or hides them.</summary>
     public enum SearchClearedItems
@@ -215,6 +218,8 @@ namespace Data.VO.Commons
         [DescriptionResourceKey("CustomerSupplierVO_Customer")]
         Customer,
         [DescriptionResourceKey("CustomerSupplierVO_Supplier")]
-        Supplier
+        Supplier,
+        // The kinds the web selection dialog switches between.
+        Chain, Hotel, Employee
     }
 }

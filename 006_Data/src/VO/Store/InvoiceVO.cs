@@ -115,6 +115,8 @@ namespace Data.VO.Store
             ReceiveAssetConfirm,
             InternalPurchase,
             POSReturn,
+            // An unloading report, which the stock balance check of a row leaves out.
+            UnloadingReport,
         }
 
         [DescriptionResourceClass(typeof(LocalResources))]

@@ -30,7 +30,7 @@ namespace WebCommon.Helper.Inventory
 
 		public static async Task<(IList<StoreVO> StoreVOs, IList<CurrencyVO> CurrencyVOs)> InitializeOrderPageAsync(OrderFDM fdm)
 		{
-			var storeVOs = await fdm.getStoreGroupBy();
+			var storeVOs = await fdm.getStoreGroupBy(StoreVO.Kinds.Store);
 			var currencyVOs = await fdm.GetCurrencies();
 			return (storeVOs, currencyVOs);
 		}
@@ -97,7 +97,7 @@ namespace WebCommon.Helper.Inventory
 
 		public static (string EquivalentValue, bool IsEditable) GetCurrencyEquivalentState(CurrencyVO? currency)
 		{
-			if (currency is null || currency.Type == CurrencyVO.Types.CoreCurrency)
+			if (currency is null || currency.Type == CurrencyVO.Types.Local)
 				return ("1", false);
 			return (currency.Price.ToString(), true);
 		}
@@ -289,7 +289,7 @@ namespace WebCommon.Helper.Inventory
 				SelectItemsAsync = async _ =>
 				{
 					return await page.SelectionDialog!
-						.OpenMultiSelectionAsync<ItemVO>(SearchKinds.forInvoice);
+						.OpenMultiSelectionAsync<ItemVO>(SearchKinds.Item);
 				},
 				SelectParentOrderItemAsync = async _ =>
 				{
@@ -346,7 +346,7 @@ namespace WebCommon.Helper.Inventory
 			if (item.IsPricePercentage)
 				orderItem.ItemPrice = fdm.SalePricePercentageCalculate(item, order);
 			else if (itemPrice == 0)
-				orderItem.ItemPrice = await fdm.GetItemPrice(order, item, secondaryUnit);
+				orderItem.ItemPrice = await fdm.GetItemPrice(order, item, secondaryUnit, false);
 			else
 				orderItem.ItemPrice = itemPrice;
 
@@ -365,12 +365,12 @@ namespace WebCommon.Helper.Inventory
 			// In Quantity mode the row stays in place, zeroed and marked Removed, so the deletion
 			// can be persisted. In Row mode the row is dropped outright, but only if it holds an
 			// item, which keeps the blank row from being deleted.
-			if (orderProperty.RemoveRowKind == InvoicePropertiesVO.RemoveRowKinds.Quantity)
+			if (orderProperty.RemoveRowKind == InvoicePropertiesVO.RemoveRowKinds.Avoid)
 			{
 				orderItems[rowHandle].Quantity = 0;
 				orderItems[rowHandle].RowStatus = InvoiceItemVO.RowStatuses.Removed;
 			}
-			else if (orderProperty.RemoveRowKind == InvoicePropertiesVO.RemoveRowKinds.Row && orderItems[rowHandle].Item is not null)
+			else if (orderProperty.RemoveRowKind == InvoicePropertiesVO.RemoveRowKinds.Delete && orderItems[rowHandle].Item is not null)
 			{
 				orderItems.RemoveAt(rowHandle);
 			}
@@ -396,7 +396,7 @@ namespace WebCommon.Helper.Inventory
 				case nameof(OrderItemVO.Name):
 				// Copying by name or code copies the item together with its unit, so the unit
 				// stays consistent with the item.
-				case nameof(OrderItemVO.Code):
+				case nameof(OrderItemVO.InputCode):
 					current.Item = prev.Item;
 					current.Unit = prev.Unit;
 					break;

@@ -157,21 +157,21 @@ namespace WebCommon.Components.Pages.Commons
         }
         
         /// <summary>
-        /// Limits the parent picker to entries of the same kind. Any kind not listed falls back to
-        /// the Product search.
+        /// The parent picker's search: the classification search (the search kinds have none per
+        /// classification kind), for every kind.
         /// </summary>
         private SearchKinds GetParentSearchKind()
         {
             return Classification.ClassificationType switch
             {
-                ClassificationVO.ClassificationTypes.Product => SearchKinds.Classification_Product,
-                ClassificationVO.ClassificationTypes.Receive => SearchKinds.Classification_Receive,
-                ClassificationVO.ClassificationTypes.Service => SearchKinds.Classification_Service,
-                ClassificationVO.ClassificationTypes.City => SearchKinds.Classification_City,
-                ClassificationVO.ClassificationTypes.Time => SearchKinds.Classification_Time,
-                ClassificationVO.ClassificationTypes.Property => SearchKinds.Classification_Property,
-                ClassificationVO.ClassificationTypes.Health => SearchKinds.Classification_Health,
-                _ => SearchKinds.Classification_Product
+                ClassificationVO.ClassificationTypes.Product => SearchKinds.Classification,
+                ClassificationVO.ClassificationTypes.Receive => SearchKinds.Classification,
+                ClassificationVO.ClassificationTypes.Service => SearchKinds.Classification,
+                ClassificationVO.ClassificationTypes.City => SearchKinds.Classification,
+                ClassificationVO.ClassificationTypes.Time => SearchKinds.Classification,
+                ClassificationVO.ClassificationTypes.Property => SearchKinds.Classification,
+                ClassificationVO.ClassificationTypes.Health => SearchKinds.Classification,
+                _ => SearchKinds.Classification
             };
         }
 

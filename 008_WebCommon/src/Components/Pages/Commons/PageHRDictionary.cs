@@ -389,7 +389,7 @@ namespace WebCommon.Components.Pages.Commons
 
                 builder.OpenComponent<WebDxButtonSelect<AccountVO>>(31);
                 builder.AddComponentParameter(32, "LabelText", Data.Localization.Resources.Account);
-                builder.AddComponentParameter(33, "SearchKind", SearchKinds.Account);
+                builder.AddComponentParameter(33, "SearchKind", SearchKinds.Accounts);
                 builder.AddComponentParameter(34, "ColSpanMd", 6);
                 builder.AddComponentParameter(35, "Model", HRDictionary.Account);
                 builder.AddComponentParameter(36, "ModelChanged", EventCallback.Factory.Create<AccountVO>(this, value => HRDictionary.Account = value));

@@ -477,7 +477,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
 
             builder.OpenComponent<WebDxButtonSelect<HRDictionaryVO>>(18);
             builder.AddComponentParameter(19, "LabelText", Resources.DocumentType);
-            builder.AddComponentParameter(20, "SearchKind", SearchKinds.DocumentTypes);
+            builder.AddComponentParameter(20, "SearchKind", SearchKinds.HRDictionaryDocumentTypeSub);
             builder.AddComponentParameter(21, "ColSpanMd", 6);
             builder.AddComponentParameter(22, "ReadOnly", !CanEdit);
             builder.AddComponentParameter(23, "Model", Document.DocumentType);
@@ -530,7 +530,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
 
             builder.OpenComponent<WebDxButtonSelect<DocumentVO>>(57);
             builder.AddComponentParameter(58, "LabelText", Resources.Parent);
-            builder.AddComponentParameter(59, "SearchKind", SearchKinds.Documents);
+            builder.AddComponentParameter(59, "SearchKind", SearchKinds.DocumentMain);
             builder.AddComponentParameter(60, "Model", Document.Parent);
             builder.AddComponentParameter(61, "ColSpanMd", 6);
             // A document tied to an employee keeps its parent. The selector is made both read-only
@@ -542,7 +542,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
 
             builder.OpenComponent<WebDxButtonSelect<CostCenterVO>>(65);
             builder.AddComponentParameter(66, "LabelText", Resources.CostCenter);
-            builder.AddComponentParameter(67, "SearchKind", SearchKinds.CostCenters);
+            builder.AddComponentParameter(67, "SearchKind", SearchKinds.CostCentersAll);
             builder.AddComponentParameter(68, "Model", Document.CostCenter);
             builder.AddComponentParameter(69, "ColSpanMd", 6);
             builder.AddComponentParameter(70, "ReadOnly", !CanEdit);
