@@ -76,7 +76,7 @@ namespace WebCommon.Components.Reusable
             if (e.IsNew)
             {
                 if ((InstallmentVO)e.EditModel == null || e.EditModel == null)
-                    e.EditModel = _fdm.GetNewInstallment(Entity);
+                    e.EditModel = await _fdm.GetNewInstallment(Entity);
             }
             else
             {
