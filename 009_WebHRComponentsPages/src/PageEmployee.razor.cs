@@ -7,7 +7,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using WebCommon.Base;
 using WebCommon.Extinctions;
-using WebCommon.Models;
 using WebCommon.Services;
 using WebCommon.Services.Page;
 using WebControls.Services;
@@ -18,7 +17,6 @@ using Data.VO.Commons;
 using Data.VO.HR;
 using Data.VO.HR.HRCommon;
 using Data.VO.Online;
-using WebCommon.Controls.DxTabWrapper;
 using WebControls.Extinctions;
 using FDM.HR;
 using FDM.HR.Salaray;
@@ -31,7 +29,7 @@ using Data.VO.Accounts;
 namespace WebHR.Components.Pages
 {
 
-    [PageInfo(WebMenuVO.PageRoutes.CanPageEmployee)]
+    [PageInfo(WebMenuVO.PageRoutes.Employee)]
     public partial class PageEmployee : PageBase
     {
         private const int TAB_INDEX_SALARY = 7;
@@ -66,7 +64,7 @@ namespace WebHR.Components.Pages
                     return 0;
 
                 return Employee.SalaryElements
-                    .Where(o => o.ElementKind == SalaryElementItemVO.ElementKinds.Earning && o.Element.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.OverTime)
+                    .Where(o => o.ElementKind == SalaryElementItemVO.ElementKinds.Allowance && o.Element.SalaryElementKind != HRDictionaryVO.SalaryElementKinds.OverTime)
                     .Sum(o => o.Amount);
             }
         }
@@ -142,7 +140,7 @@ namespace WebHR.Components.Pages
                 Employee.Contact ??= new ContactVO();
                 
                 // Load classifications
-                ClassificationList = await _fdm.GetClassificationBy("", ClassificationVO.ClassificationTypes.EmployeeClassification, Data.VO.Accounts.AccountVO.NodeTypes.All);
+                ClassificationList = await _fdm.GetClassificationBy("", ClassificationVO.ClassificationTypes.EmployeeClassification, Data.VO.Accounts.AccountVO.NodeTypes.Sub);
 
                 // Set default date if not set
                 if (Employee.JoiningDate < new DateTime(1800, 9, 1))
@@ -208,7 +206,7 @@ namespace WebHR.Components.Pages
 
                 if (isNew)
                 {
-                    await UpdateBrowserUrl(WebMenuVO.PageRoutes.CanPageEmployee);
+                    await UpdateBrowserUrl(WebMenuVO.PageRoutes.Employee);
                     Employee = null;
                     await BeginEdit();
                 }
@@ -229,7 +227,7 @@ namespace WebHR.Components.Pages
                         if (IsEmployee)
                         {
                             e.Cancel = true;
-                            NavigateTo(WebMenuVO.PageRoutes.IndexPage);
+                            NavigateTo(WebMenuVO.PageRoutes.Home);
                             return;
                         }
                         break;
@@ -290,7 +288,7 @@ namespace WebHR.Components.Pages
             if (employee != null)
             {
                 Employee = employee;
-                await UpdateBrowserUrl(WebMenuVO.PageRoutes.CanPageEmployee, Employee.Id);
+                await UpdateBrowserUrl(WebMenuVO.PageRoutes.Employee, Employee.Id);
                 await BeginEdit();
             }
         }
@@ -371,7 +369,7 @@ namespace WebHR.Components.Pages
         {
             try
             {
-                var selectedSkills = await SelectionDialog.OpenMultiSelectionAsync<HRDictionaryVO>(SearchKinds.Skills);
+                var selectedSkills = await SelectionDialog.OpenMultiSelectionAsync<HRDictionaryVO>(SearchKinds.HRDictionary);
                 _fdm.AddEmployeeSkills(Employee, selectedSkills);
                 StateHasChanged();
             }
@@ -417,7 +415,7 @@ namespace WebHR.Components.Pages
                 if (GridDocuments.GetFocusedRowIndex() >= 0)
                 {
                     var document = GridDocuments.GetDataItem(GridDocuments.GetFocusedRowIndex()) as DocumentVO;
-                    NavigateTo(WebMenuVO.PageRoutes.PageEmployeeDocument, document.Id);
+                    NavigateTo(WebMenuVO.PageRoutes.Document, document.Id);
                 }
             }
             catch { }

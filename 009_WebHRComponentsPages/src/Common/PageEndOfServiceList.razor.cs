@@ -11,7 +11,7 @@ using Data.VO.HR.HRCommon;
 using Data.VO.Commons;
 using FDM.HR.HRCommon;
 using Data.Localization;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using WebCommon.Extinctions;
 using WebControls.Controls.ToolStrip;
 using static FDM.HR.HRCommon.EmployeeServiceEndFDM;
@@ -20,7 +20,7 @@ using WebCommon.Controls;
 
 namespace WebHR.Components.Pages.Common;
 
-[PageInfo(PageRoutes.PageEndOfServiceList)]
+[PageInfo(PageRoutes.EndOfService)]
 [Route("/HR/Vacation/EndOfService")]
 public partial class PageEndOfServiceList : PageBase
 {
@@ -86,7 +86,7 @@ public partial class PageEndOfServiceList : PageBase
             switch (e.ButtonType)
             {
                 case ToolStrip.ToolStripButtonType.New:
-                    NavigateToNew(PageRoutes.PageEndOfServiceList);
+                    NavigateToNew(PageRoutes.EndOfService);
                     break;
                 case ToolStrip.ToolStripButtonType.Select:
                     await EditSelected();
@@ -117,7 +117,7 @@ public partial class PageEndOfServiceList : PageBase
         EmployeeServiceEndVO Model = Grid.GetDataItem(Grid.GetFocusedRowIndex()) as EmployeeServiceEndVO;
         if (Model == null) return;
 
-        NavigateTo(PageRoutes.PageEndOfServiceList, Model.Id);
+        NavigateTo(PageRoutes.EndOfService, Model.Id);
     }
 
     private async Task DeleteSelected()

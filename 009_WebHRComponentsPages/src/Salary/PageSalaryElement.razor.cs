@@ -5,8 +5,7 @@ using Data.VO.Commons;
 using Data.VO.HR;
 using Data.VO.HR.Salary;
 using Data.VO.Online;
-using Data.VO.Online.HR.Commons;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using DevExpress.Blazor;
 using FDM.HR.Salaray;
 
@@ -436,13 +435,13 @@ public partial class PageSalaryElement : PageBase
 
             if (!await _fdm.HasAnyActiveSalaryElement(employee))
             {
-                var message = CommonMethods.OnlineUserSessionManager.CurrentOnlineUserSession.RightToLeft ? "يوجد بند راتب فعال لهذا الموظف" : "There is an active salary element for this employee";
+                var message = Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUserSession.RightToLeft ? "يوجد بند راتب فعال لهذا الموظف" : "There is an active salary element for this employee";
 
                 ShowWarning($"{message}: {employee.Name}");
                 SalaryElement.Employee = null;
                 StateHasChanged();
 
-                if (CommonMethods.OnlineUserSessionManager.CurrentOnlineUser.UserKind == OnlineUserVO.OnlineUserKind.Employee)
+                if (Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser.UserKind == OnlineUserVO.OnlineUserKind.Employee)
                 {
                     await Task.Delay(3000);
                     NavigateTo(PageRoutes.SalaryElement);
@@ -479,7 +478,7 @@ public partial class PageSalaryElement : PageBase
 
         foreach (var item in SalaryElement.SalaryElementItems)
         {
-            if (item.Element is not null && item.Element.AmountKind == HRDictionaryVO.AmountKinds.Formula)
+            if (item.Element is not null && item.Element.AmountKind == HRDictionaryVO.AmountKinds.Percentage)
             {
                 // Only formula items are recalculated, each from the employee's basic salary, so
                 // fixed amounts the user typed are kept. The element's Amount is passed as text

@@ -16,7 +16,7 @@ using WebCommon.Extinctions;
 
 namespace WebHR.Components.Pages.Salary
 {
-    [PageInfo(WebMenuVO.PageRoutes.SalaryElementList)]
+    [PageInfo(WebMenuVO.PageRoutes.SalaryElement)]
     [Route("/HR/Salary/SalaryElement")]
     public partial class PageSalaryElementList : PageBase
     {
@@ -79,7 +79,7 @@ namespace WebHR.Components.Pages.Salary
             Search.From = DateTime.Now.Date.AddMonths(-1);
             Search.To = DateTime.Now.ToEndOfDay();
             // By default only in-work employees are listed.
-            Search.EmployeeStatus = EmployeeVO.EmployeeStatuses.InWork;
+            Search.EmployeeStatus = EmployeeVO.EmployeeStatuses.Employed;
             UserList = await _fdm.GetAllUsersForSearch();
         }
 
@@ -109,7 +109,7 @@ namespace WebHR.Components.Pages.Salary
                 switch (e.ButtonType)
                 {
                     case ToolStrip.ToolStripButtonType.Add:
-                        NavigateToNew(WebMenuVO.PageRoutes.SalaryElementList);
+                        NavigateToNew(WebMenuVO.PageRoutes.SalaryElement);
                         break;
 
                     case ToolStrip.ToolStripButtonType.Edit:
@@ -151,7 +151,7 @@ namespace WebHR.Components.Pages.Salary
                 return;
             }
 
-            NavigateTo(WebMenuVO.PageRoutes.SalaryElementList, row.Id);
+            NavigateTo(WebMenuVO.PageRoutes.SalaryElement, row.Id);
         }
 
         private async Task Delete()
@@ -188,7 +188,7 @@ namespace WebHR.Components.Pages.Salary
             // permission.
             if (toolStrip != null && toolStrip.HasPermission)
             {
-                NavigateTo(WebMenuVO.PageRoutes.SalaryElementList, salaryElement.Id);
+                NavigateTo(WebMenuVO.PageRoutes.SalaryElement, salaryElement.Id);
             }
         }
 

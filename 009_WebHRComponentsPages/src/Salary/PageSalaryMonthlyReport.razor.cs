@@ -3,7 +3,7 @@ namespace WebHR.Components.Pages.Salary
     using FDM.HR.Salaray;
     using WebCommon.Extinctions;
 
-    [Microsoft.AspNetCore.Components.Route("/HR/Salary/SalaryMonthly"), WebCommon.Services.Page.PageInfo(Data.VO.Online.WebMenuVO.PageRoutes.SalaryMonthlyReport)]
+    [Microsoft.AspNetCore.Components.Route("/HR/Salary/SalaryMonthly"), WebCommon.Services.Page.PageInfo(Data.VO.Online.WebMenuVO.PageRoutes.SalaryMonthly)]
     public partial class PageSalaryMonthlyReport : WebCommon.Base.PageBase
     {
 
@@ -48,7 +48,7 @@ namespace WebHR.Components.Pages.Salary
             // The empty first argument is passed as is, and the list is loaded once for the page's
             // lifetime.
             this.ClassificationList = await this._fdm.GetClassificationBy("", Data.VO.Commons.ClassificationVO.ClassificationTypes.Salary, Data.VO.Accounts.AccountVO.NodeTypes.Main);
-            this.DepartmentList = await this._fdm.GetHRDictionaryDepartmentListBy(Data.VO.HR.HRDictionaryVO.EntityKinds.SalaryMonthlyReport);
+            this.DepartmentList = await this._fdm.GetHRDictionaryDepartmentListBy(Data.VO.HR.HRDictionaryVO.EntityKinds.Department);
         }
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {

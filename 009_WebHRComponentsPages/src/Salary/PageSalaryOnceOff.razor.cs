@@ -7,7 +7,7 @@ using Data.VO.Construction;
 using Data.VO.HR;
 using Data.VO.HR.HRCommon;
 using Data.VO.HR.Salary;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using FDM;
 using FDM.HR.Salaray;
 using Microsoft.AspNetCore.Components;
@@ -144,17 +144,17 @@ public partial class PageSalaryOnceOff : PageBase
         {
             // Any kind other than Deduction loads the Decreasement lists, so the element and
             // calculation choices always follow the record's kind.
-            if (SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.Deduction)
+            if (SalaryOnceOff.Kind == SalaryOnceOffVO.Kinds.OnceOffDeduction)
             {
-                AvailableElements = await _fdm.Search<HRDictionaryVO>(SearchKinds.DeductionElements, "");
-                AvailableCalculations = await _fdm.Search<OnceOffCalculationSettingVO>(SearchKinds.DeductionCalculations, "");
+                AvailableElements = await _fdm.Search<HRDictionaryVO>(SearchKinds.HRDictionary, "");
+                AvailableCalculations = await _fdm.Search<OnceOffCalculationSettingVO>(SearchKinds.OnceOffCalculation, "");
             }
             else
             {
-                AvailableElements = await _fdm.Search<HRDictionaryVO>(SearchKinds.DecreasementElements, "");
-                AvailableCalculations = await _fdm.Search<OnceOffCalculationSettingVO>(SearchKinds.DecreasementCalculations, "");
+                AvailableElements = await _fdm.Search<HRDictionaryVO>(SearchKinds.HRDictionary, "");
+                AvailableCalculations = await _fdm.Search<OnceOffCalculationSettingVO>(SearchKinds.OnceOffCalculation, "");
             }
-            AvailableEmployees = await _fdm.Search<EmployeeVO>(SearchKinds.Employees, "");
+            AvailableEmployees = await _fdm.Search<EmployeeVO>(SearchKinds.Employee, "");
         }
         catch (Exception exp)
         {
@@ -448,7 +448,7 @@ public partial class PageSalaryOnceOff : PageBase
             // For a variable element with an employee, the element's amount is treated as a
             // formula over the employee's basic salary and replaces the computed amount. Without
             // an employee, the computed amount stays.
-            if (item.Element != null && item.Element.AmountKind == HRDictionaryVO.AmountKinds.Variable)
+            if (item.Element != null && item.Element.AmountKind == HRDictionaryVO.AmountKinds.Percentage)
             {
                 if (item.Employee != null)
                 {

@@ -2,7 +2,6 @@ using Data;
 using Data.CommonMethods;
 using Data.DAO.Commons;
 using Data.DAO.HR.Salary;
-using Data.Services.Salary;
 using Data.VO.Commons;
 using Data.VO.HR.Salary;
 using DevExpress.Blazor;
@@ -15,7 +14,7 @@ using WebCommon.Extinctions;
 using WebCommon.Services.Page;
 using WebControls.Controls.ToolStrip;
 using WebControls.Services;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 
 namespace WebHR.Components.Pages.Salary
 {

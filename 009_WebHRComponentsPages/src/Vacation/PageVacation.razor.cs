@@ -118,7 +118,7 @@ namespace WebHR.Components.Pages.Vacation
 
             // The URL is rewritten before reloading because BeginEdit takes the id from the entity
             // id, which must already point at the target record.
-            await UpdateBrowserUrl(WebMenuVO.PageRoutes.VacationUpdate, id);
+            await UpdateBrowserUrl(WebMenuVO.PageRoutes.Vacation, id);
             await BeginEdit();
             StateHasChanged();
         }

@@ -73,7 +73,7 @@ public partial class PageVacationOrderList
         Search.To = DateTime.Now
             .ToEndOfDay()
             .AddMonths(6);
-        Search.DateTypes = VacationDateTypes.Insertion;
+        Search.DateTypes = VacationDateTypes.OrderDate;
 
         UserList = await _fdm.GetAllUsersForSearch();
     }
@@ -153,7 +153,7 @@ public partial class PageVacationOrderList
             return;
         }
 
-        if (vo.VacationType == VacationTypes.Vacation)
+        if (vo.VacationType == VacationTypes.Order)
         {
             NavigateTo(PageRoutes.VacationOrder, vo.Id);
         }
@@ -183,7 +183,7 @@ public partial class PageVacationOrderList
         try
         {
             string result;
-            if (vo.VacationType == VacationTypes.Vacation)
+            if (vo.VacationType == VacationTypes.Order)
             {
                 result = await _fdm.Delete(await _fdm.GetById(vo.Id));
             }

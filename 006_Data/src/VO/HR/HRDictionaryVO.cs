@@ -59,7 +59,8 @@ namespace Data.VO.HR
         public enum SalaryElementKinds
         {
             None,
-            BasicSaraly
+            BasicSaraly,
+            OverTime
         }
 
         #endregion

@@ -4,8 +4,7 @@ using Data.VO.Commons;
 using Data.VO.HR;
 using Data.VO.HR.Attendance;
 using Data.VO.Online;
-using Data.VO.Online.Controls;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using DevExpress.Blazor;
 using FDM.HR.Attendance;
 using Microsoft.AspNetCore.Components;
@@ -17,7 +16,7 @@ using WebControls.Controls.ToolStrip;
 
 namespace WebHR.Components.Pages.Attendance.Reports
 {
-    [PageInfo(PageRoutes.PageAttendanceShiftEmployeeList)]
+    [PageInfo(PageRoutes.AttendanceShiftEmployee)]
     [Route("/HR/TimeSheet/AttendanceShiftEmployee")]
     public partial class PageAttendanceShiftEmployeeList : PageBase
     {
@@ -78,7 +77,7 @@ namespace WebHR.Components.Pages.Attendance.Reports
             // record, and the employee selector stays disabled for them.
             switch (OnlineUserSessionManager.CurrentOnlineUser.UserKind)
             {
-                case OnlineUserVO.OnlineUserKind.Admin:
+                case OnlineUserVO.OnlineUserKind.Management:
                     EnableComponents = true;
                     break;
 
@@ -144,7 +143,7 @@ namespace WebHR.Components.Pages.Attendance.Reports
                 switch (e.ButtonType)
                 {
                     case ToolStrip.ToolStripButtonType.New:
-                        NavigateToNew(PageRoutes.PageAttendanceShiftEmployeeMaint);
+                        NavigateToNew(PageRoutes.AttendanceShiftEmployee);
                         break;
 
                     case ToolStrip.ToolStripButtonType.Edit:
@@ -177,7 +176,7 @@ namespace WebHR.Components.Pages.Attendance.Reports
             if (d == null)
                 return;
 
-            NavigateTo(PageRoutes.PageAttendanceShiftEmployeeMaint, d.Id);
+            NavigateTo(PageRoutes.AttendanceShiftEmployee, d.Id);
         }
 
         async Task Grid_RowDoubleClick(GridRowClickEventArgs e)
