@@ -48,13 +48,20 @@ public class StoreBusinessTests
         return invoice;
     }
 
-    /// <summary>A row as the invoice screen fills it: quantity and price, with its tax; a cash sale takes the total from the customer.</summary>
+    /// <summary>A row as the invoice screen fills it: quantity and price, with its tax.</summary>
     internal static InvoiceItemVO Row(InvoiceVO invoice, Goods goods, decimal quantity, decimal price)
     {
-        decimal net = quantity * price, tax = net * goods.Tax.PercentageTax / 100;
         var row = new InvoiceItemVO { Invoice = invoice, Item = goods.Item, Unit = goods.Unit, Store = goods.Store, Quantity = quantity, MainQuantity = quantity, ItemPrice = price,
-            Tax = goods.Tax, PercentageTax = goods.Tax.PercentageTax, TaxAmount = tax, TotalGross = net, TotalNetExcludingTax = net, TotalNet = net + tax, Total = net + tax };
+            Tax = goods.Tax, PercentageTax = goods.Tax.PercentageTax };
         invoice.InvoiceItems.Add(row);
+        return Totals(invoice, row);
+    }
+
+    /// <summary>The totals the invoice screen works out for a row; a cash sale takes the total from the customer.</summary>
+    internal static InvoiceItemVO Totals(InvoiceVO invoice, InvoiceItemVO row)
+    {
+        decimal net = row.Quantity * row.ItemPrice, tax = net * row.PercentageTax / 100;
+        (row.TaxAmount, row.TotalGross, row.TotalNetExcludingTax, row.TotalNet, row.Total) = (tax, net, net, net + tax, net + tax);
         invoice.CustomerCashTaken += net + tax;
         invoice.CashPaid += net + tax;
         return row;
@@ -98,32 +105,80 @@ public class StoreBusinessTests
             report.Select(o => (o.MainQuantityIn, o.MainQuantityOut, o.InvoiceItem.Invoice.Code)).OrderByDescending(o => o.Item1));
     }
 
+    /// <summary>A new sales order of a property of its own, for the item at a price of 6.</summary>
+    static async Task<OrderVO> NewOrder(Goods goods, decimal quantity)
+    {
+        var orderProperty = new OrderPropertiesVO { Code = Unique("OP"), LocalName = Unique("Orders "), OrderType = OrderVO.OrderTypes.Sales };
+        await new OrderDAO().PersistAsync(orderProperty);
+        var order = new OrderVO { Code = Unique("O"), OrderProperty = orderProperty, OrderType = OrderVO.OrderTypes.Sales, AccountClient = goods.Cash,
+            Currency = await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local), OrderItems = new List<OrderItemVO>() };
+        order.OrderItems.Add(new OrderItemVO { OrderParent = order, Item = goods.Item, Unit = goods.Unit, Store = goods.Store, Quantity = quantity, MainQuantity = quantity, ItemPrice = 6 });
+        return order;
+    }
+
     [Fact]
     public async Task An_order_turned_into_an_invoice_has_its_delivered_and_remaining_quantity_updated()
     {
         LogIn(await NewUser());
         var goods = await NewGoods();
         await Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
-        var orderProperty = new OrderPropertiesVO { Code = Unique("OP"), LocalName = Unique("Orders "), OrderType = OrderVO.OrderTypes.Sales };
-        await new OrderDAO().PersistAsync(orderProperty);
-        var order = new OrderVO { Code = Unique("O"), OrderProperty = orderProperty, OrderType = OrderVO.OrderTypes.Sales, AccountClient = goods.Cash,
-            Currency = await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local), OrderItems = new List<OrderItemVO>() };
-        order.OrderItems.Add(new OrderItemVO { OrderParent = order, Item = goods.Item, Unit = goods.Unit, Store = goods.Store, Quantity = 5, MainQuantity = 5, ItemPrice = 6 });
+        var order = await NewOrder(goods, 5);
         await new OrderBE().Persist(order);
         // The invoice screen imports the order as saved.
         order = await new OrderDAO().GetOrderById(order.Id);
         global::Data.DAO.RepositoryBase.SessionClear();
 
         var invoice = await NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        invoice.InvoiceProperty.OrderImportType = InvoicePropertiesVO.OrderImportTypes.Manual;
         invoice.Orders = new List<OrderVO> { order };
-        // The row the order's item gives the invoice, three of the five ordered.
-        Row(invoice, goods, 3, 6).OrderItemSource = order.OrderItems[0];
+        // The invoice screen adds the order's item, three of the five ordered.
+        await new InvoiceBE().InsertItem(new global::Data.Services.Inventory.InventoryRequestInsertItem { Model = invoice, ItemList = { goods.Item },
+            ItemQuantity = 3, IsConvertFromOrder = true, MainStore = goods.Store, TaxDefault = goods.Tax, IsTaxable = true });
+        var row = Totals(invoice, invoice.InvoiceItems[0]);
+        Assert.Equal((order.OrderItems[0], goods.Unit.Id, goods.Store.Id, 6m, 15m), (row.OrderItemSource, row.Unit.Id, row.Store.Id, row.ItemPrice, row.PercentageTax));
         await new InvoiceBE().Persist(invoice);
         global::Data.DAO.RepositoryBase.SessionClear();
 
         var orderItem = (await new OrderDAO().GetOrderById(order.Id)).OrderItems.Single();
         Assert.Equal(3m, orderItem.QuantityDelivered);
         Assert.Equal(2m, orderItem.QuantityLeft);
+    }
+
+    [Fact]
+    public async Task A_photographed_shopping_list_line_is_read_by_the_OCR_service_and_linked_to_its_item()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        var settings = new global::Data.DAO.Settings.AISettingDAO();
+        var setting = await settings.GetAISetting() ?? new global::Data.VO.Settings.AISettingVO();
+        setting.OCRAddress = await OcrStandIn();
+        await settings.MergeAsync(setting);
+        // The stand-in reads the photo's text.
+        var photo = System.Text.Encoding.UTF8.GetBytes($"Barcode: {goods.Item.Code}\nItem Name: {goods.Item.LocalName}\nPrice: 2.5\nQuantity: 3");
+
+        var line = await new FDM.Store.ShoppingListFDM().ScanAndAddItem(photo);
+        Assert.NotNull(line);
+        Assert.Equal((goods.Item.Id, goods.Item.Code, 3m), (line.LinkedItem.Id, line.ScannedBarcode, line.Quantity));
+    }
+
+    static string ocrAddress;
+
+    /// <summary>The OCR service's stand-in (stubs/MistralOcr), started once in this process on a free 127.0.0.1 port.</summary>
+    static async Task<string> OcrStandIn()
+    {
+        if (ocrAddress != null)
+            return ocrAddress;
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        var address = $"http://127.0.0.1:{((System.Net.IPEndPoint)probe.LocalEndpoint).Port}";
+        probe.Stop();
+        var main = System.Reflection.Assembly.Load("MistralOcr").EntryPoint;
+        _ = Task.Run(() => main.Invoke(null, new object[] { new[] { address } }));
+        using var client = new HttpClient();
+        for (int i = 0; i < 100 && ocrAddress == null; i++)
+            try { await client.GetAsync(address); ocrAddress = address; }
+            catch (HttpRequestException) { await Task.Delay(100); }
+        return address;
     }
 
     [Fact]
@@ -135,5 +190,16 @@ public class StoreBusinessTests
         var error = await Assert.ThrowsAsync<BEException>(() => new InvoiceBE().Persist(sale));
         Assert.Equal((int)BEException.MessageNumber.NoItemInserted, error.HResult);
         Assert.Equal("Please insert an item at least", error.DetailMessage);
+    }
+
+    [Fact]
+    public async Task An_order_with_a_row_of_no_quantity_is_refused()
+    {
+        LogIn(await NewUser());
+        var order = await NewOrder(await NewGoods(), 0);
+
+        var error = await Assert.ThrowsAsync<BEException>(() => new OrderBE().Persist(order));
+        Assert.Equal((int)BEException.MessageNumber.FieldIsNull, error.HResult);
+        Assert.Equal("Quantity\nPlease do not leave this Field Null", error.Message);
     }
 }

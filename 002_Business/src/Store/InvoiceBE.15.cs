@@ -389,7 +389,7 @@ namespace Business.Store
             InvoiceItemVO.RowRefKinds rowRefKind = InvoiceItemVO.RowRefKinds.None;
 
             var code = request.Code;
-            var itemQuantity = new decimal();
+            var itemQuantity = request.ItemQuantity;
             var invBE = new InventoryBE();
 
             // Pads the item list with empty rows bound to this invoice until RowHandle is a valid
@@ -414,7 +414,7 @@ namespace Business.Store
                     }
 
                     invoiceItem.OrderItemSource = orderItem;
-                    var itemPrice = orderItem.ItemPrice;
+                    request.ItemPrice = orderItem.ItemPrice;
                 }
                 invoiceItem.RowRefKind = rowRefKind;
                 invoiceItem.Invoice = invoice;
@@ -436,6 +436,10 @@ namespace Business.Store
                         continue;
                 }
 
+                invoiceItem.Item = selectedItem;
+                invoiceItem.Store = invoice.Store ?? await UpdateMainStoreAsync(invoice, request.MainStore);
+                invoiceItem.Unit = request.SecondaryUnit ?? await new ItemUnitDAO().GetMainUnit(selectedItem);
+
                 if (await CheckItemBalanceAsync(invoiceItem))
                 {
                     await SetItemPriceAsync(invoiceItem, invoice, selectedItem, request.ItemPrice, request.ItemQuantity, request.SecondaryUnit);
@@ -447,10 +451,9 @@ namespace Business.Store
                     if (invoice.Kind == InvoiceVO.Kinds.Sale && invoice.InvoiceProperty.EnforceInsertSalePriceMoreCost && invoiceItem.ItemPrice != selectedItem.CostPrice && invoiceItem.ItemPrice < selectedItem.CostPrice)
                         continue;
 
-                    // InsertTaxForItem works on the row already at RowHandle, not on the
-                    // invoiceItem built in this loop, so the local variable is replaced here by
-                    // that existing row. Account, price and tax set after this point land on that
-                    // row.
+                    // Inserting at RowHandle shifts the padding row down one place, so
+                    // InsertTaxForItem, which works on the row at RowHandle, fills this one.
+                    invoice.InvoiceItems.Insert(request.RowHandle, invoiceItem);
                     invoiceItem = InsertTaxForItem(invoice.InvoiceItems, selectedItem, request.RowHandle, request.TaxDefault, request.IsTaxable);
                     SubscriptionAdd(invoiceItem, invoice.CustomerSupplier);
                     invoiceItem.CostCenter = invoice.CostCenter;
@@ -458,10 +461,8 @@ namespace Business.Store
 
                     await HandleShelfTransactionAsync(invoice, invoiceItem);
 
-                    // Inserting at RowHandle shifts the padding row down one place; RowHandle is
-                    // then advanced so the next selected item is placed after this one and the
-                    // items keep their selection order.
-                    invoice.InvoiceItems.Insert(request.RowHandle, invoiceItem);
+                    // RowHandle is advanced so the next selected item is placed after this one
+                    // and the items keep their selection order.
                     request.RowHandle++;
 
                     // The request price is used for the first item only; later items in the same
