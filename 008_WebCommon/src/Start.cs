@@ -6,6 +6,7 @@ using Data.VO.Online;
 using FDM;
 using FDM.Commons;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -26,6 +27,8 @@ public static class Start
     public static async Task RunAsync(string[] args, Action<WebApplication> map)
     {
         var builder = WebApplication.CreateBuilder(args);
+        // The web parts' static files (the framework's scripts among them), also when run from the build output.
+        builder.WebHost.UseStaticWebAssets();
         AddServices(builder.Services);
         builder.Services.AddRazorComponents().AddInteractiveServerComponents();
         var app = builder.Build();
@@ -35,36 +38,55 @@ public static class Start
         await ConnectAsync(builder.Configuration);
         app.UseRequestLocalization(o => o.AddSupportedCultures(SupportedCultures.EN, SupportedCultures.AR)
             .AddSupportedUICultures(SupportedCultures.EN, SupportedCultures.AR).SetDefaultCulture(SupportedCultures.EN));
-        app.UseStaticFiles();
         app.UseSession();
         // A visitor without the session keys is signed in as the public user on a plain request, so the
-        // session cookie exists before a page's circuit (whose response has started) writes to the session.
+        // session cookie exists before a page's circuit (whose response has started) writes to the session;
+        // every request, a circuit's connection among them, carries the visitor's keys to the back end.
         app.Use(async (context, next) =>
         {
             var session = context.RequestServices.GetRequiredService<SessionService>();
             if (!session.HasValidSessionKeys) await session.LoginAsPublicUser();
+            session.SendOnlineUserKeyToBackEnd();
             await next();
         });
         app.UseAntiforgery();
+        app.MapStaticAssets();
         map(app);
         await app.RunAsync();
     }
 
-    /// <summary>The services the pages inject (per circuit) and the HTTP context and session they read.</summary>
-    public static IServiceCollection AddServices(IServiceCollection services) =>
-        services.AddHttpContextAccessor().AddDistributedMemoryCache().AddSession().AddLocalization()
+    /// <summary>The services the pages inject (per circuit) and the HTTP context and session they read; each
+    /// request, and each circuit (its connection's request), works on a database session of its own.</summary>
+    public static IServiceCollection AddServices(IServiceCollection services)
+    {
+        var http = new HttpContextAccessor();
+        RepositoryBase.SessionOfCaller = () => http.HttpContext is not { } context ? null
+            : context.Features.Get<NHibernate.ISession>() ?? OpenSessionOf(context);
+        return services.AddHttpContextAccessor().AddDistributedMemoryCache().AddSession().AddLocalization()
             .AddScoped<SessionService>().AddScoped<PageInfoService>().AddScoped<PermissionService>()
             .AddScoped<ControlsUIComponentsService>().AddScoped<CommonUIComponentsService>().AddScoped<LoadingService>()
             .AddSingleton<WeatherForecastService>();
+    }
 
-    /// <summary>Connects the DAOs to the settings' database and updates its schema and messages; a database
-    /// with no administrator gets the settings' "FirstUser" (UserName, Password) as its administrator and
-    /// management web user, saved the way the setup saves it.</summary>
+    private static NHibernate.ISession OpenSessionOf(HttpContext context)
+    {
+        var session = SessionFactoryGenerator.SessionFactory?.OpenSession();
+        if (session == null) return null;
+        context.Features.Set(session);
+        context.Response.RegisterForDispose(session);
+        return session;
+    }
+
+    /// <summary>Connects the DAOs to the settings' database and updates its schema, messages and web menu
+    /// (the entries the program builds that it lacks); a database with no administrator gets the settings'
+    /// "FirstUser" (UserName, Password) as its administrator and management web user, saved the way the
+    /// setup saves it.</summary>
     public static async Task ConnectAsync(IConfiguration configuration)
     {
         var connection = configuration.GetSection("Connection").Get<Connection>();
         await connection.SessionConnect();
         await new DataBaseFDM().UpdateDataBase(connection);
+        await new FDM.Online.WebMenuFDM().UpdateWebMenu();
         var first = configuration.GetSection("FirstUser");
         if (await new UserDAO().GetUserAdmin() != null || first["UserName"] == null) return;
         var admin = await new UserFDM().GetNewUser();

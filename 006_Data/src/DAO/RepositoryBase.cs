@@ -12,11 +12,17 @@ namespace Data.DAO
     {
         private static ISession _session;
 
+        /// <summary>The session of the current caller where a program keeps one per caller (the web program:
+        /// one per request or circuit); null, or none set, means the shared session.</summary>
+        public static Func<ISession> SessionOfCaller { get; set; }
+
         /// <summary>Null until a connection has built the session factory.</summary>
         public static ISession Session
         {
             get
             {
+                if (SessionOfCaller?.Invoke() is { IsOpen: true } own)
+                    return own;
                 if (_session is { IsOpen: true })
                     return _session;
                 return _session = SessionFactoryGenerator.SessionFactory?.OpenSession();

@@ -26,7 +26,9 @@ namespace Data.DAO
                 .Database(database)
                 .Mappings(m => m.FluentMappings.AddFromAssemblyOf<UserVO>().Conventions.Add<EnumAsIntegerConvention>())
                 // Table and column names such as Order or User are quoted where the database reserves them.
-                .ExposeConfiguration(cfg => cfg.SetProperty(NHibernate.Cfg.Environment.Hbm2ddlKeyWords, "auto-quote"))
+                .ExposeConfiguration(cfg => cfg.SetProperty(NHibernate.Cfg.Environment.Hbm2ddlKeyWords, "auto-quote")
+                    // A session's callers may overlap (a web circuit's pages): it runs one command at a time.
+                    .SetProperty(NHibernate.Cfg.Environment.BatchStrategy, typeof(OneCommandAtATimeBatcherFactory).AssemblyQualifiedName))
                 .BuildConfiguration();
             ShareKeyColumnsWithParentCollections(configuration);
             // The listener keeps the id of the last saved invoice, order, voucher... for the business classes.
