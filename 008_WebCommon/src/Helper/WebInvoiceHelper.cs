@@ -95,7 +95,7 @@ public class WebInvoiceHelper
         // A pipe-separated scan with no definitions on the item returns the line unchanged.
         if (IsPipeSeparatedQr(qrCode) && (itemQRList == null || itemQRList.Count == 0))
         {
-            itemQRList = await fdm.GetItemQRBy(isShow: true);
+            itemQRList = await fdm.GetItemQRBy(isDefaultOnly: true);
             return invoiceItem;
         }
 

@@ -25,7 +25,7 @@ namespace WebCommon.Components.Pages.Commons
     {
         private IList<ClassificationVO> ClassificationList { get; set; } = new List<ClassificationVO>();
         private ClassificationFDM _fdm = new ClassificationFDM();
-        private ClassificationSearch Search = new ClassificationSearch();
+        private Search Search = new Search();
 
         private string Code { get; set; }
         private ITreeList TreeList { get; set; }
