@@ -10,6 +10,8 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using DevExpress.XtraReports.Web.Extensions;
+using WebCommon.ReportBase;
 using WebCommon.Services;
 using WebCommon.Services.Components;
 using WebCommon.Services.Page;
@@ -65,7 +67,7 @@ public static class Start
         return services.AddHttpContextAccessor().AddDistributedMemoryCache().AddSession().AddLocalization()
             .AddScoped<SessionService>().AddScoped<PageInfoService>().AddScoped<PermissionService>()
             .AddScoped<ControlsUIComponentsService>().AddScoped<CommonUIComponentsService>().AddScoped<LoadingService>()
-            .AddSingleton<WeatherForecastService>();
+            .AddScoped<ReportStorageWebExtension, CustomReportStorageWebExtension>().AddSingleton<WeatherForecastService>();
     }
 
     private static NHibernate.ISession OpenSessionOf(HttpContext context)
