@@ -76,7 +76,7 @@ namespace Data.DAO
             }, cancellationToken);
         }
 
-        /// <summary>Saves a new entity or updates a stored one; an entity the session already holds under its Id is merged.</summary>
+        /// <summary>Saves a new entity or updates a stored one; one that can't be attached is merged.</summary>
         private static async Task Store(ISession session, object entity, CancellationToken cancellationToken)
         {
             if (entity is EntityBase entityBase)
@@ -85,8 +85,10 @@ namespace Data.DAO
             {
                 await session.SaveOrUpdateAsync(entity, cancellationToken);
             }
-            catch (NonUniqueObjectException)
+            catch (HibernateException e) when (e is NonUniqueObjectException || e.Message.Contains("two open sessions"))
             {
+                // Another instance under the same Id, or an entity still tied to a session of its own
+                // reading: its state is merged instead.
                 await session.MergeAsync(entity, cancellationToken);
             }
         }
