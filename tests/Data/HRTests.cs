@@ -87,7 +87,8 @@ public class HRTests
 
     static async Task<VacationOrderVO> NewOrder(EmployeeVO employee, VacationVO vacation, DateTime from, DateTime to, DateTime? returnDate)
     {
-        var order = new VacationOrderVO { Number = random.Next(100_000, int.MaxValue), Employee = employee, Vacation = vacation,
+        var number = random.Next(100_000, 1_000_000_000);
+        var order = new VacationOrderVO { Number = number, Code = number.ToString(), Employee = employee, Vacation = vacation,
             FromDate = from, ToDate = to, ReturnDate = returnDate, VacationDays = (to - from).Days + 1, VacationOrderDetails = new List<VacationOrderDetailVO>() };
         for (var day = from; day <= to; day = day.AddDays(1))
             order.VacationOrderDetails.Add(new VacationOrderDetailVO { VacationDate = day, VacationOrder = order });
