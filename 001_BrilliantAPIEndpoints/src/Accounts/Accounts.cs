@@ -1,5 +1,4 @@
 using BrilliantAPI.Endpoints.Base;
-using Data.Base;
 using Data.VO.Accounts;
 using DTO.Management.Accounts;
 using DTO.Models;
@@ -51,7 +50,7 @@ namespace BrilliantAPI.Endpoints.Accounts
 
         public override async Task<ResponseDTO> ExecuteAsync(CustomerSupplierAdd req, CancellationToken ct)
         {
-            req.NodeType = NodeTypes.Node;
+            req.NodeType = NodeTypes.Sub;
             req.Kind=Kinds.Customer;
             var resp = await new CustomerSupplierManager().AddNewCustomerSupplier(req); 
             return resp;
@@ -68,7 +67,7 @@ namespace BrilliantAPI.Endpoints.Accounts
 
         public override async Task<ResponseDTO> ExecuteAsync(CustomerSupplierAdd req, CancellationToken ct)
         {
-            req.NodeType = NodeTypes.Node;
+            req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Supplier;
             var resp = await new CustomerSupplierManager().AddNewCustomerSupplier(req);
             return resp;
@@ -84,7 +83,7 @@ namespace BrilliantAPI.Endpoints.Accounts
 
         public override async Task<CustomerSupplierDTO> ExecuteAsync(CustomerSupplierGet req, CancellationToken ct)
         {
-            req.NodeType = NodeTypes.Node;
+            req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Customer;
             var resp = await new CustomerSupplierManager().GetCustomerSupplierBy(req);
             return resp;
@@ -101,7 +100,7 @@ namespace BrilliantAPI.Endpoints.Accounts
 
         public override async Task<CustomerSupplierDTO> ExecuteAsync(CustomerSupplierGet req, CancellationToken ct)
         {
-            req.NodeType = NodeTypes.Node;
+            req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Supplier;
             var resp = await new CustomerSupplierManager().GetCustomerSupplierBy(req);
             return resp;
@@ -117,7 +116,7 @@ namespace BrilliantAPI.Endpoints.Accounts
 
         public override async Task<ResponseDTO> ExecuteAsync(CustomerSupplierEdit req, CancellationToken ct)
         {
-            req.NodeType = NodeTypes.Node;
+            req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Customer;
             var resp = await new CustomerSupplierManager().EditCustomerSupplierBy(req);
             return resp;
@@ -134,7 +133,7 @@ namespace BrilliantAPI.Endpoints.Accounts
 
         public override async Task<ResponseDTO> ExecuteAsync(CustomerSupplierEdit req, CancellationToken ct)
         {
-            req.NodeType = NodeTypes.Node;
+            req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Supplier;
             var resp = await new CustomerSupplierManager().EditCustomerSupplierBy(req);
             return resp;
@@ -150,7 +149,7 @@ namespace BrilliantAPI.Endpoints.Accounts
 
         public override async Task<ResponseDTO> ExecuteAsync(CustomerSupplierGet req, CancellationToken ct)
         {
-            req.NodeType = NodeTypes.Node;
+            req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Customer;
             var resp = await new CustomerSupplierManager().DeleteCustomerSupplierBy(req);
             return resp;
@@ -167,7 +166,7 @@ namespace BrilliantAPI.Endpoints.Accounts
 
         public override async Task<ResponseDTO> ExecuteAsync(CustomerSupplierGet req, CancellationToken ct)
         {
-            req.NodeType = NodeTypes.Node;
+            req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Supplier;
             var resp = await new CustomerSupplierManager().DeleteCustomerSupplierBy(req);
             return resp;
@@ -195,7 +194,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
             }
-            req.NodeType = NodeTypes.Node;
+            req.NodeType = NodeTypes.Sub;
 
             var resp= await new CustomerSupplierManager().GetCustomerSupplierList(req);
             return resp;
@@ -262,7 +261,7 @@ namespace BrilliantAPI.Endpoints.Accounts
             {
                 case VoucherKinds.Receipt:
                 case VoucherKinds.Payment:
-                case VoucherKinds.JournalEntry:
+                case VoucherKinds.EntryVoucher:
                     req.VoucherKind = lastSegment;
                     break;
                 default:
@@ -292,7 +291,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                     req.VoucherKind = VoucherKinds.Payment;
                     break;
                 case "/api/voucher/entryvoucher/add":
-                    req.VoucherKind = VoucherKinds.JournalEntry;
+                    req.VoucherKind = VoucherKinds.EntryVoucher;
                     break;
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
@@ -321,7 +320,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                     req.VoucherKind = VoucherKinds.Payment;
                     break;
                 case "/api/Voucher/EntryVoucher/Get":
-                    req.VoucherKind = VoucherKinds.JournalEntry;
+                    req.VoucherKind = VoucherKinds.EntryVoucher;
                 break;
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
@@ -350,7 +349,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                     req.VoucherKind = VoucherKinds.Payment;
                     break;
                 case "/api/Voucher/EntryVoucher/Edit":
-                    req.VoucherKind = VoucherKinds.JournalEntry;
+                    req.VoucherKind = VoucherKinds.EntryVoucher;
                     break;
                 default:
                         throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
@@ -380,7 +379,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                     req.VoucherKind = VoucherKinds.Payment;
                     break;
                 case "/api/Voucher/EntryVoucher/Delete":
-                    req.VoucherKind = VoucherKinds.JournalEntry;
+                    req.VoucherKind = VoucherKinds.EntryVoucher;
                     break;
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
@@ -422,7 +421,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                     req.VoucherKind = VoucherKinds.Payment;
                     break;
                 case "/api/Voucher/EntryVoucher/List":
-                    req.VoucherKind = VoucherKinds.JournalEntry;
+                    req.VoucherKind = VoucherKinds.EntryVoucher;
                     break;
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");

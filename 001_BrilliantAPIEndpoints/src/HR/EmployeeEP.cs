@@ -1,4 +1,3 @@
-using BrilliantAPI.Helper;
 using DTO.Management.HR;
 using DTO.Models;
 using DTO.Models.HR;

@@ -1,4 +1,3 @@
-using BrilliantAPI.Helper;
 using Data.VO.RealEstate;
 using DTO.Management.RealEstate;
 using DTO.Models;
@@ -40,7 +39,7 @@ public class LeaseListByStatusEP : Endpoint<LeaseSearch, PagedResultDTO>
                 req.Status = LeaseVO.Statuses.Finished;
                 break;
             case "/api/Lease/Inprogress/List":
-                req.Status = LeaseVO.Statuses.InProgress;
+                req.Status = LeaseVO.Statuses.Inprogress;
                 break;
             default:
                 throw new Exception($"Unhandled route: {HttpContext.Request.Path}");

@@ -1,4 +1,3 @@
-using BrilliantAPI.Helper;
 using DTO.Management.RealEstate;
 using DTO.Models;
 using DTO.Models.RealEstate;

@@ -1,5 +1,4 @@
 using BrilliantAPI.Endpoints.Base;
-using Data.Base;
 using Data.VO.Accounts;
 using DTO.Management.Accounts.Cheques;
 using DTO.Models;
