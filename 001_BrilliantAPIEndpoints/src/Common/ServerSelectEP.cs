@@ -54,28 +54,28 @@ namespace BrilliantAPI.Endpoints.Common
                     req.Kind = SearchKinds.CustomerMain;
                     return await manager.FetchServerList<CustomerSupplierVO, CustomerSupplierDTO>(req);
                 case Kind.SupplierSub:
-                    req.Kind = SearchKinds.SupplierSub;
+                    req.Kind = SearchKinds.Supplier;
                     return await manager.FetchServerList<CustomerSupplierVO, CustomerSupplierDTO>(req);
                 case Kind.SupplierMain:
                     req.Kind = SearchKinds.SupplierMain;
                     return await manager.FetchServerList<CustomerSupplierVO, CustomerSupplierDTO>(req);
                 case Kind.AccountMain:
-                    req.Kind = SearchKinds.AccountMain;
+                    req.Kind = SearchKinds.AccountsMain;
                     return await manager.FetchServerList<AccountVO, AccountDTO>(req);
                 case Kind.AccountSub:
-                    req.Kind = SearchKinds.AccountSub;
+                    req.Kind = SearchKinds.Accounts;
                     return await manager.FetchServerList<AccountVO, AccountDTO>(req);
                 case Kind.AccountMainSub:
-                    req.Kind = SearchKinds.AccountMainSub;
+                    req.Kind = SearchKinds.AccountsMainSub;
                     return await manager.FetchServerList<AccountVO, AccountDTO>(req);
                 case Kind.Item:
                     req.Kind = SearchKinds.Item;
                     return await manager.FetchServerList<ItemVO, ItemDTO>(req);
                 case Kind.ItemGroupSub:
-                    req.Kind = SearchKinds.ItemGroupSub;
+                    req.Kind = SearchKinds.ItemGroup;
                     return await manager.FetchServerList<StoreVO, StoreDTO>(req);
                 case Kind.Branch:
-                    req.Kind = SearchKinds.Branch;
+                    req.Kind = SearchKinds.branch;
                     return await manager.FetchServerList<BranchVO, BranchDTO>(req);
                 case Kind.Currency:
                     req.Kind = SearchKinds.Currency;
@@ -84,7 +84,7 @@ namespace BrilliantAPI.Endpoints.Common
                     req.Kind = SearchKinds.StoreSub;
                     return await manager.FetchServerList<StoreVO, StoreDTO>(req);
                 case Kind.CustomerSub:
-                    req.Kind = SearchKinds.CustomerSub;
+                    req.Kind = SearchKinds.Customer;
                     return await manager.FetchServerList<CustomerSupplierVO, CustomerSupplierDTO>(req);
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");

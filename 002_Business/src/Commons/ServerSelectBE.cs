@@ -50,6 +50,9 @@ public partial class ServerSelectBE
     {
         switch (kind)
         {
+            case SearchKinds.AccountsMain:
+                return (IList<T>)await new Data.DAO.Accounts.AccountDAO().GetBy(AccountVO.NodeTypes.Main, searchText ?? string.Empty);
+            case SearchKinds.AccountsMainSub:
             case SearchKinds.Accounts:
                 {
                     var list = await new AccountBE().GetAccountBy(searchText, lstId: ids);
@@ -85,6 +88,17 @@ public partial class ServerSelectBE
                     }
 
                     #endregion
+                }
+            case SearchKinds.Customer:
+            case SearchKinds.CustomerMain:
+            case SearchKinds.Supplier:
+            case SearchKinds.SupplierMain:
+                {
+                    // Customers or suppliers of one node type: the groups (Main) or the parties themselves.
+                    var list = await new Data.DAO.Accounts.CustomerSupplierDAO().GetCustomerSuppliersBy(searchText ?? string.Empty,
+                        kind is SearchKinds.Customer or SearchKinds.CustomerMain ? CustomerSupplierVO.Kinds.Customer : CustomerSupplierVO.Kinds.Supplier,
+                        kind is SearchKinds.CustomerMain or SearchKinds.SupplierMain ? CustomerSupplierVO.NodeTypes.Main : CustomerSupplierVO.NodeTypes.Sub, itemId);
+                    return (IList<T>)list;
                 }
             case SearchKinds.CustomerSupplier:
                 {
@@ -167,6 +181,9 @@ public partial class ServerSelectBE
                     var list = await new BankBE().GetBankBy(searchText);
                     return (IList<T>)list;
                 }
+            case SearchKinds.ItemGroup:
+                return (IList<T>)await new StoreBE().GetStoreBy(searchText, StoreVO.Kinds.ItemGroup, StoreVO.NodeTypes.Leaf);
+            case SearchKinds.StoreSub:
             case SearchKinds.Store:
                 {
                     var list = await new StoreBE().GetStoreBy(searchText);

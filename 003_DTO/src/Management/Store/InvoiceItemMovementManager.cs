@@ -61,7 +61,7 @@ namespace DTO.Management.Store
                 null
             );
             // Paging is applied while mapping, using the paging settings carried by req.
-            return list.MapPagedResult<DTO.Models.Store.InvoiceItemMovementDTO, InvoiceItemMovementVO>(mapper, req);
+            return mapper.MapPagedResult<DTO.Models.Store.InvoiceItemMovementDTO, InvoiceItemMovementVO>(list, req);
         }
 
         public async Task<IList<DTO.Models.Store.InvoiceItemMovementDTO>> GetInvoiceItemMovement(DTO.Models.Store.InvoiceItemMovementSearch req)
@@ -121,10 +121,10 @@ namespace DTO.Management.Store
                 invoiceItemIdList, // invoiceItems
                 null, // customerSupplier
                 null, // costCenter
-                 InvoiceVO.MovementFilters.None
+                 InvoiceVO.MovementFilters.ByDelivery
             );
 
-            return list.MapList<DTO.Models.Store.InvoiceItemMovementDTO>(mapper, false);
+            return mapper.MapList<DTO.Models.Store.InvoiceItemMovementDTO>(list, false);
         }
     }
 }

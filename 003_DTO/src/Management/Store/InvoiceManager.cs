@@ -368,10 +368,9 @@ namespace DTO.Management.Store
             TaxVO.TaxKinds taxType = (req.Kind == InvoiceVO.Kinds.Sale || req.Kind == InvoiceVO.Kinds.ReturnSale) ? TaxVO.TaxKinds.SaleTax : TaxVO.TaxKinds.PurchaseTax;
 
             TaxVO Tax = await new TaxDAO().GetDefaultTax(taxType);
-            // Inclusive items are taxed as if the tax is already inside the price; the result
-            // replaces the row built above.
-            invoiceItem = _be.InsertTaxForItem(invoiceItemList: invoiceItemList, Item: Item, language: 0
-                , Tax: Tax, isInclusive: Item.TaxKind == ItemVO.TaxKinds.Inclusive);
+            // Taxable items get the tax; the result replaces the row built above.
+            invoiceItem = _be.InsertTaxForItem(invoiceItemList, Item, 0
+                , Tax, Item.TaxKind == ItemVO.TaxKinds.Taxable);
 
             return mapper.Map<InvoiceItemDTO>(invoiceItem);
         }

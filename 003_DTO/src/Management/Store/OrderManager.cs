@@ -464,9 +464,9 @@ namespace DTO.Management.Store
             // tax.
             var taxKind = req.Type == OrderTypes.Purchase ? Data.VO.Accounts.TaxVO.TaxKinds.PurchaseTax : Data.VO.Accounts.TaxVO.TaxKinds.SaleTax;
             var tax =  await new TaxDAO().GetDefaultTax(taxKind);
-            // The last argument is true only for items whose tax kind is Inclusive. The row
-            // returned by InsertTaxForItem replaces the local row.
-            orderItem = await _be.InsertTaxForItem(orderItemList, item, 0, tax, item.TaxKind == ItemVO.TaxKinds.Inclusive);
+            // The last argument is true only for taxable items. The row returned by
+            // InsertTaxForItem replaces the local row.
+            orderItem = await _be.InsertTaxForItem(orderItemList, item, 0, tax, item.TaxKind == ItemVO.TaxKinds.Taxable);
             return orderItem;
         }
 
