@@ -20,7 +20,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmCustomerSupplier", ActionType.Add)]
         public async Task<CustomerSupplierDTO> GetNewCustomerSupplier(CustomerSupplierNew req)
         {
-            var parent = await CommonBE.GetEntityOrThrowByCode<CustomerSupplierVO>(req.ParentCode, nameof(req.ParentCode), nameof(CustomerSupplierVO.Code), $"AND entity.Kind = '{req.Kind}'");
+            var parent = await CommonBE.GetEntityOrThrowByCode<CustomerSupplierVO>(req.ParentCode, nameof(req.ParentCode), nameof(CustomerSupplierVO.Code), $"AND entity.Kind = {(int)req.Kind}");
             if (parent.NodeType != CustomerSupplierVO.NodeTypes.Main)
             {
                 throw new BEException(nameof(req.ParentCode), BEException.MessageNumber.ParentMustBeMain);
@@ -31,7 +31,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmCustomerSupplier", ActionType.Add)]
         public async Task<ResponseDTO> AddNewCustomerSupplier(CustomerSupplierAdd req)
         {
-            var parent = await CommonBE.GetEntityOrThrowByCode<CustomerSupplierVO>(req.ParentCode, nameof(req.ParentCode), nameof(CustomerSupplierVO.Code), $"AND entity.Kind = '{req.Kind}'");
+            var parent = await CommonBE.GetEntityOrThrowByCode<CustomerSupplierVO>(req.ParentCode, nameof(req.ParentCode), nameof(CustomerSupplierVO.Code), $"AND entity.Kind = {(int)req.Kind}");
             if (parent.NodeType != CustomerSupplierVO.NodeTypes.Main)
             {
                 throw new BEException(nameof(req.ParentCode), BEException.MessageNumber.ParentMustBeMain);
@@ -53,7 +53,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmCustomerSupplier", ActionType.View)]
         public async Task<CustomerSupplierDTO> GetCustomerSupplierBy(CustomerSupplierGet req)
         {
-            Guid? id = await CommonBE.GetIdBy<CustomerSupplierVO>(req.Code, "", $"AND entity.Kind = '{req.Kind}' AND entity.NodeType = '{req.NodeType}'", "", nameof(CustomerSupplierVO.Code), "");
+            Guid? id = await CommonBE.GetIdBy<CustomerSupplierVO>(req.Code, "", $"AND entity.Kind = {(int)req.Kind} AND entity.NodeType = {(int)req.NodeType}", "", nameof(CustomerSupplierVO.Code), "");
             if (id == null)
             {
                 throw new BEException($"Code : {req.Code}", BEException.MessageNumber.ObjectDoesnotExsit);
@@ -78,7 +78,7 @@ namespace DTO.Management.Accounts
             {
                 if (vo!.Parent == null || (vo!.Parent != null && vo!.Parent.Code != req.ParentCode))
                 {
-                    vo!.Parent = await CommonBE.GetEntityOrThrowByCode<CustomerSupplierVO>(req.ParentCode, nameof(req.ParentCode), nameof(CustomerSupplierVO.Code), $"AND entity.Kind = '{req.Kind}'");
+                    vo!.Parent = await CommonBE.GetEntityOrThrowByCode<CustomerSupplierVO>(req.ParentCode, nameof(req.ParentCode), nameof(CustomerSupplierVO.Code), $"AND entity.Kind = {(int)req.Kind}");
                 }
             }
             else
@@ -120,7 +120,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("CustSuppIndex", ActionType.View)]
         public async Task<PagedResultDTO> GetCustomerSupplierList(CustomerSupplierSearch req)
         {
-            var id = await CommonBE.GetIdBy<CustomerSupplierVO>(req.ParentCode, "", $"AND entity.Kind = '{req.Kind}' AND entity.NodeType = '{CustomerSupplierVO.NodeTypes.Main}'", null, nameof(CustomerSupplierVO.Code), nameof(req.ParentCode));
+            var id = await CommonBE.GetIdBy<CustomerSupplierVO>(req.ParentCode, "", $"AND entity.Kind = {(int)req.Kind} AND entity.NodeType = {(int)CustomerSupplierVO.NodeTypes.Main}", null, nameof(CustomerSupplierVO.Code), nameof(req.ParentCode));
             var from = id != null ? id : Guid.Empty;
             var date = DateTime.Now;
             var ids = new List<Guid>();
@@ -129,7 +129,7 @@ namespace DTO.Management.Accounts
         }
         public async Task<AccountDTO> GetCustomerSupplierAccount(CustomerSupplierGet req)
         {
-            Guid? id = await CommonBE.GetIdOrExceptionBy<CustomerSupplierVO>(req.Code, nameof(req.Code), $"AND entity.Kind = '{req.Kind}' AND entity.NodeType = '{req.NodeType}'");
+            Guid? id = await CommonBE.GetIdOrExceptionBy<CustomerSupplierVO>(req.Code, nameof(req.Code), $"AND entity.Kind = {(int)req.Kind} AND entity.NodeType = {(int)req.NodeType}");
             var vo = await new CustomerSupplierDAO().GetCustomerSupplierBy(id!.Value);
             if (vo == null)
             {

@@ -26,7 +26,7 @@ namespace DTO.Management.Accounts
         {
             // The property code is looked up only among properties of the requested VoucherKind;
             // with no match the voucher is built with null properties.
-            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode,nameof(req.PropertyCode), $"AND entity.VoucherKind = '{req.VoucherKind}'","");
+            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode,nameof(req.PropertyCode), $"AND entity.VoucherKind = {(int)req.VoucherKind}","");
             var voucherProperties = propertyId .HasValue ? await new VoucherPropertiesDAO().GetBy(propertyId.Value) : null;
 
             //client application need to set Code and PropertyCode , specialNumber
@@ -45,7 +45,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmEntryVoucher", PermissionManager.ActionType.Add)]
         public async Task<ResponseDTO> AddNewVoucher(VoucherAdd req)
         {
-            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode,nameof(req.PropertyCode), $"AND entity.VoucherKind = '{req.VoucherKind}'","");
+            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode,nameof(req.PropertyCode), $"AND entity.VoucherKind = {(int)req.VoucherKind}","");
             var voucherProperties = propertyId .HasValue ? await new VoucherPropertiesDAO().GetBy(propertyId.Value) : null;
 
             //client application need to set Code , specialNumber
@@ -108,7 +108,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmEntryVoucher", PermissionManager.ActionType.Edit)]
         public async Task<ResponseDTO> EditVoucherBy(VoucherEdit req)
         {
-            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode, nameof(req.PropertyCode), $"AND entity.VoucherKind = '{req.VoucherKind}'", "");
+            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode, nameof(req.PropertyCode), $"AND entity.VoucherKind = {(int)req.VoucherKind}", "");
             var voucherProperties = propertyId.HasValue ? await new VoucherPropertiesDAO().GetBy(propertyId.Value) : null;
 
             // Code arrives as text and is parsed here; a non-numeric code throws a format error
@@ -200,7 +200,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmEntryVoucher", PermissionManager.ActionType.View)]
         public async Task<VoucherDTO> GetVoucherBy(VoucherGet req)
         {
-            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode, nameof(req.PropertyCode), $"AND entity.VoucherKind = '{req.VoucherKind}'", "");
+            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode, nameof(req.PropertyCode), $"AND entity.VoucherKind = {(int)req.VoucherKind}", "");
             var voucherProperties = propertyId.HasValue ? await new VoucherPropertiesDAO().GetBy(propertyId.Value) : null;
 
             var voucher = await new VoucherBE().GetVoucherByCode(Convert.ToInt32(req.Code), req.VoucherKind, voucherProperties);
@@ -219,7 +219,7 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmEntryVoucher", PermissionManager.ActionType.Delete)]
         public async Task<ResponseDTO> DeleteVoucherBy(VoucherGet req)
         {
-            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode, nameof(req.PropertyCode), $"AND entity.VoucherKind = '{req.VoucherKind}'", "");
+            var propertyId = await CommonBE.GetIdOptionalBy<VoucherPropertiesVO>(req.PropertyCode, nameof(req.PropertyCode), $"AND entity.VoucherKind = {(int)req.VoucherKind}", "");
             var voucherProperties = propertyId.HasValue ? await new VoucherPropertiesDAO().GetBy(propertyId.Value) : null;
 
             var voucher = await new VoucherBE().GetVoucherByCode(req.Code, req.VoucherKind, voucherProperties);

@@ -102,7 +102,7 @@ namespace DTO.Management.HR
             // Department kind, so a matching code of another kind is not accepted.
             if (!string.IsNullOrEmpty(employeeAdd.DepartmentCode))
             {
-                EmployeeBO.Department = await Business.Commons.CommonBE.GetEntityOrThrowByCode<HRDictionaryVO>(employeeAdd.DepartmentCode, "Code", "Code", $"AND entity.EntityKind = '{HRDictionaryVO.EntityKinds.Department}'");
+                EmployeeBO.Department = await Business.Commons.CommonBE.GetEntityOrThrowByCode<HRDictionaryVO>(employeeAdd.DepartmentCode, "Code", "Code", $"AND entity.EntityKind = {(int)HRDictionaryVO.EntityKinds.Department}");
             }
 
             // Persist runs before mapping so the returned model reflects the record as saved,
@@ -156,7 +156,7 @@ namespace DTO.Management.HR
             // so callers must resend the current code on every edit to keep it.
             if (!string.IsNullOrEmpty(employeeEdit.DepartmentCode))
             {
-                employeeBO.Department = await Business.Commons.CommonBE.GetEntityOrThrowByCode<HRDictionaryVO>(employeeEdit.DepartmentCode, "Code", "Code", $"AND entity.EntityKind = '{HRDictionaryVO.EntityKinds.Department}'");
+                employeeBO.Department = await Business.Commons.CommonBE.GetEntityOrThrowByCode<HRDictionaryVO>(employeeEdit.DepartmentCode, "Code", "Code", $"AND entity.EntityKind = {(int)HRDictionaryVO.EntityKinds.Department}");
             }
             else
             {

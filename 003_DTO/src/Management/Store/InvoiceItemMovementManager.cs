@@ -31,7 +31,7 @@ namespace DTO.Management.Store
             Guid? storeId = await CommonBE.GetIdOptionalBy<StoreVO>(
                 req.StoreCode,
                 "StoreCode",
-                $"AND entity.Kind = '{StoreVO.Kinds.Default}'",
+                $"AND entity.Kind = {(int)StoreVO.Kinds.Default}",
                 "",
                 "Code"
             );
@@ -87,7 +87,7 @@ namespace DTO.Management.Store
             Guid? storeId = await CommonBE.GetIdOptionalBy<StoreVO>(
                 req.StoreCode,
                 "StoreCode",
-                $"AND entity.Kind = '{StoreVO.Kinds.Default}'",
+                $"AND entity.Kind = {(int)StoreVO.Kinds.Default}",
                 "",
                 "Code"
             );

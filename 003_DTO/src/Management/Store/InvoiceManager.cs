@@ -29,7 +29,7 @@ namespace DTO.Management.Store
             // property belonging to another kind is treated as not given and a null property is
             // passed on.
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.PropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -44,7 +44,7 @@ namespace DTO.Management.Store
             InvoicePropertiesVO property = null;
             InvoiceVO Invoice;
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.PropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -69,12 +69,12 @@ namespace DTO.Management.Store
             if (req.Type == InvoiceVO.InvoiceTypes.Credit)
             {
                  CSKey = await CommonBE.GetIdOrExceptionBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
             }
             else
             {
                 CSKey = await CommonBE.GetIdOptionalBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
             }
             
 
@@ -125,7 +125,7 @@ namespace DTO.Management.Store
         {
             InvoicePropertiesVO property = null;
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.PropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -140,7 +140,7 @@ namespace DTO.Management.Store
             InvoicePropertiesVO property = null;
             InvoiceVO Invoice = null;
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.InvoicePropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -168,12 +168,12 @@ namespace DTO.Management.Store
             if (req.Type == InvoiceVO.InvoiceTypes.Credit)
             {
                 CSKey = await CommonBE.GetIdOrExceptionBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                       $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                       $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
             }
             else
             {
                 CSKey = await CommonBE.GetIdOptionalBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
             }
 
             // Unlike the add path, an edit clears the party when no code resolves, so omitting the
@@ -250,7 +250,7 @@ namespace DTO.Management.Store
         {
             InvoicePropertiesVO property = null;
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.PropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -301,7 +301,7 @@ namespace DTO.Management.Store
             // The store filter accepts only internal leaf stores; an unknown or missing code gives
             // a null id, so the store is not used to narrow the search.
             storeId = await CommonBE.GetIdOptionalBy<StoreVO>(req.StoreCode, nameof(Properties.Resources.StoreCode),
-                $" AND entity.{nameof(StoreVO.Kind)} = '{StoreVO.Kinds.IntenalStore}' AND entity.{nameof(StoreVO.Type)} = '{StoreVO.NodeTypes.Leaf}'");
+                $" AND entity.{nameof(StoreVO.Kind)} = {(int)StoreVO.Kinds.IntenalStore} AND entity.{nameof(StoreVO.Type)} = {(int)StoreVO.NodeTypes.Leaf}");
             var invoices = await new InvoiceDAO().GetInvoicesBySearch(
                 fromDate: fromDate, toDate: toDate
                 , dueDate: req.DueDate
@@ -332,7 +332,7 @@ namespace DTO.Management.Store
             Guid? customerSupplierKey;
 
             customerSupplierKey = await CommonBE.GetIdOptionalBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                    $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                    $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
 
             CustomerSupplierVO customerSupplier = null;
             if (customerSupplierKey != null)

@@ -193,7 +193,7 @@ namespace DTO.Management.Store
             // Codes are resolved only among stores of kind ItemGroup; the list name is passed so
             // errors can name the field.
             IList<Guid> groupIdList = await CommonBE.GetIdListOptionalBy<StoreVO>(req.GroupCodeList, nameof(req.GroupCodeList)
-                , $"AND entity.Kind = '{StoreVO.Kinds.ItemGroup}'");
+                , $"AND entity.Kind = {(int)StoreVO.Kinds.ItemGroup}");
 
             var voList = await _be.GetItemListBy(groupIdList, req.Text, nameof(req.GroupCodeList));
 

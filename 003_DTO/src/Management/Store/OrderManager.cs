@@ -57,7 +57,7 @@ namespace DTO.Management.Store
             // The property code is optional and must belong to the same order type. When it does
             // not resolve, a null property is passed on and the business layer decides the
             // defaults.
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
@@ -83,7 +83,7 @@ namespace DTO.Management.Store
         public async Task<ResponseDTO> AddNewOrder(OrderAdd req)
         {
             OrderPropertiesVO property = null;
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
@@ -99,7 +99,7 @@ namespace DTO.Management.Store
             // Customer orders look up the Customer kind and every other order type looks up
             // Supplier. Only individual nodes qualify, so a group code resolves to nothing.
             var customerSupplierKind = req.OrderType==OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
+            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = {(int)customerSupplierKind} AND entity.NodeType = {(int)Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}");
             if (customerSupplierId !=null)
             {
                 entity.CustomerSupplier = await new CustomerSupplierDAO().GetCustomerSupplierBy(customerSupplierId.Value);
@@ -166,7 +166,7 @@ namespace DTO.Management.Store
         public async Task<OrderDTO> GetOrderBy(OrderGet req)
         {
             OrderPropertiesVO property = null;
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
@@ -198,7 +198,7 @@ namespace DTO.Management.Store
         public async Task<ResponseDTO> EditOrderBy(OrderEdit req)
         {
             OrderPropertiesVO property = null;
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
@@ -215,7 +215,7 @@ namespace DTO.Management.Store
             entity.OrderItems = entity.OrderItems.Where(x => req.OrderItems.Any(y => y.Id == x.Id)).ToList();
 
             var customerSupplierKind = req.OrderType == OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
+            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = {(int)customerSupplierKind} AND entity.NodeType = {(int)Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}");
             if (customerSupplierId != null )
             {
                 // The customer or supplier is reloaded only when none is set or the resolved Id
@@ -311,7 +311,7 @@ namespace DTO.Management.Store
         public async Task<ResponseDTO> DeleteOrderBy(OrderGet req)
         {
             OrderPropertiesVO property = null;
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
@@ -364,7 +364,7 @@ namespace DTO.Management.Store
             IList<Guid> items = [];
             // A store filter matches only stores whose kind and node type are both Individual. An
             // unknown code gives a null storeId.
-            Guid? storeId = await CommonBE.GetIdOptionalBy<StoreVO>(req.StoreCode, "StoreCode", $" AND entity.Kind = '{ StoreVO.Kinds.Individual}' AND entity.Type = '{StoreVO.NodeTypes.Individual}'");
+            Guid? storeId = await CommonBE.GetIdOptionalBy<StoreVO>(req.StoreCode, "StoreCode", $" AND entity.Kind = {(int)StoreVO.Kinds.Individual} AND entity.Type = {(int)StoreVO.NodeTypes.Individual}");
             Guid? exchangeRateId = null;
             Guid? exchangeRatePackageId = null;
             IList<Guid> users = [];
@@ -416,7 +416,7 @@ namespace DTO.Management.Store
         private async Task<OrderItemVO> GetRowDetailsVO(UpdateOrderRowDetailsDTO req, bool IsNewRow = true)
         {
             var type = req.Type == OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var id = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{type}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
+            var id = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = {(int)type} AND entity.NodeType = {(int)Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}");
             Data.VO.Accounts.CustomerSupplierVO? customerSupplier = null;
             if (id != null)
             {

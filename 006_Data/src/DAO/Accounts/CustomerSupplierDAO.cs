@@ -359,7 +359,7 @@ namespace Data.DAO.Accounts
 
                  if(!includeLeads)
                  {
-                     q.SetParameter("isLead", CommonVO.ToggleOption.NO);
+                     q.SetParameter("isLead", CommonVO.ToggleOption.No);
                  }
 
                  return await q.ListAsync();

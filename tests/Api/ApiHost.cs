@@ -1,0 +1,77 @@
+using System.Net.Http.Json;
+using System.Text.Json;
+using Data;
+using Data.DAO;
+using Data.DAO.Settings;
+using Data.VO.Settings;
+using Data.Validation;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.Configuration;
+
+namespace Tests.Api;
+
+/// <summary>
+/// The REST API's own host (Program.cs) on the test database (TEST_DATABASE), with one client that
+/// logged in through User/Login as a super administrator, so the managers' permission checks pass.
+/// </summary>
+public class ApiHost : WebApplicationFactory<BrilliantAPI.Commons.APIHelperName>
+{
+    private static readonly Lazy<ApiHost> host = new(() => new ApiHost());
+    private static readonly Lazy<HttpClient> client = new(() =>
+    {
+        var http = LogIn(host.Value.CreateClient(), UserVO.UserTypes.SuperAdmin);
+        // The company settings that saving a customer or supplier reads.
+        if (new CustomerSupplierSettingDAO().GetCustomerSupplierSetting().GetAwaiter().GetResult() == null)
+            new RepositoryBase().PersistAsync(new CustomerSupplierSettingVO()).GetAwaiter().GetResult();
+        return http;
+    });
+
+    /// <summary>A client whose session belongs to a logged-in super administrator.</summary>
+    public static HttpClient Client => client.Value;
+
+    /// <summary>A client of the same host that has not logged in.</summary>
+    public static HttpClient Anonymous() => host.Value.CreateClient();
+
+    protected override void ConfigureWebHost(IWebHostBuilder builder) =>
+        builder.ConfigureAppConfiguration((_, config) => config.AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["Connection:DataBaseName"] = Environment.GetEnvironmentVariable("TEST_DATABASE") ?? "enterprise"
+        }));
+
+    /// <summary>Saves a new user of the type and logs the client in as that user.</summary>
+    public static HttpClient LogIn(HttpClient http, UserVO.UserTypes type)
+    {
+        var dao = new UserDAO();
+        var user = dao.GetNewUser().GetAwaiter().GetResult();
+        user.LocalName = user.EnglishName = user.UserName = Unique("api");
+        user.PasswordEncrypt = DataEncryptor.EncryptString("secret");
+        user.UserType = type;
+        dao.PersistAsync(user).GetAwaiter().GetResult();
+        RepositoryBase.SessionClear();
+        var (status, body) = Post(http, "User/Login", new { user.UserName, Password = "secret" }).GetAwaiter().GetResult();
+        Assert.True(status == 200, body.ToString());
+        return http;
+    }
+
+    /// <summary>Saves the records through the DAOs' session that the host connected.</summary>
+    public static async Task Persist(params object[] entities)
+    {
+        _ = Client;
+        foreach (var entity in entities)
+            await new RepositoryBase().PersistAsync(entity);
+        RepositoryBase.SessionClear();
+    }
+
+    public static string Unique(string prefix) => prefix + Guid.NewGuid().ToString("N")[..10];
+
+    /// <summary>Posts the body as JSON under /api and gives the status and the JSON answer.</summary>
+    public static async Task<(int Status, JsonElement Body)> Post(HttpClient http, string route, object? body = null)
+    {
+        var response = await http.PostAsJsonAsync("/api/" + route, body ?? new { });
+        var text = await response.Content.ReadAsStringAsync();
+        return ((int)response.StatusCode, text.Length == 0 ? default : JsonDocument.Parse(text).RootElement.Clone());
+    }
+
+    public static Task<(int Status, JsonElement Body)> Post(string route, object? body = null) => Post(Client, route, body);
+}

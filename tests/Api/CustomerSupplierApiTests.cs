@@ -1,0 +1,60 @@
+using Data.VO.Accounts;
+using static Tests.Api.ApiHost;
+
+namespace Tests.Api;
+
+[Collection("Database")]
+public class CustomerSupplierApiTests
+{
+    private static async Task<CustomerSupplierVO> Group(CustomerSupplierVO.Kinds kind)
+    {
+        var group = new CustomerSupplierVO { Code = Unique("G"), LocalName = Unique("Group "), Kind = kind, NodeType = CustomerSupplierVO.NodeTypes.Main };
+        await Persist(group);
+        return group;
+    }
+
+    [Fact]
+    public async Task A_customer_is_added_read_edited_listed_and_deleted_under_a_main_group()
+    {
+        var group = await Group(CustomerSupplierVO.Kinds.Customer);
+        var code = Unique("C");
+
+        var (status, body) = await Post("Customer/New", new { ParentCode = group.Code });
+        Assert.True(status == 200, body.ToString());
+        (status, body) = await Post("Customer/Add", new { Code = code, LocalName = "Client " + code, EnglishName = "Client " + code, ParentCode = group.Code, CellPhone = "0500000001" });
+        Assert.True(status == 200, body.ToString());
+
+        (status, body) = await Post("Customer/Get", new { Code = code });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal("0500000001", body.GetProperty("cellPhone").GetString());
+        Assert.Equal(group.Code, body.GetProperty("parentCode").GetString());
+
+        (status, body) = await Post("Customer/Edit", new { Code = code, LocalName = "Edited " + code, EnglishName = "Edited " + code, ParentCode = group.Code });
+        Assert.True(status == 200, body.ToString());
+        (status, body) = await Post("Customer/List", new { Text = code, ParentCode = group.Code });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal("Edited " + code, Assert.Single(body.GetProperty("list").EnumerateArray()).GetProperty("localName").GetString());
+
+        (status, body) = await Post("Customer/Delete", new { Code = code });
+        Assert.True(status == 200, body.ToString());
+        (status, _) = await Post("Customer/Get", new { Code = code });
+        Assert.Equal(500, status);
+    }
+
+    [Fact]
+    public async Task A_supplier_is_refused_under_a_group_of_customers_or_under_a_party()
+    {
+        var customers = await Group(CustomerSupplierVO.Kinds.Customer);
+        var (status, _) = await Post("Supplier/Add", new { Code = Unique("S"), LocalName = "Supplier", ParentCode = customers.Code });
+        Assert.Equal(500, status);
+        Assert.Equal(500, (await Post("Supplier/New", new { ParentCode = (string?)null })).Status);
+    }
+
+    [Fact]
+    public async Task A_client_that_has_not_logged_in_is_refused()
+    {
+        var group = await Group(CustomerSupplierVO.Kinds.Customer);
+        var (status, _) = await Post(Anonymous(), "Customer/New", new { ParentCode = group.Code });
+        Assert.Equal(500, status);
+    }
+}
