@@ -45,11 +45,10 @@ namespace Business.Accounts
         /// <returns></returns>
         private async System.Threading.Tasks.Task<long> GetLastAccountCode(AccountVO account, AccountVO parent)
         {
-            // A root code is 1000 plus the DAO's last root code. The value passes through
-            // Convert.ToInt32, so a sum above Int32.MaxValue throws OverflowException.
+            // A root code is 1000 plus the DAO's last root code.
             if (parent is null)
             {
-                account.Code = Convert.ToInt32(1000 + await dao.GetLastRootCode());
+                account.Code = Convert.ToInt64(1000 + await dao.GetLastRootCode());
             }
             else if (parent is not null)
             {

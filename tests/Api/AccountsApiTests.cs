@@ -1,0 +1,74 @@
+using Data.DAO.Accounts;
+using Data.VO.Accounts;
+using static Tests.Api.ApiHost;
+
+namespace Tests.Api;
+
+[Collection("Database")]
+public class AccountsApiTests
+{
+    [Fact]
+    public async Task A_new_account_is_prepared_and_its_list_is_refused_to_a_client_that_has_not_logged_in()
+    {
+        var (status, body) = await Post("Account/New");
+        Assert.True(status == 200, body.ToString());
+        Assert.True(body.GetProperty("code").GetInt64() > 1000);
+        Assert.Equal(500, (await Post(Anonymous(), "Account/New")).Status);
+    }
+
+    [Fact]
+    public async Task A_cost_centre_is_added_read_edited_listed_and_deleted()
+    {
+        var (status, body) = await Post("CostCenter/New");
+        Assert.True(status == 200, body.ToString());
+        var code = Unique("CC");
+        (status, body) = await Post("CostCenter/Add", new { Code = code, LocalName = "Site " + code, EnglishName = "Site " + code, City = "Riyadh" });
+        Assert.True(status == 200, body.ToString());
+
+        (status, body) = await Post("CostCenter/Get", new { Code = code });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal("Riyadh", body.GetProperty("city").GetString());
+        (status, body) = await Post("CostCenter/Edit", new { Code = code, LocalName = "Edited " + code, EnglishName = "Edited " + code });
+        Assert.True(status == 200, body.ToString());
+        (status, body) = await Post("CostCenter/List", new { Text = code });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal("Edited " + code, Assert.Single(body.GetProperty("list").EnumerateArray()).GetProperty("localName").GetString());
+
+        (status, body) = await Post("CostCenter/Delete", new { Code = code });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal(500, (await Post("CostCenter/Delete", new { Code = code })).Status);
+    }
+
+    [Fact]
+    public async Task Currencies_are_read_by_code_listed_and_the_main_and_local_ones_found()
+    {
+        var dao = new CurrencyDAO();
+        foreach (var type in new[] { CurrencyVO.Types.Main, CurrencyVO.Types.Local })
+            if (await dao.GetCurrencyBy(type) == null)
+                await Persist(new CurrencyVO { Code = Unique("M"), Number = Random.Shared.Next(1_000_000, int.MaxValue), LocalName = type.ToString(), EnglishName = type.ToString(), Type = type, Price = 1 });
+        var code = Unique("X");
+        await Persist(new CurrencyVO { Code = code, Number = Random.Shared.Next(1_000_000, int.MaxValue), LocalName = "Dollar " + code, EnglishName = "Dollar " + code, Type = CurrencyVO.Types.Other, Price = 3.75m });
+
+        var (status, body) = await Post("Currency/Get", new { Code = code });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal(3.75m, body.GetProperty("price").GetDecimal());
+        (status, body) = await Post("Currency/List", new { Text = code });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal(code, Assert.Single(body.EnumerateArray()).GetProperty("code").GetString());
+        foreach (var (route, type) in new[] { ("Currency/Main", CurrencyVO.Types.Main), ("Currency/Local", CurrencyVO.Types.Local) })
+        {
+            var response = await Client.GetAsync("/api/" + route);
+            Assert.True(response.IsSuccessStatusCode, await response.Content.ReadAsStringAsync());
+            Assert.Contains($"\"type\":{(int)type}", await response.Content.ReadAsStringAsync());
+        }
+        Assert.Equal(500, (await Post("Currency/Get", new { Code = Unique("none") })).Status);
+    }
+
+    [Fact]
+    public async Task Cheques_are_listed_by_date_and_an_unknown_status_is_refused()
+    {
+        var (status, body) = await Post("Cheque/List", new { FromDate = DateTime.Today.AddYears(-1), ToDate = DateTime.Today });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal(400, (await Post("Cheque/List", new { ChequeStatus = "NoSuchStatus" })).Status);
+    }
+}
