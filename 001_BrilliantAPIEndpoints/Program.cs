@@ -6,6 +6,7 @@ using FastEndpoints;
 var builder = WebApplication.CreateBuilder(args);
 builder.Services.AddFastEndpoints().AddDistributedMemoryCache().AddSession().AddHttpContextAccessor();
 var app = builder.Build();
+UserSessionManager.RuntimePlatform = RuntimePlatforms.API;
 
 // The database of appsettings.json "Connection" (overridable, e.g. Connection__DataBaseName):
 // the DAOs' session, then the schema and message catalogue update.

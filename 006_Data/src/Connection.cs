@@ -64,6 +64,8 @@ namespace Data
         /// <summary>Makes this the current connection and builds its session factory.</summary>
         public void SessionConnect_Login()
         {
+            // The DAOs' shared session belongs to the factory being replaced.
+            RepositoryBase.Session?.Dispose();
             CurrentConnection = this;
             SessionFactoryGenerator.Build(this);
         }

@@ -12,7 +12,7 @@ public class AccountsApiTests
     {
         var (status, body) = await Post("Account/New");
         Assert.True(status == 200, body.ToString());
-        Assert.True(body.GetProperty("code").GetInt64() > 1000);
+        Assert.True(body.GetProperty("number").GetInt64() > 1000);
         Assert.Equal(500, (await Post(Anonymous(), "Account/New")).Status);
     }
 
@@ -42,6 +42,7 @@ public class AccountsApiTests
     [Fact]
     public async Task Currencies_are_read_by_code_listed_and_the_main_and_local_ones_found()
     {
+        _ = Client;
         var dao = new CurrencyDAO();
         foreach (var type in new[] { CurrencyVO.Types.Main, CurrencyVO.Types.Local })
             if (await dao.GetCurrencyBy(type) == null)

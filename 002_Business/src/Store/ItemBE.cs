@@ -1891,7 +1891,7 @@ namespace Business.Store
             }
 
             if (item.ItemRaws != null) {
-                item.ItemRaws = item.ItemRaws.Where(o => o.Item != null).ToList();
+                foreach (var emptyRaw in item.ItemRaws.Where(o => o.Item == null).ToList()) item.ItemRaws.Remove(emptyRaw);
                 foreach (var itemRaw in item.ItemRaws) { 
             
                     if(itemRaw.Stage != null && itemRaw.Stage.Id == Guid.Empty) itemRaw.Stage = null;
@@ -1913,7 +1913,7 @@ namespace Business.Store
                     throw new BEException(item.Markup + " - ex: 10.5 , 15.9%", BEException.MessageNumber.InvalidFormat);
             }
 
-            item.LinkedBarcodeList = item.LinkedBarcodeList.Where(x => x.Item != null && x.ItemUnit != null && !string.IsNullOrEmpty(x.BarCode)).ToList();
+            foreach (var emptyBarcode in item.LinkedBarcodeList.Where(x => !(x.Item != null && x.ItemUnit != null && !string.IsNullOrEmpty(x.BarCode))).ToList()) item.LinkedBarcodeList.Remove(emptyBarcode);
             int index = 0;
             foreach (var linkedBarcode in item.LinkedBarcodeList)
             {
@@ -1940,7 +1940,7 @@ namespace Business.Store
 
             if (item.ItemAddOnList != null)
             {
-                item.ItemAddOnList = item.ItemAddOnList.Where(x => x.Item != null).ToList();
+                foreach (var emptyAddOn in item.ItemAddOnList.Where(x => x.Item == null).ToList()) item.ItemAddOnList.Remove(emptyAddOn);
                 int sq = 1;
                 foreach (AddOnsVO addOns in item.ItemAddOnList)
                 {

@@ -22,6 +22,7 @@ public class ItemMap : EntityWithNameAndUserEditedCreatedDateMapping<ItemVO>
         Map(e => e.UseSize);
         Map(e => e.NoSaleZeroBalance);
         Map(e => e.CostPrice);
+        Map(e => e.TotalBalance);
         Map(e => e.AveragePrice);
         Map(e => e.LastEntryPrice);
         Map(e => e.SalePrice);
@@ -107,7 +108,7 @@ public class ItemMap : EntityWithNameAndUserEditedCreatedDateMapping<ItemVO>
 
         // The units, raw materials, add-ons, barcodes, QR fields and special offers of an item
         // are saved and deleted with it.
-        HasMany(e => e.Units).KeyColumn("Item").Cascade.AllDeleteOrphan().Inverse().Not.LazyLoad().BatchSize(50);
+        HasMany(e => e.Units).KeyColumn("Item").Cascade.AllDeleteOrphan().Inverse().LazyLoad().BatchSize(50);
         HasMany(e => e.ItemRaws).KeyColumn("ItemParent").Cascade.AllDeleteOrphan().Inverse().LazyLoad();
         HasMany(e => e.ItemAddOnList).KeyColumn("ItemParent").Cascade.AllDeleteOrphan().Inverse().LazyLoad();
         HasMany(e => e.LinkedBarcodeList).KeyColumn("Item").Cascade.AllDeleteOrphan().Inverse().LazyLoad();
