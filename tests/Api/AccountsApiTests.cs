@@ -1,4 +1,3 @@
-using Data.DAO.Accounts;
 using Data.VO.Accounts;
 using static Tests.Api.ApiHost;
 
@@ -42,11 +41,6 @@ public class AccountsApiTests
     [Fact]
     public async Task Currencies_are_read_by_code_listed_and_the_main_and_local_ones_found()
     {
-        _ = Client;
-        var dao = new CurrencyDAO();
-        foreach (var type in new[] { CurrencyVO.Types.Main, CurrencyVO.Types.Local })
-            if (await dao.GetCurrencyBy(type) == null)
-                await Persist(new CurrencyVO { Code = Unique("M"), Number = Random.Shared.Next(1_000_000, int.MaxValue), LocalName = type.ToString(), EnglishName = type.ToString(), Type = type, Price = 1 });
         var code = Unique("X");
         await Persist(new CurrencyVO { Code = code, Number = Random.Shared.Next(1_000_000, int.MaxValue), LocalName = "Dollar " + code, EnglishName = "Dollar " + code, Type = CurrencyVO.Types.Other, Price = 3.75m });
 

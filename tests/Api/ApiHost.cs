@@ -1,8 +1,14 @@
 using System.Net.Http.Json;
+using System.Reflection;
 using System.Text.Json;
 using Data;
+using Data.CommonMethods;
 using Data.DAO;
+using Data.DAO.Accounts;
+using Data.DAO.Commons;
 using Data.DAO.Settings;
+using Data.VO.Accounts;
+using Data.VO.Commons;
 using Data.VO.Settings;
 using Data.Validation;
 using Microsoft.AspNetCore.Hosting;
@@ -17,13 +23,23 @@ namespace Tests.Api;
 /// </summary>
 public class ApiHost : WebApplicationFactory<BrilliantAPI.Commons.APIHelperName>
 {
-    private static readonly Lazy<ApiHost> host = new(() => new ApiHost());
+    private static readonly Lazy<ApiHost> host = new(() =>
+    {
+        // The platform is set once a process, by the program: the host sets its own (API) and the
+        // business tests of this process keep theirs when they set it first.
+        var platform = typeof(UserSessionManager).GetField("_currentPlatform", BindingFlags.NonPublic | BindingFlags.Static)!;
+        var before = platform.GetValue(null);
+        platform.SetValue(null, null);
+        var started = new ApiHost();
+        _ = started.Server;
+        if (before != null)
+            platform.SetValue(null, before);
+        return started;
+    });
     private static readonly Lazy<HttpClient> client = new(() =>
     {
         var http = LogIn(host.Value.CreateClient(), UserVO.UserTypes.SuperAdmin);
-        // The company settings that saving a customer or supplier reads.
-        if (new CustomerSupplierSettingDAO().GetCustomerSupplierSetting().GetAwaiter().GetResult() == null)
-            new RepositoryBase().PersistAsync(new CustomerSupplierSettingVO()).GetAwaiter().GetResult();
+        Setup().GetAwaiter().GetResult();
         return http;
     });
 
@@ -38,6 +54,25 @@ public class ApiHost : WebApplicationFactory<BrilliantAPI.Commons.APIHelperName>
         {
             ["Connection:DataBaseName"] = Environment.GetEnvironmentVariable("TEST_DATABASE") ?? "enterprise"
         }));
+
+    /// <summary>
+    /// What the settings pages save once for a company: the company itself (a branch of type
+    /// Company), the customer and invoice settings, and the local and main currencies.
+    /// </summary>
+    private static async Task Setup()
+    {
+        var dao = new RepositoryBase();
+        if ((await new BranchDAO().GetCompanyName()).LocalName == null)
+            await dao.PersistAsync(new BranchVO { Code = Unique("CO"), LocalName = "Company", EnglishName = "Company", Type = BranchVO.Types.Company });
+        if (await new CustomerSupplierSettingDAO().GetCustomerSupplierSetting() == null)
+            await dao.PersistAsync(new CustomerSupplierSettingVO());
+        if (await new InvoiceSettingsDAO().GetInvoiceSettings() == null)
+            await dao.PersistAsync(new InvoiceSettingsVO());
+        foreach (var type in new[] { CurrencyVO.Types.Local, CurrencyVO.Types.Main })
+            if (await new CurrencyDAO().GetCurrencyBy(type) == null)
+                await dao.PersistAsync(new CurrencyVO { Code = Unique("C"), LocalName = type.ToString(), EnglishName = type.ToString(), Type = type, Price = 1, Fraction = 2, Number = Random.Shared.Next(1_000_000, int.MaxValue) });
+        RepositoryBase.SessionClear();
+    }
 
     /// <summary>Saves a new user of the type and logs the client in as that user.</summary>
     public static HttpClient LogIn(HttpClient http, UserVO.UserTypes type)

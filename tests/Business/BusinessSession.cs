@@ -43,8 +43,9 @@ internal static class BusinessSession
                     account.Parent = await NewAccount("Profit and loss");
                     await currencies.PersistAsync(new global::Data.VO.Accounts.AccountDefaultVO { DefaultAccountType = type, Account = account });
                 }
-            // The program these business calls run in: the web application.
-            UserSessionManager.RuntimePlatform = RuntimePlatforms.Web;
+            // The program these business calls run in: the web application (set once a process, so
+            // kept as the API host's tests set it when they ran first).
+            try { UserSessionManager.RuntimePlatform = RuntimePlatforms.Web; } catch (InvalidOperationException) { }
             catalogueSeeded = true;
         }
         var user = new UserVO { Code = Unique("U"), UserName = Unique("user"), LocalName = Unique("User "), UserType = UserVO.UserTypes.Admin };

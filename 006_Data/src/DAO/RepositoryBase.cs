@@ -89,9 +89,25 @@ namespace Data.DAO
             => Write((session, ct) => Store(session, entity, ct), Saved(entity), cancellationToken);
 
         /// <summary>Merges the entity into the session; a new entity takes the Id it was stored under.</summary>
-        public Task<string> MergeAsync<T>(T entity, CancellationToken cancellationToken = default) where T : class
+        public async Task<string> MergeAsync<T>(T entity, CancellationToken cancellationToken = default) where T : class
         {
-            return Write(async (session, ct) =>
+            // A record the shared session holds (read back by the business to be saved) whose lists
+            // were replaced by new ones is merged from a session of its own, and the shared session
+            // lets go of the stale copy.
+            if (Session.Contains(entity) && HasReplacedLists(entity))
+            {
+                if (entity is EntityBase onHold)
+                    onHold.IsOnHold = false;
+                using (var own = SessionFactoryGenerator.SessionFactory.OpenSession())
+                using (var transaction = own.BeginTransaction())
+                {
+                    await own.MergeAsync(entity, cancellationToken);
+                    await transaction.CommitAsync(cancellationToken);
+                }
+                SessionClear();
+                return Saved(entity);
+            }
+            return await Write(async (session, ct) =>
             {
                 if (entity is EntityBase entityBase)
                     entityBase.IsOnHold = false;
@@ -99,6 +115,13 @@ namespace Data.DAO
                 if (entity is EntityBase original && merged is EntityBase stored)
                     original.Id = stored.Id;
             }, Saved(entity), cancellationToken);
+        }
+
+        private static bool HasReplacedLists(object entity)
+        {
+            var metadata = Session.SessionFactory.GetClassMetadata(NHibernateUtil.GetClass(entity));
+            return metadata.PropertyNames.Where((_, i) => metadata.PropertyTypes[i].IsCollectionType)
+                .Any(name => metadata.GetPropertyValue(entity, name) is { } list && list is not NHibernate.Collection.IPersistentCollection);
         }
 
         public Task<string> DeleteAsync<T>(T entity, CancellationToken cancellationToken = default) where T : class

@@ -55,6 +55,7 @@ namespace DTO.Management.Store
             Invoice.SpecialNumber = req.SpecialNumber;
             Invoice.Note = req.Note;
             Invoice.InvoiceDate = req.InvoiceDate;
+            Invoice.Type = req.Type;
             // Purchases and purchase returns are matched against suppliers, every other kind
             // against clients, so a code of the wrong party kind is not found. Only leaf nodes
             // qualify, never group nodes.
@@ -111,6 +112,8 @@ namespace DTO.Management.Store
                 Invoice.InvoiceItems.Add(invoiceItem);
             }
 
+            SetRowTotals(Invoice);
+            Data.DAO.RepositoryBase.SessionClear();
             string message = await _be.Persist(Invoice);
             InvoiceDTO invoiceDTO = mapper.Map<InvoiceDTO>(Invoice);
             return new ResponseDTO
@@ -118,6 +121,51 @@ namespace DTO.Management.Store
                 Message = message,
                 Model = invoiceDTO
             };
+        }
+
+        /// <summary>
+        /// The business saves records read apart from its session, as the screens hand them in: what
+        /// the invoice reaches in a few steps (rows, voucher and its lines, their references) is
+        /// loaded, then the session lets it go.
+        /// </summary>
+        private static async Task ReadApart(InvoiceVO invoice)
+        {
+            await Load(invoice, 3, new HashSet<object>(ReferenceEqualityComparer.Instance));
+            Data.DAO.RepositoryBase.SessionClear();
+        }
+
+        private static async Task Load(object value, int depth, HashSet<object> seen)
+        {
+            if (value == null || depth < 0 || !seen.Add(value))
+                return;
+            await NHibernate.NHibernateUtil.InitializeAsync(value);
+            if (value is global::System.Collections.IEnumerable list)
+            {
+                foreach (var element in list.Cast<object>().ToList())
+                    await Load(element, depth, seen);
+                return;
+            }
+            var metadata = Data.DAO.RepositoryBase.Session.SessionFactory.GetClassMetadata(NHibernate.NHibernateUtil.GetClass(value));
+            if (metadata == null)
+                return;
+            foreach (var name in metadata.PropertyNames.Where((_, i) => metadata.PropertyTypes[i].IsAssociationType))
+                await Load(metadata.GetPropertyValue(value, name), depth - 1, seen);
+        }
+
+        /// <summary>
+        /// The rows' totals from the price, quantity, discount and tax the request gave: the gross is
+        /// price times quantity, the net excluding tax is the gross less the discount, the net adds
+        /// the tax and the total is the gross plus the tax.
+        /// </summary>
+        private static void SetRowTotals(InvoiceVO invoice)
+        {
+            foreach (var row in invoice.InvoiceItems)
+            {
+                row.TotalGross = row.TotalExcludeTax;
+                row.TotalNetExcludingTax = row.TotalForAveragePrice;
+                row.TotalNet = row.TotalNetExcludingTax + row.TaxAmount;
+                row.Total = row.TotalGross + row.TaxAmount;
+            }
         }
 
         [PermissionHandler("frmInvoice", PermissionManager.ActionType.View)]
@@ -149,6 +197,7 @@ namespace DTO.Management.Store
             // The invoice is reloaded by code and kind, then overwritten field by field from the
             // request before persisting.
             Invoice = await _be.GetInvoiceByCode(req.Code, req.Kind, property);
+            await ReadApart(Invoice);
 
 
             // The code is written back with the same value it was loaded by, so it cannot be
@@ -157,6 +206,7 @@ namespace DTO.Management.Store
             Invoice.SpecialNumber = req.SpecialNumber;
             Invoice.Note = req.Note;
             Invoice.InvoiceDate = req.InvoiceDate;
+            Invoice.Type = req.Type;
             CustomerSupplierVO.Kinds CustomerSupplierKind = (req.Kind == InvoiceVO.Kinds.Purchase || req.Kind == InvoiceVO.Kinds.ReturnPurchase)
              ? CustomerSupplierVO.Kinds.Supplier
              : CustomerSupplierVO.Kinds.Customer;
@@ -235,6 +285,8 @@ namespace DTO.Management.Store
                 }
             }
 
+            SetRowTotals(Invoice);
+            Data.DAO.RepositoryBase.SessionClear();
             string message = await _be.Persist(Invoice);
             InvoiceDTO invoiceDTO = mapper.Map<InvoiceDTO>(Invoice);
 
@@ -262,6 +314,7 @@ namespace DTO.Management.Store
 
             // The invoice is moved to the recycle store rather than removed, and the response
             // echoes its code and names so the caller can show what was deleted.
+            await ReadApart(Invoice);
             string message = await _be.RemoveToRecycle(Invoice);
             DeleteBaseWithName response = new DeleteBaseWithName()
             {
