@@ -57,7 +57,8 @@ public class ApiHost : WebApplicationFactory<BrilliantAPI.Commons.APIHelperName>
 
     /// <summary>
     /// What the settings pages save once for a company: the company itself (a branch of type
-    /// Company), the customer and invoice settings, and the local and main currencies.
+    /// Company), the customer and invoice settings, the default sale and purchase taxes and the
+    /// local and main currencies.
     /// </summary>
     private static async Task Setup()
     {
@@ -68,6 +69,13 @@ public class ApiHost : WebApplicationFactory<BrilliantAPI.Commons.APIHelperName>
             await dao.PersistAsync(new CustomerSupplierSettingVO());
         if (await new InvoiceSettingsDAO().GetInvoiceSettings() == null)
             await dao.PersistAsync(new InvoiceSettingsVO());
+        foreach (var kind in new[] { TaxVO.TaxKinds.SaleTax, TaxVO.TaxKinds.PurchaseTax })
+            if ((await new TaxDAO().GetDefaultTax(kind)).Id == Guid.Empty)
+            {
+                var account = new AccountVO { Code = Random.Shared.NextInt64(1_000_000_000, 2_000_000_000), LocalName = Unique("VAT "), EnglishName = Unique("VAT "), AccountLevel = 2 };
+                await dao.PersistAsync(account);
+                await dao.PersistAsync(new TaxVO { Code = Unique("T"), LocalName = kind.ToString(), EnglishName = kind.ToString(), TaxKind = kind, PercentageTax = 15, IsDefault = true, IsActive = true, AccountTax = account });
+            }
         foreach (var type in new[] { CurrencyVO.Types.Local, CurrencyVO.Types.Main })
             if (await new CurrencyDAO().GetCurrencyBy(type) == null)
                 await dao.PersistAsync(new CurrencyVO { Code = Unique("C"), LocalName = type.ToString(), EnglishName = type.ToString(), Type = type, Price = 1, Fraction = 2, Number = Random.Shared.Next(1_000_000, int.MaxValue) });

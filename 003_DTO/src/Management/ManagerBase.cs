@@ -69,6 +69,35 @@ namespace DTO.Management
             cfg.AddProfile<Models.HR.HRDictionaryProfile>();
 
         }).CreateMapper();
+
+        /// <summary>
+        /// The business saves records read apart from its session, as the screens hand them in: what
+        /// the record reaches in a few steps (an invoice's rows, voucher and its lines, their
+        /// references) is loaded, then the session lets it go.
+        /// </summary>
+        protected static async Task ReadApart(object record)
+        {
+            await Load(record, 3, new HashSet<object>(ReferenceEqualityComparer.Instance));
+            Data.DAO.RepositoryBase.SessionClear();
+        }
+
+        private static async Task Load(object value, int depth, HashSet<object> seen)
+        {
+            if (value == null || depth < 0 || !seen.Add(value))
+                return;
+            await NHibernate.NHibernateUtil.InitializeAsync(value);
+            if (value is global::System.Collections.IEnumerable list)
+            {
+                foreach (var element in list.Cast<object>().ToList())
+                    await Load(element, depth, seen);
+                return;
+            }
+            var metadata = Data.DAO.RepositoryBase.Session.SessionFactory.GetClassMetadata(NHibernate.NHibernateUtil.GetClass(value));
+            if (metadata == null)
+                return;
+            foreach (var name in metadata.PropertyNames.Where((_, i) => metadata.PropertyTypes[i].IsAssociationType))
+                await Load(metadata.GetPropertyValue(value, name), depth - 1, seen);
+        }
     }
 
 }

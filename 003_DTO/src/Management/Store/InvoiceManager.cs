@@ -124,35 +124,6 @@ namespace DTO.Management.Store
         }
 
         /// <summary>
-        /// The business saves records read apart from its session, as the screens hand them in: what
-        /// the invoice reaches in a few steps (rows, voucher and its lines, their references) is
-        /// loaded, then the session lets it go.
-        /// </summary>
-        private static async Task ReadApart(InvoiceVO invoice)
-        {
-            await Load(invoice, 3, new HashSet<object>(ReferenceEqualityComparer.Instance));
-            Data.DAO.RepositoryBase.SessionClear();
-        }
-
-        private static async Task Load(object value, int depth, HashSet<object> seen)
-        {
-            if (value == null || depth < 0 || !seen.Add(value))
-                return;
-            await NHibernate.NHibernateUtil.InitializeAsync(value);
-            if (value is global::System.Collections.IEnumerable list)
-            {
-                foreach (var element in list.Cast<object>().ToList())
-                    await Load(element, depth, seen);
-                return;
-            }
-            var metadata = Data.DAO.RepositoryBase.Session.SessionFactory.GetClassMetadata(NHibernate.NHibernateUtil.GetClass(value));
-            if (metadata == null)
-                return;
-            foreach (var name in metadata.PropertyNames.Where((_, i) => metadata.PropertyTypes[i].IsAssociationType))
-                await Load(metadata.GetPropertyValue(value, name), depth - 1, seen);
-        }
-
-        /// <summary>
         /// The rows' totals from the price, quantity, discount and tax the request gave: the gross is
         /// price times quantity, the net excluding tax is the gross less the discount, the net adds
         /// the tax and the total is the gross plus the tax.

@@ -139,6 +139,7 @@ namespace DTO.Management.Store
             
      
             // The code returned by Persist is sent back as the message, next to the mapped order.
+            Data.DAO.RepositoryBase.SessionClear();
             var orderCode = await _be.Persist(entity);
       
             return new ResponseDTO() { Message=orderCode, Model = mapper.Map<OrderDTO>(entity) };
@@ -204,6 +205,7 @@ namespace DTO.Management.Store
                 property = await new OrderPropertiesDAO().GetById(id.Value);
             }
             OrderVO entity = await _be.GetOrderBy(req.Code,req.OrderType, property);
+            await ReadApart(entity);
        
             entity.Code = req.Code;
             entity.SpecialNumber = req.SpecialNumber;
@@ -285,6 +287,7 @@ namespace DTO.Management.Store
                 orderItem = null;
             }
           
+            Data.DAO.RepositoryBase.SessionClear();
             var orderCode =  await _be.Persist(entity);
             return new ResponseDTO() { Message = orderCode,Model = mapper.Map<OrderDTO>(entity)};
         }
@@ -317,6 +320,7 @@ namespace DTO.Management.Store
                 property = await new OrderPropertiesDAO().GetById(id.Value);
             }
             OrderVO entity = await _be.GetOrderBy(req.Code, req.OrderType, property);
+            await ReadApart(entity);
          
             // The order is moved to the recycle area instead of being removed outright. The
             // response repeats its code and names so the client can show what was removed.
