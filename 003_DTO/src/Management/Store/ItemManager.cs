@@ -67,6 +67,8 @@ namespace DTO.Management.Store
             // Start from the same blank item GetNewItem returns, then overlay the request fields
             // so defaults survive for anything not sent.
             var vo = await _be.GetNewItem(gourpVO.Id);
+            // The request carries no opening balances: the blank row of each store is not kept.
+            vo.ItemBalances.Clear();
 
 
             vo.Code = req.Code;
