@@ -103,6 +103,7 @@ namespace DTO.Management.Store
                 throw new BEException("Code : " + req.Code,
                     BEException.MessageNumber.ObjectDoesnotExsit);
             }
+            await ReadApart(vo);
 
             // Code is written back with the value used for the lookup, so it never changes here.
             vo.Code = req.Code;

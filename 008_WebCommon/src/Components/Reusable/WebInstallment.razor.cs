@@ -76,7 +76,7 @@ namespace WebCommon.Components.Reusable
             if (e.IsNew)
             {
                 if ((InstallmentVO)e.EditModel == null || e.EditModel == null)
-                    e.EditModel = _fdm.GetNewInstallment(Entity);
+                    e.EditModel = await _fdm.GetNewInstallment(Entity);
             }
             else
             {
@@ -153,7 +153,7 @@ namespace WebCommon.Components.Reusable
                 return false;
 
             // Cashed-up installments stay locked even when the component is editable.
-            return (installment.Status != CashedUp.Yes);
+            return (installment.Status != CashedUp.Collected);
         }
 
 
