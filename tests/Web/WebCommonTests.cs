@@ -68,6 +68,14 @@ public class WebCommonTests : IDisposable
         return (user.UserName, user.Password);
     }
 
+    /// <summary>A new manager logged in on the visitor's session, as the login page does it.</summary>
+    async Task LogIn()
+    {
+        var (name, password) = await NewManager();
+        await Session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(name, password));
+        Session.SendOnlineUserKeyToBackEnd();
+    }
+
     /// <summary>The shared dialogs the layout hosts, where the pages show their messages.</summary>
     IRenderedComponent<CommonComponents> Dialogs() => ctx.Render<CommonComponents>();
 
@@ -95,5 +103,32 @@ public class WebCommonTests : IDisposable
         ctx.Render<PageLogOut>();
         await Task.Delay(1000);
         Assert.True(Session.IsPublicUser);
+    }
+
+    [Fact]
+    public async Task Dashboard_shows_the_widget_of_the_users_kind_loaded_with_its_data()
+    {
+        await Visit();
+        var tenant = new global::Data.VO.Accounts.CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Tenant "), Kind = global::Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer };
+        await new global::Data.DAO.Commons.MessageDAO().PersistAsync(tenant);
+        var online = new OnlineUserVO { UserName = Unique("tenant"), Password = Unique("pw"), Tenant = tenant, UserKind = OnlineUserVO.OnlineUserKind.Tenant, EnableLogIn = CommonVO.ToggleOption.Enable };
+        await new OnlineUserFDM().Persist(online);
+        var account = await NewAccount("Rent");
+        var payment = await Tests.Business.AccountsBusinessTests.NewVoucher(global::Data.VO.Accounts.VoucherVO.VoucherKinds.Receipt, (account, 987.65m), (account, -987.65m));
+        foreach (var item in payment.VoucherItems) (item.CustomerSupplier, item.VoucherMain) = (tenant, payment);
+        payment.LocalTotal = 987.65m;
+        await new global::Data.DAO.Accounts.VoucherDAO().MergeAsync(payment);
+        await Session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(online.UserName, online.Password));
+        Session.SendOnlineUserKeyToBackEnd();
+        var dialogs = Dialogs();
+
+        var dashboard = ctx.Render<PageDashboard>();
+
+        dashboard.WaitForAssertion(() => Assert.Contains("987.65", dashboard.Markup));
+        Assert.Single(System.Text.RegularExpressions.Regex.Matches(dashboard.Markup, "987.65"));
+        Assert.Contains("Tenant Portal", dashboard.Markup);
+        Assert.Contains($"Welcome back, {tenant.LocalName}!", dashboard.Markup);
+        Assert.Contains("Payment History", dashboard.Markup);
+        Assert.DoesNotContain("Error", dialogs.Markup);
     }
 }

@@ -2485,12 +2485,18 @@ namespace Business.Accounts
 
                 voucher.Document = Convert.ToString(obj[i++]);
                 voucher.BeneficiaryName = Convert.ToString(obj[i++]);
-                voucher.VoucherProperty = new VoucherPropertiesVO();
-                voucher.VoucherProperty.Id = (Guid)obj[i++];
-                voucher.VoucherProperty.Code = Convert.ToString(obj[i++]);
-                voucher.VoucherProperty.LocalName = Convert.ToString(obj[i++]);
-                voucher.VoucherProperty.EnglishName = Convert.ToString(obj[i++]);
-                voucher.VoucherProperty.VoucherKind = (Data.VO.Accounts.VoucherVO.VoucherKinds)obj[i++];
+                // The property is joined optionally, like the branch below: a voucher without one
+                // skips its five columns.
+                if (obj[i] != null)
+                {
+                    voucher.VoucherProperty = new VoucherPropertiesVO();
+                    voucher.VoucherProperty.Id = (Guid)obj[i++];
+                    voucher.VoucherProperty.Code = Convert.ToString(obj[i++]);
+                    voucher.VoucherProperty.LocalName = Convert.ToString(obj[i++]);
+                    voucher.VoucherProperty.EnglishName = Convert.ToString(obj[i++]);
+                    voucher.VoucherProperty.VoucherKind = (Data.VO.Accounts.VoucherVO.VoucherKinds)obj[i++];
+                }
+                else { i += 5; }
                 if (obj[i] != null)
                 {
                     voucher.Branch = new Data.VO.Commons.BranchVO();

@@ -206,12 +206,15 @@ namespace WebCommon.Components.Pages.DashboardWidgets
             if (tenant == null) return;
 
             var voucherFdm = new VoucherFDM();
+            // The vouchers filter by their customer only together with a beneficiary name: the
+            // tenant's vouchers, or those named after the tenant.
             var vouchers = await voucherFdm.GetVoucherListBy(new VoucherFDM.Search
             {
                 CustomerSupplier = tenant,
+                BeneficiaryName = tenant.Name,
                 From = DateTime.Now.AddYears(-1),
                 To = DateTime.Now,
-                VoucherKind = VoucherVO.VoucherKinds.InvoiceVoucher
+                VoucherKind = VoucherVO.VoucherKinds.Receipt
             });
 
             TenantPaymentHistory = vouchers
