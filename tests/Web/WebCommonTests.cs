@@ -79,7 +79,12 @@ public class WebCommonTests : IDisposable
     /// <summary>The shared dialogs the layout hosts, where the pages show their messages.</summary>
     IRenderedComponent<CommonComponents> Dialogs() => ctx.Render<CommonComponents>();
 
-    static void Type(IRenderedComponent<IComponent> cut, string selector, string value) => cut.Find(selector).Change(value);
+    /// <summary>The editor of the form item captioned with the label.</summary>
+    static IElement Field<T>(IRenderedComponent<T> cut, string label) where T : IComponent =>
+        cut.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement!.QuerySelector("input,textarea,select")!;
+
+    static void Click<T>(IRenderedComponent<T> cut, string text) where T : IComponent =>
+        cut.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
 
     [Fact]
     public async Task Log_in_shows_the_message_for_a_wrong_password_lands_on_the_dashboard_and_log_out_returns_to_the_public_user()
@@ -130,5 +135,40 @@ public class WebCommonTests : IDisposable
         Assert.Contains($"Welcome back, {tenant.LocalName}!", dashboard.Markup);
         Assert.Contains("Payment History", dashboard.Markup);
         Assert.DoesNotContain("Error", dialogs.Markup);
+    }
+
+    [Fact]
+    public async Task A_classification_saved_on_its_page_shows_in_the_list_of_its_kind()
+    {
+        await Visit();
+        await LogIn();
+        var name = Unique("Product group ");
+        var page = ctx.Render<WebCommon.Components.Pages.Commons.PageClassification>(p => p.Add(c => c.PageMode, "Product").Add(c => c.Id, "New"));
+        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, "Code").GetAttribute("value")!));
+
+        Field(page, "Local name").Change(name);
+        Click(page, "Save");
+
+        var list = ctx.Render<WebCommon.Components.Pages.Commons.PageClassificationList>(p => p.Add(c => c.PageMode, "Product"));
+        list.WaitForAssertion(() => Assert.Contains(name, list.Markup));
+        Assert.Equal(ClassificationVO.ClassificationTypes.Product,
+            (await new ClassificationFDM().GetAllBy(new ClassificationFDM.Search { ClassificationType = ClassificationVO.ClassificationTypes.Product })).Single(c => c.LocalName == name).ClassificationType);
+    }
+
+    [Fact]
+    public async Task School_grade_fees_list_the_fees_of_the_kind_the_address_names()
+    {
+        await Visit();
+        await LogIn();
+        var grade = new global::Data.VO.Accounts.CustomerSupplierVO { Code = Unique("G"), LocalName = Unique("Grade "), Kind = global::Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer };
+        await new global::Data.DAO.Commons.MessageDAO().PersistAsync(grade);
+        var fee = new global::Data.VO.School.GradeFeeVO { Kind = global::Data.VO.School.GradeFeeVO.Kinds.Group, Code = Unique("F"), LocalName = Unique("Fees "), Grade = grade };
+        await new global::Data.DAO.Commons.MessageDAO().PersistAsync(fee);
+
+        Navigation.NavigateTo("/School/GradeFee/SchoolGradeFee");
+        var list = ctx.Render<WebCommon.Components.Pages.Commons.School.PageGradeFeeList>();
+
+        list.WaitForAssertion(() => Assert.Contains(fee.LocalName, list.Markup));
+        Assert.Contains(grade.LocalName, list.Markup);
     }
 }
