@@ -171,4 +171,99 @@ public class WebCommonTests : IDisposable
         list.WaitForAssertion(() => Assert.Contains(fee.LocalName, list.Markup));
         Assert.Contains(grade.LocalName, list.Markup);
     }
+
+    [Fact]
+    public async Task A_document_found_in_its_folder_on_the_list_is_saved_on_its_page()
+    {
+        await Visit();
+        await LogIn();
+        var type = new global::Data.VO.HR.HRDictionaryVO { Code = Unique("T"), LocalName = Unique("Licence "), EntityKind = global::Data.VO.HR.HRDictionaryVO.EntityKinds.DocumentType };
+        var folder = new global::Data.VO.HR.HRCommon.DocumentVO { Code = Unique("D"), LocalName = Unique("Folder "), NodeType = global::Data.VO.Accounts.AccountVO.NodeTypes.Main };
+        var document = new global::Data.VO.HR.HRCommon.DocumentVO { Code = Unique("D"), LocalName = Unique("Licence "), Parent = folder, DocumentType = type };
+        foreach (var entity in new object[] { type, folder, document })
+            await new global::Data.DAO.Commons.MessageDAO().PersistAsync(entity);
+        var dialogs = Dialogs();
+
+        var list = ctx.Render<WebCommon.Components.Pages.Commons.Documents.PageDocumentList>();
+        list.WaitForAssertion(() => Assert.Contains(folder.LocalName, list.Markup));
+        list.FindAll("span").First(s => s.TextContent.Trim() == folder.LocalName).Click();
+        list.WaitForAssertion(() => Assert.Contains(document.LocalName, list.Markup));
+
+        var page = ctx.Render<WebCommon.Components.Pages.Commons.Documents.PageDocument>(p => p.Add(d => d.Id, document.Id.ToString()));
+        page.WaitForAssertion(() => Assert.Equal(document.LocalName, Field(page, "Local name").GetAttribute("value")));
+        var renamed = Unique("Licence ");
+        Field(page, "Local name").Change(renamed);
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Saved successfully", dialogs.Markup));
+        Assert.Equal(renamed, (await new FDM.HR.HRCommon.DocumentFDM().GetEmployeeDocumentBy(document.Id)).LocalName);
+    }
+
+    [Fact]
+    public async Task Installments_added_on_a_lease_follow_each_other_and_reach_the_lease()
+    {
+        await Visit();
+        await LogIn();
+        var lease = new global::Data.VO.RealEstate.LeaseVO();
+        IList<InstallmentVO> changed = null;
+        var cut = ctx.Render<WebCommon.Components.Reusable.WebInstallment>(p => p.Add(c => c.Entity, lease)
+            .Add(c => c.InstallmentList, new List<InstallmentVO>()).Add(c => c.InstallmentListChanged, list => changed = list));
+
+        Click(cut, "Add");
+        cut.WaitForAssertion(() => Assert.Single(changed!));
+        Click(cut, "Add");
+        cut.WaitForAssertion(() => Assert.Equal(2, changed!.Count));
+
+        Assert.All(changed!, i => Assert.Same(lease, i.Lease));
+        Assert.Equal(changed![0].Number + 1, changed[1].Number);
+        Assert.All(changed!, i => Assert.Contains(i.Code, cut.Markup));
+    }
+
+    [Fact]
+    public async Task An_online_user_enabled_and_filled_in_logs_in_once_its_user_is_saved()
+    {
+        await Visit();
+        OnlineUserVO online = null;
+        var cut = ctx.Render<WebCommon.Components.Reusable.WebOnlineUser>(p => p.Add(c => c.OnlineUser, online)
+            .Add(c => c.OnlineUserChanged, value => online = value));
+
+        Field(cut, "Enable online user").Change(true);
+        cut.Render(p => p.Add(c => c.OnlineUser, online));
+        Field(cut, "Username").Change(Unique("online"));
+        Field(cut, "Password").Change(Unique("pw"));
+
+        var user = await new UserFDM().GetNewUser();
+        (user.UserName, user.LocalName, online!.UserKind, online.Management, user.OnlineUser) = (Unique("user"), Unique("User "), OnlineUserVO.OnlineUserKind.Management, user, online);
+        await new SetupFDM().AdminPersist(user);
+        Assert.Equal(user.Id, (await new OnlineUserFDM().LogIn(online.UserName, online.Password)).Management.Id);
+    }
+
+    [Fact]
+    public async Task A_form_s_default_layout_shows_in_the_viewer_and_a_title_changed_in_the_designer_is_saved_with_the_list()
+    {
+        await Visit();
+        await LogIn();
+        var dialogs = Dialogs();
+        var report = new ReportVO { FormID = Unique("frm"), LocalName = Unique("Layout "), IsDefault = true, SaveReportServer = true, ReportPath = "",
+            ReportFile = System.Text.Encoding.UTF8.GetBytes("<XtraReport Name=\"list\" DisplayName=\"Monthly list\"><Field Name=\"Code\" /></XtraReport>") };
+        await new ReportFDM().Persist(report);
+        var rows = new List<ClassificationVO> { new() { Code = Unique("A"), LocalName = "First" } };
+
+        var service = ctx.Services.GetRequiredService<WebCommon.Services.Components.CommonUIComponentsService>();
+        await dialogs.InvokeAsync(() => service.ShowReportDialog(new global::WebControls.Services.ReportArgs(report.FormID, null, rows)));
+        dialogs.WaitForAssertion(() => Assert.Contains(rows[0].Code, dialogs.Markup));
+        Assert.Contains("Monthly list", dialogs.Markup);
+
+        dialogs.FindAll("td").First(td => td.TextContent.Trim() == report.LocalName).Click();
+        Click(dialogs, "Design");
+        dialogs.WaitForAssertion(() => Assert.Contains("Report Designer " + report.LocalName, dialogs.Markup));
+        dialogs.Find(".dx-report-designer input.form-control").Change("Yearly list");
+        dialogs.Find(".dx-report-designer button").Click();
+        dialogs.FindAll(".dx-popup").Single(p => p.TextContent.Contains("Report Designer")).QuerySelector(".btn-close")!.Click();
+        Click(dialogs, "Save");
+
+        string saved = null;
+        for (var wait = 0; wait < 50 && saved?.Contains("Yearly list") != true; wait++, await Task.Delay(100))
+            saved = System.Text.Encoding.UTF8.GetString((await new ReportFDM().GetReportsBy(report.FormID, null)).Single().ReportFile);
+        Assert.Contains("Yearly list", saved);
+    }
 }

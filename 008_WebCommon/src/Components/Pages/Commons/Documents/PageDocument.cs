@@ -110,9 +110,9 @@ namespace WebCommon.Components.Pages.Commons.Documents
                 if (GetEntityId() is Guid gId && gId != Guid.Empty)
                 {
                     Document = await Fdm.GetEmployeeDocumentBy(gId);
-                    // Only a document of NodeType Node has children. This matches the Visible
+                    // Only a document of NodeType Main has children. This matches the Visible
                     // condition on the sub-documents tab.
-                    if (Document.NodeType == AccountVO.NodeTypes.Sub)
+                    if (Document.NodeType == AccountVO.NodeTypes.Main)
                     {
                         await LoadSubDocuments();
                     }
@@ -406,7 +406,7 @@ namespace WebCommon.Components.Pages.Commons.Documents
                 tabs.AddComponentParameter(25, "Text", Resources.Documents);
                 // The tab is hidden rather than disabled for leaf documents, because they cannot
                 // hold sub-documents.
-                tabs.AddComponentParameter(26, "Visible", Document.NodeType == AccountVO.NodeTypes.Sub);
+                tabs.AddComponentParameter(26, "Visible", Document.NodeType == AccountVO.NodeTypes.Main);
                 tabs.AddAttribute(27, "ChildContent", (RenderFragment)BuildSubDocumentsTab);
                 tabs.CloseComponent();
             }));
