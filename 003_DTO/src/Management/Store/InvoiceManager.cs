@@ -29,7 +29,7 @@ namespace DTO.Management.Store
             // property belonging to another kind is treated as not given and a null property is
             // passed on.
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.PropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -44,7 +44,7 @@ namespace DTO.Management.Store
             InvoicePropertiesVO property = null;
             InvoiceVO Invoice;
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.PropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -55,6 +55,7 @@ namespace DTO.Management.Store
             Invoice.SpecialNumber = req.SpecialNumber;
             Invoice.Note = req.Note;
             Invoice.InvoiceDate = req.InvoiceDate;
+            Invoice.Type = req.Type;
             // Purchases and purchase returns are matched against suppliers, every other kind
             // against clients, so a code of the wrong party kind is not found. Only leaf nodes
             // qualify, never group nodes.
@@ -69,12 +70,12 @@ namespace DTO.Management.Store
             if (req.Type == InvoiceVO.InvoiceTypes.Credit)
             {
                  CSKey = await CommonBE.GetIdOrExceptionBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
             }
             else
             {
                 CSKey = await CommonBE.GetIdOptionalBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
             }
             
 
@@ -111,6 +112,8 @@ namespace DTO.Management.Store
                 Invoice.InvoiceItems.Add(invoiceItem);
             }
 
+            SetRowTotals(Invoice);
+            Data.DAO.RepositoryBase.SessionClear();
             string message = await _be.Persist(Invoice);
             InvoiceDTO invoiceDTO = mapper.Map<InvoiceDTO>(Invoice);
             return new ResponseDTO
@@ -120,12 +123,28 @@ namespace DTO.Management.Store
             };
         }
 
+        /// <summary>
+        /// The rows' totals from the price, quantity, discount and tax the request gave: the gross is
+        /// price times quantity, the net excluding tax is the gross less the discount, the net adds
+        /// the tax and the total is the gross plus the tax.
+        /// </summary>
+        private static void SetRowTotals(InvoiceVO invoice)
+        {
+            foreach (var row in invoice.InvoiceItems)
+            {
+                row.TotalGross = row.TotalExcludeTax;
+                row.TotalNetExcludingTax = row.TotalForAveragePrice;
+                row.TotalNet = row.TotalNetExcludingTax + row.TaxAmount;
+                row.Total = row.TotalGross + row.TaxAmount;
+            }
+        }
+
         [PermissionHandler("frmInvoice", PermissionManager.ActionType.View)]
         public async Task<InvoiceDTO> GetInvoiceBy(InvoiceGet req)
         {
             InvoicePropertiesVO property = null;
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.PropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -140,7 +159,7 @@ namespace DTO.Management.Store
             InvoicePropertiesVO property = null;
             InvoiceVO Invoice = null;
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.InvoicePropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -149,6 +168,7 @@ namespace DTO.Management.Store
             // The invoice is reloaded by code and kind, then overwritten field by field from the
             // request before persisting.
             Invoice = await _be.GetInvoiceByCode(req.Code, req.Kind, property);
+            await ReadApart(Invoice);
 
 
             // The code is written back with the same value it was loaded by, so it cannot be
@@ -157,6 +177,7 @@ namespace DTO.Management.Store
             Invoice.SpecialNumber = req.SpecialNumber;
             Invoice.Note = req.Note;
             Invoice.InvoiceDate = req.InvoiceDate;
+            Invoice.Type = req.Type;
             CustomerSupplierVO.Kinds CustomerSupplierKind = (req.Kind == InvoiceVO.Kinds.Purchase || req.Kind == InvoiceVO.Kinds.ReturnPurchase)
              ? CustomerSupplierVO.Kinds.Supplier
              : CustomerSupplierVO.Kinds.Customer;
@@ -168,12 +189,12 @@ namespace DTO.Management.Store
             if (req.Type == InvoiceVO.InvoiceTypes.Credit)
             {
                 CSKey = await CommonBE.GetIdOrExceptionBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                       $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                       $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
             }
             else
             {
                 CSKey = await CommonBE.GetIdOptionalBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                        $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
             }
 
             // Unlike the add path, an edit clears the party when no code resolves, so omitting the
@@ -235,6 +256,8 @@ namespace DTO.Management.Store
                 }
             }
 
+            SetRowTotals(Invoice);
+            Data.DAO.RepositoryBase.SessionClear();
             string message = await _be.Persist(Invoice);
             InvoiceDTO invoiceDTO = mapper.Map<InvoiceDTO>(Invoice);
 
@@ -250,7 +273,7 @@ namespace DTO.Management.Store
         {
             InvoicePropertiesVO property = null;
             var propertyId = await CommonBE.GetIdOptionalBy<InvoicePropertiesVO>(req.PropertyCode, nameof(Properties.Resources.PropertyCode),
-                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = '{req.Kind}'");
+                        $"AND entity.{nameof(InvoicePropertiesVO.InvoiceKind)} = {(int)req.Kind}");
             if (propertyId != null)
             {
                 property = await new InvoicePropertiesDAO().GetBy(propertyId.Value);
@@ -262,6 +285,7 @@ namespace DTO.Management.Store
 
             // The invoice is moved to the recycle store rather than removed, and the response
             // echoes its code and names so the caller can show what was deleted.
+            await ReadApart(Invoice);
             string message = await _be.RemoveToRecycle(Invoice);
             DeleteBaseWithName response = new DeleteBaseWithName()
             {
@@ -301,7 +325,7 @@ namespace DTO.Management.Store
             // The store filter accepts only internal leaf stores; an unknown or missing code gives
             // a null id, so the store is not used to narrow the search.
             storeId = await CommonBE.GetIdOptionalBy<StoreVO>(req.StoreCode, nameof(Properties.Resources.StoreCode),
-                $" AND entity.{nameof(StoreVO.Kind)} = '{StoreVO.Kinds.IntenalStore}' AND entity.{nameof(StoreVO.Type)} = '{StoreVO.NodeTypes.Leaf}'");
+                $" AND entity.{nameof(StoreVO.Kind)} = {(int)StoreVO.Kinds.IntenalStore} AND entity.{nameof(StoreVO.Type)} = {(int)StoreVO.NodeTypes.Leaf}");
             var invoices = await new InvoiceDAO().GetInvoicesBySearch(
                 fromDate: fromDate, toDate: toDate
                 , dueDate: req.DueDate
@@ -332,7 +356,7 @@ namespace DTO.Management.Store
             Guid? customerSupplierKey;
 
             customerSupplierKey = await CommonBE.GetIdOptionalBy<CustomerSupplierVO>(req.CustomerSupplierCode, nameof(Properties.Resources.CustomerSupplierCode),
-                    $"AND entity.{nameof(CustomerSupplierVO.Kind)} = '{CustomerSupplierKind}' AND entity.{nameof(CustomerSupplierVO.NodeType)} = '{CustomerSupplierVO.NodeTypes.Sub}'");
+                    $"AND entity.{nameof(CustomerSupplierVO.Kind)} = {(int)CustomerSupplierKind} AND entity.{nameof(CustomerSupplierVO.NodeType)} = {(int)CustomerSupplierVO.NodeTypes.Sub}");
 
             CustomerSupplierVO customerSupplier = null;
             if (customerSupplierKey != null)
@@ -368,10 +392,9 @@ namespace DTO.Management.Store
             TaxVO.TaxKinds taxType = (req.Kind == InvoiceVO.Kinds.Sale || req.Kind == InvoiceVO.Kinds.ReturnSale) ? TaxVO.TaxKinds.SaleTax : TaxVO.TaxKinds.PurchaseTax;
 
             TaxVO Tax = await new TaxDAO().GetDefaultTax(taxType);
-            // Inclusive items are taxed as if the tax is already inside the price; the result
-            // replaces the row built above.
-            invoiceItem = _be.InsertTaxForItem(invoiceItemList: invoiceItemList, Item: Item, language: 0
-                , Tax: Tax, isInclusive: Item.TaxKind == ItemVO.TaxKinds.Inclusive);
+            // Taxable items get the tax; the result replaces the row built above.
+            invoiceItem = _be.InsertTaxForItem(invoiceItemList, Item, 0
+                , Tax, Item.TaxKind == ItemVO.TaxKinds.Taxable);
 
             return mapper.Map<InvoiceItemDTO>(invoiceItem);
         }
