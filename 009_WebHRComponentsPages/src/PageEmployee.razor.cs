@@ -117,7 +117,7 @@ namespace WebHR.Components.Pages
         {
             try
             {
-                if (GetEntityId() is Guid entityId && entityId != Guid.Empty)
+                if (Id != null && GetEntityId() is Guid entityId && entityId != Guid.Empty)
                 {
                     Employee = await _fdm.GetEmployeeBy(entityId).ShowLoading(JS);
                 }

@@ -46,7 +46,7 @@ namespace WebHR.Components.Pages.Vacation
         private async Task BeginEdit()
         {
             // A missing or empty id loads a fresh record from the FDM instead of an existing one.
-            if (GetEntityId() is { } id && id != Guid.Empty)
+            if (Id != null && GetEntityId() is { } id && id != Guid.Empty)
             {
                 Vacation = await _fdm.GetBy(id);
             }
