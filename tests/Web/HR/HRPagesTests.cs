@@ -8,6 +8,16 @@ using Data.VO.Online;
 using FDM;
 using FDM.Commons;
 using FDM.Online;
+using Data.DAO;
+using Data.VO.HR.HRCommon;
+using Data.VO.HR.Salary;
+using Data.VO.HR.Vacation;
+using System.Reflection;
+using WebHR.Components.Pages.Attendance;
+using WebHR.Components.Pages.Attendance.Reports;
+using WebHR.Components.Pages.Common;
+using WebHR.Components.Pages.Salary;
+using WebHR.Components.Pages.Vacation;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Features;
@@ -70,9 +80,42 @@ public class HRPagesTests : IDisposable
     static void Click(IRenderedComponent<IComponent> page, string text) =>
         page.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
 
-    /// <summary>Picks the model in the selector captioned with the label, as the selection dialog hands it on.</summary>
+    /// <summary>Picks the model in the selector captioned with the label, as its selection dialog hands it on.</summary>
     static Task Choose<T>(IRenderedComponent<IComponent> page, string label, T model) where T : AppBaseEntity, new() =>
-        page.InvokeAsync(() => page.FindComponents<WebDxButtonSelect<T>>().First(s => s.Instance.LabelText == label).Instance.ModelChanged.InvokeAsync(model));
+        page.InvokeAsync(() => (Task)typeof(WebDxButtonSelect<T>).GetMethod("OnSingleSelection", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(page.FindComponents<WebDxButtonSelect<T>>().First(s => s.Instance.LabelText == label).Instance, [model]));
+
+    /// <summary>The text the page shows (not its inputs' values).</summary>
+    static string Text(IRenderedComponent<IComponent> page) => string.Concat(page.Nodes.Select(n => n.TextContent));
+
+    /// <summary>Searches the list or report for the employee's rows, as a user filters it, and waits for the text.</summary>
+    void Lists<T>(EmployeeVO employee, string text, Action<ComponentParameterCollectionBuilder<T>> parameters = null) where T : IComponent
+    {
+        var list = (IRenderedComponent<IComponent>)(parameters == null ? ctx.Render<T>() : ctx.Render<T>(parameters));
+        // A report whose search card stays closed (its tool strip only) searches all employees.
+        if (list.FindComponents<WebDxButtonSelect<EmployeeVO>>().Any(s => s.Instance.LabelText == Resources.Employee))
+            list.WaitForAssertion(() => Choose(list, Resources.Employee, employee).Wait());
+        // The lists search on Search or on Refresh, as each page handles it; searched again while the
+        // page's own first search, which may end later, still shows the unfiltered rows.
+        for (var attempt = 0; ; attempt++)
+        {
+            foreach (var button in new[] { "Search", "Refresh" }.Where(t => list.FindAll("button").Any(b => b.TextContent.Trim() == t)))
+                Click(list, button);
+            try { list.WaitForAssertion(() => Assert.Contains(text, Text(list)), TimeSpan.FromSeconds(3)); return; }
+            catch when (attempt < 5) { }
+        }
+    }
+
+    /// <summary>Waits for the page's confirmation; fails with the message the page showed instead.</summary>
+    void Confirmed() => dialogs.WaitForAssertion(() => Assert.True(dialogs.Markup.Contains("Confirmation"), System.Text.RegularExpressions.Regex.Replace(dialogs.Markup, "<style.*?</style>|<[^>]+>", " ", System.Text.RegularExpressions.RegexOptions.Singleline)));
+
+    static async Task<EmployeeVO> NewEmployee(DateTime joined)
+    {
+        var number = Random.Shared.Next(100_000, int.MaxValue);
+        var employee = new EmployeeVO { Number = number, Code = "HR" + number, EmployeeID = "ID" + number, LocalName = Unique("Employee "), EnglishName = Unique("Employee "), JoiningDate = joined };
+        await new RepositoryBase().PersistAsync(employee);
+        return employee;
+    }
 
     static async Task<HRDictionaryVO> NewDepartment()
     {
@@ -96,7 +139,96 @@ public class HRPagesTests : IDisposable
         Field(page, Resources.LocalName).Change("Employee " + code);
         Field(page, Resources.EnglishName).Change("Employee " + code);
         Click(page, "Save");
-        dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup));
+        Confirmed();
         Assert.Equal("Employee " + code, (await new FDM.HR.EmployeeFDM().GetEmployeeListBy(code, null, EmployeeVO.EmployeeStatuses.All)).Single().EnglishName);
+    }
+
+    [Fact]
+    public async Task Salary_element_and_once_off_allowance_saved_on_their_pages_are_listed_under_their_employee()
+    {
+        var employee = await NewEmployee(new DateTime(2030, 1, 1));
+        IRenderedComponent<IComponent> page = ctx.Render<PageSalaryElement>(p => p.Add(x => x.Id, "New"));
+        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
+        await Choose(page, Resources.Employee, employee);
+        Click(page, "Save");
+        Confirmed();
+        Lists<PageSalaryElementList>(employee, employee.Name);
+
+        // A once-off allowance of the employee, saved as the page's save does, opens on its page and is listed.
+        var fdm = new FDM.HR.Salaray.SalaryOnceOffFDM();
+        var onceOff = await fdm.GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.OnceOffAllowance);
+        var element = new HRDictionaryVO { Code = Unique("E"), LocalName = Unique("Bonus "), EntityKind = HRDictionaryVO.EntityKinds.OnceOffAllowance };
+        await new RepositoryBase().PersistAsync(element);
+        onceOff.Note = Unique("Bonus ");
+        onceOff.SalaryOnceOffItems.Add(new SalaryOnceOffItemVO { SalaryOnceOff = onceOff, Employee = employee, Element = element, Amount = 250 });
+        await fdm.Persist(onceOff);
+        var kind = SalaryOnceOffVO.Kinds.OnceOffAllowance.ToString();
+        page = ctx.Render<PageSalaryOnceOff>(p => p.Add(x => x.Id, onceOff.Id.ToString()).Add(x => x.PageMode, kind));
+        page.WaitForAssertion(() => Assert.Contains(onceOff.Note, page.Markup));
+        var note = onceOff.Note;
+        Lists<PageSalaryOnceOffList>(employee, note, p => p.Add(x => x.PageMode, kind));
+    }
+
+    [Fact]
+    public async Task End_of_service_saved_on_its_page_is_listed()
+    {
+        var employee = await NewEmployee(DateTime.Today.AddYears(-2));
+        var element = new HRDictionaryVO { Code = Unique("E"), LocalName = Unique("End of service "), EntityKind = HRDictionaryVO.EntityKinds.OnceOffAllowance };
+        var formula = new OnceOffCalculationSettingVO { Code = Unique("F"), LocalName = Unique("Gratuity "), Element = element, MathEquation = "[Working Days (End Of Service)] / 365 * 21" };
+        await new RepositoryBase().PersistAsync(element);
+        await new RepositoryBase().PersistAsync(formula);
+        IRenderedComponent<IComponent> page = ctx.Render<PageEndOfService>(p => p.Add(x => x.Id, "New"));
+        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
+        await Choose(page, Resources.Employee, employee);
+        await Choose(page, Resources.Status, formula);
+        Click(page, "Save");
+        Confirmed();
+        Lists<PageEndOfServiceList>(employee, employee.Code);
+    }
+
+    [Fact]
+    public async Task Vacation_saved_on_its_page()
+    {
+        IRenderedComponent<IComponent> page = ctx.Render<PageVacation>();
+        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
+        var name = Unique("Annual ");
+        Field(page, Resources.LocalName).Change(name);
+        Field(page, Resources.Days).Change("30");
+        Click(page, "Save");
+        Confirmed();
+        Assert.Contains(await new global::Data.DAO.HR.Vacation.VacationDAO().GetBy(), v => v.LocalName == name && v.VacationDays == 30);
+    }
+
+    [Fact]
+    public async Task Vacation_accrual_and_order_of_an_employee_are_listed()
+    {
+        var employee = await NewEmployee(DateTime.Today.AddYears(-1));
+        var vacation = new VacationVO { Number = employee.Number, Code = "V" + employee.Number, LocalName = Unique("Annual "), VacationDays = 30, ForYears = 1,
+            VacationKind = VacationVO.VacationKinds.CalendarDay, CalculationKind = VacationVO.CalculationKinds.Calculation };
+        await new RepositoryBase().PersistAsync(vacation);
+        var accruals = new global::Business.HR.Vacation.VacationEmployeeBE();
+        var accrual = await accruals.GetNewVacationCalculation();
+        (accrual.Employee, accrual.Vacation, accrual.CalculateTo) = (employee, vacation, DateTime.Today);
+        await accruals.CalculateVacationEmployee(accrual);
+        await accruals.Persist(accrual);
+        var orders = new global::Business.HR.Vacation.VacationOrderBE();
+        var order = await orders.GetNewVacationOrder();
+        (order.Employee, order.Vacation, order.FromDate, order.ToDate) = (employee, vacation, DateTime.Today.AddDays(7), DateTime.Today.AddDays(9));
+        await orders.VacationOrderCalculataion(order);
+        await orders.Persist(order);
+
+        Lists<PageVacationCalculationList>(employee, employee.Code);
+        Lists<PageVacationOrderList>(employee, employee.Code);
+    }
+
+    [Fact]
+    public async Task Attendance_timesheet_and_monthly_salary_reports_search_without_an_error()
+    {
+        var employee = await NewEmployee(new DateTime(2030, 1, 1));
+        Lists<PageTimeSheetEmployeeList>(employee, Resources.Count);
+        Lists<PageAttendanceEmployeeReport>(employee, Resources.EmployeeCode);
+        Lists<PageAttendanceShiftEmployeeList>(employee, Resources.Employee);
+        Lists<PageSalaryMonthlyReport>(employee, Resources.Employee);
+        Assert.DoesNotContain("Error", dialogs.Markup);
     }
 }

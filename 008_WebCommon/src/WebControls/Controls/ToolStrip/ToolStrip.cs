@@ -63,7 +63,14 @@ namespace WebControls.Controls.ToolStrip
         /// <summary>How many levels up the address Back goes.</summary>
         public byte BackSteps { get; set; } = 1;
         public List<ToolStripItem> ItemList { get; } = new();
-        public ToolStripItem this[ToolStripButtonType type] => ItemList.FirstOrDefault(i => i.Type == type);
+        /// <summary>The button of the type; one the strip lacks is added at its end, so a page may show or hide it.</summary>
+        public ToolStripItem this[ToolStripButtonType type] => ItemList.FirstOrDefault(i => i.Type == type) ?? Added(type);
+        ToolStripItem Added(ToolStripButtonType type)
+        {
+            var item = new ToolStripItem { Type = type, Owner = this };
+            ItemList.Add(item);
+            return item;
+        }
         /// <summary>The rows the export writes; a grid's data columns name their columns.</summary>
         public object DataView { get; set; }
         (string Name, string Url) export;
