@@ -4,6 +4,8 @@ using FDM.Online;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Logging;
 using System.Security;
 using System.Web;
 using WebCommon.Extinctions;

@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Http;
 using System;
 using System.Globalization;
 using System.Threading.Tasks;
+using WebCommon.Components.Layout;
 using WebCommon.Extinctions;
 using WebControls;
 

@@ -7,8 +7,7 @@ using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Server.ProtectedBrowserStorage;
 using Microsoft.AspNetCore.Components.Web;
 using WebCommon.Controls;
-using WebCommon.Helpers;
-using WebCommon.Models;
+using WebControls;
 using WebRealEstate.Services;
 
 namespace WebRealEstate.Components.Pages;
@@ -413,7 +412,7 @@ public class Index: WebCommon.Base.PageBase
             builder.OpenComponent<SelectionModal<AccountVO>>(149);
             builder.AddComponentParameter(150, "IsVisible", ShowModal);
             builder.AddComponentParameter(151, "TItem", "Product");
-            builder.AddComponentParameter(152, "SearchKind", SearchKinds.Account);
+            builder.AddComponentParameter(152, "SearchKind", SearchKinds.Accounts);
             builder.AddComponentParameter(153, "Title", "Select Products");
             builder.AddComponentParameter(154, "IsMultiSelect", true);
             builder.CloseComponent();

@@ -14,12 +14,12 @@ using WebControls.Controls.ToolStrip;
 using WebControls.Services;
 using Data.VO.Commons;
 namespace WebRealEstate.Components.Pages;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using Data.Localization;
 using Data;
 using Data.VO.Accounts;
 using Data.VO.RealEstate;
-[PageInfo(PageRoutes.PageRealEstateUnit)]
+[PageInfo(PageRoutes.RealEstateUnite)]
 [Route("/RealEstate/RealEstateUnite/{Id}")]
 [PageRealEstateUnit.ServerRenderModeAttribute]
 public class PageRealEstateUnit : PageBase
@@ -125,7 +125,7 @@ public class PageRealEstateUnit : PageBase
         {
             if (!IsManagement)
             {
-                this.NavigateTo(PageRoutes.PageRealEstateUnit);
+                this.NavigateTo(PageRoutes.RealEstateUnite);
             }
             this.RealEstateUnit = await this._fdm.GetNewRealEstateUnit();
         }
@@ -145,7 +145,7 @@ public class PageRealEstateUnit : PageBase
                         string result = await this._fdm.Delete(this.RealEstateUnit);
                         // The page navigates away before showing the result, so the deleted unit
                         // is not left on screen.
-                        this.NavigateTo(PageRoutes.PageRealEstateUnit);
+                        this.NavigateTo(PageRoutes.RealEstateUnite);
                         this.ShowMessage(result);
                     }
                     break;
@@ -161,7 +161,7 @@ public class PageRealEstateUnit : PageBase
                     // loading.
                     string returnResult = await this._fdm.Persist(this.RealEstateUnit);
                     this.ShowMessage(returnResult);
-                    this.NavigateTo(PageRoutes.PageRealEstateUnit);
+                    this.NavigateTo(PageRoutes.RealEstateUnite);
                     break;
             }
         }
@@ -177,7 +177,7 @@ public class PageRealEstateUnit : PageBase
     {
         try
         {
-            PageRoutes routes = PageRoutes.PageReservation;
+            PageRoutes routes = PageRoutes.LeaseRequest;
             Dictionary<string, string> pairs = new()
             {
                 { "Unit", this.RealEstateUnit?.Id.ToString() }
@@ -341,7 +341,7 @@ public class PageRealEstateUnit : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<RealEstateVO>>(40);
         builder.AddComponentParameter(41, "LabelText", Resources.Parent);
-        builder.AddComponentParameter(42, "SearchKind", SearchKinds.RealEstate);
+        builder.AddComponentParameter(42, "SearchKind", SearchKinds.RealEstateMainSub);
         builder.AddComponentParameter(43, "ColSpanMd", 6);
         builder.AddComponentParameter(44, "ReadOnly", this.ReadOnly);
         builder.AddComponentParameter(45, "Model", this.RealEstateUnit.RealEstate);
@@ -376,7 +376,7 @@ public class PageRealEstateUnit : PageBase
     {
         builder.OpenComponent<WebDxButtonSelect<RealEstateTemplateVO>>(0);
         builder.AddComponentParameter(1, "LabelText", Resources.UnitType);
-        builder.AddComponentParameter(2, "SearchKind", SearchKinds.RealEstateTemplate);
+        builder.AddComponentParameter(2, "SearchKind", SearchKinds.RealEstateContractTemplate);
         builder.AddComponentParameter(3, "ColSpanMd", 6);
         builder.AddComponentParameter(4, "ReadOnly", this.ReadOnly);
         builder.AddComponentParameter(5, "Model", this.RealEstateUnit.UnitType);
@@ -396,7 +396,7 @@ public class PageRealEstateUnit : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<CostCenterVO>>(30);
         builder.AddComponentParameter(31, "LabelText", Resources.CostCenter);
-        builder.AddComponentParameter(32, "SearchKind", SearchKinds.CostCenter);
+        builder.AddComponentParameter(32, "SearchKind", SearchKinds.CostCentersAll);
         builder.AddComponentParameter(33, "ColSpanMd", 6);
         builder.AddComponentParameter(34, "ReadOnly", this.ReadOnly);
         builder.AddComponentParameter(35, "Model", this.RealEstateUnit.CostCenter);

@@ -17,6 +17,7 @@ using Data.VO.Online;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using WebCommon.Controls;
+using WebControls.Controls;
 
 namespace WebRealEstate.Components.Pages
 {
@@ -25,7 +26,7 @@ namespace WebRealEstate.Components.Pages
     /// InteractiveServerWithoutPrerenderAttribute), so OnInitializedAsync runs once and the
     /// online-user session can be read during initialization.
     /// </summary>
-    [PageInfo(PageRoutes.PageRealEstateUnitList)]
+    [PageInfo(PageRoutes.RealEstateUnite)]
     [Microsoft.AspNetCore.Components.Route("/RealEstate/RealEstateUnite")]
     [PageRealEstateUniteList.InteractiveServerWithoutPrerender]
     public class PageRealEstateUniteList : PageBase
@@ -77,7 +78,7 @@ namespace WebRealEstate.Components.Pages
             {
                 await beginEdit();
                 await dgSearch();
-                if (!IsOnlineUserSignedIn)
+                if (!IsPrivateUser)
                 {
                     // Visitors who are not signed in start with every building expanded; this
                     // reuses the Show All handler. It relies on btnShowAll having been captured by
@@ -219,7 +220,7 @@ namespace WebRealEstate.Components.Pages
 
         private void ViewUnitDetails(Guid unitId)
         {
-            NavigateTo(PageRoutes.PageRealEstateUnitList, unitId);
+            NavigateTo(PageRoutes.RealEstateUnite, unitId);
 
             Console.WriteLine($"Viewing details for unit {unitId}");
         }
@@ -311,7 +312,7 @@ namespace WebRealEstate.Components.Pages
                 switch (e.ButtonType)
                 {
                     case ToolStrip.ToolStripButtonType.Add:
-                        NavigateToNew(PageRoutes.PageRealEstateUnitList);
+                        NavigateToNew(PageRoutes.RealEstateUnite);
                         break;
 
                     // Applying the filter panel re-runs the search with the current search values.
@@ -460,7 +461,7 @@ namespace WebRealEstate.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<CostCenterVO>>(61);
             builder.AddComponentParameter(62, "LabelText", Resources.CostCenter);
-            builder.AddComponentParameter(63, "SearchKind", SearchKinds.CostCenter);
+            builder.AddComponentParameter(63, "SearchKind", SearchKinds.CostCentersAll);
             builder.AddComponentParameter(64, "ColSpanMd", 4);
             builder.AddComponentParameter(65, "Model", search.CostCenter);
             builder.AddComponentParameter(66, "ModelChanged", EventCallback.Factory.Create<CostCenterVO>(this, value => search.CostCenter = value));
@@ -471,7 +472,7 @@ namespace WebRealEstate.Components.Pages
             builder.AddComponentParameter(69, "LabelText", Resources.Building);
             builder.AddComponentParameter(70, "MultiSelect", true);
             builder.AddComponentParameter(71, "VisibleTagCount", 1);
-            builder.AddComponentParameter(72, "SearchKind", SearchKinds.RealEstate);
+            builder.AddComponentParameter(72, "SearchKind", SearchKinds.RealEstateMainSub);
             builder.AddComponentParameter(73, "ColSpanMd", 4);
             // Goes through RealEstateIdList so a cleared selection is stored as an empty list, not
             // null.
@@ -482,7 +483,7 @@ namespace WebRealEstate.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<RealEstateTemplateVO>>(77);
             builder.AddComponentParameter(78, "LabelText", Resources.UnitType);
-            builder.AddComponentParameter(79, "SearchKind", SearchKinds.RealEstateTemplate);
+            builder.AddComponentParameter(79, "SearchKind", SearchKinds.RealEstateContractTemplate);
             builder.AddComponentParameter(80, "ColSpanMd", 4);
             builder.AddComponentParameter(81, "Id", search.RealEstateUnitTypeId);
             builder.AddComponentParameter(82, "IdChanged", EventCallback.Factory.Create<Guid>(this, value => search.RealEstateUnitTypeId = value));
@@ -491,7 +492,7 @@ namespace WebRealEstate.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<BranchVO>>(84);
             builder.AddComponentParameter(85, "LabelText", Resources.Branch);
-            builder.AddComponentParameter(86, "SearchKind", SearchKinds.Branch);
+            builder.AddComponentParameter(86, "SearchKind", SearchKinds.branch);
             builder.AddComponentParameter(87, "ColSpanMd", 4);
             builder.AddComponentParameter(88, "Model", search.Branch);
             builder.AddComponentParameter(89, "ModelChanged", EventCallback.Factory.Create<BranchVO>(this, value => search.Branch = value));

@@ -14,6 +14,9 @@ namespace Data.VO.RealEstate
         public virtual RealEstateUnitVO RealEstateUnit { get; set; }
         public virtual RentalKinds RentalKind { get; set; }
         public virtual decimal Price { get; set; }
+        /// <summary>The lowest and highest rent the unit may be let for under this rental kind.</summary>
+        public virtual decimal MinPrice { get; set; }
+        public virtual decimal MaxPrice { get; set; }
     }
 
     public class RentPriceMap : EntityWithIdMapping<RentPriceVO>
@@ -22,6 +25,8 @@ namespace Data.VO.RealEstate
         {
             Map(e => e.RentalKind);
             Map(e => e.Price);
+            Map(e => e.MinPrice).Not.Nullable().Default("0");
+            Map(e => e.MaxPrice).Not.Nullable().Default("0");
             References(e => e.RealEstateUnit, "RealEstateUnit").Not.Nullable();
         }
     }

@@ -1,5 +1,9 @@
+using Data.DAO.Accounts;
+using Data.VO.Accounts;
 using Data.VO.Commons;
+using Data.VO.RealEstate;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.JSInterop;
 using WebControls.Base;
 using static Data.VO.Online.WebMenuVO;
@@ -18,6 +22,23 @@ namespace WebControls.Extinctions
             if (add)
                 await js.InvokeVoidAsync("window.open", id == null ? RouteManager.GetRouteNew(route.Value) : RouteManager.GetRoute(route.Value, id.Value), "_blank");
             return true;
+        }
+
+        /// <summary>Opens the voucher page on the voucher (voucherId) or on a new voucher of the voucher property,
+        /// the kind's default property when none is given. A new voucher takes the customer or supplier, its
+        /// account, the lease it is paid for, the cost center, the reference and the note from the query.</summary>
+        public static async Task NavigateToVoucher(this NavigationManager navigation, VoucherVO.VoucherKinds voucherKind, Guid? voucherId = null,
+            VoucherPropertiesVO voucherProperty = null, CustomerSupplierVO customerSupplier = null, AccountVO account = null,
+            LeaseVO referenceVO = null, CostCenterVO costCenter = null, string reference = null, string note = null)
+        {
+            var propertyId = voucherProperty?.Id ?? await new VoucherPropertiesDAO().GetVoucherPropertyDefaultId(voucherKind);
+            var route = voucherId == null ? RouteManager.GetRouteNew(PageRoutes.Voucher, propertyId) : RouteManager.GetRoute(PageRoutes.Voucher, voucherId.Value, propertyId);
+            var query = new Dictionary<string, string>
+            {
+                ["qCS"] = customerSupplier?.Id.ToString(), ["qCSA"] = account?.Id.ToString(), ["qL"] = referenceVO?.Id.ToString(),
+                ["qCC"] = costCenter?.Id.ToString(), ["qReference"] = reference, ["qNote"] = note
+            };
+            navigation.NavigateTo(QueryHelpers.AddQueryString(route, query.Where(q => q.Value != null)));
         }
 
         /// <summary>Reloads the current page from the server after the delay (milliseconds).</summary>

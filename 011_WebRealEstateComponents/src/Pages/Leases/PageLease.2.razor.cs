@@ -3,7 +3,6 @@ using DevExpress.Blazor;
 using FDM.RealEstate;
 using Microsoft.AspNetCore.Components;
 using WebCommon.Base;
-using Data.VO.Online.WebMenuVO;
 using Data.VO.RealEstate;
 using WebCommon.Services.Page;
 using Data.Localization;
@@ -61,7 +60,7 @@ namespace WebRealEstate.Components.Pages.Leases
                 }
 
                 await NavigationManager.NavigateToVoucher(
-                        Data.VO.Accounts.VoucherVO.VoucherKinds.CashReceipt,
+                        Data.VO.Accounts.VoucherVO.VoucherKinds.Receipt,
                         voucherProperty: realEstateSetting.VoucherProperty,
                         customerSupplier: Lease.Tenant,
                         account: Lease.TenantAccount,
@@ -72,7 +71,7 @@ namespace WebRealEstate.Components.Pages.Leases
             }
             catch (Exception ex)
             {
-                ShowException(ex, pageTitle: "Error");
+                ShowException(ex, title: "Error");
             }
         }
 
@@ -132,7 +131,7 @@ namespace WebRealEstate.Components.Pages.Leases
             }
             catch (Exception ex)
             {
-                ShowException(ex, pageTitle: "Error");
+                ShowException(ex, title: "Error");
             }
 
         }
@@ -180,7 +179,7 @@ namespace WebRealEstate.Components.Pages.Leases
             catch (Exception ex)
             {
 
-                ShowException(ex, pageTitle: "Error");
+                ShowException(ex, title: "Error");
             }
 
         }

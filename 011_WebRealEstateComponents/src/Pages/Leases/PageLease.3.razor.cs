@@ -1,6 +1,5 @@
 using WebCommon.Base;
 using WebCommon.Services.Page;
-using Data.Dto.RealEstate;
 using Data.VO.Online;
 using DevExpress.Blazor;
 using Microsoft.AspNetCore.Components;
@@ -10,11 +9,7 @@ using Data.VO.RealEstate;
 using Data.Localization;
 
 namespace WebRealEstate.Components.Pages.Leases {
-    [PageInfo(WebMenuVO.PageRoutes.PageLease)]
-    [Route("/RealEstate/Leases/Lease/{Id}")]
     public partial class PageLease : WebCommon.Base.PageBase {
-        LeaseVO Lease;
-
         /// <summary>
         /// Lease must be assigned before this renders, because reading Lease.LeaseUnits on a null
         /// Lease throws.

@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Web;
 using WebCommon.Services.Page;
-using WebSettings;
 using Data.VO.Accounts;
 using WebCommon.Services;
 
@@ -47,12 +46,12 @@ namespace WebRealEstate.Components.Pages.Leases
                     // This is a two-way binding: the inferred callback writes the typed value
                     // straight into Lease.Code. Number, note, insurance, other fee, management
                     // revenue and the tax percentages and amounts are bound the same way.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_18<global::System.String>(__builder5, 232, 233, global::Data.Localization.Resources.Code, 234, !IsCheckOut, 235, 6, 236, Lease.Code, 237, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Code = __value, Lease.Code)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.String>>(__builder5, 232, (233, "LabelText", global::Data.Localization.Resources.Code), (234, "Enabled", !IsCheckOut), (235, "ColSpanMd", 6), (236, "Value", Lease.Code), (237, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.String>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Code = __value, Lease.Code))));
                     // These markup strings are only whitespace between controls, but each still
                     // holds a sequence number. Removing one is fine as long as the remaining
                     // numbers stay unique.
                     __builder5.AddMarkupContent(238, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_19<global::System.Int32>(__builder5, 239, 240, global::Data.Localization.Resources.Number, 241, !IsCheckOut, 242, 6, 243, Lease.Number, 244, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Int32>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Number = __value, Lease.Number)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Int32>>(__builder5, 239, (240, "LabelText", global::Data.Localization.Resources.Number), (241, "Enabled", !IsCheckOut), (242, "ColSpanMd", 6), (243, "Value", Lease.Number), (244, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Int32>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Number = __value, Lease.Number))));
                     __builder5.AddMarkupContent(245, "\r\n\r\n                ");
                     __builder5.OpenComponent<global::WebControls.Controls.WebDxDateEdit<global::System.DateTime>>(246);
                     __builder5.AddComponentParameter(247, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.ContractDate));
@@ -132,11 +131,11 @@ namespace WebRealEstate.Components.Pages.Leases
                     __builder5.AddMarkupContent(298, "\r\n                ");
                     // Days left gets no change callback, so it only shows Lease.DaysLeft as it
                     // stood at render time.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_20<global::System.Int32>(__builder5, 299, 300, global::Data.Localization.Resources.DaysLeft, 301, Lease.DaysLeft, 302, 6, 303, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Int32>>(__builder5, 299, (300, "LabelText", global::Data.Localization.Resources.DaysLeft), (301, "Value", Lease.DaysLeft), (302, "ColSpanMd", 6), (303, "ReadOnly", true));
                     __builder5.AddMarkupContent(304, "\r\n\r\n                ");
                     // The status combo gets no change callback and no enabled flag, so a pick here
                     // is not written to Lease.Status.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxComboBox_21<global::Data.VO.RealEstate.LeaseVO.Statuses>(__builder5, 305, 306, global::Data.Localization.Resources.LeaseStatus, 307, global::Data.CommonMethods.CommonMethod.GetEnumClassList<global::Data.VO.RealEstate.LeaseVO.Statuses>(), 308, "Value", 309, Lease.Status, 310, 6);
+                    AddEditor<WebControls.Controls.WebDxComboBox<global::Data.VO.RealEstate.LeaseVO.Statuses>>(__builder5, 305, (306, "LabelText", global::Data.Localization.Resources.LeaseStatus), (307, "Data", global::Data.CommonMethods.CommonMethod.GetEnumClassList<global::Data.VO.RealEstate.LeaseVO.Statuses>()), (308, "ValueFieldName", "Value"), (309, "Value", Lease.Status), (310, "ColSpanMd", 6));
                     __builder5.AddMarkupContent(311, "\r\n\r\n                ");
                     __builder5.OpenComponent<global::WebControls.Controls.WebDxMemo>(312);
                     __builder5.AddComponentParameter(313, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.Note));
@@ -158,7 +157,7 @@ namespace WebRealEstate.Components.Pages.Leases
                     __builder5.AddComponentParameter(324, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.DailyFee));
                     __builder5.AddComponentParameter(325, "Value", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Decimal>(Lease.DailyRentalFee));
                     // The daily fee and the rental value route through their own handlers,
-                    // tbDailyRentalFee_ValueChanged and RentalValue_ValueChanged. Insurance and
+                    // tbDailyRentalFee_ValueChanged and CalculateDailyRentalFeeCompletedAsync. Insurance and
                     // other fee below instead assign Lease directly.
                     __builder5.AddComponentParameter(326, "ValueChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<decimal>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<decimal>(this, tbDailyRentalFee_ValueChanged)));
                     __builder5.AddComponentParameter(327, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
@@ -168,12 +167,12 @@ namespace WebRealEstate.Components.Pages.Leases
                     __builder5.OpenComponent<global::WebControls.Controls.WebDxTextBox<global::System.Decimal>>(330);
                     __builder5.AddComponentParameter(331, "LabelText", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.String>(global::Data.Localization.Resources.RentalValue));
                     __builder5.AddComponentParameter(332, "Value", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<global::System.Decimal>(Lease.RentalValue));
-                    __builder5.AddComponentParameter(333, "ValueChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<decimal>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<decimal>(this, RentalValue_ValueChanged)));
+                    __builder5.AddComponentParameter(333, "ValueChanged", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<EventCallback<decimal>>(Microsoft.AspNetCore.Components.EventCallback.Factory.Create<decimal>(this, CalculateDailyRentalFeeCompletedAsync)));
                     __builder5.AddComponentParameter(334, "Enabled", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Boolean>(!IsCheckOut));
                     __builder5.AddComponentParameter(335, "ColSpanMd", (object)global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.TypeCheck<System.Int32>(6));
                     __builder5.CloseComponent();
                     __builder5.AddMarkupContent(336, "\r\n\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_22<global::System.Decimal>(__builder5, 337, 338, global::Data.Localization.Resources.Insurance, 339, !IsCheckOut, 340, 6, 341, Lease.Insurance, 342, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Insurance = __value, Lease.Insurance)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 337, (338, "LabelText", global::Data.Localization.Resources.Insurance), (339, "Enabled", !IsCheckOut), (340, "ColSpanMd", 6), (341, "Value", Lease.Insurance), (342, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Insurance = __value, Lease.Insurance))));
                     __builder5.AddMarkupContent(343, "\r\n                ");
                     // This box is built through named locals for its sequence numbers and flags.
                     // The numbers still follow the literal run of 344 to 350 around it, and must
@@ -185,25 +184,25 @@ namespace WebRealEstate.Components.Pages.Leases
                     int enabledSequence = 346;
                     bool enabled = !IsCheckOut;
                     int fixedSequence = 347;
-                    // Each ?. step yields null when Lease, its RealEstateUnit or that unit's
-                    // RealEstate is null. GetValueOrDefault then passes false, so a lease with no
-                    // linked real estate gives the box false rather than null.
-                    bool? revenueFixed = Lease?.RealEstateUnit?.RealEstate?.ManagementRevenueFxied;
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_23<System.Decimal>(builder, componentSequence, labelSequence, labelText, enabledSequence, enabled, fixedSequence, revenueFixed.GetValueOrDefault(), 348, 6, 349, Lease.ManagementRevenueValue, 350, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementRevenueValue = __value, Lease.ManagementRevenueValue)));
+                    // A fixed management revenue (the real estate's Fixed kind) is read-only. Each
+                    // ?. step yields null when Lease, its RealEstateUnit or that unit's RealEstate
+                    // is null, which is not Fixed, so a lease with no linked real estate gives false.
+                    bool? revenueFixed = Lease?.RealEstateUnit?.RealEstate?.ManagementRevenueKind == RealEstateVO.ManagementRevenueKinds.Fixed;
+                    AddEditor<WebControls.Controls.WebDxTextBox<System.Decimal>>(builder, componentSequence, (labelSequence, "LabelText", labelText), (enabledSequence, "Enabled", enabled), (fixedSequence, "ReadOnly", revenueFixed.GetValueOrDefault()), (348, "ColSpanMd", 6), (349, "Value", Lease.ManagementRevenueValue), (350, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementRevenueValue = __value, Lease.ManagementRevenueValue))));
                     __builder5.AddMarkupContent(351, "\r\n\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_24<global::System.Decimal>(__builder5, 352, 353, global::Data.Localization.Resources.OtherFee, 354, !IsCheckOut, 355, 6, 356, Lease.OtherFee, 357, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.OtherFee = __value, Lease.OtherFee)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 352, (353, "LabelText", global::Data.Localization.Resources.OtherFee), (354, "Enabled", !IsCheckOut), (355, "ColSpanMd", 6), (356, "Value", Lease.OtherFee), (357, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.OtherFee = __value, Lease.OtherFee))));
                     __builder5.AddMarkupContent(358, "\r\n                ");
                     // The final total through the remaining balance are display-only. None has a
                     // change callback, so they show whatever Lease holds when the form renders.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_25<global::System.Decimal>(__builder5, 359, 360, global::Data.Localization.Resources.FinalTotal, 361, Lease.FinalTotal, 362, 6, 363, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 359, (360, "LabelText", global::Data.Localization.Resources.FinalTotal), (361, "Value", Lease.FinalTotal), (362, "ColSpanMd", 6), (363, "ReadOnly", true));
                     __builder5.AddMarkupContent(364, "\r\n\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_26<global::System.Decimal>(__builder5, 365, 366, global::Data.Localization.Resources.TotalIncTax, 367, Lease.FinalTotalIncludingTax, 368, 6, 369, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 365, (366, "LabelText", global::Data.Localization.Resources.TotalIncTax), (367, "Value", Lease.FinalTotalIncludingTax), (368, "ColSpanMd", 6), (369, "ReadOnly", true));
                     __builder5.AddMarkupContent(370, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_27<global::System.Decimal>(__builder5, 371, 372, global::Data.Localization.Resources.PaymentTotal, 373, Lease.PaymentTotal, 374, 6, 375, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 371, (372, "LabelText", global::Data.Localization.Resources.PaymentTotal), (373, "Value", Lease.PaymentTotal), (374, "ColSpanMd", 6), (375, "ReadOnly", true));
                     __builder5.AddMarkupContent(376, "\r\n\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_28<global::System.Decimal>(__builder5, 377, 378, global::Data.Localization.Resources.ActualRental, 379, Lease.ActualRentalValue, 380, 6, 381, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 377, (378, "LabelText", global::Data.Localization.Resources.ActualRental), (379, "Value", Lease.ActualRentalValue), (380, "ColSpanMd", 6), (381, "ReadOnly", true));
                     __builder5.AddMarkupContent(382, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_29<global::System.Decimal>(__builder5, 383, 384, global::Data.Localization.Resources.RemainingBalance, 385, Lease.BalanceRemaining, 386, 6, 387, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 383, (384, "LabelText", global::Data.Localization.Resources.RemainingBalance), (385, "Value", Lease.BalanceRemaining), (386, "ColSpanMd", 6), (387, "ReadOnly", true));
                 }
                 ));
                 __builder4.CloseComponent();
@@ -216,15 +215,15 @@ namespace WebRealEstate.Components.Pages.Leases
                     // The property tax selector is enabled only before check-out and when the unit
                     // type's TaxKind is not IRP. If RealEstateUnit or UnitType is null, the
                     // comparison is null != IRP, which is true, so the selector stays enabled.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxButtonSelect_30<global::Data.VO.Accounts.TaxVO>(__builder5, 393, 394, global::Data.Localization.Resources.Tax, 395, global::Data.VO.Commons.SearchKinds.Taxes, 396, Lease.PropertyTax, 397, !IsCheckOut && Lease.RealEstateUnit?.UnitType?.TaxKind != Data.VO.RealEstate.RealEstateTemplateVO.TaxKinds.IRP, 398, 12);
+                    AddEditor<WebCommon.Controls.WebDxButtonSelect<global::Data.VO.Accounts.TaxVO>>(__builder5, 393, (394, "LabelText", global::Data.Localization.Resources.Tax), (395, "SearchKind", global::Data.VO.Commons.SearchKinds.Vat), (396, "Model", Lease.PropertyTax), (397, "Enabled", !IsCheckOut && Lease.RealEstateUnit?.UnitType?.TaxKind != Data.VO.RealEstate.RealEstateTemplateVO.TaxKinds.IRP), (398, "ColSpanMd", 12));
                     __builder5.AddMarkupContent(399, "\r\n                ");
                     // This box uses the same enable rule as the selector above. Keep the two
                     // conditions in step when changing either one.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_31<global::System.Decimal>(__builder5, 400, 401, global::Data.Localization.Resources.TaxPercentage, 402, !IsCheckOut && Lease.RealEstateUnit?.UnitType?.TaxKind != Data.VO.RealEstate.RealEstateTemplateVO.TaxKinds.IRP, 403, 12, 404, Lease.PropertyTaxPercentage, 405, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.PropertyTaxPercentage = __value, Lease.PropertyTaxPercentage)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 400, (401, "LabelText", global::Data.Localization.Resources.TaxPercentage), (402, "Enabled", !IsCheckOut && Lease.RealEstateUnit?.UnitType?.TaxKind != Data.VO.RealEstate.RealEstateTemplateVO.TaxKinds.IRP), (403, "ColSpanMd", 12), (404, "Value", Lease.PropertyTaxPercentage), (405, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.PropertyTaxPercentage = __value, Lease.PropertyTaxPercentage))));
                     __builder5.AddMarkupContent(406, "\r\n                ");
                     // The amount box checks only IsCheckOut and not TaxKind, so it follows a
                     // different enable rule from the selector and percentage above it.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_32<global::System.Decimal>(__builder5, 407, 408, global::Data.Localization.Resources.TaxAmount, 409, !IsCheckOut, 410, 12, 411, Lease.PropertyTaxAmount, 412, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.PropertyTaxAmount = __value, Lease.PropertyTaxAmount)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 407, (408, "LabelText", global::Data.Localization.Resources.TaxAmount), (409, "Enabled", !IsCheckOut), (410, "ColSpanMd", 12), (411, "Value", Lease.PropertyTaxAmount), (412, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.PropertyTaxAmount = __value, Lease.PropertyTaxAmount))));
                 }
                 ));
                 __builder4.CloseComponent();
@@ -236,17 +235,29 @@ namespace WebRealEstate.Components.Pages.Leases
                 {
                     // Management tax has no TaxKind rule: its selector, percentage and amount
                     // follow only IsCheckOut.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxButtonSelect_33<global::Data.VO.Accounts.TaxVO>(__builder5, 418, 419, global::Data.Localization.Resources.Tax, 420, global::Data.VO.Commons.SearchKinds.Taxes, 421, Lease.ManagementTax, 422, !IsCheckOut, 423, 12);
+                    AddEditor<WebCommon.Controls.WebDxButtonSelect<global::Data.VO.Accounts.TaxVO>>(__builder5, 418, (419, "LabelText", global::Data.Localization.Resources.Tax), (420, "SearchKind", global::Data.VO.Commons.SearchKinds.Vat), (421, "Model", Lease.ManagementTax), (422, "Enabled", !IsCheckOut), (423, "ColSpanMd", 12));
                     __builder5.AddMarkupContent(424, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_34<global::System.Decimal>(__builder5, 425, 426, global::Data.Localization.Resources.TaxPercentage, 427, !IsCheckOut, 428, 12, 429, Lease.ManagementTaxPercentage, 430, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementTaxPercentage = __value, Lease.ManagementTaxPercentage)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 425, (426, "LabelText", global::Data.Localization.Resources.TaxPercentage), (427, "Enabled", !IsCheckOut), (428, "ColSpanMd", 12), (429, "Value", Lease.ManagementTaxPercentage), (430, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementTaxPercentage = __value, Lease.ManagementTaxPercentage))));
                     __builder5.AddMarkupContent(431, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_35<global::System.Decimal>(__builder5, 432, 433, global::Data.Localization.Resources.TaxAmount, 434, !IsCheckOut, 435, 12, 436, Lease.ManagementTaxAmount, 437, Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementTaxAmount = __value, Lease.ManagementTaxAmount)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 432, (433, "LabelText", global::Data.Localization.Resources.TaxAmount), (434, "Enabled", !IsCheckOut), (435, "ColSpanMd", 12), (436, "Value", Lease.ManagementTaxAmount), (437, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementTaxAmount = __value, Lease.ManagementTaxAmount))));
                 }
                 ));
                 __builder4.CloseComponent();
             }
             ));
             __builder3.CloseComponent();
+        }
+
+        /// <summary>
+        /// Adds one editor of the lease forms with its parameters, each given with its own fixed
+        /// sequence number, in the order the form lists them.
+        /// </summary>
+        private static void AddEditor<TComponent>(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder, int sequence, params (int Sequence, string Name, object Value)[] parameters) where TComponent : IComponent
+        {
+            builder.OpenComponent<TComponent>(sequence);
+            foreach (var (parameterSequence, name, value) in parameters)
+                builder.AddComponentParameter(parameterSequence, name, value);
+            builder.CloseComponent();
         }
     }
 }

@@ -2,7 +2,6 @@ using DevExpress.Blazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Data.VO.Commons;
-using WebCommon.Services.Modals;
 using Data.Localization;
 
 namespace WebRealEstate.Components.Pages.Leases {
@@ -54,22 +53,22 @@ namespace WebRealEstate.Components.Pages.Leases {
                     __builder5.AddMarkupContent(886, "\r\n                ");
                     // Fields with no change callback only display Lease values. Nothing typed into
                     // them is written back.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_61<decimal>(__builder5, 887, 888, Resources.DailyRentalFee, 889, Lease.DailyRentalFee, 890, 6, 891, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 887, (888, "LabelText", Resources.DailyRentalFee), (889, "Value", Lease.DailyRentalFee), (890, "ColSpanMd", 6), (891, "ReadOnly", true));
                     __builder5.AddMarkupContent(892, "\r\n\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_62<int>(__builder5, 893, 894, Resources.DaysNumber, 895, Lease.DaysNumberActual, 896, 6, 897, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<int>>(__builder5, 893, (894, "LabelText", Resources.DaysNumber), (895, "Value", Lease.DaysNumberActual), (896, "ColSpanMd", 6), (897, "ReadOnly", true));
                     __builder5.AddMarkupContent(898, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_63<decimal>(__builder5, 899, 900, Resources.RentalTotal, 901, Lease.ActualTotalRental, 902, 6, 903, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 899, (900, "LabelText", Resources.RentalTotal), (901, "Value", Lease.ActualTotalRental), (902, "ColSpanMd", 6), (903, "ReadOnly", true));
                     __builder5.AddMarkupContent(904, "\r\n\r\n                ");
                     // The binding only assigns Lease.Discount. No total is recalculated here, so
                     // SubTotal and the balances keep their previous values until they are
                     // recomputed elsewhere.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_64<decimal>(__builder5, 905, 906, Resources.Discount, 907, !IsCheckOut, 908, 6, 909, Lease.Discount, 910, EventCallback.Factory.Create<decimal>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Discount = __value, Lease.Discount)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 905, (906, "LabelText", Resources.Discount), (907, "Enabled", !IsCheckOut), (908, "ColSpanMd", 6), (909, "Value", Lease.Discount), (910, "ValueChanged", EventCallback.Factory.Create<decimal>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Discount = __value, Lease.Discount))));
                     __builder5.AddMarkupContent(911, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_65<decimal>(__builder5, 912, 913, Resources.OtherCharge, 914, !IsCheckOut, 915, 6, 916, Lease.CheckOutChargeDays, 917, EventCallback.Factory.Create<decimal>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.CheckOutChargeDays = __value, Lease.CheckOutChargeDays)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 912, (913, "LabelText", Resources.OtherCharge), (914, "Enabled", !IsCheckOut), (915, "ColSpanMd", 6), (916, "Value", Lease.CheckOutChargeDays), (917, "ValueChanged", EventCallback.Factory.Create<decimal>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.CheckOutChargeDays = __value, Lease.CheckOutChargeDays))));
                     __builder5.AddMarkupContent(918, "\r\n\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_66<decimal>(__builder5, 919, 920, Resources.ChargeDays, 921, !IsCheckOut, 922, 6, 923, Lease.CheckOutChargeDays, 924, EventCallback.Factory.Create<decimal>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.CheckOutChargeDays = __value, Lease.CheckOutChargeDays)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 919, (920, "LabelText", Resources.ChargeDays), (921, "Enabled", !IsCheckOut), (922, "ColSpanMd", 6), (923, "Value", Lease.CheckOutChargeDays), (924, "ValueChanged", EventCallback.Factory.Create<decimal>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.CheckOutChargeDays = __value, Lease.CheckOutChargeDays))));
                     __builder5.AddMarkupContent(925, "\r\n\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_67<decimal>(__builder5, 926, 927, Resources.SubTotal, 928, Lease.SubTotal, 929, 6, 930, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 926, (927, "LabelText", Resources.SubTotal), (928, "Value", Lease.SubTotal), (929, "ColSpanMd", 6), (930, "ReadOnly", true));
                     __builder5.AddMarkupContent(931, "\r\n                ");
                     __builder5.OpenComponent<WebControls.Controls.WebDxCheckBox>(932);
                     __builder5.AddComponentParameter(933, "LabelText", Resources.IsTaxRefund);
@@ -83,11 +82,11 @@ namespace WebRealEstate.Components.Pages.Leases {
                     __builder5.AddMarkupContent(938, "\r\n\r\n                ");
                     // LeaseTotal shows RentalValue, the same value
                     // CalculateDailyRentalFeeCompletedAsync sets before recomputing the daily fee.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_68<decimal>(__builder5, 939, 940, Resources.LeaseTotal, 941, Lease.RentalValue, 942, 6, 943, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 939, (940, "LabelText", Resources.LeaseTotal), (941, "Value", Lease.RentalValue), (942, "ColSpanMd", 6), (943, "ReadOnly", true));
                     __builder5.AddMarkupContent(944, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_69<decimal>(__builder5, 945, 946, Resources.Balance, 947, Lease.BalanceCheckOut, 948, 6, 949, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 945, (946, "LabelText", Resources.Balance), (947, "Value", Lease.BalanceCheckOut), (948, "ColSpanMd", 6), (949, "ReadOnly", true));
                     __builder5.AddMarkupContent(950, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_70<decimal>(__builder5, 951, 952, Resources.BalanceNet, 953, Lease.BalanceCheckOutNet, 954, 6, 955, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 951, (952, "LabelText", Resources.BalanceNet), (953, "Value", Lease.BalanceCheckOutNet), (954, "ColSpanMd", 6), (955, "ReadOnly", true));
                     __builder5.AddMarkupContent(956, "\r\n\r\n                ");
                     __builder5.OpenComponent<WebControls.Controls.WebDxMemo>(957);
                     __builder5.AddComponentParameter(958, "LabelText", Resources.Note);
@@ -104,7 +103,7 @@ namespace WebRealEstate.Components.Pages.Leases {
                 __builder4.AddAttribute(966, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
                     // The return amount stays editable only before check-out and while the
                     // insurance is not yet marked as returned. Ticking the box locks the amount.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_71<decimal>(__builder5, 967, 968, Resources.InsuranceReturn, 969, !IsCheckOut && !Lease.IsInsuranceReturn, 970, 6, 971, Lease.InsuranceReturn, 972, EventCallback.Factory.Create<decimal>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.InsuranceReturn = __value, Lease.InsuranceReturn)));
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 967, (968, "LabelText", Resources.InsuranceReturn), (969, "Enabled", !IsCheckOut && !Lease.IsInsuranceReturn), (970, "ColSpanMd", 6), (971, "Value", Lease.InsuranceReturn), (972, "ValueChanged", EventCallback.Factory.Create<decimal>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.InsuranceReturn = __value, Lease.InsuranceReturn))));
                     __builder5.AddMarkupContent(973, "\r\n                ");
                     __builder5.OpenComponent<WebControls.Controls.WebDxCheckBox>(974);
                     __builder5.AddComponentParameter(975, "LabelText", Resources.IsInsuranceReturn);
@@ -123,9 +122,9 @@ namespace WebRealEstate.Components.Pages.Leases {
                     // Shows "name, percentage", for example "VAT, 15" for a tax named VAT at 15.
                     // It is an empty string when no property tax is set, which avoids
                     // dereferencing a null PropertyTax.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_72<string>(__builder5, 985, 986, Resources.Tax, 987, Lease.PropertyTax != null ? $"{Lease.PropertyTax.Name}, {Lease.PropertyTaxPercentage}" : "", 988, 12, 989, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<string>>(__builder5, 985, (986, "LabelText", Resources.Tax), (987, "Value", Lease.PropertyTax != null ? $"{Lease.PropertyTax.Name}, {Lease.PropertyTaxPercentage}" : ""), (988, "ColSpanMd", 12), (989, "ReadOnly", true));
                     __builder5.AddMarkupContent(990, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_73<decimal>(__builder5, 991, 992, Resources.TaxRefund, 993, Lease.PropertyTaxRefund, 994, 12, 995, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 991, (992, "LabelText", Resources.TaxRefund), (993, "Value", Lease.PropertyTaxRefund), (994, "ColSpanMd", 12), (995, "ReadOnly", true));
                 }));
                 __builder4.CloseComponent();
                 __builder4.AddMarkupContent(996, "\r\n\r\n            ");
@@ -135,9 +134,9 @@ namespace WebRealEstate.Components.Pages.Leases {
                 __builder4.AddAttribute(1000, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
                     // The same format as the property tax line. It is empty when ManagementTax is
                     // null.
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_74<string>(__builder5, 1001, 1002, Resources.Tax, 1003, Lease.ManagementTax != null ? $"{Lease.ManagementTax.Name}, {Lease.ManagementTaxPercentage}" : "", 1004, 12, 1005, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<string>>(__builder5, 1001, (1002, "LabelText", Resources.Tax), (1003, "Value", Lease.ManagementTax != null ? $"{Lease.ManagementTax.Name}, {Lease.ManagementTaxPercentage}" : ""), (1004, "ColSpanMd", 12), (1005, "ReadOnly", true));
                     __builder5.AddMarkupContent(1006, "\r\n                ");
-                    __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_75<decimal>(__builder5, 1007, 1008, Resources.TaxRefund, 1009, Lease.ManagementTaxRefund, 1010, 12, 1011, true);
+                    AddEditor<WebControls.Controls.WebDxTextBox<decimal>>(__builder5, 1007, (1008, "LabelText", Resources.TaxRefund), (1009, "Value", Lease.ManagementTaxRefund), (1010, "ColSpanMd", 12), (1011, "ReadOnly", true));
                 }));
                 __builder4.CloseComponent();
                 // The voucher group is rendered only when a check-out voucher exists. The lambdas
@@ -148,10 +147,10 @@ namespace WebRealEstate.Components.Pages.Leases {
                     __builder4.AddComponentParameter(1013, "Caption", Resources.EntryVoucher);
                     __builder4.AddComponentParameter(1014, "ColSpanMd", 12);
                     __builder4.AddAttribute(1015, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder5) => {
-                        __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_76<int>(__builder5, 1016, 1017, Resources.CheckOut, 1018, Lease.EntryVoucherCheckOut.Code, 1019, 6, 1020, true);
+                        AddEditor<WebControls.Controls.WebDxTextBox<int>>(__builder5, 1016, (1017, "LabelText", Resources.CheckOut), (1018, "Value", Lease.EntryVoucherCheckOut.Code), (1019, "ColSpanMd", 6), (1020, "ReadOnly", true));
                         __builder5.AddMarkupContent(1021, "\r\n                    ");
                         // The date is formatted with the current culture's short date pattern.
-                        __Blazor.WebRealEstate.Components.Pages.Leases.PageLease.TypeInference.CreateWebDxTextBox_77<string>(__builder5, 1022, 1023, Resources.VoucherDate, 1024, Lease.EntryVoucherCheckOut.VoucherDate.ToShortDateString(), 1025, 6, 1026, true);
+                        AddEditor<WebControls.Controls.WebDxTextBox<string>>(__builder5, 1022, (1023, "LabelText", Resources.VoucherDate), (1024, "Value", Lease.EntryVoucherCheckOut.VoucherDate.ToShortDateString()), (1025, "ColSpanMd", 6), (1026, "ReadOnly", true));
                         __builder5.AddMarkupContent(1027, "\r\n\r\n                    ");
                         __builder5.OpenComponent<DxFormLayoutItem>(1028);
                         __builder5.AddComponentParameter(1029, "ColSpanMd", 12);
@@ -163,8 +162,8 @@ namespace WebRealEstate.Components.Pages.Leases {
                             __builder6.AddComponentParameter(1035, "IconCssClass", "fa-jelly fa-solid fa-eye");
                             __builder6.AddComponentParameter(1036, "Text", Resources.View);
                             // View is enabled only for a saved lease (non-empty Id) whose status
-                            // is NoCheckOut.
-                            __builder6.AddComponentParameter(1037, "Enabled", Lease != null && Lease.Id != Guid.Empty && Lease.Status == Data.VO.RealEstate.LeaseVO.Statuses.NoCheckOut);
+                            // is Running.
+                            __builder6.AddComponentParameter(1037, "Enabled", Lease != null && Lease.Id != Guid.Empty && Lease.Status == Data.VO.RealEstate.LeaseVO.Statuses.Running);
                             __builder6.AddComponentParameter(1038, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, ShowVoucherDetails));
                             __builder6.CloseComponent();
                         }));
@@ -202,15 +201,5 @@ namespace WebRealEstate.Components.Pages.Leases {
             __builder3.CloseComponent();
         }
         #endregion
-
-        /// <summary>
-        /// Records which voucher grid holds the focused row. None is 0, the enum's default, so an
-        /// unassigned value reads as None.
-        /// </summary>
-        private enum VoucherGridFocusedRow {
-            None = 0,
-            VoucherCashGrid = 1,
-            VoucherChequeGrid = 2,
-        }
     }
 }

@@ -16,7 +16,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using WebAccounting.Accounts.Vouchers.Dialogs;
 using WebCommon.Base;
 using WebCommon.Extinctions;
 using WebCommon.Services.Page;
@@ -27,7 +26,7 @@ using static Data.VO.Online.WebMenuVO;
 
 namespace WebRealEstate.Components.Pages.Leases
 {
-    [PageInfo(Data.VO.Online.WebMenuVO.PageRoutes.PageLease)]
+    [PageInfo(Data.VO.Online.WebMenuVO.PageRoutes.Lease)]
     [Route("/RealEstate/Leases/Lease/{Id}")]
     public partial class PageLease : PageBase
     {
@@ -40,14 +39,14 @@ namespace WebRealEstate.Components.Pages.Leases
         {
             get
             {
-                return Lease?.Status==LeaseVO.Statuses.CheckedOut;
+                return Lease?.Status==LeaseVO.Statuses.Finished;
             }
         }
         private bool IsInprogress
         {
             get
             {
-                return Lease?.Status == LeaseVO.Statuses.InProgress;
+                return Lease?.Status == LeaseVO.Statuses.Inprogress;
             }
         }
 
@@ -160,7 +159,7 @@ namespace WebRealEstate.Components.Pages.Leases
                         }
                         else
                         {
-                            NavigateTo(PageRoutes.PageLeaseRequests);
+                            NavigateTo(PageRoutes.LeaseRequest);
                         }
                     }
                     else
@@ -172,7 +171,7 @@ namespace WebRealEstate.Components.Pages.Leases
             }
             // A checked-out lease is read-only here, so Save stays disabled for it, both after a
             // fresh load and after an in-place check-out.
-            ToolStripCard[ToolStrip.ToolStripButtonType.Save].Enabled = !(Lease.Status == LeaseVO.Statuses.CheckedOut);
+            ToolStripCard[ToolStrip.ToolStripButtonType.Save].Enabled = !(Lease.Status == LeaseVO.Statuses.Finished);
             // An open lease with no check-out date defaults to its end date, so the check-out form
             // starts on the contract end.
             Lease.CheckOutDate ??= Lease.EndDate;
@@ -221,7 +220,7 @@ namespace WebRealEstate.Components.Pages.Leases
                 return;
 
             var id = await _fdm.GetDefaultMaintenanceRequestPropertyId();
-            var route = RouteManager.GetRouteNew(PageRoutes.PageMaintenanceRequest, id);
+            var route = RouteManager.GetRouteNew(PageRoutes.MaintenanceRequest, id);
             var newLink = Microsoft.AspNetCore.WebUtilities.QueryHelpers.AddQueryString(route,
                 new Dictionary<string, string>() { { "Lease", Lease.Id.ToString() }
                     , { "Unit", Lease.RealEstateUnit.Id.ToString() },
@@ -244,7 +243,7 @@ namespace WebRealEstate.Components.Pages.Leases
                         // An unsaved lease has nothing to delete. After deleting, the page goes to
                         // a blank lease route.
                         string msg = await _fdm.Delete(Lease);
-                        NavigateTo(PageRoutes.PageLease);
+                        NavigateTo(PageRoutes.Lease);
                         ShowMessage(msg);
                         break;
                     case ToolStrip.ToolStripButtonType.Print:
@@ -253,7 +252,7 @@ namespace WebRealEstate.Components.Pages.Leases
                     case ToolStrip.ToolStripButtonType.Save:
                         string saveMsg = await _fdm.Persist(Lease).ShowProcessing(this);
                         ShowMessage(saveMsg);
-                        await UpdateBrowserUrl(PageRoutes.PageLease, Lease.Id);
+                        await UpdateBrowserUrl(PageRoutes.Lease, Lease.Id);
                         StateHasChanged();
                         // After a save, the lease is fetched again so the page shows the stored
                         // state, including its new Id and codes.
@@ -295,7 +294,7 @@ namespace WebRealEstate.Components.Pages.Leases
                 var lease=Lease.EntityClone();
                 string msg = await _fdm.CreateLease(lease);
                 Lease = lease;
-                await UpdateBrowserUrl(PageRoutes.PageLease,Lease.Id==Guid.Empty?null:Lease.Id);
+                await UpdateBrowserUrl(PageRoutes.Lease,Lease.Id==Guid.Empty?null:Lease.Id);
                 ShowMessage(msg);
                 await beginEdit(true);
             }
@@ -309,7 +308,7 @@ namespace WebRealEstate.Components.Pages.Leases
             try
             {
                 Lease = await _fdm.RenewLease(Lease);
-                await UpdateBrowserUrl(PageRoutes.PageLease, Lease.Id == Guid.Empty ? null : Lease.Id);
+                await UpdateBrowserUrl(PageRoutes.Lease, Lease.Id == Guid.Empty ? null : Lease.Id);
                 // A renewal displays the lease returned by RenewLease without fetching it again.
                 // beginEdit only recalculates the figures and refreshes the toolbar.
                 await beginEdit();
@@ -334,7 +333,7 @@ namespace WebRealEstate.Components.Pages.Leases
                     return;
 
                 msg = await _fdm.CheckOutLease(this.Lease);
-                await UpdateBrowserUrl(PageRoutes.PageLease, Lease.Id);
+                await UpdateBrowserUrl(PageRoutes.Lease, Lease.Id);
                 ToolStripCard[ToolStrip.ToolStripButtonType.Save].Enabled=false;
                 ShowMessage(msg);
             }
@@ -408,8 +407,8 @@ namespace WebRealEstate.Components.Pages.Leases
             if (Lease.RealEstateUnit == null || Lease.RealEstateUnit.RealEstate == null)
                 return;
 
-            await readLeasePropertyTax(Lease.RealEstateUnit.RealEstate.PropertyTax);
-            await readLeaseManagementTax(Lease.RealEstateUnit.RealEstate.ManagementTax);
+            await readLeasePropertyTax(Lease.RealEstateUnit.RealEstate.PropertySaleTaxItem);
+            await readLeaseManagementTax(Lease.RealEstateUnit.RealEstate.ManagementSaleTaxItem);
         }
         async Task readLeaseManagementTax(TaxVO managementTax)
         {
@@ -470,9 +469,9 @@ namespace WebRealEstate.Components.Pages.Leases
             Lease.Vouchers?.UnproxyList();
             // Insurance is kept only on check-in leases, or on renewals where the previous
             // insurance is being returned. Every other lease kind has it forced to 0.
-            if (Lease.Kind != LeaseVO.Kinds.CheckIn)
+            if (Lease.Kind != LeaseVO.Kinds.New)
             {
-                if (Lease.Kind != LeaseVO.Kinds.Renewal || !Lease.IsPreviousInsuranceReturn)
+                if (Lease.Kind != LeaseVO.Kinds.Renew || !Lease.IsPreviousInsuranceReturn)
                     Lease.Insurance = 0;
             }
             Lease.UnearnedRevenueAmount = await _fdm.GetUnearnedRevenueAmount(Lease);
@@ -718,8 +717,8 @@ namespace WebRealEstate.Components.Pages.Leases
                 if (realEstateSetting==null)
                     realEstateSetting= await _fdm.GetRealEstateSetting();
                 var id=realEstateSetting.VoucherProperty?.Id ??
-                    await _fdm.GetVoucherPropertyDefaultId(VoucherVO.VoucherKinds.Cash);
-                ReceiveVoucherPermission =await new WebMenuFDM().GetOnlineUserWebMenuBy(PageRoutes.PageReceiveVoucher,id.ToString());
+                    await _fdm.GetVoucherPropertyDefaultId(VoucherVO.VoucherKinds.Receipt);
+                ReceiveVoucherPermission =await new WebMenuFDM().GetOnlineUserWebMenuBy(PageRoutes.Voucher,id.ToString());
             }
             catch (Exception e)
             {

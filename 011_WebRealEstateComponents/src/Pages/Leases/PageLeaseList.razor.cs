@@ -12,14 +12,12 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.WebUtilities;
 using WebCommon.Base;
 using WebCommon.Controls;
-using WebCommon.Controls.Card;
 using WebCommon.Extinctions;
 using WebCommon.Services.Page;
 using WebControls.Base;
 using WebControls.Controls.Card;
 using WebControls.Controls.Grid;
 using WebControls.Controls.ToolStrip;
-using IProgressNotifier = WebCommon.Services.Page.IProgressNotifier;
 using PageRoutes = Data.VO.Online.WebMenuVO.PageRoutes;
 using ToolStripModes = WebControls.Controls.ToolStrip.WebToolStripFilters.ToolStripModes;
 
@@ -417,7 +415,7 @@ namespace WebRealEstate.Components.Pages.Leases
 
             // The lease must carry its unit and its tenant, because both ids are read here.
             string url = QueryHelpers.AddQueryString(
-                RouteManager.GetRouteNew(PageRoutes.AddMaintenanceRequestList,MaintenanceRequestPropertyId),
+                RouteManager.GetRouteNew(PageRoutes.MaintenanceRequest,MaintenanceRequestPropertyId),
                 new Dictionary<string, string>
                 {
                     { "Lease", lease.Id.ToString() },

@@ -10,7 +10,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using WebCommon.Base;
 using WebCommon.Services;
-using WebCommon.Services.Auth;
+using WebCommon.Controls;
 using WebCommon.Services.Page;
 using WebControls.Controls;
 
@@ -239,7 +239,7 @@ namespace WebRealEstate.Components.Pages.Leases
         {
             builder.OpenComponent<WebDxButtonSelect<Data.VO.RealEstate.RealEstateUnitVO>>(63);
             builder.AddComponentParameter(64, "Caption", Data.Localization.Resources.Unit);
-            builder.AddComponentParameter(65, "SearchKind", Data.VO.Commons.SearchKinds.RealEstateUnit);
+            builder.AddComponentParameter(65, "SearchKind", Data.VO.Commons.SearchKinds.RealEstateUnitSub);
             builder.AddComponentParameter(66, "ColSpanMd", 6);
             builder.AddComponentParameter(67, "Value", LeaseRequest.RealEstateUnit);
             builder.AddComponentParameter(68, "ValueChanged", EventCallback.Factory.Create<Data.VO.RealEstate.RealEstateUnitVO>(this, value => LeaseRequest.RealEstateUnit = value));

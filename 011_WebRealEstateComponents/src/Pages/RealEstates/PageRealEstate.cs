@@ -225,7 +225,7 @@ namespace WebRealEstate.Components.Pages.RealEstates
                     AddComboBox(group, 3, Resources.Kind, KindsList, RealEstate.Kind, value => RealEstate.Kind = value);
                     AddTextBox(group, 4, Resources.LocalName, 6, RealEstate.LocalName, value => RealEstate.LocalName = value);
                     AddTextBox(group, 5, Resources.EnglishName, 6, RealEstate.EnglishName, value => RealEstate.EnglishName = value);
-                    AddButtonSelect(group, 6, Resources.Parent, SearchKinds.RealEstate, 12, RealEstate.Parent, value => RealEstate.Parent = value);
+                    AddButtonSelect(group, 6, Resources.Parent, SearchKinds.RealEstateMainSub, 12, RealEstate.Parent, value => RealEstate.Parent = value);
                 });
 
                 AddGroup(layout, 1, Resources.PropertyInformation, group =>
@@ -246,7 +246,7 @@ namespace WebRealEstate.Components.Pages.RealEstates
                     group.AddComponentParameter(10, "CheckedChanged", EventCallback.Factory.Create<bool>(this, value => RealEstate.CreateCostCenter = value));
                     group.CloseComponent();
 
-                    AddButtonSelect(group, 11, Resources.CostCenterMain, SearchKinds.CostCenter, 6, RealEstate.CostCenterMain, value => RealEstate.CostCenterMain = value);
+                    AddButtonSelect(group, 11, Resources.CostCenterMain, SearchKinds.CostCentersAll, 6, RealEstate.CostCenterMain, value => RealEstate.CostCenterMain = value);
                 });
 
                 AddGroup(layout, 2, Resources.ManagementRevenue, group =>
@@ -276,14 +276,14 @@ namespace WebRealEstate.Components.Pages.RealEstates
                 {
                     // These eight lookups all use DefaultAccount search; the item lookups below
                     // use Item search, and the last three use Tax search.
-                    AddButtonSelect(group, 0, Resources.PropertyOwner, SearchKinds.DefaultAccount, 6, RealEstate.PropertyOwner, value => RealEstate.PropertyOwner = value);
-                    AddButtonSelect(group, 1, Resources.PropertyRevenue, SearchKinds.DefaultAccount, 6, RealEstate.PropertyRevenue, value => RealEstate.PropertyRevenue = value);
-                    AddButtonSelect(group, 2, Resources.UnearnedRevenue, SearchKinds.DefaultAccount, 6, RealEstate.UnearnedRevenue, value => RealEstate.UnearnedRevenue = value);
-                    AddButtonSelect(group, 3, Resources.TenantInsurance, SearchKinds.DefaultAccount, 6, RealEstate.TenantInsurance, value => RealEstate.TenantInsurance = value);
-                    AddButtonSelect(group, 4, Resources.ManagementRevenue, SearchKinds.DefaultAccount, 6, RealEstate.ManagementRevenue, value => RealEstate.ManagementRevenue = value);
-                    AddButtonSelect(group, 5, Resources.ManagementUnearned, SearchKinds.DefaultAccount, 6, RealEstate.ManagementUnearned, value => RealEstate.ManagementUnearned = value);
-                    AddButtonSelect(group, 6, Resources.OtherRevenue, SearchKinds.DefaultAccount, 6, RealEstate.OtherRevenue, value => RealEstate.OtherRevenue = value);
-                    AddButtonSelect(group, 7, Resources.PropertyExpenses, SearchKinds.DefaultAccount, 6, RealEstate.PropertyExpenses, value => RealEstate.PropertyExpenses = value);
+                    AddButtonSelect(group, 0, Resources.PropertyOwner, SearchKinds.Accounts, 6, RealEstate.PropertyOwner, value => RealEstate.PropertyOwner = value);
+                    AddButtonSelect(group, 1, Resources.PropertyRevenue, SearchKinds.Accounts, 6, RealEstate.PropertyRevenue, value => RealEstate.PropertyRevenue = value);
+                    AddButtonSelect(group, 2, Resources.UnearnedRevenue, SearchKinds.Accounts, 6, RealEstate.UnearnedRevenue, value => RealEstate.UnearnedRevenue = value);
+                    AddButtonSelect(group, 3, Resources.TenantInsurance, SearchKinds.Accounts, 6, RealEstate.TenantInsurance, value => RealEstate.TenantInsurance = value);
+                    AddButtonSelect(group, 4, Resources.ManagementRevenue, SearchKinds.Accounts, 6, RealEstate.ManagementRevenue, value => RealEstate.ManagementRevenue = value);
+                    AddButtonSelect(group, 5, Resources.ManagementUnearned, SearchKinds.Accounts, 6, RealEstate.ManagementUnearned, value => RealEstate.ManagementUnearned = value);
+                    AddButtonSelect(group, 6, Resources.OtherRevenue, SearchKinds.Accounts, 6, RealEstate.OtherRevenue, value => RealEstate.OtherRevenue = value);
+                    AddButtonSelect(group, 7, Resources.PropertyExpenses, SearchKinds.Accounts, 6, RealEstate.PropertyExpenses, value => RealEstate.PropertyExpenses = value);
                 });
 
                 AddGroup(layout, 1, Resources.Items, group =>
@@ -296,9 +296,9 @@ namespace WebRealEstate.Components.Pages.RealEstates
                     AddButtonSelect(group, 5, Resources.ManagementUnearnedItem, SearchKinds.Item, 6, RealEstate.ManagementUnearnedItem, value => RealEstate.ManagementUnearnedItem = value);
                     AddButtonSelect(group, 6, Resources.OtherRevenueItem, SearchKinds.Item, 6, RealEstate.OtherRevenueItem, value => RealEstate.OtherRevenueItem = value);
                     AddButtonSelect(group, 7, Resources.PropertyExpensesItem, SearchKinds.Item, 6, RealEstate.PropertyExpensesItem, value => RealEstate.PropertyExpensesItem = value);
-                    AddButtonSelect(group, 8, Resources.PropertySaleTaxItem, SearchKinds.Tax, 6, RealEstate.PropertySaleTaxItem, value => RealEstate.PropertySaleTaxItem = value);
-                    AddButtonSelect(group, 9, Resources.ManagementSaleTaxItem, SearchKinds.Tax, 6, RealEstate.ManagementSaleTaxItem, value => RealEstate.ManagementSaleTaxItem = value);
-                    AddButtonSelect(group, 10, Resources.ExemptItem, SearchKinds.Tax, 6, RealEstate.ExemptItem, value => RealEstate.ExemptItem = value);
+                    AddButtonSelect(group, 8, Resources.PropertySaleTaxItem, SearchKinds.Vat, 6, RealEstate.PropertySaleTaxItem, value => RealEstate.PropertySaleTaxItem = value);
+                    AddButtonSelect(group, 9, Resources.ManagementSaleTaxItem, SearchKinds.Vat, 6, RealEstate.ManagementSaleTaxItem, value => RealEstate.ManagementSaleTaxItem = value);
+                    AddButtonSelect(group, 10, Resources.ExemptItem, SearchKinds.Vat, 6, RealEstate.ExemptItem, value => RealEstate.ExemptItem = value);
                 });
             }));
             builder.CloseComponent();
@@ -364,7 +364,7 @@ namespace WebRealEstate.Components.Pages.RealEstates
         /// Lookup field that searches by searchKind and writes the chosen model back through
         /// setModel.
         /// </summary>
-        private void AddButtonSelect<TModel>(RenderTreeBuilder builder, int sequence, string labelText, SearchKinds searchKind, int colSpan, TModel model, Action<TModel> setModel)
+        private void AddButtonSelect<TModel>(RenderTreeBuilder builder, int sequence, string labelText, SearchKinds searchKind, int colSpan, TModel model, Action<TModel> setModel) where TModel : Data.AppBaseEntity, new()
         {
             builder.OpenRegion(sequence);
             builder.OpenComponent<WebDxButtonSelect<TModel>>(0);

@@ -1,16 +1,11 @@
-using Data.Extinctions;
 using Microsoft.AspNetCore.Components;
 using WebCommon.Base;
-using WebCommon.Services.Session;
 using DevExpress.Blazor;
 using DevExpress.Data;
 using WebControls.Controls.Grid;
 using WebControls.Controls.ToolStrip;
 using WebCommon.Extinctions;
-using WebCommon.Services.Modal;
-using WebCommon.Services.Routing;
 using Data.Localization;
-using WebCommon.DevExpressExtinctions;
 using Data.VO.Online;
 using WebCommon.Services.Page;
 using Data.VO.RealEstate;

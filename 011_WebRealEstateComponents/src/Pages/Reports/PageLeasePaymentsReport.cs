@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using WebCommon.Controls;
 using WebCommon.Extinctions;
+using WebControls.Controls;
 using WebControls.Controls.ToolStrip;
 
 namespace WebRealEstate.Components.Pages.Reports
@@ -160,8 +161,8 @@ namespace WebRealEstate.Components.Pages.Reports
 
             // The selected property is kept in RealEstate, not Search. Only its Id reaches the
             // query, in dgSearch.
-            AddButtonSelect(builder, 2, Resources.RealEstate, SearchKinds.RealEstate, RealEstate, value => RealEstate = value);
-            AddButtonSelect(builder, 3, Resources.RealEstateUnit, SearchKinds.RealEstateUnit, Search.RealEstateUnit, value => Search.RealEstateUnit = value);
+            AddButtonSelect(builder, 2, Resources.RealEstate, SearchKinds.RealEstateMainSub, RealEstate, value => RealEstate = value);
+            AddButtonSelect(builder, 3, Resources.RealEstateUnit, SearchKinds.RealEstateUnitSub, Search.RealEstateUnit, value => Search.RealEstateUnit = value);
 
             // The unit type picker binds by Id/IdChanged instead of Model/ModelChanged. That is
             // why it is built inline rather than through AddButtonSelect.
@@ -170,15 +171,15 @@ namespace WebRealEstate.Components.Pages.Reports
             // within this region.
             builder.OpenComponent<WebDxButtonSelect<Data.VO.RealEstate.RealEstateTemplateVO>>(0);
             builder.AddComponentParameter(1, "LabelText", Resources.UnitType);
-            builder.AddComponentParameter(2, "SearchKind", SearchKinds.RealEstateTemplate);
+            builder.AddComponentParameter(2, "SearchKind", SearchKinds.RealEstateContractTemplate);
             builder.AddComponentParameter(3, "ColSpanMd", 6);
             builder.AddComponentParameter(4, "Id", Search.UnitTypeId);
             builder.AddComponentParameter(5, "IdChanged", EventCallback.Factory.Create<Guid>(this, value => Search.UnitTypeId = value));
             builder.CloseComponent();
             builder.CloseRegion();
 
-            AddButtonSelect(builder, 5, Resources.CostCenter, SearchKinds.CostCenter, Search.CostCenter, value => Search.CostCenter = value);
-            AddButtonSelect(builder, 6, Resources.Branch, SearchKinds.Branch, Search.Branch, value => Search.Branch = value);
+            AddButtonSelect(builder, 5, Resources.CostCenter, SearchKinds.CostCentersAll, Search.CostCenter, value => Search.CostCenter = value);
+            AddButtonSelect(builder, 6, Resources.Branch, SearchKinds.branch, Search.Branch, value => Search.Branch = value);
 
             AddComboBox(builder, 7, Resources.Status,
                         Data.CommonMethods.CommonMethod.GetEnumClassList<Data.VO.RealEstate.LeaseVO.Statuses>(),
@@ -208,7 +209,7 @@ namespace WebRealEstate.Components.Pages.Reports
             builder.CloseRegion();
         }
 
-        private void AddButtonSelect<TModel>(RenderTreeBuilder builder, int sequence, string label, SearchKinds searchKind, TModel model, Action<TModel> modelChanged)
+        private void AddButtonSelect<TModel>(RenderTreeBuilder builder, int sequence, string label, SearchKinds searchKind, TModel model, Action<TModel> modelChanged) where TModel : Data.AppBaseEntity, new()
         {
             builder.OpenRegion(sequence);
             builder.OpenComponent<WebDxButtonSelect<TModel>>(0);

@@ -1,6 +1,5 @@
 using Data;
 using Data.CommonMethods;
-using Data.Web;
 using FDM;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Identity;
