@@ -470,14 +470,13 @@ namespace WebRealEstate.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<RealEstateVO>>(68);
             builder.AddComponentParameter(69, "LabelText", Resources.Building);
-            builder.AddComponentParameter(70, "MultiSelect", true);
-            builder.AddComponentParameter(71, "VisibleTagCount", 1);
+            builder.AddComponentParameter(70, "IsMultiSelect", true);
             builder.AddComponentParameter(72, "SearchKind", SearchKinds.RealEstateMainSub);
             builder.AddComponentParameter(73, "ColSpanMd", 4);
             // Goes through RealEstateIdList so a cleared selection is stored as an empty list, not
             // null.
-            builder.AddComponentParameter(74, "Ids", RealEstateIdList);
-            builder.AddComponentParameter(75, "IdsChanged", EventCallback.Factory.Create<IList<Guid>>(this, value => RealEstateIdList = value));
+            builder.AddComponentParameter(74, "IdList", RealEstateIdList);
+            builder.AddComponentParameter(75, "IdListChanged", EventCallback.Factory.Create<IList<Guid>>(this, value => RealEstateIdList = value));
             builder.CloseComponent();
             builder.AddMarkupContent(76, "\r\n\r\n");
 

@@ -1,0 +1,155 @@
+using AngleSharp.Dom;
+using Bunit;
+using Data;
+using Data.Localization;
+using Data.VO.Commons;
+using Data.VO.Online;
+using FDM;
+using FDM.Commons;
+using FDM.Online;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Session;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using Tests.Business;
+using WebCommon;
+using WebCommon.Components.Layout;
+using WebCommon.Services;
+using Data.VO.RealEstate;
+using FDM.RealEstate;
+using WebCommon.Controls;
+using WebRealEstate.Components.Pages;
+using WebRealEstate.Components.Pages.RealEstates;
+using static Tests.Business.BusinessSession;
+
+namespace Tests.Web.RealEstate;
+
+/// <summary>The real estate pages as the web program runs them: its services, a visitor's session in
+/// which a management user of its own has signed in, the shared dialogs, the tests' database.</summary>
+public class RealEstatePageTests : IDisposable
+{
+    readonly BunitContext ctx = new();
+    readonly IRenderedComponent<CommonComponents> dialogs;
+
+    public RealEstatePageTests()
+    {
+        NewUser().GetAwaiter().GetResult();
+        var http = new DefaultHttpContext();
+        http.Features.Set<ISessionFeature>(new SessionFeature
+        {
+            Session = new DistributedSession(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())), "visitor",
+                TimeSpan.FromHours(1), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true)
+        });
+        new HttpContextAccessor().HttpContext = http;
+        Start.AddServices(ctx.Services).AddLogging();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        SignIn().GetAwaiter().GetResult();
+        dialogs = ctx.Render<CommonComponents>();
+    }
+
+    public void Dispose() => ctx.Dispose();
+
+    /// <summary>A management web user saved the way the program's start saves its first user, then signed in.</summary>
+    async Task SignIn()
+    {
+        var admin = await new UserFDM().GetNewUser();
+        admin.UserName = Unique("web");
+        var password = admin.Password = Unique("pw");
+        admin.UserType = UserVO.UserTypes.Admin;
+        admin.OnlineUser = new OnlineUserVO
+        {
+            UserName = admin.UserName, Password = admin.Password, Management = admin,
+            UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable
+        };
+        await new SetupFDM().AdminPersist(admin);
+        var online = await new OnlineUserFDM().LogIn(admin.UserName, password);
+        await ctx.Services.GetRequiredService<SessionService>().SetOnlineUserSessionAsync(online);
+    }
+
+    /// <summary>The input of the editor captioned label.</summary>
+    static IElement Field(IRenderedComponent<IComponent> page, string label) =>
+        page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input, textarea");
+
+    static void Click(IRenderedComponent<IComponent> page, string text) =>
+        page.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
+
+    static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
+
+    /// <summary>The text the page shows (not its inputs' values).</summary>
+    static string Text(IRenderedComponent<IComponent> page) => string.Concat(page.Nodes.Select(n => n.TextContent));
+
+    /// <summary>Waits for the record the page loads (a new one numbers its code).</summary>
+    static void Loaded(IRenderedComponent<IComponent> page) =>
+        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
+
+    /// <summary>Types the text in the list's search box and presses Search.</summary>
+    static void Search(IRenderedComponent<IComponent> list, string text)
+    {
+        list.WaitForAssertion(() => list.Find("input[placeholder=Search]").Change(text));
+        Click(list, "Search");
+    }
+
+    [Fact]
+    public void Real_estate_saved_on_its_page_is_listed()
+    {
+        var code = Unique("RE");
+        var page = ctx.Render<PageRealEstate>(p => p.Add(x => x.Id, "New"));
+        Loaded(page);
+        Field(page, Resources.Code).Change(code);
+        Field(page, Resources.LocalName).Change("Tower " + code);
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup));
+
+        var list = ctx.Render<PageRealEstateList>();
+        Search(list, code);
+        list.WaitForAssertion(() => Assert.Contains("Tower " + code, Text(list)), Wait);
+    }
+
+    /// <summary>Picks the model in the page's selector of its type, as the selection dialog hands it on.</summary>
+    static Task Choose<TModel>(IRenderedComponent<IComponent> page, TModel model) where TModel : AppBaseEntity, new() =>
+        page.InvokeAsync(() => page.FindComponent<WebDxButtonSelect<TModel>>().Instance.ModelChanged.InvokeAsync(model));
+
+    /// <summary>A unit type of its own, saved.</summary>
+    static async Task<RealEstateTemplateVO> NewUnitType()
+    {
+        var type = await new RealEstateTemplateFDM().GetNew(RealEstateTemplateVO.Kinds.PropertyType);
+        type.Code = Unique("T");
+        type.LocalName = type.EnglishName = "Type " + type.Code;
+        await new RealEstateTemplateFDM().Persist(type);
+        return type;
+    }
+
+    /// <summary>A building of its own, saved.</summary>
+    static async Task<RealEstateVO> NewBuilding()
+    {
+        var building = await new RealEstateFDM().GetNewRealEstate(null);
+        building.Code = Unique("RE");
+        building.LocalName = building.EnglishName = "Tower " + building.Code;
+        await new RealEstateFDM().Persist(building);
+        return await new RealEstateFDM().GetRealEstateByNumber(building.Number);
+    }
+
+    [Fact]
+    public async Task Unit_saved_on_its_page_in_a_building_is_listed_among_the_available_units()
+    {
+        var building = await NewBuilding();
+        var name = Unique("Flat ");
+        var page = ctx.Render<PageRealEstateUnit>(p => p.Add(x => x.Id, "New"));
+        Loaded(page);
+        Field(page, Resources.LocalName).Change(name);
+        await Choose(page, building);
+        await Choose(page, await NewUnitType());
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup));
+
+        var list = ctx.Render<PageRealEstateUniteList>();
+        Search(list, name);
+        list.WaitForAssertion(() => Assert.Contains(name, Text(list)), Wait);
+        Assert.Contains(building.Name, Text(list));
+    }
+}
