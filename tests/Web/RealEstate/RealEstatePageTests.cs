@@ -23,7 +23,13 @@ using WebCommon.Services;
 using Data.VO.RealEstate;
 using FDM.RealEstate;
 using WebCommon.Controls;
+using Data.DAO;
+using Data.DAO.Accounts;
+using Data.DAO.Settings;
+using Data.VO.Accounts;
+using Data.VO.Settings;
 using WebRealEstate.Components.Pages;
+using WebRealEstate.Components.Pages.Leases;
 using WebRealEstate.Components.Pages.RealEstates;
 using static Tests.Business.BusinessSession;
 
@@ -75,10 +81,15 @@ public class RealEstatePageTests : IDisposable
     static IElement Field(IRenderedComponent<IComponent> page, string label) =>
         page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input, textarea");
 
-    static void Click(IRenderedComponent<IComponent> page, string text) =>
-        page.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
+    /// <summary>Clicks the first button of that text once it is enabled.</summary>
+    static void Click(IRenderedComponent<IComponent> page, string text) => page.WaitForAssertion(() =>
+    {
+        var button = page.FindAll("button").First(b => b.TextContent.Trim() == text);
+        Assert.False(button.HasAttribute("disabled"));
+        button.Click();
+    }, Wait);
 
-    static readonly TimeSpan Wait = TimeSpan.FromSeconds(20);
+    static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
 
     /// <summary>The text the page shows (not its inputs' values).</summary>
     static string Text(IRenderedComponent<IComponent> page) => string.Concat(page.Nodes.Select(n => n.TextContent));
@@ -130,6 +141,8 @@ public class RealEstatePageTests : IDisposable
         var building = await new RealEstateFDM().GetNewRealEstate(null);
         building.Code = Unique("RE");
         building.LocalName = building.EnglishName = "Tower " + building.Code;
+        (building.PropertyOwner, building.PropertyRevenue, building.UnearnedRevenue) = (await NewAccount("Owner"), await NewAccount("Revenue"), await NewAccount("Unearned"));
+        (building.TenantInsurance, building.ManagementRevenue, building.OtherRevenue) = (await NewAccount("Insurance"), await NewAccount("Management"), await NewAccount("Other"));
         await new RealEstateFDM().Persist(building);
         return await new RealEstateFDM().GetRealEstateByNumber(building.Number);
     }
@@ -151,5 +164,86 @@ public class RealEstatePageTests : IDisposable
         Search(list, name);
         list.WaitForAssertion(() => Assert.Contains(name, Text(list)), Wait);
         Assert.Contains(building.Name, Text(list));
+    }
+
+    /// <summary>A tenant and an available unit of its own building, saved, and the real estate settings row.</summary>
+    internal static Task<(CustomerSupplierVO Tenant, RealEstateUnitVO Unit)> NewTenantAndUnitPublic() => NewTenantAndUnit();
+    static async Task<(CustomerSupplierVO Tenant, RealEstateUnitVO Unit)> NewTenantAndUnit()
+    {
+        var unit = await new RealEstateUnitFDM().GetNewRealEstateUnit();
+        (unit.LocalName, unit.RealEstate, unit.UnitType) = (Unique("Flat "), await NewBuilding(), await NewUnitType());
+        await new RealEstateUnitFDM().Persist(unit);
+        var account = new AccountVO { Code = Random.Shared.NextInt64(1_000_000_000, long.MaxValue), LocalName = Unique("Tenants "), AccountLevel = 2, AccountType = AccountVO.AccountTypes.AccountsReceivable };
+        var tenant = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Tenant "), Kind = CustomerSupplierVO.Kinds.Customer, Account = account };
+        await new RepositoryBase().PersistAsync(account);
+        await new RepositoryBase().PersistAsync(tenant);
+        if (await new RealEstateSettingDAO().GetRealEstateSetting() == null)
+            await new RepositoryBase().PersistAsync(new RealEstateSettingVO());
+        // The default properties of a lease's entry voucher, as the settings define them.
+        if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher) == null)
+        {
+            var entry = await AccountsBusinessTests.NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucher);
+            entry.IsDefault = 1;
+            await new VoucherPropertiesDAO().PersistAsync(entry);
+        }
+        return (tenant, unit);
+    }
+
+    [Fact]
+    public async Task Lease_saved_on_its_page_keeps_its_installment()
+    {
+        var (tenant, unit) = await NewTenantAndUnit();
+        var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
+        Click(page, Resources.Lease);
+        Loaded(page);
+        Click(page, Resources.Property);
+        await Choose(page, tenant);
+        await Choose(page, unit);
+        Click(page, Resources.Lease);
+        Field(page, Resources.ContractDate).Change(DateTime.Today.ToString("yyyy-MM-dd"));
+        Field(page, Resources.RentalValue).Change("12000");
+        Click(page, Resources.Installment);
+        page.WaitForAssertion(() => page.Find(".cm-installment-container tbody td").Click());
+        page.WaitForAssertion(() => page.FindAll(".cm-installment-container tr.table-warning td")[3].QuerySelector("input").Change("12000"));
+        page.WaitForAssertion(() => page.Find(".cm-installment-container tr.table-warning button").Click());
+        Click(page, "Save");
+        var id = Guid.Empty;
+        page.WaitForAssertion(() => Assert.True(Guid.TryParse(page.Instance.Id, out id)), Wait);
+        // The page reads the saved lease again: its one installment is left.
+        page.WaitForAssertion(() => Assert.Single(page.FindAll(".cm-installment-container tbody tr")), Wait);
+        Assert.Equal(12000, Assert.Single((await new LeaseFDM().GetLeaseBy(id)).InstallmentList).Amount);
+    }
+
+    [Fact]
+    public async Task Lease_opened_is_created_and_checked_out()
+    {
+        var (tenant, unit) = await NewTenantAndUnit();
+        var fdm = new LeaseFDM();
+        var lease = await fdm.GetNewLease();
+        (lease.Tenant, lease.TenantAccount, lease.RealEstateUnit) = (tenant, tenant.Account, await fdm.GetRealEstateUnit(unit.Id));
+        var building = lease.RealEstateUnit.RealEstate;
+        (lease.PropertyOwner, lease.PropertyRevenue, lease.UnearnedRevenue) = (building.PropertyOwner, building.PropertyRevenue, building.UnearnedRevenue);
+        (lease.InsuranceAccount, lease.ManagementRevenue, lease.OtherFeeAccount) = (building.TenantInsurance, building.ManagementRevenue, building.OtherRevenue);
+        (lease.ContractDate, lease.RentalValue) = (DateTime.Today, 12000);
+        await fdm.Persist(lease);
+
+        var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, lease.Id.ToString()));
+        page.WaitForAssertion(() => Assert.Contains(tenant.Name, page.Markup), Wait);
+        Click(page, "Create Lease");
+        Click(page, Resources.CheckOut);
+        Click(dialogs, "Yes");
+        page.WaitForAssertion(() => Assert.True(page.FindAll("button").First(b => b.TextContent.Trim() == Resources.CheckOut).HasAttribute("disabled")), Wait);
+        Assert.Equal(LeaseVO.Statuses.Finished, (await fdm.GetLeaseBy(lease.Id)).Status);
+    }
+
+    [Fact]
+    public void Lease_without_a_unit_is_refused()
+    {
+        var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
+        Click(page, Resources.Lease);
+        Loaded(page);
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("message-error", dialogs.Markup), Wait);
+        Assert.Equal("New", page.Instance.Id);
     }
 }

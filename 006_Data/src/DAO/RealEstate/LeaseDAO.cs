@@ -36,7 +36,8 @@ namespace Data.DAO.RealEstate
             return " AND (realEstate.Id IN (:realEstateIds) OR parent.Id IN (:realEstateIds))";
         }
 
-        /// <summary>The lease with its tenant, unit, extra units and installments, or null.</summary>
+        /// <summary>The lease as stored, with its tenant, unit, extra units, installments, vouchers and
+        /// conditions, or null.</summary>
         public async Task<LeaseVO> GetLeaseBy(Guid leaseId)
         {
             var lease = await Session.CreateQuery(@"
@@ -48,8 +49,12 @@ namespace Data.DAO.RealEstate
                 .UniqueResultAsync<LeaseVO>();
             if (lease != null)
             {
+                // A lease this session saved is read again from its row, so its lists are the stored ones.
+                await Session.RefreshAsync(lease);
                 await NHibernate.NHibernateUtil.InitializeAsync(lease.LeaseUnits);
                 await NHibernate.NHibernateUtil.InitializeAsync(lease.InstallmentList);
+                await NHibernate.NHibernateUtil.InitializeAsync(lease.Vouchers);
+                await NHibernate.NHibernateUtil.InitializeAsync(lease.Conditions);
             }
             return lease;
         }

@@ -605,7 +605,7 @@ namespace Data.VO.RealEstate
 
         public virtual RealEstateUnitVO RealEstateUnit { get; set; }
 
-        public virtual IList<LeaseUnitVO> LeaseUnits { get; set; }
+        public virtual IList<LeaseUnitVO> LeaseUnits { get; set; } = new List<LeaseUnitVO>();
 
         public virtual CustomerSupplierVO Tenant { get; set; }
 
@@ -724,8 +724,8 @@ namespace Data.VO.RealEstate
             References(e => e.Tenant, "Tenant").Cascade.None();
             HasMany(e => e.Vouchers).KeyColumn("Lease").Inverse().Cascade.None();
             HasMany(e => e.Conditions).KeyColumn("Lease").Inverse().Cascade.AllDeleteOrphan();
-            References(e => e.EntryVoucher, "EntryVoucher").Cascade.None();
-            References(e => e.EntryVoucherCheckOut, "EntryVoucherCheckOut").Cascade.None();
+            References(e => e.EntryVoucher, "EntryVoucher").Cascade.All();
+            References(e => e.EntryVoucherCheckOut, "EntryVoucherCheckOut").Cascade.All();
             References(e => e.TenantAccount, "TenantAccount").Cascade.None();
             References(e => e.PropertyOwner, "PropertyOwner").Cascade.None();
             References(e => e.PropertyRevenue, "PropertyRevenue").Cascade.None();

@@ -171,7 +171,7 @@ namespace WebRealEstate.Components.Pages.Leases
             }
             // A checked-out lease is read-only here, so Save stays disabled for it, both after a
             // fresh load and after an in-place check-out.
-            ToolStripCard[ToolStrip.ToolStripButtonType.Save].Enabled = !(Lease.Status == LeaseVO.Statuses.Finished);
+            ToolStripCard?[ToolStrip.ToolStripButtonType.Save].Enabled = !(Lease.Status == LeaseVO.Statuses.Finished);
             // An open lease with no check-out date defaults to its end date, so the check-out form
             // starts on the contract end.
             Lease.CheckOutDate ??= Lease.EndDate;
