@@ -40,25 +40,35 @@ namespace Tests.Web.RealEstate;
 public class RealEstatePageTests : IDisposable
 {
     readonly BunitContext ctx = new();
-    readonly IRenderedComponent<CommonComponents> dialogs;
+    IRenderedComponent<CommonComponents> dialogs;
 
     public RealEstatePageTests()
     {
-        NewUser().GetAwaiter().GetResult();
-        var http = new DefaultHttpContext();
-        http.Features.Set<ISessionFeature>(new SessionFeature
-        {
-            Session = new DistributedSession(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())), "visitor",
-                TimeSpan.FromHours(1), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true)
-        });
-        new HttpContextAccessor().HttpContext = http;
         Start.AddServices(ctx.Services).AddLogging();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        SignIn().GetAwaiter().GetResult();
-        dialogs = ctx.Render<CommonComponents>();
     }
 
     public void Dispose() => ctx.Dispose();
+
+    /// <summary>A visitor's request with a session of its own, set synchronously so it stays the calling
+    /// test's, a manager signed in on it, and the shared dialogs.</summary>
+    Task Visit()
+    {
+        var http = new DefaultHttpContext();
+        http.Features.Set<ISessionFeature>(new SessionFeature
+        {
+            Session = new DistributedSession(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())), Unique("s"),
+                TimeSpan.FromHours(1), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true)
+        });
+        new HttpContextAccessor().HttpContext = http;
+        return SignedIn();
+        async Task SignedIn()
+        {
+            await NewUser();
+            await SignIn();
+            dialogs = ctx.Render<CommonComponents>();
+        }
+    }
 
     /// <summary>A management web user saved the way the program's start saves its first user, then signed in.</summary>
     async Task SignIn()
@@ -74,7 +84,9 @@ public class RealEstatePageTests : IDisposable
         };
         await new SetupFDM().AdminPersist(admin);
         var online = await new OnlineUserFDM().LogIn(admin.UserName, password);
-        await ctx.Services.GetRequiredService<SessionService>().SetOnlineUserSessionAsync(online);
+        var session = ctx.Services.GetRequiredService<SessionService>();
+        await session.SetOnlineUserSessionAsync(online);
+        session.SendOnlineUserKeyToBackEnd();
     }
 
     /// <summary>The input of the editor captioned label.</summary>
@@ -94,20 +106,34 @@ public class RealEstatePageTests : IDisposable
     /// <summary>The text the page shows (not its inputs' values).</summary>
     static string Text(IRenderedComponent<IComponent> page) => string.Concat(page.Nodes.Select(n => n.TextContent));
 
+    /// <summary>Waits until the page has stopped loading: nothing in progress and no render for a while, so the
+    /// session is free for the next click or read.</summary>
+    async Task Settled(IRenderedComponent<IComponent> page)
+    {
+        var loading = ctx.Services.GetRequiredService<global::WebControls.Services.Page.LoadingService>();
+        for (var renders = -1; renders != page.RenderCount || loading.IsLoading;)
+        {
+            renders = page.RenderCount;
+            await Task.Delay(300);
+        }
+    }
+
     /// <summary>Waits for the record the page loads (a new one numbers its code).</summary>
     static void Loaded(IRenderedComponent<IComponent> page) =>
         page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
 
     /// <summary>Types the text in the list's search box and presses Search.</summary>
-    static void Search(IRenderedComponent<IComponent> list, string text)
+    async Task Search(IRenderedComponent<IComponent> list, string text)
     {
+        await Settled(list);
         list.WaitForAssertion(() => list.Find("input[placeholder=Search]").Change(text));
         Click(list, "Search");
     }
 
     [Fact]
-    public void Real_estate_saved_on_its_page_is_listed()
+    public async Task Real_estate_saved_on_its_page_is_listed()
     {
+        await Visit();
         var code = Unique("RE");
         var page = ctx.Render<PageRealEstate>(p => p.Add(x => x.Id, "New"));
         Loaded(page);
@@ -115,9 +141,10 @@ public class RealEstatePageTests : IDisposable
         Field(page, Resources.LocalName).Change("Tower " + code);
         Click(page, "Save");
         dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup));
+        await Settled(page);
 
         var list = ctx.Render<PageRealEstateList>();
-        Search(list, code);
+        await Search(list, code);
         list.WaitForAssertion(() => Assert.Contains("Tower " + code, Text(list)), Wait);
     }
 
@@ -150,6 +177,7 @@ public class RealEstatePageTests : IDisposable
     [Fact]
     public async Task Unit_saved_on_its_page_in_a_building_is_listed_among_the_available_units()
     {
+        await Visit();
         var building = await NewBuilding();
         var name = Unique("Flat ");
         var page = ctx.Render<PageRealEstateUnit>(p => p.Add(x => x.Id, "New"));
@@ -159,15 +187,15 @@ public class RealEstatePageTests : IDisposable
         await Choose(page, await NewUnitType());
         Click(page, "Save");
         dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup));
+        await Settled(page);
 
         var list = ctx.Render<PageRealEstateUniteList>();
-        Search(list, name);
+        await Search(list, name);
         list.WaitForAssertion(() => Assert.Contains(name, Text(list)), Wait);
         Assert.Contains(building.Name, Text(list));
     }
 
-    /// <summary>A tenant and an available unit of its own building, saved, and the real estate settings row.</summary>
-    internal static Task<(CustomerSupplierVO Tenant, RealEstateUnitVO Unit)> NewTenantAndUnitPublic() => NewTenantAndUnit();
+    /// <summary>A tenant and an available unit of its own building, saved, and the lease settings.</summary>
     static async Task<(CustomerSupplierVO Tenant, RealEstateUnitVO Unit)> NewTenantAndUnit()
     {
         var unit = await new RealEstateUnitFDM().GetNewRealEstateUnit();
@@ -177,6 +205,13 @@ public class RealEstatePageTests : IDisposable
         var tenant = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Tenant "), Kind = CustomerSupplierVO.Kinds.Customer, Account = account };
         await new RepositoryBase().PersistAsync(account);
         await new RepositoryBase().PersistAsync(tenant);
+        await LeaseSettings();
+        return (tenant, unit);
+    }
+
+    /// <summary>The real estate settings row and the default properties of a lease's entry voucher.</summary>
+    static async Task LeaseSettings()
+    {
         if (await new RealEstateSettingDAO().GetRealEstateSetting() == null)
             await new RepositoryBase().PersistAsync(new RealEstateSettingVO());
         // The default properties of a lease's entry voucher, as the settings define them.
@@ -186,12 +221,12 @@ public class RealEstatePageTests : IDisposable
             entry.IsDefault = 1;
             await new VoucherPropertiesDAO().PersistAsync(entry);
         }
-        return (tenant, unit);
     }
 
     [Fact]
     public async Task Lease_saved_on_its_page_keeps_its_installment()
     {
+        await Visit();
         var (tenant, unit) = await NewTenantAndUnit();
         var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
         Click(page, Resources.Lease);
@@ -211,12 +246,14 @@ public class RealEstatePageTests : IDisposable
         page.WaitForAssertion(() => Assert.True(Guid.TryParse(page.Instance.Id, out id)), Wait);
         // The page reads the saved lease again: its one installment is left.
         page.WaitForAssertion(() => Assert.Single(page.FindAll(".cm-installment-container tbody tr")), Wait);
+        await Settled(page);
         Assert.Equal(12000, Assert.Single((await new LeaseFDM().GetLeaseBy(id)).InstallmentList).Amount);
     }
 
     [Fact]
-    public async Task Lease_opened_is_created_and_checked_out()
+    public async Task Lease_opened_on_its_page_is_created_and_checked_out()
     {
+        await Visit();
         var (tenant, unit) = await NewTenantAndUnit();
         var fdm = new LeaseFDM();
         var lease = await fdm.GetNewLease();
@@ -229,21 +266,28 @@ public class RealEstatePageTests : IDisposable
 
         var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, lease.Id.ToString()));
         page.WaitForAssertion(() => Assert.Contains(tenant.Name, page.Markup), Wait);
+        await Settled(page);
         Click(page, "Create Lease");
+        await Settled(page);
         Click(page, Resources.CheckOut);
         Click(dialogs, "Yes");
         page.WaitForAssertion(() => Assert.True(page.FindAll("button").First(b => b.TextContent.Trim() == Resources.CheckOut).HasAttribute("disabled")), Wait);
+        await Settled(page);
         Assert.Equal(LeaseVO.Statuses.Finished, (await fdm.GetLeaseBy(lease.Id)).Status);
     }
 
     [Fact]
-    public void Lease_without_a_unit_is_refused()
+    public async Task Lease_without_a_unit_is_refused()
     {
+        await Visit();
+        await LeaseSettings();
+        var refusal = new global::Data.DAO.Commons.MessageDAO().GetMessage((int)global::Business.BEException.MessageNumber.LeaseWithoutRealEstateUnit);
         var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
         Click(page, Resources.Lease);
         Loaded(page);
+        await Settled(page);
         Click(page, "Save");
-        dialogs.WaitForAssertion(() => Assert.Contains("message-error", dialogs.Markup), Wait);
+        dialogs.WaitForAssertion(() => Assert.Contains(refusal, dialogs.Markup), Wait);
         Assert.Equal("New", page.Instance.Id);
     }
 }
