@@ -28,7 +28,8 @@ namespace WebCommon.Extinctions;
                 if (pages.Count > 1)
                 {
                     var path = pageBase.NavigationManager.ToBaseRelativePath(pageBase.NavigationManager.Uri);
-                    page = pages.FirstOrDefault(p =>
+                    // The longest route the path holds, so LeaseReport is not taken for Lease.
+                    page = pages.OrderByDescending(p => p.PageRoute?.ToString().Length).FirstOrDefault(p =>
                         path.Contains(p.PageRoute?.ToString(), StringComparison.OrdinalIgnoreCase));
                 }
                 else

@@ -67,6 +67,7 @@ public class RealEstatePageTests : IDisposable
             await NewUser();
             await SignIn();
             dialogs = ctx.Render<CommonComponents>();
+            await Settled(dialogs);
         }
     }
 
@@ -250,10 +251,9 @@ public class RealEstatePageTests : IDisposable
         Assert.Equal(12000, Assert.Single((await new LeaseFDM().GetLeaseBy(id)).InstallmentList).Amount);
     }
 
-    [Fact]
-    public async Task Lease_opened_on_its_page_is_created_and_checked_out()
+    /// <summary>A lease of a new tenant on a new unit, saved with the building's accounts as the page fills them.</summary>
+    static async Task<(LeaseVO Lease, CustomerSupplierVO Tenant)> NewLease()
     {
-        await Visit();
         var (tenant, unit) = await NewTenantAndUnit();
         var fdm = new LeaseFDM();
         var lease = await fdm.GetNewLease();
@@ -261,9 +261,17 @@ public class RealEstatePageTests : IDisposable
         var building = lease.RealEstateUnit.RealEstate;
         (lease.PropertyOwner, lease.PropertyRevenue, lease.UnearnedRevenue) = (building.PropertyOwner, building.PropertyRevenue, building.UnearnedRevenue);
         (lease.InsuranceAccount, lease.ManagementRevenue, lease.OtherFeeAccount) = (building.TenantInsurance, building.ManagementRevenue, building.OtherRevenue);
-        (lease.ContractDate, lease.RentalValue) = (DateTime.Today, 12000);
+        (lease.ContractDate, lease.StartDate, lease.EndDate, lease.RentalValue) = (DateTime.Today, DateTime.Today, DateTime.Today.AddYears(1).AddDays(-1), 12000);
         await fdm.Persist(lease);
+        return (lease, tenant);
+    }
 
+    [Fact]
+    public async Task Lease_opened_on_its_page_is_created_and_checked_out()
+    {
+        await Visit();
+        var (lease, tenant) = await NewLease();
+        var fdm = new LeaseFDM();
         var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, lease.Id.ToString()));
         page.WaitForAssertion(() => Assert.Contains(tenant.Name, page.Markup), Wait);
         await Settled(page);
@@ -289,5 +297,52 @@ public class RealEstatePageTests : IDisposable
         Click(page, "Save");
         dialogs.WaitForAssertion(() => Assert.Contains(refusal, dialogs.Markup), Wait);
         Assert.Equal("New", page.Instance.Id);
+    }
+
+    [Theory]
+    [InlineData("RealEstate/Leases/Lease", false)]
+    [InlineData("RealEstate/Reports/LeaseReport", true)]
+    public async Task Lease_list_and_lease_report_find_a_lease_by_its_code(string route, bool report)
+    {
+        await Visit();
+        var (lease, tenant) = await NewLease();
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(route);
+        var list = ctx.Render<PageLeaseList>();
+        await Search(list, lease.Code);
+        list.WaitForAssertion(() => Assert.Contains(tenant.Name, Text(list)), Wait);
+        Assert.Equal(report ? Resources.LeaseReport : Resources.LeaseList, list.Find("h3").TextContent);
+    }
+
+    [Fact]
+    public async Task Lease_request_saved_for_a_unit()
+    {
+        await Visit();
+        var (_, unit) = await NewTenantAndUnit();
+        var name = Unique("Applicant ");
+        var page = ctx.Render<PageLeaseRequest>(p => p.Add(x => x.Id, "New"));
+        Loaded(page);
+        await Choose(page, unit);
+        Field(page, Resources.TenantName).Change(name);
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup), Wait);
+        await Settled(page);
+        var saved = await new LeaseRequestFDM().GetLeaseRequestListBy(new global::Data.Search.RealEstate.LeaseRequestSH { RealEstateUnit = unit });
+        Assert.Equal(name, Assert.Single(saved).TenantName);
+    }
+
+    [Fact]
+    public async Task Lease_payments_report_loads_the_payments_of_the_year()
+    {
+        await Visit();
+        var page = ctx.Render<WebRealEstate.Components.Pages.Reports.PageLeasePaymentsReport>();
+        await Settled(page);
+        Assert.DoesNotContain("message-error", dialogs.Markup);
+    }
+
+    [Fact]
+    public void Home_pages_show_their_listings()
+    {
+        Assert.Contains("Find Your Perfect Rental Home", ctx.Render<Home2>().Markup);
+        Assert.Contains("Find Your Perfect Rental Home", ctx.Render<Home3>().Markup);
     }
 }

@@ -238,11 +238,11 @@ namespace WebRealEstate.Components.Pages.Leases
         private void BuildUnitFields(RenderTreeBuilder builder)
         {
             builder.OpenComponent<WebDxButtonSelect<Data.VO.RealEstate.RealEstateUnitVO>>(63);
-            builder.AddComponentParameter(64, "Caption", Data.Localization.Resources.Unit);
+            builder.AddComponentParameter(64, "LabelText", Data.Localization.Resources.Unit);
             builder.AddComponentParameter(65, "SearchKind", Data.VO.Commons.SearchKinds.RealEstateUnitSub);
             builder.AddComponentParameter(66, "ColSpanMd", 6);
-            builder.AddComponentParameter(67, "Value", LeaseRequest.RealEstateUnit);
-            builder.AddComponentParameter(68, "ValueChanged", EventCallback.Factory.Create<Data.VO.RealEstate.RealEstateUnitVO>(this, value => LeaseRequest.RealEstateUnit = value));
+            builder.AddComponentParameter(67, "Model", LeaseRequest.RealEstateUnit);
+            builder.AddComponentParameter(68, "ModelChanged", EventCallback.Factory.Create<Data.VO.RealEstate.RealEstateUnitVO>(this, value => LeaseRequest.RealEstateUnit = value));
             builder.CloseComponent();
 
             AddTextBox(builder, 70, Data.Localization.Resources.PropertyUnit, 6, false, LeaseRequest.RealEstateUnit?.Name);
