@@ -37,6 +37,7 @@ namespace Tests.Web.RealEstate;
 
 /// <summary>The real estate pages as the web program runs them: its services, a visitor's session in
 /// which a management user of its own has signed in, the shared dialogs, the tests' database.</summary>
+[Collection("Database")]
 public class RealEstatePageTests : IDisposable
 {
     readonly BunitContext ctx = new();
