@@ -113,7 +113,8 @@ public class RealEstatePageTests : IDisposable
     async Task Settled(IRenderedComponent<IComponent> page)
     {
         var loading = ctx.Services.GetRequiredService<global::WebControls.Services.Page.LoadingService>();
-        for (var renders = -1; renders != page.RenderCount || loading.IsLoading;)
+        var until = DateTime.Now + Wait;
+        for (var renders = -1; (renders != page.RenderCount || loading.IsLoading) && DateTime.Now < until;)
         {
             renders = page.RenderCount;
             await Task.Delay(300);
