@@ -79,12 +79,16 @@ public static class Start
         return session;
     }
 
-    /// <summary>Connects the DAOs to the settings' database and updates its schema, messages and web menu
+    /// <summary>Takes the outside services' addresses of the settings' "ServiceAddresses" (this machine's
+    /// where none is given), connects the DAOs to the settings' database and updates its schema, messages and web menu
     /// (the entries the program builds that it lacks); a database with no administrator gets the settings'
     /// "FirstUser" (UserName, Password) as its administrator and management web user, saved the way the
     /// setup saves it.</summary>
     public static async Task ConnectAsync(IConfiguration configuration)
     {
+        foreach (var address in typeof(Business.Commons.ServiceAddresses).GetProperties())
+            if (configuration.GetSection("ServiceAddresses")[address.Name] is { } value)
+                address.SetValue(null, value);
         var connection = configuration.GetSection("Connection").Get<Connection>();
         await connection.SessionConnect();
         await new DataBaseFDM().UpdateDataBase(connection);

@@ -1,8 +1,8 @@
 namespace Business.Commons
 {
     /// <summary>
-    /// Where the outside services are reached: the report FTP server, the UAE e-invoicing provider and
-    /// the translation service. A program sets these from its appsettings.json section
+    /// Where the outside services are reached: the report FTP server, the UAE e-invoicing provider,
+    /// the translation service and the server-location lookup of the web settings page. A program sets these from its appsettings.json section
     /// "ServiceAddresses"; the defaults point at this machine.
     /// </summary>
     public static class ServiceAddresses
@@ -12,5 +12,6 @@ namespace Business.Commons
         public static string FtpPassword { get; set; } = "enterprise";
         public static string UAEInvoicingUrl { get; set; } = "http://127.0.0.1:5095/api/v1/ae/";
         public static string TranslateUrl { get; set; } = "http://127.0.0.1:5096/translate_a/single";
+        public static string IpInfoUrl { get; set; } = "http://127.0.0.1:5099/json/";
     }
 }

@@ -11,5 +11,7 @@ namespace Data.CommonMethods
         public string Name { get; set; }
         public TEnum Value { get; set; }
         public object GetValue() => Value;
+        /// <summary>The name, which a list shows for the item when it is given no text field.</summary>
+        public override string ToString() => Name;
     }
 }

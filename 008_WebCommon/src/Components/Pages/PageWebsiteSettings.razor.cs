@@ -704,8 +704,8 @@ namespace WebCommon.Components.Pages
         }
 
         /// <summary>
-        /// The server location comes from the public ip-api.com service, which reports the address
-        /// the request comes from. Only an HttpRequestException is replaced with a placeholder.
+        /// The server location comes from the geo-IP service at ServiceAddresses.IpInfoUrl, which
+        /// reports the address the request comes from. Only an HttpRequestException is replaced with a placeholder.
         /// Other exceptions propagate to OnInitializedAsync, where they are swallowed.
         /// </summary>
         public async Task GetIpDataAsync()
@@ -713,8 +713,8 @@ namespace WebCommon.Components.Pages
             try
             {
                 var client = new HttpClient();
-                var response = await client.GetAsync("http://ip-api.com/json/");
-                serverData = await client.GetFromJsonAsync<ServerInfo>("http://ip-api.com/json/");
+                var response = await client.GetAsync(Business.Commons.ServiceAddresses.IpInfoUrl);
+                serverData = await client.GetFromJsonAsync<ServerInfo>(Business.Commons.ServiceAddresses.IpInfoUrl);
                 response.EnsureSuccessStatusCode();
                 string content = await response.Content.ReadAsStringAsync();
             }
@@ -744,7 +744,7 @@ namespace WebCommon.Components.Pages
 
                 tabs.OpenComponent<DxTabPage>(9);
                 tabs.AddComponentParameter(10, "Text", "Page Configuration");
-                tabs.AddComponentParameter(11, "Visible", SessionService.IsAdmin);
+                tabs.AddComponentParameter(11, "Visible", IsUserAdmin);
                 tabs.AddAttribute(12, "ChildContent", (RenderFragment)BuildPageConfigurationTab);
                 tabs.CloseComponent();
 
