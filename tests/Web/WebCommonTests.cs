@@ -30,6 +30,7 @@ namespace Tests.Web;
 public class WebCommonTests : IDisposable
 {
     readonly BunitContext ctx = new();
+    readonly System.Reflection.Assembly program = System.Reflection.Assembly.GetEntryAssembly();
     SessionService Session => ctx.Services.GetRequiredService<SessionService>();
     NavigationManager Navigation => ctx.Services.GetRequiredService<NavigationManager>();
 
@@ -42,7 +43,11 @@ public class WebCommonTests : IDisposable
         System.Reflection.Assembly.SetEntryAssembly(typeof(Start).Assembly);
     }
 
-    public void Dispose() => ctx.Dispose();
+    public void Dispose()
+    {
+        ctx.Dispose();
+        System.Reflection.Assembly.SetEntryAssembly(program);
+    }
 
     /// <summary>A visitor's first request: a session of its own, signed in as the public user. The request is
     /// set synchronously, so it stays the calling test's.</summary>
