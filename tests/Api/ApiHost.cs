@@ -27,15 +27,15 @@ public class ApiHost : WebApplicationFactory<BrilliantAPI.Commons.APIHelperName>
     {
         // The platform is set once a process, by the program: the host sets its own (API) and the
         // business tests of this process keep theirs when they set it first.
-        var platform = typeof(UserSessionManager).GetField("_currentPlatform", BindingFlags.NonPublic | BindingFlags.Static)!;
-        var before = platform.GetValue(null);
-        platform.SetValue(null, null);
+        var before = Platform.GetValue(null);
+        Platform.SetValue(null, null);
         var started = new ApiHost();
         _ = started.Server;
         if (before != null)
-            platform.SetValue(null, before);
+            Platform.SetValue(null, before);
         return started;
     });
+    private static readonly FieldInfo Platform = typeof(UserSessionManager).GetField("_currentPlatform", BindingFlags.NonPublic | BindingFlags.Static)!;
     private static readonly Lazy<HttpClient> client = new(() =>
     {
         var http = LogIn(host.Value.CreateClient(), UserVO.UserTypes.SuperAdmin);
@@ -111,9 +111,16 @@ public class ApiHost : WebApplicationFactory<BrilliantAPI.Commons.APIHelperName>
     /// <summary>Posts the body as JSON under /api and gives the status and the JSON answer.</summary>
     public static async Task<(int Status, JsonElement Body)> Post(HttpClient http, string route, object? body = null)
     {
-        var response = await http.PostAsJsonAsync("/api/" + route, body ?? new { });
-        var text = await response.Content.ReadAsStringAsync();
-        return ((int)response.StatusCode, text.Length == 0 ? default : JsonDocument.Parse(text).RootElement.Clone());
+        // The API answers as the API, whatever platform the other programs' tests of this process set.
+        var before = Platform.GetValue(null);
+        Platform.SetValue(null, RuntimePlatforms.API);
+        try
+        {
+            var response = await http.PostAsJsonAsync("/api/" + route, body ?? new { });
+            var text = await response.Content.ReadAsStringAsync();
+            return ((int)response.StatusCode, text.Length == 0 ? default : JsonDocument.Parse(text).RootElement.Clone());
+        }
+        finally { Platform.SetValue(null, before); }
     }
 
     public static Task<(int Status, JsonElement Body)> Post(string route, object? body = null) => Post(Client, route, body);
