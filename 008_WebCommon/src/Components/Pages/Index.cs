@@ -73,7 +73,7 @@ public class Index : PageBase
                 {
                     // With no default private route, the private user is sent back to this same
                     // index page.
-                    NavigateTo(PageRoutes.Home, true);
+                    NavigateTo(PageRoutes.Home, forceLoad: true);
                 }
             }
 

@@ -71,12 +71,12 @@ public class PageLogOut : PageBase, IDisposable
 
             if (_websiteSettings?.PublicPage is not null)
             {
-                NavigateTo(_websiteSettings.PublicPage, true);
+                NavigateTo(_websiteSettings.PublicPage, forceLoad: true);
                 NavigationManager.Refresh(true);
             }
             else
             {
-                NavigateTo(Data.VO.Online.WebMenuVO.PageRoutes.Home, true);
+                NavigateTo(Data.VO.Online.WebMenuVO.PageRoutes.Home, forceLoad: true);
                 NavigationManager.Refresh(true);
             }
 
