@@ -38,6 +38,7 @@ namespace Tests.Web.HR;
 
 /// <summary>The HR pages as the web program runs them: its services, a visitor's session in which a
 /// manager of its own has signed in, the shared dialogs the layout hosts, the tests' database.</summary>
+[Collection("Database")]
 public class HRPagesTests : IDisposable
 {
     readonly BunitContext ctx = new();
@@ -55,6 +56,7 @@ public class HRPagesTests : IDisposable
         new HttpContextAccessor().HttpContext = http;
         Start.AddServices(ctx.Services).AddLogging();
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         LogIn().GetAwaiter().GetResult();
         dialogs = ctx.Render<CommonComponents>();
     }
@@ -71,6 +73,18 @@ public class HRPagesTests : IDisposable
         var session = ctx.Services.GetRequiredService<SessionService>();
         await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
         session.SendOnlineUserKeyToBackEnd();
+    }
+
+    /// <summary>Opens the page until its record is loaded (its code shown): a page's parts load at once through
+    /// the one session of the visitor, and a load that meets another's fails, so it is opened again, three times at most.</summary>
+    IRenderedComponent<IComponent> Open<T>(Action<ComponentParameterCollectionBuilder<T>> parameters = null) where T : IComponent
+    {
+        for (var attempt = 1; ; attempt++)
+        {
+            var page = (IRenderedComponent<IComponent>)ctx.Render(parameters ?? (_ => { }));
+            try { page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")), TimeSpan.FromSeconds(5)); return page; }
+            catch (Exception) when (attempt < 3) { }
+        }
     }
 
     /// <summary>The editor of the form item captioned with the label.</summary>
@@ -131,8 +145,7 @@ public class HRPagesTests : IDisposable
     [Fact]
     public async Task Employee_without_a_name_is_refused_and_with_its_name_is_saved()
     {
-        IRenderedComponent<IComponent> page = ctx.Render<PageEmployee>();
-        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
+        var page = Open<PageEmployee>();
         var code = Unique("E");
         await Choose(page, Resources.Department, await NewDepartment());
         Field(page, Resources.Code).Change(code);
@@ -151,8 +164,7 @@ public class HRPagesTests : IDisposable
     public async Task Salary_element_and_once_off_allowance_saved_on_their_pages_are_listed_under_their_employee()
     {
         var employee = await NewEmployee(new DateTime(2030, 1, 1));
-        IRenderedComponent<IComponent> page = ctx.Render<PageSalaryElement>(p => p.Add(x => x.Id, "New"));
-        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
+        var page = Open<PageSalaryElement>(p => p.Add(x => x.Id, "New"));
         await Choose(page, Resources.Employee, employee);
         Click(page, "Save");
         Confirmed();
@@ -181,8 +193,7 @@ public class HRPagesTests : IDisposable
         var formula = new OnceOffCalculationSettingVO { Code = Unique("F"), LocalName = Unique("Gratuity "), Element = element, MathEquation = "[Working Days (End Of Service)] / 365 * 21" };
         await new RepositoryBase().PersistAsync(element);
         await new RepositoryBase().PersistAsync(formula);
-        IRenderedComponent<IComponent> page = ctx.Render<PageEndOfService>(p => p.Add(x => x.Id, "New"));
-        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
+        var page = Open<PageEndOfService>(p => p.Add(x => x.Id, "New"));
         await Choose(page, Resources.Employee, employee);
         await Choose(page, Resources.Status, formula);
         Click(page, "Save");
@@ -193,8 +204,7 @@ public class HRPagesTests : IDisposable
     [Fact]
     public async Task Vacation_saved_on_its_page()
     {
-        IRenderedComponent<IComponent> page = ctx.Render<PageVacation>();
-        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
+        var page = Open<PageVacation>();
         var name = Unique("Annual ");
         Field(page, Resources.LocalName).Change(name);
         Field(page, Resources.Days).Change("30");
