@@ -88,7 +88,7 @@ namespace WebSettings.Components.Pages
                         PageModeList = FDM.GetPageModeEnumListBy(pageProject.ModeType);
                         // PageModeValueFieldName tells the combo box which member of each list
                         // item is compared with PageMode.
-                        PageModeValueFieldName = nameof(EnumClass<object>.Value);
+                        PageModeValueFieldName = nameof(EnumClass<PageRoutes>.Value);
 
                         if (!string.IsNullOrEmpty(WebMenu.PageMode))
                         {
@@ -170,7 +170,7 @@ namespace WebSettings.Components.Pages
                         if (pageProject.ModeType.IsEnum)
                         {
                             PageModeList = FDM.GetPageModeEnumListBy(pageProject.ModeType);
-                            PageModeValueFieldName = nameof(EnumClass<object>.Value);
+                            PageModeValueFieldName = nameof(EnumClass<PageRoutes>.Value);
                         }
                         else
                         {

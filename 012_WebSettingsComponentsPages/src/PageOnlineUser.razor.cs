@@ -1,5 +1,4 @@
 using Data.CommonMethods;
-using Data.CommonMethods.EnumProcess;
 using Data.VO.Online;
 using FDM.Online;
 using Microsoft.AspNetCore.Components;
@@ -48,7 +47,7 @@ namespace WebSettings.Components.Pages
                 OnlineUser = await FDM.GetOnlineUserById(id);
             // None, UserLogIn and Logout are excluded because they are not valid pages to land on
             // after login.
-            PageRouteList = CommonMethod.GetEnumClassListExclude<PageRoutes>([PageRoutes.None, PageRoutes.UserLogIn, PageRoutes.Logout]);
+            PageRouteList = CommonMethod.GetEnumClassListExclude<PageRoutes>([PageRoutes.Login]);
         }
 
         /// <summary>

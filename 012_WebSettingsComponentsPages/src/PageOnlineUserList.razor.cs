@@ -11,7 +11,7 @@ using static WebControls.Controls.ToolStrip.ToolStrip;
 
 namespace WebSettings.Components.Pages;
 
-[PageInfo(WebMenuVO.PageRoutes.OnlineUserList)]
+[PageInfo(WebMenuVO.PageRoutes.OnlineUser)]
 public partial class PageOnlineUserList : PageBase
 {
     public PageOnlineUserList()

@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.Http;
 using WebCommon.Base;
 using WebCommon.Extinctions;
 using WebCommon.Services.Page;
-using WebCommon.View;
 using WebControls.Controls.Card;
 using WebControls.Controls.ToolStrip;
 using WebControls.Services;
@@ -158,15 +157,15 @@ namespace WebSettings.Components.Pages
                     break;
 
                 case TransactionVO.ItemTypes.Invoice:
-                    NavigateTo(PageRoutes.Invoicing, item.Id, item.PropertyId.Value);
+                    NavigateTo(PageRoutes.Invoice, item.Id, item.PropertyId.Value);
                     break;
 
                 case TransactionVO.ItemTypes.Order:
-                    NavigateTo(PageRoutes.PurchaseOrderNotes, item.Id, item.PropertyId.Value);
+                    NavigateTo(PageRoutes.Order, item.Id, item.PropertyId.Value);
                     break;
 
-                case TransactionVO.ItemTypes.Maintenance:
-                    NavigateTo(PageRoutes.Maintenance, item.Id, item.PropertyId.Value);
+                case TransactionVO.ItemTypes.Job:
+                    NavigateTo(PageRoutes.MaintenanceJob, item.Id, item.PropertyId.Value);
                     break;
 
 
@@ -206,7 +205,7 @@ namespace WebSettings.Components.Pages
                             message = await _fdm.OrderDelete(item.Id);
                             break;
 
-                        case TransactionVO.ItemTypes.Maintenance:
+                        case TransactionVO.ItemTypes.Job:
                             message = await _fdm.MaintenanceDelete(item.Id);
                             break;
 
@@ -228,6 +227,22 @@ namespace WebSettings.Components.Pages
         }
         private async Task Restore_Click(ToolStripButtonClickEventArgs e)
         {
+            try
+            {
+                string message = "";
+                foreach (var item in Grid.SelectedDataItems.Cast<TransactionVO>().ToList())
+                    message = await _fdm.Restore(item);
+
+                if (!string.IsNullOrEmpty(message))
+                    ShowMessage(message);
+
+                // Reload so the restored records leave the list.
+                await dgSearch();
+            }
+            catch (Exception ex)
+            {
+                ShowException(ex);
+            }
         }
 
         private async Task SelectAll_Click(ToolStripButtonClickEventArgs e)

@@ -25,6 +25,7 @@ namespace WebSettings.Components.Pages
     /// so OnInitializedAsync and its data loads run once, on the interactive circuit.
     /// </summary>
     [PageInfo(WebMenuVO.PageRoutes.User)]
+    [Route("/Settings/User")]
     [Route("/Settings/User/{Id}")]
     [RenderModeInteractiveServer(false)]
     public class PageUser : PageBase

@@ -129,6 +129,23 @@ namespace FDM.Settings
         }
 
 
+        /// <summary>
+        /// Takes a deleted transaction of the recycle bin back: its record is no longer marked
+        /// deleted. It stays unposted, as the move to the recycle bin left it.
+        /// </summary>
+        public Task<string> Restore(TransactionVO transaction)
+        {
+            Data.AppBaseEntity entity = transaction.ItemType switch
+            {
+                TransactionVO.ItemTypes.Voucher => new VoucherVO(),
+                TransactionVO.ItemTypes.Invoice => new InvoiceVO(),
+                TransactionVO.ItemTypes.Order => new OrderVO(),
+                _ => new Data.VO.Maintenance.MaintenanceJobVO()
+            };
+            entity.Id = transaction.Id;
+            return new TransactionDAO().UpdateAsync(entity, nameof(VoucherVO.IsDeleted), false);
+        }
+
         async public Task<bool> EmailTest(CompanySettingVO companySetting)
         {
             return await new CompanySettingBE().EmailTest(companySetting);

@@ -41,7 +41,7 @@ namespace Data.VO.Settings
         public virtual bool IsPost { get; set; }
         public virtual decimal LocalTotal { get; set; }
         public virtual string DeletedReason { get; set; }
-        public virtual Guid PropertyId { get; set; }
+        public virtual Guid? PropertyId { get; set; }
         public virtual string PropertyLocalName { get; set; }
         public virtual string PropertyEnglishName { get; set; }
         public virtual bool IsPointOfSale { get; set; }
