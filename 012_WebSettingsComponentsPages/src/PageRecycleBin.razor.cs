@@ -50,7 +50,7 @@ namespace WebSettings.Components.Pages
                 // The indexer result is null-checked before use.
                 var advancedSearchButton = ToolStripFilters[ToolStrip.ToolStripButtonType.AdvancedSearch];
                 if (advancedSearchButton is not null)
-                    advancedSearchButton.Visible = false;
+                    advancedSearchButton.SetVisible(false);
                 // Done only on first render, because the @ref fields for the toolbar and grid are
                 // assigned by rendering and are not set before it.
                 ToolStripFilters.SetDataView(this, Grid);
