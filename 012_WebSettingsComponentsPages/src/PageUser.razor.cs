@@ -25,7 +25,6 @@ namespace WebSettings.Components.Pages
     /// so OnInitializedAsync and its data loads run once, on the interactive circuit.
     /// </summary>
     [PageInfo(WebMenuVO.PageRoutes.User)]
-    [Route("/Settings/User")]
     [Route("/Settings/User/{Id}")]
     [RenderModeInteractiveServer(false)]
     public class PageUser : PageBase
@@ -128,7 +127,7 @@ namespace WebSettings.Components.Pages
         private async Task ToolStrip_ButtonClick(WebControls.Controls.ToolStrip.ToolStripButtonClickEventArgs e)
         {
 
-            if (e.ButtonType == WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.BasketDelete)
+            if (e.ButtonType == WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Delete)
             {
                 await this.Delete();
             }
@@ -138,7 +137,7 @@ namespace WebSettings.Components.Pages
                 // strip.
                 e.DataSource = User;
             }
-            else if (e.ButtonType == WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.SaveDocument)
+            else if (e.ButtonType == WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Save)
             {
                 await this.Persist();
             }
