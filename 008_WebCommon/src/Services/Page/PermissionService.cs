@@ -52,9 +52,9 @@ public class PermissionService : IPermissionService
                 toolStripFilters.BackSteps++;
             }
 
-            // Only external users get menu-based permissions; if no menu is found their buttons
+            // Only management users get menu-based permissions; if no menu is found their buttons
             // keep their current state. All other user kinds have these four buttons denied.
-            if (OnlineUserSessionManager.CurrentOnlineUser.UserKind == OnlineUserVO.OnlineUserKind.External)
+            if (OnlineUserSessionManager.CurrentOnlineUser.UserKind == OnlineUserVO.OnlineUserKind.Management)
             {
                 var menu =
                     await new FDM.Online.WebMenuFDM().GetOnlineUserWebMenuBy(pageInfo?.PageRoute,
@@ -93,7 +93,7 @@ public class PermissionService : IPermissionService
                 toolStripCard.BackSteps++;
             }
 
-            if (OnlineUserSessionManager.CurrentOnlineUser.UserKind == OnlineUserVO.OnlineUserKind.External)
+            if (OnlineUserSessionManager.CurrentOnlineUser.UserKind == OnlineUserVO.OnlineUserKind.Management)
             {
                 var menu =
                     await new FDM.Online.WebMenuFDM().GetOnlineUserWebMenuBy(pageInfo?.PageRoute, pageBase.PageMode);

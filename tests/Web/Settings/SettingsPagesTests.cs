@@ -1,0 +1,213 @@
+using AngleSharp.Dom;
+using Bunit;
+using Business.Accounts;
+using Data;
+using Data.DAO;
+using Data.VO.Accounts;
+using Data.VO.Commons;
+using Data.VO.Online;
+using FDM;
+using FDM.Commons;
+using FDM.Online;
+using FDM.Settings;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Session;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using Tests.Business;
+using WebCommon;
+using WebCommon.Components.Layout;
+using WebCommon.Services;
+using WebSettings.Components.Pages;
+using static Tests.Business.BusinessSession;
+
+namespace Tests.Web.Settings;
+
+/// <summary>
+/// The settings pages as the web program joins them (its services, a manager signed in on a
+/// visitor's session): each job entered through the page and its tool strip, then read back.
+/// </summary>
+[Collection("Database")]
+public class SettingsPagesTests : IDisposable
+{
+    readonly BunitContext ctx = new();
+    IRenderedComponent<CommonComponents> dialogs;
+    NavigationManager Navigation => ctx.Services.GetRequiredService<NavigationManager>();
+
+    public SettingsPagesTests()
+    {
+        Start.AddServices(ctx.Services);
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+    }
+
+    public void Dispose() => ctx.Dispose();
+
+    /// <summary>A manager with a web login, signed in the way the log-in page signs one in, on a visitor's
+    /// request of its own. The request is set synchronously, so it stays the calling test's.</summary>
+    Task<UserVO> SignIn()
+    {
+        var http = new DefaultHttpContext();
+        var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
+        http.Features.Set<ISessionFeature>(new SessionFeature { Session = new DistributedSession(cache, Unique("s"), TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true) });
+        new HttpContextAccessor().HttpContext = http;
+        return Manager();
+        async Task<UserVO> Manager()
+        {
+            await NewUser();
+            var user = await new UserFDM().GetNewUser();
+            (user.UserName, user.Password, user.LocalName, user.UserType) = (Unique("set"), Unique("pw"), Unique("Manager "), UserVO.UserTypes.Admin);
+            user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
+            await new SetupFDM().AdminPersist(user);
+            var session = ctx.Services.GetRequiredService<SessionService>();
+            await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
+            session.SendOnlineUserKeyToBackEnd();
+            dialogs = ctx.Render<CommonComponents>();
+            return user;
+        }
+    }
+
+    /// <summary>The input or select of the editor labelled so.</summary>
+    static IElement Field<T>(IRenderedComponent<T> page, string label) where T : IComponent =>
+        page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input, select");
+
+    static void Press<T>(IRenderedComponent<T> page, string button) where T : IComponent =>
+        page.FindAll("button").First(b => b.TextContent.Trim() == button).Click();
+
+    void Shown(string message) => dialogs.WaitForAssertion(() => Assert.Contains(message, dialogs.Markup), TimeSpan.FromSeconds(10));
+
+    /// <summary>Waits until the page stops rendering: its loads, one after another on the visitor's
+    /// database session, are done, so what the test presses next doesn't run beside them.</summary>
+    static void Settled<T>(IRenderedComponent<T> page) where T : IComponent
+    {
+        int count;
+        do { count = page.RenderCount; Thread.Sleep(1000); } while (count != page.RenderCount);
+    }
+
+    /// <summary>The row of the grid whose filter row finds the text in the column given, clicked.</summary>
+    static void ClickRow<T>(IRenderedComponent<T> page, int column, string text) where T : IComponent
+    {
+        page.FindAll("thead input")[column].Input(text);
+        page.WaitForAssertion(() => page.FindAll("td").First(td => td.TextContent == text).ParentElement.Click(), TimeSpan.FromSeconds(10));
+    }
+
+    [Fact]
+    public async Task Company_settings_are_saved_from_the_page()
+    {
+        await SignIn();
+        var page = ctx.Render<CompanySetting>();
+        var url = "http://127.0.0.1:5097/" + Unique("sms");
+        Settled(page);
+        Field(page, "SMS URL").Change(url);
+        Press(page, "Save");
+
+        Shown("was Saved successfully");
+        RepositoryBase.SessionClear();
+        Assert.Equal(url, (await new SettingsFDM().getCompanySetting()).SmsUrl);
+    }
+
+    [Fact]
+    public async Task A_menu_entry_made_on_the_new_page_is_listed_at_settings_menu()
+    {
+        await SignIn();
+        var list = ctx.Render<PageMenuList>();
+        Settled(list);
+        Press(list, "New");
+        Assert.EndsWith("/Settings/Menu/New", Navigation.Uri);
+
+        var page = ctx.Render<PageMenu>(p => p.Add(x => x.Id, "New"));
+        var name = Unique("Menu ");
+        Settled(page);
+        Field(page, "Local Name").Change(name);
+        Press(page, "Save");
+        Shown("was Saved successfully");
+
+        RepositoryBase.SessionClear();
+        list = ctx.Render<PageMenuList>();
+        Settled(list);
+        ClickRow(list, 1, name);
+    }
+
+    [Fact]
+    public async Task A_menu_entry_without_a_name_is_refused_with_the_message_shown()
+    {
+        await SignIn();
+        var page = ctx.Render<PageMenu>(p => p.Add(x => x.Id, "New"));
+        Settled(page);
+        Press(page, "Save");
+
+        dialogs.WaitForAssertion(() => Assert.Contains("message-error", dialogs.Markup), TimeSpan.FromSeconds(10));
+        Assert.Null(await new RepositoryBase().ExecuteWithSessionAsync(s => s.QueryOver<WebMenuVO>().Where(m => m.Code == page.Instance.WebMenu.Code).SingleOrDefaultAsync()));
+    }
+
+    [Fact]
+    public async Task A_user_made_on_the_new_page_is_listed_at_settings_user_and_opens_from_the_list()
+    {
+        await SignIn();
+        var page = ctx.Render<PageUser>(p => p.Add(x => x.Id, "New"));
+        var userName = Unique("clerk");
+        Settled(page);
+        Field(page, "Local Name").Change(Unique("Clerk "));
+        Field(page, "User Name").Change(userName);
+        Field(page, "Password").Change(Unique("pw"));
+        Press(page, "Save");
+        Shown("was Saved successfully");
+
+        RepositoryBase.SessionClear();
+        var list = ctx.Render<PageUserList>();
+        Settled(list);
+        ClickRow(list, 2, userName);
+        Press(list, "Edit");
+        var saved = await new global::Data.DAO.UserDAO().GetUserBy(userName);
+        Assert.EndsWith("/Settings/User/" + saved.Id, Navigation.Uri);
+    }
+
+    [Fact]
+    public async Task An_online_user_opened_from_the_online_user_list_saves_its_login_action()
+    {
+        var manager = await SignIn();
+        var list = ctx.Render<PageOnlineUserList>();
+        Settled(list);
+        ClickRow(list, 1, manager.UserName);
+        Press(list, "Edit");
+        var id = Navigation.Uri.Split('/').Last();
+
+        var page = ctx.Render<PageOnlineUser>(p => p.Add(x => x.Id, id));
+        Settled(page);
+        Assert.Equal(manager.UserName, Field(page, "User Name").GetAttribute("value"));
+        var login = Field(page, "Login Action");
+        login.Change(login.QuerySelectorAll("option").First(o => o.TextContent == global::Data.CommonMethods.CommonMethod.GetEnumClassList<WebMenuVO.PageRoutes>().First(e => e.Value == WebMenuVO.PageRoutes.Dashboard).Name).GetAttribute("value"));
+        Press(page, "Save");
+        Shown("was Saved successfully");
+
+        RepositoryBase.SessionClear();
+        Assert.Equal(WebMenuVO.PageRoutes.Dashboard, (await new OnlineUserFDM().GetOnlineUserById(Guid.Parse(id))).LoginAction);
+    }
+
+    [Fact]
+    public async Task A_voucher_moved_to_the_recycle_bin_is_listed_there_and_restored()
+    {
+        await SignIn();
+        var voucher = await AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (await NewAccount("Expenses"), 80), (await NewAccount("Cash"), -80));
+        await new VoucherBE().PersistVoucher(voucher);
+        voucher.DeletedReason = Unique("Entered twice ");
+        await new VoucherBE().RemoveToRecycle(voucher);
+        var currencies = await new SettingsFDM().GetCurrencies(true);
+
+        var page = ctx.Render<PageRecycleBin>();
+        Settled(page);
+        Field(page, "Currency").Change(currencies.ToList().FindIndex(c => c.Id == voucher.Currency.Id).ToString());
+        Press(page, "Search");
+        Settled(page);
+        ClickRow(page, 6, voucher.DeletedReason);
+        Press(page, "Restore");
+
+        page.WaitForAssertion(() => Assert.DoesNotContain(page.FindAll("td"), td => td.TextContent == voucher.DeletedReason), TimeSpan.FromSeconds(10));
+        RepositoryBase.SessionClear();
+        Assert.False((await new global::Data.DAO.Accounts.VoucherDAO().getById(voucher.Id)).IsDeleted);
+    }
+}
