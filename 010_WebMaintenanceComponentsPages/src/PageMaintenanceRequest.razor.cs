@@ -60,7 +60,7 @@ public partial class PageMaintenanceRequest : PageBase
     /// <summary>
     /// whether the request is in read-only mode
     /// </summary>
-    public bool ReadOnly => MaintenanceRequest is null || MaintenanceRequest.IsDeleted || (MaintenanceRequest.Id != Guid.Empty && MaintenanceRequest.Status != MaintenanceContractVO.Statuses.Drafted);
+    public bool ReadOnly => MaintenanceRequest is null || MaintenanceRequest.IsDeleted || (MaintenanceRequest.Id != Guid.Empty && MaintenanceRequest.Status != MaintenanceContractVO.Statuses.InProgress);
     #endregion
 
     #region Parameter And Query
@@ -219,9 +219,9 @@ public partial class PageMaintenanceRequest : PageBase
         MaintenanceRequest.RequestKinds.Modify((x, i) => x.ItemSequence = i + 1);
 
         // Preload lookup lists for grid dropdowns
-        MaintenanceModuleList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.Asset, AccountVO.NodeTypes.Master);
-        MaintenancePartList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.Part, AccountVO.NodeTypes.Master);
-        MaintenanceDefectiveList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.Defective, AccountVO.NodeTypes.Master);
+        MaintenanceModuleList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenanceKind, AccountVO.NodeTypes.Main);
+        MaintenancePartList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenancePart, AccountVO.NodeTypes.Main);
+        MaintenanceDefectiveList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenanceDefective, AccountVO.NodeTypes.Main);
     }
     #endregion
 
@@ -599,8 +599,8 @@ public partial class PageMaintenanceRequest : PageBase
         builder.OpenComponent<WebDxComboBox<MaintenanceContractVO.Statuses>>(42);
         builder.AddComponentParameter(43, "LabelText", Resources.Status);
         // Unlike ReadOnly, this does not check whether the request is new. The status can be
-        // changed only while it is Drafted.
-        builder.AddComponentParameter(44, "ReadOnly", MaintenanceRequest is null || MaintenanceRequest.IsDeleted || MaintenanceRequest.Status != MaintenanceContractVO.Statuses.Drafted);
+        // changed only while it is InProgress.
+        builder.AddComponentParameter(44, "ReadOnly", MaintenanceRequest is null || MaintenanceRequest.IsDeleted || MaintenanceRequest.Status != MaintenanceContractVO.Statuses.InProgress);
         builder.AddComponentParameter(45, "ColSpanMd", 6);
         builder.AddComponentParameter(46, "Value", MaintenanceRequest.Status);
         builder.AddComponentParameter(47, "ValueChanged", EventCallback.Factory.Create<MaintenanceContractVO.Statuses>(this, value => MaintenanceRequest.Status = value));

@@ -3,26 +3,21 @@ using FDM.Maintenance;
 using Microsoft.AspNetCore.Components;
 using WebCommon.Base;
 using WebCommon.Services.Page;
-using Data.Exceptions;
 using Data.VO.Accounts;
-using Data.Authorization;
 using Data.VO.Store;
 using Data.Localization;
 using Data;
 using Data.CommonMethods;
 using WebCommon.Controls;
 using WebCommon.Components.Reusable;
-using Data.Attributes;
 using SearchKinds = Data.VO.Commons.SearchKinds;
 using WebControls.Services;
 using WebControls.Controls;
 using Microsoft.AspNetCore.Authorization;
-using WebCommon.Controls.Helpers;
 using DevExpress.Blazor;
 using WebControls.Controls.Grid;
 using Data.VO.RealEstate;
 using Microsoft.JSInterop;
-using WebCommon.Services.Common;
 
 namespace WebMaintenance.Components.Pages.MaintenanceJobs;
 
@@ -109,9 +104,9 @@ public partial class PageMaintenanceJob : PageBase
     private async Task InitializeComponents()
     {
         MaintenanceStageList = await _fdm.GetMaintenanceStages("");
-        MaintenanceKindList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenanceKind, AccountVO.NodeTypes.Child);
-        MaintenancePartList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenancePart, AccountVO.NodeTypes.Child);
-        MaintenanceDefectiveList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenanceDefective, AccountVO.NodeTypes.Child);
+        MaintenanceKindList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenanceKind, AccountVO.NodeTypes.Sub);
+        MaintenancePartList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenancePart, AccountVO.NodeTypes.Sub);
+        MaintenanceDefectiveList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenanceDefective, AccountVO.NodeTypes.Sub);
     }
 
     private async Task InitializedProperty()
