@@ -61,6 +61,9 @@ public partial class PageMaintenanceRequest : PageBase
     /// whether the request is in read-only mode
     /// </summary>
     public bool ReadOnly => MaintenanceRequest is null || MaintenanceRequest.IsDeleted || (MaintenanceRequest.Id != Guid.Empty && MaintenanceRequest.Status != MaintenanceContractVO.Statuses.InProgress);
+
+    /// <summary>A request made from a lease keeps the lease's customer and unit.</summary>
+    public bool ReadOnlyLease => LeaseId is not null;
     #endregion
 
     #region Parameter And Query
@@ -573,7 +576,7 @@ public partial class PageMaintenanceRequest : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<CustomerSupplierVO>>(24);
         builder.AddComponentParameter(25, "LabelText", Resources.Customer);
-        builder.AddComponentParameter(26, "SearchKind", SearchKinds.Tenant);
+        builder.AddComponentParameter(26, "SearchKind", SearchKinds.CustomerSupplier);
         // Customer and unit also lock under ReadOnlyLease, on top of the general read-only rule.
         builder.AddComponentParameter(27, "ReadOnly", ReadOnlyLease || ReadOnly);
         builder.AddComponentParameter(28, "ColSpanMd", 6);
@@ -608,7 +611,7 @@ public partial class PageMaintenanceRequest : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<RealEstateUnitVO>>(48);
         builder.AddComponentParameter(49, "LabelText", Resources.Unit);
-        builder.AddComponentParameter(50, "SearchKind", SearchKinds.RealEstateUnit);
+        builder.AddComponentParameter(50, "SearchKind", SearchKinds.RealEstateUnitSub);
         builder.AddComponentParameter(51, "ReadOnly", ReadOnlyLease || ReadOnly);
         builder.AddComponentParameter(52, "ColSpanMd", 6);
         builder.AddComponentParameter(53, "Model", MaintenanceRequest.RealEstateUnit);
@@ -617,7 +620,7 @@ public partial class PageMaintenanceRequest : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<MaintenanceModuleVO>>(55);
         builder.AddComponentParameter(56, "LabelText", Resources.MaintenanceElement);
-        builder.AddComponentParameter(57, "SearchKind", SearchKinds.MaintenanceElement);
+        builder.AddComponentParameter(57, "SearchKind", SearchKinds.MaintenanceModule);
         builder.AddComponentParameter(58, "ReadOnly", ReadOnly);
         builder.AddComponentParameter(59, "ColSpanMd", 6);
         // Choosing an element also sets the request's model from that element's MaintenanceModel,
@@ -635,7 +638,7 @@ public partial class PageMaintenanceRequest : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<MaintenanceModuleVO>>(63);
         builder.AddComponentParameter(64, "LabelText", Resources.Model);
-        builder.AddComponentParameter(65, "SearchKind", SearchKinds.MaintenanceModel);
+        builder.AddComponentParameter(65, "SearchKind", SearchKinds.MaintenanceModule);
         builder.AddComponentParameter(66, "ReadOnly", ReadOnly);
         builder.AddComponentParameter(67, "Model", MaintenanceRequest?.MaintenanceModel);
         builder.AddComponentParameter(68, "ColSpanMd", 6);

@@ -13,6 +13,7 @@ using Data.VO.Accounts;
 using Data;
 using DevExpress.Blazor;
 using WebCommon.Extinctions;
+using WebControls.Controls;
 using WebControls.Controls.Card;
 using WebControls.Controls.ToolStrip;
 using WebControls.Controls.Grid;
@@ -26,7 +27,6 @@ using FDM;
 using Data.VO.Commons;
 using WebHelpers = WebControls.Services.WebHelper;
 using WebMaintenance.Components.Pages;
-using Data.VO.Payments;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.CSharp.RuntimeBinder;
 using System.Runtime.CompilerServices;
@@ -373,7 +373,7 @@ namespace WebMaintenance.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<CustomerSupplierVO>>(26);
             builder.AddComponentParameter(27, "LabelText", Resources.Customer);
-            builder.AddComponentParameter(28, "SearchKind", SearchKinds.Customer);
+            builder.AddComponentParameter(28, "SearchKind", SearchKinds.CustomerSupplier);
             builder.AddComponentParameter(29, "ColSpanMd", 4);
             builder.AddComponentParameter(30, "Model", Search.Customer);
             builder.AddComponentParameter(31, "ModelChanged", EventCallback.Factory.Create<CustomerSupplierVO>(this, value => Search.Customer = value));
@@ -384,7 +384,7 @@ namespace WebMaintenance.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<RealEstateUnitVO>>(33);
             builder.AddComponentParameter(34, "LabelText", Resources.Unit);
-            builder.AddComponentParameter(35, "SearchKind", SearchKinds.RealEstateUnit);
+            builder.AddComponentParameter(35, "SearchKind", SearchKinds.RealEstateUnitSub);
             builder.AddComponentParameter(36, "ColSpanMd", 4);
             builder.AddComponentParameter(37, "Model", Search.RealEstateUnit);
             builder.AddComponentParameter(38, "ModelChanged", EventCallback.Factory.Create<RealEstateUnitVO>(this, value => Search.RealEstateUnit = value));
@@ -392,7 +392,7 @@ namespace WebMaintenance.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<CustomerSupplierVO>>(39);
             builder.AddComponentParameter(40, "LabelText", Resources.InsuranceCompany);
-            builder.AddComponentParameter(41, "SearchKind", SearchKinds.Customer);
+            builder.AddComponentParameter(41, "SearchKind", SearchKinds.CustomerSupplier);
             builder.AddComponentParameter(42, "ColSpanMd", 4);
             builder.AddComponentParameter(43, "Model", Search.InsuranceCompany);
             builder.AddComponentParameter(44, "ModelChanged", EventCallback.Factory.Create<CustomerSupplierVO>(this, value => Search.InsuranceCompany = value));
@@ -400,7 +400,7 @@ namespace WebMaintenance.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<CustomerSupplierVO>>(45);
             builder.AddComponentParameter(46, "LabelText", Resources.MaintenanceCompany);
-            builder.AddComponentParameter(47, "SearchKind", SearchKinds.MaintenanceCompany);
+            builder.AddComponentParameter(47, "SearchKind", SearchKinds.CustomerSupplier);
             builder.AddComponentParameter(48, "ColSpanMd", 4);
             builder.AddComponentParameter(49, "Model", Search.MaintenanceCompany);
             builder.AddComponentParameter(50, "ModelChanged", EventCallback.Factory.Create<CustomerSupplierVO>(this, value => Search.MaintenanceCompany = value));
@@ -416,7 +416,7 @@ namespace WebMaintenance.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<MaintenanceModuleVO>>(57);
             builder.AddComponentParameter(58, "LabelText", Resources.MaintenanceElement);
-            builder.AddComponentParameter(59, "SearchKind", SearchKinds.MaintenanceElement);
+            builder.AddComponentParameter(59, "SearchKind", SearchKinds.MaintenanceModule);
             builder.AddComponentParameter(60, "ColSpanMd", 4);
             builder.AddComponentParameter(61, "Model", Search.MaintenanceElement);
             builder.AddComponentParameter(62, "ModelChanged", EventCallback.Factory.Create<MaintenanceModuleVO>(this, value => Search.MaintenanceElement = value));
@@ -424,7 +424,7 @@ namespace WebMaintenance.Components.Pages
 
             builder.OpenComponent<WebDxButtonSelect<MaintenanceModuleVO>>(63);
             builder.AddComponentParameter(64, "LabelText", Resources.MaintenanceModel);
-            builder.AddComponentParameter(65, "SearchKind", SearchKinds.MaintenanceModel);
+            builder.AddComponentParameter(65, "SearchKind", SearchKinds.MaintenanceModule);
             builder.AddComponentParameter(66, "ColSpanMd", 4);
             builder.AddComponentParameter(67, "Model", Search.MaintenanceModel);
             builder.AddComponentParameter(68, "ModelChanged", EventCallback.Factory.Create<MaintenanceModuleVO>(this, value => Search.MaintenanceModel = value));

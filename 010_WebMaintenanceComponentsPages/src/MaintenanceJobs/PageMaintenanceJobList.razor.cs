@@ -5,18 +5,7 @@ using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
 using Data.VO.Commons;
 using Data.VO.Maintenance;
-using Data.VO.Maintenance.Element;
-using Data.VO.Maintenance.GuaranteeTerm;
-using Data.VO.Maintenance.MaintenanceGroup;
-using Data.VO.Maintenance.Model;
-using Data.VO.Maintenance.PriorityProblem;
-using Data.VO.Maintenance.Reasons;
-using Data.VO.Maintenance.ReceiveType;
-using Data.VO.Maintenance.Reminder;
-using Data.VO.Maintenance.SerialNumber;
-using Data.VO.Maintenance.SpecialNumber;
-using Data.VO.Maintenance.Treatment;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using Data.VO.RealEstate;
 using DevExpress.Blazor;
 using FDM.Maintenance;
@@ -24,6 +13,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using WebCommon.Base;
+using WebCommon.Controls;
 using WebCommon.Extinctions;
 using WebCommon.Services.Page;
 using WebControls.Controls;
@@ -34,7 +24,7 @@ using WebControls.Services;
 
 namespace WebMaintenance.Components.Pages.MaintenanceJobs
 {
-    [PageInfo(PageRoutes.MaintenanceJobList)]
+    [PageInfo(PageRoutes.MaintenanceJob)]
     [Route("/Maintenance/Jobs/MaintenanceJob")]
     [PageMaintenanceJobList.ServerRenderMode]
     public class PageMaintenanceJobList : PageBase
@@ -111,7 +101,7 @@ namespace WebMaintenance.Components.Pages.MaintenanceJobs
                             // A new job opens on the default property id fetched here, so a
                             // failure in this call stops the navigation and shows the error.
                             var id = await _fdm.GetDefaultPropertyId();
-                            NavigateToNew(PageRoutes.MaintenanceJobList, id);
+                            NavigateToNew(PageRoutes.MaintenanceJob, id);
                         }
                         break;
 
@@ -165,7 +155,7 @@ namespace WebMaintenance.Components.Pages.MaintenanceJobs
             if (maintenanceJob == null) return;
 
             // The route carries both the job id and the id of its property.
-            NavigateTo(PageRoutes.MaintenanceJobList, maintenanceJob.Id, maintenanceJob.MaintenanceJobProperty.Id);
+            NavigateTo(PageRoutes.MaintenanceJob, maintenanceJob.Id, maintenanceJob.MaintenanceJobProperty.Id);
         }
         async Task Delete()
         {
@@ -265,9 +255,9 @@ namespace WebMaintenance.Components.Pages.MaintenanceJobs
             AddTextBox(builder, 0, "FromNumber", 3, Search.FromCode, value => Search.FromCode = value);
             AddTextBox(builder, 10, "ToNumber", 3, Search.ToCode, value => Search.ToCode = value);
 
-            AddButtonSelect(builder, 20, "Customer", SearchKinds.Customer, Search.Customer, value => Search.Customer = value);
-            AddButtonSelect(builder, 30, "RealEstateUnit", SearchKinds.RealEstateUnit, Search.RealEstateUnit, value => Search.RealEstateUnit = value);
-            AddButtonSelect(builder, 40, "Branch", SearchKinds.Branch, Search.Branch, value => Search.Branch = value);
+            AddButtonSelect(builder, 20, "Customer", SearchKinds.CustomerSupplier, Search.Customer, value => Search.Customer = value);
+            AddButtonSelect(builder, 30, "RealEstateUnit", SearchKinds.RealEstateUnitSub, Search.RealEstateUnit, value => Search.RealEstateUnit = value);
+            AddButtonSelect(builder, 40, "Branch", SearchKinds.branch, Search.Branch, value => Search.Branch = value);
             AddButtonSelect(builder, 50, "Representative", SearchKinds.Representative, Search.Representative, value => Search.Representative = value);
 
             AddComboBox(builder, 60, "Status", CommonMethod.GetEnumClassList<MaintenanceJobVO.Statuses>(), Search.Status, value => Search.Status = value);
@@ -340,13 +330,13 @@ namespace WebMaintenance.Components.Pages.MaintenanceJobs
         /// <summary>
         /// This uses sequence through sequence+5.
         /// </summary>
-        void AddButtonSelect<T>(RenderTreeBuilder builder, int sequence, string captionKey, SearchKinds searchKind, T value, Action<T> setter)
+        void AddButtonSelect<T>(RenderTreeBuilder builder, int sequence, string captionKey, SearchKinds searchKind, T value, Action<T> setter) where T : AppBaseEntity, new()
         {
             builder.OpenComponent<WebDxButtonSelect<T>>(sequence);
-            builder.AddComponentParameter(sequence + 1, "Caption", LabelCollection[captionKey]);
+            builder.AddComponentParameter(sequence + 1, "LabelText", LabelCollection[captionKey]);
             builder.AddComponentParameter(sequence + 2, "SearchKind", searchKind);
             builder.AddComponentParameter(sequence + 3, "ColSpanMd", 6);
-            AddBoundParameter(builder, sequence + 4, "Value", value, setter);
+            AddBoundParameter(builder, sequence + 4, "Model", value, setter);
             builder.CloseComponent();
         }
         /// <summary>

@@ -24,6 +24,9 @@ namespace Data.VO.Maintenance
         public virtual CostCenterVO ParentCostCenter { get; set; }
         public virtual bool HideMaintenanceDefective { get; set; }
         public virtual bool HideMaintenancePart { get; set; }
+        public virtual bool HidePhoto1 { get; set; }
+        public virtual bool HidePhoto2 { get; set; }
+        public virtual bool HidePhoto3 { get; set; }
         public virtual CommonVO.ToggleOption ShowWeightAndDimension { get; set; }
     }
 
@@ -42,6 +45,9 @@ namespace Data.VO.Maintenance
             Map(e => e.AutoCreateCostCenter);
             Map(e => e.HideMaintenanceDefective);
             Map(e => e.HideMaintenancePart);
+            Map(e => e.HidePhoto1);
+            Map(e => e.HidePhoto2);
+            Map(e => e.HidePhoto3);
             Map(e => e.ShowWeightAndDimension);
             References(e => e.Branch, "Branch").Cascade.None();
             References(e => e.InvoicePropertyForCustomer, "InvoicePropertyForCustomer").Cascade.None();

@@ -5,6 +5,7 @@ using Data.Mapping;
 using Data.VO.Accounts;
 using Data.VO.Accounts.Representative;
 using Data.VO.RealEstate;
+using Data.VO.Store;
 
 namespace Data.VO.Maintenance
 {
@@ -35,6 +36,19 @@ namespace Data.VO.Maintenance
         public virtual RepresentativeVO Receiver { get; set; }
         public virtual IList<MaintenanceJobDetailsVO> MaintenanceJobDetails { get; set; } = new List<MaintenanceJobDetailsVO>();
         public virtual IList<MaintenanceJobInvoiceVO> MaintenanceJobInvoices { get; set; } = new List<MaintenanceJobInvoiceVO>();
+        public virtual IList<MaintenanceJobVoucherVO> MaintenanceJobVouchers { get; set; } = new List<MaintenanceJobVoucherVO>();
+        // The stages of the job screen: received, checked, delivered.
+        public virtual DateTime ReceivedDate { get; set; } = DateTime.Now;
+        public virtual decimal Mileage { get; set; }
+        public virtual decimal MaintenanceAmount { get; set; }
+        public virtual bool ClientProvidesParts { get; set; }
+        public virtual ItemAttributeVO ItemColor { get; set; }
+        public virtual ItemAttributeVO ItemSize { get; set; }
+        public virtual RepresentativeVO Representative { get; set; }
+        public virtual DateTime? ExpectedDeliveryDate { get; set; }
+        public virtual string CheckingNote { get; set; }
+        public virtual DateTime? DeliveryDate { get; set; }
+        public virtual string DeliveryNote { get; set; }
         // Totals that the job list fills from its query.
         public virtual decimal TotalNet { get; set; }
         public virtual decimal TotalNetInvoiced { get; set; }
@@ -57,6 +71,17 @@ namespace Data.VO.Maintenance
             Map(e => e.SpecialNumber);
             Map(e => e.IsDeleted);
             Map(e => e.DeletedReason);
+            Map(e => e.ReceivedDate);
+            Map(e => e.Mileage);
+            Map(e => e.MaintenanceAmount);
+            Map(e => e.ClientProvidesParts);
+            Map(e => e.ExpectedDeliveryDate);
+            Map(e => e.CheckingNote);
+            Map(e => e.DeliveryDate);
+            Map(e => e.DeliveryNote);
+            References(e => e.ItemColor, "ItemColor").Cascade.None();
+            References(e => e.ItemSize, "ItemSize").Cascade.None();
+            References(e => e.Representative, "Representative").Cascade.None();
             References(e => e.MaintenanceJobProperty, "MaintenanceJobProperty").Cascade.None();
             References(e => e.MaintenanceRequest, "MaintenanceRequest").Cascade.None();
             References(e => e.CostCenter, "CostCenter").Cascade.None();
@@ -70,6 +95,7 @@ namespace Data.VO.Maintenance
             References(e => e.Receiver, "Receiver").Cascade.None();
             HasMany(e => e.MaintenanceJobDetails).KeyColumn("MaintenanceJob").Inverse().Cascade.AllDeleteOrphan();
             HasMany(e => e.MaintenanceJobInvoices).KeyColumn("MaintenanceJob").Inverse().Cascade.AllDeleteOrphan();
+            HasMany(e => e.MaintenanceJobVouchers).KeyColumn("MaintenanceJob").Inverse().Cascade.AllDeleteOrphan();
         }
     }
 }
