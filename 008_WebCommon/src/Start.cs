@@ -72,7 +72,9 @@ public static class Start
 
     private static NHibernate.ISession OpenSessionOf(HttpContext context)
     {
-        var session = SessionFactoryGenerator.SessionFactory?.OpenSession();
+        // The visitor's loads overlap (a page's, its tool strip's, its labels'): the session keeps its connection
+        // until it is disposed, so none of them closes it under another.
+        var session = SessionFactoryGenerator.SessionFactory?.WithOptions().ConnectionReleaseMode(NHibernate.ConnectionReleaseMode.OnClose).OpenSession();
         if (session == null) return null;
         context.Features.Set(session);
         context.Response.RegisterForDispose(session);
