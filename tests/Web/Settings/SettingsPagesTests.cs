@@ -191,8 +191,9 @@ public class SettingsPagesTests : IDisposable
     [Fact]
     public async Task A_voucher_moved_to_the_recycle_bin_is_listed_there_and_restored()
     {
-        await SignIn();
+        var manager = await SignIn();
         var voucher = await AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (await NewAccount("Expenses"), 80), (await NewAccount("Cash"), -80));
+        voucher.UserEdited = manager; // the bin lists a record with the user who edited it
         await new VoucherBE().PersistVoucher(voucher);
         voucher.DeletedReason = Unique("Entered twice ");
         await new VoucherBE().RemoveToRecycle(voucher);
