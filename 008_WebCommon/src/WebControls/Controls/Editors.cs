@@ -208,7 +208,7 @@ namespace WebControls.Controls
         }
     }
 
-    /// <summary>A select of Data's items showing TextFieldName; the chosen item's ValueFieldName value
+    /// <summary>A select of Data's items showing TextFieldName (records with none: their Name); the chosen item's ValueFieldName value
     /// (or the item itself) is the value. With no Data it lists the values of the Enum's type (or of
     /// TData when it is an enum). KeyName matches an item value to its item by that field.</summary>
     public class WebDxComboBox<TData> : WebDxEditorBase
@@ -245,7 +245,7 @@ namespace WebControls.Controls
             b.AddComponentParameter(22, "ValueChanged", EventCallback.Factory.Create<TData>(this, async v => { Value = v; await ValueChanged.InvokeAsync(v); }));
             b.AddComponentParameter(23, "Text", Text);
             b.AddComponentParameter(24, "TextChanged", EventCallback.Factory.Create<string>(this, async t => { Text = t; await TextChanged.InvokeAsync(t); }));
-            b.AddComponentParameter(25, "TextFieldName", TextFieldName);
+            b.AddComponentParameter(25, "TextFieldName", TextFieldName ?? (items.FirstOrDefault()?.GetType().GetProperty("Name") != null ? "Name" : null)); // records show their name
             b.AddComponentParameter(26, "ValueFieldName", ValueFieldName);
             b.AddComponentParameter(27, "NullText", NullText);
             b.AddComponentParameter(28, "ClearButtonDisplayMode", ClearButtonDisplayMode ? DataEditorClearButtonDisplayMode.Auto : DataEditorClearButtonDisplayMode.Never);
