@@ -1,0 +1,350 @@
+using AngleSharp.Dom;
+using Bunit;
+using Data;
+using Data.Localization;
+using Data.VO.Commons;
+using Data.VO.Online;
+using FDM;
+using FDM.Commons;
+using FDM.Online;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Session;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using Tests.Business;
+using WebCommon;
+using WebCommon.Components.Layout;
+using WebCommon.Services;
+using Data.VO.RealEstate;
+using FDM.RealEstate;
+using WebCommon.Controls;
+using Data.DAO;
+using Data.DAO.Accounts;
+using Data.DAO.Settings;
+using Data.VO.Accounts;
+using Data.VO.Settings;
+using WebRealEstate.Components.Pages;
+using WebRealEstate.Components.Pages.Leases;
+using WebRealEstate.Components.Pages.RealEstates;
+using static Tests.Business.BusinessSession;
+
+namespace Tests.Web.RealEstate;
+
+/// <summary>The real estate pages as the web program runs them: its services, a visitor's session in
+/// which a management user of its own has signed in, the shared dialogs, the tests' database.</summary>
+[Collection("Database")]
+public class RealEstatePageTests : IDisposable
+{
+    readonly BunitContext ctx = new();
+    IRenderedComponent<CommonComponents> dialogs;
+
+    public RealEstatePageTests()
+    {
+        Start.AddServices(ctx.Services).AddLogging();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+    }
+
+    public void Dispose() => ctx.Dispose();
+
+    /// <summary>A visitor's request with a session of its own, set synchronously so it stays the calling
+    /// test's, a manager signed in on it, and the shared dialogs.</summary>
+    Task Visit()
+    {
+        var http = new DefaultHttpContext();
+        http.Features.Set<ISessionFeature>(new SessionFeature
+        {
+            Session = new DistributedSession(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())), Unique("s"),
+                TimeSpan.FromHours(1), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true)
+        });
+        new HttpContextAccessor().HttpContext = http;
+        return SignedIn();
+        async Task SignedIn()
+        {
+            await NewUser();
+            await SignIn();
+            dialogs = ctx.Render<CommonComponents>();
+            await Settled(dialogs);
+        }
+    }
+
+    /// <summary>A management web user saved the way the program's start saves its first user, then signed in.</summary>
+    async Task SignIn()
+    {
+        var admin = await new UserFDM().GetNewUser();
+        admin.UserName = Unique("web");
+        var password = admin.Password = Unique("pw");
+        admin.UserType = UserVO.UserTypes.Admin;
+        admin.OnlineUser = new OnlineUserVO
+        {
+            UserName = admin.UserName, Password = admin.Password, Management = admin,
+            UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable
+        };
+        await new SetupFDM().AdminPersist(admin);
+        var online = await new OnlineUserFDM().LogIn(admin.UserName, password);
+        var session = ctx.Services.GetRequiredService<SessionService>();
+        await session.SetOnlineUserSessionAsync(online);
+        session.SendOnlineUserKeyToBackEnd();
+    }
+
+    /// <summary>The input of the editor captioned label.</summary>
+    static IElement Field(IRenderedComponent<IComponent> page, string label) =>
+        page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input, textarea");
+
+    /// <summary>Clicks the first button of that text once it is enabled.</summary>
+    static void Click(IRenderedComponent<IComponent> page, string text) => page.WaitForAssertion(() =>
+    {
+        var button = page.FindAll("button").First(b => b.TextContent.Trim() == text);
+        Assert.False(button.HasAttribute("disabled"));
+        button.Click();
+    }, Wait);
+
+    static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+    /// <summary>The text the page shows (not its inputs' values).</summary>
+    static string Text(IRenderedComponent<IComponent> page) => string.Concat(page.Nodes.Select(n => n.TextContent));
+
+    /// <summary>Waits until the page has stopped loading: nothing in progress and no render for a while, so the
+    /// session is free for the next click or read.</summary>
+    async Task Settled(IRenderedComponent<IComponent> page)
+    {
+        var loading = ctx.Services.GetRequiredService<global::WebControls.Services.Page.LoadingService>();
+        var until = DateTime.Now + Wait;
+        for (var renders = -1; (renders != page.RenderCount || loading.IsLoading) && DateTime.Now < until;)
+        {
+            renders = page.RenderCount;
+            await Task.Delay(300);
+        }
+    }
+
+    /// <summary>Waits for the record the page loads (a new one numbers its code).</summary>
+    static void Loaded(IRenderedComponent<IComponent> page) =>
+        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")));
+
+    /// <summary>Types the text in the list's search box and presses Search.</summary>
+    async Task Search(IRenderedComponent<IComponent> list, string text)
+    {
+        await Settled(list);
+        list.WaitForAssertion(() => list.Find("input[placeholder=Search]").Change(text));
+        Click(list, "Search");
+    }
+
+    [Fact]
+    public async Task Real_estate_saved_on_its_page_is_listed()
+    {
+        await Visit();
+        var code = Unique("RE");
+        var page = ctx.Render<PageRealEstate>(p => p.Add(x => x.Id, "New"));
+        Loaded(page);
+        Field(page, Resources.Code).Change(code);
+        Field(page, Resources.LocalName).Change("Tower " + code);
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup));
+        await Settled(page);
+
+        var list = ctx.Render<PageRealEstateList>();
+        await Search(list, code);
+        list.WaitForAssertion(() => Assert.Contains("Tower " + code, Text(list)), Wait);
+    }
+
+    /// <summary>Picks the model in the page's selector of its type, as the selection dialog hands it on.</summary>
+    static Task Choose<TModel>(IRenderedComponent<IComponent> page, TModel model) where TModel : AppBaseEntity, new() =>
+        page.InvokeAsync(() => page.FindComponent<WebDxButtonSelect<TModel>>().Instance.ModelChanged.InvokeAsync(model));
+
+    /// <summary>A unit type of its own, saved.</summary>
+    static async Task<RealEstateTemplateVO> NewUnitType()
+    {
+        var type = await new RealEstateTemplateFDM().GetNew(RealEstateTemplateVO.Kinds.PropertyType);
+        type.Code = Unique("T");
+        type.LocalName = type.EnglishName = "Type " + type.Code;
+        await new RealEstateTemplateFDM().Persist(type);
+        return type;
+    }
+
+    /// <summary>A building of its own, saved.</summary>
+    static async Task<RealEstateVO> NewBuilding()
+    {
+        var building = await new RealEstateFDM().GetNewRealEstate(null);
+        building.Code = Unique("RE");
+        building.LocalName = building.EnglishName = "Tower " + building.Code;
+        (building.PropertyOwner, building.PropertyRevenue, building.UnearnedRevenue) = (await NewAccount("Owner"), await NewAccount("Revenue"), await NewAccount("Unearned"));
+        (building.TenantInsurance, building.ManagementRevenue, building.OtherRevenue) = (await NewAccount("Insurance"), await NewAccount("Management"), await NewAccount("Other"));
+        await new RealEstateFDM().Persist(building);
+        return await new RealEstateFDM().GetRealEstateByNumber(building.Number);
+    }
+
+    [Fact]
+    public async Task Unit_saved_on_its_page_in_a_building_is_listed_among_the_available_units()
+    {
+        await Visit();
+        var building = await NewBuilding();
+        var name = Unique("Flat ");
+        var page = ctx.Render<PageRealEstateUnit>(p => p.Add(x => x.Id, "New"));
+        Loaded(page);
+        Field(page, Resources.LocalName).Change(name);
+        await Choose(page, building);
+        await Choose(page, await NewUnitType());
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup));
+        await Settled(page);
+
+        var list = ctx.Render<PageRealEstateUniteList>();
+        await Search(list, name);
+        list.WaitForAssertion(() => Assert.Contains(name, Text(list)), Wait);
+        Assert.Contains(building.Name, Text(list));
+    }
+
+    /// <summary>A tenant and an available unit of its own building, saved, and the lease settings.</summary>
+    static async Task<(CustomerSupplierVO Tenant, RealEstateUnitVO Unit)> NewTenantAndUnit()
+    {
+        var unit = await new RealEstateUnitFDM().GetNewRealEstateUnit();
+        (unit.LocalName, unit.RealEstate, unit.UnitType) = (Unique("Flat "), await NewBuilding(), await NewUnitType());
+        await new RealEstateUnitFDM().Persist(unit);
+        var account = new AccountVO { Code = Random.Shared.NextInt64(1_000_000_000, long.MaxValue), LocalName = Unique("Tenants "), AccountLevel = 2, AccountType = AccountVO.AccountTypes.AccountsReceivable };
+        var tenant = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Tenant "), Kind = CustomerSupplierVO.Kinds.Customer, Account = account };
+        await new RepositoryBase().PersistAsync(account);
+        await new RepositoryBase().PersistAsync(tenant);
+        await LeaseSettings();
+        return (tenant, unit);
+    }
+
+    /// <summary>The real estate settings row and the default properties of a lease's entry voucher.</summary>
+    static async Task LeaseSettings()
+    {
+        if (await new RealEstateSettingDAO().GetRealEstateSetting() == null)
+            await new RepositoryBase().PersistAsync(new RealEstateSettingVO());
+        // The default properties of a lease's entry voucher, as the settings define them.
+        if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher) == null)
+        {
+            var entry = await AccountsBusinessTests.NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucher);
+            entry.IsDefault = 1;
+            await new VoucherPropertiesDAO().PersistAsync(entry);
+        }
+    }
+
+    [Fact]
+    public async Task Lease_saved_on_its_page_keeps_its_installment()
+    {
+        await Visit();
+        var (tenant, unit) = await NewTenantAndUnit();
+        var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
+        Click(page, Resources.Lease);
+        Loaded(page);
+        Click(page, Resources.Property);
+        await Choose(page, tenant);
+        await Choose(page, unit);
+        Click(page, Resources.Lease);
+        Field(page, Resources.ContractDate).Change(DateTime.Today.ToString("yyyy-MM-dd"));
+        Field(page, Resources.RentalValue).Change("12000");
+        Click(page, Resources.Installment);
+        page.WaitForAssertion(() => page.Find(".cm-installment-container tbody td").Click());
+        page.WaitForAssertion(() => page.FindAll(".cm-installment-container tr.table-warning td")[3].QuerySelector("input").Change("12000"));
+        page.WaitForAssertion(() => page.Find(".cm-installment-container tr.table-warning button").Click());
+        Click(page, "Save");
+        var id = Guid.Empty;
+        page.WaitForAssertion(() => Assert.True(Guid.TryParse(page.Instance.Id, out id)), Wait);
+        // The page reads the saved lease again: its one installment is left.
+        page.WaitForAssertion(() => Assert.Single(page.FindAll(".cm-installment-container tbody tr")), Wait);
+        await Settled(page);
+        Assert.Equal(12000, Assert.Single((await new LeaseFDM().GetLeaseBy(id)).InstallmentList).Amount);
+    }
+
+    /// <summary>A lease of a new tenant on a new unit, saved with the building's accounts as the page fills them.</summary>
+    static async Task<(LeaseVO Lease, CustomerSupplierVO Tenant)> NewLease()
+    {
+        var (tenant, unit) = await NewTenantAndUnit();
+        var fdm = new LeaseFDM();
+        var lease = await fdm.GetNewLease();
+        (lease.Tenant, lease.TenantAccount, lease.RealEstateUnit) = (tenant, tenant.Account, await fdm.GetRealEstateUnit(unit.Id));
+        var building = lease.RealEstateUnit.RealEstate;
+        (lease.PropertyOwner, lease.PropertyRevenue, lease.UnearnedRevenue) = (building.PropertyOwner, building.PropertyRevenue, building.UnearnedRevenue);
+        (lease.InsuranceAccount, lease.ManagementRevenue, lease.OtherFeeAccount) = (building.TenantInsurance, building.ManagementRevenue, building.OtherRevenue);
+        (lease.ContractDate, lease.StartDate, lease.EndDate, lease.RentalValue) = (DateTime.Today, DateTime.Today, DateTime.Today.AddYears(1).AddDays(-1), 12000);
+        await fdm.Persist(lease);
+        return (lease, tenant);
+    }
+
+    [Fact]
+    public async Task Lease_opened_on_its_page_is_created_and_checked_out()
+    {
+        await Visit();
+        var (lease, tenant) = await NewLease();
+        var fdm = new LeaseFDM();
+        var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, lease.Id.ToString()));
+        page.WaitForAssertion(() => Assert.Contains(tenant.Name, page.Markup), Wait);
+        await Settled(page);
+        Click(page, "Create Lease");
+        await Settled(page);
+        Click(page, Resources.CheckOut);
+        Click(dialogs, "Yes");
+        page.WaitForAssertion(() => Assert.True(page.FindAll("button").First(b => b.TextContent.Trim() == Resources.CheckOut).HasAttribute("disabled")), Wait);
+        await Settled(page);
+        Assert.Equal(LeaseVO.Statuses.Finished, (await fdm.GetLeaseBy(lease.Id)).Status);
+    }
+
+    [Fact]
+    public async Task Lease_without_a_unit_is_refused()
+    {
+        await Visit();
+        await LeaseSettings();
+        var refusal = new global::Data.DAO.Commons.MessageDAO().GetMessage((int)global::Business.BEException.MessageNumber.LeaseWithoutRealEstateUnit);
+        var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
+        Click(page, Resources.Lease);
+        Loaded(page);
+        await Settled(page);
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains(refusal, dialogs.Markup), Wait);
+        Assert.Equal("New", page.Instance.Id);
+    }
+
+    [Theory]
+    [InlineData("RealEstate/Leases/Lease", false)]
+    [InlineData("RealEstate/Reports/LeaseReport", true)]
+    public async Task Lease_list_and_lease_report_find_a_lease_by_its_code(string route, bool report)
+    {
+        await Visit();
+        var (lease, tenant) = await NewLease();
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(route);
+        var list = ctx.Render<PageLeaseList>();
+        await Search(list, lease.Code);
+        list.WaitForAssertion(() => Assert.Contains(tenant.Name, Text(list)), Wait);
+        Assert.Equal(report ? Resources.LeaseReport : Resources.LeaseList, list.Find("h3").TextContent);
+    }
+
+    [Fact]
+    public async Task Lease_request_saved_for_a_unit()
+    {
+        await Visit();
+        var (_, unit) = await NewTenantAndUnit();
+        var name = Unique("Applicant ");
+        var page = ctx.Render<PageLeaseRequest>(p => p.Add(x => x.Id, "New"));
+        Loaded(page);
+        await Choose(page, unit);
+        Field(page, Resources.TenantName).Change(name);
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup), Wait);
+        await Settled(page);
+        var saved = await new LeaseRequestFDM().GetLeaseRequestListBy(new global::Data.Search.RealEstate.LeaseRequestSH { RealEstateUnit = unit });
+        Assert.Equal(name, Assert.Single(saved).TenantName);
+    }
+
+    [Fact]
+    public async Task Lease_payments_report_loads_the_payments_of_the_year()
+    {
+        await Visit();
+        var page = ctx.Render<WebRealEstate.Components.Pages.Reports.PageLeasePaymentsReport>();
+        await Settled(page);
+        Assert.DoesNotContain("message-error", dialogs.Markup);
+    }
+
+    [Fact]
+    public void Home_pages_show_their_listings()
+    {
+        Assert.Contains("Find Your Perfect Rental Home", ctx.Render<Home2>().Markup);
+        Assert.Contains("Find Your Perfect Rental Home", ctx.Render<Home3>().Markup);
+    }
+}
