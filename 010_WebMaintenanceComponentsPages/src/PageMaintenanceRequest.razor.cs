@@ -60,7 +60,10 @@ public partial class PageMaintenanceRequest : PageBase
     /// <summary>
     /// whether the request is in read-only mode
     /// </summary>
-    public bool ReadOnly => MaintenanceRequest is null || MaintenanceRequest.IsDeleted || (MaintenanceRequest.Id != Guid.Empty && MaintenanceRequest.Status != MaintenanceContractVO.Statuses.Drafted);
+    public bool ReadOnly => MaintenanceRequest is null || MaintenanceRequest.IsDeleted || (MaintenanceRequest.Id != Guid.Empty && MaintenanceRequest.Status != MaintenanceContractVO.Statuses.InProgress);
+
+    /// <summary>A request made from a lease keeps the lease's customer and unit.</summary>
+    public bool ReadOnlyLease => LeaseId is not null;
     #endregion
 
     #region Parameter And Query
@@ -219,9 +222,9 @@ public partial class PageMaintenanceRequest : PageBase
         MaintenanceRequest.RequestKinds.Modify((x, i) => x.ItemSequence = i + 1);
 
         // Preload lookup lists for grid dropdowns
-        MaintenanceModuleList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.Asset, AccountVO.NodeTypes.Master);
-        MaintenancePartList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.Part, AccountVO.NodeTypes.Master);
-        MaintenanceDefectiveList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.Defective, AccountVO.NodeTypes.Master);
+        MaintenanceModuleList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenanceKind, AccountVO.NodeTypes.Main);
+        MaintenancePartList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenancePart, AccountVO.NodeTypes.Main);
+        MaintenanceDefectiveList = await _fdm.GetMaintenanceModule("", MaintenanceModuleVO.ModuleTypes.MaintenanceDefective, AccountVO.NodeTypes.Main);
     }
     #endregion
 
@@ -573,7 +576,7 @@ public partial class PageMaintenanceRequest : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<CustomerSupplierVO>>(24);
         builder.AddComponentParameter(25, "LabelText", Resources.Customer);
-        builder.AddComponentParameter(26, "SearchKind", SearchKinds.Tenant);
+        builder.AddComponentParameter(26, "SearchKind", SearchKinds.CustomerSupplier);
         // Customer and unit also lock under ReadOnlyLease, on top of the general read-only rule.
         builder.AddComponentParameter(27, "ReadOnly", ReadOnlyLease || ReadOnly);
         builder.AddComponentParameter(28, "ColSpanMd", 6);
@@ -599,8 +602,8 @@ public partial class PageMaintenanceRequest : PageBase
         builder.OpenComponent<WebDxComboBox<MaintenanceContractVO.Statuses>>(42);
         builder.AddComponentParameter(43, "LabelText", Resources.Status);
         // Unlike ReadOnly, this does not check whether the request is new. The status can be
-        // changed only while it is Drafted.
-        builder.AddComponentParameter(44, "ReadOnly", MaintenanceRequest is null || MaintenanceRequest.IsDeleted || MaintenanceRequest.Status != MaintenanceContractVO.Statuses.Drafted);
+        // changed only while it is InProgress.
+        builder.AddComponentParameter(44, "ReadOnly", MaintenanceRequest is null || MaintenanceRequest.IsDeleted || MaintenanceRequest.Status != MaintenanceContractVO.Statuses.InProgress);
         builder.AddComponentParameter(45, "ColSpanMd", 6);
         builder.AddComponentParameter(46, "Value", MaintenanceRequest.Status);
         builder.AddComponentParameter(47, "ValueChanged", EventCallback.Factory.Create<MaintenanceContractVO.Statuses>(this, value => MaintenanceRequest.Status = value));
@@ -608,7 +611,7 @@ public partial class PageMaintenanceRequest : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<RealEstateUnitVO>>(48);
         builder.AddComponentParameter(49, "LabelText", Resources.Unit);
-        builder.AddComponentParameter(50, "SearchKind", SearchKinds.RealEstateUnit);
+        builder.AddComponentParameter(50, "SearchKind", SearchKinds.RealEstateUnitSub);
         builder.AddComponentParameter(51, "ReadOnly", ReadOnlyLease || ReadOnly);
         builder.AddComponentParameter(52, "ColSpanMd", 6);
         builder.AddComponentParameter(53, "Model", MaintenanceRequest.RealEstateUnit);
@@ -617,7 +620,7 @@ public partial class PageMaintenanceRequest : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<MaintenanceModuleVO>>(55);
         builder.AddComponentParameter(56, "LabelText", Resources.MaintenanceElement);
-        builder.AddComponentParameter(57, "SearchKind", SearchKinds.MaintenanceElement);
+        builder.AddComponentParameter(57, "SearchKind", SearchKinds.MaintenanceModule);
         builder.AddComponentParameter(58, "ReadOnly", ReadOnly);
         builder.AddComponentParameter(59, "ColSpanMd", 6);
         // Choosing an element also sets the request's model from that element's MaintenanceModel,
@@ -635,7 +638,7 @@ public partial class PageMaintenanceRequest : PageBase
 
         builder.OpenComponent<WebDxButtonSelect<MaintenanceModuleVO>>(63);
         builder.AddComponentParameter(64, "LabelText", Resources.Model);
-        builder.AddComponentParameter(65, "SearchKind", SearchKinds.MaintenanceModel);
+        builder.AddComponentParameter(65, "SearchKind", SearchKinds.MaintenanceModule);
         builder.AddComponentParameter(66, "ReadOnly", ReadOnly);
         builder.AddComponentParameter(67, "Model", MaintenanceRequest?.MaintenanceModel);
         builder.AddComponentParameter(68, "ColSpanMd", 6);
