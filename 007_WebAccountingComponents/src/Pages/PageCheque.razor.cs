@@ -1,8 +1,5 @@
 using Data;
 using Data.DAO.Commons;
-using Data.DAO.Entities;
-using Data.DAO.Extinctions;
-using Data.Encryption;
 using Data.Localization;
 using Data.VO;
 using Data.VO.Accounts;
@@ -73,7 +70,7 @@ namespace WebAccounting.Components.Pages
             // A cheque not yet handed over gets a freshly prepared collection voucher; otherwise
             // the last voucher already recorded against it is shown. Both branches run only while
             // Voucher is unset.
-            if(Voucher == null && VoucherCheque.chequeStatus != VoucherChequeVO.ChequeStatuses.Handovered)
+            if(Voucher == null && VoucherCheque.chequeStatus != VoucherChequeVO.ChequeStatuses.Delivered)
             {
                 Voucher = await _fdm.GetNewVoucherCheque(VoucherCheque);
             }

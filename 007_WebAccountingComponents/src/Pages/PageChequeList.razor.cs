@@ -20,7 +20,7 @@ namespace WebAccounting.Components.Pages
     using static Data.VO.Online.WebMenuVO;
     using static WebControls.Controls.ToolStrip.ToolStrip;
 
-    [PageInfo(PageRoutes.Cheques)]
+    [PageInfo(PageRoutes.Cheque)]
     public partial class PageChequeList : PageBase
     {
         private DxGrid Grid { get; set; }
@@ -130,7 +130,7 @@ namespace WebAccounting.Components.Pages
             var editButton = ToolStripFilters[ToolStripButtonType.Edit];
             if (editButton != null && editButton.HasPermission)
             {
-                NavigateTo(PageRoutes.Cheques, cheque.Id);
+                NavigateTo(PageRoutes.Cheque, cheque.Id);
             }
         }
 
@@ -198,8 +198,8 @@ namespace WebAccounting.Components.Pages
 
                 // Fully paid and bounced cheques are both treated as collected and cannot be
                 // opened; the exception is caught below and shown as an error message.
-                if (item.chequeStatus == VoucherChequeVO.ChequeStatuses.FullyPaid ||
-                    item.chequeStatus == VoucherChequeVO.ChequeStatuses.Bounced)
+                if (item.chequeStatus == VoucherChequeVO.ChequeStatuses.Collected ||
+                    item.chequeStatus == VoucherChequeVO.ChequeStatuses.Returned)
                 {
                     string msg;
                     if (AppBaseEntity.RightToLeft)
@@ -231,7 +231,7 @@ namespace WebAccounting.Components.Pages
                     throw new Exception(msg);
                 }
 
-                NavigateTo(PageRoutes.Cheques, item.Id);
+                NavigateTo(PageRoutes.Cheque, item.Id);
             }
             catch (Exception ex)
             {
@@ -247,23 +247,23 @@ namespace WebAccounting.Components.Pages
                 {
                     switch (row.chequeStatus)
                     {
-                        case VoucherChequeVO.ChequeStatuses.FullyPaid:
+                        case VoucherChequeVO.ChequeStatuses.Collected:
                             e.CssClass = "bg-success bg-opacity-25";
                             break;
 
-                        case VoucherChequeVO.ChequeStatuses.NotAvailableToCollect:
+                        case VoucherChequeVO.ChequeStatuses.Delivered:
                             e.CssClass = "bg-info bg-opacity-25";
                             break;
 
-                        case VoucherChequeVO.ChequeStatuses.DueDated:
+                        case VoucherChequeVO.ChequeStatuses.Ready:
                             e.CssClass = "bg-warning bg-opacity-25";
                             break;
 
-                        case VoucherChequeVO.ChequeStatuses.Bounced:
+                        case VoucherChequeVO.ChequeStatuses.Returned:
                             e.CssClass = "bg-danger bg-opacity-25";
                             break;
 
-                        case VoucherChequeVO.ChequeStatuses.PartiallyPaid:
+                        case VoucherChequeVO.ChequeStatuses.PartiallyCollected:
                             e.CssClass = "bg-warning bg-opacity-50";
                             break;
                     }

@@ -15,12 +15,12 @@ using Data.VO.Accounts.Representative;
 using WebCommon.Controls.Grid;
 using WebControls.Controls.Card;
 using WebControls.Controls.ToolStrip;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using WebCommon.Services.Page;
 
 namespace WebAccounting.Components.Pages
 {
-    [PageInfo(PageRoutes.PageCustomerSupplier)]
+    [PageInfo(PageRoutes.CustomerSupplier)]
     [Route("/Accounting/CustomerSupplier/{PageMode}")]
     public partial class PageCustomerSupplierList
     {
@@ -141,7 +141,7 @@ namespace WebAccounting.Components.Pages
             {
                 if (e.ButtonType == ToolStrip.ToolStripButtonType.New)
                 {
-                    NavigateToNew(PageRoutes.PageCustomerSupplier, Kind.Value, forceLoad: false);
+                    NavigateToNew(PageRoutes.CustomerSupplier, Kind.Value, forceLoad: false);
                 }
                 else if (e.ButtonType == ToolStrip.ToolStripButtonType.Edit)
                 {
@@ -187,7 +187,7 @@ namespace WebAccounting.Components.Pages
             {
                 { "CustomerSupplier", selected.Id.ToString() },
             };
-            NavigateToWithQuery(PageRoutes.PageLedgerDetail, parameter);
+            NavigateToWithQuery(PageRoutes.Ledger, parameter);
         }
 
         private void Edit()
@@ -199,7 +199,7 @@ namespace WebAccounting.Components.Pages
 
             if (!Kind.HasValue) return;
 
-            NavigateTo(PageRoutes.PageCustomerSupplier, selected.Id, Kind.Value);
+            NavigateTo(PageRoutes.CustomerSupplier, selected.Id, Kind.Value);
         }
 
         private async Task Delete()
@@ -241,7 +241,7 @@ namespace WebAccounting.Components.Pages
             var result = ToolStripFilters[ToolStrip.ToolStripButtonType.Edit];
             if (result != null)
                 if (result.HasPermission)
-                    NavigateTo(PageRoutes.PageCustomerSupplier, customerSupplier.Id, Kind.Value);
+                    NavigateTo(PageRoutes.CustomerSupplier, customerSupplier.Id, Kind.Value);
         }
 
         #endregion

@@ -68,9 +68,9 @@ public partial class WebVoucherCheque : ComponentBase
     {
         Voucher = voucher;
         // All cheques on a new receipt voucher are reset to Due.
-        if (Voucher.VoucherType == VoucherTypes.ReceiptToken && Voucher.Id == Guid.Empty)
+        if (Voucher.VoucherKind == VoucherKinds.Receipt && Voucher.Id == Guid.Empty)
         {
-            Voucher.VoucherCheques.Modify(o => o.chequeStatus = VoucherChequeVO.ChequeStatuses.Due);
+            Voucher.VoucherCheques.Modify(o => o.chequeStatus = VoucherChequeVO.ChequeStatuses.Ready);
         }
         RefreshDisplay();
         CalcSum();
@@ -119,11 +119,11 @@ public partial class WebVoucherCheque : ComponentBase
     private VoucherChequeVO CreateEmptyRow()
     {
         // Payment rows start as Paid, the only status offered for payments.
-        if (Voucher.VoucherType == VoucherTypes.Payment)
+        if (Voucher.VoucherKind == VoucherKinds.Payment)
         {
             return new VoucherChequeVO
             {
-                chequeStatus = VoucherChequeVO.ChequeStatuses.Paid,
+                chequeStatus = VoucherChequeVO.ChequeStatuses.Collected,
                 VoucherMain = Voucher
             };        
         }
@@ -141,14 +141,14 @@ public partial class WebVoucherCheque : ComponentBase
         // moment.
         if (Voucher == null) return;
         
-        if (Voucher.VoucherType == VoucherTypes.ReceiptToken)
+        if (Voucher.VoucherKind == VoucherKinds.Receipt)
         {
             _statusList.Add(VoucherChequeVO.ChequeStatuses.Returned);
-            _statusList.Add(VoucherChequeVO.ChequeStatuses.Due);
+            _statusList.Add(VoucherChequeVO.ChequeStatuses.Ready);
         }
-        else if (Voucher.VoucherType == VoucherTypes.Payment)
+        else if (Voucher.VoucherKind == VoucherKinds.Payment)
         {
-            _statusList.Add(VoucherChequeVO.ChequeStatuses.Paid);
+            _statusList.Add(VoucherChequeVO.ChequeStatuses.Collected);
         }
     }
 
@@ -159,7 +159,7 @@ public partial class WebVoucherCheque : ComponentBase
         foreach (var item in Voucher.VoucherCheques)
         {
             if (!item.IsDeleted) sum += item.LocalAmount;
-            if (item.chequeStatus == VoucherChequeVO.ChequeStatuses.Paid)
+            if (item.chequeStatus == VoucherChequeVO.ChequeStatuses.Collected)
                 item.AmountPaid = item.LocalAmount;
         }
         _amountSumText = $"Cheques Total : {sum}";
@@ -182,7 +182,7 @@ public partial class WebVoucherCheque : ComponentBase
         var edited = (VoucherChequeVO)e.EditModel;
         // A paid cheque already linked to vouchers cannot be changed, and the save is cancelled
         // without a message.
-        if (edited.chequeStatus == VoucherChequeVO.ChequeStatuses.Paid && edited.Vouchers != null)
+        if (edited.chequeStatus == VoucherChequeVO.ChequeStatuses.Collected && edited.Vouchers != null)
         {
             e.Cancel = true;
             return;
@@ -217,8 +217,8 @@ public partial class WebVoucherCheque : ComponentBase
         if (obj == null || obj.LocalAmount == 0) return;
 
         // On receipts, a cheque marked Paid (collected) cannot be deleted.
-        if (Voucher.VoucherType == VoucherTypes.ReceiptToken && 
-            obj.chequeStatus == VoucherChequeVO.ChequeStatuses.Paid)
+        if (Voucher.VoucherKind == VoucherKinds.Receipt && 
+            obj.chequeStatus == VoucherChequeVO.ChequeStatuses.Collected)
         {
             MessageBox.ShowException(new Exception("You can NOT delete PDC voucher and collected\n\nلا يمكن حذف الشيكات الاجلة المحصلة"), "Error");
             return;

@@ -16,4 +16,12 @@ namespace Data.VO.Accounts
         public static IList<int> getAccountTypesBalanceSheet() =>
             Enum.GetValues<AccountTypes>().Except(IncomeStatement).Select(o => (int)o).ToList();
     }
+
+    /// <summary>The statement a balance sheet report shows (TeacherFDM.Search.AccountTypeReport): 0 the balance
+    /// sheet, 1 the income statement.</summary>
+    public static class BalanceSheetReportType
+    {
+        public const int BalanceSheet = 0;
+        public const int IncomeStatement = 1;
+    }
 }

@@ -13,12 +13,11 @@ using WebCommon.Services.Page;
 using WebControls.Controls;
 using WebControls.Controls.ToolStrip;
 using WebControls.Extinctions;
-using WebSettings.Services;
 
 namespace WebAccounting.Components.Pages.Reports;
 
-[PageInfo(WebMenuVO.PageRoutes.Accounting_Reports_BalanceSheet)]
-[PageInfo(WebMenuVO.PageRoutes.Accounting_Reports_IncomeStatement)]
+[PageInfo(WebMenuVO.PageRoutes.BalanceSheet)]
+[PageInfo(WebMenuVO.PageRoutes.IncomeStatement)]
 public partial class PageBalanceSheet : PageBase
 {
     /// <summary>
@@ -69,16 +68,16 @@ public partial class PageBalanceSheet : PageBase
 
     private void ValidateMultipleRoutes()
     {
-        var pageInfo = GetPageInfo();
+        var pageInfo = this.GetPageInfo();
 
         switch (pageInfo.PageRoute)
         {
-            case WebMenuVO.PageRoutes.Accounting_Reports_BalanceSheet:
+            case WebMenuVO.PageRoutes.BalanceSheet:
                 // No search runs here because InitializeSearch and dgSearch run next in
                 // OnInitializedAsync.
                 OnTypeChanged(BalanceSheetReportType.BalanceSheet, false);
                 break;
-            case WebMenuVO.PageRoutes.Accounting_Reports_IncomeStatement:
+            case WebMenuVO.PageRoutes.IncomeStatement:
                 OnTypeChanged(BalanceSheetReportType.IncomeStatement, false);
                 break;
             default:
@@ -194,7 +193,7 @@ public partial class PageBalanceSheet : PageBase
         var model = Grid.GetDataItem(Grid.GetFocusedRowIndex()) as TrialBalanceVO;
         // Only account rows open a ledger, while groups and totals do nothing. A null branch is
         // passed when none is chosen.
-        if (model!.NodeType == AccountVO.NodeTypes.Account)
+        if (model!.NodeType == AccountVO.NodeTypes.Sub)
         {
             NavigationManager.NavigateToLedger(Search.From, Search.To, accountId: model.Id, branchId: Search.Branch?.Id);
         }
@@ -212,11 +211,11 @@ public partial class PageBalanceSheet : PageBase
 
             // A group with a real Id is an account group. Rows with an empty Id are computed
             // totals.
-            if (row.NodeType == AccountVO.NodeTypes.Group && row.Id != Guid.Empty)
+            if (row.NodeType == AccountVO.NodeTypes.Main && row.Id != Guid.Empty)
             {
                 e.CssClass = "balance-sheet-main";
             }
-            else if (row.IsBalanceSheetTotal && row.NodeType == AccountVO.NodeTypes.Group && row.Id == Guid.Empty && row.TreeLevel == 0)
+            else if (row.IsBalanceSheetTotal && row.NodeType == AccountVO.NodeTypes.Main && row.Id == Guid.Empty && row.TreeLevel == 0)
             {
                 if (row.Balance < 0 && Search.AccountTypeReport == BalanceSheetReportType.IncomeStatement && e.VisibleIndex == BalanceSheetList.Count - 1)
                 {
@@ -227,7 +226,7 @@ public partial class PageBalanceSheet : PageBase
                     e.CssClass = "balance-sheet-net-result";
                 }
             }
-            else if (row.IsBalanceSheetTotal && row.NodeType == AccountVO.NodeTypes.Group && row.Id == Guid.Empty)
+            else if (row.IsBalanceSheetTotal && row.NodeType == AccountVO.NodeTypes.Main && row.Id == Guid.Empty)
             {
                 e.CssClass = "balance-sheet-total";
             }

@@ -1,3 +1,4 @@
+using Data.CommonMethods;
 using DevExpress.Blazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
@@ -9,7 +10,7 @@ using DevExpress.Data;
 
 namespace WebAccounting.Components.Pages.Reports
 {
-    [PageInfo(Data.VO.Online.WebMenuVO.PageRoutes.VoucherFollowupReport)]
+    [PageInfo(Data.VO.Online.WebMenuVO.PageRoutes.VoucherFollowup)]
     [Route("/Accounting/Reports/VoucherFollowup")]
     public partial class PageVoucherFollowup : WebCommon.Base.PageBase
     {

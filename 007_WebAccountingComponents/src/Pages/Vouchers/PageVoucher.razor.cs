@@ -1,6 +1,6 @@
 using System.Collections;
 using Data.VO.Accounts;
-using Data.VO.Online.WebMenuVO;
+using static Data.VO.Online.WebMenuVO;
 using Data.VO.RealEstate;
 using Data.VO.Store;
 using DevExpress.Blazor;
@@ -8,7 +8,6 @@ using FDM.Accounts;
 using FDM.RealEstate;
 using Microsoft.AspNetCore.Components;
 using WebAccounting.Components.Pages.Vouchers.Voucher;
-using WebAccounting.ViewModel.Vouchers;
 using WebCommon.Base;
 using WebCommon.Extinctions;
 using WebControls.Controls.ToolStrip;
@@ -61,7 +60,7 @@ namespace WebAccounting.Components.Pages.Vouchers
             }
         }
 
-        private bool IsEntryVoucher => Voucher?.VoucherKind == VoucherVO.VoucherKinds.Entry;
+        private bool IsEntryVoucher => Voucher?.VoucherKind == VoucherVO.VoucherKinds.EntryVoucher;
         [Parameter] public new string PageMode
         {
             get => base.PageMode;
@@ -174,9 +173,9 @@ namespace WebAccounting.Components.Pages.Vouchers
 
             // Kinds ordered after Entry are not handled here, so the page redirects. The throw
             // stops the remaining initialisation, and the catch in OnInitializedAsync reports it.
-            if (this.Voucher.VoucherProperty.VoucherKind > VoucherVO.VoucherKinds.Entry)
+            if (this.Voucher.VoucherProperty.VoucherKind > VoucherVO.VoucherKinds.EntryVoucher)
             {
-                NavigateTo(PageRoutes.PageVoucher, null, true);
+                NavigateTo(PageRoutes.Voucher, null, true);
                 throw new Exception();
             }
 
@@ -210,7 +209,7 @@ namespace WebAccounting.Components.Pages.Vouchers
             {
                 VoucherVO.VoucherKinds.Receipt => "frmReceiveVoucher",
                 VoucherVO.VoucherKinds.Payment => "frmPaymentVoucher",
-                VoucherVO.VoucherKinds.Entry => "frmEntryVoucher",
+                VoucherVO.VoucherKinds.EntryVoucher => "frmEntryVoucher",
                 _ => "frmVoucher"
             };
         }
@@ -280,7 +279,7 @@ namespace WebAccounting.Components.Pages.Vouchers
                 switch (e.ButtonType)
                 {
                     case ToolStrip.ToolStripButtonType.Back:
-                        NavigateTo(PageRoutes.PageVoucher, PageMode, false);
+                        NavigateTo(PageRoutes.Voucher, PageMode, false);
                         break;
                     case ToolStrip.ToolStripButtonType.Print:
                         // The report mode is the voucher kind name, so each kind can use its own
@@ -328,7 +327,7 @@ namespace WebAccounting.Components.Pages.Vouchers
                 // reloaded from the store.
                 if (this.Voucher.Id != Guid.Empty)
                 {
-                    await UpdateBrowserUrl(PageRoutes.PageVoucher, Voucher?.Id, PageMode);
+                    await UpdateBrowserUrl(PageRoutes.Voucher, Voucher?.Id, PageMode);
                     await BeginEdit();
                 }
             }
@@ -384,7 +383,7 @@ namespace WebAccounting.Components.Pages.Vouchers
                 var message = await _fdm.RemoveToRecycle(this.Voucher);
                 ShowMessage(message);
 
-                NavigateTo(PageRoutes.PageVoucher, PageMode, false);
+                NavigateTo(PageRoutes.Voucher, PageMode, false);
             }
             catch (Exception ex)
             {

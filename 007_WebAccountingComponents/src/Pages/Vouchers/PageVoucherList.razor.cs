@@ -13,6 +13,7 @@ using WebCommon.Extinctions;
 using WebCommon.Services.Page;
 using WebControls.Controls;
 using WebControls.Controls.Card;
+using WebControls.Controls.Grid;
 using WebControls.Controls.ToolStrip;
 using WebControls.Services;
 
@@ -148,7 +149,7 @@ namespace WebAccounting.Components.Pages.Vouchers
 
                         // Add always opens a new voucher with the default property for the General
                         // kind. It ignores any property filter taken from PageMode.
-                        var voucherPropertDefaultyId = await _fdm.GetVoucherPropertyDefaultId(VoucherVO.VoucherKinds.General);
+                        var voucherPropertDefaultyId = await _fdm.GetVoucherPropertyDefaultId(VoucherVO.VoucherKinds.EntryVoucher);
 
                         Guid id = voucherPropertDefaultyId;
 
@@ -363,7 +364,7 @@ namespace WebAccounting.Components.Pages.Vouchers
 
                     layout.OpenComponent<WebDxButtonSelect<BranchVO>>(82);
                     layout.AddComponentParameter(83, "LabelText", LabelCollection["Branch"]);
-                    layout.AddComponentParameter(84, "SearchKind", SearchKinds.Branch);
+                    layout.AddComponentParameter(84, "SearchKind", SearchKinds.branch);
                     layout.AddComponentParameter(85, "ColSpanMd", 4);
                     layout.AddComponentParameter(86, "Model", Search.Branch);
                     layout.AddComponentParameter(87, "ModelChanged", EventCallback.Factory.Create<BranchVO>(this, value => Search.Branch = value));
@@ -374,7 +375,7 @@ namespace WebAccounting.Components.Pages.Vouchers
 
                     layout.OpenComponent<WebDxButtonSelect<VoucherPropertiesVO>>(90);
                     layout.AddComponentParameter(91, "LabelText", LabelCollection["Property"]);
-                    layout.AddComponentParameter(92, "SearchKind", SearchKinds.VoucherProperties);
+                    layout.AddComponentParameter(92, "SearchKind", SearchKinds.VoucherProperty);
                     layout.AddComponentParameter(93, "ColSpanMd", 4);
                     layout.AddComponentParameter(94, "Model", Search.VoucherProperty);
                     layout.AddComponentParameter(95, "ModelChanged", EventCallback.Factory.Create<VoucherPropertiesVO>(this, value => Search.VoucherProperty = value));

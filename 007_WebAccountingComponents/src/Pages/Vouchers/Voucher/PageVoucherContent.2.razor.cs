@@ -17,7 +17,7 @@ using WebControls.Services;
 
 namespace WebAccounting.Components.Pages.Vouchers.Voucher
 {
-    public partial class PageVoucherContent : ComponentBase
+    public partial class PageVoucherContent
     {
         #region Parameters
         [Parameter] public PageBase Page { get; set; }
@@ -35,12 +35,12 @@ namespace WebAccounting.Components.Pages.Vouchers.Voucher
         public DxGrid VoucherItemsGrid { get; set; }
 
         #region Fields
-        private bool IsEntryVoucher => Voucher?.VoucherKind != VoucherVO.VoucherKinds.Entry;
+        private bool IsEntryVoucher => Voucher?.VoucherKind != VoucherVO.VoucherKinds.EntryVoucher;
         /// <summary>
         /// A Credit voucher hides the debit column, and a null Voucher shows both columns.
         /// </summary>
-        private bool ShowDebit => Voucher?.VoucherKind != VoucherVO.VoucherKinds.Credit;
-        private bool ShowCredit => Voucher?.VoucherKind != VoucherVO.VoucherKinds.Debit;
+        private bool ShowDebit => Voucher?.VoucherKind != VoucherVO.VoucherKinds.Receipt;
+        private bool ShowCredit => Voucher?.VoucherKind != VoucherVO.VoucherKinds.Payment;
         #endregion
         #region Properties
         private IList<VoucherItemVO> VoucherItemList
@@ -112,15 +112,15 @@ namespace WebAccounting.Components.Pages.Vouchers.Voucher
             SearchKinds searchKind = SearchKinds.Accounts;
             switch (Voucher.VoucherKind)
             {
-                case VoucherVO.VoucherKinds.Credit:
-                    searchKind = SearchKinds.AdvancedAccounts;
+                case VoucherVO.VoucherKinds.Receipt:
+                    searchKind = SearchKinds.Accounts;
                     break;
-                case VoucherVO.VoucherKinds.Debit:
+                case VoucherVO.VoucherKinds.Payment:
                     searchKind = SearchKinds.CustomerSupplier;
                     break;
             }
 
-            AppBaseEntity objTemp = await Page.SelectionDialog.OpenSelectionAsync(searchKind, false);
+            AppBaseEntity objTemp = await Page.SelectionDialog.OpenSelectionAsync<AppBaseEntity>(searchKind, false);
             if (objTemp is CustomerSupplierVO customerSupplier)
             {
                 var message = await _fdm.SetCustomerSupplier(rowModel, customerSupplier);

@@ -38,11 +38,11 @@ namespace WebAccounting.Components.Pages.Vouchers.Voucher
                 if (Voucher.VoucherProperty == null) return;
                 // Payments and PDC keep the current opposite account when the property has no bank
                 // or PDC account; Daily always takes AccountOpposite, even null.
-                if (type == VoucherVO.VoucherTypes.EntryVoucher_Payments && Voucher.VoucherProperty.AccountBank != null)
+                if (type == VoucherVO.VoucherTypes.Cheque && Voucher.VoucherProperty.AccountBank != null)
                 { Voucher.OppositeAccount = Voucher.VoucherProperty.AccountBank; }
-                else if (type == VoucherVO.VoucherTypes.EntryVoucher_PDC && Voucher.VoucherProperty.AccountPDC != null)
+                else if (type == VoucherVO.VoucherTypes.PDC && Voucher.VoucherProperty.AccountPDC != null)
                 { Voucher.OppositeAccount = Voucher.VoucherProperty.AccountPDC; }
-                else if (type == VoucherVO.VoucherTypes.EntryVoucher_Daily)
+                else if (type == VoucherVO.VoucherTypes.Cash)
                 { Voucher.OppositeAccount = Voucher.VoucherProperty.AccountOpposite; }
 
                 Voucher.DiscountAccount = Voucher.VoucherProperty.AccountDiscount;

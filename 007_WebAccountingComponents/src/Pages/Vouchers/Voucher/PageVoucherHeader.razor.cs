@@ -1,16 +1,13 @@
 using Data;
-using Data.VO.Accounting;
-using Data.VO.Accounting.Voucher;
+using Data.VO.Accounts;
 using DevExpress.Blazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
-using Resources;
 using WebCommon.CrudBase;
 using WebCommon.Services.ClientProvider;
-using WebCommon.Services.DI;
 using WebCommon.Services.System;
 using WebControls;
-using WebControls.Data;
+using DTO.Models;
 
 namespace WebAccounting.Components.Pages.Vouchers.Voucher;
 
@@ -23,7 +20,7 @@ public partial class PageVoucherHeader : PageCrudHeaderBase<VoucherVO>
 	/// Shows the loading indicator around a single client call and passes its result through, which
 	/// may be null.
 	/// </summary>
-	private async Task<TResult?> LoadData<TResult, TInput>(TInput input,ClientProviderFunc< TInput,TResult> clientProviderFunc) where TResult : WebApiResult
+	private async Task<TResult?> LoadData<TResult, TInput>(TInput input,ClientProviderFunc< TInput,TResult> clientProviderFunc) where TResult : ResponseDTO
 	{
 		try
 		{
