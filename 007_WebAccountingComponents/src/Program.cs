@@ -10,8 +10,10 @@ internal class Program
     private static async Task Main(string[] args)
     {
         // Must run before RunAsync, because the mapping below reads Assemblies to find pages in
-        // both assemblies.
-        ComponentAssemblyRegistry.Initialize(new[] { typeof(Program).Assembly, typeof(CompanySetting).Assembly });
+        // every page assembly.
+        ComponentAssemblyRegistry.Initialize(new[] { typeof(Program).Assembly, typeof(CompanySetting).Assembly,
+            typeof(WebHR.Components.Pages._Imports).Assembly, typeof(WebMaintenance.Components.Pages._Imports).Assembly,
+            typeof(WebRealEstate.Components.Pages.Home2).Assembly });
         await Start.RunAsync(args, app =>
         {
             // AllowAnonymous drops endpoint authorization for every page mapped here.

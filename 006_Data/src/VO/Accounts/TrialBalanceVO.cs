@@ -96,6 +96,9 @@ namespace Data.VO.Accounts
         /// <summary>Net of the row, positive for a debit balance.</summary>
         public virtual decimal Balance => Debit - Credit;
         public virtual decimal MonthlyBalance => MonthDebitTotal - MonthCreditTotal;
+        /// <summary>The account levels a report can stop at (Key the level); 100 shows every level.</summary>
+        public virtual IList<CommonMethods.EnumKeyValue> AccountLevel =>
+            Enumerable.Range(1, 9).Select(level => new CommonMethods.EnumKeyValue(level.ToString(), (int?)level)).Append(new CommonMethods.EnumKeyValue("All", (int?)100)).ToList();
     }
 
     /// <summary>One period of a balance sheet compared over several periods.</summary>

@@ -34,6 +34,14 @@ namespace WebControls.Extinctions
             else navigation.NavigateToErroPage($"Invalid {name}: {value}");
         }
 
+        /// <summary>Hands a query parameter that holds a number to the setter; one that does not opens the error page.</summary>
+        public static void ValidateQueryDecimalParameter(this string value, NavigationManager navigation, string name, Action<decimal> set)
+        {
+            if (string.IsNullOrEmpty(value)) return;
+            if (decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out var number)) set(number);
+            else navigation.NavigateToErroPage($"Invalid {name}: {value}");
+        }
+
         /// <summary>An image's data URL, or the fallback address when there is no image.</summary>
         public static string ToBase64ImageSource(this byte[] image, string contentType, string fallback) =>
             image is { Length: > 0 } ? $"data:{contentType};base64,{Convert.ToBase64String(image)}" : fallback;

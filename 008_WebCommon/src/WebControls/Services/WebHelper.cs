@@ -17,6 +17,8 @@ namespace WebControls.Services
         public const string TranslationGridColumn = "GridColumn_";
         /// <summary>Grid column width in pixels.</summary>
         public const int DefaultGridColumnWidth = 100;
+        /// <summary>How the pages' editable grids edit: the clicked cell, saved when another row is clicked.</summary>
+        public const DevExpress.Blazor.GridEditMode GridEditMode = DevExpress.Blazor.GridEditMode.EditCell;
 
         /// <summary>The value at a property path ("Bank.Name") of an item; null along the path gives null.</summary>
         internal static object Field(object item, string path)

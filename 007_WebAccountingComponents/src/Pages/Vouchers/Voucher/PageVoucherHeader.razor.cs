@@ -4,7 +4,6 @@ using DevExpress.Blazor;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Localization;
 using WebCommon.CrudBase;
-using WebCommon.Services.ClientProvider;
 using WebCommon.Services.System;
 using WebControls;
 using DTO.Models;
@@ -20,7 +19,7 @@ public partial class PageVoucherHeader : PageCrudHeaderBase<VoucherVO>
 	/// Shows the loading indicator around a single client call and passes its result through, which
 	/// may be null.
 	/// </summary>
-	private async Task<TResult?> LoadData<TResult, TInput>(TInput input,ClientProviderFunc< TInput,TResult> clientProviderFunc) where TResult : ResponseDTO
+	private async Task<TResult?> LoadData<TResult, TInput>(TInput input,Func<TInput, Task<TResult>> clientProviderFunc) where TResult : ResponseDTO
 	{
 		try
 		{
