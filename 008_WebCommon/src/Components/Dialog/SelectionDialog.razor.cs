@@ -754,6 +754,8 @@ namespace WebCommon.Components.Dialog
                 Grid?.ClearSelection();
                 TreeList?.ClearSelection();
                 StateHasChanged();
+                // The lookups read the typed text as SearchText.
+                Search.SearchText = Search.Text;
                 this.Data = await _fdm.SearchBy(Search);
             }
             catch (Exception ex)

@@ -102,9 +102,8 @@ namespace WebAccounting.Components.Pages.Vouchers.Voucher
         #region Events
         FDM.Accounts.VoucherFDM _fdm = new VoucherFDM();
         /// <summary>
-        /// Called from the account cells' edit templates, so it runs when one of those cells enters
-        /// edit mode. The search kind follows the voucher kind: Credit uses AdvancedAccounts, Debit
-        /// uses CustomerSupplier, and every other kind uses Accounts.
+        /// Called from the button of the account cells' edit templates. The search kind follows the
+        /// voucher kind: a payment uses CustomerSupplier, and every other kind uses Accounts.
         /// </summary>
         private async void SelectAccount(GridDataColumnCellEditTemplateContext context)
         {
