@@ -67,6 +67,8 @@ namespace DTO.Management.Store
             // Start from the same blank item GetNewItem returns, then overlay the request fields
             // so defaults survive for anything not sent.
             var vo = await _be.GetNewItem(gourpVO.Id);
+            // The request carries no opening balances: the blank row of each store is not kept.
+            vo.ItemBalances.Clear();
 
 
             vo.Code = req.Code;
@@ -101,6 +103,7 @@ namespace DTO.Management.Store
                 throw new BEException("Code : " + req.Code,
                     BEException.MessageNumber.ObjectDoesnotExsit);
             }
+            await ReadApart(vo);
 
             // Code is written back with the value used for the lookup, so it never changes here.
             vo.Code = req.Code;
@@ -193,7 +196,7 @@ namespace DTO.Management.Store
             // Codes are resolved only among stores of kind ItemGroup; the list name is passed so
             // errors can name the field.
             IList<Guid> groupIdList = await CommonBE.GetIdListOptionalBy<StoreVO>(req.GroupCodeList, nameof(req.GroupCodeList)
-                , $"AND entity.Kind = '{StoreVO.Kinds.ItemGroup}'");
+                , $"AND entity.Kind = {(int)StoreVO.Kinds.ItemGroup}");
 
             var voList = await _be.GetItemListBy(groupIdList, req.Text, nameof(req.GroupCodeList));
 

@@ -57,7 +57,7 @@ namespace DTO.Management.Store
             // The property code is optional and must belong to the same order type. When it does
             // not resolve, a null property is passed on and the business layer decides the
             // defaults.
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
@@ -83,7 +83,7 @@ namespace DTO.Management.Store
         public async Task<ResponseDTO> AddNewOrder(OrderAdd req)
         {
             OrderPropertiesVO property = null;
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
@@ -99,7 +99,7 @@ namespace DTO.Management.Store
             // Customer orders look up the Customer kind and every other order type looks up
             // Supplier. Only individual nodes qualify, so a group code resolves to nothing.
             var customerSupplierKind = req.OrderType==OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
+            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = {(int)customerSupplierKind} AND entity.NodeType = {(int)Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}");
             if (customerSupplierId !=null)
             {
                 entity.CustomerSupplier = await new CustomerSupplierDAO().GetCustomerSupplierBy(customerSupplierId.Value);
@@ -139,6 +139,7 @@ namespace DTO.Management.Store
             
      
             // The code returned by Persist is sent back as the message, next to the mapped order.
+            Data.DAO.RepositoryBase.SessionClear();
             var orderCode = await _be.Persist(entity);
       
             return new ResponseDTO() { Message=orderCode, Model = mapper.Map<OrderDTO>(entity) };
@@ -166,7 +167,7 @@ namespace DTO.Management.Store
         public async Task<OrderDTO> GetOrderBy(OrderGet req)
         {
             OrderPropertiesVO property = null;
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
@@ -198,12 +199,13 @@ namespace DTO.Management.Store
         public async Task<ResponseDTO> EditOrderBy(OrderEdit req)
         {
             OrderPropertiesVO property = null;
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
             }
             OrderVO entity = await _be.GetOrderBy(req.Code,req.OrderType, property);
+            await ReadApart(entity);
        
             entity.Code = req.Code;
             entity.SpecialNumber = req.SpecialNumber;
@@ -215,7 +217,7 @@ namespace DTO.Management.Store
             entity.OrderItems = entity.OrderItems.Where(x => req.OrderItems.Any(y => y.Id == x.Id)).ToList();
 
             var customerSupplierKind = req.OrderType == OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{customerSupplierKind}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
+            var customerSupplierId = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = {(int)customerSupplierKind} AND entity.NodeType = {(int)Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}");
             if (customerSupplierId != null )
             {
                 // The customer or supplier is reloaded only when none is set or the resolved Id
@@ -285,6 +287,7 @@ namespace DTO.Management.Store
                 orderItem = null;
             }
           
+            Data.DAO.RepositoryBase.SessionClear();
             var orderCode =  await _be.Persist(entity);
             return new ResponseDTO() { Message = orderCode,Model = mapper.Map<OrderDTO>(entity)};
         }
@@ -311,12 +314,13 @@ namespace DTO.Management.Store
         public async Task<ResponseDTO> DeleteOrderBy(OrderGet req)
         {
             OrderPropertiesVO property = null;
-            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = '{req.OrderType}'");
+            var id = await CommonBE.GetIdOptionalBy<OrderPropertiesVO>(req.PropertyCode, "PropertyCode", $"AND entity.OrderType = {(int)req.OrderType}");
             if (id != null)
             {
                 property = await new OrderPropertiesDAO().GetById(id.Value);
             }
             OrderVO entity = await _be.GetOrderBy(req.Code, req.OrderType, property);
+            await ReadApart(entity);
          
             // The order is moved to the recycle area instead of being removed outright. The
             // response repeats its code and names so the client can show what was removed.
@@ -364,7 +368,7 @@ namespace DTO.Management.Store
             IList<Guid> items = [];
             // A store filter matches only stores whose kind and node type are both Individual. An
             // unknown code gives a null storeId.
-            Guid? storeId = await CommonBE.GetIdOptionalBy<StoreVO>(req.StoreCode, "StoreCode", $" AND entity.Kind = '{ StoreVO.Kinds.Individual}' AND entity.Type = '{StoreVO.NodeTypes.Individual}'");
+            Guid? storeId = await CommonBE.GetIdOptionalBy<StoreVO>(req.StoreCode, "StoreCode", $" AND entity.Kind = {(int)StoreVO.Kinds.Individual} AND entity.Type = {(int)StoreVO.NodeTypes.Individual}");
             Guid? exchangeRateId = null;
             Guid? exchangeRatePackageId = null;
             IList<Guid> users = [];
@@ -416,7 +420,7 @@ namespace DTO.Management.Store
         private async Task<OrderItemVO> GetRowDetailsVO(UpdateOrderRowDetailsDTO req, bool IsNewRow = true)
         {
             var type = req.Type == OrderTypes.Sale ? Data.VO.Accounts.CustomerSupplierVO.Kinds.Customer : Data.VO.Accounts.CustomerSupplierVO.Kinds.Supplier;
-            var id = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = '{type}' AND entity.NodeType = '{Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}'");
+            var id = await CommonBE.GetIdOptionalBy<Data.VO.Accounts.CustomerSupplierVO>(req.CustomerSupplierCode, "CustomerSupplierCode", $"AND entity.Kind = {(int)type} AND entity.NodeType = {(int)Data.VO.Accounts.CustomerSupplierVO.NodeTypes.Sub}");
             Data.VO.Accounts.CustomerSupplierVO? customerSupplier = null;
             if (id != null)
             {
@@ -464,9 +468,9 @@ namespace DTO.Management.Store
             // tax.
             var taxKind = req.Type == OrderTypes.Purchase ? Data.VO.Accounts.TaxVO.TaxKinds.PurchaseTax : Data.VO.Accounts.TaxVO.TaxKinds.SaleTax;
             var tax =  await new TaxDAO().GetDefaultTax(taxKind);
-            // The last argument is true only for items whose tax kind is Inclusive. The row
-            // returned by InsertTaxForItem replaces the local row.
-            orderItem = await _be.InsertTaxForItem(orderItemList, item, 0, tax, item.TaxKind == ItemVO.TaxKinds.Inclusive);
+            // The last argument is true only for taxable items. The row returned by
+            // InsertTaxForItem replaces the local row.
+            orderItem = await _be.InsertTaxForItem(orderItemList, item, 0, tax, item.TaxKind == ItemVO.TaxKinds.Taxable);
             return orderItem;
         }
 
