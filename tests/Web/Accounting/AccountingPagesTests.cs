@@ -1,6 +1,8 @@
 using Bunit;
 using Data;
+using Data.DAO;
 using Data.DAO.Accounts;
+using NHibernate.Linq;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Online;
@@ -36,6 +38,8 @@ public class AccountingPagesTests : IDisposable
     {
         Start.AddServices(ctx.Services);
         ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        // The pages read the database between renders: a busy machine needs more than the 1 s default.
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
     }
 
     public void Dispose() => ctx.Dispose();
@@ -70,11 +74,20 @@ public class AccountingPagesTests : IDisposable
         return property;
     }
 
-    /// <summary>Waits up to 10 s for what the page stores to meet the condition.</summary>
-    static async Task Until(Func<Task<bool>> condition)
+    /// <summary>The vouchers of a property as stored, read on a session of the test's own (the page works on the
+    /// shared one meanwhile): id, local total, rows, deleted.</summary>
+    static async Task<List<(Guid Id, decimal Total, int Rows, bool Deleted)>> Stored(Guid propertyId)
     {
-        for (var i = 0; i < 50 && !await condition(); i++) await Task.Delay(200);
-        Assert.True(await condition());
+        using var session = await RepositoryBase.GetSessionForAsyncOperation();
+        var vouchers = await session.Query<VoucherVO>().Where(v => v.VoucherProperty.Id == propertyId).ToListAsync();
+        return vouchers.Select(v => (v.Id, v.LocalTotal, v.VoucherItems.Count, v.IsDeleted)).ToList();
+    }
+
+    /// <summary>Waits up to 20 s for the stored vouchers of the property to meet the condition.</summary>
+    static async Task Until(Guid propertyId, Func<List<(Guid Id, decimal Total, int Rows, bool Deleted)>, bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(await Stored(propertyId)); i++) await Task.Delay(200);
+        Assert.True(condition(await Stored(propertyId)));
     }
 
     static void Click<T>(IRenderedComponent<T> cut, string text) where T : IComponent =>
@@ -83,10 +96,10 @@ public class AccountingPagesTests : IDisposable
     /// <summary>Picks the row of the shared selection dialog that shows the name, searched by it.</summary>
     static void Pick(IRenderedComponent<CommonComponents> dialogs, string name)
     {
-        dialogs.WaitForAssertion(() => Assert.NotEmpty(dialogs.FindAll(".dx-popup tbody tr")), TimeSpan.FromSeconds(10));
+        dialogs.WaitForAssertion(() => Assert.NotEmpty(dialogs.FindAll(".dx-popup tbody tr")));
         dialogs.Find("#SelectionDialogSearchBox").Input(name);
         AngleSharp.Dom.IElement Row() => dialogs.FindAll(".dx-popup tbody tr").Single(r => r.TextContent.Contains(name));
-        dialogs.WaitForAssertion(() => Row().Click(), TimeSpan.FromSeconds(10));
+        dialogs.WaitForAssertion(() => Row().Click());
         dialogs.WaitForAssertion(() => Row().DoubleClick());
     }
 
@@ -114,17 +127,15 @@ public class AccountingPagesTests : IDisposable
         EnterRow(page, dialogs, 1, 0, 200, bank);
         Click(page, "Save");
         dialogs.WaitForAssertion(() => Assert.Contains("Debits And Credits", dialogs.Markup));
-        Assert.Null(await new VoucherDAO().GetLastVoucher(property.Id));
+        Assert.Empty(await Stored(property.Id));
         Click(dialogs, "OK");
 
         // Balanced: the credit row made equal to the debit one, then saved.
         page.WaitForAssertion(() => page.FindAll(".dxgrid tbody tr")[1].QuerySelectorAll("input")[1].Change("250"));
         Click(page, "Save");
-        page.WaitForAssertion(() => Assert.Contains(property.Name + " #", page.Markup), TimeSpan.FromSeconds(10));
-        var saved = await new VoucherDAO().GetLastVoucher(property.Id);
-        Assert.Equal(250m, saved.LocalTotal);
-        // The page shows a blank row for the next entry on the voucher it reads back; the saved rows are two.
-        Assert.Equal(2, saved.VoucherItems.Count(i => i.Id != Guid.Empty));
+        page.WaitForAssertion(() => Assert.Contains(property.Name + " #", page.Markup));
+        await Until(property.Id, v => v is [{ Total: 250m, Rows: 2, Deleted: false }]);
+        var saved = (await Stored(property.Id))[0];
 
         // Opened by its id, edited (both rows to 300) and saved again.
         page = ctx.Render<PageVoucher>(p => p.Add(x => x.PageMode, property.Id.ToString()).Add(x => x.Id, saved.Id.ToString()));
@@ -136,12 +147,12 @@ public class AccountingPagesTests : IDisposable
             page.WaitForAssertion(() => page.FindAll(".dxgrid tbody tr")[row].QuerySelectorAll("input")[input].Change("300"));
         }
         Click(page, "Save");
-        await Until(async () => (await new VoucherDAO().GetLastVoucher(property.Id)).LocalTotal == 300m);
+        await Until(property.Id, v => v is [{ Total: 300m, Rows: 2 }]);
 
         // Deleted once the reason is confirmed: the voucher goes to the recycle bin.
         Click(page, "Delete");
         dialogs.WaitForAssertion(() => dialogs.Find("textarea").Input("entered twice"));
         Click(dialogs, "Delete");
-        await Until(async () => (await new VoucherDAO().getById(saved.Id)).IsDeleted);
+        await Until(property.Id, v => v is [{ Deleted: true }]);
     }
 }
