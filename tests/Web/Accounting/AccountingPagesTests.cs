@@ -18,6 +18,10 @@ using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 using Microsoft.Extensions.Options;
+using Business.Accounts;
+using Data.DAO.Commons;
+using WebAccounting.Components.Pages;
+using WebAccounting.Components.Pages.Reports;
 using WebAccounting.Components.Pages.Vouchers;
 using WebCommon;
 using WebCommon.Components.Layout;
@@ -45,8 +49,8 @@ public class AccountingPagesTests : IDisposable
     public void Dispose() => ctx.Dispose();
 
     /// <summary>A manager signed in on a visitor's session of its own (set synchronously, so it stays the
-    /// calling test's), with the shared dialogs rendered.</summary>
-    async Task<IRenderedComponent<CommonComponents>> SignIn()
+    /// calling test's).</summary>
+    async Task SignIn()
     {
         var http = new DefaultHttpContext();
         var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
@@ -60,8 +64,11 @@ public class AccountingPagesTests : IDisposable
         var session = ctx.Services.GetRequiredService<SessionService>();
         await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
         session.SendOnlineUserKeyToBackEnd();
-        return ctx.Render<CommonComponents>();
     }
+
+    /// <summary>The shared dialogs the layout hosts, rendered once the test's own data is stored (the pages and the
+    /// test share the visitor's database session).</summary>
+    IRenderedComponent<CommonComponents> Dialogs() => ctx.Render<CommonComponents>();
 
     /// <summary>The default voucher property of a kind, made when there is none.</summary>
     static async Task<VoucherPropertiesVO> DefaultProperty(VoucherVO.VoucherKinds kind)
@@ -93,18 +100,22 @@ public class AccountingPagesTests : IDisposable
     static void Click<T>(IRenderedComponent<T> cut, string text) where T : IComponent =>
         cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Trim() == text).Click());
 
-    /// <summary>Picks the row of the shared selection dialog that shows the name, searched by it.</summary>
-    static void Pick(IRenderedComponent<CommonComponents> dialogs, string name)
+    /// <summary>Picks the row of the shared selection dialog that shows the name, searched by it once the dialog's
+    /// own first search is done (its rows no longer the last pick's, no spinner): one search at a time.</summary>
+    void Pick(IRenderedComponent<CommonComponents> dialogs, string name)
     {
-        dialogs.WaitForAssertion(() => Assert.NotEmpty(dialogs.FindAll(".dx-popup tbody tr")));
-        dialogs.Find("#SelectionDialogSearchBox").Input(name);
+        dialogs.WaitForAssertion(() => Assert.True(dialogs.FindAll(".dx-popup tbody tr") is { Count: > 0 } rows && dialogs.FindAll(".dx-popup .spinner-border").Count == 0
+            && !rows.Any(r => picked != null && r.TextContent.Contains(picked))));
+        dialogs.Find("#SelectionDialogSearchBox").Input(picked = name);
         AngleSharp.Dom.IElement Row() => dialogs.FindAll(".dx-popup tbody tr").Single(r => r.TextContent.Contains(name));
         dialogs.WaitForAssertion(() => Row().Click());
         dialogs.WaitForAssertion(() => Row().DoubleClick());
     }
 
+    string? picked;
+
     /// <summary>Enters a row of the voucher's grid: its debit and credit, and its account through the dialog.</summary>
-    static void EnterRow(IRenderedComponent<PageVoucher> page, IRenderedComponent<CommonComponents> dialogs, int row, decimal debit, decimal credit, AccountVO account)
+    void EnterRow(IRenderedComponent<PageVoucher> page, IRenderedComponent<CommonComponents> dialogs, int row, decimal debit, decimal credit, AccountVO account)
     {
         AngleSharp.Dom.IElement Row() => page.FindAll(".dxgrid tbody tr")[row];
         page.WaitForAssertion(() => { if (Row().QuerySelector("input") == null) Row().Click(); Row().QuerySelectorAll("input")[0].Change(debit.ToString()); });
@@ -117,9 +128,10 @@ public class AccountingPagesTests : IDisposable
     [Fact]
     public async Task Journal_voucher_is_saved_with_balanced_rows_refused_unbalanced_opened_edited_and_deleted()
     {
-        var dialogs = await SignIn();
+        await SignIn();
         var (expenses, bank) = (await NewAccount("Expenses"), await NewAccount("Bank"));
         var property = await Tests.Business.AccountsBusinessTests.NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucher);
+        var dialogs = Dialogs();
         var page = ctx.Render<PageVoucher>(p => p.Add(x => x.PageMode, property.Id.ToString()).Add(x => x.Id, "New"));
         page.WaitForAssertion(() => Assert.Contains(property.Name + " - New", page.Markup));
 
@@ -149,10 +161,70 @@ public class AccountingPagesTests : IDisposable
         Click(page, "Save");
         await Until(property.Id, v => v is [{ Total: 300m, Rows: 2 }]);
 
+        // The list of the property's vouchers shows it with its total.
+        var list = ctx.Render<PageVoucherList>(p => p.Add(x => x.PageMode, property.Id.ToString()));
+        list.WaitForAssertion(() => Assert.Contains("300", list.FindAll(".dxgrid tbody tr").Single(r => r.TextContent.Contains(bank.Name)).TextContent));
+
         // Deleted once the reason is confirmed: the voucher goes to the recycle bin.
         Click(page, "Delete");
         dialogs.WaitForAssertion(() => dialogs.Find("textarea").Input("entered twice"));
         Click(dialogs, "Delete");
         await Until(property.Id, v => v is [{ Deleted: true }]);
+    }
+
+    /// <summary>Types the text in the filter row's box of the grid column at the index.</summary>
+    static void Filter<T>(IRenderedComponent<T> cut, int column, string text) where T : IComponent =>
+        cut.WaitForAssertion(() => cut.FindAll(".dxgrid thead input")[column].Input(text));
+
+    /// <summary>The text of the grid row that shows the name.</summary>
+    static string RowOf<T>(IRenderedComponent<T> cut, string name) where T : IComponent =>
+        cut.FindAll(".dxgrid tbody tr").Single(r => r.TextContent.Contains(name)).TextContent;
+
+    [Fact]
+    public async Task Trial_balance_income_statement_and_balance_sheet_show_a_posted_voucher()
+    {
+        await SignIn();
+        var (sales, bank) = (await NewAccount("Sales"), await NewAccount("Bank"));
+        bank.AccountType = AccountVO.AccountTypes.Bank;
+        await new MessageDAO().MergeAsync(bank);
+        await new VoucherBE().PersistVoucher(await Tests.Business.AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (bank, 400), (sales, -400)));
+        Dialogs();
+
+        var trial = ctx.Render<PageTrialBalance>();
+        Filter(trial, 2, bank.Name);
+        trial.WaitForAssertion(() => Assert.Contains("400", RowOf(trial, bank.Name)));
+
+        Navigation.NavigateTo("/Accounting/Reports/IncomeStatement");
+        var income = ctx.Render<PageBalanceSheet>();
+        Filter(income, 2, sales.Name);
+        income.WaitForAssertion(() => Assert.Contains("400", RowOf(income, sales.Name)));
+        Assert.DoesNotContain(bank.Name, income.Markup);
+
+        Navigation.NavigateTo("/Accounting/Reports/BalanceSheet");
+        var sheet = ctx.Render<PageBalanceSheet>();
+        sheet.WaitForAssertion(() => Assert.Equal(global::Data.Localization.Resources.BalanceSheet, sheet.Find("h3").TextContent));
+        Assert.DoesNotContain(sales.Name, sheet.Markup);
+    }
+
+    [Fact]
+    public async Task Customers_and_suppliers_list_each_its_own_kind()
+    {
+        await SignIn();
+        var names = new Dictionary<CustomerSupplierVO.Kinds, string>();
+        foreach (var kind in new[] { CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.Kinds.Supplier })
+        {
+            var party = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique(kind + " "), EnglishName = Unique(kind + " "), Kind = kind };
+            await new CustomerSupplierDAO().PersistAsync(party);
+            names[kind] = party.Name;
+        }
+        Dialogs();
+        foreach (var (kind, other) in new[] { (CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.Kinds.Supplier), (CustomerSupplierVO.Kinds.Supplier, CustomerSupplierVO.Kinds.Customer) })
+        {
+            var list = ctx.Render<PageCustomerSupplierList>(p => p.Add(x => x.PageMode, kind.ToString()));
+            Filter(list, 2, names[kind]);
+            list.WaitForAssertion(() => Assert.Single(list.FindAll(".dxgrid tbody tr"), r => r.TextContent.Contains(names[kind])));
+            Filter(list, 2, names[other]);
+            list.WaitForAssertion(() => Assert.DoesNotContain(names[other], list.Find(".dxgrid tbody").TextContent));
+        }
     }
 }
