@@ -72,7 +72,9 @@ public static class Start
 
     private static NHibernate.ISession OpenSessionOf(HttpContext context)
     {
-        var session = SessionFactoryGenerator.SessionFactory?.OpenSession();
+        // Its callers overlap (a page's loads beside its translation lookup): it keeps one connection until it
+        // closes, so they don't open and release connections under each other.
+        var session = SessionFactoryGenerator.SessionFactory?.WithOptions().ConnectionReleaseMode(NHibernate.ConnectionReleaseMode.OnClose).OpenSession();
         if (session == null) return null;
         context.Features.Set(session);
         context.Response.RegisterForDispose(session);

@@ -23,6 +23,7 @@ using Data.DAO.Commons;
 using WebAccounting.Components.Pages;
 using WebAccounting.Components.Pages.Reports;
 using WebAccounting.Components.Pages.Vouchers;
+using FDM.Accounts;
 using WebCommon;
 using WebCommon.Components.Layout;
 using WebCommon.Services;
@@ -50,20 +51,24 @@ public class AccountingPagesTests : IDisposable
 
     /// <summary>A manager signed in on a visitor's session of its own (set synchronously, so it stays the
     /// calling test's).</summary>
-    async Task SignIn()
+    Task SignIn()
     {
         var http = new DefaultHttpContext();
         var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
         http.Features.Set<ISessionFeature>(new SessionFeature { Session = new DistributedSession(cache, Unique("s"), TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true) });
         new HttpContextAccessor().HttpContext = http;
-        await NewUser();
-        var user = await new UserFDM().GetNewUser();
-        (user.UserName, user.Password, user.LocalName, user.UserType) = (Unique("web"), Unique("pw"), Unique("Manager "), UserVO.UserTypes.Admin);
-        user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
-        await new SetupFDM().AdminPersist(user);
-        var session = ctx.Services.GetRequiredService<SessionService>();
-        await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
-        session.SendOnlineUserKeyToBackEnd();
+        return LogIn();
+        async Task LogIn()
+        {
+            await NewUser();
+            var user = await new UserFDM().GetNewUser();
+            (user.UserName, user.Password, user.LocalName, user.UserType) = (Unique("web"), Unique("pw"), Unique("Manager "), UserVO.UserTypes.Admin);
+            user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
+            await new SetupFDM().AdminPersist(user);
+            var session = ctx.Services.GetRequiredService<SessionService>();
+            await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
+            session.SendOnlineUserKeyToBackEnd();
+        }
     }
 
     /// <summary>The shared dialogs the layout hosts, rendered once the test's own data is stored (the pages and the
@@ -206,25 +211,69 @@ public class AccountingPagesTests : IDisposable
         Assert.DoesNotContain(sales.Name, sheet.Markup);
     }
 
-    [Fact]
-    public async Task Customers_and_suppliers_list_each_its_own_kind()
+    [Theory]
+    [InlineData(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.Kinds.Supplier)]
+    [InlineData(CustomerSupplierVO.Kinds.Supplier, CustomerSupplierVO.Kinds.Customer)]
+    public async Task Customers_and_suppliers_list_each_its_own_kind(CustomerSupplierVO.Kinds kind, CustomerSupplierVO.Kinds other)
     {
         await SignIn();
         var names = new Dictionary<CustomerSupplierVO.Kinds, string>();
-        foreach (var kind in new[] { CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.Kinds.Supplier })
+        foreach (var each in new[] { kind, other })
         {
-            var party = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique(kind + " "), EnglishName = Unique(kind + " "), Kind = kind };
+            var party = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique(each + " "), EnglishName = Unique(each + " "), Kind = each };
             await new CustomerSupplierDAO().PersistAsync(party);
-            names[kind] = party.Name;
+            names[each] = party.Name;
         }
         Dialogs();
-        foreach (var (kind, other) in new[] { (CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.Kinds.Supplier), (CustomerSupplierVO.Kinds.Supplier, CustomerSupplierVO.Kinds.Customer) })
-        {
-            var list = ctx.Render<PageCustomerSupplierList>(p => p.Add(x => x.PageMode, kind.ToString()));
-            Filter(list, 2, names[kind]);
-            list.WaitForAssertion(() => Assert.Single(list.FindAll(".dxgrid tbody tr"), r => r.TextContent.Contains(names[kind])));
-            Filter(list, 2, names[other]);
-            list.WaitForAssertion(() => Assert.DoesNotContain(names[other], list.Find(".dxgrid tbody").TextContent));
-        }
+
+        var list = ctx.Render<PageCustomerSupplierList>(p => p.Add(x => x.PageMode, kind.ToString()));
+        Filter(list, 2, names[kind]);
+        list.WaitForAssertion(() => Assert.Single(list.FindAll(".dxgrid tbody tr"), r => r.TextContent.Contains(names[kind])));
+        Filter(list, 2, names[other]);
+        list.WaitForAssertion(() => Assert.DoesNotContain(names[other], list.Find(".dxgrid tbody").TextContent));
+    }
+
+    [Fact]
+    public async Task A_cheque_received_on_a_voucher_is_listed_and_its_page_shows_its_status_and_collection()
+    {
+        await SignIn();
+        var (customer, chequesDue, bank) = (await NewAccount("Customer"), await NewAccount("Cheques due"), await NewAccount("Bank"));
+        var receipt = await Tests.Business.AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.Receipt, (customer, -300));
+        (receipt.OppositeAccount, receipt.DiscountAccount) = (chequesDue, await NewAccount("Discount"));
+        var cheque = new VoucherChequeVO { ChequeNumber = Unique("C"), LocalAmount = 300, VoucherMain = receipt, ChequeDate = DateTime.Today,
+            Bank = new BankVO { Code = Unique("B"), LocalName = Unique("Bank "), Account = bank } };
+        await new BankDAO().PersistAsync(cheque.Bank);
+        receipt.VoucherCheques.Add(cheque);
+        await new VoucherBE().PersistVoucher(receipt);
+        Dialogs();
+
+        var list = ctx.Render<PageChequeList>();
+        Filter(list, 2, cheque.ChequeNumber);
+        list.WaitForAssertion(() => Assert.Contains("300", RowOf(list, cheque.ChequeNumber)));
+
+        // Its row's view button opens the cheque's page.
+        list.FindAll(".dxgrid tbody tr").Single(r => r.TextContent.Contains(cheque.ChequeNumber)).QuerySelector("button").Click();
+        list.WaitForAssertion(() => Assert.Matches("/Accounting/Cheque/[0-9a-f-]{36}$", Navigation.Uri));
+        var page = ctx.Render<PageCheque>(p => p.Add(x => x.Id, Navigation.Uri.Split('/')[^1]));
+        // Its number and status, and the collection voucher it prepares, which names the cheque in its note.
+        page.WaitForAssertion(() => Assert.Contains($"Cheque No: {cheque.ChequeNumber}", page.Markup));
+        Assert.Contains($"value=\"{VoucherChequeVO.ChequeStatuses.Ready}\"", page.Markup);
+        Assert.Contains($"value=\"{cheque.ChequeNumber}\"", page.Markup);
+    }
+
+    [Fact]
+    public async Task Voucher_followup_lists_a_followup_sent_on_a_voucher()
+    {
+        await SignIn();
+        var voucher = await Tests.Business.AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (await NewAccount("Expenses"), 50), (await NewAccount("Bank"), -50));
+        await new VoucherBE().PersistVoucher(voucher);
+        var followup = await new VoucherFDM().GetNewVoucherFollowup(AppBaseEntity.Instance.UserCurrentStatic);
+        (followup.Voucher, followup.Note, followup.FromUser) = (voucher, Unique("check "), AppBaseEntity.Instance.UserCurrentStatic);
+        await new VoucherFDM().Persist(followup);
+        Dialogs();
+
+        var report = ctx.Render<PageVoucherFollowup>();
+        Filter(report, 8, followup.Note);
+        report.WaitForAssertion(() => Assert.Contains(voucher.Code.ToString(), RowOf(report, followup.Note)));
     }
 }

@@ -48,7 +48,7 @@ namespace WebControls.Extinctions
 
         public static Task AutoFitColumnWithRefresh(this IGrid grid, Action refresh)
         {
-            grid.AutoFitColumnWidths();
+            grid?.AutoFitColumnWidths();
             refresh?.Invoke();
             return Task.CompletedTask;
         }
