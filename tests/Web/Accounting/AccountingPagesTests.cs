@@ -24,7 +24,9 @@ using WebAccounting.Components.Pages;
 using WebAccounting.Components.Pages.Reports;
 using WebAccounting.Components.Pages.Vouchers;
 using FDM.Accounts;
+using WebAccounting;
 using WebCommon;
+using Resources = global::Data.Localization.Resources;
 using WebCommon.Components.Layout;
 using WebCommon.Services;
 using static Tests.Business.BusinessSession;
@@ -275,5 +277,24 @@ public class AccountingPagesTests : IDisposable
         var report = ctx.Render<PageVoucherFollowup>();
         Filter(report, 8, followup.Note);
         report.WaitForAssertion(() => Assert.Contains(voucher.Code.ToString(), RowOf(report, followup.Note)));
+    }
+
+    [Fact]
+    public async Task Item_info_dialog_shows_an_item_moves_to_the_next_and_adds_it_with_its_quantity()
+    {
+        var items = new List<global::Data.VO.Store.ItemVO> { new() { Code = Unique("I"), LocalName = Unique("Item "), EnglishName = Unique("Item ") },
+            new() { Code = Unique("I"), LocalName = Unique("Item "), EnglishName = Unique("Item ") } };
+        WebItemInfoDialogArgs? added = null;
+        var dialog = ctx.Render<WebAccounting.Components.Dialog.WebItemInfoDialog>(p => p.Add(x => x.OnAdd, (WebItemInfoDialogArgs a) => added = a));
+        await dialog.InvokeAsync(() => dialog.Instance.ShowDialog(items[0], items, showBtnAdd: true, quantity: 2));
+        dialog.WaitForAssertion(() => Assert.Contains($"Item: {items[0].Code} - {items[0].Name}", dialog.Markup));
+        Assert.Contains("1 / 2", dialog.Markup);
+
+        dialog.Find("button[title=Next]").Click();
+        dialog.WaitForAssertion(() => Assert.Contains($"Item: {items[1].Code} - {items[1].Name}", dialog.Markup));
+        Assert.True(dialog.Find("button[title=Next]").HasAttribute("disabled"));
+        Click(dialog, Resources.Add);
+        dialog.WaitForAssertion(() => Assert.Same(items[1], added?.Item));
+        Assert.Equal(1m, added!.Quantity);
     }
 }
