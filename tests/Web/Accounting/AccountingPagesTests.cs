@@ -297,4 +297,44 @@ public class AccountingPagesTests : IDisposable
         dialog.WaitForAssertion(() => Assert.Same(items[1], added?.Item));
         Assert.Equal(1m, added!.Quantity);
     }
+
+    [Fact]
+    public async Task A_cheque_entered_in_the_cheque_part_of_a_receipt_is_saved_with_it_ready()
+    {
+        await SignIn();
+        var (customer, chequesDue, bankAccount) = (await NewAccount("Customer"), await NewAccount("Cheques due"), await NewAccount("Bank"));
+        var property = await Tests.Business.AccountsBusinessTests.NewVoucherProperty(VoucherVO.VoucherKinds.Receipt);
+        (property.AccountBank, property.AccountOpposite, property.AccountDiscount) = (chequesDue, chequesDue, await NewAccount("Discount"));
+        await new VoucherPropertiesDAO().MergeAsync(property);
+        var bank = new BankVO { Code = Unique("B"), LocalName = Unique("Bank "), EnglishName = Unique("Bank "), Account = bankAccount };
+        await new BankDAO().PersistAsync(bank);
+        var dialogs = Dialogs();
+        var page = ctx.Render<PageVoucher>(p => p.Add(x => x.PageMode, property.Id.ToString()).Add(x => x.Id, "New"));
+        page.WaitForAssertion(() => Assert.Contains(property.Name + " - New", page.Markup));
+
+        // A cheque receipt of 300 from the customer.
+        page.WaitForAssertion(() => page.FindAll("button").First(b => b.TextContent.Contains("▸")).Click());
+        page.WaitForAssertion(() => page.FindAll("select").Single(s => s.TextContent.Contains("VoucherTypes")).Change(((int)VoucherVO.VoucherTypes.Cheque).ToString()));
+        AngleSharp.Dom.IElement Row() => page.FindAll(".dxgrid tbody tr")[0];
+        page.WaitForAssertion(() => { Row().Click(); Row().QuerySelector("input")!.Change("300"); });
+        Row().QuerySelector("button")!.Click();
+        Pick(dialogs, customer.Name);
+
+        // The cheque part: its first blank row takes the amount, number and bank; another row's click keeps it.
+        page.WaitForAssertion(() => page.FindAll(".nav-link, button").First(b => b.TextContent.Trim() == "Cheque").Click());
+        AngleSharp.Dom.IElement Cheque(int row) => page.Find(".cm-voucher-cheque-container").QuerySelectorAll("tbody tr")[row];
+        var number = Unique("C");
+        page.WaitForAssertion(() => { Cheque(0).Click(); Cheque(0).QuerySelectorAll("input")[0].Change("300"); });
+        Cheque(0).QuerySelectorAll("input")[1].Change(number);
+        var select = Cheque(0).QuerySelector("select")!;
+        select.Change(select.QuerySelectorAll("option").Single(o => o.TextContent == bank.Name).GetAttribute("value"));
+        Cheque(1).Click();
+        page.WaitForAssertion(() => Assert.Contains("Cheques Total : 300", page.Markup));
+
+        Click(page, "Save");
+        await Until(property.Id, v => v is [{ Rows: 1, Deleted: false }]);
+        using var session = await RepositoryBase.GetSessionForAsyncOperation();
+        var stored = await session.Query<VoucherChequeVO>().SingleAsync(c => c.ChequeNumber == number);
+        Assert.Equal((300m, VoucherChequeVO.ChequeStatuses.Ready, bank.Id), (stored.LocalAmount, stored.chequeStatus, stored.Bank.Id));
+    }
 }
