@@ -314,7 +314,7 @@ public class AccountingPagesTests : IDisposable
 
         // A cheque receipt of 300 from the customer.
         page.WaitForAssertion(() => page.FindAll("button").First(b => b.TextContent.Contains("▸")).Click());
-        page.WaitForAssertion(() => page.FindAll("select").Single(s => s.TextContent.Contains("VoucherTypes")).Change(((int)VoucherVO.VoucherTypes.Cheque).ToString()));
+        page.WaitForAssertion(() => page.FindAll("select").Single(s => s.QuerySelectorAll("option").Any(o => o.TextContent == "PDC")).Change(((int)VoucherVO.VoucherTypes.Cheque).ToString()));
         AngleSharp.Dom.IElement Row() => page.FindAll(".dxgrid tbody tr")[0];
         page.WaitForAssertion(() => { Row().Click(); Row().QuerySelector("input")!.Change("300"); });
         Row().QuerySelector("button")!.Click();
