@@ -108,11 +108,11 @@ public class AccountingPagesTests : IDisposable
         cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Trim() == text).Click());
 
     /// <summary>Picks the row of the shared selection dialog that shows the name, searched by it once the dialog's
-    /// own first search is done (its rows no longer the last pick's, no spinner): one search at a time.</summary>
+    /// own first search is done (its rows no longer the last pick's one row, no spinner): one search at a time.</summary>
     void Pick(IRenderedComponent<CommonComponents> dialogs, string name)
     {
         dialogs.WaitForAssertion(() => Assert.True(dialogs.FindAll(".dx-popup tbody tr") is { Count: > 0 } rows && dialogs.FindAll(".dx-popup .spinner-border").Count == 0
-            && !rows.Any(r => picked != null && r.TextContent.Contains(picked))));
+            && !(picked != null && rows.Count == 1 && rows[0].TextContent.Contains(picked))));
         dialogs.Find("#SelectionDialogSearchBox").Input(picked = name);
         AngleSharp.Dom.IElement Row() => dialogs.FindAll(".dx-popup tbody tr").Single(r => r.TextContent.Contains(name));
         dialogs.WaitForAssertion(() => Row().Click());
