@@ -41,6 +41,9 @@ namespace DevExpress.Blazor
         protected abstract bool InlineEdit { get; }
         /// <summary>A click on a row starts editing it.</summary>
         protected abstract bool EditOnClick { get; }
+        /// <summary>Only the clicked cell of the edited row shows its editor (cell editing).</summary>
+        protected virtual bool EditOneCell => false;
+        DxGridColumn editColumn, clickedColumn;
         /// <summary>A blank args object of the view's own type for the step; Raise invokes its event.</summary>
         protected abstract DataItemEventArgs CreateArgs(EditStep step);
         protected abstract Task Raise(DataItemEventArgs e);
@@ -163,6 +166,7 @@ namespace DevExpress.Blazor
         public Task StartEditRowAsync(int visibleIndex, string fieldName = null)
         {
             var item = GetDataItem(visibleIndex);
+            if (fieldName != null) editColumn = columns.OfType<DxDataColumnBase>().FirstOrDefault(c => c.FieldName == fieldName);
             return item == null ? Task.CompletedTask : BeginEdit(item, false);
         }
 
@@ -219,6 +223,7 @@ namespace DevExpress.Blazor
         {
             var i = Rows.IndexOf(item);
             if (i < 0) return;
+            if (EditOneCell) editColumn = clickedColumn;
             if (editing && InlineEdit && !SameRow(editItem, item)) await SaveChangesAsync();
             if (FocusedRowEnabled && focused != i) { focused = i; await RaiseFocusedRowChanged(i); }
             if (AllowSelectRowByClick)
@@ -359,6 +364,9 @@ namespace DevExpress.Blazor
             {
                 b.OpenElement(75, "td");
                 b.AddAttribute(76, "style", cols[k].CellStyle);
+                var column = cols[k];
+                // A plain delegate (its target is not the view), so the row's own click follows with no render between.
+                if (EditOneCell) b.AddAttribute(78, "onclick", (Action)(() => clickedColumn = column));
                 if (k == 0) RenderCellPrefix(b, item);
                 cols[k].RenderCell(b, item, i);
                 b.CloseElement();
@@ -385,7 +393,10 @@ namespace DevExpress.Blazor
             foreach (var c in cols)
             {
                 b.OpenElement(85, "td");
-                c.RenderEditCell(b, item, editModel, i);
+                var column = c;
+                if (EditOneCell) b.AddAttribute(87, "onclick", EventCallback.Factory.Create(this, () => editColumn = column));
+                if (EditOneCell && editColumn != null && c != editColumn && item != null) c.RenderCell(b, item, i);
+                else c.RenderEditCell(b, item, editModel, i);
                 b.CloseElement();
             }
             if (buttonsCell)

@@ -27,7 +27,7 @@ namespace DevExpress.Blazor
 
     /// <summary>The data grid: rows of Data under its Columns, with a search box, grouping by the
     /// columns' GroupIndex, detail rows, total summaries, and editing in a form, a popup form or in
-    /// the row (EditCell starts editing the clicked row and saves it when another row is clicked).</summary>
+    /// the row (EditCell edits the clicked cell of the clicked row and saves the row when another row is clicked).</summary>
     public class DxGrid : DxDataView, IGrid
     {
         [Parameter] public RenderFragment TotalSummary { get; set; }
@@ -71,6 +71,7 @@ namespace DevExpress.Blazor
         protected override bool MultipleSelection => SelectionMode == GridSelectionMode.Multiple;
         protected override bool InlineEdit => EditMode is GridEditMode.EditRow or GridEditMode.EditCell;
         protected override bool EditOnClick => EditMode == GridEditMode.EditCell;
+        protected override bool EditOneCell => EditMode == GridEditMode.EditCell;
         protected override bool PopupForm => EditMode == GridEditMode.PopupEditForm;
         protected override bool AllowSorting => AllowSort;
 

@@ -245,7 +245,8 @@ namespace WebControls.Controls
             b.AddComponentParameter(22, "ValueChanged", EventCallback.Factory.Create<TData>(this, async v => { Value = v; await ValueChanged.InvokeAsync(v); }));
             b.AddComponentParameter(23, "Text", Text);
             b.AddComponentParameter(24, "TextChanged", EventCallback.Factory.Create<string>(this, async t => { Text = t; await TextChanged.InvokeAsync(t); }));
-            b.AddComponentParameter(25, "TextFieldName", TextFieldName);
+            // Records are shown by their name unless the page names another field.
+            b.AddComponentParameter(25, "TextFieldName", TextFieldName ?? (items.FirstOrDefault() is Data.AppBaseEntity ? "Name" : null));
             b.AddComponentParameter(26, "ValueFieldName", ValueFieldName);
             b.AddComponentParameter(27, "NullText", NullText);
             b.AddComponentParameter(28, "ClearButtonDisplayMode", ClearButtonDisplayMode ? DataEditorClearButtonDisplayMode.Auto : DataEditorClearButtonDisplayMode.Never);

@@ -1,0 +1,247 @@
+using AngleSharp.Dom;
+using Bunit;
+using Bunit.Rendering;
+using Data;
+using Data.DAO;
+using Data.VO.Accounts;
+using Data.VO.Commons;
+using Data.VO.Maintenance;
+using Data.VO.Online;
+using FDM;
+using FDM.Commons;
+using FDM.Maintenance;
+using FDM.Online;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Session;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using WebCommon;
+using WebCommon.Base;
+using WebCommon.Components.Layout;
+using WebCommon.Services;
+using WebMaintenance.Components.Pages;
+using WebMaintenance.Components.Pages.MaintenanceJobs;
+using static Tests.Business.BusinessSession;
+using Resources = Data.Localization.Resources;
+
+namespace Tests.Web.Maintenance;
+
+/// <summary>
+/// The maintenance pages as the web program joins them (its services, a manager signed in on a
+/// visitor's session), on data entered through the pages: each selector is typed into and chosen
+/// from its selection dialog, grid lines are edited in their cells, the tool strip saves. Events are
+/// fired again on elements found again when the page re-rendered between finding and firing.
+/// </summary>
+public class MaintenancePagesTests : IDisposable
+{
+    readonly BunitContext ctx = new();
+    IRenderedComponent<CommonComponents> dialogs;
+
+    public MaintenancePagesTests()
+    {
+        Start.AddServices(ctx.Services);
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+    }
+
+    public void Dispose() => ctx.Dispose();
+
+    /// <summary>A visitor's request with a session of its own (set synchronously, so it stays the calling
+    /// test's) on which a new manager with a web login is logged in as the log-in page does it.</summary>
+    Task Visit()
+    {
+        var http = new DefaultHttpContext();
+        var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
+        http.Features.Set<ISessionFeature>(new SessionFeature { Session = new DistributedSession(cache, Unique("s"), TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true) });
+        new HttpContextAccessor().HttpContext = http;
+        return LogIn();
+        async Task LogIn()
+        {
+            await NewUser();
+            var user = await new UserFDM().GetNewUser();
+            (user.UserName, user.Password, user.LocalName, user.UserType) = (Unique("maint"), Unique("pw"), Unique("Manager "), UserVO.UserTypes.Admin);
+            user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
+            await new SetupFDM().AdminPersist(user);
+            var session = ctx.Services.GetRequiredService<SessionService>();
+            await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
+            session.SendOnlineUserKeyToBackEnd();
+            dialogs = ctx.Render<CommonComponents>();
+        }
+    }
+
+    static async Task<T> Saved<T>(T entity) where T : class
+    {
+        await new RepositoryBase().PersistAsync(entity);
+        return entity;
+    }
+
+    static int Number() => Random.Shared.Next(1_000_000, int.MaxValue);
+
+    static Task<MaintenanceModuleVO> Module(MaintenanceModuleVO.ModuleTypes type, string name, AccountVO.NodeTypes node = AccountVO.NodeTypes.Sub) =>
+        Saved(new MaintenanceModuleVO { Code = Unique("M"), Number = Number(), LocalName = Unique(name + " "), ModuleType = type, NodeType = node });
+
+    static Task<MaintenanceStageVO> Stage(string name) => Saved(new MaintenanceStageVO { Code = Unique("S"), Number = Number(), LocalName = Unique(name + " ") });
+
+    /// <summary>The customer, element and model that a job or a request is made for.</summary>
+    record Subject(CustomerSupplierVO Customer, MaintenanceModuleVO Element, MaintenanceModuleVO Model);
+
+    static async Task<Subject> NewSubject() => new(
+        await Saved(new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Customer "), Kind = CustomerSupplierVO.Kinds.Customer }),
+        await Module(MaintenanceModuleVO.ModuleTypes.MaintenanceElement, "Car"), await Module(MaintenanceModuleVO.ModuleTypes.MaintenanceModel, "Sedan"));
+
+    /// <summary>The editor of the form item captioned with the label.</summary>
+    static IElement Field<T>(IRenderedComponent<T> page, string label) where T : IComponent =>
+        page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input,textarea,select");
+
+    /// <summary>Fires the event on the element found, finding it again while the page re-renders under it
+    /// (a grid cell's click runs the cell's handler, then the row's).</summary>
+    static async Task Fire(Func<IElement> find, Func<IElement, Task> fire)
+    {
+        for (var i = 0; ; i++)
+            try { await fire(find()); return; }
+            catch (UnknownEventHandlerIdException) when (i < 50) { await Task.Delay(100); }
+    }
+
+    static Task Click(Func<IElement> find) => Fire(find, e => e.ClickAsync(new()));
+
+    static Task Press<T>(IRenderedComponent<T> page, string button) where T : IComponent =>
+        Click(() => page.FindAll("button").First(b => b.TextContent.Trim() == button));
+
+    /// <summary>Picks the option shown as the name in the select element holding it.</summary>
+    static Task Pick<T>(IRenderedComponent<T> page, string selects, string name) where T : IComponent =>
+        Fire(() => page.FindAll(selects).First(s => s.QuerySelectorAll("option").Any(o => o.TextContent == name)),
+            s => s.ChangeAsync(new ChangeEventArgs { Value = s.QuerySelectorAll("option").First(o => o.TextContent == name).GetAttribute("value") }));
+
+    /// <summary>Types the end of the name into the selector labelled so, opens its dialog with Enter, picks the
+    /// row found and waits for the selector to show the whole name.</summary>
+    static async Task Choose<T>(IRenderedComponent<T> page, string label, string name) where T : IComponent
+    {
+        await Fire(() => Field(page, label), e => e.InputAsync(new ChangeEventArgs { Value = name[^8..] }));
+        await Fire(() => Field(page, label), e => e.KeyDownAsync(new KeyboardEventArgs { Key = "Enter" }));
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("td"), td => td.TextContent == name));
+        await Click(() => page.FindAll("td").First(td => td.TextContent == name));
+        await Press(page, Resources.SelectTitle);
+        page.WaitForAssertion(() => Assert.Equal(name, Field(page, label).GetAttribute("value")));
+    }
+
+    /// <summary>Saves with the tool strip, waits for the confirmation and closes it.</summary>
+    async Task Save<T>(IRenderedComponent<T> page) where T : IComponent
+    {
+        await Press(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Saved", dialogs.Markup));
+        await Press(dialogs, "OK");
+        dialogs.WaitForAssertion(() => Assert.DoesNotContain("Saved", dialogs.Markup));
+    }
+
+    /// <summary>Renders the page and waits until it has loaded its record (a new one has its code).</summary>
+    IRenderedComponent<T> Open<T>(Guid propertyId, Guid? id) where T : PageBase
+    {
+        var page = ctx.Render<T>(p => p.Add(x => x.PageMode, propertyId.ToString()).Add(x => x.Id, id?.ToString() ?? "New"));
+        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value") ?? ""));
+        return page;
+    }
+
+    /// <summary>Searches the list for the code and waits for its row, with the customer's name.</summary>
+    static async Task Listed<T>(IRenderedComponent<T> list, string code, CustomerSupplierVO customer) where T : IComponent
+    {
+        await Fire(() => list.Find(".web-search-card input"), e => e.ChangeAsync(new ChangeEventArgs { Value = code }));
+        await Press(list, "Search");
+        list.WaitForAssertion(() => Assert.Contains(list.FindAll("tbody tr"), r => r.TextContent.Contains(code) && r.TextContent.Contains(customer.LocalName)));
+    }
+
+    static async Task<MaintenanceJobVO> JobOf(CustomerSupplierVO customer)
+    {
+        RepositoryBase.SessionClear();
+        var jobs = await new MaintenanceJobFDM().GetMaintenanceJobsBy(new MaintenanceJobFDM.Search { From = DateTime.Today.AddDays(-1), To = DateTime.Today.AddDays(1), Customer = customer });
+        return await new MaintenanceJobFDM().GetMaintenanceJobById(jobs.Single().Id);
+    }
+
+    [Fact]
+    public async Task A_new_job_is_received_checked_at_its_first_stage_saved_then_moved_to_the_next_stage_and_found_in_the_job_list()
+    {
+        await Visit();
+        var subject = await NewSubject();
+        var kind = await Module(MaintenanceModuleVO.ModuleTypes.MaintenanceKind, "Engine");
+        var property = await Saved(new MaintenanceJobPropertyVO { Code = Unique("P"), Number = Number(), IdNumber = Number(),
+            LocalName = Unique("Workshop "), HideMaintenanceDefective = true, HideMaintenancePart = true });
+        var (received, repaired) = (await Stage("Received"), await Stage("Repaired"));
+
+        // Receiving stage: who brings what.
+        var page = Open<PageMaintenanceJob>(property.Id, null);
+        await Choose(page, Resources.Customer, subject.Customer.LocalName);
+        await Choose(page, Resources.MaintenanceElement, subject.Element.LocalName);
+        await Choose(page, Resources.MaintenanceModel, subject.Model.LocalName);
+        // Checking stage: the line of work, at the stage the stage box adds it with.
+        await Press(page, Resources.CheckingStage);
+        await Pick(page, "select", received.LocalName);
+        await Click(() => page.FindAll("tbody tr")[0].Children[1]);
+        await Pick(page, "tbody select", kind.LocalName);
+        await Fire(() => page.Find("textarea"), e => e.ChangeAsync(new ChangeEventArgs { Value = "Noise from the engine" }));
+        await Save(page);
+
+        var job = await JobOf(subject.Customer);
+        Assert.Equal((subject.Element.Id, subject.Model.Id, "Noise from the engine"), (job.MaintenanceElement.Id, job.MaintenanceModel.Id, job.CheckingNote));
+        Assert.Equal(received.Id, job.MaintenanceJobDetails.Single(d => d.MaintenanceKind != null).MaintenanceJobStage.MaintenanceStage.Id);
+
+        // The saved job, opened again, goes to its next stage and is delivered.
+        page = Open<PageMaintenanceJob>(property.Id, job.Id);
+        await Press(page, Resources.CheckingStage);
+        page.WaitForAssertion(() => Assert.Contains(kind.LocalName, page.Markup));
+        await Click(() => page.FindAll("tbody tr").First(r => r.TextContent.Contains(kind.LocalName)).Children[0]);
+        await Pick(page, "tbody select", repaired.LocalName);
+        await Press(page, Resources.SubmissionStage);
+        await Fire(() => page.Find("textarea"), e => e.ChangeAsync(new ChangeEventArgs { Value = "Delivered to the customer" }));
+        await Save(page);
+        job = await JobOf(subject.Customer);
+        Assert.Equal(repaired.Id, job.MaintenanceJobDetails.Single(d => d.MaintenanceKind != null).MaintenanceJobStage.MaintenanceStage.Id);
+        Assert.Equal("Delivered to the customer", job.DeliveryNote);
+
+        await Listed(ctx.Render<PageMaintenanceJobList>(), job.Code, subject.Customer);
+    }
+
+    [Fact]
+    public async Task A_new_request_with_its_kind_part_and_defect_is_saved_and_found_in_the_request_list()
+    {
+        await Visit();
+        var subject = await NewSubject();
+        var (kind, part, defect) = (await Module(MaintenanceModuleVO.ModuleTypes.MaintenanceKind, "Leak", AccountVO.NodeTypes.Main),
+            await Module(MaintenanceModuleVO.ModuleTypes.MaintenancePart, "Pipe", AccountVO.NodeTypes.Main),
+            await Module(MaintenanceModuleVO.ModuleTypes.MaintenanceDefective, "Cracked", AccountVO.NodeTypes.Main));
+        var property = await Saved(new MaintenanceRequestPropertyVO { Code = Unique("R"), Number = Number(), IdNumber = Number(), LocalName = Unique("Requests ") });
+
+        var page = Open<PageMaintenanceRequest>(property.Id, null);
+        await Choose(page, Resources.Customer, subject.Customer.LocalName);
+        await Choose(page, Resources.MaintenanceElement, subject.Element.LocalName);
+        await Choose(page, Resources.Model, subject.Model.LocalName);
+        foreach (var (column, name) in new[] { (1, kind.LocalName), (2, part.LocalName), (3, defect.LocalName) })
+        {
+            await Click(() => page.FindAll("tbody tr").Last().Children[column]);
+            await Pick(page, "tbody select", name);
+        }
+        await Click(() => page.FindAll("tbody tr").Last().Children[4]);
+        await Fire(() => page.FindAll("tbody tr").Last().Children[4].QuerySelector("input"), e => e.ChangeAsync(new ChangeEventArgs { Value = "2" }));
+        await Save(page);
+
+        RepositoryBase.SessionClear();
+        var found = await new MaintenanceRequestFDM().GetMaintenanceRequestsBy(new MaintenanceRequestFDM.Search { From = DateTime.Today.AddDays(-1), To = DateTime.Today.AddDays(1), Customer = subject.Customer });
+        var request = await new MaintenanceRequestFDM().GetMaintenanceRequestById(found.Single().Id);
+        var line = request.RequestKinds.Single();
+        Assert.Equal((kind.Id, part.Id, defect.Id, 2m), (line.MaintenanceKind.Id, line.MaintenancePart.Id, line.MaintenanceDefective.Id, line.Quantity));
+
+        await Listed(ctx.Render<PageMaintenanceRequestList>(), request.Code, subject.Customer);
+    }
+
+    [Fact]
+    public async Task A_job_page_for_a_job_property_that_does_not_exist_goes_to_the_error_page()
+    {
+        await Visit();
+        ctx.Render<PageMaintenanceJob>(p => p.Add(x => x.PageMode, Guid.NewGuid().ToString()).Add(x => x.Id, "New"));
+        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
+        dialogs.WaitForAssertion(() => Assert.Contains("/error", navigation.Uri, StringComparison.OrdinalIgnoreCase));
+    }
+}
