@@ -245,9 +245,11 @@ namespace WebControls.Controls
             b.AddComponentParameter(22, "ValueChanged", EventCallback.Factory.Create<TData>(this, async v => { Value = v; await ValueChanged.InvokeAsync(v); }));
             b.AddComponentParameter(23, "Text", Text);
             b.AddComponentParameter(24, "TextChanged", EventCallback.Factory.Create<string>(this, async t => { Text = t; await TextChanged.InvokeAsync(t); }));
-            // Records are shown by their name unless the page names another field.
-            b.AddComponentParameter(25, "TextFieldName", TextFieldName ?? (items.FirstOrDefault() is Data.AppBaseEntity ? "Name" : null));
-            b.AddComponentParameter(26, "ValueFieldName", ValueFieldName);
+            // Records and enum lists are shown by their name, an enum list's item chosen by its value,
+            // unless the page names other fields.
+            var first = items.FirstOrDefault();
+            b.AddComponentParameter(25, "TextFieldName", TextFieldName ?? (first is global::Data.AppBaseEntity or global::Data.CommonMethods.IEnumClass ? "Name" : null));
+            b.AddComponentParameter(26, "ValueFieldName", ValueFieldName ?? (first is global::Data.CommonMethods.IEnumClass ? "Value" : null));
             b.AddComponentParameter(27, "NullText", NullText);
             b.AddComponentParameter(28, "ClearButtonDisplayMode", ClearButtonDisplayMode ? DataEditorClearButtonDisplayMode.Auto : DataEditorClearButtonDisplayMode.Never);
             b.CloseComponent();
