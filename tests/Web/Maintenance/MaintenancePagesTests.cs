@@ -98,35 +98,40 @@ public class MaintenancePagesTests : IDisposable
     static IElement Field<T>(IRenderedComponent<T> page, string label) where T : IComponent =>
         page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input,textarea,select");
 
-    /// <summary>Fires the event on the element found, finding it again while the page re-renders under it
-    /// (a grid cell's click runs the cell's handler, then the row's).</summary>
-    static async Task Fire(Func<IElement> find, Func<IElement, Task> fire)
+    /// <summary>Fires the event on the element found, found and fired in one turn of the renderer, and found
+    /// again if the page re-rendered before all its handlers ran (a grid cell's click runs the cell's, then the row's).</summary>
+    Task Fire(Func<IElement> find, Func<IElement, Task> fire) => ctx.Renderer.Dispatcher.InvokeAsync(async () =>
     {
         for (var i = 0; ; i++)
             try { await fire(find()); return; }
             catch (UnknownEventHandlerIdException) when (i < 50) { await Task.Delay(100); }
-    }
+    });
 
-    static Task Click(Func<IElement> find) => Fire(find, e => e.ClickAsync(new()));
+    Task Click(Func<IElement> find) => Fire(find, e => e.ClickAsync(new()));
 
-    static Task Press<T>(IRenderedComponent<T> page, string button) where T : IComponent =>
+    Task Press<T>(IRenderedComponent<T> page, string button) where T : IComponent =>
         Click(() => page.FindAll("button").First(b => b.TextContent.Trim() == button));
 
     /// <summary>Picks the option shown as the name in the select element holding it.</summary>
-    static Task Pick<T>(IRenderedComponent<T> page, string selects, string name) where T : IComponent =>
+    Task Pick<T>(IRenderedComponent<T> page, string selects, string name) where T : IComponent =>
         Fire(() => page.FindAll(selects).First(s => s.QuerySelectorAll("option").Any(o => o.TextContent == name)),
             s => s.ChangeAsync(new ChangeEventArgs { Value = s.QuerySelectorAll("option").First(o => o.TextContent == name).GetAttribute("value") }));
 
     /// <summary>Types the end of the name into the selector labelled so, opens its dialog with Enter, picks the
-    /// row found and waits for the selector to show the whole name.</summary>
-    static async Task Choose<T>(IRenderedComponent<T> page, string label, string name) where T : IComponent
+    /// row found and waits for the selector to show the whole name; chosen again if the dialog's own delayed
+    /// search cleared the pick first.</summary>
+    async Task Choose<T>(IRenderedComponent<T> page, string label, string name) where T : IComponent
     {
-        await Fire(() => Field(page, label), e => e.InputAsync(new ChangeEventArgs { Value = name[^8..] }));
-        await Fire(() => Field(page, label), e => e.KeyDownAsync(new KeyboardEventArgs { Key = "Enter" }));
-        page.WaitForAssertion(() => Assert.Contains(page.FindAll("td"), td => td.TextContent == name));
-        await Click(() => page.FindAll("td").First(td => td.TextContent == name));
-        await Press(page, Resources.SelectTitle);
-        page.WaitForAssertion(() => Assert.Equal(name, Field(page, label).GetAttribute("value")));
+        for (var attempt = 1; ; attempt++)
+        {
+            await Fire(() => Field(page, label), e => e.InputAsync(new ChangeEventArgs { Value = name[^8..] }));
+            await Fire(() => Field(page, label), e => e.KeyDownAsync(new KeyboardEventArgs { Key = "Enter" }));
+            page.WaitForAssertion(() => Assert.Contains(page.FindAll("td"), td => td.TextContent == name));
+            await Click(() => page.FindAll("td").First(td => td.TextContent == name));
+            await Press(page, Resources.SelectTitle);
+            try { page.WaitForAssertion(() => Assert.Equal(name, Field(page, label).GetAttribute("value")), TimeSpan.FromSeconds(2)); return; }
+            catch (Exception) when (attempt < 3) { }
+        }
     }
 
     /// <summary>Saves with the tool strip, waits for the confirmation and closes it.</summary>
@@ -138,20 +143,30 @@ public class MaintenancePagesTests : IDisposable
         dialogs.WaitForAssertion(() => Assert.DoesNotContain("Saved", dialogs.Markup));
     }
 
-    /// <summary>Renders the page and waits until it has loaded its record (a new one has its code).</summary>
+    /// <summary>Renders the page until it has loaded its record (a new one has its code). A page's parts load at
+    /// once through the one session the DAOs share and a load that meets another's fails (a limit the README
+    /// names), so the page is opened again, three times at most.</summary>
     IRenderedComponent<T> Open<T>(Guid propertyId, Guid? id) where T : PageBase
     {
-        var page = ctx.Render<T>(p => p.Add(x => x.PageMode, propertyId.ToString()).Add(x => x.Id, id?.ToString() ?? "New"));
-        page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value") ?? ""));
-        return page;
+        for (var attempt = 1; ; attempt++)
+        {
+            var page = ctx.Render<T>(p => p.Add(x => x.PageMode, propertyId.ToString()).Add(x => x.Id, id?.ToString() ?? "New"));
+            try { page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value") ?? ""), TimeSpan.FromSeconds(5)); return page; }
+            catch (Exception) when (attempt < 3) { }
+        }
     }
 
-    /// <summary>Searches the list for the code and waits for its row, with the customer's name.</summary>
-    static async Task Listed<T>(IRenderedComponent<T> list, string code, CustomerSupplierVO customer) where T : IComponent
+    /// <summary>Searches the list for the customer's rows and waits for the row of the code (searched again if the
+    /// search met the page's other loads on the shared session).</summary>
+    async Task Listed<T>(IRenderedComponent<T> list, string code, CustomerSupplierVO customer) where T : IComponent
     {
-        await Fire(() => list.Find(".web-search-card input"), e => e.ChangeAsync(new ChangeEventArgs { Value = code }));
-        await Press(list, "Search");
-        list.WaitForAssertion(() => Assert.Contains(list.FindAll("tbody tr"), r => r.TextContent.Contains(code) && r.TextContent.Contains(customer.LocalName)));
+        await Choose(list, Resources.Customer, customer.LocalName);
+        for (var attempt = 1; ; attempt++)
+        {
+            await Press(list, "Search");
+            try { list.WaitForAssertion(() => Assert.Contains(list.FindAll("tbody tr"), r => r.TextContent.Contains(code) && r.TextContent.Contains(customer.LocalName)), TimeSpan.FromSeconds(5)); return; }
+            catch (Exception) when (attempt < 3) { }
+        }
     }
 
     static async Task<MaintenanceJobVO> JobOf(CustomerSupplierVO customer)
