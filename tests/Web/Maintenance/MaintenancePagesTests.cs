@@ -151,7 +151,7 @@ public class MaintenancePagesTests : IDisposable
         for (var attempt = 1; ; attempt++)
         {
             var page = ctx.Render<T>(p => p.Add(x => x.PageMode, propertyId.ToString()).Add(x => x.Id, id?.ToString() ?? "New"));
-            try { page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value") ?? ""), TimeSpan.FromSeconds(5)); return page; }
+            try { page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value") ?? "")); return page; }
             catch (Exception) when (attempt < 3) { }
         }
     }
@@ -164,7 +164,7 @@ public class MaintenancePagesTests : IDisposable
         for (var attempt = 1; ; attempt++)
         {
             await Press(list, "Search");
-            try { list.WaitForAssertion(() => Assert.Contains(list.FindAll("tbody tr"), r => r.TextContent.Contains(code) && r.TextContent.Contains(customer.LocalName)), TimeSpan.FromSeconds(5)); return; }
+            try { list.WaitForAssertion(() => Assert.Contains(list.FindAll("tbody tr"), r => r.TextContent.Contains(code) && r.TextContent.Contains(customer.LocalName))); return; }
             catch (Exception) when (attempt < 3) { }
         }
     }
