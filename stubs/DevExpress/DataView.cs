@@ -395,7 +395,8 @@ namespace DevExpress.Blazor
                 b.OpenElement(85, "td");
                 var column = c;
                 if (EditOneCell) b.AddAttribute(87, "onclick", EventCallback.Factory.Create(this, () => editColumn = column));
-                if (EditOneCell && editColumn != null && c != editColumn && item != null) c.RenderCell(b, item, i);
+                // Cell editing: a cell with an edit template of its own shows it only when it is the clicked cell.
+                if (EditOneCell && editColumn != null && c != editColumn && item != null && c is DxGridDataColumn { CellEditTemplate: not null }) c.RenderCell(b, item, i);
                 else c.RenderEditCell(b, item, editModel, i);
                 b.CloseElement();
             }
