@@ -127,7 +127,7 @@ namespace WebSettings.Components.Pages
         private async Task ToolStrip_ButtonClick(WebControls.Controls.ToolStrip.ToolStripButtonClickEventArgs e)
         {
 
-            if (e.ButtonType == WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.BasketDelete)
+            if (e.ButtonType == WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Delete)
             {
                 await this.Delete();
             }
@@ -137,7 +137,7 @@ namespace WebSettings.Components.Pages
                 // strip.
                 e.DataSource = User;
             }
-            else if (e.ButtonType == WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.SaveDocument)
+            else if (e.ButtonType == WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Save)
             {
                 await this.Persist();
             }

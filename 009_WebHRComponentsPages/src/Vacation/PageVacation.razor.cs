@@ -46,7 +46,7 @@ namespace WebHR.Components.Pages.Vacation
         private async Task BeginEdit()
         {
             // A missing or empty id loads a fresh record from the FDM instead of an existing one.
-            if (GetEntityId() is { } id && id != Guid.Empty)
+            if (Id != null && GetEntityId() is { } id && id != Guid.Empty)
             {
                 Vacation = await _fdm.GetBy(id);
             }
@@ -118,7 +118,7 @@ namespace WebHR.Components.Pages.Vacation
 
             // The URL is rewritten before reloading because BeginEdit takes the id from the entity
             // id, which must already point at the target record.
-            await UpdateBrowserUrl(WebMenuVO.PageRoutes.VacationUpdate, id);
+            await UpdateBrowserUrl(WebMenuVO.PageRoutes.Vacation, id);
             await BeginEdit();
             StateHasChanged();
         }

@@ -1,0 +1,340 @@
+using Bunit;
+using Data;
+using Data.DAO;
+using Data.DAO.Accounts;
+using NHibernate.Linq;
+using Data.VO.Accounts;
+using Data.VO.Commons;
+using Data.VO.Online;
+using FDM;
+using FDM.Commons;
+using FDM.Online;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Session;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using Business.Accounts;
+using Data.DAO.Commons;
+using WebAccounting.Components.Pages;
+using WebAccounting.Components.Pages.Reports;
+using WebAccounting.Components.Pages.Vouchers;
+using FDM.Accounts;
+using WebAccounting;
+using WebCommon;
+using Resources = global::Data.Localization.Resources;
+using WebCommon.Components.Layout;
+using WebCommon.Services;
+using static Tests.Business.BusinessSession;
+
+namespace Tests.Web.Accounting;
+
+/// <summary>The accounting pages' jobs, each through the real page as the program joins it: the program's
+/// services, a manager signed in on a visitor's session, the shared dialogs, the test database.</summary>
+[Collection("Database")]
+public class AccountingPagesTests : IDisposable
+{
+    readonly BunitContext ctx = new();
+    NavigationManager Navigation => ctx.Services.GetRequiredService<NavigationManager>();
+
+    public AccountingPagesTests()
+    {
+        Start.AddServices(ctx.Services);
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        // The pages read the database between renders: a busy machine needs more than the 1 s default.
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+    }
+
+    public void Dispose() => ctx.Dispose();
+
+    /// <summary>A manager signed in on a visitor's session of its own (set synchronously, so it stays the
+    /// calling test's).</summary>
+    Task SignIn()
+    {
+        var http = new DefaultHttpContext();
+        var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
+        http.Features.Set<ISessionFeature>(new SessionFeature { Session = new DistributedSession(cache, Unique("s"), TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true) });
+        new HttpContextAccessor().HttpContext = http;
+        return LogIn();
+        async Task LogIn()
+        {
+            await NewUser();
+            var user = await new UserFDM().GetNewUser();
+            (user.UserName, user.Password, user.LocalName, user.UserType) = (Unique("web"), Unique("pw"), Unique("Manager "), UserVO.UserTypes.Admin);
+            user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
+            await new SetupFDM().AdminPersist(user);
+            var session = ctx.Services.GetRequiredService<SessionService>();
+            await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
+            session.SendOnlineUserKeyToBackEnd();
+        }
+    }
+
+    /// <summary>The shared dialogs the layout hosts, rendered once the test's own data is stored (the pages and the
+    /// test share the visitor's database session).</summary>
+    IRenderedComponent<CommonComponents> Dialogs() => ctx.Render<CommonComponents>();
+
+    /// <summary>The default voucher property of a kind, made when there is none.</summary>
+    static async Task<VoucherPropertiesVO> DefaultProperty(VoucherVO.VoucherKinds kind)
+    {
+        var dao = new VoucherPropertiesDAO();
+        if (await dao.GetVoucherPropertyDefault(kind) is { } found) return found;
+        var property = await Tests.Business.AccountsBusinessTests.NewVoucherProperty(kind);
+        property.IsDefault = 1;
+        await dao.PersistAsync(property);
+        return property;
+    }
+
+    /// <summary>The vouchers of a property as stored, read on a session of the test's own (the page works on the
+    /// shared one meanwhile): id, local total, rows, deleted.</summary>
+    static async Task<List<(Guid Id, decimal Total, int Rows, bool Deleted)>> Stored(Guid propertyId)
+    {
+        using var session = await RepositoryBase.GetSessionForAsyncOperation();
+        var vouchers = await session.Query<VoucherVO>().Where(v => v.VoucherProperty.Id == propertyId).ToListAsync();
+        return vouchers.Select(v => (v.Id, v.LocalTotal, v.VoucherItems.Count, v.IsDeleted)).ToList();
+    }
+
+    /// <summary>Waits up to 20 s for the stored vouchers of the property to meet the condition.</summary>
+    static async Task Until(Guid propertyId, Func<List<(Guid Id, decimal Total, int Rows, bool Deleted)>, bool> condition)
+    {
+        for (var i = 0; i < 100 && !condition(await Stored(propertyId)); i++) await Task.Delay(200);
+        Assert.True(condition(await Stored(propertyId)));
+    }
+
+    static void Click<T>(IRenderedComponent<T> cut, string text) where T : IComponent =>
+        cut.WaitForAssertion(() => cut.FindAll("button").First(b => b.TextContent.Trim() == text).Click());
+
+    /// <summary>Picks the row of the shared selection dialog that shows the name, searched by it once the dialog's
+    /// own first search is done (its rows no longer the last pick's one row, no spinner): one search at a time.</summary>
+    void Pick(IRenderedComponent<CommonComponents> dialogs, string name)
+    {
+        dialogs.WaitForAssertion(() => Assert.True(dialogs.FindAll(".dx-popup tbody tr") is { Count: > 0 } rows && dialogs.FindAll(".dx-popup .spinner-border").Count == 0
+            && !(picked != null && rows.Count == 1 && rows[0].TextContent.Contains(picked))));
+        dialogs.Find("#SelectionDialogSearchBox").Input(picked = name);
+        AngleSharp.Dom.IElement Row() => dialogs.FindAll(".dx-popup tbody tr").Single(r => r.TextContent.Contains(name));
+        dialogs.WaitForAssertion(() => Row().Click());
+        dialogs.WaitForAssertion(() => Row().DoubleClick());
+    }
+
+    string? picked;
+
+    /// <summary>Enters a row of the voucher's grid: its debit and credit, and its account through the dialog.</summary>
+    void EnterRow(IRenderedComponent<PageVoucher> page, IRenderedComponent<CommonComponents> dialogs, int row, decimal debit, decimal credit, AccountVO account)
+    {
+        AngleSharp.Dom.IElement Row() => page.FindAll(".dxgrid tbody tr")[row];
+        page.WaitForAssertion(() => { if (Row().QuerySelector("input") == null) Row().Click(); Row().QuerySelectorAll("input")[0].Change(debit.ToString()); });
+        Row().QuerySelectorAll("input")[1].Change(credit.ToString());
+        Row().QuerySelector("button").Click();
+        Pick(dialogs, account.Name);
+        page.WaitForAssertion(() => Assert.Contains(account.Name, Row().TextContent));
+    }
+
+    [Fact]
+    public async Task Journal_voucher_is_saved_with_balanced_rows_refused_unbalanced_opened_edited_and_deleted()
+    {
+        await SignIn();
+        var (expenses, bank) = (await NewAccount("Expenses"), await NewAccount("Bank"));
+        var property = await Tests.Business.AccountsBusinessTests.NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucher);
+        var dialogs = Dialogs();
+        var page = ctx.Render<PageVoucher>(p => p.Add(x => x.PageMode, property.Id.ToString()).Add(x => x.Id, "New"));
+        page.WaitForAssertion(() => Assert.Contains(property.Name + " - New", page.Markup));
+
+        EnterRow(page, dialogs, 0, 250, 0, expenses);
+        EnterRow(page, dialogs, 1, 0, 200, bank);
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Debits And Credits", dialogs.Markup));
+        Assert.Empty(await Stored(property.Id));
+        Click(dialogs, "OK");
+
+        // Balanced: the credit row made equal to the debit one, then saved.
+        page.WaitForAssertion(() => page.FindAll(".dxgrid tbody tr")[1].QuerySelectorAll("input")[1].Change("250"));
+        Click(page, "Save");
+        page.WaitForAssertion(() => Assert.Contains(property.Name + " #", page.Markup));
+        await Until(property.Id, v => v is [{ Total: 250m, Rows: 2, Deleted: false }]);
+        var saved = (await Stored(property.Id))[0];
+
+        // Opened by its id, edited (both rows to 300) and saved again.
+        page = ctx.Render<PageVoucher>(p => p.Add(x => x.PageMode, property.Id.ToString()).Add(x => x.Id, saved.Id.ToString()));
+        page.WaitForAssertion(() => Assert.Contains(bank.Name, page.Markup));
+        Assert.Contains(expenses.Name, page.Markup);
+        foreach (var (row, input) in new[] { (0, 0), (1, 1) })
+        {
+            page.WaitForAssertion(() => page.FindAll(".dxgrid tbody tr")[row].Click());
+            page.WaitForAssertion(() => page.FindAll(".dxgrid tbody tr")[row].QuerySelectorAll("input")[input].Change("300"));
+        }
+        Click(page, "Save");
+        await Until(property.Id, v => v is [{ Total: 300m, Rows: 2 }]);
+
+        // The list of the property's vouchers shows it with its total.
+        var list = ctx.Render<PageVoucherList>(p => p.Add(x => x.PageMode, property.Id.ToString()));
+        list.WaitForAssertion(() => Assert.Contains("300", list.FindAll(".dxgrid tbody tr").Single(r => r.TextContent.Contains(bank.Name)).TextContent));
+
+        // Deleted once the reason is confirmed: the voucher goes to the recycle bin.
+        Click(page, "Delete");
+        dialogs.WaitForAssertion(() => dialogs.Find("textarea").Input("entered twice"));
+        Click(dialogs, "Delete");
+        await Until(property.Id, v => v is [{ Deleted: true }]);
+    }
+
+    /// <summary>Types the text in the filter row's box of the grid column at the index.</summary>
+    static void Filter<T>(IRenderedComponent<T> cut, int column, string text) where T : IComponent =>
+        cut.WaitForAssertion(() => cut.FindAll(".dxgrid thead input")[column].Input(text));
+
+    /// <summary>The text of the grid row that shows the name.</summary>
+    static string RowOf<T>(IRenderedComponent<T> cut, string name) where T : IComponent =>
+        cut.FindAll(".dxgrid tbody tr").Single(r => r.TextContent.Contains(name)).TextContent;
+
+    [Fact]
+    public async Task Trial_balance_income_statement_and_balance_sheet_show_a_posted_voucher()
+    {
+        await SignIn();
+        var (sales, bank) = (await NewAccount("Sales"), await NewAccount("Bank"));
+        bank.AccountType = AccountVO.AccountTypes.Bank;
+        await new MessageDAO().MergeAsync(bank);
+        await new VoucherBE().PersistVoucher(await Tests.Business.AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (bank, 400), (sales, -400)));
+        Dialogs();
+
+        var trial = ctx.Render<PageTrialBalance>();
+        Filter(trial, 2, bank.Name);
+        trial.WaitForAssertion(() => Assert.Contains("400", RowOf(trial, bank.Name)));
+
+        Navigation.NavigateTo("/Accounting/Reports/IncomeStatement");
+        var income = ctx.Render<PageBalanceSheet>();
+        Filter(income, 2, sales.Name);
+        income.WaitForAssertion(() => Assert.Contains("400", RowOf(income, sales.Name)));
+        Assert.DoesNotContain(bank.Name, income.Markup);
+
+        Navigation.NavigateTo("/Accounting/Reports/BalanceSheet");
+        var sheet = ctx.Render<PageBalanceSheet>();
+        sheet.WaitForAssertion(() => Assert.Equal(global::Data.Localization.Resources.BalanceSheet, sheet.Find("h3").TextContent));
+        Assert.DoesNotContain(sales.Name, sheet.Markup);
+    }
+
+    [Theory]
+    [InlineData(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.Kinds.Supplier)]
+    [InlineData(CustomerSupplierVO.Kinds.Supplier, CustomerSupplierVO.Kinds.Customer)]
+    public async Task Customers_and_suppliers_list_each_its_own_kind(CustomerSupplierVO.Kinds kind, CustomerSupplierVO.Kinds other)
+    {
+        await SignIn();
+        var names = new Dictionary<CustomerSupplierVO.Kinds, string>();
+        foreach (var each in new[] { kind, other })
+        {
+            var party = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique(each + " "), EnglishName = Unique(each + " "), Kind = each };
+            await new CustomerSupplierDAO().PersistAsync(party);
+            names[each] = party.Name;
+        }
+        Dialogs();
+
+        var list = ctx.Render<PageCustomerSupplierList>(p => p.Add(x => x.PageMode, kind.ToString()));
+        Filter(list, 2, names[kind]);
+        list.WaitForAssertion(() => Assert.Single(list.FindAll(".dxgrid tbody tr"), r => r.TextContent.Contains(names[kind])));
+        Filter(list, 2, names[other]);
+        list.WaitForAssertion(() => Assert.DoesNotContain(names[other], list.Find(".dxgrid tbody").TextContent));
+    }
+
+    [Fact]
+    public async Task A_cheque_received_on_a_voucher_is_listed_and_its_page_shows_its_status_and_collection()
+    {
+        await SignIn();
+        var (customer, chequesDue, bank) = (await NewAccount("Customer"), await NewAccount("Cheques due"), await NewAccount("Bank"));
+        var receipt = await Tests.Business.AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.Receipt, (customer, -300));
+        (receipt.OppositeAccount, receipt.DiscountAccount) = (chequesDue, await NewAccount("Discount"));
+        var cheque = new VoucherChequeVO { ChequeNumber = Unique("C"), LocalAmount = 300, VoucherMain = receipt, ChequeDate = DateTime.Today,
+            Bank = new BankVO { Code = Unique("B"), LocalName = Unique("Bank "), Account = bank } };
+        await new BankDAO().PersistAsync(cheque.Bank);
+        receipt.VoucherCheques.Add(cheque);
+        await new VoucherBE().PersistVoucher(receipt);
+        Dialogs();
+
+        var list = ctx.Render<PageChequeList>();
+        Filter(list, 2, cheque.ChequeNumber);
+        list.WaitForAssertion(() => Assert.Contains("300", RowOf(list, cheque.ChequeNumber)));
+
+        // Its row's view button opens the cheque's page.
+        list.FindAll(".dxgrid tbody tr").Single(r => r.TextContent.Contains(cheque.ChequeNumber)).QuerySelector("button").Click();
+        list.WaitForAssertion(() => Assert.Matches("/Accounting/Cheque/[0-9a-f-]{36}$", Navigation.Uri));
+        var page = ctx.Render<PageCheque>(p => p.Add(x => x.Id, Navigation.Uri.Split('/')[^1]));
+        // Its number and status, and the collection voucher it prepares, which names the cheque in its note.
+        page.WaitForAssertion(() => Assert.Contains($"Cheque No: {cheque.ChequeNumber}", page.Markup));
+        Assert.Contains($"value=\"{VoucherChequeVO.ChequeStatuses.Ready}\"", page.Markup);
+        Assert.Contains($"value=\"{cheque.ChequeNumber}\"", page.Markup);
+    }
+
+    [Fact]
+    public async Task Voucher_followup_lists_a_followup_sent_on_a_voucher()
+    {
+        await SignIn();
+        var voucher = await Tests.Business.AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (await NewAccount("Expenses"), 50), (await NewAccount("Bank"), -50));
+        await new VoucherBE().PersistVoucher(voucher);
+        var followup = await new VoucherFDM().GetNewVoucherFollowup(AppBaseEntity.Instance.UserCurrentStatic);
+        (followup.Voucher, followup.Note, followup.FromUser) = (voucher, Unique("check "), AppBaseEntity.Instance.UserCurrentStatic);
+        await new VoucherFDM().Persist(followup);
+        Dialogs();
+
+        var report = ctx.Render<PageVoucherFollowup>();
+        Filter(report, 8, followup.Note);
+        report.WaitForAssertion(() => Assert.Contains(voucher.Code.ToString(), RowOf(report, followup.Note)));
+    }
+
+    [Fact]
+    public async Task Item_info_dialog_shows_an_item_moves_to_the_next_and_adds_it_with_its_quantity()
+    {
+        var items = new List<global::Data.VO.Store.ItemVO> { new() { Code = Unique("I"), LocalName = Unique("Item "), EnglishName = Unique("Item ") },
+            new() { Code = Unique("I"), LocalName = Unique("Item "), EnglishName = Unique("Item ") } };
+        WebItemInfoDialogArgs? added = null;
+        var dialog = ctx.Render<WebAccounting.Components.Dialog.WebItemInfoDialog>(p => p.Add(x => x.OnAdd, (WebItemInfoDialogArgs a) => added = a));
+        await dialog.InvokeAsync(() => dialog.Instance.ShowDialog(items[0], items, showBtnAdd: true, quantity: 2));
+        dialog.WaitForAssertion(() => Assert.Contains($"Item: {items[0].Code} - {items[0].Name}", dialog.Markup));
+        Assert.Contains("1 / 2", dialog.Markup);
+
+        dialog.Find("button[title=Next]").Click();
+        dialog.WaitForAssertion(() => Assert.Contains($"Item: {items[1].Code} - {items[1].Name}", dialog.Markup));
+        Assert.True(dialog.Find("button[title=Next]").HasAttribute("disabled"));
+        Click(dialog, Resources.Add);
+        dialog.WaitForAssertion(() => Assert.Same(items[1], added?.Item));
+        Assert.Equal(1m, added!.Quantity);
+    }
+
+    [Fact]
+    public async Task A_cheque_entered_in_the_cheque_part_of_a_receipt_is_saved_with_it_ready()
+    {
+        await SignIn();
+        var (customer, chequesDue, bankAccount) = (await NewAccount("Customer"), await NewAccount("Cheques due"), await NewAccount("Bank"));
+        var property = await Tests.Business.AccountsBusinessTests.NewVoucherProperty(VoucherVO.VoucherKinds.Receipt);
+        (property.AccountBank, property.AccountOpposite, property.AccountDiscount) = (chequesDue, chequesDue, await NewAccount("Discount"));
+        await new VoucherPropertiesDAO().MergeAsync(property);
+        var bank = new BankVO { Code = Unique("B"), LocalName = Unique("Bank "), EnglishName = Unique("Bank "), Account = bankAccount };
+        await new BankDAO().PersistAsync(bank);
+        var dialogs = Dialogs();
+        var page = ctx.Render<PageVoucher>(p => p.Add(x => x.PageMode, property.Id.ToString()).Add(x => x.Id, "New"));
+        page.WaitForAssertion(() => Assert.Contains(property.Name + " - New", page.Markup));
+
+        // A cheque receipt of 300 from the customer.
+        page.WaitForAssertion(() => page.FindAll("button").First(b => b.TextContent.Contains("▸")).Click());
+        page.WaitForAssertion(() => page.FindAll("select").Single(s => s.QuerySelectorAll("option").Any(o => o.TextContent == "PDC")).Change(((int)VoucherVO.VoucherTypes.Cheque).ToString()));
+        AngleSharp.Dom.IElement Row() => page.FindAll(".dxgrid tbody tr")[0];
+        page.WaitForAssertion(() => { Row().Click(); Row().QuerySelector("input")!.Change("300"); });
+        Row().QuerySelector("button")!.Click();
+        Pick(dialogs, customer.Name);
+
+        // The cheque part: its first blank row takes the amount, number and bank; another row's click keeps it.
+        page.WaitForAssertion(() => page.FindAll(".nav-link, button").First(b => b.TextContent.Trim() == "Cheque").Click());
+        AngleSharp.Dom.IElement Cheque(int row) => page.Find(".cm-voucher-cheque-container").QuerySelectorAll("tbody tr")[row];
+        var number = Unique("C");
+        page.WaitForAssertion(() => { Cheque(0).Click(); Cheque(0).QuerySelectorAll("input")[0].Change("300"); });
+        Cheque(0).QuerySelectorAll("input")[1].Change(number);
+        var select = Cheque(0).QuerySelector("select")!;
+        select.Change(select.QuerySelectorAll("option").Single(o => o.TextContent == bank.Name).GetAttribute("value"));
+        Cheque(1).Click();
+        page.WaitForAssertion(() => Assert.Contains("Cheques Total : 300", page.Markup));
+
+        Click(page, "Save");
+        await Until(property.Id, v => v is [{ Rows: 1, Deleted: false }]);
+        using var session = await RepositoryBase.GetSessionForAsyncOperation();
+        var stored = await session.Query<VoucherChequeVO>().SingleAsync(c => c.ChequeNumber == number);
+        Assert.Equal((300m, VoucherChequeVO.ChequeStatuses.Ready, bank.Id), (stored.LocalAmount, stored.chequeStatus, stored.Bank.Id));
+    }
+}

@@ -1,0 +1,247 @@
+using AngleSharp.Dom;
+using Bunit;
+using Data;
+using Data.Localization;
+using Data.VO.Commons;
+using Data.VO.HR;
+using Data.VO.Online;
+using FDM;
+using FDM.Commons;
+using FDM.Online;
+using Data.DAO;
+using Data.VO.HR.HRCommon;
+using Data.VO.HR.Salary;
+using Data.VO.HR.Vacation;
+using System.Reflection;
+using WebHR.Components.Pages.Attendance;
+using WebHR.Components.Pages.Attendance.Reports;
+using WebHR.Components.Pages.Common;
+using WebHR.Components.Pages.Salary;
+using WebHR.Components.Pages.Vacation;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Http.Features;
+using Microsoft.AspNetCore.Session;
+using Microsoft.Extensions.Caching.Distributed;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
+using Microsoft.Extensions.Options;
+using WebCommon;
+using WebCommon.Components.Layout;
+using WebCommon.Controls;
+using WebCommon.Services;
+using WebHR.Components.Pages;
+using static Tests.Business.BusinessSession;
+
+namespace Tests.Web.HR;
+
+/// <summary>The HR pages as the web program runs them: its services, a visitor's session in which a
+/// manager of its own has signed in, the shared dialogs the layout hosts, the tests' database.</summary>
+[Collection("Database")]
+public class HRPagesTests : IDisposable
+{
+    readonly BunitContext ctx = new();
+    readonly IRenderedComponent<CommonComponents> dialogs;
+
+    public HRPagesTests()
+    {
+        NewUser().GetAwaiter().GetResult();
+        var http = new DefaultHttpContext();
+        http.Features.Set<ISessionFeature>(new SessionFeature
+        {
+            Session = new DistributedSession(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())), Unique("s"),
+                TimeSpan.FromHours(1), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true)
+        });
+        new HttpContextAccessor().HttpContext = http;
+        Start.AddServices(ctx.Services).AddLogging();
+        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+        LogIn().GetAwaiter().GetResult();
+        dialogs = ctx.Render<CommonComponents>();
+    }
+
+    public void Dispose() => ctx.Dispose();
+
+    /// <summary>A manager with a web login, saved the way the setup saves the first user, logged in.</summary>
+    async Task LogIn()
+    {
+        var user = await new UserFDM().GetNewUser();
+        (user.UserName, user.Password, user.UserType) = (Unique("web"), Unique("pw"), UserVO.UserTypes.Admin);
+        user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
+        await new SetupFDM().AdminPersist(user);
+        var session = ctx.Services.GetRequiredService<SessionService>();
+        await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
+        session.SendOnlineUserKeyToBackEnd();
+    }
+
+    /// <summary>Opens the page until its record is loaded (its code shown): a page's parts load at once through
+    /// the one session of the visitor, and a load that meets another's fails, so it is opened again, three times at most.</summary>
+    IRenderedComponent<IComponent> Open<T>(Action<ComponentParameterCollectionBuilder<T>> parameters = null) where T : IComponent
+    {
+        for (var attempt = 1; ; attempt++)
+        {
+            var page = (IRenderedComponent<IComponent>)ctx.Render(parameters ?? (_ => { }));
+            try { page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")), TimeSpan.FromSeconds(5)); return page; }
+            catch (Exception) when (attempt < 3) { }
+        }
+    }
+
+    /// <summary>The editor of the form item captioned with the label.</summary>
+    static IElement Field(IRenderedComponent<IComponent> page, string label) =>
+        page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input, textarea");
+
+    static void Click(IRenderedComponent<IComponent> page, string text) =>
+        page.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
+
+    /// <summary>Picks the model in the selector captioned with the label, as its selection dialog hands it on.</summary>
+    static Task Choose<T>(IRenderedComponent<IComponent> page, string label, T model) where T : AppBaseEntity, new() =>
+        page.InvokeAsync(() => (Task)typeof(WebDxButtonSelect<T>).GetMethod("OnSingleSelection", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(page.FindComponents<WebDxButtonSelect<T>>().First(s => s.Instance.LabelText == label).Instance, [model]));
+
+    /// <summary>The text the page shows (not its inputs' values).</summary>
+    static string Text<T>(IRenderedComponent<T> page) where T : IComponent => string.Concat(page.Nodes.Select(n => n.TextContent));
+
+    /// <summary>Searches the list or report for the employee's rows, as a user filters it, and waits for the text.</summary>
+    void Lists<T>(EmployeeVO employee, string text, Action<ComponentParameterCollectionBuilder<T>> parameters = null) where T : IComponent
+    {
+        var list = (IRenderedComponent<IComponent>)(parameters == null ? ctx.Render<T>() : ctx.Render<T>(parameters));
+        // The page's own first search ends with a render of its own; the filter is set after it (a page
+        // without a first search renders once).
+        try { list.WaitForState(() => list.RenderCount > 1, TimeSpan.FromSeconds(3)); }
+        catch (Bunit.Extensions.WaitForHelpers.WaitForFailedException) { }
+        // A report whose search card stays closed (its tool strip only) searches all employees.
+        if (list.FindComponents<WebDxButtonSelect<EmployeeVO>>().Any(s => s.Instance.LabelText == Resources.Employee))
+            list.WaitForAssertion(() => Choose(list, Resources.Employee, employee).Wait());
+        // The lists search on Search or on Refresh, as each page handles it; a search that met another
+        // command of the session still in progress is searched again.
+        for (var attempt = 0; ; attempt++)
+        {
+            foreach (var button in new[] { "Search", "Refresh" }.Where(t => list.FindAll("button").Any(b => b.TextContent.Trim() == t)))
+                Click(list, button);
+            try { list.WaitForAssertion(() => Assert.Contains(text, Text(list)), TimeSpan.FromSeconds(4)); return; }
+            catch when (attempt < 4) { }
+        }
+    }
+
+    /// <summary>Waits for the page's confirmation; fails with the message the page showed instead.</summary>
+    void Confirmed() => dialogs.WaitForAssertion(() => Assert.True(dialogs.Markup.Contains("Confirmation"), System.Text.RegularExpressions.Regex.Replace(dialogs.Markup, "<style.*?</style>|<[^>]+>", " ", System.Text.RegularExpressions.RegexOptions.Singleline)));
+
+    static async Task<EmployeeVO> NewEmployee(DateTime joined)
+    {
+        var number = Random.Shared.Next(100_000, int.MaxValue);
+        var employee = new EmployeeVO { Number = number, Code = "HR" + number, EmployeeID = "ID" + number, LocalName = Unique("Employee "), EnglishName = Unique("Employee "), JoiningDate = joined };
+        await new RepositoryBase().PersistAsync(employee);
+        return employee;
+    }
+
+    static async Task<HRDictionaryVO> NewDepartment()
+    {
+        var department = new HRDictionaryVO { EntityKind = HRDictionaryVO.EntityKinds.Department, Code = Unique("D"), LocalName = Unique("Department "), EnglishName = Unique("Department ") };
+        await new global::Data.DAO.HR.HRDictionaryDAO().PersistAsync(department);
+        return department;
+    }
+
+    [Fact]
+    public async Task Employee_without_a_name_is_refused_and_with_its_name_is_saved()
+    {
+        var page = Open<PageEmployee>();
+        var code = Unique("E");
+        await Choose(page, Resources.Department, await NewDepartment());
+        Field(page, Resources.Code).Change(code);
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("Error", dialogs.Markup));
+        Assert.Empty(await new FDM.HR.EmployeeFDM().GetEmployeeListBy(code, null, EmployeeVO.EmployeeStatuses.All));
+
+        Field(page, Resources.LocalName).Change("Employee " + code);
+        Field(page, Resources.EnglishName).Change("Employee " + code);
+        Click(page, "Save");
+        Confirmed();
+        Assert.Equal("Employee " + code, (await new FDM.HR.EmployeeFDM().GetEmployeeListBy(code, null, EmployeeVO.EmployeeStatuses.All)).Single().EnglishName);
+    }
+
+    [Fact]
+    public async Task Salary_element_and_once_off_allowance_saved_on_their_pages_are_listed_under_their_employee()
+    {
+        var employee = await NewEmployee(new DateTime(2030, 1, 1));
+        var page = Open<PageSalaryElement>(p => p.Add(x => x.Id, "New"));
+        await Choose(page, Resources.Employee, employee);
+        Click(page, "Save");
+        Confirmed();
+        Lists<PageSalaryElementList>(employee, employee.Name);
+
+        // A once-off allowance of the employee, saved as the page's save does, opens on its page and is listed.
+        var fdm = new FDM.HR.Salaray.SalaryOnceOffFDM();
+        var onceOff = await fdm.GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.OnceOffAllowance);
+        var element = new HRDictionaryVO { Code = Unique("E"), LocalName = Unique("Bonus "), EntityKind = HRDictionaryVO.EntityKinds.OnceOffAllowance };
+        await new RepositoryBase().PersistAsync(element);
+        onceOff.Note = Unique("Bonus ");
+        onceOff.SalaryOnceOffItems.Add(new SalaryOnceOffItemVO { SalaryOnceOff = onceOff, Employee = employee, Element = element, Amount = 250 });
+        await fdm.Persist(onceOff);
+        var kind = SalaryOnceOffVO.Kinds.OnceOffAllowance.ToString();
+        page = ctx.Render<PageSalaryOnceOff>(p => p.Add(x => x.Id, onceOff.Id.ToString()).Add(x => x.PageMode, kind));
+        page.WaitForAssertion(() => Assert.Contains(onceOff.Note, page.Markup));
+        var note = onceOff.Note;
+        Lists<PageSalaryOnceOffList>(employee, note, p => p.Add(x => x.PageMode, kind));
+    }
+
+    [Fact]
+    public async Task End_of_service_saved_on_its_page_is_listed()
+    {
+        var employee = await NewEmployee(DateTime.Today.AddYears(-2));
+        var element = new HRDictionaryVO { Code = Unique("E"), LocalName = Unique("End of service "), EntityKind = HRDictionaryVO.EntityKinds.OnceOffAllowance };
+        var formula = new OnceOffCalculationSettingVO { Code = Unique("F"), LocalName = Unique("Gratuity "), Element = element, MathEquation = "[Working Days (End Of Service)] / 365 * 21" };
+        await new RepositoryBase().PersistAsync(element);
+        await new RepositoryBase().PersistAsync(formula);
+        var page = Open<PageEndOfService>(p => p.Add(x => x.Id, "New"));
+        await Choose(page, Resources.Employee, employee);
+        await Choose(page, Resources.Status, formula);
+        Click(page, "Save");
+        Confirmed();
+        Lists<PageEndOfServiceList>(employee, employee.Code);
+    }
+
+    [Fact]
+    public async Task Vacation_saved_on_its_page()
+    {
+        var page = Open<PageVacation>();
+        var name = Unique("Annual ");
+        Field(page, Resources.LocalName).Change(name);
+        Field(page, Resources.Days).Change("30");
+        Click(page, "Save");
+        Confirmed();
+        Assert.Contains(await new global::Data.DAO.HR.Vacation.VacationDAO().GetBy(), v => v.LocalName == name && v.VacationDays == 30);
+    }
+
+    [Fact]
+    public async Task Vacation_accrual_and_order_of_an_employee_are_listed()
+    {
+        var employee = await NewEmployee(DateTime.Today.AddYears(-1));
+        var vacation = new VacationVO { Number = employee.Number, Code = "V" + employee.Number, LocalName = Unique("Annual "), VacationDays = 30, ForYears = 1,
+            VacationKind = VacationVO.VacationKinds.CalendarDay, CalculationKind = VacationVO.CalculationKinds.Calculation };
+        await new RepositoryBase().PersistAsync(vacation);
+        var accruals = new global::Business.HR.Vacation.VacationEmployeeBE();
+        var accrual = await accruals.GetNewVacationCalculation();
+        (accrual.Employee, accrual.Vacation, accrual.CalculateTo) = (employee, vacation, DateTime.Today);
+        await accruals.CalculateVacationEmployee(accrual);
+        await accruals.Persist(accrual);
+        var orders = new global::Business.HR.Vacation.VacationOrderBE();
+        var order = await orders.GetNewVacationOrder();
+        (order.Employee, order.Vacation, order.FromDate, order.ToDate) = (employee, vacation, DateTime.Today.AddDays(7), DateTime.Today.AddDays(9));
+        await orders.VacationOrderCalculataion(order);
+        await orders.Persist(order);
+
+        Lists<PageVacationCalculationList>(employee, employee.Code);
+        Lists<PageVacationOrderList>(employee, employee.Code);
+    }
+
+    [Fact]
+    public async Task Attendance_timesheet_and_monthly_salary_reports_search()
+    {
+        var employee = await NewEmployee(new DateTime(2030, 1, 1));
+        Lists<PageTimeSheetEmployeeList>(employee, Resources.Count);
+        Lists<PageAttendanceEmployeeReport>(employee, Resources.EmployeeCode);
+        Lists<PageAttendanceShiftEmployeeList>(employee, Resources.Employee);
+        Lists<PageSalaryMonthlyReport>(employee, Resources.Employee);
+    }
+}
