@@ -246,7 +246,8 @@ namespace WebControls.Controls
             b.AddComponentParameter(23, "Text", Text);
             b.AddComponentParameter(24, "TextChanged", EventCallback.Factory.Create<string>(this, async t => { Text = t; await TextChanged.InvokeAsync(t); }));
             b.AddComponentParameter(25, "TextFieldName", TextFieldName ?? (items.FirstOrDefault()?.GetType().GetProperty("Name") != null ? "Name" : null)); // records show their name
-            b.AddComponentParameter(26, "ValueFieldName", ValueFieldName);
+            // An enum list (EnumClass items) chooses by its value unless the page names another field.
+            b.AddComponentParameter(26, "ValueFieldName", ValueFieldName ?? (items.FirstOrDefault() is global::Data.CommonMethods.IEnumClass ? "Value" : null));
             b.AddComponentParameter(27, "NullText", NullText);
             b.AddComponentParameter(28, "ClearButtonDisplayMode", ClearButtonDisplayMode ? DataEditorClearButtonDisplayMode.Auto : DataEditorClearButtonDisplayMode.Never);
             b.CloseComponent();
