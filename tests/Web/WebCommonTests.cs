@@ -8,17 +8,9 @@ using FDM.Commons;
 using FDM.Online;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Http.Features;
-using Microsoft.AspNetCore.Session;
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
-using Microsoft.Extensions.Options;
 using WebCommon;
-using WebCommon.Components.Layout;
 using WebCommon.Components.Pages;
-using WebCommon.Services;
 using static Tests.Business.BusinessSession;
 
 namespace Tests.Web;
@@ -27,86 +19,25 @@ namespace Tests.Web;
 /// The web part's jobs through its pages and services as the start joins them: the program's
 /// services, a visitor's request with its own session and the keys it carries, the test database.
 /// </summary>
-public class WebCommonTests : IDisposable
+public class WebCommonTests : WebPageTests
 {
-    readonly BunitContext ctx = new();
     readonly System.Reflection.Assembly program = System.Reflection.Assembly.GetEntryAssembly();
-    SessionService Session => ctx.Services.GetRequiredService<SessionService>();
-    NavigationManager Navigation => ctx.Services.GetRequiredService<NavigationManager>();
 
     public WebCommonTests()
     {
-        Start.AddServices(ctx.Services);
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         // The web part is the program here (its module follows the program's name, as the menus read it).
         System.Reflection.Assembly.SetEntryAssembly(typeof(Start).Assembly);
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
-        ctx.Dispose();
+        base.Dispose();
         System.Reflection.Assembly.SetEntryAssembly(program);
     }
-
-    /// <summary>A visitor's first request: a session of its own, signed in as the public user. The request is
-    /// set synchronously, so it stays the calling test's.</summary>
-    Task Visit()
-    {
-        var http = new DefaultHttpContext();
-        var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
-        http.Features.Set<ISessionFeature>(new SessionFeature { Session = new DistributedSession(cache, Unique("s"), TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true) });
-        new HttpContextAccessor().HttpContext = http;
-        return SignIn();
-        async Task SignIn()
-        {
-            await NewUser();
-            await Session.LoginAsPublicUser();
-            Session.SendOnlineUserKeyToBackEnd();
-        }
-    }
-
-    /// <summary>A manager with a web login, saved the way the setup saves the first user.</summary>
-    static async Task<(string UserName, string Password)> NewManager(UserVO.UserTypes type = UserVO.UserTypes.Admin)
-    {
-        var user = await new UserFDM().GetNewUser();
-        (user.UserName, user.Password, user.LocalName, user.UserType) = (Unique("web"), Unique("pw"), Unique("Manager "), type);
-        user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
-        await new SetupFDM().AdminPersist(user);
-        return (user.UserName, user.Password);
-    }
-
-    /// <summary>A new manager logged in on the visitor's session, as the login page does it.</summary>
-    async Task LogIn(UserVO.UserTypes type = UserVO.UserTypes.Admin)
-    {
-        var (name, password) = await NewManager(type);
-        await Session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(name, password));
-        Session.SendOnlineUserKeyToBackEnd();
-    }
-
-    /// <summary>The shared dialogs the layout hosts, where the pages show their messages.</summary>
-    IRenderedComponent<CommonComponents> Dialogs() => ctx.Render<CommonComponents>();
-
-    /// <summary>The editor of the form item captioned with the label.</summary>
-    static IElement Field<T>(IRenderedComponent<T> cut, string label) where T : IComponent =>
-        cut.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement!.QuerySelector("input,textarea,select")!;
 
     /// <summary>The rows the page hands its grid or tree list (which shows them a page at a time).</summary>
     static IEnumerable<TRow> Rows<TRow>(IRenderedComponent<IComponent> cut) =>
         ((System.Collections.IEnumerable)cut.FindComponent<global::DevExpress.Blazor.DxDataView>().Instance.Data).OfType<TRow>();
-
-    /// <summary>Renders the page until it shows what the check expects. A page's parts load at the same time
-    /// through the one database session the DAOs share, and a load that meets another's fails and leaves its
-    /// part empty (a limit the README names), so the page is opened again, three times at most.</summary>
-    IRenderedComponent<T> Open<T>(Action<IRenderedComponent<T>> loaded, Action<ComponentParameterCollectionBuilder<T>> parameters = null) where T : IComponent
-    {
-        for (var attempt = 1; ; attempt++)
-        {
-            var cut = ctx.Render(parameters ?? (_ => { }));
-            try { cut.WaitForAssertion(() => loaded(cut), TimeSpan.FromSeconds(5)); return cut; }
-            catch (Exception) when (attempt < 3) { }
-        }
-    }
 
     /// <summary>Waits up to ten seconds for what a page does after its handler returns (a navigation).</summary>
     static async Task Until(Func<bool> done)
@@ -129,17 +60,17 @@ public class WebCommonTests : IDisposable
     public async Task Log_in_shows_the_message_for_a_wrong_password_lands_on_the_dashboard_and_log_out_returns_to_the_public_user()
     {
         await Visit();
-        var (name, password) = await NewManager();
+        var manager = await NewManager();
         var dialogs = Dialogs();
         var login = ctx.Render<PageLogIn>();
 
-        login.Find("input[type=text]").Change(name);
+        login.Find("input[type=text]").Change(manager.UserName);
         login.Find("input[type=password]").Change("wrong");
         login.Find("button[type=submit]").Click();
         login.WaitForAssertion(() => Assert.Contains("An error occurred during login. Please try again.", login.Markup));
         Assert.True(Session.IsPublicUser);
 
-        login.Find("input[type=password]").Change(password);
+        login.Find("input[type=password]").Change(manager.Password);
         login.Find("button[type=submit]").Click();
         await Until(() => Navigation.Uri.EndsWith("/Dashboard"));
         Assert.EndsWith("/Dashboard", Navigation.Uri);

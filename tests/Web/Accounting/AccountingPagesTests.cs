@@ -5,19 +5,9 @@ using Data.DAO.Accounts;
 using NHibernate.Linq;
 using Data.VO.Accounts;
 using Data.VO.Commons;
-using Data.VO.Online;
 using FDM;
 using FDM.Commons;
-using FDM.Online;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Http.Features;
-using Microsoft.AspNetCore.Session;
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.Extensions.Caching.Memory;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
-using Microsoft.Extensions.Options;
 using Business.Accounts;
 using Data.DAO.Commons;
 using WebAccounting.Components.Pages;
@@ -28,7 +18,6 @@ using WebAccounting;
 using WebCommon;
 using Resources = global::Data.Localization.Resources;
 using WebCommon.Components.Layout;
-using WebCommon.Services;
 using static Tests.Business.BusinessSession;
 
 namespace Tests.Web.Accounting;
@@ -36,47 +25,8 @@ namespace Tests.Web.Accounting;
 /// <summary>The accounting pages' jobs, each through the real page as the program joins it: the program's
 /// services, a manager signed in on a visitor's session, the shared dialogs, the test database.</summary>
 [Collection("Database")]
-public class AccountingPagesTests : IDisposable
+public class AccountingPagesTests : WebPageTests
 {
-    readonly BunitContext ctx = new();
-    NavigationManager Navigation => ctx.Services.GetRequiredService<NavigationManager>();
-
-    public AccountingPagesTests()
-    {
-        Start.AddServices(ctx.Services);
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        // The pages read the database between renders: a busy machine needs more than the 1 s default.
-        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
-    }
-
-    public void Dispose() => ctx.Dispose();
-
-    /// <summary>A manager signed in on a visitor's session of its own (set synchronously, so it stays the
-    /// calling test's).</summary>
-    Task SignIn()
-    {
-        var http = new DefaultHttpContext();
-        var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
-        http.Features.Set<ISessionFeature>(new SessionFeature { Session = new DistributedSession(cache, Unique("s"), TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true) });
-        new HttpContextAccessor().HttpContext = http;
-        return LogIn();
-        async Task LogIn()
-        {
-            await NewUser();
-            var user = await new UserFDM().GetNewUser();
-            (user.UserName, user.Password, user.LocalName, user.UserType) = (Unique("web"), Unique("pw"), Unique("Manager "), UserVO.UserTypes.Admin);
-            user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
-            await new SetupFDM().AdminPersist(user);
-            var session = ctx.Services.GetRequiredService<SessionService>();
-            await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
-            session.SendOnlineUserKeyToBackEnd();
-        }
-    }
-
-    /// <summary>The shared dialogs the layout hosts, rendered once the test's own data is stored (the pages and the
-    /// test share the visitor's database session).</summary>
-    IRenderedComponent<CommonComponents> Dialogs() => ctx.Render<CommonComponents>();
-
     /// <summary>The default voucher property of a kind, made when there is none.</summary>
     static async Task<VoucherPropertiesVO> DefaultProperty(VoucherVO.VoucherKinds kind)
     {

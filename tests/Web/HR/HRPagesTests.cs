@@ -1,13 +1,8 @@
-using AngleSharp.Dom;
 using Bunit;
 using Data;
 using Data.Localization;
 using Data.VO.Commons;
 using Data.VO.HR;
-using Data.VO.Online;
-using FDM;
-using FDM.Commons;
-using FDM.Online;
 using Data.DAO;
 using Data.VO.HR.HRCommon;
 using Data.VO.HR.Salary;
@@ -19,18 +14,9 @@ using WebHR.Components.Pages.Common;
 using WebHR.Components.Pages.Salary;
 using WebHR.Components.Pages.Vacation;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Http.Features;
-using Microsoft.AspNetCore.Session;
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
-using Microsoft.Extensions.Options;
-using WebCommon;
 using WebCommon.Components.Layout;
 using WebCommon.Controls;
-using WebCommon.Services;
 using WebHR.Components.Pages;
 using static Tests.Business.BusinessSession;
 
@@ -39,57 +25,22 @@ namespace Tests.Web.HR;
 /// <summary>The HR pages as the web program runs them: its services, a visitor's session in which a
 /// manager of its own has signed in, the shared dialogs the layout hosts, the tests' database.</summary>
 [Collection("Database")]
-public class HRPagesTests : IDisposable
+public class HRPagesTests : WebPageTests
 {
-    readonly BunitContext ctx = new();
     readonly IRenderedComponent<CommonComponents> dialogs;
 
     public HRPagesTests()
     {
+        ctx.Services.AddLogging();
         NewUser().GetAwaiter().GetResult();
-        var http = new DefaultHttpContext();
-        http.Features.Set<ISessionFeature>(new SessionFeature
-        {
-            Session = new DistributedSession(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())), Unique("s"),
-                TimeSpan.FromHours(1), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true)
-        });
-        new HttpContextAccessor().HttpContext = http;
-        Start.AddServices(ctx.Services).AddLogging();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-        BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+        NewRequest();
         LogIn().GetAwaiter().GetResult();
-        dialogs = ctx.Render<CommonComponents>();
+        dialogs = Dialogs();
     }
 
-    public void Dispose() => ctx.Dispose();
-
-    /// <summary>A manager with a web login, saved the way the setup saves the first user, logged in.</summary>
-    async Task LogIn()
-    {
-        var user = await new UserFDM().GetNewUser();
-        (user.UserName, user.Password, user.UserType) = (Unique("web"), Unique("pw"), UserVO.UserTypes.Admin);
-        user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
-        await new SetupFDM().AdminPersist(user);
-        var session = ctx.Services.GetRequiredService<SessionService>();
-        await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
-        session.SendOnlineUserKeyToBackEnd();
-    }
-
-    /// <summary>Opens the page until its record is loaded (its code shown): a page's parts load at once through
-    /// the one session of the visitor, and a load that meets another's fails, so it is opened again, three times at most.</summary>
-    IRenderedComponent<IComponent> Open<T>(Action<ComponentParameterCollectionBuilder<T>> parameters = null) where T : IComponent
-    {
-        for (var attempt = 1; ; attempt++)
-        {
-            var page = (IRenderedComponent<IComponent>)ctx.Render(parameters ?? (_ => { }));
-            try { page.WaitForAssertion(() => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")), TimeSpan.FromSeconds(5)); return page; }
-            catch (Exception) when (attempt < 3) { }
-        }
-    }
-
-    /// <summary>The editor of the form item captioned with the label.</summary>
-    static IElement Field(IRenderedComponent<IComponent> page, string label) =>
-        page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input, textarea");
+    /// <summary>Opens the page until its record is loaded (its code shown), as Open does.</summary>
+    IRenderedComponent<IComponent> Open<T>(Action<ComponentParameterCollectionBuilder<T>> parameters = null) where T : IComponent =>
+        (IRenderedComponent<IComponent>)Open<T>(page => Assert.NotEmpty(Field(page, Resources.Code).GetAttribute("value")), parameters);
 
     static void Click(IRenderedComponent<IComponent> page, string text) =>
         page.FindAll("button").First(b => b.TextContent.Trim() == text).Click();
@@ -98,9 +49,6 @@ public class HRPagesTests : IDisposable
     static Task Choose<T>(IRenderedComponent<IComponent> page, string label, T model) where T : AppBaseEntity, new() =>
         page.InvokeAsync(() => (Task)typeof(WebDxButtonSelect<T>).GetMethod("OnSingleSelection", BindingFlags.NonPublic | BindingFlags.Instance)
             .Invoke(page.FindComponents<WebDxButtonSelect<T>>().First(s => s.Instance.LabelText == label).Instance, [model]));
-
-    /// <summary>The text the page shows (not its inputs' values).</summary>
-    static string Text<T>(IRenderedComponent<T> page) where T : IComponent => string.Concat(page.Nodes.Select(n => n.TextContent));
 
     /// <summary>Searches the list or report for the employee's rows, as a user filters it, and waits for the text.</summary>
     void Lists<T>(EmployeeVO employee, string text, Action<ComponentParameterCollectionBuilder<T>> parameters = null) where T : IComponent

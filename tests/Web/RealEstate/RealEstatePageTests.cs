@@ -1,25 +1,11 @@
-using AngleSharp.Dom;
 using Bunit;
 using Data;
 using Data.Localization;
 using Data.VO.Commons;
-using Data.VO.Online;
-using FDM;
-using FDM.Commons;
-using FDM.Online;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Http.Features;
-using Microsoft.AspNetCore.Session;
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
-using Microsoft.Extensions.Options;
 using Tests.Business;
-using WebCommon;
 using WebCommon.Components.Layout;
-using WebCommon.Services;
 using Data.VO.RealEstate;
 using FDM.RealEstate;
 using WebCommon.Controls;
@@ -38,62 +24,21 @@ namespace Tests.Web.RealEstate;
 /// <summary>The real estate pages as the web program runs them: its services, a visitor's session in
 /// which a management user of its own has signed in, the shared dialogs, the tests' database.</summary>
 [Collection("Database")]
-public class RealEstatePageTests : IDisposable
+public class RealEstatePageTests : WebPageTests
 {
-    readonly BunitContext ctx = new();
     IRenderedComponent<CommonComponents> dialogs;
 
     public RealEstatePageTests()
     {
-        Start.AddServices(ctx.Services).AddLogging();
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        ctx.Services.AddLogging();
     }
 
-    public void Dispose() => ctx.Dispose();
-
-    /// <summary>A visitor's request with a session of its own, set synchronously so it stays the calling
-    /// test's, a manager signed in on it, and the shared dialogs.</summary>
-    Task Visit()
+    /// <summary>Once the manager is signed in: the shared dialogs, settled.</summary>
+    protected override async Task SignedIn()
     {
-        var http = new DefaultHttpContext();
-        http.Features.Set<ISessionFeature>(new SessionFeature
-        {
-            Session = new DistributedSession(new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions())), Unique("s"),
-                TimeSpan.FromHours(1), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true)
-        });
-        new HttpContextAccessor().HttpContext = http;
-        return SignedIn();
-        async Task SignedIn()
-        {
-            await NewUser();
-            await SignIn();
-            dialogs = ctx.Render<CommonComponents>();
-            await Settled(dialogs);
-        }
+        dialogs = Dialogs();
+        await Settled(dialogs);
     }
-
-    /// <summary>A management web user saved the way the program's start saves its first user, then signed in.</summary>
-    async Task SignIn()
-    {
-        var admin = await new UserFDM().GetNewUser();
-        admin.UserName = Unique("web");
-        var password = admin.Password = Unique("pw");
-        admin.UserType = UserVO.UserTypes.Admin;
-        admin.OnlineUser = new OnlineUserVO
-        {
-            UserName = admin.UserName, Password = admin.Password, Management = admin,
-            UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable
-        };
-        await new SetupFDM().AdminPersist(admin);
-        var online = await new OnlineUserFDM().LogIn(admin.UserName, password);
-        var session = ctx.Services.GetRequiredService<SessionService>();
-        await session.SetOnlineUserSessionAsync(online);
-        session.SendOnlineUserKeyToBackEnd();
-    }
-
-    /// <summary>The input of the editor captioned label.</summary>
-    static IElement Field(IRenderedComponent<IComponent> page, string label) =>
-        page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input, textarea");
 
     /// <summary>Clicks the first button of that text once it is enabled.</summary>
     static void Click(IRenderedComponent<IComponent> page, string text) => page.WaitForAssertion(() =>
@@ -104,9 +49,6 @@ public class RealEstatePageTests : IDisposable
     }, Wait);
 
     static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
-
-    /// <summary>The text the page shows (not its inputs' values).</summary>
-    static string Text(IRenderedComponent<IComponent> page) => string.Concat(page.Nodes.Select(n => n.TextContent));
 
     /// <summary>Waits until the page has stopped loading: nothing in progress and no render for a while, so the
     /// session is free for the next click or read.</summary>
@@ -136,7 +78,7 @@ public class RealEstatePageTests : IDisposable
     [Fact]
     public async Task Real_estate_saved_on_its_page_is_listed()
     {
-        await Visit();
+        await SignIn();
         var code = Unique("RE");
         var page = ctx.Render<PageRealEstate>(p => p.Add(x => x.Id, "New"));
         Loaded(page);
@@ -180,7 +122,7 @@ public class RealEstatePageTests : IDisposable
     [Fact]
     public async Task Unit_saved_on_its_page_in_a_building_is_listed_among_the_available_units()
     {
-        await Visit();
+        await SignIn();
         var building = await NewBuilding();
         var name = Unique("Flat ");
         var page = ctx.Render<PageRealEstateUnit>(p => p.Add(x => x.Id, "New"));
@@ -229,7 +171,7 @@ public class RealEstatePageTests : IDisposable
     [Fact]
     public async Task Lease_saved_on_its_page_keeps_its_installment()
     {
-        await Visit();
+        await SignIn();
         var (tenant, unit) = await NewTenantAndUnit();
         var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
         Click(page, Resources.Lease);
@@ -271,7 +213,7 @@ public class RealEstatePageTests : IDisposable
     [Fact]
     public async Task Lease_opened_on_its_page_is_created_and_checked_out()
     {
-        await Visit();
+        await SignIn();
         var (lease, tenant) = await NewLease();
         var fdm = new LeaseFDM();
         var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, lease.Id.ToString()));
@@ -289,7 +231,7 @@ public class RealEstatePageTests : IDisposable
     [Fact]
     public async Task Lease_without_a_unit_is_refused()
     {
-        await Visit();
+        await SignIn();
         await LeaseSettings();
         var refusal = new global::Data.DAO.Commons.MessageDAO().GetMessage((int)global::Business.BEException.MessageNumber.LeaseWithoutRealEstateUnit);
         var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
@@ -306,7 +248,7 @@ public class RealEstatePageTests : IDisposable
     [InlineData("RealEstate/Reports/LeaseReport", true)]
     public async Task Lease_list_and_lease_report_find_a_lease_by_its_code(string route, bool report)
     {
-        await Visit();
+        await SignIn();
         var (lease, tenant) = await NewLease();
         ctx.Services.GetRequiredService<NavigationManager>().NavigateTo(route);
         var list = ctx.Render<PageLeaseList>();
@@ -318,7 +260,7 @@ public class RealEstatePageTests : IDisposable
     [Fact]
     public async Task Lease_request_saved_for_a_unit()
     {
-        await Visit();
+        await SignIn();
         var (_, unit) = await NewTenantAndUnit();
         var name = Unique("Applicant ");
         var page = ctx.Render<PageLeaseRequest>(p => p.Add(x => x.Id, "New"));
@@ -335,7 +277,7 @@ public class RealEstatePageTests : IDisposable
     [Fact]
     public async Task Lease_payments_report_loads_the_payments_of_the_year()
     {
-        await Visit();
+        await SignIn();
         var page = ctx.Render<WebRealEstate.Components.Pages.Reports.PageLeasePaymentsReport>();
         await Settled(page);
         Assert.DoesNotContain("message-error", dialogs.Markup);

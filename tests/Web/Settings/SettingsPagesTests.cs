@@ -1,4 +1,3 @@
-using AngleSharp.Dom;
 using Bunit;
 using Business.Accounts;
 using Data;
@@ -6,23 +5,11 @@ using Data.DAO;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Online;
-using FDM;
-using FDM.Commons;
 using FDM.Online;
 using FDM.Settings;
 using Microsoft.AspNetCore.Components;
-using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Http.Features;
-using Microsoft.AspNetCore.Session;
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.Extensions.Caching.Memory;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
-using Microsoft.Extensions.Options;
 using Tests.Business;
-using WebCommon;
 using WebCommon.Components.Layout;
-using WebCommon.Services;
 using WebSettings.Components.Pages;
 using static Tests.Business.BusinessSession;
 
@@ -33,47 +20,16 @@ namespace Tests.Web.Settings;
 /// visitor's session): each job entered through the page and its tool strip, then read back.
 /// </summary>
 [Collection("Database")]
-public class SettingsPagesTests : IDisposable
+public class SettingsPagesTests : WebPageTests
 {
-    readonly BunitContext ctx = new();
     IRenderedComponent<CommonComponents> dialogs;
-    NavigationManager Navigation => ctx.Services.GetRequiredService<NavigationManager>();
 
-    public SettingsPagesTests()
+    /// <summary>Once the manager is signed in: the shared dialogs.</summary>
+    protected override Task SignedIn()
     {
-        Start.AddServices(ctx.Services);
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
+        dialogs = Dialogs();
+        return Task.CompletedTask;
     }
-
-    public void Dispose() => ctx.Dispose();
-
-    /// <summary>A manager with a web login, signed in the way the log-in page signs one in, on a visitor's
-    /// request of its own. The request is set synchronously, so it stays the calling test's.</summary>
-    Task<UserVO> SignIn()
-    {
-        var http = new DefaultHttpContext();
-        var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
-        http.Features.Set<ISessionFeature>(new SessionFeature { Session = new DistributedSession(cache, Unique("s"), TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true) });
-        new HttpContextAccessor().HttpContext = http;
-        return Manager();
-        async Task<UserVO> Manager()
-        {
-            await NewUser();
-            var user = await new UserFDM().GetNewUser();
-            (user.UserName, user.Password, user.LocalName, user.UserType) = (Unique("set"), Unique("pw"), Unique("Manager "), UserVO.UserTypes.Admin);
-            user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
-            await new SetupFDM().AdminPersist(user);
-            var session = ctx.Services.GetRequiredService<SessionService>();
-            await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
-            session.SendOnlineUserKeyToBackEnd();
-            dialogs = ctx.Render<CommonComponents>();
-            return user;
-        }
-    }
-
-    /// <summary>The input or select of the editor labelled so.</summary>
-    static IElement Field<T>(IRenderedComponent<T> page, string label) where T : IComponent =>
-        page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input, select");
 
     static void Press<T>(IRenderedComponent<T> page, string button) where T : IComponent =>
         page.FindAll("button").First(b => b.TextContent.Trim() == button).Click();
