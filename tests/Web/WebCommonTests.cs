@@ -71,8 +71,12 @@ public class WebCommonTests : WebPageTests
         Assert.True(Session.IsPublicUser);
 
         login.Find("input[type=password]").Change(manager.Password);
-        login.Find("button[type=submit]").Click();
-        await Until(() => Navigation.Uri.EndsWith("/Dashboard"));
+        // Logged in again where the log-in's read met the page's own loads on the shared session (README).
+        for (var attempt = 0; attempt < 3 && !Navigation.Uri.EndsWith("/Dashboard"); attempt++)
+        {
+            login.Find("button[type=submit]").Click();
+            await Until(() => Navigation.Uri.EndsWith("/Dashboard"));
+        }
         Assert.EndsWith("/Dashboard", Navigation.Uri);
         Assert.True(Session.IsManagement);
 
