@@ -85,7 +85,7 @@ public static class Start
     /// where none is given), connects the DAOs to the settings' database and updates its schema, messages and web menu
     /// (the entries the program builds that it lacks); a database with no administrator gets the settings'
     /// "FirstUser" (UserName, Password) as its administrator and management web user, saved the way the
-    /// setup saves it.</summary>
+    /// setup saves it, with the company, currency and settings rows the setup makes.</summary>
     public static async Task ConnectAsync(IConfiguration configuration)
     {
         foreach (var address in typeof(Business.Commons.ServiceAddresses).GetProperties())
@@ -106,6 +106,13 @@ public static class Start
             UserName = admin.UserName, Password = admin.Password, Management = admin,
             UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable
         };
-        await new SetupFDM().AdminPersist(admin);
+        var setup = new SetupFDM();
+        await setup.AdminPersist(admin);
+        // What else the setup makes on a new database and no web page makes, in its plainest form: the company,
+        // one currency that is both local and main (price 1) and the real estate settings.
+        await setup.CompanyPersist(new BranchVO { Code = "1", LocalName = "Company", EnglishName = "Company", Type = BranchVO.Types.Company });
+        foreach (var type in new[] { Data.VO.Accounts.CurrencyVO.Types.Local, Data.VO.Accounts.CurrencyVO.Types.Main })
+            await setup.CurrencyPersist(new Data.VO.Accounts.CurrencyVO { LocalName = type.ToString(), EnglishName = type.ToString(), Type = type, Price = 1, Fraction = 2 });
+        await new FDM.Settings.SettingsFDM().PersistRealEstateSetting(new Data.VO.Settings.RealEstateSettingVO());
     }
 }
