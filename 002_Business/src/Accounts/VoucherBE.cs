@@ -460,6 +460,8 @@ namespace Business.Accounts
             // The lock follows the post state only after the partial-posting step has decided the
             // final IsPost.
             lockWithPost(ref voucher);
+            if (voucher.UserEdited == null)
+                voucher.UserEdited = AppBaseEntity.Instance.UserCurrentStatic;
 
             // Cascade saves and these kinds are not merged here; their caller saves them. Ledger
             // and file steps below still run.

@@ -147,9 +147,8 @@ public class SettingsPagesTests : WebPageTests
     [Fact]
     public async Task A_voucher_moved_to_the_recycle_bin_is_listed_there_and_restored()
     {
-        var manager = await SignIn();
+        await SignIn();
         var voucher = await AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (await NewAccount("Expenses"), 80), (await NewAccount("Cash"), -80));
-        voucher.UserEdited = manager; // the bin lists a record with the user who edited it
         await new VoucherBE().PersistVoucher(voucher);
         voucher.DeletedReason = Unique("Entered twice ");
         await new VoucherBE().RemoveToRecycle(voucher);
