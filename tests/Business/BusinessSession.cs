@@ -35,8 +35,9 @@ internal static class BusinessSession
             // The company row that branch settings fall back on.
             if ((await new global::Data.DAO.Commons.BranchDAO().GetCompanyNameImageIco()).LocalName == null)
                 await currencies.PersistAsync(new global::Data.VO.Commons.BranchVO { Code = "Company", LocalName = "Company", EnglishName = "Company", Type = global::Data.VO.Commons.BranchVO.Types.Company });
-            // The default accounts that close a period's profit or loss in the trial balance.
-            foreach (var type in new[] { global::Data.VO.Accounts.AccountDefaultVO.DefaultAccountsTypes.PeriodProfit, global::Data.VO.Accounts.AccountDefaultVO.DefaultAccountsTypes.PeriodLoss })
+            // The default accounts that close a period's profit or loss in the trial balance, and the net one in the balance sheet.
+            foreach (var type in new[] { global::Data.VO.Accounts.AccountDefaultVO.DefaultAccountsTypes.PeriodProfit, global::Data.VO.Accounts.AccountDefaultVO.DefaultAccountsTypes.PeriodLoss,
+                global::Data.VO.Accounts.AccountDefaultVO.DefaultAccountsTypes.NetProfit, global::Data.VO.Accounts.AccountDefaultVO.DefaultAccountsTypes.ProfitAndLoss })
                 if (await new global::Data.DAO.Accounts.AccountDefaultDAO().GetAccountByDefaultTypes(type) == null)
                 {
                     var account = await NewAccount(type.ToString());

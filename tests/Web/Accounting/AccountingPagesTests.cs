@@ -160,6 +160,8 @@ public class AccountingPagesTests : WebPageTests
         Navigation.NavigateTo("/Accounting/Reports/BalanceSheet");
         var sheet = ctx.Render<PageBalanceSheet>();
         sheet.WaitForAssertion(() => Assert.Equal(global::Data.Localization.Resources.BalanceSheet, sheet.Find("h3").TextContent));
+        Filter(sheet, 2, bank.Name);
+        sheet.WaitForAssertion(() => Assert.Contains("400", RowOf(sheet, bank.Name)));
         Assert.DoesNotContain(sales.Name, sheet.Markup);
     }
 
