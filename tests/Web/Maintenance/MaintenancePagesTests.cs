@@ -1,30 +1,14 @@
 using AngleSharp.Dom;
 using Bunit;
 using Bunit.Rendering;
-using Data;
 using Data.DAO;
 using Data.VO.Accounts;
-using Data.VO.Commons;
 using Data.VO.Maintenance;
-using Data.VO.Online;
-using FDM;
-using FDM.Commons;
 using FDM.Maintenance;
-using FDM.Online;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
-using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Http.Features;
-using Microsoft.AspNetCore.Session;
-using Microsoft.Extensions.Caching.Distributed;
-using Microsoft.Extensions.Caching.Memory;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.Logging.Abstractions;
-using Microsoft.Extensions.Options;
-using WebCommon;
 using WebCommon.Base;
 using WebCommon.Components.Layout;
-using WebCommon.Services;
 using WebMaintenance.Components.Pages;
 using WebMaintenance.Components.Pages.MaintenanceJobs;
 using static Tests.Business.BusinessSession;
@@ -38,40 +22,14 @@ namespace Tests.Web.Maintenance;
 /// from its selection dialog, grid lines are edited in their cells, the tool strip saves. Events are
 /// fired again on elements found again when the page re-rendered between finding and firing.
 /// </summary>
-public class MaintenancePagesTests : IDisposable
+public class MaintenancePagesTests : WebPageTests
 {
-    readonly BunitContext ctx = new();
     IRenderedComponent<CommonComponents> dialogs;
 
-    public MaintenancePagesTests()
+    protected override Task SignedIn()
     {
-        Start.AddServices(ctx.Services);
-        ctx.JSInterop.Mode = JSRuntimeMode.Loose;
-    }
-
-    public void Dispose() => ctx.Dispose();
-
-    /// <summary>A visitor's request with a session of its own (set synchronously, so it stays the calling
-    /// test's) on which a new manager with a web login is logged in as the log-in page does it.</summary>
-    Task Visit()
-    {
-        var http = new DefaultHttpContext();
-        var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
-        http.Features.Set<ISessionFeature>(new SessionFeature { Session = new DistributedSession(cache, Unique("s"), TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true) });
-        new HttpContextAccessor().HttpContext = http;
-        return LogIn();
-        async Task LogIn()
-        {
-            await NewUser();
-            var user = await new UserFDM().GetNewUser();
-            (user.UserName, user.Password, user.LocalName, user.UserType) = (Unique("maint"), Unique("pw"), Unique("Manager "), UserVO.UserTypes.Admin);
-            user.OnlineUser = new OnlineUserVO { UserName = user.UserName, Password = user.Password, Management = user, UserKind = OnlineUserVO.OnlineUserKind.Management, EnableLogIn = CommonVO.ToggleOption.Enable };
-            await new SetupFDM().AdminPersist(user);
-            var session = ctx.Services.GetRequiredService<SessionService>();
-            await session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(user.UserName, user.Password));
-            session.SendOnlineUserKeyToBackEnd();
-            dialogs = ctx.Render<CommonComponents>();
-        }
+        dialogs = Dialogs();
+        return Task.CompletedTask;
     }
 
     static async Task<T> Saved<T>(T entity) where T : class
@@ -93,10 +51,6 @@ public class MaintenancePagesTests : IDisposable
     static async Task<Subject> NewSubject() => new(
         await Saved(new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Customer "), Kind = CustomerSupplierVO.Kinds.Customer }),
         await Module(MaintenanceModuleVO.ModuleTypes.MaintenanceElement, "Car"), await Module(MaintenanceModuleVO.ModuleTypes.MaintenanceModel, "Sedan"));
-
-    /// <summary>The editor of the form item captioned with the label.</summary>
-    static IElement Field<T>(IRenderedComponent<T> page, string label) where T : IComponent =>
-        page.FindAll("label").First(l => l.TextContent.Trim() == label).ParentElement.QuerySelector("input,textarea,select");
 
     /// <summary>Fires the event on the element found, found and fired in one turn of the renderer, and found
     /// again if the page re-rendered before all its handlers ran (a grid cell's click runs the cell's, then the row's).</summary>
@@ -179,7 +133,7 @@ public class MaintenancePagesTests : IDisposable
     [Fact]
     public async Task A_new_job_is_received_checked_at_its_first_stage_saved_then_moved_to_the_next_stage_and_found_in_the_job_list()
     {
-        await Visit();
+        await SignIn();
         var subject = await NewSubject();
         var kind = await Module(MaintenanceModuleVO.ModuleTypes.MaintenanceKind, "Engine");
         var property = await Saved(new MaintenanceJobPropertyVO { Code = Unique("P"), Number = Number(), IdNumber = Number(),
@@ -222,7 +176,7 @@ public class MaintenancePagesTests : IDisposable
     [Fact]
     public async Task A_new_request_with_its_kind_part_and_defect_is_saved_and_found_in_the_request_list()
     {
-        await Visit();
+        await SignIn();
         var subject = await NewSubject();
         var (kind, part, defect) = (await Module(MaintenanceModuleVO.ModuleTypes.MaintenanceKind, "Leak", AccountVO.NodeTypes.Main),
             await Module(MaintenanceModuleVO.ModuleTypes.MaintenancePart, "Pipe", AccountVO.NodeTypes.Main),
@@ -254,9 +208,8 @@ public class MaintenancePagesTests : IDisposable
     [Fact]
     public async Task A_job_page_for_a_job_property_that_does_not_exist_goes_to_the_error_page()
     {
-        await Visit();
+        await SignIn();
         ctx.Render<PageMaintenanceJob>(p => p.Add(x => x.PageMode, Guid.NewGuid().ToString()).Add(x => x.Id, "New"));
-        var navigation = ctx.Services.GetRequiredService<NavigationManager>();
-        dialogs.WaitForAssertion(() => Assert.Contains("/error", navigation.Uri, StringComparison.OrdinalIgnoreCase));
+        dialogs.WaitForAssertion(() => Assert.Contains("/error", Navigation.Uri, StringComparison.OrdinalIgnoreCase));
     }
 }
