@@ -109,10 +109,11 @@ public static class Start
         var setup = new SetupFDM();
         await setup.AdminPersist(admin);
         // What else the setup makes on a new database and no web page makes, in its plainest form: the company,
-        // one currency that is both local and main (price 1) and the real estate settings.
+        // one currency that is both local and main (price 1), the real estate settings and the defaults the jobs read.
         await setup.CompanyPersist(new BranchVO { Code = "1", LocalName = "Company", EnglishName = "Company", Type = BranchVO.Types.Company });
         foreach (var type in new[] { Data.VO.Accounts.CurrencyVO.Types.Local, Data.VO.Accounts.CurrencyVO.Types.Main })
             await setup.CurrencyPersist(new Data.VO.Accounts.CurrencyVO { LocalName = type.ToString(), EnglishName = type.ToString(), Type = type, Price = 1, Fraction = 2 });
         await new FDM.Settings.SettingsFDM().PersistRealEstateSetting(new Data.VO.Settings.RealEstateSettingVO());
+        await setup.DefaultsPersist();
     }
 }

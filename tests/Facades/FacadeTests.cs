@@ -1,16 +1,20 @@
 using System.Text;
 using Business;
+using Business.Accounts;
 using Business.Commons;
 using Data;
 using Data.DAO;
+using Data.DAO.Accounts;
 using Data.DAO.Maintenance;
 using Data.DAO.Store;
+using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Maintenance;
 using Data.VO.Store;
 using FDM.Commons;
 using FDM.Maintenance;
 using FDM.Store;
+using NHibernate.Linq;
 using Tests.Data;
 using Tests.Zatca;
 
@@ -133,6 +137,33 @@ public class FacadeTests
         await fdm.SetObjectRelease(order);
         RepositoryBase.SessionClear();
         Assert.False((await new OrderDAO().GetOrderById(order.Id)).IsOnHold);
+    }
+
+    /// <summary>The setup the web program's first start makes, run on the shared database (filled by the other
+    /// tests and earlier runs) and again: one default voucher type of each kind and the default accounts the
+    /// reports and parties read are there, the second run adds no row, and the trial balance runs.</summary>
+    [Fact]
+    public async Task The_first_start_setup_makes_the_voucher_types_and_default_accounts_once_and_the_trial_balance_runs()
+    {
+        Tests.Business.BusinessSession.LogIn(await Tests.Business.BusinessSession.NewUser());
+        async Task<int[]> Rows()
+        {
+            using var session = await RepositoryBase.GetSessionForAsyncOperation();
+            return [await session.Query<VoucherPropertiesVO>().CountAsync(), await session.Query<AccountVO>().CountAsync(), await session.Query<AccountDefaultVO>().CountAsync(),
+                await session.Query<CustomerSupplierVO>().CountAsync(), await session.Query<TaxVO>().CountAsync(), await session.Query<InvoicePropertiesVO>().CountAsync()];
+        }
+        await new SetupFDM().DefaultsPersist();
+        RepositoryBase.SessionClear();
+        var rows = await Rows();
+        await new SetupFDM().DefaultsPersist();
+        Assert.Equal(rows, await Rows());
+
+        foreach (var kind in new[] { VoucherVO.VoucherKinds.EntryVoucher, VoucherVO.VoucherKinds.Receipt, VoucherVO.VoucherKinds.Payment, VoucherVO.VoucherKinds.InvoiceVoucher })
+            Assert.NotNull(await new VoucherPropertiesDAO().GetVoucherPropertyDefault(kind));
+        foreach (var type in new[] { AccountDefaultVO.DefaultAccountsTypes.Customers, AccountDefaultVO.DefaultAccountsTypes.Suppliers, AccountDefaultVO.DefaultAccountsTypes.NetProfit,
+            AccountDefaultVO.DefaultAccountsTypes.NetLose, AccountDefaultVO.DefaultAccountsTypes.ProfitAndLoss, AccountDefaultVO.DefaultAccountsTypes.PeriodProfit, AccountDefaultVO.DefaultAccountsTypes.PeriodLoss })
+            Assert.NotNull(await new AccountDefaultDAO().GetAccountByDefaultTypes(type));
+        Assert.NotEmpty(await new TrialBalanceBE().GetGeneralTrialBalance(true, true, await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local), null, 100, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), null));
     }
 
     [Fact]

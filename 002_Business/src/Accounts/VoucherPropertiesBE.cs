@@ -106,8 +106,8 @@ namespace Business.Accounts
 
         /// <summary>
         /// Seeds the entry, payment, receipt and invoice types, each with code "1", number 1, book
-        /// "A", posting on and marked default. Each one goes through Persist, so a name or code
-        /// clash throws and stops the types after it.
+        /// "A", posting on and marked default. A kind that has a default type already (an invoice
+        /// makes its own) keeps it, so seeding again adds nothing; the others go through Persist.
         /// </summary>
         public async Task<string> createDefualtVouchers()
         {
@@ -132,7 +132,7 @@ namespace Business.Accounts
             voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main);
             // A new object is built for each type so the merge does not overwrite the type just
             // saved.
-            await Persist(voucherProp);
+            await PersistDefault(voucherProp);
 
             voucherProp = new VoucherPropertiesVO();
             voucherProp.SpecialNumber = 1;
@@ -146,7 +146,7 @@ namespace Business.Accounts
             voucherProp.IsDefault = 1;
             voucherProp.IsPost = true;
             voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main);
-            await Persist(voucherProp);
+            await PersistDefault(voucherProp);
 
             voucherProp = new VoucherPropertiesVO();
             voucherProp.SpecialNumber = 1;
@@ -160,7 +160,7 @@ namespace Business.Accounts
             voucherProp.IsDefault = 1;
             voucherProp.IsPost = true;
             voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main);
-            await Persist(voucherProp);
+            await PersistDefault(voucherProp);
 
             voucherProp = new VoucherPropertiesVO();
             voucherProp.SpecialNumber = 1;
@@ -175,7 +175,13 @@ namespace Business.Accounts
             voucherProp.IsPost = true;
             voucherProp.Currency = await daoCurrency.GetCurrencyBy(CurrencyVO.Types.Main);
             // Only the result of the last merge, the invoice type, is returned.
-            return await Persist(voucherProp);
+            return await PersistDefault(voucherProp);
+        }
+
+        private async Task<string> PersistDefault(VoucherPropertiesVO property)
+        {
+            var found = await dao.GetVoucherPropertyDefault(property.VoucherKind);
+            return found != null ? found.Id.ToString() : await Persist(property);
         }
 
         /// <summary>
