@@ -46,6 +46,22 @@ public class AccountsBusinessTests
     }
 
     [Fact]
+    public async Task A_new_main_group_of_customers_gets_its_account_under_the_default_customers_account()
+    {
+        LogIn(await NewUser());
+        // The default customers account the first start sets.
+        await new FDM.Commons.SetupFDM().DefaultsPersist();
+        var group = await new CustomerSupplierBE().GetNewCustSupp(null, CustomerSupplierVO.Kinds.Customer);
+        (group.Code, group.LocalName, group.NodeType) = (Unique("G"), Unique("Group "), CustomerSupplierVO.NodeTypes.Main);
+        await new CustomerSupplierBE().Persist(group, false, true);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var account = await new AccountDAO().GetBy(group.Account.Id);
+        var groupAccount = await new AccountDAO().GetBy(account.Parent.Id);
+        Assert.Equal((await new AccountDefaultDAO().GetAccountByDefaultTypes(AccountDefaultVO.DefaultAccountsTypes.Customers)).Id, groupAccount.Parent.Id);
+    }
+
+    [Fact]
     public async Task A_voucher_whose_debits_and_credits_differ_is_refused()
     {
         LogIn(await NewUser());

@@ -372,9 +372,9 @@ namespace Business.Accounts
                     // GetNewAccount numbers its child.
                     await dao.PersistAsync(accountMain);
 
-                    acc.Parent = accountMain;
-
-                    acc = await new AccountBE().GetNewAccount(acc.Parent);
+                    // acc is the group account itself: its child is numbered under it (setting
+                    // acc.Parent would make the group account its own parent).
+                    acc = await new AccountBE().GetNewAccount(accountMain);
                 }
 
                 // Code 0 means no account was prepared above, which is the addAccount path for an
