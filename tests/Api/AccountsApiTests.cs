@@ -1,3 +1,4 @@
+using Data.DAO.Accounts;
 using Data.VO.Accounts;
 using static Tests.Api.ApiHost;
 
@@ -13,6 +14,35 @@ public class AccountsApiTests
         Assert.True(status == 200, body.ToString());
         Assert.True(body.GetProperty("number").GetInt64() > 1000);
         Assert.Equal(500, (await Post(Anonymous(), "Account/New")).Status);
+    }
+
+    [Fact]
+    public async Task Accounts_under_a_main_account_are_added_read_edited_posted_and_deleted_by_their_number()
+    {
+        var main = Random.Shared.NextInt64(1_000_000, 9_000_000);
+        var (status, body) = await Post("Account/Add", new { Number = main, LocalName = "Main " + main, EnglishName = "Main " + main, Type = AccountVO.NodeTypes.Main });
+        Assert.True(status == 200, body.ToString());
+        foreach (var sub in new[] { main * 10 + 1, main * 10 + 2, main * 10 + 3 })
+        {
+            (status, body) = await Post("Account/Add", new { Number = sub, ParentNumber = main, LocalName = "Sub " + sub, EnglishName = "Sub " + sub, Type = AccountVO.NodeTypes.Sub });
+            Assert.True(status == 200, body.ToString());
+        }
+
+        (status, body) = await Post("Account/Get", new { Number = main * 10 + 1 });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal(main, body.GetProperty("parent").GetProperty("number").GetInt64());
+        (status, body) = await Post("Account/Edit", new { Number = main * 10 + 2, ParentNumber = main, LocalName = "Bank " + main, EnglishName = "Bank " + main });
+        Assert.True(status == 200, body.ToString());
+        var property = new VoucherPropertiesVO { Code = Unique("V"), LocalName = Unique("Vouchers "), EnglishName = Unique("Vouchers "), VoucherKind = VoucherVO.VoucherKinds.EntryVoucher,
+            IsPost = true, IdNumber = Random.Shared.Next(1000, int.MaxValue), Currency = await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local) };
+        await Persist(property);
+        (status, body) = await Post("Voucher/EntryVoucher/Add", new { PropertyCode = property.Code, Code = Random.Shared.Next(1000, int.MaxValue),
+            VoucherItems = new[] { new { AccountNumber = main * 10 + 1, InputDebit = 50m, InputCredit = 0m }, new { AccountNumber = main * 10 + 2, InputDebit = 0m, InputCredit = 50m } } });
+        Assert.True(status == 200, body.ToString());
+
+        (status, body) = await Post("Account/Delete", new { Number = main * 10 + 3 });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal(500, (await Post("Account/Get", new { Number = main * 10 + 3 })).Status);
     }
 
     [Fact]

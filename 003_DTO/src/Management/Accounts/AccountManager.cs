@@ -33,7 +33,7 @@ namespace DTO.Management.Accounts
         {
             new AccountDAO();
 
-            var entity = await CommonBE.GetEntityByNumber<AccountVO>(req.Number);
+            var entity = await CommonBE.GetEntityByNumber<AccountVO>(req.Number, nameof(AccountVO.Code));
 
 
 
@@ -73,7 +73,7 @@ namespace DTO.Management.Accounts
             // creates a top-level account.
             if (accountAdd.ParentNumber > 0)
             {
-                var voParent = await CommonBE.GetEntityByNumber<AccountVO>(accountAdd.ParentNumber);
+                var voParent = await CommonBE.GetEntityByNumber<AccountVO>(accountAdd.ParentNumber, nameof(AccountVO.Code));
                 vo =await _be.GetNewAccount(voParent);
             }
             else
@@ -115,14 +115,14 @@ namespace DTO.Management.Accounts
         [PermissionHandler("frmAccountIndex", PermissionManager.ActionType.Edit)]
         public async Task<ResponseDTO> EditAccountBy(AccountEdit accountEdit)
         {
-            var entity = await CommonBE.GetEntityByNumber<AccountVO>(accountEdit.Number);
+            var entity = await CommonBE.GetEntityByNumber<AccountVO>(accountEdit.Number, nameof(AccountVO.Code));
 
             // The parent is replaced only when a positive number is given. Zero or a negative
             // number keeps the current parent, so this method cannot detach an account from its
             // parent.
             if (accountEdit.ParentNumber>0 )
             {
-                var entityParent = await CommonBE.GetEntityByNumber<AccountVO>(accountEdit.ParentNumber);
+                var entityParent = await CommonBE.GetEntityByNumber<AccountVO>(accountEdit.ParentNumber, nameof(AccountVO.Code));
                 entity.Parent = entityParent;
             }
 
@@ -181,7 +181,7 @@ namespace DTO.Management.Accounts
         {
             // A missing account stops here with an error naming the number, so Delete is never
             // called with null.
-            var entity = await CommonBE.GetEntityByNumber<AccountVO>(req.Number)
+            var entity = await CommonBE.GetEntityByNumber<AccountVO>(req.Number, nameof(AccountVO.Code))
                          ?? throw new BEException("Number : " + req.Number, BEException.MessageNumber.ObjectDoesnotExsit);
 
             string _string = await _be.Delete(entity);

@@ -73,7 +73,7 @@ namespace DTO.Management.Accounts
                 voucherItem.Note = voucherItemAdd.Note;
                 // An AccountNumber of zero or below leaves the account unset on the line.
                 if (voucherItemAdd.AccountNumber > 0) //0 mean not set
-                    voucherItem.Account = await CommonBE.GetEntityByNumber<AccountVO>(voucherItemAdd.AccountNumber);
+                    voucherItem.Account = await CommonBE.GetEntityByNumber<AccountVO>(voucherItemAdd.AccountNumber, nameof(AccountVO.Code));
 
                 // An empty customer/supplier code leaves that field unset; the line is still
                 // added.
@@ -138,7 +138,7 @@ namespace DTO.Management.Accounts
                 // In an edit, an AccountNumber of zero keeps the line's current account rather
                 // than clearing it.
                 if (voucherItemEdit.AccountNumber > 0) //0 mean not set
-                    voucherItem.Account = await CommonBE.GetEntityByNumber<AccountVO>(voucherItemEdit.AccountNumber);
+                    voucherItem.Account = await CommonBE.GetEntityByNumber<AccountVO>(voucherItemEdit.AccountNumber, nameof(AccountVO.Code));
 
                 if (!string.IsNullOrEmpty(voucherItemEdit.CustomerSupplierCode))
                     voucherItem.CustomerSupplier = await CommonBE.GetEntityByCodeOptional<CustomerSupplierVO>(voucherItemEdit.CustomerSupplierCode, nameof(voucherItemEdit.CustomerSupplierCode));

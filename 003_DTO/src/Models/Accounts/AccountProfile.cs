@@ -11,7 +11,8 @@ namespace DTO.Models.Accounts
                 .ForMember(dest => dest.Number, opt => opt.MapFrom(src => src.Code))
                 .ForMember(dest => dest.AccountTypeDescription, opt => opt.MapFrom(src => src.AccountType.ToString()))
                 .ForMember(dest => dest.TypeDescription, opt => opt.MapFrom(src => src.Type.ToString()))
-                .ForMember(dest => dest.CashFlowDescription, opt => opt.MapFrom(src => src.CashFlow.ToString()));
+                .ForMember(dest => dest.CashFlowDescription, opt => opt.MapFrom(src => src.CashFlow.ToString()))
+                .ReverseMap();
         }
     }
 }
