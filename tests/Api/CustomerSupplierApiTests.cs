@@ -1,4 +1,5 @@
 using Data.VO.Accounts;
+using Data.VO.Store;
 using static Tests.Api.ApiHost;
 
 namespace Tests.Api;
@@ -48,6 +49,31 @@ public class CustomerSupplierApiTests
         var (status, _) = await Post("Supplier/Add", new { Code = Unique("S"), LocalName = "Supplier", ParentCode = customers.Code });
         Assert.Equal(500, status);
         Assert.Equal(500, (await Post("Supplier/New", new { ParentCode = (string?)null })).Status);
+    }
+
+    [Fact]
+    public async Task The_ledger_of_a_customer_lists_its_posted_sale_and_asks_for_an_account_when_its_group_has_none()
+    {
+        var item = await InvoiceApiTests.PurchasedItem(10m);
+        var property = await InvoiceApiTests.Property(InvoiceVO.Kinds.Sale);
+        var group = new CustomerSupplierVO { Code = Unique("G"), LocalName = Unique("Group "), Kind = CustomerSupplierVO.Kinds.Customer, NodeType = CustomerSupplierVO.NodeTypes.Main, Account = property.AccountDebit };
+        await Persist(group);
+        var (customer, other) = (Unique("C"), Unique("C"));
+        foreach (var (code, parent) in new[] { (customer, group.Code), (other, (await Group(CustomerSupplierVO.Kinds.Customer)).Code) })
+            Assert.Equal(200, (await Post("Customer/Add", new { Code = code, LocalName = "Client " + code, EnglishName = "Client " + code, ParentCode = parent })).Status);
+        var (status, body) = await Post("Invoice/Sale/Add", new
+        {
+            Code = Unique("INV"), InvoiceDate = DateTime.Today, Type = InvoiceVO.InvoiceTypes.Credit, CustomerSupplierCode = customer, PropertyCode = property.Code,
+            InvoiceItemList = new[] { new { ItemCode = item, Quantity = 2m, ItemPrice = 10m } }
+        });
+        Assert.True(status == 200, body.ToString());
+
+        (status, body) = await Post("Accounting/Ledger", new { FromDate = DateTime.Today.AddDays(-1), ToDate = DateTime.Today.AddDays(1), CustomerSupplierCodeList = new[] { customer } });
+        Assert.True(status == 200, body.ToString());
+        Assert.Contains(body.EnumerateArray(), row => row.GetProperty("localDebit").GetDecimal() == 20m);
+        (status, body) = await Post("Accounting/Ledger", new { FromDate = DateTime.Today.AddDays(-1), ToDate = DateTime.Today.AddDays(1), CustomerSupplierCodeList = new[] { other } });
+        Assert.Equal(500, status);
+        Assert.Contains("AccountCodeList", body.GetProperty("reason").GetString());
     }
 
     [Fact]

@@ -1,4 +1,3 @@
-using Data.VO.Store;
 using static Tests.Api.ApiHost;
 
 namespace Tests.Api;
@@ -9,16 +8,10 @@ public class InventoryApiTests
     [Fact]
     public async Task A_purchased_item_shows_its_movement_and_its_balance_in_the_general_inventory()
     {
-        var item = await InvoiceApiTests.Item();
-        var (status, body) = await Post("Invoice/Purchase/Add", new
-        {
-            Code = Unique("PUR"), InvoiceDate = DateTime.Today, CustomerSupplierName = "Supplier", PropertyCode = (await InvoiceApiTests.Property(InvoiceVO.Kinds.Purchase)).Code,
-            InvoiceItemList = new[] { new { ItemCode = item, Quantity = 7m, ItemPrice = 3m } }
-        });
-        Assert.True(status == 200, body.ToString());
+        var item = await InvoiceApiTests.PurchasedItem(7m);
         var dates = new { FromDate = DateTime.Today.AddDays(-1), ToDate = DateTime.Today.AddDays(1) };
 
-        (status, body) = await Post("Inventory/ItemMovement", new { ItemCode = item, dates.FromDate, dates.ToDate });
+        var (status, body) = await Post("Inventory/ItemMovement", new { ItemCode = item, dates.FromDate, dates.ToDate });
         Assert.True(status == 200, body.ToString());
         Assert.Equal(7m, Assert.Single(body.EnumerateArray()).GetProperty("mainQuantityIn").GetDecimal());
 

@@ -19,6 +19,19 @@ public class InvoiceApiTests
         return code;
     }
 
+    /// <summary>A new item bought in: a cash purchase of the quantity at 6.</summary>
+    public static async Task<string> PurchasedItem(decimal quantity)
+    {
+        var item = await Item();
+        var (status, body) = await Post("Invoice/Purchase/Add", new
+        {
+            Code = Unique("PUR"), InvoiceDate = DateTime.Today, CustomerSupplierName = "Supplier", PropertyCode = (await Property(InvoiceVO.Kinds.Purchase)).Code,
+            InvoiceItemList = new[] { new { ItemCode = item, Quantity = quantity, ItemPrice = 6m } }
+        });
+        Assert.True(status == 200, body.ToString());
+        return item;
+    }
+
     /// <summary>An invoice property of the kind that posts, in the local currency, with accounts of its own; a main store exists.</summary>
     public static async Task<InvoicePropertiesVO> Property(InvoiceVO.Kinds kind)
     {
@@ -42,20 +55,14 @@ public class InvoiceApiTests
     [Fact]
     public async Task A_purchase_then_a_credit_sale_of_one_item_are_added_and_the_sale_read_edited_found_and_deleted()
     {
-        var item = await Item();
+        var item = await PurchasedItem(10m);
         var property = (await Property(InvoiceVO.Kinds.Sale)).Code;
         var code = Unique("INV");
-        var (status, body) = await Post("Invoice/Purchase/Add", new
-        {
-            Code = Unique("PUR"), InvoiceDate = DateTime.Today, CustomerSupplierName = "Supplier", PropertyCode = (await Property(InvoiceVO.Kinds.Purchase)).Code,
-            InvoiceItemList = new[] { new { ItemCode = item, Quantity = 10m, ItemPrice = 6m } }
-        });
-        Assert.True(status == 200, body.ToString());
 
         var customer = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Client "), Kind = CustomerSupplierVO.Kinds.Customer };
         await Persist(customer);
 
-        (status, body) = await Post("Invoice/Sale/New", new { PropertyCode = property });
+        var (status, body) = await Post("Invoice/Sale/New", new { PropertyCode = property });
         Assert.True(status == 200, body.ToString());
         (status, body) = await Post("Invoice/RowDetails", new { ItemCode = item, Quantity = 2, Kind = (int)InvoiceVO.Kinds.Sale });
         Assert.True(status == 200, body.ToString());

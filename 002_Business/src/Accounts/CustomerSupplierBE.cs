@@ -1274,9 +1274,9 @@ namespace Business.Accounts
                     index += 4;
                 }
 
+                customerSupplier.Parent = new CustomerSupplierVO();
                 if (tableRow[index] != null)
                 {
-                    customerSupplier.Parent = new CustomerSupplierVO();
                     customerSupplier.Parent.Account = new AccountVO();
                     customerSupplier.Parent.Account.Id = (Guid)tableRow[index++];
                     customerSupplier.Parent.Account.Code = Convert.ToInt64(tableRow[index++]);
@@ -1299,7 +1299,7 @@ namespace Business.Accounts
             if (custSuppAccList.Count == 0)
             {
                 // The parent accounts are used only when no record has a named account of its own;
-                // this requires Parent to be non-null on every record.
+                // every record carries a Parent, whose Account is null when its group has none.
                 custSuppAccList = customerSupplierList.Where(o => o.Parent.Account != null).Select(o => o.Parent.Account.Id).ToList();
             }
 
