@@ -47,6 +47,22 @@ public class ItemApiTests
     }
 
     [Fact]
+    public async Task Items_added_one_after_another_to_a_group_without_a_number_each_get_their_own()
+    {
+        var group = await ItemGroup();
+        var numbers = new List<string>();
+        for (var i = 0; i < 3; i++)
+        {
+            var code = Unique("IT");
+            var (status, body) = await Post("Item/Add", new { Code = code, LocalName = "Tea " + code, EnglishName = "Tea " + code, ItemGroupCode = group.Code });
+            Assert.True(status == 200, body.ToString());
+            numbers.Add(body.GetProperty("model").GetProperty("number").GetString()!);
+        }
+        Assert.Equal(group.Code + "0001", numbers[0]);
+        Assert.Equal(3, numbers.Distinct().Count());
+    }
+
+    [Fact]
     public async Task A_new_item_without_its_group_is_refused()
     {
         var (status, body) = await Post("Item/New", new { });

@@ -72,7 +72,7 @@ namespace DTO.Management.Store
 
 
             vo.Code = req.Code;
-            vo.Number = req.Number;
+            vo.Number = req.Number ?? vo.Number;
             vo.LocalName = req.LocalName;
             vo.EnglishName = req.EnglishName;
 
