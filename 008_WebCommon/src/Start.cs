@@ -34,6 +34,7 @@ public static class Start
         AddServices(builder.Services);
         builder.Services.AddRazorComponents().AddInteractiveServerComponents();
         var app = builder.Build();
+        UserSessionManager.RuntimePlatform = RuntimePlatforms.Web;
         var accessor = app.Services.GetRequiredService<IHttpContextAccessor>();
         UserSessionManager.SetHttpContextAccessor(accessor);
         OnlineUserSessionManager.SetHttpContextAccessor(accessor);

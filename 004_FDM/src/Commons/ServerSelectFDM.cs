@@ -24,7 +24,8 @@ namespace FDM.Commons
 
         /// <summary>
         /// Only kind, text and optional parent ids are exposed here. Every other search option is
-        /// fixed: Normal item filter, false flag, empty Guids and nulls.
+        /// fixed: Normal item filter, false flag, empty Guids, the RealEstate field named (real estates are
+        /// searched for it only) and nulls.
         /// </summary>
         public async Task<IList<T>> SelectServer<T>(
             SearchKinds kind,
@@ -32,7 +33,7 @@ namespace FDM.Commons
             IList<Guid> parentIdList = null
 )where T:AppBaseEntity,new()
         {
-            return await _be.Search<T>(kind, searchText, null, default(Guid), parentIdList, null, null, default(Guid), ItemVO.Filters.None, null, null, null, null, null, null, false, null, null);
+            return await _be.Search<T>(kind, searchText, null, default(Guid), parentIdList, null, null, default(Guid), ItemVO.Filters.None, null, null, new[] { "RealEstate" }, null, null, null, false, null, null);
         }
 
         /// <summary>

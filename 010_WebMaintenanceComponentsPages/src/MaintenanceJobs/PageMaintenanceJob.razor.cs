@@ -22,6 +22,7 @@ using Microsoft.JSInterop;
 namespace WebMaintenance.Components.Pages.MaintenanceJobs;
 
 [PageInfo(Data.VO.Online.WebMenuVO.PageRoutes.MaintenanceJob)]
+[RenderModeInteractiveServer(false)]
 public partial class PageMaintenanceJob : PageBase
 {
     #region Propertis

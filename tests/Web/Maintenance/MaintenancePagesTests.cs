@@ -206,6 +206,19 @@ public class MaintenancePagesTests : WebPageTests
     }
 
     [Fact]
+    public async Task The_web_program_leaves_the_job_page_to_the_interactive_circuit_as_it_does_the_request_page()
+    {
+        var http = WebHost.Client();
+        async Task<int> Interactive(string route)
+        {
+            var response = await http.GetAsync(route + Guid.NewGuid() + "/New");
+            Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+            return System.Text.RegularExpressions.Regex.Matches(await response.Content.ReadAsStringAsync(), "<!--Blazor:\\{\"type\":\"server\"").Count;
+        }
+        Assert.Equal(await Interactive("/Maintenance/Requests/MaintenanceRequest/"), await Interactive("/Maintenance/Jobs/MaintenanceJob/"));
+    }
+
+    [Fact]
     public async Task A_job_page_for_a_job_property_that_does_not_exist_goes_to_the_error_page()
     {
         await SignIn();

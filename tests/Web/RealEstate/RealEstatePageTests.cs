@@ -3,6 +3,7 @@ using Data;
 using Data.Localization;
 using Data.VO.Commons;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using Tests.Business;
 using WebCommon.Components.Layout;
@@ -84,9 +85,13 @@ public class RealEstatePageTests : WebPageTests
         Loaded(page);
         Field(page, Resources.Code).Change(code);
         Field(page, Resources.LocalName).Change("Tower " + code);
+        foreach (var (label, value) in new (string, Enum)[] { (Resources.NodeType, RealEstateVO.NodeTypes.PostingAccount), (Resources.Kind, RealEstateVO.Kinds.Investment) })
+            Field(page, label).Change(Field(page, label).QuerySelectorAll("option").First(o => o.TextContent == global::Data.DAO.Commons.DataHelper.GetDescriptionResource(value)).GetAttribute("value"));
         Click(page, "Save");
         dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup));
         await Settled(page);
+        var saved = await global::Business.Commons.CommonBE.GetEntityByCode<RealEstateVO>(code);
+        Assert.Equal((RealEstateVO.NodeTypes.PostingAccount, RealEstateVO.Kinds.Investment), (saved.NodeType, saved.Kind));
 
         var list = ctx.Render<PageRealEstateList>();
         await Search(list, code);
@@ -96,6 +101,16 @@ public class RealEstatePageTests : WebPageTests
     /// <summary>Picks the model in the page's selector of its type, as the selection dialog hands it on.</summary>
     static Task Choose<TModel>(IRenderedComponent<IComponent> page, TModel model) where TModel : AppBaseEntity, new() =>
         page.InvokeAsync(() => page.FindComponent<WebDxButtonSelect<TModel>>().Instance.ModelChanged.InvokeAsync(model));
+
+    /// <summary>Types the name in the selector labelled so, opens its selection dialog with Enter, picks the name's row
+    /// from what the dialog found and confirms, as a user does.</summary>
+    static void Pick(IRenderedComponent<IComponent> page, string label, string name)
+    {
+        page.WaitForAssertion(() => { Field(page, label).Input(name); Field(page, label).KeyDown(new KeyboardEventArgs { Key = "Enter" }); });
+        page.WaitForAssertion(() => page.FindAll("td").First(td => td.TextContent == name).Click(), Wait);
+        Click(page, Resources.SelectTitle);
+        page.WaitForAssertion(() => Assert.Equal(name, Field(page, label).GetAttribute("value")), Wait);
+    }
 
     /// <summary>A unit type of its own, saved.</summary>
     static async Task<RealEstateTemplateVO> NewUnitType()
@@ -128,7 +143,7 @@ public class RealEstatePageTests : WebPageTests
         var page = ctx.Render<PageRealEstateUnit>(p => p.Add(x => x.Id, "New"));
         Loaded(page);
         Field(page, Resources.LocalName).Change(name);
-        await Choose(page, building);
+        Pick(page, Resources.Parent, building.Name);
         await Choose(page, await NewUnitType());
         Click(page, "Save");
         dialogs.WaitForAssertion(() => Assert.Contains("Confirmation", dialogs.Markup));
@@ -208,6 +223,15 @@ public class RealEstatePageTests : WebPageTests
         (lease.ContractDate, lease.StartDate, lease.EndDate, lease.RentalValue) = (DateTime.Today, DateTime.Today, DateTime.Today.AddYears(1).AddDays(-1), 12000);
         await fdm.Persist(lease);
         return (lease, tenant);
+    }
+
+    [Fact]
+    public async Task A_lease_is_saved_in_the_web_program_once_it_has_started()
+    {
+        await SignIn();
+        _ = WebHost.Client();
+        var (lease, tenant) = await NewLease();
+        Assert.Equal(tenant.Id, (await new LeaseFDM().GetLeaseBy(lease.Id)).Tenant.Id);
     }
 
     [Fact]

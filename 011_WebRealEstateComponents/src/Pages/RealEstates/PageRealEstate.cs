@@ -49,6 +49,11 @@ namespace WebRealEstate.Components.Pages.RealEstates
 
         private void InitializeEnumLists()
         {
+            NodeTypesList = Items<RealEstateVO.NodeTypes>();
+            KindsList = Items<RealEstateVO.Kinds>();
+            ManagementRevenueKindsList = Items<RealEstateVO.ManagementRevenueKinds>();
+            static List<EnumItem> Items<TEnum>() where TEnum : Enum =>
+                Data.CommonMethods.CommonMethod.GetEnumClassList<TEnum>().Select(e => new EnumItem { Value = e.Value, Text = e.Name }).ToList();
         }
 
         /// <summary>
