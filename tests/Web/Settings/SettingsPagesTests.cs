@@ -145,6 +145,25 @@ public class SettingsPagesTests : WebPageTests
     }
 
     [Fact]
+    public async Task After_its_online_user_is_saved_the_manager_still_saves_and_deletes_users()
+    {
+        await SignIn();
+        // The Users page's menu entry (the program's start makes them all): saving the online user gives it a rights row.
+        await new RepositoryBase().PersistAsync(new WebMenuVO { LocalName = Unique("Users "), PageRoute = WebMenuVO.PageRoutes.User });
+        var online = global::Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser;
+        var page = ctx.Render<PageOnlineUser>(p => p.Add(x => x.Id, online.Id.ToString()));
+        Settled(page);
+        Press(page, "Save");
+        Shown("was Saved successfully");
+
+        RepositoryBase.SessionClear();
+        var user = ctx.Render<PageUser>(p => p.Add(x => x.Id, online.Management.Id.ToString()));
+        Settled(user);
+        Assert.Contains(user.FindAll("button"), b => b.TextContent.Trim() == "Save");
+        Assert.Contains(user.FindAll("button"), b => b.TextContent.Trim() == "Delete");
+    }
+
+    [Fact]
     public async Task A_voucher_moved_to_the_recycle_bin_is_listed_there_and_restored()
     {
         await SignIn();

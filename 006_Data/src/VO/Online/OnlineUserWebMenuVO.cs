@@ -6,7 +6,8 @@ namespace Data.VO.Online
         public virtual OnlineUserVO OnlineUser { get; set; }
         public virtual WebMenuVO WebMenu { get; set; }
         public virtual bool IsShow { get; set; }
-        public virtual bool AllowAll { get; set; }
+        /// <summary>Set, it gives every right below.</summary>
+        public virtual bool AllowAll { get; set { field = value; if (value) AllowAdd = AllowDelete = AllowEdit = AllowPrint = AllowTranslation = true; } }
         public virtual bool AllowAdd { get; set; }
         public virtual bool AllowDelete { get; set; }
         public virtual bool AllowEdit { get; set; }

@@ -9,7 +9,8 @@ namespace Data.VO.UserAccess
         public virtual UserTypeMenuVO UserTypeMenu { get; set; }
         public virtual MenuVO Menu { get; set; }
         public virtual bool IsShow { get; set; }
-        public virtual bool AllowAll { get; set; }
+        /// <summary>Set, it gives every right below.</summary>
+        public virtual bool AllowAll { get; set { field = value; if (value) AllowAdd = AllowEdit = AllowDelete = AllowPrint = AllowView = AllowTranslation = true; } }
         public virtual bool AllowAdd { get; set; }
         public virtual bool AllowEdit { get; set; }
         public virtual bool AllowDelete { get; set; }
