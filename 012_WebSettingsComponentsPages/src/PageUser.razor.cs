@@ -218,6 +218,16 @@ namespace WebSettings.Components.Pages
                 layout.CloseComponent();
             }));
             builder.CloseComponent();
+
+            // The user's web login; a user's login is a management one.
+            builder.OpenComponent<WebCommon.Components.Reusable.WebOnlineUser>(3);
+            builder.AddComponentParameter(4, "OnlineUser", User.OnlineUser);
+            builder.AddComponentParameter(5, "OnlineUserChanged", EventCallback.Factory.Create<OnlineUserVO>(this, v =>
+            {
+                User.OnlineUser = v;
+                if (v != null) v.UserKind = OnlineUserVO.OnlineUserKind.Management;
+            }));
+            builder.CloseComponent();
         }
 
         private void BuildGeneralFields(RenderTreeBuilder builder)

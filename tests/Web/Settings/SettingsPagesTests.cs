@@ -164,6 +164,28 @@ public class SettingsPagesTests : WebPageTests
     }
 
     [Fact]
+    public async Task A_user_made_with_its_web_login_enabled_logs_in_with_it()
+    {
+        await SignIn();
+        var page = ctx.Render<PageUser>(p => p.Add(x => x.Id, "New"));
+        var (name, login, password) = (Unique("Manager "), Unique("web"), Unique("pw"));
+        Settled(page);
+        Field(page, "Local Name").Change(name);
+        Field(page, "User Name").Change(Unique("user"));
+        Field(page, "Password").Change(Unique("pw"));
+        Field(page, "Enable online user").Change(true);
+        Field(page, "Username").Change(login);
+        page.FindAll("input[type=password]").Last().Change(password);
+        Press(page, "Save");
+        Shown("was Saved successfully");
+
+        RepositoryBase.SessionClear();
+        var online = await new OnlineUserFDM().LogIn(login, password);
+        Assert.Equal(OnlineUserVO.OnlineUserKind.Management, online.UserKind);
+        Assert.Equal(name, online.Management.LocalName);
+    }
+
+    [Fact]
     public async Task A_voucher_moved_to_the_recycle_bin_is_listed_there_and_restored()
     {
         await SignIn();
