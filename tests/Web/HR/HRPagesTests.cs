@@ -1,3 +1,4 @@
+using AngleSharp.Dom;
 using Bunit;
 using Data;
 using Data.Localization;
@@ -131,6 +132,39 @@ public class HRPagesTests : WebPageTests
         page.WaitForAssertion(() => Assert.Contains(onceOff.Note, page.Markup));
         var note = onceOff.Note;
         Lists<PageSalaryOnceOffList>(employee, note, p => p.Add(x => x.PageMode, kind));
+    }
+
+    [Fact]
+    public async Task Once_off_allowance_rows_picked_in_its_grid_are_saved_one_with_its_equation_s_amount()
+    {
+        var (first, second) = (await NewEmployee(new DateTime(2030, 1, 1)), await NewEmployee(new DateTime(2030, 1, 1)));
+        var basic = new HRDictionaryVO { Code = Unique("B"), LocalName = Unique("Basic "), EnglishName = Unique("Basic"), EntityKind = HRDictionaryVO.EntityKinds.Allowance, Amount = 3000 };
+        var bonus = new HRDictionaryVO { Code = Unique("E"), LocalName = Unique("Bonus "), EntityKind = HRDictionaryVO.EntityKinds.OnceOffAllowance, Amount = 250 };
+        var overtime = new HRDictionaryVO { Code = Unique("E"), LocalName = Unique("Overtime "), EntityKind = HRDictionaryVO.EntityKinds.OnceOffAllowance };
+        var dayRate = new OnceOffCalculationSettingVO { Code = Unique("F"), LocalName = Unique("Day rate "), Element = overtime, MathEquation = $"[{basic.EnglishName}] / 30" };
+        var salary = new SalaryElementVO { Number = second.Number, Code = Unique("S"), Employee = second };
+        salary.SalaryElementItems.Add(new SalaryElementItemVO { SalaryElement = salary, Element = basic, Amount = basic.Amount });
+        foreach (var entity in new AppBaseEntity[] { basic, bonus, overtime, dayRate, salary }) await new RepositoryBase().PersistAsync(entity);
+
+        var page = Open<PageSalaryOnceOff>(p => p.Add(x => x.Id, "New").Add(x => x.PageMode, SalaryOnceOffVO.Kinds.OnceOffAllowance.ToString()));
+        await page.InvokeAsync(() => Click(page, Resources.Items));
+        // A row's cell, clicked, shows its picker; the item is picked by the name it shows.
+        IElement Cell(HRDictionaryVO element, int column) => page.FindAll("tr").First(r => r.Children.Any(td => td.TextContent == element.Name)).Children[column];
+        void Pick(HRDictionaryVO element, int column, string name)
+        {
+            page.InvokeAsync(() => Cell(element, column).Click()).Wait();
+            page.InvokeAsync(() => Cell(element, column).QuerySelector("select")!.Change(Cell(element, column).QuerySelectorAll("option").First(o => o.TextContent == name).GetAttribute("value"))).Wait();
+        }
+        Pick(bonus, 2, first.Name);
+        Pick(overtime, 2, second.Name);
+        Pick(overtime, 3, dayRate.Name);
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("td"), td => td.TextContent == "100.00"));
+        Click(page, "Save");
+        Confirmed();
+
+        var items = await new RepositoryBase().ExecuteWithSessionAsync(s => s.QueryOver<SalaryOnceOffItemVO>().Where(i => i.Employee.Id == first.Id || i.Employee.Id == second.Id).ListAsync());
+        Assert.Equal(250, items.Single(i => i.Employee.Id == first.Id).Amount);
+        Assert.Equal(100, items.Single(i => i.Employee.Id == second.Id).Amount);
     }
 
     [Fact]
