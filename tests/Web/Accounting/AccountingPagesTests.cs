@@ -129,6 +129,35 @@ public class AccountingPagesTests : WebPageTests
         await Until(property.Id, v => v is [{ Deleted: true }]);
     }
 
+    [Theory]
+    [InlineData(VoucherVO.VoucherKinds.Receipt)]
+    [InlineData(VoucherVO.VoucherKinds.Payment)]
+    public async Task A_receipt_or_payment_typed_on_the_page_is_saved_with_its_total(VoucherVO.VoucherKinds kind)
+    {
+        await SignIn();
+        var cash = await NewAccount("Cash");
+        // A payment's row picks a customer or supplier: a supplier of the party account's name, on it (payable).
+        var party = new AccountVO { Code = Random.Shared.NextInt64(1_000_000_000, long.MaxValue), LocalName = Unique("Party "), EnglishName = Unique("Party "), AccountLevel = 2,
+            AccountType = kind == VoucherVO.VoucherKinds.Payment ? AccountVO.AccountTypes.AccountsPayable : default };
+        await new MessageDAO().PersistAsync(party);
+        await new CustomerSupplierDAO().PersistAsync(new CustomerSupplierVO { Code = Unique("C"), LocalName = party.LocalName, EnglishName = party.EnglishName, Kind = CustomerSupplierVO.Kinds.Supplier, Account = party });
+        var property = await Tests.Business.AccountsBusinessTests.NewVoucherProperty(kind);
+        (property.AccountOpposite, property.AccountDiscount) = (cash, await NewAccount("Discount"));
+        await new VoucherPropertiesDAO().MergeAsync(property);
+        var dialogs = Dialogs();
+        var page = ctx.Render<PageVoucher>(p => p.Add(x => x.PageMode, property.Id.ToString()).Add(x => x.Id, "New"));
+        page.WaitForAssertion(() => Assert.Contains(property.Name + " - New", page.Markup));
+
+        // The row's one amount, in the column the page shows for the kind.
+        AngleSharp.Dom.IElement Row() => page.FindAll(".dxgrid tbody tr")[0];
+        page.WaitForAssertion(() => { Row().Click(); Row().QuerySelector("input")!.Change("120"); });
+        Row().QuerySelector("button")!.Click();
+        Pick(dialogs, party.Name);
+        page.WaitForAssertion(() => Assert.Contains(party.Name, Row().TextContent));
+        Click(page, "Save");
+        await Until(property.Id, v => v is [{ Total: 120m, Rows: 1 }]);
+    }
+
     /// <summary>Types the text in the filter row's box of the grid column at the index.</summary>
     static void Filter<T>(IRenderedComponent<T> cut, int column, string text) where T : IComponent =>
         cut.WaitForAssertion(() => cut.FindAll(".dxgrid thead input")[column].Input(text));
