@@ -141,7 +141,8 @@ public class FacadeTests
 
     /// <summary>The setup the web program's first start makes, run on the shared database (filled by the other
     /// tests and earlier runs) and again: one default voucher type of each kind and the default accounts the
-    /// reports and parties read are there, the second run adds no row, and the trial balance runs.</summary>
+    /// reports and parties read are there, with a unit type, maintenance stages and modules and the once-off
+    /// equations, the second run adds no row, and the trial balance runs.</summary>
     [Fact]
     public async Task The_first_start_setup_makes_the_voucher_types_and_default_accounts_once_and_the_trial_balance_runs()
     {
@@ -150,7 +151,9 @@ public class FacadeTests
         {
             using var session = await RepositoryBase.GetSessionForAsyncOperation();
             return [await session.Query<VoucherPropertiesVO>().CountAsync(), await session.Query<AccountVO>().CountAsync(), await session.Query<AccountDefaultVO>().CountAsync(),
-                await session.Query<CustomerSupplierVO>().CountAsync(), await session.Query<TaxVO>().CountAsync(), await session.Query<InvoicePropertiesVO>().CountAsync()];
+                await session.Query<CustomerSupplierVO>().CountAsync(), await session.Query<TaxVO>().CountAsync(), await session.Query<InvoicePropertiesVO>().CountAsync(),
+                await session.Query<global::Data.VO.RealEstate.RealEstateTemplateVO>().CountAsync(), await session.Query<MaintenanceStageVO>().CountAsync(),
+                await session.Query<MaintenanceModuleVO>().CountAsync(), await session.Query<global::Data.VO.HR.HRCommon.OnceOffCalculationSettingVO>().CountAsync()];
         }
         await new SetupFDM().DefaultsPersist();
         RepositoryBase.SessionClear();
@@ -163,6 +166,13 @@ public class FacadeTests
         foreach (var type in new[] { AccountDefaultVO.DefaultAccountsTypes.Customers, AccountDefaultVO.DefaultAccountsTypes.Suppliers, AccountDefaultVO.DefaultAccountsTypes.NetProfit,
             AccountDefaultVO.DefaultAccountsTypes.NetLose, AccountDefaultVO.DefaultAccountsTypes.ProfitAndLoss, AccountDefaultVO.DefaultAccountsTypes.PeriodProfit, AccountDefaultVO.DefaultAccountsTypes.PeriodLoss })
             Assert.NotNull(await new AccountDefaultDAO().GetAccountByDefaultTypes(type));
+        // A unit type, two maintenance stages, a maintenance module of each type, and the once-off and end of service equations.
+        Assert.NotEmpty(await new global::Data.DAO.RealEstate.RealEstateTemplateDAO().GetBy("", global::Data.VO.RealEstate.RealEstateTemplateVO.Kinds.PropertyType));
+        Assert.True(rows[^3] >= 2);
+        foreach (var type in Enum.GetValues<MaintenanceModuleVO.ModuleTypes>())
+            Assert.NotEmpty(await new MaintenancekindFDM().GetBy("", type));
+        foreach (var type in new[] { global::Data.VO.HR.HRCommon.OnceOffCalculationSettingVO.Types.vacation_allowance, global::Data.VO.HR.HRCommon.OnceOffCalculationSettingVO.Types.EndOfService })
+            Assert.NotEmpty(await new global::Data.DAO.HR.HRCommon.OnceOffCalculationSettingDAO().GetOnceOffCalculationBy(type));
         Assert.NotEmpty(await new TrialBalanceBE().GetGeneralTrialBalance(true, true, await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local), null, 100, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), null));
     }
 

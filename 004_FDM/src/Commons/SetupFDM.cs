@@ -7,6 +7,9 @@ using Data.DAO.Accounts;
 using Data.DAO.Store;
 using Data.VO.Accounts;
 using Data.VO.Commons;
+using Data.VO.HR.HRCommon;
+using Data.VO.Maintenance;
+using Data.VO.RealEstate;
 using Data.VO.Settings;
 using Data.VO.Store;
 using FDM.Accounts;
@@ -60,7 +63,7 @@ namespace FDM.Commons
         /// What the jobs read on a new database and no page makes, in its plainest form, each through
         /// its form's own Persist; a row that is there already is kept, so running it again adds nothing.
         /// The default voucher types; the customer/supplier and invoice settings; a unit, an item class,
-        /// the main store and an item group; and, with a small chart of accounts made once (while the
+        /// the main store and an item group; a unit type, maintenance stages and modules, once-off equations; and, with a small chart of accounts made once (while the
         /// default customers account is unset), the default accounts, the receipt and payment types'
         /// cash and discount accounts, a customer and a supplier main group, the default sale and
         /// purchase taxes and invoice properties and a sale order property.
@@ -87,6 +90,41 @@ namespace FDM.Commons
                     (store.LocalName, store.EnglishName, store.IsMain) = (name, name, kind == StoreVO.Kinds.Store);
                     if (kind == StoreVO.Kinds.ItemGroup) store.Type = StoreVO.NodeTypes.Leaf;
                     await stores.Persist(store);
+                }
+            // A unit's type; a maintenance job's two stages (the default one and the next), element, model, kind of
+            // work, part and defect; the once-off page's equation (a day of the default basic salary) and the end of
+            // service page's (a month of it a year).
+            var unitTypes = new FDM.RealEstate.RealEstateTemplateFDM();
+            if ((await new Data.DAO.RealEstate.RealEstateTemplateDAO().GetBy("", RealEstateTemplateVO.Kinds.PropertyType)).Count == 0)
+            {
+                var unitType = await unitTypes.GetNew(RealEstateTemplateVO.Kinds.PropertyType);
+                (unitType.LocalName, unitType.EnglishName) = ("Flat", "Flat");
+                await unitTypes.Persist(unitType);
+            }
+            if (await new Data.DAO.Maintenance.MaintenanceStageDAO().GetLastNumber() == 0)
+            {
+                await new Business.Maintenance.MaintenanceStageBE().CreateDefaultProperty();
+                var stage = await new FDM.Maintenance.MaintenanceStageFDM().GetNew();
+                (stage.LocalName, stage.EnglishName) = ("Delivery stage", "Delivery stage");
+                await new FDM.Maintenance.MaintenanceStageFDM().Persist(stage);
+            }
+            var modules = new FDM.Maintenance.MaintenancekindFDM();
+            foreach (var (type, name) in new[] { (MaintenanceModuleVO.ModuleTypes.MaintenanceElement, "Device"), (MaintenanceModuleVO.ModuleTypes.MaintenanceModel, "Standard model"),
+                (MaintenanceModuleVO.ModuleTypes.MaintenanceKind, "Repair"), (MaintenanceModuleVO.ModuleTypes.MaintenancePart, "Part"), (MaintenanceModuleVO.ModuleTypes.MaintenanceDefective, "Defect") })
+                if ((await modules.GetBy("", type)).Count == 0)
+                {
+                    var module = await modules.GetNew(type, null);
+                    (module.LocalName, module.EnglishName) = (name, name);
+                    await modules.Persist(module);
+                }
+            var equations = new FDM.HR.HRCommon.OnceOffCalculationSettingFDM();
+            foreach (var (type, name, equation) in new[] { (OnceOffCalculationSettingVO.Types.vacation_allowance, "Day of basic salary", "[Basic Saraly] / 30"),
+                (OnceOffCalculationSettingVO.Types.EndOfService, "End of service", "[Basic Saraly] * [Working Days (End Of Service)] / 365") })
+                if ((await new Data.DAO.HR.HRCommon.OnceOffCalculationSettingDAO().GetOnceOffCalculationBy(type)).Count == 0)
+                {
+                    var setting = await equations.GetNewOnceOffCalculationSetting();
+                    (setting.LocalName, setting.EnglishName, setting.Type, setting.MathEquation) = (name, name, type, equation);
+                    await equations.Persist(setting);
                 }
 
             var defaults = await new AccountDefaultFDM().GetDefaultAccounts();
