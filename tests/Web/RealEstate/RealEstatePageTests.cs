@@ -234,8 +234,9 @@ public class RealEstatePageTests : WebPageTests
         Assert.Equal(tenant.Id, (await new LeaseFDM().GetLeaseBy(lease.Id)).Tenant.Id);
     }
 
+    /// <summary>Checked out, the lease is finished and its unit, rented while the lease ran, is available again.</summary>
     [Fact]
-    public async Task Lease_opened_on_its_page_is_created_and_checked_out()
+    public async Task Lease_opened_on_its_page_is_created_and_checked_out_and_frees_its_unit()
     {
         await SignIn();
         var (lease, tenant) = await NewLease();
@@ -250,6 +251,8 @@ public class RealEstatePageTests : WebPageTests
         page.WaitForAssertion(() => Assert.True(page.FindAll("button").First(b => b.TextContent.Trim() == Resources.CheckOut).HasAttribute("disabled")), Wait);
         await Settled(page);
         Assert.Equal(LeaseVO.Statuses.Finished, (await fdm.GetLeaseBy(lease.Id)).Status);
+        RepositoryBase.SessionClear();
+        Assert.Equal(RealEstateUnitVO.Statuses.Available, (await fdm.GetRealEstateUnit(lease.RealEstateUnit.Id)).Status);
     }
 
     [Fact]

@@ -719,7 +719,7 @@ namespace Data.VO.RealEstate
             References(e => e.ManagementTaxAccount, "ManagementTaxAccount").Cascade.None();
             Map(e => e.ManagementTaxPercentage);
             Map(e => e.ManagementTaxAmount);
-            References(e => e.RealEstateUnit, "RealEstateUnit").Cascade.None();
+            References(e => e.RealEstateUnit, "RealEstateUnit").Cascade.Merge();
             HasMany(e => e.LeaseUnits).KeyColumn("LeaseParent").Inverse().Cascade.AllDeleteOrphan();
             References(e => e.Tenant, "Tenant").Cascade.None();
             HasMany(e => e.Vouchers).KeyColumn("Lease").Inverse().Cascade.None();
