@@ -148,8 +148,8 @@ public class SettingsPagesTests : WebPageTests
     public async Task After_its_online_user_is_saved_the_manager_still_saves_and_deletes_users()
     {
         await SignIn();
-        // The Users page's menu entry (the program's start makes them all): saving the online user gives it a rights row.
-        await new RepositoryBase().PersistAsync(new WebMenuVO { LocalName = Unique("Users "), PageRoute = WebMenuVO.PageRoutes.User });
+        // The program's start makes the menu, the Users page's entry among them: saving the online user gives it a rights row.
+        _ = WebHost.Client();
         var online = global::Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser;
         var page = ctx.Render<PageOnlineUser>(p => p.Add(x => x.Id, online.Id.ToString()));
         Settled(page);
