@@ -65,7 +65,7 @@ namespace Data
         public void SessionConnect_Login()
         {
             // The DAOs' shared session belongs to the factory being replaced.
-            RepositoryBase.Session?.Dispose();
+            RepositoryBase.SharedSessionDispose();
             CurrentConnection = this;
             SessionFactoryGenerator.Build(this);
         }

@@ -77,6 +77,19 @@ public class CustomerSupplierApiTests
     }
 
     [Fact]
+    public async Task The_ledger_of_a_supplier_is_read_from_the_supplier_not_from_a_customer_of_its_code()
+    {
+        var account = new AccountVO { Code = Random.Shared.NextInt64(1_000_000_000, 2_000_000_000), LocalName = Unique("Vendors "), EnglishName = Unique("Vendors "), AccountType = AccountVO.AccountTypes.AccountsPayable, AccountLevel = 2 };
+        var group = new CustomerSupplierVO { Code = Unique("G"), LocalName = Unique("Group "), Kind = CustomerSupplierVO.Kinds.Supplier, NodeType = CustomerSupplierVO.NodeTypes.Main, Account = account };
+        await Persist(account, group);
+        var supplier = Unique("S");
+        Assert.Equal(200, (await Post("Supplier/Add", new { Code = supplier, LocalName = "Vendor " + supplier, EnglishName = "Vendor " + supplier, ParentCode = group.Code })).Status);
+
+        var (status, body) = await Post("Accounting/Ledger", new { FromDate = DateTime.Today.AddDays(-1), ToDate = DateTime.Today.AddDays(1), CustomerSupplierCodeList = new[] { supplier }, CustomerSupplierKind = CustomerSupplierVO.Kinds.Supplier });
+        Assert.True(status == 200, body.ToString());
+    }
+
+    [Fact]
     public async Task A_client_that_has_not_logged_in_is_refused()
     {
         var group = await Group(CustomerSupplierVO.Kinds.Customer);

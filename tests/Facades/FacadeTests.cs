@@ -159,6 +159,7 @@ public class FacadeTests
         RepositoryBase.SessionClear();
         var rows = await Rows();
         await new SetupFDM().DefaultsPersist();
+        RepositoryBase.SessionClear();
         Assert.Equal(rows, await Rows());
 
         foreach (var kind in new[] { VoucherVO.VoucherKinds.EntryVoucher, VoucherVO.VoucherKinds.Receipt, VoucherVO.VoucherKinds.Payment, VoucherVO.VoucherKinds.InvoiceVoucher })

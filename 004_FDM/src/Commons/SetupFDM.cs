@@ -165,11 +165,13 @@ namespace FDM.Commons
                 };
             await new AccountDefaultFDM().Persist(defaults.Where(o => o.Account != null).ToList());
 
-            // A receipt or payment is booked against its type's opposite (cash) and discount accounts.
+            // A receipt or payment is booked against its type's opposite (cash) and discount accounts, and sends the
+            // administrator a follow-up (no page sets a type's follow-up; the voucher follow-up report lists them).
             foreach (var kind in new[] { VoucherVO.VoucherKinds.Receipt, VoucherVO.VoucherKinds.Payment })
                 if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(kind) is { AccountOpposite: null } voucherType)
                 {
                     (voucherType.AccountOpposite, voucherType.AccountDiscount) = (cash, discounts);
+                    (voucherType.AutoFollowup, voucherType.UserFollowup) = (true, await new Data.DAO.UserDAO().GetUserAdmin());
                     await new VoucherPropertiesFDM().Persist(voucherType);
                 }
 

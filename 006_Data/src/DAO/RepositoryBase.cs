@@ -39,6 +39,9 @@ namespace Data.DAO
 
         public static void SessionClear() => Session?.Clear();
 
+        /// <summary>Closes the shared session (not a caller's own), as when its factory is replaced.</summary>
+        public static void SharedSessionDispose() { _session?.Dispose(); _session = null; }
+
         private static string Saved(object entity) => Message(entity, "تم الحفظ بنجاح", "was Saved successfully");
         private static string Deleted(object entity) => Message(entity, "تم الحذف بنجاح", "was Deleted successfully");
 

@@ -228,8 +228,8 @@ public class RealEstatePageTests : WebPageTests
     [Fact]
     public async Task A_lease_is_saved_in_the_web_program_once_it_has_started()
     {
-        await SignIn();
         _ = WebHost.Client();
+        await SignIn();
         var (lease, tenant) = await NewLease();
         Assert.Equal(tenant.Id, (await new LeaseFDM().GetLeaseBy(lease.Id)).Tenant.Id);
     }

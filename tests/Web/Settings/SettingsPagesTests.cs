@@ -147,9 +147,9 @@ public class SettingsPagesTests : WebPageTests
     [Fact]
     public async Task After_its_online_user_is_saved_the_manager_still_saves_and_deletes_users()
     {
-        await SignIn();
         // The program's start makes the menu, the Users page's entry among them: saving the online user gives it a rights row.
         _ = WebHost.Client();
+        await SignIn();
         var online = global::Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser;
         var page = ctx.Render<PageOnlineUser>(p => p.Add(x => x.Id, online.Id.ToString()));
         Settled(page);

@@ -1104,7 +1104,7 @@ namespace Data.DAO.Accounts
                         customerSupplier.Kind = :Kind
 
                 ")
-                .SetParameter("Kind", CustomerSupplierVO.Kinds.Customer)
+                .SetParameter("Kind", customerSupplierKind)
                 .SetParameterList("customerCodeList", customerCodeList)
                 .SetCacheable(true)
                 .ListAsync());

@@ -69,7 +69,8 @@ public class OrderPropertiesMap : EntityWithNameMapping<OrderPropertiesVO>
         HasMany(e => e.OrderPropertyGrids).KeyColumn("OrderProperty").Cascade.AllDeleteOrphan().Inverse().Not.LazyLoad();
         HasMany(e => e.OrderItemGroups).KeyColumn("OrderProperty").Cascade.AllDeleteOrphan().Inverse();
         HasMany(e => e.OrderDefaultValueList).KeyColumn("OrderProperty").Cascade.AllDeleteOrphan().Inverse();
-        HasMany(e => e.OrderPropertyFollowups).KeyColumn("OrderProperty").Cascade.AllDeleteOrphan().Inverse();
+        // Reading a property replaces its follow-up list with the one loaded (OrderPropertiesDAO), so no orphans are deleted.
+        HasMany(e => e.OrderPropertyFollowups).KeyColumn("OrderProperty").Cascade.All().Inverse();
         HasMany(e => e.PropertyUsers).KeyColumn("OrderProperty").Cascade.AllDeleteOrphan();
         HasManyToMany(e => e.Groups).Table("OrderPropertyGroup").ParentKeyColumn("OrderProperty").ChildKeyColumn("ItemGroup").Cascade.None();
     }
