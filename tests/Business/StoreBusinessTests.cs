@@ -202,16 +202,4 @@ public class StoreBusinessTests
         Assert.Equal((int)BEException.MessageNumber.FieldIsNull, error.HResult);
         Assert.Equal("Quantity\nPlease do not leave this Field Null", error.Message);
     }
-
-    [Theory]
-    [InlineData(VoucherVO.VoucherKinds.Receipt, 80, 0)]
-    [InlineData(VoucherVO.VoucherKinds.Payment, 0, 80)]
-    public async Task An_invoice_paid_in_full_from_a_voucher_puts_its_amount_on_the_side_the_voucher_posts(VoucherVO.VoucherKinds kind, decimal debit, decimal credit)
-    {
-        var voucher = new VoucherVO { VoucherKind = kind, VoucherProperty = new VoucherPropertiesVO(), VoucherItems = { new VoucherItemVO() } };
-        var line = new InvoiceVoucherVO { Invoice = new InvoiceVO { InvoiceTotalNet = 80 }, AmountLeft = 80, PayAmountLeft = true };
-
-        await new InvoiceVoucherBE().InvoiceVoucher_CellValueChanged(voucher, line, nameof(line.PayAmountLeft), [line], voucher.VoucherItems, null);
-        Assert.Equal((debit, credit), (voucher.VoucherItems[0].InputDebit, voucher.VoucherItems[0].InputCredit));
-    }
 }

@@ -311,14 +311,14 @@ namespace Business.Accounts
                     ,
                     CostCenter = voucher.VoucherProperty.VoucherDefaultValueList[i].CostCenter
                 };
-                // Default rows take only the credit side for payments and only the debit side for
-                // receipts. Other kinds take both sides.
+                // Default rows take only the credit side for receipts and only the debit side for
+                // payments. Other kinds take both sides.
                 switch (voucher.VoucherKind)
                 {
-                    case VoucherKinds.Payment:
+                    case VoucherKinds.Receipt:
                         voucherItem.InputCredit = voucher.VoucherProperty.VoucherDefaultValueList[i].Credit;
                         break;
-                    case VoucherKinds.Receipt:
+                    case VoucherKinds.Payment:
                         voucherItem.InputDebit = voucher.VoucherProperty.VoucherDefaultValueList[i].Debit;
                         break;
                     default:
@@ -1805,9 +1805,9 @@ namespace Business.Accounts
                 }
                 isSaved = true;
             }
-            else if (voucher.VoucherKind == VoucherKinds.Payment)
+            else if (voucher.VoucherKind == VoucherKinds.Receipt)
             {
-                // Cash payment uses three rows per item. The item account is credited with the
+                // A receipt uses three rows per item. The item account is credited with the
                 // full amount. The opposite account is debited with the amount less the discount,
                 // and the discount account is debited with the discount. Example: credit 1000 with
                 // discount 50 gives opposite 950 and discount 50, so both sides total 1000.
@@ -1838,7 +1838,7 @@ namespace Business.Accounts
                     voucher.LocalTotal += voucherItem.LocalCredit;
                 }
 
-                // A cheque-type payment marks the voucher as PDCPayable each time it is posted.
+                // A cheque-type receipt marks the voucher as PDCPayable each time it is posted.
                 if (voucher.VoucherType == VoucherTypes.Cheque)
                 {
                     voucher.VoucherStatus = VoucherStatuses.PDCPayable;
@@ -1846,7 +1846,7 @@ namespace Business.Accounts
 
                 isSaved = true;
             }
-            else if (voucher.VoucherKind == VoucherKinds.Receipt)
+            else if (voucher.VoucherKind == VoucherKinds.Payment)
             {
                 foreach (VoucherItemVO voucherItem in voucher.VoucherItems)
                 {
@@ -1871,7 +1871,7 @@ namespace Business.Accounts
                     ValidateTeacherAccount(voucherItem.TeacherDiscount);
 
 
-                    // The credit row gets the movement number again after SetCredit. The payment
+                    // The credit row gets the movement number again after SetCredit. The receipt
                     // branch does not repeat this step.
                     voucherItem.TeacherCredit.MovementNumber = movementNumber;
                     voucherItem.TeacherDebit.Customer = voucherItem.CustomerSupplier;
@@ -2142,14 +2142,14 @@ namespace Business.Accounts
                         VoucherItemVO voucherItem = new VoucherItemVO();
 
                         Decimal.TryParse(Convert.ToString(dr["Amount"]), out testAmount);
-                        // The single amount is placed on the credit side for payments and on the
-                        // debit side for receipts. Other kinds get no amount, and validation then
+                        // The single amount is placed on the credit side for receipts and on the
+                        // debit side for payments. Other kinds get no amount, and validation then
                         // drops the row.
-                        if (voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
+                        if (voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
                         {
                             voucherItem.InputCredit = testAmount;
                         }
-                        else if (voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
+                        else if (voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
                         {
 
                             voucherItem.InputDebit = testAmount;
@@ -2243,12 +2243,12 @@ namespace Business.Accounts
             bindPDClist(dataobjList, ref PdcChartList);
             BalanceChats.Add(PdcChartList);
 
-            dataobjList = await new VoucherChequeDAO().GetVoucherPaymentReciveCheq(fromdate, todate, VoucherKinds.Payment);
+            dataobjList = await new VoucherChequeDAO().GetVoucherPaymentReciveCheq(fromdate, todate, VoucherKinds.Receipt);
             IList<VoucherChequeVO> vouchersRecivableChq = new List<VoucherChequeVO>();
             bindVouchersRecivelist(dataobjList, ref vouchersRecivableChq);
             BalanceChats.Add(vouchersRecivableChq);
 
-            dataobjList = await new VoucherChequeDAO().GetVoucherPaymentReciveCheq(fromdate, todate, VoucherKinds.Receipt);
+            dataobjList = await new VoucherChequeDAO().GetVoucherPaymentReciveCheq(fromdate, todate, VoucherKinds.Payment);
             IList<VoucherChequeVO> vouchersPayableChq = new List<VoucherChequeVO>();
             bindVouchersRecivelist(dataobjList, ref vouchersPayableChq);
             BalanceChats.Add(vouchersPayableChq);

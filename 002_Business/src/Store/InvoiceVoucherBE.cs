@@ -609,15 +609,15 @@ namespace Business.Store
                         {
                             voucher.IsPayFromInvoice = true;
 
-                            // Payments carry the total on the credit side and receipts on the debit
-                            // side of the first line, the sides VoucherBE posts them from.
+                            // Payable vouchers carry the total on the debit side and receivable
+                            // vouchers on the credit side of the first line.
                             if (voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
                             {
-                                voucherItemList[0].InputCredit = invoiceVoucherList.Sum(o => o.AmountPaid);
+                                voucherItemList[0].InputDebit = invoiceVoucherList.Sum(o => o.AmountPaid);
                             }
                             else if (voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
                             {
-                                voucherItemList[0].InputDebit = invoiceVoucherList.Sum(o => o.AmountPaid);
+                                voucherItemList[0].InputCredit = invoiceVoucherList.Sum(o => o.AmountPaid);
                             }
                         }
 
@@ -639,11 +639,11 @@ namespace Business.Store
                             voucherItemsAmount = invoiceVoucherList.Where(o => o.Invoice.Kind != InvoiceVO.Kinds.ReturnPurchase || o.Invoice.Kind != InvoiceVO.Kinds.ReturnSale).Sum(o => o.AmountPaid);
                             if (voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
                             {
-                                voucherItemList[0].InputCredit = voucherItemsAmount;
+                                voucherItemList[0].InputDebit = voucherItemsAmount;
                             }
                             else if (voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
                             {
-                                voucherItemList[0].InputDebit = voucherItemsAmount;
+                                voucherItemList[0].InputCredit = voucherItemsAmount;
                             }
                         }
                         else
@@ -692,11 +692,11 @@ namespace Business.Store
                             voucherItemsAmount = invoiceVoucherList.Where(o => o.Invoice.Kind != InvoiceVO.Kinds.ReturnPurchase || o.Invoice.Kind != InvoiceVO.Kinds.ReturnSale).Sum(o => o.AmountPaid);
                             if (voucher.VoucherKind == VoucherVO.VoucherKinds.Payment)
                             {
-                                voucherItemList[0].InputCredit = voucherItemsAmount;
+                                voucherItemList[0].InputDebit = voucherItemsAmount;
                             }
                             else if (voucher.VoucherKind == VoucherVO.VoucherKinds.Receipt)
                             {
-                                voucherItemList[0].InputDebit = voucherItemsAmount;
+                                voucherItemList[0].InputCredit = voucherItemsAmount;
                             }
                         }
                         else

@@ -132,7 +132,7 @@ public class AccountingPagesTests : WebPageTests
     [Theory]
     [InlineData(VoucherVO.VoucherKinds.Receipt)]
     [InlineData(VoucherVO.VoucherKinds.Payment)]
-    public async Task A_receipt_or_payment_typed_on_the_page_is_saved_with_its_total(VoucherVO.VoucherKinds kind)
+    public async Task A_receipt_or_payment_typed_on_the_page_is_saved_with_its_total_and_moves_the_cash_its_way(VoucherVO.VoucherKinds kind)
     {
         await SignIn();
         var cash = await NewAccount("Cash");
@@ -156,6 +156,11 @@ public class AccountingPagesTests : WebPageTests
         page.WaitForAssertion(() => Assert.Contains(party.Name, Row().TextContent));
         Click(page, "Save");
         await Until(property.Id, v => v is [{ Total: 120m, Rows: 1 }]);
+
+        // The cash (opposite) account takes the money in on a receipt and pays it out on a payment.
+        using var session = await RepositoryBase.GetSessionForAsyncOperation();
+        var posted = await session.Query<TeacherVO>().Where(t => t.Account.Id == cash.Id).SingleAsync();
+        Assert.Equal(kind == VoucherVO.VoucherKinds.Receipt ? (120m, 0m) : (0m, 120m), (posted.LocalDebit, posted.LocalCredit));
     }
 
     /// <summary>Types the text in the filter row's box of the grid column at the index.</summary>

@@ -37,10 +37,10 @@ namespace WebAccounting.Components.Pages.Vouchers.Voucher
         #region Fields
         private bool IsEntryVoucher => Voucher?.VoucherKind != VoucherVO.VoucherKinds.EntryVoucher;
         /// <summary>
-        /// A payment hides the debit column and a receipt the credit one, the sides VoucherBE doesn't post; a null Voucher shows both.
+        /// A Credit voucher hides the debit column, and a null Voucher shows both columns.
         /// </summary>
-        private bool ShowDebit => Voucher?.VoucherKind != VoucherVO.VoucherKinds.Payment;
-        private bool ShowCredit => Voucher?.VoucherKind != VoucherVO.VoucherKinds.Receipt;
+        private bool ShowDebit => Voucher?.VoucherKind != VoucherVO.VoucherKinds.Receipt;
+        private bool ShowCredit => Voucher?.VoucherKind != VoucherVO.VoucherKinds.Payment;
         #endregion
         #region Properties
         private IList<VoucherItemVO> VoucherItemList
