@@ -276,4 +276,15 @@ public class WebCommonTests : WebPageTests
         Assert.Contains(".AspNetCore.Culture=c%3Dar%7Cuic%3Dar", response.Headers.SetCookie.ToString());
         Assert.EndsWith("/Dashboard", Navigation.Uri);
     }
+
+    [Fact]
+    public async Task A_contract_s_conditions_are_added_and_removed_with_their_buttons()
+    {
+        var conditions = new List<ConditionVO>();
+        var cut = ctx.Render<WebCommon.Components.Reusable.WebCondition>(p => p.Add(x => x.ConditionList, conditions));
+        await Click(cut, "Add");
+        await Click(cut, "Add");
+        await Click(cut, "Remove");
+        Assert.Equal(2, Assert.Single(conditions).ItemSequence);
+    }
 }

@@ -45,12 +45,12 @@ namespace WebCommon.Components.Reusable
                     layout.SetKey((condition, "remove"));
                     layout.AddComponentParameter(6, "Text", "Remove");
                     layout.AddComponentParameter(7, "RenderStyle", ButtonRenderStyle.Danger);
-                    layout.AddComponentParameter(8, "Click", EventCallback.Factory.Create(this, () => Remove(condition)));
+                    layout.AddComponentParameter(8, "Click", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, () => Remove(condition)));
                     layout.CloseComponent();
                 }
                 layout.OpenComponent<DxButton>(9);
                 layout.AddComponentParameter(10, "Text", "Add");
-                layout.AddComponentParameter(11, "Click", EventCallback.Factory.Create(this, Add));
+                layout.AddComponentParameter(11, "Click", EventCallback.Factory.Create<Microsoft.AspNetCore.Components.Web.MouseEventArgs>(this, Add));
                 layout.CloseComponent();
             }));
             b.CloseComponent();
