@@ -2385,7 +2385,11 @@ namespace Business.RealEstate
             {
                 foreach (var vouchert in lease.Vouchers)
                 {
-                    vouchert.VoucherCheques = vouchert.VoucherCheques.Where(o => o.LocalAmount > 0).ToList();
+                    // Removed from the stored list itself: a voucher the session holds can't have it replaced.
+                    foreach (var cheque in vouchert.VoucherCheques.Where(o => o.LocalAmount <= 0).ToList())
+                    {
+                        vouchert.VoucherCheques.Remove(cheque);
+                    }
                 }
             }
 

@@ -255,6 +255,23 @@ public class RealEstatePageTests : WebPageTests
         Assert.Equal(RealEstateUnitVO.Statuses.Available, (await fdm.GetRealEstateUnit(lease.RealEstateUnit.Id)).Status);
     }
 
+    /// <summary>The page reads the lease with its receipts; creating it keeps their cheque lists.</summary>
+    [Fact]
+    public async Task Lease_paid_before_it_is_created_is_created_on_its_page()
+    {
+        await SignIn();
+        var (lease, tenant) = await NewLease();
+        var receipt = await AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.Receipt, (tenant.Account, -6000));
+        (receipt.Lease, receipt.OppositeAccount, receipt.DiscountAccount, receipt.VoucherItems.Last().CustomerSupplier) = (lease, await NewAccount("Cash"), await NewAccount("Discount"), tenant);
+        await new global::Business.Accounts.VoucherBE().PersistVoucher(receipt);
+        var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, lease.Id.ToString()));
+        page.WaitForAssertion(() => Assert.Contains(tenant.Name, page.Markup), Wait);
+        await Settled(page);
+        Click(page, "Create Lease");
+        await Settled(page);
+        Assert.Equal(LeaseVO.Statuses.Running, await new global::Data.DAO.RealEstate.LeaseDAO().GetleaseStatus(lease.Id));
+    }
+
     [Fact]
     public async Task Lease_without_a_unit_is_refused()
     {
