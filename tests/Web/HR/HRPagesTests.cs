@@ -150,8 +150,17 @@ public class HRPagesTests : WebPageTests
         await page.InvokeAsync(() => Click(page, Resources.Items));
         // A row's cell, clicked, shows its picker; the item is picked by the name it shows.
         IElement Cell(HRDictionaryVO element, int column) => page.FindAll("tr").First(r => r.Children.Any(td => td.TextContent == element.Name)).Children[column];
+        // The grid shows twenty rows a page, and a database of earlier runs holds more elements: as a user
+        // does, the pager is turned from the first page until the element's row is shown.
+        IElement Arrow(string text) => page.FindAll("button").FirstOrDefault(b => b.TextContent == text);
+        void Show(HRDictionaryVO element)
+        {
+            while (Arrow("‹") is { } back && !back.ParentElement!.TextContent.StartsWith("‹1 / ")) page.InvokeAsync(() => back.Click()).Wait();
+            for (var turns = 0; turns < 100 && !page.FindAll("td").Any(td => td.TextContent == element.Name); turns++) page.InvokeAsync(() => Arrow("›")!.Click()).Wait();
+        }
         void Pick(HRDictionaryVO element, int column, string name)
         {
+            Show(element);
             page.InvokeAsync(() => Cell(element, column).Click()).Wait();
             page.InvokeAsync(() => Cell(element, column).QuerySelector("select")!.Change(Cell(element, column).QuerySelectorAll("option").First(o => o.TextContent == name).GetAttribute("value"))).Wait();
         }
