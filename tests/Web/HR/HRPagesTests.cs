@@ -146,7 +146,10 @@ public class HRPagesTests : WebPageTests
         salary.SalaryElementItems.Add(new SalaryElementItemVO { SalaryElement = salary, Element = basic, Amount = basic.Amount });
         foreach (var entity in new AppBaseEntity[] { basic, bonus, overtime, dayRate, salary }) await new RepositoryBase().PersistAsync(entity);
 
-        var page = Open<PageSalaryOnceOff>(p => p.Add(x => x.Id, "New").Add(x => x.PageMode, SalaryOnceOffVO.Kinds.OnceOffAllowance.ToString()));
+        // The page is opened again where its employee or equation list met another load on the shared session and stayed empty.
+        System.Collections.IList List(PageSalaryOnceOff shown, string name) => (System.Collections.IList)typeof(PageSalaryOnceOff).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(shown)!;
+        var page = (IRenderedComponent<IComponent>)Open<PageSalaryOnceOff>(p => Assert.All(new[] { "AvailableEmployees", "AvailableCalculations" }, name => Assert.NotEmpty(List(p.Instance, name))),
+            p => p.Add(x => x.Id, "New").Add(x => x.PageMode, SalaryOnceOffVO.Kinds.OnceOffAllowance.ToString()));
         await page.InvokeAsync(() => Click(page, Resources.Items));
         // A row's cell, clicked, shows its picker; the item is picked by the name it shows.
         IElement Cell(HRDictionaryVO element, int column) => page.FindAll("tr").First(r => r.Children.Any(td => td.TextContent == element.Name)).Children[column];
