@@ -68,6 +68,43 @@ public class OrderApiTests
         Assert.True(status == 200, body.ToString());
     }
 
+    /// <summary>A sale order made and read without a property takes the default one of the order kind that the web program's
+    /// first start makes (SetupFDM.DefaultsPersist, which the API host does not run); its gross, tax and net totals follow its
+    /// two rows (114 + 17.1 tax and 25 + 3.75 tax at the default 15 %) in what Add and Get answer and in the lists.</summary>
+    [Fact]
+    public async Task A_sale_order_without_a_property_takes_the_first_starts_one_and_answers_its_totals()
+    {
+        _ = Client;
+        // The first start runs once an administrator is saved.
+        await Tests.Business.BusinessSession.NewUser();
+        await new FDM.Commons.SetupFDM().DefaultsPersist();
+        var (first, second) = (await InvoiceApiTests.Item(), await InvoiceApiTests.Item());
+        var customer = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Client "), Kind = CustomerSupplierVO.Kinds.Customer };
+        await Persist(customer);
+        var code = Unique("ORD");
+
+        var (status, body) = await Post("Order/Sale/New", new { });
+        Assert.True(status == 200, body.ToString());
+        (status, body) = await Post("Order/Sale/Add", new
+        {
+            Code = code, OrderDate = DateTime.Today, CustomerSupplierCode = customer.Code,
+            OrderItems = new[] { new { ItemCode = first, Quantity = 2m, ItemPrice = 57m }, new { ItemCode = second, Quantity = 2m, ItemPrice = 12.5m } }
+        });
+        Assert.True(status == 200, body.ToString());
+        var orders = new List<System.Text.Json.JsonElement> { body.GetProperty("model") };
+        (status, body) = await Post("Order/Sale/Get", new { Code = code });
+        Assert.True(status == 200, body.ToString());
+        orders.Add(body);
+        foreach (var route in new[] { "Order/Search", "Order/Sale/List" })
+        {
+            (status, body) = await Post(route, new { FromDate = DateTime.Today.AddDays(-1), ToDate = DateTime.Today.AddDays(1), PageSize = -1 });
+            Assert.True(status == 200, route + body);
+            orders.Add(Assert.Single(body.GetProperty("list").EnumerateArray(), o => o.GetProperty("code").GetString() == code));
+        }
+        foreach (var order in orders)
+            Assert.Equal((139m, 20.85m, 159.85m), (order.GetProperty("totalGross").GetDecimal(), order.GetProperty("taxAmountTotal").GetDecimal(), order.GetProperty("orderTotalNet").GetDecimal()));
+    }
+
     [Fact]
     public async Task An_order_of_an_unknown_item_is_refused()
     {

@@ -66,7 +66,7 @@ namespace FDM.Commons
         /// the main store and an item group; a unit type, maintenance stages and modules, once-off equations; and, with a small chart of accounts made once (while the
         /// default customers account is unset), the default accounts, the receipt and payment types'
         /// cash and discount accounts, a customer and a supplier main group, the default sale and
-        /// purchase taxes and invoice properties and a sale order property.
+        /// purchase taxes and invoice properties and the sale order properties (also where an earlier start made the chart).
         /// </summary>
         public async Task DefaultsPersist()
         {
@@ -128,7 +128,8 @@ namespace FDM.Commons
                 }
 
             var defaults = await new AccountDefaultFDM().GetDefaultAccounts();
-            if (defaults.First(o => o.DefaultAccountType == AccountDefaultVO.DefaultAccountsTypes.Customers).Account != null) return;
+            // A database whose chart an earlier start made still gets the sale order properties it lacks.
+            if (defaults.First(o => o.DefaultAccountType == AccountDefaultVO.DefaultAccountsTypes.Customers).Account != null) { await SaleOrderProperties(); return; }
             var accounts = new AccountFDM();
             async Task<AccountVO> Account(long code, string name, AccountVO.AccountTypes type, AccountVO parent = null, AccountVO.NodeTypes node = AccountVO.NodeTypes.Sub)
             {
@@ -205,14 +206,22 @@ namespace FDM.Commons
                     (property.AccountDebit, property.AccountCredit, property.AccountStock, property.AccountCost) = (debit, credit, stock, cost);
                     await invoices.Persist(property);
                 }
-            var orders = new OrderFDM();
-            // Of the kind the API prices an order's rows with.
-            if (await new OrderPropertiesDAO().GetDefualtProbertyBy(OrderVO.OrderTypes.Sale, true, false, OrderVO.Kinds.Individual) == null)
+            await SaleOrderProperties();
+            // Of the kind the API prices an order's rows with, and of the kind an order made or read without a property takes,
+            // each on the account of the first customers main group that has one (the Customers group made above), else on the
+            // default customers account.
+            async Task SaleOrderProperties()
             {
-                var order = await orders.GetNew();
-                (order.LocalName, order.EnglishName, order.OrderType, order.OrderKind, order.IsDefault) = ("Sale order", "Sale order", OrderVO.OrderTypes.Sale, OrderVO.Kinds.Individual, 1);
-                order.AccountClient = groups.GetValueOrDefault(CustomerSupplierVO.Kinds.Customer);
-                await orders.Persist(order);
+                var orders = new OrderFDM();
+                foreach (var (kind, name) in new[] { (OrderVO.Kinds.Individual, "Sale order"), (OrderVO.Kinds.Order, "Sale order (Order)") })
+                    if (await new OrderPropertiesDAO().GetDefualtProbertyBy(OrderVO.OrderTypes.Sale, true, false, kind) == null)
+                    {
+                        var order = await orders.GetNew();
+                        (order.LocalName, order.EnglishName, order.OrderType, order.OrderKind, order.IsDefault) = (name, name, OrderVO.OrderTypes.Sale, kind, 1);
+                        order.AccountClient = (await new CustomerSupplierFDM().GetAll(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Main)).FirstOrDefault(o => o.Account != null)?.Account
+                            ?? defaults.First(o => o.DefaultAccountType == AccountDefaultVO.DefaultAccountsTypes.Customers).Account;
+                        await orders.Persist(order);
+                    }
             }
         }
 

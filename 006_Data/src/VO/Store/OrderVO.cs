@@ -33,11 +33,16 @@ public class OrderVO : AppBaseEntity
     public virtual int NumberOfPeople { get; set; }
     public virtual decimal CurrencyEquivalent { get; set; }
     public virtual decimal OrderTotal { get; set; }
-    public virtual decimal OrderTotalNet { get; set; }
+    /// <summary>
+    /// The net, gross and tax totals are the sums of the rows where they are loaded, and the stored values where
+    /// they are not (a list reads the stored columns into an order without rows), so saving the order stores them.
+    /// </summary>
+    public virtual decimal OrderTotalNet { get => OrderItems?.Count > 0 ? OrderItems.Sum(o => o.TotalNet) : _orderTotalNet; set => _orderTotalNet = value; }
     public virtual decimal DiscountedMoney { get; set; }
-    public virtual decimal TotalGross { get; set; }
+    public virtual decimal TotalGross { get => OrderItems?.Count > 0 ? OrderItems.Sum(o => o.TotalGross) : _totalGross; set => _totalGross = value; }
     public virtual decimal TotalNetExcludingTax { get; set; }
-    public virtual decimal TaxAmountTotal { get; set; }
+    public virtual decimal TaxAmountTotal { get => OrderItems?.Count > 0 ? OrderItems.Sum(o => o.TaxAmount) : _taxAmountTotal; set => _taxAmountTotal = value; }
+    private decimal _orderTotalNet, _totalGross, _taxAmountTotal;
     public virtual int TotalRecords { get; set; }
     public virtual bool IsDeleted { get; set; }
     public virtual string DeletedReason { get; set; }
