@@ -252,7 +252,7 @@ public class AccountingPagesTests : WebPageTests
     [Fact]
     public async Task Voucher_followup_lists_a_followup_sent_on_a_voucher()
     {
-        await SignIn();
+        var manager = await SignIn();
         var voucher = await Tests.Business.AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (await NewAccount("Expenses"), 50), (await NewAccount("Bank"), -50));
         await new VoucherBE().PersistVoucher(voucher);
         var followup = await new VoucherFDM().GetNewVoucherFollowup(AppBaseEntity.Instance.UserCurrentStatic);
@@ -263,6 +263,8 @@ public class AccountingPagesTests : WebPageTests
         var report = ctx.Render<PageVoucherFollowup>();
         Filter(report, 8, followup.Note);
         report.WaitForAssertion(() => Assert.Contains(voucher.Code.ToString(), RowOf(report, followup.Note)));
+        // Its status and its sender.
+        Assert.Contains("Pending" + manager.LocalName, RowOf(report, followup.Note));
     }
 
     [Fact]

@@ -85,6 +85,8 @@ public class RealEstatePageTests : WebPageTests
         Loaded(page);
         Field(page, Resources.Code).Change(code);
         Field(page, Resources.LocalName).Change("Tower " + code);
+        Field(page, Resources.PropertyZone).Change("North");
+        Field(page, Resources.PropertySector).Change("Sector " + code);
         foreach (var (label, value) in new (string, Enum)[] { (Resources.NodeType, RealEstateVO.NodeTypes.PostingAccount), (Resources.Kind, RealEstateVO.Kinds.Investment) })
             Field(page, label).Change(Field(page, label).QuerySelectorAll("option").First(o => o.TextContent == global::Data.DAO.Commons.DataHelper.GetDescriptionResource(value)).GetAttribute("value"));
         Click(page, "Save");
@@ -96,6 +98,8 @@ public class RealEstatePageTests : WebPageTests
         var list = ctx.Render<PageRealEstateList>();
         await Search(list, code);
         list.WaitForAssertion(() => Assert.Contains("Tower " + code, Text(list)), Wait);
+        // Its zone and sector as typed.
+        Assert.Contains("NorthSector " + code, Text(list));
     }
 
     /// <summary>Picks the model in the page's selector of its type, as the selection dialog hands it on.</summary>

@@ -26,6 +26,8 @@ namespace Data.VO.Accounts
         public virtual VoucherVO Voucher { get; set; }
         public virtual InvoiceVO Invoice { get; set; }
         public virtual OrderVO OrderVO { get; set; }
+
+        public virtual string StatusDescription => DAO.Commons.DataHelper.GetDescriptionResource(Status);
     }
 
     public class FollowupMap : EntityWithIdMapping<FollowupVO>

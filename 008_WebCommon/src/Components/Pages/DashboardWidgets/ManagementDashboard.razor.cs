@@ -186,7 +186,7 @@ public class ManagementDashboard : ComponentBase
 
         RecentVouchers = vouchers.OrderByDescending(v => v.VoucherDate).Take(10).Select(v => new VoucherRow
         {
-            Code = v.Number.ToString(),
+            Code = v.Code.ToString(),
             Date = v.VoucherDate,
             Type = v.VoucherKindDescription,
             Amount = v.LocalTotal
