@@ -86,6 +86,16 @@ public class WebCommonTests : WebPageTests
     }
 
     [Fact]
+    public async Task A_login_is_listed_in_the_user_tracker_report()
+    {
+        await Visit();
+        var manager = await LogIn();
+
+        Open<WebCommon.Components.Pages.Admin.PageUserTracker>(t =>
+            Assert.Contains(Rows<UserTrackerVO>(t), r => r.UserEdited.Id == manager.Id && r.LocalName == "LogIn"));
+    }
+
+    [Fact]
     public async Task Dashboard_shows_the_widget_of_the_users_kind_loaded_with_its_data()
     {
         await Visit();

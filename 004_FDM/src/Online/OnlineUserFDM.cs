@@ -9,9 +9,14 @@ namespace FDM.Online
     /// </summary>
     public class OnlineUserFDM
     {
+        /// <summary>
+        /// A login that succeeds (its user's session now set) is recorded in the user tracker.
+        /// </summary>
         public async Task<OnlineUserVO> LogIn(string username, string password)
         {
-            return await new OnlineUserBE().LogIn(username, password);
+            var onlineUser = await new OnlineUserBE().LogIn(username, password);
+            await new Data.DAO.UserTrackerDAO().LogIn();
+            return onlineUser;
         }
         /// <summary>
         /// The caller may pass a null user id; this layer forwards it as it is.

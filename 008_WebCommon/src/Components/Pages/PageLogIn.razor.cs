@@ -108,6 +108,8 @@ namespace WebCommon.Components.Pages
 
             try
             {
+                // Disabled before the first await: the button's click and its form's submit both come here.
+                btnLogin.Enabled = false;
                 if (!_disposed)
                 {
                     if (loginModel.RememberMe)
@@ -124,7 +126,6 @@ namespace WebCommon.Components.Pages
                     }
                 }
 
-                btnLogin.Enabled = false;
                 var onlineUser = await _fdm.LogIn(loginModel.Username, loginModel.Password);
                 await HandleLoginResponse(onlineUser);
             }
