@@ -101,6 +101,8 @@ public static class Start
         var admin = await new UserFDM().GetNewUser();
         admin.UserName = first["UserName"];
         admin.Password = first["Password"];
+        // Named after its user name: the pages that show a user (the follow-up's sender, the user tracker) read its name.
+        admin.LocalName = admin.EnglishName = admin.UserName;
         admin.UserType = UserVO.UserTypes.Admin;
         admin.OnlineUser = new OnlineUserVO
         {
