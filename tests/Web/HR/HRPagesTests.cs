@@ -188,11 +188,17 @@ public class HRPagesTests : WebPageTests
         await new RepositoryBase().PersistAsync(element);
         await new RepositoryBase().PersistAsync(formula);
         var page = Open<PageEndOfService>(p => p.Add(x => x.Id, "New"));
+        var end = DateTime.Today.AddDays(-3);
+        Field(page, Resources.ServiceEndDate).Change(end.ToString("yyyy-MM-dd"));
         await Choose(page, Resources.Employee, employee);
         await Choose(page, Resources.Status, formula);
         Click(page, "Save");
         Confirmed();
         Lists<PageEndOfServiceList>(employee, employee.Code);
+        // The employee keeps the end date, and the allowance made for it names the employee.
+        Assert.Equal(end, await new global::Data.DAO.HR.SalaryCalculationDAO().getEmployeeServiceEndDate(employee.Id));
+        var item = await new RepositoryBase().ExecuteWithSessionAsync(s => s.QueryOver<SalaryOnceOffItemVO>().Where(i => i.Employee.Id == employee.Id).SingleOrDefaultAsync());
+        Assert.EndsWith("for the employee " + employee.Name, item.SalaryOnceOff.Note);
     }
 
     [Fact]
