@@ -21,11 +21,13 @@ namespace Data.DAO
         {
             get
             {
-                if (SessionOfCaller?.Invoke() is { IsOpen: true } own)
-                    return own;
-                if (_session is { IsOpen: true })
-                    return _session;
-                return _session = SessionFactoryGenerator.SessionFactory?.OpenSession();
+                var session = SessionOfCaller?.Invoke() is { IsOpen: true } own ? own
+                    : _session is { IsOpen: true } ? _session : _session = SessionFactoryGenerator.SessionFactory?.OpenSession();
+                // A query marked read-only restores, when it ends, the flag it found: two that overlap can leave the
+                // session read-only, and whatever it loads after that is never updated. Each caller gets it writable.
+                if (session != null)
+                    session.DefaultReadOnly = false;
+                return session;
             }
         }
 

@@ -187,6 +187,9 @@ public class HRPagesTests : WebPageTests
         var formula = new OnceOffCalculationSettingVO { Code = Unique("F"), LocalName = Unique("Gratuity "), Element = element, MathEquation = "[Working Days (End Of Service)] / 365 * 21" };
         await new RepositoryBase().PersistAsync(element);
         await new RepositoryBase().PersistAsync(formula);
+        // As two overlapping loads marked read-only leave the page's session (the later one restores the flag the first set).
+        RepositoryBase.SessionClear();
+        RepositoryBase.Session.DefaultReadOnly = true;
         var page = Open<PageEndOfService>(p => p.Add(x => x.Id, "New"));
         var end = DateTime.Today.AddDays(-3);
         Field(page, Resources.ServiceEndDate).Change(end.ToString("yyyy-MM-dd"));
