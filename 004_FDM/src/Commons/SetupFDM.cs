@@ -128,8 +128,9 @@ namespace FDM.Commons
                 }
 
             var defaults = await new AccountDefaultFDM().GetDefaultAccounts();
+            var customersDefault = defaults.First(o => o.DefaultAccountType == AccountDefaultVO.DefaultAccountsTypes.Customers);
             // A database whose chart an earlier start made still gets the sale order properties it lacks.
-            if (defaults.First(o => o.DefaultAccountType == AccountDefaultVO.DefaultAccountsTypes.Customers).Account != null) { await SaleOrderProperties(); return; }
+            if (customersDefault.Account != null) { await SaleOrderProperties(); return; }
             var accounts = new AccountFDM();
             async Task<AccountVO> Account(long code, string name, AccountVO.AccountTypes type, AccountVO parent = null, AccountVO.NodeTypes node = AccountVO.NodeTypes.Sub)
             {
@@ -219,7 +220,7 @@ namespace FDM.Commons
                         var order = await orders.GetNew();
                         (order.LocalName, order.EnglishName, order.OrderType, order.OrderKind, order.IsDefault) = (name, name, OrderVO.OrderTypes.Sale, kind, 1);
                         order.AccountClient = (await new CustomerSupplierFDM().GetAll(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Main)).FirstOrDefault(o => o.Account != null)?.Account
-                            ?? defaults.First(o => o.DefaultAccountType == AccountDefaultVO.DefaultAccountsTypes.Customers).Account;
+                            ?? customersDefault.Account;
                         await orders.Persist(order);
                     }
             }
