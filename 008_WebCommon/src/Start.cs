@@ -84,7 +84,7 @@ public static class Start
 
     /// <summary>Takes the outside services' addresses of the settings' "ServiceAddresses" (this machine's
     /// where none is given), connects the DAOs to the settings' database and updates its schema, messages and web menu
-    /// (the entries the program builds that it lacks); a database with no administrator gets the settings'
+    /// (the entries the program builds that it lacks) and stores the Users page's form tab rows it lacks; a database with no administrator gets the settings'
     /// "FirstUser" (UserName, Password) as its administrator and management web user, saved the way the
     /// setup saves it, with the company, currency and settings rows the setup makes.</summary>
     public static async Task ConnectAsync(IConfiguration configuration)
@@ -96,6 +96,8 @@ public static class Start
         await connection.SessionConnect();
         await new DataBaseFDM().UpdateDataBase(connection);
         await new FDM.Online.WebMenuFDM().UpdateWebMenu();
+        // Stored here, so opening a user (whose page loads them) writes nothing beside the user the page holds.
+        await new UserFDM().FormTabsLoad(new UserVO());
         var first = configuration.GetSection("FirstUser");
         if (await new UserDAO().GetUserAdmin() != null || first["UserName"] == null) return;
         var admin = await new UserFDM().GetNewUser();

@@ -141,8 +141,7 @@ public class UserDAO : RepositoryBase
 
     /// <summary>
     /// Returns the next number as text: "1" when there are no users, otherwise highest Number plus
-    /// one, e.g. 41 gives "42". Incrementing changes the loaded entity's Number in memory; it is
-    /// only read here.
+    /// one, e.g. 41 gives "42". The loaded user keeps its own Number.
     /// </summary>
     public async Task<string> GetNewCode()
     {
@@ -154,7 +153,7 @@ public class UserDAO : RepositoryBase
                            .SetMaxResults(1).UniqueResultAsync<UserVO>();
 
         // Unlike GetNewUser, this code carries no "00" prefix.
-        return lastUser == null ? "1" : (++lastUser.Number).ToString();
+        return lastUser == null ? "1" : (lastUser.Number + 1).ToString();
     }
 
     /// <summary>
@@ -484,8 +483,8 @@ public class UserDAO : RepositoryBase
         }
         else
         {
-            number = ++lastUser.Number;
-            code = "00" + lastUser.Number;
+            number = lastUser.Number + 1;
+            code = "00" + number;
         }
 
         lastUser = new UserVO();

@@ -8,6 +8,8 @@ using Data.VO.Online;
 using FDM.Online;
 using FDM.Settings;
 using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.Configuration;
+using System.Reflection;
 using Tests.Business;
 using WebCommon.Components.Layout;
 using WebSettings.Components.Pages;
@@ -120,6 +122,42 @@ public class SettingsPagesTests : WebPageTests
         Press(list, "Edit");
         var saved = await new global::Data.DAO.UserDAO().GetUserBy(userName);
         Assert.EndsWith("/Settings/User/" + saved.Id, Navigation.Uri);
+    }
+
+    /// <summary>A database on which no user was opened yet (no form tab rows): the program's start stores them, so an
+    /// existing user opened with its page's loads in BeginEdit's order writes nothing beside the menu list it replaced
+    /// (NHibernate refused that write); a change saved on it is kept, and opening a new user on the way leaves every
+    /// user's Number as stored.</summary>
+    [Fact]
+    public async Task An_existing_user_opens_after_the_start_and_opening_a_new_user_keeps_the_stored_numbers()
+    {
+        var connection = Tests.Data.TestDatabase.Connect();
+        await new RepositoryBase().ExecuteWithSessionAsync(s => s.CreateSQLQuery("DELETE FROM \"UserFormTabVO\"; DELETE FROM \"FormTabItemVO\"").ExecuteUpdateAsync());
+        // The program's start on the test database, with the program as the entry assembly (its web menu follows its name).
+        var entry = Assembly.GetEntryAssembly();
+        Assembly.SetEntryAssembly(typeof(WebAccounting.Components._Imports).Assembly);
+        try { await WebCommon.Start.ConnectAsync(new ConfigurationBuilder().AddInMemoryCollection(new[] { "DataBaseKind", "Server", "DataBaseName", "User", "Password", "Dialect", "Driver" }
+            .ToDictionary(n => "Connection:" + n, n => typeof(Connection).GetProperty(n)!.GetValue(connection)?.ToString())).Build()); }
+        finally { Assembly.SetEntryAssembly(entry); }
+        var manager = await SignIn();
+        async Task<IList<int>> Numbers() { using var s = await RepositoryBase.GetSessionForAsyncOperation(); return await s.CreateQuery("SELECT u.Number FROM UserVO u ORDER BY u.Id").ListAsync<int>(); }
+        var numbers = await Numbers();
+
+        RepositoryBase.SessionClear();
+        var fdm = new FDM.UserFDM();
+        var user = await fdm.GetUserByIdWeb(manager.Id);
+        user.UserMenu = await fdm.GetMenuUser(user);
+        user.UserRealEsates = await fdm.GetUserRealEsates(user);
+        user.UserFormTabs = await fdm.FormTabsLoad(user);
+        var groups = await fdm.GetGroupsForUser(new FDM.UserFDM.Search(), global::Data.VO.Store.StoreVO.Kinds.IGrpCustomer, user);
+        var next = await fdm.GetNewUser();
+        user.EnglishName = Unique("Manager ");
+        await fdm.Persist(user, groups);
+
+        RepositoryBase.SessionClear();
+        Assert.Equal(user.EnglishName, (await fdm.GetUserByIdWeb(manager.Id)).EnglishName);
+        Assert.Equal(numbers, await Numbers());
+        Assert.Equal(numbers.Max() + 1, next.Number);
     }
 
     [Fact]
