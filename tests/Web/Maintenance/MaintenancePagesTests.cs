@@ -171,6 +171,19 @@ public class MaintenancePagesTests : WebPageTests
         Assert.Equal("Delivered to the customer", job.DeliveryNote);
 
         await Listed(ctx.Render<PageMaintenanceJobList>(), job.Code, subject.Customer);
+
+        // A purchase invoice and a voucher of the job show their dates, and the voucher its status, at the submission stage.
+        RepositoryBase.SessionClear();
+        var invoice = await Tests.Business.StoreBusinessTests.Save(global::Data.VO.Store.InvoiceVO.Kinds.Purchase, await Tests.Business.StoreBusinessTests.NewGoods(), 1, 100);
+        var voucher = await Tests.Business.AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (await NewAccount("Parts"), 100), (await NewAccount("Bank"), -100));
+        await new global::Business.Accounts.VoucherBE().PersistVoucher(voucher);
+        await Saved(new MaintenanceJobInvoiceVO { MaintenanceJob = job, Invoice = invoice, InvoiceFor = MaintenanceJobInvoiceVO.InvoiceFors.Job });
+        await Saved(new MaintenanceJobVoucherVO { MaintenanceJob = job, Voucher = voucher });
+        page = Open<PageMaintenanceJob>(property.Id, job.Id);
+        await Press(page, Resources.SubmissionStage);
+        var date = DateTime.Today.ToString(global::WebControls.Services.WebHelper.FormatDate);
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("tbody tr"), r => r.TextContent.StartsWith(invoice.Code + date)));
+        Assert.Contains(page.FindAll("tbody tr"), r => r.TextContent.StartsWith(voucher.Code + date) && r.TextContent.EndsWith(voucher.VoucherStatusDescription));
     }
 
     [Fact]

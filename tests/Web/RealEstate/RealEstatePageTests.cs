@@ -94,12 +94,16 @@ public class RealEstatePageTests : WebPageTests
         await Settled(page);
         var saved = await global::Business.Commons.CommonBE.GetEntityByCode<RealEstateVO>(code);
         Assert.Equal((RealEstateVO.NodeTypes.PostingAccount, RealEstateVO.Kinds.Investment), (saved.NodeType, saved.Kind));
+        // The page has no landlord box: the landlord is stored through the form's facade.
+        saved.Landlord = "Landlord " + code;
+        await new RealEstateFDM().Persist(saved);
 
         var list = ctx.Render<PageRealEstateList>();
         await Search(list, code);
         list.WaitForAssertion(() => Assert.Contains("Tower " + code, Text(list)), Wait);
-        // Its zone and sector as typed.
+        // Its zone and sector as typed, and its landlord.
         Assert.Contains("NorthSector " + code, Text(list));
+        Assert.Contains("Landlord " + code, Text(list));
     }
 
     /// <summary>Picks the model in the page's selector of its type, as the selection dialog hands it on.</summary>
@@ -157,6 +161,11 @@ public class RealEstatePageTests : WebPageTests
         await Search(list, name);
         list.WaitForAssertion(() => Assert.Contains(name, Text(list)), Wait);
         Assert.Contains(building.Name, Text(list));
+        // Opened again, its rent prices name their rental kinds.
+        var unit = await global::Business.Commons.CommonBE.GetEntityByCode<RealEstateUnitVO>(name, "LocalName");
+        page = ctx.Render<PageRealEstateUnit>(p => p.Add(x => x.Id, unit.Id.ToString()));
+        Click(page, Resources.RentPrice);
+        page.WaitForAssertion(() => Assert.Contains(page.FindAll("td"), td => td.TextContent == global::Data.DAO.Commons.DataHelper.GetDescriptionResource(RentPriceVO.RentalKinds.Monthly)), Wait);
     }
 
     /// <summary>A tenant and an available unit of its own building, saved, and the lease settings.</summary>
@@ -208,8 +217,9 @@ public class RealEstatePageTests : WebPageTests
         Click(page, "Save");
         var id = Guid.Empty;
         page.WaitForAssertion(() => Assert.True(Guid.TryParse(page.Instance.Id, out id)), Wait);
-        // The page reads the saved lease again: its one installment is left.
+        // The page reads the saved lease again: its one installment is left, not collected yet.
         page.WaitForAssertion(() => Assert.Single(page.FindAll(".cm-installment-container tbody tr")), Wait);
+        Assert.Contains(global::Data.DAO.Commons.DataHelper.GetDescriptionResource(SearchParameterVO.CashedUp.NotCollected), page.Find(".cm-installment-container tbody tr").TextContent);
         await Settled(page);
         Assert.Equal(12000, Assert.Single((await new LeaseFDM().GetLeaseBy(id)).InstallmentList).Amount);
     }

@@ -27,6 +27,7 @@ namespace Data.VO.Commons
         public virtual decimal Amount { get; set; }
         public virtual string Note { get; set; }
         public virtual SearchParameterVO.CashedUp Status { get; set; }
+        public virtual string StatusDescription => DAO.Commons.DataHelper.GetDescriptionResource(Status);
         public virtual InvoiceVO Invoice { get; set; }
         public virtual MaintenanceContractVO MaintenanceContract { get; set; }
         public virtual LeaseVO Lease { get; set; }

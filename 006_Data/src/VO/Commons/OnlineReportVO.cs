@@ -7,6 +7,7 @@ namespace Data.VO.Commons
     {
         public string Name { get; set; }
         public long Size { get; set; }
+        public string FormattedSize => $"{Size / 1024d:0.##} KB";
         public DateTime Modified { get; set; }
         public string FormID { get; set; }
         public string NameWithoutExtension => System.IO.Path.GetFileNameWithoutExtension(Name);

@@ -16,6 +16,7 @@ namespace Data.VO.RealEstate
         public virtual RealEstateVO Parent { get; set; }
         public virtual NodeTypes NodeType { get; set; }
         public virtual Kinds Kind { get; set; }
+        public virtual string KindDescription => DAO.Commons.DataHelper.GetDescriptionResource(Kind);
         public virtual string Note { get; set; }
         public virtual byte[] Photo { get; set; }
         public virtual string Landlord { get; set; }

@@ -13,6 +13,7 @@ namespace Data.VO.RealEstate
 
         public virtual RealEstateUnitVO RealEstateUnit { get; set; }
         public virtual RentalKinds RentalKind { get; set; }
+        public virtual string RentalKindDescription => DAO.Commons.DataHelper.GetDescriptionResource(RentalKind);
         public virtual decimal Price { get; set; }
         /// <summary>The lowest and highest rent the unit may be let for under this rental kind.</summary>
         public virtual decimal MinPrice { get; set; }
