@@ -114,7 +114,7 @@ namespace Business.RealEstate
         /// Shared mapper for list and drop-down queries. Fourteen fixed columns come first, then
         /// the row length picks the tail. With fifteen columns, the last is Kind. With more,
         /// columns fourteen to sixteen are the parent id and names, read only when the parent id is
-        /// not null.
+        /// not null; an eighteenth is Kind.
         /// </summary>
         private IList<RealEstateVO> BindingRealEstateRawData(IList rawData)
         {
@@ -149,6 +149,10 @@ namespace Business.RealEstate
                     realEstate.Parent.Id = (Guid)row[i++];
                     realEstate.Parent.LocalName = Convert.ToString(row[i++]);
                     realEstate.Parent.EnglishName = Convert.ToString(row[i++]);
+                }
+                if (row.Length == 18)
+                {
+                    realEstate.Kind = (RealEstateVO.Kinds)row[17];
                 }
                 realEstateList.Add(realEstate);
             }

@@ -101,9 +101,9 @@ public class RealEstatePageTests : WebPageTests
         var list = ctx.Render<PageRealEstateList>();
         await Search(list, code);
         list.WaitForAssertion(() => Assert.Contains("Tower " + code, Text(list)), Wait);
-        // Its zone and sector as typed, and its landlord.
+        // Its zone and sector as typed, its landlord and its kind.
         Assert.Contains("NorthSector " + code, Text(list));
-        Assert.Contains("Landlord " + code, Text(list));
+        Assert.Contains("Landlord " + code + global::Data.DAO.Commons.DataHelper.GetDescriptionResource(RealEstateVO.Kinds.Investment), Text(list));
     }
 
     /// <summary>Picks the model in the page's selector of its type, as the selection dialog hands it on.</summary>

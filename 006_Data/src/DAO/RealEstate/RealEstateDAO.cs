@@ -58,11 +58,11 @@ namespace Data.DAO.RealEstate
 
         public Task<IList<RealEstateVO>> GetAll(string code) => GetAll(null, code);
 
-        /// <summary>List rows (the fourteen columns, then the parent's id and names) of the properties under a parent (every one for an empty id) matching the text.</summary>
+        /// <summary>List rows (the fourteen columns, the parent's id and names, then the kind) of the properties under a parent (every one for an empty id) matching the text.</summary>
         public async Task<IList> GetRealEstateListBy(string code, Guid parentId)
         {
             return await Session.CreateQuery($@"
-            SELECT {ListColumns}, parent.Id, parent.LocalName, parent.EnglishName
+            SELECT {ListColumns}, parent.Id, parent.LocalName, parent.EnglishName, realEstate.Kind
             FROM RealEstateVO as realEstate
                 LEFT JOIN realEstate.Contact as contact
                 LEFT JOIN realEstate.Parent as parent
