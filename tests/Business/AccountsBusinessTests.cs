@@ -5,6 +5,7 @@ using Data.VO.Accounts.Cashup;
 using Data.VO.Store;
 using Data.DAO.Accounts;
 using Data.VO.Accounts;
+using NHibernate.Linq;
 using static Tests.Business.BusinessSession;
 
 namespace Tests.Business;
@@ -69,6 +70,35 @@ public class AccountsBusinessTests
 
         var error = await Assert.ThrowsAsync<BEException>(() => new VoucherBE().PersistVoucher(voucher));
         Assert.Equal((int)BEException.MessageNumber.DebitCreditNotEqual, error.HResult);
+    }
+
+    [Fact]
+    public async Task A_receipt_paying_part_of_a_credit_sale_the_session_holds_is_saved_with_its_link_and_the_invoice_partly_paid()
+    {
+        LogIn(await NewUser());
+        var goods = await StoreBusinessTests.NewGoods();
+        await StoreBusinessTests.Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
+        var customer = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Client "), Kind = CustomerSupplierVO.Kinds.Customer, Account = await NewAccount("Client") };
+        customer.Account.AccountType = AccountVO.AccountTypes.AccountsReceivable;
+        await new CustomerSupplierDAO().PersistList(new global::Data.EntityBase[] { customer.Account, customer });
+        var sale = await StoreBusinessTests.NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        (sale.Type, sale.CustomerSupplier, sale.AccountDebit) = (InvoiceVO.InvoiceTypes.Credit, customer, customer.Account);
+        StoreBusinessTests.Row(sale, goods, 4, 6);
+        (sale.CashPaid, sale.CustomerCashTaken) = (0, 0);
+        await new global::Business.Store.InvoiceBE().Persist(sale);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        // As the voucher page does: the customer's row, its invoices read on the shared session, part of the sale paid.
+        var receipt = await NewVoucher(VoucherVO.VoucherKinds.Receipt, (customer.Account, -20));
+        (receipt.VoucherItems.Last().CustomerSupplier, receipt.OppositeAccount, receipt.DiscountAccount) = (customer, goods.Cash, await NewAccount("Discount"));
+        var fdm = new FDM.Accounts.VoucherFDM();
+        receipt.InvoiceVouchers = await fdm.GetInvoiceVouchersBy(receipt.Id, customer.Account, customer, VoucherVO.VoucherKinds.Receipt, null);
+        receipt.InvoiceVouchers.Single().AmountPaid = 20;
+        await fdm.Persist(receipt);
+
+        using var session = await global::Data.DAO.RepositoryBase.GetSessionForAsyncOperation();
+        var link = await session.Query<InvoiceVoucherVO>().SingleAsync(o => o.Invoice.Id == sale.Id);
+        Assert.Equal((receipt.Id, 20m, 7.6m, InvoiceVO.PaymentStatuses.Partially), (link.Voucher.Id, link.AmountPaid, link.AmountLeft, link.Invoice.PaymentStatus));
     }
 
     [Fact]

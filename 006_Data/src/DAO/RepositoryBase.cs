@@ -125,14 +125,18 @@ namespace Data.DAO
                 if (entity is EntityBase entityBase)
                     entityBase.IsOnHold = false;
                 // An entity the session still holds from its reading is merged as a detached copy, so
-                // lists the screen replaced (on it or on its rows) are taken as they are.
-                if (session.Contains(entity))
+                // lists the screen replaced (on it or on its rows) are taken as they are; so is one merged
+                // while the session holds another record whose lists were replaced, which its flush refuses.
+                if (session.Contains(entity) || HoldsReplacedLists(session))
                     session.Clear();
                 var merged = await session.MergeAsync(entity, ct);
                 if (entity is EntityBase original && merged is EntityBase stored)
                     original.Id = stored.Id;
             }, Saved(entity), cancellationToken);
         }
+
+        private static bool HoldsReplacedLists(ISession session) =>
+            session.GetSessionImplementation().PersistenceContext.EntityEntries.Keys.Cast<object>().Any(HasReplacedLists);
 
         private static bool HasReplacedLists(object entity)
         {
@@ -182,12 +186,17 @@ namespace Data.DAO
             }, Deleted(list.FirstOrDefault()), cancellationToken);
         }
 
-        /// <summary>Sets one property of the stored entity (and of the given instance) by an HQL update.</summary>
-        public Task<string> UpdateAsync<T>(T entity, string propertyName, object value) where T : EntityBase
+        /// <summary>Sets one property of the stored entity (and of the given instance) by an HQL update, in a session
+        /// of its own: the shared one may hold records whose lists were replaced, which its flush refuses.</summary>
+        public async Task<string> UpdateAsync<T>(T entity, string propertyName, object value) where T : EntityBase
         {
             entity.GetType().GetProperty(propertyName)?.SetValue(entity, value);
-            return Write((session, ct) => session.CreateQuery($"UPDATE {EntityName(entity)} SET {propertyName} = :value WHERE Id = :id")
-                .SetParameter("value", value).SetParameter("id", entity.Id).ExecuteUpdateAsync(ct), Saved(entity));
+            using var own = SessionFactoryGenerator.SessionFactory.OpenSession();
+            using var transaction = own.BeginTransaction();
+            await own.CreateQuery($"UPDATE {EntityName(entity)} SET {propertyName} = :value WHERE Id = :id")
+                .SetParameter("value", value).SetParameter("id", entity.Id).ExecuteUpdateAsync();
+            await transaction.CommitAsync();
+            return Saved(entity);
         }
 
         /// <summary>Sets one property on every stored row of the entity's type that meets the condition.</summary>

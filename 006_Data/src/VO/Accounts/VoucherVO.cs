@@ -173,7 +173,7 @@ namespace Data.VO.Accounts
             HasMany(e => e.VoucherItems).KeyColumn("VoucherMain").Inverse().Cascade.AllDeleteOrphan().OrderBy("ItemOrder").BatchSize(25);
             HasMany(e => e.VoucherCheques).KeyColumn("VoucherMain").Inverse().Cascade.AllDeleteOrphan().OrderBy("ItemOrder").BatchSize(25);
             HasMany(e => e.VoucherFollowups).KeyColumn("Voucher").Inverse().Cascade.AllDeleteOrphan();
-            HasMany(e => e.InvoiceVouchers).KeyColumn("Voucher").Inverse().Cascade.None();
+            HasMany(e => e.InvoiceVouchers).KeyColumn("Voucher").Inverse().Cascade.AllDeleteOrphan();
         }
     }
 }

@@ -32,6 +32,8 @@ public class InvoiceVoucherVO : AppBaseEntity
 public class InvoiceItemVoucherVO : AppBaseEntity
 {
     public virtual decimal AmountPaid { get; set; }
+    public virtual string Note { get; set; }
+    public virtual string Reference { get; set; }
     public virtual InvoiceItemVO InvoiceItem { get; set; }
     public virtual InvoiceVoucherVO InvoiceVoucher { get; set; }
 }
@@ -41,6 +43,8 @@ public class InvoiceItemVoucherMap : EntityWithIdMapping<InvoiceItemVoucherVO>
     public InvoiceItemVoucherMap()
     {
         Map(e => e.AmountPaid);
+        Map(e => e.Note);
+        Map(e => e.Reference);
         References(e => e.InvoiceItem, "InvoiceItem").Not.Nullable().Cascade.None();
         References(e => e.InvoiceVoucher, "InvoiceVoucher").Not.Nullable().Cascade.None();
     }
