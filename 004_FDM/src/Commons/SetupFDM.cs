@@ -214,12 +214,13 @@ namespace FDM.Commons
             async Task SaleOrderProperties()
             {
                 var orders = new OrderFDM();
+                AccountVO client = null;
                 foreach (var (kind, name) in new[] { (OrderVO.Kinds.Individual, "Sale order"), (OrderVO.Kinds.Order, "Sale order (Order)") })
                     if (await new OrderPropertiesDAO().GetDefualtProbertyBy(OrderVO.OrderTypes.Sale, true, false, kind) == null)
                     {
                         var order = await orders.GetNew();
                         (order.LocalName, order.EnglishName, order.OrderType, order.OrderKind, order.IsDefault) = (name, name, OrderVO.OrderTypes.Sale, kind, 1);
-                        order.AccountClient = (await new CustomerSupplierFDM().GetAll(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Main)).FirstOrDefault(o => o.Account != null)?.Account
+                        order.AccountClient = client ??= (await new CustomerSupplierFDM().GetAll(CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Main)).FirstOrDefault(o => o.Account != null)?.Account
                             ?? customersDefault.Account;
                         await orders.Persist(order);
                     }

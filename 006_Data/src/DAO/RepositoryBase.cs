@@ -111,12 +111,7 @@ namespace Data.DAO
             {
                 if (entity is EntityBase onHold)
                     onHold.IsOnHold = false;
-                using (var own = SessionFactoryGenerator.SessionFactory.OpenSession())
-                using (var transaction = own.BeginTransaction())
-                {
-                    await own.MergeAsync(entity, cancellationToken);
-                    await transaction.CommitAsync(cancellationToken);
-                }
+                await InOwnSession(own => own.MergeAsync(entity, cancellationToken), cancellationToken);
                 SessionClear();
                 return Saved(entity);
             }
@@ -191,12 +186,18 @@ namespace Data.DAO
         public async Task<string> UpdateAsync<T>(T entity, string propertyName, object value) where T : EntityBase
         {
             entity.GetType().GetProperty(propertyName)?.SetValue(entity, value);
+            await InOwnSession(own => own.CreateQuery($"UPDATE {EntityName(entity)} SET {propertyName} = :value WHERE Id = :id")
+                .SetParameter("value", value).SetParameter("id", entity.Id).ExecuteUpdateAsync());
+            return Saved(entity);
+        }
+
+        /// <summary>Runs the work in a transaction of a session of its own, committed when it ends.</summary>
+        private static async Task InOwnSession(Func<ISession, Task> work, CancellationToken cancellationToken = default)
+        {
             using var own = SessionFactoryGenerator.SessionFactory.OpenSession();
             using var transaction = own.BeginTransaction();
-            await own.CreateQuery($"UPDATE {EntityName(entity)} SET {propertyName} = :value WHERE Id = :id")
-                .SetParameter("value", value).SetParameter("id", entity.Id).ExecuteUpdateAsync();
-            await transaction.CommitAsync();
-            return Saved(entity);
+            await work(own);
+            await transaction.CommitAsync(cancellationToken);
         }
 
         /// <summary>Sets one property on every stored row of the entity's type that meets the condition.</summary>
