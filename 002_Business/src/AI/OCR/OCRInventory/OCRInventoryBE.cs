@@ -131,7 +131,12 @@ namespace Business.AI.OCR.OCRInventory
                 orderItem.ItemPrice = ocrOrderItemDTO.ItemPrice.GetValueOrDefault();
                 orderItem.Note = ocrOrderItemDTO.RawLineText;
 
-                // Order rows are never linked to stock items; the looked-up item goes unused.
+                // Order rows are linked to the looked-up stock item, in its main unit, when one is found.
+                if (item != null)
+                {
+                    orderItem.Item = item;
+                    orderItem.Unit = await new Data.DAO.Store.ItemUnitDAO().GetMainUnit(item);
+                }
                 order.OrderItems.Insert(rowIndex, orderItem);
 
                 rowIndex++;
