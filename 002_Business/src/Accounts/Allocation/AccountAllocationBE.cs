@@ -145,8 +145,9 @@ public class AccountAllocationBE
         {
             singleUnitDiff = totalDiff / accountAllocation.AccountAllocationItems.Count;
             singleUnitDiff = Math.Abs(singleUnitDiff);
-            // A remainder under 0.9 is placed entirely on the first line so the loop ends.
-            if (Math.Abs(totalDiff) < .9M)
+            // A remainder under 0.9, or any difference when only the allocator line remains, is placed
+            // entirely on the first line so the loop ends.
+            if (Math.Abs(totalDiff) < .9M || !accountAllocation.AccountAllocationItems.Any(o => !o.IsAccountAllocator))
             {
                 totalDiff = Math.Abs(totalDiff);
                 if (allocatorItem.Credit == 0 && totalDebit > totalCredit)
