@@ -14,13 +14,14 @@ namespace Business.Accounts
             // Drops rows with neither name before numbering, so blank grid rows are never saved.
             banks = banks.Where(o => o.LocalName != null || o.EnglishName != null).ToList();
            
+            var nextNumber = await dao.getLastNumber();
             foreach (BankVO bank in banks)
             {
                 if (bank.Id == System.Guid.Empty)
                 {
-                    // Every new bank in the batch fetches the last number separately before any
-                    // save, so all of them can get the same number.
-                    bank.Number = await dao.getLastNumber();
+                    // The number is fetched once for the batch and each new bank takes the
+                    // next one in turn.
+                    bank.Number = nextNumber++;
                 }
             }
 
