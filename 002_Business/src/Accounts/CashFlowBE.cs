@@ -80,7 +80,7 @@ namespace Business.Accounts
                     account = await beAccount.GetBy(AccountDefaultVO.DefaultAccountsTypes.IncomeStatment_RetainedLosses);
                 }
 
-                cashFlow.Account = account;
+                cashFlow.Account = account ?? new AccountVO();
                 cashFlow.TreeLevel = CashFlowVO.ParentIndexs.OperatingBeforeAdjustments;
                 // ParentIndex is Null but TreeLevel is set, so the adjustments total picks this
                 // row up while it still reads as a top-level line.
@@ -584,13 +584,14 @@ namespace Business.Accounts
             CashFlowVO cashFlow = new CashFlowVO();
             cashFlow.Account = new AccountVO();
             cashFlow.Account.Id = (Guid)obj[5];
-            // Rows are matched by account id across the whole list, not only within this section.
+            // Rows are matched by account id across the whole list, not only within this section,
+            // leaving out top-level rows such as the net-income rows.
             // If an account already has a row from an earlier section or from the before-period
             // pass, its period values are written onto that existing row and no new row is added.
-            if (cashFlows.Any(o => o.Account.Id == cashFlow.Account.Id))
+            if (cashFlows.Any(o => o.Account.Id == cashFlow.Account.Id && o.ParentIndex != CashFlowVO.ParentIndexs.Null))
             {
                 CashFlowVO aCashFlow = new CashFlowVO();
-                aCashFlow = cashFlows.FirstOrDefault(o => o.Account.Id == cashFlow.Account.Id);
+                aCashFlow = cashFlows.FirstOrDefault(o => o.Account.Id == cashFlow.Account.Id && o.ParentIndex != CashFlowVO.ParentIndexs.Null);
                 // The matched row is updated in place. It keeps its original TreeLevel and
                 // ParentIndex, so the amount stays under the section where the account first
                 // appeared.
