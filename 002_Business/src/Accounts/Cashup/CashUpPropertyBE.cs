@@ -57,9 +57,10 @@ public class CashUpPropertyBE
         CashUpPropertyDAO dao = new CashUpPropertyDAO();
         AccountDefaultDAO daoAccountDefault = new AccountDefaultDAO();
         var list = await dao.GetCashupPropertiesBy(code);
-        // When nothing matches, a default setting is created with the default cash, surplus and
-        // shortage accounts and the list is read again, so callers never get an empty list back.
-        if (list.Count == 0)
+        // When nothing matches and no code was given, a default setting is created with the default
+        // cash, surplus and shortage accounts and the list is read again, so such callers never get
+        // an empty list back.
+        if (list.Count == 0 && string.IsNullOrEmpty(code))
         {
             CashUpPropertyVO prop = await GetNew();
             prop.IsDefault = 1;
