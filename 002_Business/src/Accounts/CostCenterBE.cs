@@ -188,6 +188,7 @@ namespace Business.Accounts
                 // imported.
                 throw new Exception("you didn't choose a file");
             }
+            HashSet<string> importedNames = new HashSet<string>();
             foreach (DataRow dr in dataTable.Rows)
             {
                 CostCenterVO costCenter = new CostCenterVO();
@@ -292,6 +293,10 @@ namespace Business.Accounts
                 // Validation in this pass can already shift codes on the in-memory objects. Those
                 // objects are discarded, and the second pass rebuilds every row.
                 await validation(costCenter);
+                if (!importedNames.Add(costCenter.LocalName))
+                {
+                    throw new BEException(costCenter.Name, BEException.MessageNumber.NoDuplicate);
+                }
             }
 
             foreach (DataRow dr in dataTable.Rows)
