@@ -38,8 +38,8 @@ namespace Business.Accounts
         public async Task<string> Persist(CurrencyVO currency)
         {
             CurrencyDAO dao = new CurrencyDAO();
-            // Validation may overwrite Number and Code before the save, and throws on a zero price
-            // so nothing is persisted.
+            // Validation may overwrite Number and Code before the save, and throws on a zero or
+            // negative price so nothing is persisted.
             await Validation (currency);
             return await dao.PersistAsync(currency);
 
@@ -47,8 +47,8 @@ namespace Business.Accounts
         }
         private async Task Validation(CurrencyVO currency)
         {
-            // Only exactly zero is rejected here; a negative price passes this check.
-            if (currency.Price == decimal.Zero)
+            // A zero or negative price is rejected here.
+            if (currency.Price <= decimal.Zero)
             {
                 throw new BEException($"Price : {currency.Price}", BEException.MessageNumber.MustBeGreaterThanZero);
             }
