@@ -258,7 +258,7 @@ namespace Business.Accounts
                 throw new BEException("Name", BEException.MessageNumber.FieldIsNull);
             }
 
-            if (!string.IsNullOrEmpty(custSupp.Email) && custSupp.Email.IsEmailAddressValid())
+            if (!string.IsNullOrEmpty(custSupp.Email) && !custSupp.Email.IsEmailAddressValid())
             {
                 throw new BEException(custSupp.Number.ToString(), BEException.MessageNumber.InValidEmailAddress);
             }
@@ -680,7 +680,9 @@ namespace Business.Accounts
                 customerIds.Add(Guid.NewGuid());
             }
             // Customer ids are sent in chunks of 2000. The full accountIds list goes with every
-            // chunk, so account-based rows can come back once per chunk and be summed again.
+            // chunk, so rows on those accounts come back once per chunk and are summed from the
+            // first chunk only.
+            var isFirstChunk = true;
             while (customerIds.Count > 0)
             {
                 var _customerIds = customerIds.Take(2000).ToList();
@@ -699,6 +701,10 @@ namespace Business.Accounts
                     // Row layout is [local debit, local credit, main debit, main credit, customer
                     // id, account id]. A null customer id means the row belongs to a record that
                     // already has its own account, matched by account id.
+                    if (!isFirstChunk && item[5] != null && accountIds.Contains((Guid)item[5]))
+                    {
+                        continue;
+                    }
                     if (item[4] == null)
                     {
                         accountId = (Guid)item[5];
@@ -733,6 +739,7 @@ namespace Business.Accounts
                         }
                     }
                 }
+                isFirstChunk = false;
             }
 
             // The session is cleared so that the balance figures written into the AccountVOs are
