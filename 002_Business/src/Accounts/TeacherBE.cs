@@ -194,7 +194,6 @@ namespace Business.Accounts
                 // row.
                 prevFromDate = new DateTime(prevFromDate.Year, prevFromDate.Month, prevFromDate.Day, 23, 59, 59);
                 IList teacherPreviousList = await dao.GetPreviousBalance(code, accountIds, customerIds, costCenterIds, new DateTime(1999, 1, 1), prevFromDate, currency, fromCode, toCode, branch, voucherKind, true,new List<Guid>());
-                int customerCount = 1;
                 int customerIndex = 1;
                 // Each result row is an object array with debit at [0], credit at [1] and the
                 // account or customer id at [2].
@@ -226,7 +225,6 @@ namespace Business.Accounts
                             AccountPreviousBalance accountPreviousBalance = new AccountPreviousBalance();
                             accountPreviousBalance.LocalCredit = teacher.LocalCredit;
                             accountPreviousBalance.LocalDebit = teacher.LocalDebit;
-                            accountPreviousBalance.AccountId = teacher.Account.Id;
                             // The raw opening debit and credit are kept per account so the monthly
                             // and closing rows can add them back later.
                             accountPreviousBalanceList.Add(accountPreviousBalance);
@@ -241,29 +239,20 @@ namespace Business.Accounts
                             // With several customers, each opening row has to be placed just
                             // before that customer's first movement, so the running balance for
                             // that customer starts from it. The position is searched again for
-                            // every customer after the first one, because earlier inserts shift
-                            // the indexes.
+                            // every customer, because the balances come in no set order and
+                            // earlier inserts shift the indexes.
                             if (customerIds.Count > 1)
                             {
                                 TeacherVO c = teacherList.FirstOrDefault(o => o.Customer != null && o.Customer.Id == teacher.Id);
                                 teacher.Customer = c?.Customer;
                                 teacher.Account = c?.Account;
-                                if (customerCount > 1)
-                                {
-                                    customerIndex = FindIndexByCustomerId(teacherList, teacher.Id);
-                                }
-                                // The last customer's row goes at the found index, and the others
-                                // go one place earlier. Nothing is inserted when the customer has
-                                // no movement in the list, because the index is then -1.
-                                if (customerCount == customerIds.Count && customerIndex > 1)
+                                customerIndex = FindIndexByCustomerId(teacherList, teacher.Id);
+                                // Nothing is inserted when the customer has no movement in the
+                                // list, because the index is then -1.
+                                if (customerIndex >= 0)
                                 {
                                     teacherList.Insert(customerIndex, teacher);
                                 }
-                                else if (customerIndex >= 1)
-                                {
-                                    teacherList.Insert(customerIndex - 1, teacher);
-                                }
-                                customerCount += 1;
                             }
                             else
                             {
@@ -272,9 +261,13 @@ namespace Business.Accounts
                                     teacher.Customer = teacherList.First().Customer;
                                 }
                                 // With a single customer or account, the opening row goes at the
-                                // top so it comes before all of that party's movements.
-                                teacherList.Insert(0, teacher);
+                                // top so it comes before all of that party's movements; with
+                                // several accounts it goes before its own account's first movement.
+                                int accountIndex = teacherList.ToList().FindIndex(o => o.Account != null && o.Account.Id == teacher.Account?.Id);
+                                teacherList.Insert(Math.Max(accountIndex, 0), teacher);
                             }
+                            // The opening amounts are kept under the account the row ends up on.
+                            accountPreviousBalance.AccountId = teacher.Account?.Id ?? Guid.Empty;
                         }
                     }
                 }
@@ -288,8 +281,8 @@ namespace Business.Accounts
             {
                 // Monthly summary mode: it adds one row per account and calendar month, dated the
                 // last day of that month. The row's Balance holds the month's net movement with
-                // the opening debit and credit folded in, and its own amounts are set to zero so
-                // they do not count twice.
+                // the opening debit and credit folded in once (the opening rows are left out of
+                // the sums), and its own amounts are set to zero so they do not count twice.
                 teacherList = teacherList.OrderByDescending(o => o.MovementDate).ToList();
                 List<TeacherVO> GroupByDateTeacher = teacherList
                     .OrderByDescending(x => x.MovementDate) // Ensure ordering is by date in descending order
@@ -298,8 +291,8 @@ namespace Business.Accounts
                     {
                         Id = teacherMonthlyGroup.Key.Id,
                         Account = teacherList.FirstOrDefault(o => o.Account.Id == teacherMonthlyGroup.Key.Id).Account,
-                        LocalCredit = teacherMonthlyGroup.Sum(x => x.LocalCredit) - getAccountPreviousBalance(accountPreviousBalanceList, teacherMonthlyGroup.Key.Id, true),
-                        LocalDebit = teacherMonthlyGroup.Sum(x => x.LocalDebit) - -(getAccountPreviousBalance(accountPreviousBalanceList, teacherMonthlyGroup.Key.Id, false)),
+                        LocalCredit = teacherMonthlyGroup.Where(x => x.MovementType != MovementTypes.CurrentBalance).Sum(x => x.LocalCredit) + getAccountPreviousBalance(accountPreviousBalanceList, teacherMonthlyGroup.Key.Id, true),
+                        LocalDebit = teacherMonthlyGroup.Where(x => x.MovementType != MovementTypes.CurrentBalance).Sum(x => x.LocalDebit) - -(getAccountPreviousBalance(accountPreviousBalanceList, teacherMonthlyGroup.Key.Id, false)),
                         MovementDate = new DateTime(teacherMonthlyGroup.Key.Year, teacherMonthlyGroup.Key.Month, DateTime.DaysInMonth(teacherMonthlyGroup.Key.Year, teacherMonthlyGroup.Key.Month)),
                     })
                     .ToList();
@@ -539,8 +532,8 @@ namespace Business.Accounts
 
         private decimal getAccountPreviousBalance(IList<AccountPreviousBalance> accountPreviousBalanceList, Guid accountId, bool isCredit = false)
         {
-            // An empty list means no opening balances were requested, so zero is returned. When
-            // the list is not empty, First throws if the account has no opening entry.
+            // An empty list means no opening balances were requested, so zero is returned. An
+            // account with no opening entry also gives zero.
             if (accountPreviousBalanceList.Count == 0)
             {
                 return 0;
@@ -548,10 +541,10 @@ namespace Business.Accounts
 
             if (isCredit)
             {
-                return accountPreviousBalanceList.First(x => x.AccountId == accountId).LocalCredit;
+                return accountPreviousBalanceList.Where(x => x.AccountId == accountId).Sum(x => x.LocalCredit);
             }
 
-            return accountPreviousBalanceList.First(x => x.AccountId == accountId).LocalDebit;
+            return accountPreviousBalanceList.Where(x => x.AccountId == accountId).Sum(x => x.LocalDebit);
 
         }
 
@@ -692,12 +685,12 @@ namespace Business.Accounts
                                 // An opening row is added only for cost centres that have
                                 // movements in the period.
                                 if (teacherList.Any(o =>
-                                        o.CostCenter.Id == (Guid)item[2]))
+                                        o.CostCenter != null && o.CostCenter.Id == (Guid)item[2]))
                                 {
                                     TeacherVO teacher = new TeacherVO();
                                     teacher.Id = (Guid)item[2];
                                     teacher.CostCenter = new CostCenterVO();
-                                    teacher.CostCenter = teacherList.FirstOrDefault(o => o.CostCenter.Id == teacher.Id)?.CostCenter;
+                                    teacher.CostCenter = teacherList.FirstOrDefault(o => o.CostCenter != null && o.CostCenter.Id == teacher.Id)?.CostCenter;
                                     if (teacher.CostCenter == null)
                                     {
                                         teacher.CostCenter = await dao.GetEntityById<CostCenterVO>(teacher.Id);
@@ -736,10 +729,10 @@ namespace Business.Accounts
 
                     if (teacherList[index].MovementType == MovementTypes.CurrentBalance)
                     {
-                        // Opening rows add into the running balance rather than replacing it, and
-                        // the result is shown on one side only. Movement rows restart the balance
-                        // at zero whenever the cost centre changes.
-                        balance += teacherList[index].LocalDebit - teacherList[index].LocalCredit;
+                        // Opening rows set the running balance outright, and the result is shown
+                        // on one side only. Movement rows restart the balance at zero whenever
+                        // the cost centre changes.
+                        balance = teacherList[index].LocalDebit - teacherList[index].LocalCredit;
                         teacherList[index].Balance = balance;
                         if (balance > 0)
                         {
@@ -766,6 +759,7 @@ namespace Business.Accounts
                 //End :: Calculate teacher`s Totals balance
             }
 
+            teacherList = teacherList.Where(o => o.CostCenter != null).ToList();
             if (groupByDate)
             {
                 teacherList = teacherList.OrderByDescending(o => o.MovementDate).ToList();
@@ -909,15 +903,15 @@ namespace Business.Accounts
                     {
                         if (currentItem2 is object[] item)
                         {
-                            // An opening row is added only when every fetched movement belongs to
-                            // the same project as the balance row.
-                            if (!teacherList.Any(o =>
-                                    o.Project.Id != (Guid)item[2]))
+                            // An opening row is added only for projects that have movements in
+                            // the period.
+                            if (teacherList.Any(o =>
+                                    o.Project != null && o.Project.Id == (Guid)item[2]))
                             {
                                 TeacherVO teacher = new TeacherVO();
                                 teacher.Id = (Guid)item[2];
                                 teacher.Project = new ProjectVO();
-                                teacher.Project = teacherList.FirstOrDefault(o => o.Project.Id == teacher.Id)?.Project;
+                                teacher.Project = teacherList.FirstOrDefault(o => o.Project != null && o.Project.Id == teacher.Id)?.Project;
                                 if (teacher.Project == null)
                                 {
                                     teacher.Project = await dao.GetEntityById<ProjectVO>(teacher.Id);
@@ -955,7 +949,7 @@ namespace Business.Accounts
 
                 if (teacherList[index].MovementType == MovementTypes.CurrentBalance)
                 {
-                    balance += teacherList[index].LocalDebit - teacherList[index].LocalCredit;
+                    balance = teacherList[index].LocalDebit - teacherList[index].LocalCredit;
                     teacherList[index].Balance = balance;
                     // A project opening row keeps only its balance. Its debit and credit are set
                     // to zero, so the closing sums below do not count them.
