@@ -767,8 +767,8 @@ namespace Business.Accounts
             VoucherPropertiesVO voucherPropertyVO = await _daoVoucherProperty.GetBy(voucherPropertyId);
 
             // A new journal-entry voucher supplies the number, code, follow-ups and 50 blank rows.
-            // The kind and property are then overwritten from the source voucher. The blank rows
-            // are dropped by validation because their amounts are zero.
+            // The kind is then overwritten from the source voucher. The blank rows are dropped by
+            // validation because their amounts are zero.
             VoucherVO clone = await GetNewVoucher(VoucherVO.VoucherKinds.EntryVoucher, voucherPropertyVO);
             clone.BookNumber = voucherOrginal.BookNumber;
             clone.Branch = voucherOrginal.Branch;
@@ -780,7 +780,7 @@ namespace Business.Accounts
             clone.SpecialNumber = voucherOrginal.SpecialNumber;
             clone.VoucherDate = DateTime.Now;
             clone.VoucherKind = voucherOrginal.VoucherKind;
-            clone.VoucherProperty = voucherOrginal.VoucherProperty;
+            clone.VoucherProperty = voucherPropertyVO;
             clone.VoucherStatus = voucherOrginal.VoucherStatus;
             clone.VoucherType = voucherOrginal.VoucherType;
 
@@ -1680,6 +1680,7 @@ namespace Business.Accounts
             voucher.VoucherCheques = voucher.VoucherCheques.Where(o => o.LocalAmount > 0).ToList();
             foreach (VoucherChequeVO voucherCheque in voucher.VoucherCheques)
             {
+                if (voucherCheque?.Vouchers == null) continue;
                 foreach (VoucherVO voucherGenerted in voucherCheque?.Vouchers)
                 {
                     if (voucherGenerted != null)
