@@ -334,7 +334,7 @@ namespace Business.Accounts
                         voucher.VoucherItems[1].InputDebit = voucherCheque.AmountPaid - voucherCheque.Discount;
                         voucher.VoucherItems[1].InputCredit = 0;
 
-                        string codestr = Convert.ToString(row["Debit account code"]);
+                        string codestr = Convert.ToString(row["Credit account code"]);
                         long codeL = Convert.ToInt64(codestr);
 
                         account = accountList.Where(o => o.Code == codeL).FirstOrDefault();
