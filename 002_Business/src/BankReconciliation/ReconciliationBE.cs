@@ -178,9 +178,9 @@ namespace Business.BankReconciliation
                     var teacherDate = Convert.ToDateTime(dataRow["Date"].ToString());
                     var teacherDebit = Convert.ToDecimal(dataRow["Debit"].ToString());
                     // A match needs the same calendar day and the exact amount. The first match
-                    // wins, and an already ticked line can match again, so duplicate bank rows can
-                    // all land on one movement.
-                    var teacher = teacherDebitList.Where(x => x.Teacher.MovementDate.Date == teacherDate.Date && x.Teacher.LocalDebit == teacherDebit).FirstOrDefault();
+                    // wins, and an already ticked line is skipped, so duplicate bank rows each
+                    // need their own movement.
+                    var teacher = teacherDebitList.Where(x => !x.IsReconciled && x.Teacher.MovementDate.Date == teacherDate.Date && x.Teacher.LocalDebit == teacherDebit).FirstOrDefault();
                     if (teacher == null)
                         unFoundRecords.addToNewRecordToExcel(dataRow);
                     else
@@ -194,7 +194,7 @@ namespace Business.BankReconciliation
                 {
                     var teacherDate = Convert.ToDateTime(dataRow["Date"].ToString());
                     var teacherCredit = Convert.ToDecimal(dataRow["Credit"].ToString());
-                    var teacher = teacherCreditList.Where(x => x.Teacher.MovementDate.Date == teacherDate.Date && x.Teacher.LocalCredit == teacherCredit).FirstOrDefault();
+                    var teacher = teacherCreditList.Where(x => !x.IsReconciled && x.Teacher.MovementDate.Date == teacherDate.Date && x.Teacher.LocalCredit == teacherCredit).FirstOrDefault();
                     if (teacher == null)
                         unFoundRecords.addToNewRecordToExcel(dataRow);
                     else
