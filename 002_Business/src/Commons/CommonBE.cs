@@ -585,6 +585,7 @@ namespace Business.Commons
             var mainStore = request.MainStore;
             IList<ItemVO> itemList = new List<ItemVO>();
             var insertedCount = 0;
+            var giftRowsCount = 0;
 
             var orderBE = new OrderBE();
             var itemUnitDAO = new ItemUnitDAO();
@@ -843,6 +844,14 @@ namespace Business.Commons
                         request.IsTaxable,
                         request.InvoiceSettings.ShowSpecialOfferNotification,
                         request.NotifyAsync);
+
+                    while (currentRowHandle < request.OrderItems.Count &&
+                           request.OrderItems[currentRowHandle].Item != null &&
+                           request.OrderItems[currentRowHandle].itemSpecialOfferParent != null)
+                    {
+                        currentRowHandle++;
+                        giftRowsCount++;
+                    }
                 }
             }
 
@@ -856,7 +865,7 @@ namespace Business.Commons
             return new OrderItemInsertResult
             {
                 OrderItems = request.OrderItems,
-                NextRowHandle = request.RowHandle + insertedCount,
+                NextRowHandle = request.RowHandle + insertedCount + giftRowsCount,
                 InsertedItemsCount = insertedCount,
                 LastInsertedItem = itemList.LastOrDefault(),
                 SecondaryUnit = secondaryUnit,
@@ -1132,10 +1141,11 @@ namespace Business.Commons
         {
             if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Every)
             {
-                var dStr = "0";
+                var dStr = string.IsNullOrEmpty(itemCurrent.Discount) ? "0" : itemCurrent.Discount;
                 var percentageString = string.Empty;
-                // A discount like "10%" keeps its percent sign. A plain number, or one that parses
-                // to 0, is cleared to empty. A non-numeric value throws FormatException.
+                // A discount like "10%" keeps its percent sign, and a plain number is kept as is.
+                // An empty one, or one that parses to 0, is cleared to empty. A non-numeric value
+                // throws FormatException.
                 if (itemCurrent.Discount.Contains("%"))
                 {
                     dStr = itemCurrent.Discount.Replace("%", string.Empty);
