@@ -116,9 +116,9 @@ namespace Business.Commons
 
         private void reArrange_AlignVerticalSpace(ref IList<ControlDetailsVO> controlDetailsParameter, int minX, int rangeX)
         {
-            // The band bounds are exclusive, unlike AlignLeft, so a control exactly at the band
-            // start is not moved.
-            IList<ControlDetailsVO> controlDetails = controlDetailsParameter.Where(o => o.IsShow == true && o.LocationX > minX && o.LocationX < rangeX + minX).ToList();
+            // The band bounds are inclusive, as in AlignLeft, so a control exactly at the band
+            // start is moved.
+            IList<ControlDetailsVO> controlDetails = controlDetailsParameter.Where(o => o.IsShow == true && o.LocationX >= minX && o.LocationX <= rangeX + minX).ToList();
             int y = 0;
             if (controlDetails.Count > 0)
             {
