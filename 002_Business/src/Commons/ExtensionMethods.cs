@@ -56,7 +56,7 @@ public static class ExtensionMethods {
     }
 
     public static IList AddEach<TItem>(this IList<TItem> list) {
-        foreach (var item in list) {
+        foreach (var item in list.ToList()) {
             list.Add(item);
         }
         return list.ToList();
@@ -66,9 +66,9 @@ public static class ExtensionMethods {
         try {
             const string pattern = @"^[a-zA-Z0-9._%+-]+@[a-zA-Z0-9.-]+\.[a-zA-Z]{2,4}$";
             Match match = Regex.Match(emailaddress, pattern);
-            return match.Success != true;
+            return match.Success;
         } catch (FormatException) {
-            return true;
+            return false;
         }
     }
 
