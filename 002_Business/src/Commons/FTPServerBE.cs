@@ -40,7 +40,7 @@ namespace Business.Commons
                   
                     
                     // Check if the directory exists on the FTP server
-                    string directoryPath = Path.GetDirectoryName(remotePath);
+                    string directoryPath = Path.GetDirectoryName(remotePath)?.Replace('\\', '/');
 
                     // Create the directory and its subdirectories if they do not exist
                     if (!ftpClient.DirectoryExists(directoryPath))
