@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net.Http;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
@@ -41,10 +42,12 @@ namespace Business.Commons
                 var response = await _httpClient.GetStringAsync(url);
                 var json = JsonNode.Parse(response);
 
-                // The translated text sits in the first element of the first segment of the first
-                // array; only that first segment is read, so longer text split into several
-                // segments returns just its first part.
-                var translated = json?[0]?[0]?[0]?.GetValue<string>();
+                // The translated text sits in the first element of each segment of the first
+                // array; all segments are joined, so longer text split into several segments
+                // is returned whole.
+                var translated = json?[0] is JsonArray segments
+                    ? string.Concat(segments.Select(s => s?[0]?.GetValue<string>()))
+                    : null;
                 if (translated == null)
                 {
                     throw new Exception("Translation not found in API response");
