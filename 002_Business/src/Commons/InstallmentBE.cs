@@ -221,8 +221,8 @@ namespace Business.Commons
             return installmentTemplate;
         }
         /// <summary>
-        /// The template counts as the first entry and the loop runs while i &lt; totalRecords - 1.
-        /// With the default of 10, that gives the template plus 8 more entries, 9 in total.
+        /// The template counts as the first entry and the loop runs while i &lt;= totalRecords - 1.
+        /// With the default of 10, that gives the template plus 9 more entries, 10 in total.
         /// </summary>
         public async Task<IList<InstallmentVO>> GetNewEmptyInstallmentList(AppBaseEntity appBaseEntity, int totalRecords = 10)
         {
@@ -232,7 +232,7 @@ namespace Business.Commons
             --totalRecords;
             string code = installmentTemplate.Code;
             int Number = installmentTemplate.Number;
-            for (int i = 1; i < totalRecords; i++)
+            for (int i = 1; i <= totalRecords; i++)
             {
                 // Every generated entry shares the template's date. Only the code and number
                 // advance.
