@@ -70,7 +70,7 @@ namespace Business.Commons.NgeniusPaymentMachine
                     string status = getStatus(paymentMachine);
                     // Any status other than an idle terminal is returned as the reply, and the
                     // sale is not started while the terminal reports another transaction.
-                    if (!status.Contains("No TXN") & !status.Contains("SYSTEM IDLE"))
+                    if (status == null || (!status.Contains("No TXN") & !status.Contains("SYSTEM IDLE")))
                         return status;
                 }
             }
@@ -95,7 +95,7 @@ namespace Business.Commons.NgeniusPaymentMachine
 
                     // An end-of-day notice from the terminal triggers a Z report, and the report
                     // reply takes the place of the notice as the return value.
-                    if (receivedMessage.Contains("EOD"))
+                    if (receivedMessage != null && receivedMessage.Contains("EOD"))
                         receivedMessage = SendReport(paymentMachine);
                     logMessage = "[" + DateTime.Now.ToString() + "]" + receivedMessage + "\r\n";
                     // The log line always includes the timestamp, so this branch always runs and
@@ -194,10 +194,10 @@ namespace Business.Commons.NgeniusPaymentMachine
             // id that the next call uses to fetch the earlier result.
             invoice.Sourceid =ngeniusTransaction.sourceid;
             ngeniusTransaction.type = "eposSale";
-            ngeniusTransaction.amount = $"{Math.Round(invoice.InvoiceTotalNet, 2)}";
+            ngeniusTransaction.amount = $"{Math.Round(invoice.InvoiceTotalNet, 2):F2}";
             // The amount is sent without separators, so a value rounded to two places becomes an
             // integer count of minor units; 12.50 becomes "1250". A value with no fraction digits,
-            // such as 12, becomes "12" and is not scaled.
+            // such as 12, is formatted as 12.00 and becomes "1200".
             ngeniusTransaction.amount= ngeniusTransaction.amount.Replace(",", "");
             ngeniusTransaction.amount = ngeniusTransaction.amount.Replace(".", "");
 
