@@ -156,6 +156,7 @@ namespace Business.Commons.PDF
                 }
                  
                 wordDoc.Save(true);
+                pdfReader.Close();
                
 
             }
