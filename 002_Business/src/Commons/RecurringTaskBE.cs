@@ -91,6 +91,8 @@ namespace Business.Commons
             else if (task.ScheduleRecurring.Amortization != null)
             {
                 depreciation.Amortization = await daoAmortization.GetById(task.ScheduleRecurring.Amortization.Id);
+                if (depreciation.Amortization == null)
+                    return "Next";
                 // Fully amortized items close the task instead of posting a zero entry.
                 if (depreciation.Amortization.NetAmount <= 0)
                 {
