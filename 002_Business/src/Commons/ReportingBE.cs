@@ -25,7 +25,7 @@ namespace Business.Commons
             // The period starts at midnight EveryNDays days back and runs through today. With
             // EveryNDays = 7, a run on the 10th covers the 3rd to the 10th, which is eight
             // calendar days including both ends.
-            var dateFrom = DateTime.Now.Date.AddDays(-reporting.CronScheduleService.EveryNDays ?? 1);
+            var dateFrom = DateTime.Now.Date.AddDays(-(reporting.CronScheduleService.EveryNDays ?? 1));
             // This is the upper bound for every period-based query below. Using the end of today,
             // rather than the current moment, keeps records later today from being cut off.
             var endDate = DateTime.Now.ToEndOfDay();
