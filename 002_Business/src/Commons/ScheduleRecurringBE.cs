@@ -38,7 +38,8 @@ namespace Business.Commons
             task.TaskNumber = 1;
             task.TaskDate = scheduleRecurring.StartDate;
             task.ScheduleRecurring = scheduleRecurring;
-            remainingTasks.Add(task);
+            if (scheduleRecurring.RecurringTasks.Where(o => o.TaskDate.Date == task.TaskDate.Date).Count() == 0)
+                remainingTasks.Add(task);
 
             var previousDate = task.TaskDate;
 
@@ -56,13 +57,13 @@ namespace Business.Commons
                 {
                    
                     int dayOfWeekNumber = getDayOfWeekNumber(scheduleRecurring);
-                    // The number of days forward to the chosen weekday, scaled by Every. For
+                    // The number of days forward to the chosen weekday; further weeks are added for Every. For
                     // example, with a Monday target (1) and a Wednesday previous date (3), (1 - 3
                     // + 7) % 7 = 5.
                     int daysTillWeek = (dayOfWeekNumber - (int)previousDate.DayOfWeek + 7) % 7;
                     // When the previous date already falls on the target weekday, the step is
                     // whole weeks instead. Sunday maps to 7, and 7 % 7 gives 0 here.
-                    task.TaskDate = (daysTillWeek == 0 ? previousDate.AddDays(7 * scheduleRecurring.Every) : previousDate.AddDays(daysTillWeek * scheduleRecurring.Every));
+                    task.TaskDate = (daysTillWeek == 0 ? previousDate.AddDays(7 * scheduleRecurring.Every) : previousDate.AddDays(daysTillWeek + 7 * (scheduleRecurring.Every - 1)));
                 }
                 else if (scheduleRecurring.Kind == ScheduleRecurringVO.Kinds.MONTHLY)
                 {
@@ -90,9 +91,9 @@ namespace Business.Commons
                 else if (scheduleRecurring.Kind == ScheduleRecurringVO.Kinds.YEARLY)
                 {
                     task.TaskDate = previousDate.AddYears(scheduleRecurring.Every);
-                     // The year comes from the step; the month and day always come from
-                     // YearlyOnDate.
-                     task.TaskDate = new DateTime(task.TaskDate.Year, scheduleRecurring.YearlyOnDate.Month, scheduleRecurring.YearlyOnDate.Day);
+                     // The year comes from the step; the month and day come from
+                     // YearlyOnDate, with the day clamped to the month's length.
+                     task.TaskDate = new DateTime(task.TaskDate.Year, scheduleRecurring.YearlyOnDate.Month, Math.Min(scheduleRecurring.YearlyOnDate.Day, DateTime.DaysInMonth(task.TaskDate.Year, scheduleRecurring.YearlyOnDate.Month)));
                 }
                 // A date that already exists is skipped, but the date sequence still advances from
                 // it on the next line.
