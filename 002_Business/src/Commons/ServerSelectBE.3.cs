@@ -38,10 +38,7 @@ public partial class ServerSelectBE
                 return BinaryConvertion.Deserialize<Data.VO.Other.SettingVO>(await new Data.CustomerSupplierSettingServices().GetByCompany(search.CompanyId));
 
             case "Location":
-                // The result of Get() is discarded and the case breaks to the final return, so
-                // "Location" always yields null.
-                new Business.LocationBE().Get();
-                break;
+                return await new Business.LocationBE().Get();
 
             case "Accounts":
                 return await Data.IndexedObjects.AccountServices.GetNeededSearchObjects(search);
@@ -152,7 +149,7 @@ public partial class ServerSelectBE
             case "Menu":
                 return await Data.IndexedObjects.Online.WebMenuTypeServices.GetNeededSearchObjects(search);
         }
-        // Reached for unknown names and for "Location".
+        // Reached for unknown names.
         return null;
     }
 }
