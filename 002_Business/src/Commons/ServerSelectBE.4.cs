@@ -117,12 +117,12 @@ namespace Business.Commons
                         GetAll(search.Text, AccountVO.NodeTypes.Sub, null, RepresentativeVO.Kinds.All, search.Branch);
 
                 case Data.VO.Commons.SearchKinds.CustomersByBranch:
-                    // This case passes Kinds.Supplier even though its name and variable say
-                    // customers, and it is otherwise identical to the balance query without the
+                    // This case passes Kinds.Customer, as its name and variable say, and it is
+                    // otherwise identical to the balance query without the
                     // balance step.
                     var customers1 = await new CustomerSupplierBE().
                         GetCustomerSupplierListBy(search.Text, search.Account == null ? Guid.Empty : search.Account.Id,
-                        CustomerSupplierVO.Kinds.Supplier, CustomerSupplierVO.NodeTypes.Account, true, null, null,
+                        CustomerSupplierVO.Kinds.Customer, CustomerSupplierVO.NodeTypes.Account, true, null, null,
                                                null, null, null, null, false);
 
                     return customers1;
