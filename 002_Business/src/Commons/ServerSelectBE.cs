@@ -246,9 +246,9 @@ public partial class ServerSelectBE
                 {
                     #region EmployeeVO
 
-                    // GetEmployeeByFilter is used only when the filter is exactly Active and also
-                    // has a Resigned flag set; every other filter goes to GetEmployeeBy.
-                    if (filter != (ItemVO.Filters)HRCommon.EmployeeFilters.Active || filter.HasAnyFlag((ItemVO.Filters)HRCommon.EmployeeFilters.Resigned) == false)
+                    // GetEmployeeByFilter is used when the filter is exactly Active or has a
+                    // Resigned flag set; every other filter goes to GetEmployeeBy.
+                    if (filter != (ItemVO.Filters)HRCommon.EmployeeFilters.Active && filter.HasAnyFlag((ItemVO.Filters)HRCommon.EmployeeFilters.Resigned) == false)
                     {
                         var returnedList = await new EmployeeBE().GetEmployeeBy(searchText,
                             excludedIds: ids,
