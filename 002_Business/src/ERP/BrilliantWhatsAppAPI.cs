@@ -353,7 +353,8 @@ public sealed class BrilliantWhatsAppAPI
     {
         if (!IsInitialized)
         {
-            throw new InvalidOperationException("BrilliantWhatsAppAPI is not initialized. Call Initialize() first.");
+            OnError?.Invoke("BrilliantWhatsAppAPI is not initialized. Call Initialize() first.");
+            return;
         }
         try
         {
