@@ -118,6 +118,7 @@ namespace Business.FixedAsset
 
         public async Task<string> Persist(AmortizationVO amort)
         {
+            voucher = new VoucherVO();
             await PrePersist(amort);
             return await _dao.MergeAsync(amort);
         }
@@ -181,13 +182,13 @@ namespace Business.FixedAsset
                     if (amort.NetAmount > 0)
                     {
 
-                        if (amort.Depreciations.Count == 1 && amort.Depreciations[0].Id == Guid.Empty)
+                        if (amort.Depreciations.Count == 1 && amort.Depreciations[0].Id == Guid.Empty && amort.DepreciationDays != 0)
                         {
                             // A single unsaved entry has already lowered NetAmount and raised
                             // PreviousdepreciatedAmount, so it is added back on both sides.
                             // Example: net 900, entry 100, previous 300, 100 days gives
-                            // (900+100-(300-100))/100 = 8. This branch runs before the zero-days
-                            // check.
+                            // (900+100-(300-100))/100 = 8. This branch is skipped when there are
+                            // zero days.
                             amort.DepreciationPerDay = (amort.NetAmount + amort.Depreciations[0].DepreciationAmount - (amort.PreviousdepreciatedAmount - amort.Depreciations[0].DepreciationAmount)) / amort.DepreciationDays;
 
                             return amort.DepreciationPerDay;
