@@ -119,7 +119,7 @@ namespace Business.FixedAsset
         public async Task<string> Persist(AmortizationVO amort)
         {
             voucher = new VoucherVO();
-            await PrePersist(amort);
+            await PrePersist(amort, amort.Branch);
             return await _dao.MergeAsync(amort);
         }
         public async Task<string> Merge(AmortizationVO amort)

@@ -301,7 +301,7 @@ namespace Business.FixedAsset
                 // voucher.
                 if (!dep.IsPreviousDepreciation && dep.Id == Guid.Empty && dep.DepreciationAmount > 0)
                 {
-                    await createDepreciationVoucher(dep, true);
+                    await createDepreciationVoucher(dep, true, fixedAsset.Branch);
                 }
 
             }
