@@ -370,6 +370,11 @@ namespace Business.HR.Attendance {
                             bool isMovedShift = false;
                             if (log.ShiftLogIn.HasValue) {
                                 newDate = record.Date.Value.Date + log.ShiftLogIn.Value;
+                                // When the shift ends on the record's own date, a later time was
+                                // stamped on the previous evening and already belongs to this record.
+                                if (ShiftToDate.Date == record.Date.Value.Date && newDate > ShiftToDate) {
+                                    newDate = newDate.Value.AddDays(-1);
+                                }
                                 if (newDate > ShiftToDate) {
                                     next.ShiftLogIn = newDate.Value.TimeOfDay;
                                 attendanceRecords[recordIndex].ShiftList[logIndex].ShiftLogIn = null;
@@ -379,6 +384,9 @@ namespace Business.HR.Attendance {
 
                             if (log.ShiftLogOut.HasValue) {
                                 var gretterValue = record.Date.Value.Date + log.ShiftLogOut.Value;
+                                if (ShiftToDate.Date == record.Date.Value.Date && gretterValue > ShiftToDate) {
+                                    gretterValue = gretterValue.AddDays(-1);
+                                }
                                 // A logout earlier than the login on the same record is taken to
                                 // be on the following day.
                                 if (newDate.HasValue && gretterValue < newDate) {
