@@ -243,11 +243,11 @@ namespace Business.HR.Attendance
 
                     if (i > 0)
                     {
-                        // For every slot after the first, this looks at all other slots by Id and
-                        // throws if one starts at or after this slot's end, or ends at or after
-                        // this slot's start.
-                        if (attendanceDay.AttendanceTimes.Any(o => attendanceTime.LogOut <= o.LogIn && o.Id != attendanceTime.Id)
-                                    || attendanceDay.AttendanceTimes.Any(o => attendanceTime.LogIn <= o.LogOut && o.Id != attendanceTime.Id))
+                        // For every slot after the first, this looks at every other slot and
+                        // throws if one starts before this slot's end and ends after this slot's
+                        // start.
+                        if (attendanceDay.AttendanceTimes.Any(o => !ReferenceEquals(o, attendanceTime)
+                                    && o.LogIn < attendanceTime.LogOut && attendanceTime.LogIn < o.LogOut))
                         {
                             throw new BEException(attendanceYear.Code, BEException.MessageNumber.TimeInOutClashes);
                         }
