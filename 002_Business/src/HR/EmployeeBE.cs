@@ -74,6 +74,7 @@ namespace Business.HR
                 catch (Exception ex)
                 {
                     CurrentLogger.Instance.Error(ex, "Failed to delete cost center for employee " + employee?.Code);
+                    throw;
                 }
             }
             return await dao.DeleteAsync(employee);
@@ -270,7 +271,7 @@ namespace Business.HR
                 throw new BEException("Name", BEException.MessageNumber.FieldIsNull);
             if (employee.Contact != null && !string.IsNullOrEmpty(employee.Contact.Email))
             {
-                if (employee.Contact.Email.IsEmailAddressValid())
+                if (!employee.Contact.Email.IsEmailAddressValid())
                 {
                     throw new BEException(employee.Number.ToString(), BEException.MessageNumber.InValidEmailAddress);
                 }
