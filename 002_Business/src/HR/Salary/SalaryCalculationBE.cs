@@ -334,8 +334,8 @@ namespace Business.HR.Salary
                 };
 				
                 // The once-off columns are read only when the first one is not null. When it is
-                // null, index does not advance, and the element-item loop below starts at that
-                // same null column and reads nothing.
+                // null, the query gives that single null column, which index skips, so the
+                // element-item loop below starts at its own columns.
                 if (row[index] != null)
                 {
                     salaryCalcEmployee.SalaryOnceOffItems.Add(new SalaryOnceOffItemVO
@@ -349,6 +349,10 @@ namespace Business.HR.Salary
                             EnglishName = Convert.ToString(row[index++]),
                         }
                     });
+                }
+                else
+                {
+                    index++;
                 }
 
                 // Fetch SalaryCalculatedElementItems
@@ -502,9 +506,8 @@ namespace Business.HR.Salary
                 employeeIds = await daoEmployee.GetAllEmployeeIds();
             }
 
-            // The extra ids are appended without removing duplicates, so an employee already in
-            // the selection is processed twice.
-            employeeIds.AddRange(employeeIds_Include);
+            // The extra ids are merged into the selection so that each employee is processed once.
+            employeeIds = employeeIds.Union(employeeIds_Include).ToList();
 
             // An empty selection throws here, before any element or once-off lookup.
             if (employeeIds.Count == 0)
@@ -631,7 +634,7 @@ namespace Business.HR.Salary
             (int vacationDays, string vacationDaysExplanation) = await new Data.DAO.HR.Vacation.VacationOrderDAO().GetVacationBy(employeeId, salaryMonth);
 
             // Vacation days are subtracted before the mid-month adjustment. The adjustment below
-            // therefore starts from days already reduced by vacation, and previousDays absorbs the
+            // therefore starts from days already reduced by vacation, and previousDays excludes the
             // vacation days.
             currentDays -= vacationDays;
 
@@ -645,7 +648,7 @@ namespace Business.HR.Salary
                     // its start date count for it. Example: 30 days, no vacation, element dated
                     // the 11th gives 30 - 11 + 1 = 20 current days and 30 - 20 = 10 previous days.
                     currentDays = currentDays - employeeSalaryElement.ElementDate.Day + 1;
-                    previousDays = currentMonthDays - currentDays;
+                    previousDays = currentMonthDays - currentDays - vacationDays;
                     // The previous inactive element's items are merged into this element, so the
                     // loop below prices them over previousDays. Without this the days before the
                     // change date would go unpaid.
@@ -717,6 +720,8 @@ namespace Business.HR.Salary
         /// </summary>
         public async Task<string> createSalaryEntryVoucher(SalaryCalculationVO salaryCalculation)
         {
+            // A calculation that fails validation stops here, before its voucher is built and saved.
+            await validate(salaryCalculation);
             Accounts.VoucherBE voucherBE = new Accounts.VoucherBE();
             if (salaryCalculation.EntryVoucher == null)
             {
@@ -765,8 +770,7 @@ namespace Business.HR.Salary
             // IsCascadeSave is set so that the voucher items are saved along with the voucher.
             salaryCalculation.EntryVoucher.IsCascadeSave = true;
             await voucherBE.PersistVoucher(salaryCalculation.EntryVoucher);
-            // Persist runs validate again, so a calculation that fails validation still has its
-            // voucher saved by the call above.
+            // Persist runs validate again before the calculation is saved.
             return await Persist(salaryCalculation);
         }
 
