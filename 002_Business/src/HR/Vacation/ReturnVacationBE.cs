@@ -137,7 +137,7 @@ public class ReturnVacationBE
     public async Task<string> Delete(ReturnVacationVO returnVacation)
     {
         returnVacation.VacationOrder.ReturnDate = null;
-        returnVacation.VacationOrder.Note = null;
+        returnVacation.VacationOrder.ReturnNote = null;
         await _dao.MergeAsync(returnVacation);
         return await _dao.DeleteAsync(returnVacation);
     }
