@@ -38,13 +38,12 @@ namespace Business.HR.Vacation
                 throw new BEException("\n Employee", BEException.MessageNumber.FieldIsNull);
             }
 
-            // Both checks pass Code as the value; the second differs only in the field name it
-            // checks against.
+            // Each check passes the value of the field it checks against.
             if (await _dao.IsCodeExist(vacationEmployee.GetType(), vacationEmployee.Id, vacationEmployee.Code, "Code"))
             {
                 throw new BEException(vacationEmployee.Code, BEException.MessageNumber.CodeExist);
             }
-            if (await _dao.IsCodeExist(vacationEmployee.GetType(), vacationEmployee.Id, vacationEmployee.Code, "Number"))
+            if (await _dao.IsCodeExist(vacationEmployee.GetType(), vacationEmployee.Id, vacationEmployee.Number.ToString(), "Number"))
             {
                 throw new BEException(vacationEmployee.Number.ToString(), BEException.MessageNumber.NumerExist);
             }
