@@ -135,7 +135,7 @@ namespace Business.HR.Vacation
             {
                 throw new BEException(vacationOrder.Code, BEException.MessageNumber.CodeExist);
             }
-            if (await _dao.IsCodeExist(vacationOrder.GetType(), vacationOrder.Id, vacationOrder.Code, "Number"))
+            if (await _dao.IsCodeExist(vacationOrder.GetType(), vacationOrder.Id, vacationOrder.Number.ToString(), "Number"))
             {
                 throw new BEException(vacationOrder.Number.ToString(), BEException.MessageNumber.NumerExist);
             }
