@@ -81,8 +81,8 @@ namespace Business.HR.Vacation
                 throw new BEException("Employee", BEException.MessageNumber.FieldIsNull);
             }
 
-            // Only zero is rejected here; a negative number of days passes this check.
-            if (vacationRedemption.VacationDays == 0)
+            // Zero and negative numbers of days are rejected here.
+            if (vacationRedemption.VacationDays <= 0)
             {
                 throw new BEException($"VacationDays {vacationRedemption.VacationDays}", BEException.MessageNumber.MustBeGreaterThanZero);
             }
