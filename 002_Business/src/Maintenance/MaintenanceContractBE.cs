@@ -68,7 +68,11 @@ namespace Business.Maintenance
         async public Task<MaintenanceContractVO> getFirst(Guid maintenanceContractPropertyId)
         {
             MaintenanceContractVO maintenanceContract = await _dao.getFirst(maintenanceContractPropertyId);
-            // Unlike getLast, there is no null check, so a missing contract fails here.
+            // Like getLast, a missing contract gives null.
+            if (maintenanceContract == null)
+            {
+                return null;
+            }
             await OrderRequestAddNewRow(maintenanceContract, maintenanceContract.MaintenanceContractProperty.RequestProperty);
             return maintenanceContract;
         }
