@@ -228,7 +228,7 @@ public class MaintenanceJobBE
             // The invoice is read back by code so its items carry the Ids assigned on save.
             // setInvoiceItem_maintenanceStageItem needs those Ids to swap in the stored rows.
             invoiceCustomer = await new Data.DAO.Store.InvoiceDAO().GetInvoiceByCode(invoiceCustomer.Code, invoiceCustomer.InvoiceProperty);
-            setInvoiceItem_maintenanceStageItem(invoiceCustomer, maintenanceJob);
+            setInvoiceItem_maintenanceStageItem(invoiceCustomer, maintenanceJob, false);
             MaintenanceJobInvoiceVO maintenanceJobInvoice = new ();
             maintenanceJobInvoice.Invoice = invoiceCustomer;
             maintenanceJobInvoice.MaintenanceJob = maintenanceJob;
@@ -260,6 +260,7 @@ public class MaintenanceJobBE
             invoiceInsurance.Note = invoiceNote;
             await invoiceBE.Persist(invoiceInsurance, isAutoSave: true);
             invoiceInsurance = await new Data.DAO.Store.InvoiceDAO().GetInvoiceByCode(invoiceInsurance.Code, invoiceInsurance.InvoiceProperty);
+            setInvoiceItem_maintenanceStageItem(invoiceInsurance, maintenanceJob, true);
 
             MaintenanceJobInvoiceVO maintenanceJobInvoice = new ();
             maintenanceJobInvoice.Invoice = invoiceInsurance;
@@ -283,19 +284,20 @@ public class MaintenanceJobBE
     }
 
     /// <summary>
-    /// This replaces each unsaved invoice item on a stage item with the saved customer-invoice item
-    /// that has the same item, price, quantity and store. Two identical lines would both match the
-    /// first saved row. Insurance items are not relinked here.
+    /// This replaces each unsaved invoice item on a stage item with the saved item of the invoice
+    /// (the insurance invoice for insurance items, else the customer invoice) that has the same
+    /// item, price, quantity and store. Two identical lines would both match the first saved row.
     /// </summary>
-    void setInvoiceItem_maintenanceStageItem(InvoiceVO invoiceCustomer, MaintenanceJobVO maintenanceJob)
+    void setInvoiceItem_maintenanceStageItem(InvoiceVO invoice, MaintenanceJobVO maintenanceJob, bool isInsurance)
     {
         foreach (MaintenanceJobDetailsVO msItem in maintenanceJob.MaintenanceJobDetails)
         {
             foreach (var stageItem in msItem.MaintenanceJobStage.MaintenanceStageItems)
             {
-                if (stageItem.InvoiceItem != null && stageItem.InvoiceItem.Id == Guid.Empty)
+                if (stageItem.InvoiceItem != null && stageItem.InvoiceItem.Id == Guid.Empty
+                    && (stageItem.PaymentKind == MaintenanceStageItemVO.PaymentKinds.Insurance) == isInsurance)
                 {
-                    stageItem.InvoiceItem = invoiceCustomer.InvoiceItems.FirstOrDefault(o =>
+                    stageItem.InvoiceItem = invoice.InvoiceItems.FirstOrDefault(o =>
                     o.Item.Id == stageItem.Item.Id
                     && o.ItemPrice == stageItem.ItemPrice
                     && o.Quantity == stageItem.Quantity
