@@ -65,7 +65,7 @@ namespace Business.Maintenance
                 maintenanceModule_Source.ModuleItems = new List<MaintenanceModuleItemVO>();
 
             if (maintenanceModule_Source != null && maintenanceModule_Source.Id != maintenanceModule_Item.Id &&
-                !maintenanceModule_Source.ModuleItems.Any(o => o.Id == maintenanceModule_Item.Id))
+                !maintenanceModule_Source.ModuleItems.Any(o => o.MaintenanceModuleItem?.Id == maintenanceModule_Item.Id))
             {
                 MaintenanceModuleItemVO maintenanceModuleItem = new MaintenanceModuleItemVO();
                 maintenanceModuleItem.MaintenanceModuleMain = maintenanceModule_Source;
