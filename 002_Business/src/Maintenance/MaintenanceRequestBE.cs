@@ -125,8 +125,8 @@ namespace Business.Maintenance
 
         /// <summary>
         /// Gives back each request kind's quantity to every contract kind with the same kind id. It
-        /// does nothing when there is no contract or no contract kinds. Rows are not checked for
-        /// HasDeductedQuantity, so a quantity that was never deducted is still subtracted.
+        /// does nothing when there is no contract or no contract kinds. Only rows marked
+        /// HasDeductedQuantity are given back, so a quantity that was never deducted is not subtracted.
         /// </summary>
         private void RequestReverse(MaintenanceRequestVO maintenanceRequest)
         {
@@ -137,14 +137,13 @@ namespace Business.Maintenance
 
             foreach(MaintenanceRequestKindVO maintenanceRequestKind in maintenanceRequest.RequestKinds)
             {
-                if(maintenanceRequestKind.MaintenanceKind == null)
+                if(maintenanceRequestKind.MaintenanceKind == null || !maintenanceRequestKind.HasDeductedQuantity)
                 {
                     continue;
                 }
 
-                // The Any test reads o.MaintenanceKind.Id without a null check, so a contract kind
-                // with no kind throws here even though the next filter allows for it.
-                if (maintenanceRequest.MaintenanceContract.ContractKinds.Any(o => o.MaintenanceKind.Id == maintenanceRequestKind.MaintenanceKind.Id))
+                // The Any test skips contract kinds with no kind, as the next filter does.
+                if (maintenanceRequest.MaintenanceContract.ContractKinds.Any(o => o.MaintenanceKind != null && o.MaintenanceKind.Id == maintenanceRequestKind.MaintenanceKind.Id))
                 {
                     // Each parallel body writes a different contract kind, so no two threads
                     // update the same QuantityDelivered.
@@ -169,9 +168,8 @@ namespace Business.Maintenance
 
         /// <summary>
         /// Charges the contract only when the request status is Approval. Rows already marked
-        /// HasDeductedQuantity are removed from RequestKinds before the charge, so a request saved
-        /// again after approval is not charged twice, but those rows also drop out of what is
-        /// merged.
+        /// HasDeductedQuantity are skipped during the charge, so a request saved again after
+        /// approval is not charged twice, and those rows stay in what is merged.
         /// </summary>
         private void maintenanceRequest_Contract(MaintenanceRequestVO maintenanceRequest)
         {
@@ -180,9 +178,7 @@ namespace Business.Maintenance
                 return;
             }
 
-            maintenanceRequest.RequestKinds = maintenanceRequest.RequestKinds.Where(o => !o.HasDeductedQuantity).ToList();
-
-            foreach (MaintenanceRequestKindVO maintenanceRequestKind in maintenanceRequest.RequestKinds)
+            foreach (MaintenanceRequestKindVO maintenanceRequestKind in maintenanceRequest.RequestKinds.Where(o => !o.HasDeductedQuantity).ToList())
             {
                 if (maintenanceRequestKind.MaintenanceKind == null)
                 {
@@ -191,12 +187,11 @@ namespace Business.Maintenance
 
                 foreach (MaintenanceContractKindVO maintenanceContractKind in maintenanceRequest.MaintenanceContract.ContractKinds.Where(o => o.MaintenanceKind != null && o.MaintenanceKind.Id == maintenanceRequestKind.MaintenanceKind.Id).ToList())
                 {
-                    // The first contract kind with nothing left ends the whole charge with return,
-                    // not continue, so later kinds are left uncharged and the save still goes
-                    // ahead.
+                    // A contract kind with nothing left is skipped, and the remaining kinds are
+                    // still charged.
                     if (maintenanceContractKind.QuantityLeft == 0)
                     {
-                        return;
+                        continue;
                     }
 
                     // The full requested quantity is added even when it exceeds QuantityLeft; only
