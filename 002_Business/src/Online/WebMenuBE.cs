@@ -1472,9 +1472,9 @@ namespace Business.Online
             {
                 if (OnlineUserSessionManager.CurrentOnlineUser?.UserKind != null)
                 {
-                    // Only rights flagged IsShow whose menu entry is Visible count. An empty
-                    // result here means the user has no stored rights, not that every entry is
-                    // hidden.
+                    // Only rights flagged IsShow whose menu entry is Visible count. The fallbacks
+                    // below apply only when the user has no stored rights at all.
+                    bool hasStoredRights = OnlineUserSessionManager.CurrentOnlineUser.OnlineUserWebMenuList.Any();
                     webMenuList = OnlineUserSessionManager.CurrentOnlineUser.OnlineUserWebMenuList
                         .Where(x => x.IsShow && x.WebMenu.Visible)
                         .Select(x => x.WebMenu)
@@ -1486,7 +1486,7 @@ namespace Business.Online
                     {
                         // An employee with no stored rights falls back to the full non-public
                         // menu.
-                        if (webMenuList.Count == 0)
+                        if (!hasStoredRights)
                         {
                             // The second argument is false, so this fetch is not limited to
                             // public-only entries.
@@ -1508,7 +1508,7 @@ namespace Business.Online
                     {
                         // Non-employee kinds with no stored rights get only the routes their kind
                         // allows.
-                        if (webMenuList.Count == 0)
+                        if (!hasStoredRights)
                         {
                             var kinds = OnlineUserSessionManager.CurrentOnlineUser?.UserKind;
                             // The routes allowed for this kind limit what the DAO returns.
