@@ -90,8 +90,8 @@ namespace Business.School
                 throw new BEException(bus.Code, BEException.MessageNumber.CodeExist);
             }
 
-            // This second call still passes bus.Code, with "Number" as the column name.
-            if (await _dao.IsCodeExist(bus.GetType(), bus.Id, bus.Code, "Number"))
+            // This second call passes bus.Number, with "Number" as the column name.
+            if (await _dao.IsCodeExist(bus.GetType(), bus.Id, $"{bus.Number}", "Number"))
             {
                 throw new BEException($"{bus.Number}", BEException.MessageNumber.NumerExist);
 

@@ -182,11 +182,10 @@ namespace Business.School
         {
             if (enrollment.Student == null)
                 throw new BEException("Please select a Student", BEException.MessageNumber.FieldIsNull);
-            // Both uniqueness checks pass the code; the second compares it against the Number
-            // field.
+            // Each uniqueness check passes the value of the field it compares against.
             if (await QueryExtension.IsCodeExist(_dao, enrollment.GetType(), enrollment.Id, enrollment.Code, "Code", ""))
                 throw new BEException(enrollment.Code, BEException.MessageNumber.CodeExist);
-            if (await QueryExtension.IsCodeExist(_dao, enrollment.GetType(), enrollment.Id, enrollment.Code, "Number", ""))
+            if (await QueryExtension.IsCodeExist(_dao, enrollment.GetType(), enrollment.Id, enrollment.Number.ToString(), "Number", ""))
                 throw new BEException(enrollment.Number.ToString(), BEException.MessageNumber.NumerExist);
             // Any subscription other than No requires a bus.
             if (enrollment.BusSubscription != EnrollmentManagementVO.BusSubscriptions.No && enrollment.Bus == null)

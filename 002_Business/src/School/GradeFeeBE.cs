@@ -68,7 +68,7 @@ namespace Business.School
             //Code Validated
             if (await QueryExtension.IsCodeExist(_dao, gradeFee.GetType(), gradeFee.Id, gradeFee.Code, "Code", $"AND entity.Kind = '{gradeFee.Kind}'"))
                 throw new BEException(gradeFee.Code, BEException.MessageNumber.CodeExist);
-            if (await QueryExtension.IsCodeExist(_dao, gradeFee.GetType(), gradeFee.Id, gradeFee.Code, "Number", $"AND entity.Kind = '{gradeFee.Kind}'"))
+            if (await QueryExtension.IsCodeExist(_dao, gradeFee.GetType(), gradeFee.Id, gradeFee.Number.ToString(), "Number", $"AND entity.Kind = '{gradeFee.Kind}'"))
                 throw new BEException(gradeFee.Number.ToString(), BEException.MessageNumber.NumerExist);
             if (await QueryExtension.IsNameExist<GradeFeeVO>(_dao, gradeFee, "", ""))
                 throw new BEException(gradeFee.NameDisplay ?? "", BEException.MessageNumber.NameIsExist);
