@@ -161,9 +161,9 @@ namespace Business.School
             {
                 Guid guardianId = enrollment.Guardian.Id;
 
-                // The list is reloaded from storage only when it is not null; a null list reaches
-                // the Count check below and throws.
-                if (enrollment.Student.Representatives != null)
+                // The list is loaded from storage only when it is null, so links already in memory
+                // are kept.
+                if (enrollment.Student.Representatives == null)
                     enrollment.Student.Representatives = await new RepresentativeDAO().getCustSuppRepresentative(enrollment.Student);
 
                 if (enrollment.Student.Representatives.Count == 0
