@@ -37,6 +37,10 @@ namespace Business.Settings
             {
                 invoiceSettings.LoyaltyPointSettings = new List<LoyaltyPointSettingVO>();
             }
+            if (invoiceSettings == null)
+            {
+                return invoiceSettings;
+            }
             var classificationDao = new ClassificationDAO();
             var allClassification = await classificationDao.GetAllBy();
             LoyaltyPointSettingVO loyaltyPointSetting;
