@@ -48,7 +48,7 @@ namespace Business.Settings
            /// The DAO result is a list of result sets with fixed positions: 0 vouchers, 1 invoices,
            /// 2 orders, 3 voucher cheques. Each row is an object array read left to right by a
            /// running index, so the column order here must match the query exactly. Any exception
-           /// while mapping returns the rows mapped so far instead of failing.
+           /// while mapping is passed on to the caller.
            /// </summary>
            public IList<TransactionVO> convertSearchTransaction(IList list,bool isVoucher ,bool isInvoice,bool isOrder)
         {
@@ -224,7 +224,7 @@ namespace Business.Settings
                 }
                 return voList;
             }
-            catch (Exception ex) { return voList; }
+            catch (Exception) { throw; }
         }
     
         /// <summary>

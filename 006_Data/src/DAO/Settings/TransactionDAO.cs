@@ -199,8 +199,7 @@ namespace Data.DAO.Settings
         private async Task<IList<TransactionVO>> convertToTransaction(IList list)
         {
             IList<TransactionVO> result = new List<TransactionVO>();
-            // Any cast or parse failure ends the mapping. The rows already added are returned and
-            // no error reaches the caller.
+            // Any cast or parse failure ends the mapping and is passed on to the caller.
             try
             {
                 // Each row is an object[] because the HQL selects scalar columns, not entities.
@@ -337,7 +336,7 @@ namespace Data.DAO.Settings
             }
             catch (Exception)
             {
-                return result;
+                throw;
             }
         }
 
