@@ -150,12 +150,12 @@ namespace Business.Store
          {
           var floorPlans = await new FloorPlanDAO().GetFloorPlan_Tables();
 
-          // The lambda is async, so the property name may not yet be set when the list is
+          // Each property name is awaited in turn, so all are set before the list is
           // returned.
-          floorPlans.Modify( x => !string.IsNullOrEmpty(x.PropertyFormID) && x.PropertyID != null && x.PropertyID != Guid.Empty ,async x =>
+          foreach (var fp in floorPlans.Where(x => !string.IsNullOrEmpty(x.PropertyFormID) && x.PropertyID != null && x.PropertyID != Guid.Empty))
           {
-              x.PropertyName = await new FloorPlanDAO().GetPropertyFormNameBy(x.PropertyID, x.PropertType);
-          });
+              fp.PropertyName = await new FloorPlanDAO().GetPropertyFormNameBy(fp.PropertyID, fp.PropertType);
+          }
 
           return floorPlans;
          }
