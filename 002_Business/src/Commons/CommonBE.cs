@@ -780,7 +780,7 @@ namespace Business.Commons
                             // multiplication.
                             var priceCode = code.Substring(itemCurrent1.PriceDigitStart - 1, itemCurrent1.PriceDigits);
                             priceCode = priceCode.Insert(priceCode.Length - itemCurrent1.PriceDecimal, ".");
-                            itemPrice = Convert.ToDecimal(priceCode);
+                            itemPrice = Convert.ToDecimal(priceCode, System.Globalization.CultureInfo.InvariantCulture);
                             itemPrice = itemCurrent1.PriceDivision != 0 ? itemPrice / itemCurrent1.PriceDivision : itemPrice;
                             itemPrice = itemCurrent1.PriceMultiplication != 0 ? itemPrice * itemCurrent1.PriceMultiplication : itemPrice;
                         }
@@ -791,7 +791,7 @@ namespace Business.Commons
                             // Quantity is read the same way: with QuantityDigits 5 and
                             // QuantityDecimal 3, digits "01500" become "01.500", which is 1.5,
                             // before the optional division and multiplication.
-                            itemQuantity = Convert.ToDecimal(quantityCode.Insert(quantityCode.Length - itemCurrent1.QuantityDecimal, "."));
+                            itemQuantity = Convert.ToDecimal(quantityCode.Insert(quantityCode.Length - itemCurrent1.QuantityDecimal, "."), System.Globalization.CultureInfo.InvariantCulture);
                             itemQuantity = itemCurrent1.QuantityDivision != 0 ? itemQuantity / itemCurrent1.QuantityDivision : itemQuantity;
                             itemQuantity = itemCurrent1.QuantityMultiplication != 0 ? itemQuantity * itemCurrent1.QuantityMultiplication : itemQuantity;
                         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Globalization;
 
 using Data;
 using NHibernate;
@@ -42,7 +43,7 @@ namespace Business.Store
                     {
                         var itemCode = code.Substring(item.PriceDigitStart - 1, item.PriceDigits);
                         itemCode = itemCode.Insert(itemCode.Length - item.PriceDecimal, ".");
-                        price = Convert.ToDecimal(itemCode);
+                        price = Convert.ToDecimal(itemCode, CultureInfo.InvariantCulture);
                         price = item.PriceDivision != 0 ? price / item.PriceDivision : price;
                         price = item.PriceMultiplication != 0 ? price * item.PriceMultiplication : price;
                     }
@@ -50,7 +51,7 @@ namespace Business.Store
                     {
                         var itemCode = code.Substring(item.QuantityDigitStart - 1, item.QuantityDigits);
                         itemCode = itemCode.Insert(itemCode.Length - item.QuantityDecimal, ".");
-                        quantity = Convert.ToDecimal(itemCode);
+                        quantity = Convert.ToDecimal(itemCode, CultureInfo.InvariantCulture);
                         quantity = item.QuantityDivision != 0 ? quantity / item.QuantityDivision : quantity;
                         quantity = item.QuantityMultiplication != 0 ? quantity * item.QuantityMultiplication : quantity;
                     }

@@ -1238,7 +1238,7 @@ namespace Business.Store
                     // Inserts a decimal point PriceDecimal digits from the right. For example, the
                     // digits "01250" with PriceDecimal 2 become "012.50", which parses to 12.50.
                     barcodePrice = barcodePrice.Insert(barcodePrice.Length - itemCurrent.PriceDecimal, ".");
-                    itemPrice = Convert.ToDecimal(barcodePrice);
+                    itemPrice = Convert.ToDecimal(barcodePrice, System.Globalization.CultureInfo.InvariantCulture);
                     // Division is applied before multiplication, and either step is skipped when
                     // its factor is zero. With a price of 12.50, PriceDivision 10 and
                     // PriceMultiplication 0, the result is 1.25.
@@ -1252,7 +1252,7 @@ namespace Business.Store
                     // Works the same way as the price: the digits "01500" with QuantityDecimal 3
                     // become "01.500", which parses to 1.5.
                     barcodeQuantity = barcodeQuantity.Insert(barcodeQuantity.Length - itemCurrent.QuantityDecimal, ".");
-                    itemQuantity = Convert.ToDecimal(barcodeQuantity);
+                    itemQuantity = Convert.ToDecimal(barcodeQuantity, System.Globalization.CultureInfo.InvariantCulture);
                     itemQuantity = itemCurrent.QuantityDivision != 0 ? itemQuantity / itemCurrent.QuantityDivision : itemQuantity;
                     itemQuantity = itemCurrent.QuantityMultiplication != 0 ? itemQuantity * itemCurrent.QuantityMultiplication : itemQuantity;
                 }
