@@ -374,7 +374,7 @@ namespace Business.Store
                 throw new BEException("", BEException.MessageNumber.UnitIsNull);
             }
 
-            if (invoice.Kind == Kinds.Packing && invoice.Kind == Kinds.Production && invoice.AccountCredit == null)
+            if ((invoice.Kind == Kinds.Packing || invoice.Kind == Kinds.Production) && invoice.AccountCredit == null)
             {
                 throw new BEException("", BEException.MessageNumber.AccountCreditIsNull);
             }
