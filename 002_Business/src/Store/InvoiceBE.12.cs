@@ -276,6 +276,8 @@ namespace Business.Store
 
                 Data.VO.Store.ItemExpiryDateOutDetailVO itemExpiryDateOutDetail = null;
                 invoiceItem.ItemExpiryDateOut.InvoiceItem = invoiceItem;
+                var remainingQuantity = invoiceItem.Quantity * (await getConversionRate(invoiceItem));
+                var batchesLeft = itemExpiryDateInList.Count();
 
                 foreach (var itemExpiryDateInSource in itemExpiryDateInList)
                 {
@@ -284,9 +286,12 @@ namespace Business.Store
                     itemExpiryDateOutDetail.ItemExpiryDateOut = invoiceItem.ItemExpiryDateOut;
                     itemExpiryDateOutDetail.InvoiceItemSource = itemExpiryDateInSource.InvoiceItem;
 
-                    // Each selected batch is charged the full row quantity in main units, which is
-                    // the quantity times the unit's conversion rate.
-                    itemExpiryDateOutDetail.QuantityOut = invoiceItem.Quantity * (await getConversionRate(invoiceItem));
+                    // The row quantity in main units is spread over the selected batches, each
+                    // taking what it has left; the last batch takes whatever remains.
+                    batchesLeft--;
+                    itemExpiryDateOutDetail.QuantityOut = batchesLeft == 0 ? remainingQuantity
+                        : Math.Min(remainingQuantity, Math.Max(itemExpiryDateInSource.QuantityLeft, 0));
+                    remainingQuantity -= itemExpiryDateOutDetail.QuantityOut;
 
 
                     itemExpiryDateOutDetail.ItemExpiryDateInSource = itemExpiryDateInSource;
@@ -345,10 +350,10 @@ namespace Business.Store
                         {
                             continue;
                         }
-                        // Subtracts the saved row quantity in main units, clamped below at 0.
+                        // Subtracts the quantity this detail took in main units, clamped below at 0.
                         invoiceItemOld.ItemExpiryDateOut.ItemExpiryDateOutDetails[i].ItemExpiryDateInSource.QuantitySold =
                             invoiceItemOld.ItemExpiryDateOut.ItemExpiryDateOutDetails[i].ItemExpiryDateInSource.QuantitySold
-                            - (invoiceItemOld.Quantity * await getConversionRate(invoiceItemOld));
+                            - invoiceItemOld.ItemExpiryDateOut.ItemExpiryDateOutDetails[i].QuantityOut;
 
                         if (invoiceItemOld.ItemExpiryDateOut.ItemExpiryDateOutDetails[i].ItemExpiryDateInSource.QuantitySold < 0)
                         {
@@ -359,7 +364,9 @@ namespace Business.Store
                         // Copies the restored sold quantity onto the matching row of the invoice
                         // being saved, by detail position.
                         var index = invoice.InvoiceItems.ToList().FindIndex(o => o.Id == invoiceItemOld.Id);
-                        if (index >= 0)
+                        if (index >= 0 && invoice.InvoiceItems[index].ItemExpiryDateOut != null
+                            && invoice.InvoiceItems[index].ItemExpiryDateOut.ItemExpiryDateOutDetails != null
+                            && i < invoice.InvoiceItems[index].ItemExpiryDateOut.ItemExpiryDateOutDetails.Count)
                         {
                             invoice.InvoiceItems[index].ItemExpiryDateOut.ItemExpiryDateOutDetails[i].ItemExpiryDateInSource.QuantitySold =
                                 invoiceItemOld.ItemExpiryDateOut.ItemExpiryDateOutDetails[i].ItemExpiryDateInSource.QuantitySold;
