@@ -276,14 +276,16 @@ namespace Business.Store
 
             int movementNumber = 0;
             // When a voucher already exists, its movement number is kept for the new credit line.
-            // At least one existing line must carry a TeacherCredit with MovementNumber above 0,
-            // otherwise indexing [0] throws.
+            // If no existing line carries a TeacherCredit with MovementNumber above 0, it stays 0.
             if (invoice.Voucher != null && invoice.Voucher.Id != Guid.Empty)
             {
                 var manualVouchers = invoice.Voucher.VoucherItems.Where(o => o.TeacherCredit != null).ToList();
                 manualVouchers = manualVouchers.Where(o => o.TeacherCredit.MovementNumber > 0).ToList();
 
-                movementNumber = manualVouchers[0].TeacherCredit.MovementNumber;
+                if (manualVouchers.Count > 0)
+                {
+                    movementNumber = manualVouchers[0].TeacherCredit.MovementNumber;
+                }
             }
 
             VoucherBE beVoucher = new VoucherBE();

@@ -89,9 +89,11 @@ namespace Business.Store
                 // that has a positive number, so the rebuilt voucher keeps it.
                 IList<Data.VO.Accounts.VoucherItemVO> listTest = invoice.Voucher.VoucherItems.Where(o => o.TeacherDebit != null).ToList();
                 listTest = listTest.Where(o => o.TeacherDebit.MovementNumber > 0).ToList();
-                // If no entry has a positive movement number the list is empty and indexing it
-                // throws.
-                movementNumber = listTest[0].TeacherDebit.MovementNumber;
+                // If no entry has a positive movement number, it stays 0.
+                if (listTest.Count > 0)
+                {
+                    movementNumber = listTest[0].TeacherDebit.MovementNumber;
+                }
             }
 
 
