@@ -112,10 +112,10 @@ namespace Business.Store
                 return 0;
             decimal price = 0;
             // Lines whose item is a commission item are left out of the base so commission is not
-            // charged on commission. ItemPrice is summed without quantity.
+            // charged on commission. ItemPrice is summed times quantity.
             decimal itemSalesTotalGross = invoice == null ? 0 : invoice.InvoiceItems
                     .Where(o => o.Item != null && o.Item.IsPricePercentage)
-                    .Sum(o => o.ItemPrice);  // مجموع فاتورة المبيعات الخاصة بالأصناف التي عليها عمولة 
+                    .Sum(o => o.ItemPrice * o.Quantity);  // مجموع فاتورة المبيعات الخاصة بالأصناف التي عليها عمولة 
             if (invoice != null)
                 price = ((invoice.TotalGross - itemSalesTotalGross) * (item.PricePercentage / 100));
 
@@ -385,7 +385,7 @@ namespace Business.Store
                 else
                     invoice.InvoiceItems[itemTipIndex].ItemPrice = itemTipPrice;
             }
-            else if (invoice.InvoiceTotalNet + invoice.InvoiceProperty.SettlementLessAmount < amount)
+            else if (invoice.InvoiceProperty.TipItem != null && invoice.InvoiceTotalNet + invoice.InvoiceProperty.SettlementLessAmount < amount)
             {
                 // The tip line goes right after the count of lines that have an Item. This equals
                 // the position after the last real item only while all such lines come before any

@@ -1210,7 +1210,7 @@ namespace Business.Store
             decimal variabelGross = 0;
             if (order != null)
             {
-                decimal othetItemPrice = order.OrderItems.Where(o => o.Item != null && o.Item.IsPricePercentage).Sum(o => o.ItemPrice);
+                decimal othetItemPrice = order.OrderItems.Where(o => o.Item != null && o.Item.IsPricePercentage).Sum(o => o.ItemPrice * o.Quantity);
                 variabelGross = (order.TotalGross - othetItemPrice) * (item.PricePercentage / 100);
             }
             return variabelGross;
