@@ -262,12 +262,11 @@ namespace Business.Store
             }
             else if (secondaryUnit != null && price == 0)
             {
-                // The unit is matched only if it is also a base unit, with ConversionRate 1 on the
-                // unit itself.
-                var defaultItemUnit = item.Units.FirstOrDefault(o => o.Unit != null && o.Unit.Id == secondaryUnit.Id && o.Unit.ConversionRate == 1);
+                // The unit is matched by its id among the item's units.
+                var defaultItemUnit = item.Units.FirstOrDefault(o => o.Unit != null && o.Unit.Id == secondaryUnit.Id);
                 if (defaultItemUnit == null || defaultItemUnit.SalePrice == 0)
                 {
-                    // Without a matching base unit, the rate is 1, so the item's own price is
+                    // Without a matching unit, the rate is 1, so the item's own price is
                     // returned unscaled.
                     var conversionRate = defaultItemUnit != null ? defaultItemUnit.ConversionRate : 1;
                     if (kind == InvoiceVO.Kinds.Purchase)
