@@ -259,7 +259,7 @@ namespace Business.Store
 
                         }
                         //جعل العنصر في القيد فرع الفرع للعميل مسجل في الفاتورة  
-                        else if (voucherItem.Account != null && invoice.CustomerSupplier.Parent.Account != null && voucherItem.Account.Id != invoice.CustomerSupplier.Parent.Account.Id)
+                        else if (voucherItem.Account != null && invoice.CustomerSupplier.Account == null && invoice.CustomerSupplier.Parent != null && invoice.CustomerSupplier.Parent.Account != null && voucherItem.Account.Id != invoice.CustomerSupplier.Parent.Account.Id)
                         {
                             voucherItem.Account = invoice.CustomerSupplier.Parent.Account;
                             invoiceVouchers.Add(invoiceVoucher);
