@@ -129,10 +129,10 @@ namespace Business.Store
                         invoice.LoyaltyPoint.ClassificationForEachPoint = foundLoyaltyPointSetting.ForEachPoint;
                     }
                 }
-                if (invoice.LoyaltyPoint.ClassificationEarnPoint > 0)
+                if (invoice.LoyaltyPoint.ClassificationEarnPoint > 0 && invoice.LoyaltyPoint.ClassificationForEachPoint > 0)
                 {
                     //Extra points for classification
-                    pointTotal = pointTotal + (pointTotal / invoice.LoyaltyPoint.ClassificationEarnPoint) * invoice.LoyaltyPoint.ClassificationEarnPoint;
+                    pointTotal = pointTotal + (pointTotal / invoice.LoyaltyPoint.ClassificationForEachPoint) * invoice.LoyaltyPoint.ClassificationEarnPoint;
                 }
             }
         }
