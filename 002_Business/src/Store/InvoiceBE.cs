@@ -84,6 +84,7 @@ namespace Business.Store
                     {
                         item.ItemBalance.Invoice = null;
                         item.ItemBalance = null;
+                        save = true;
                     }
                 }
             }
@@ -175,9 +176,9 @@ namespace Business.Store
                 parameterIndex = 0;
                 if (kind.Value == InvoiceVO.Kinds.GoodsReceiptNote)
                 {
-                    // Skips the nine source-invoice columns that come first in goods receipt note
-                    // rows.
-                    parameterIndex = 9;
+                    // The source-invoice columns come first in goods receipt note rows, so reading
+                    // starts at column 0.
+                    parameterIndex = 0;
                 }
 
                 InvoiceVO invoice = new InvoiceVO();
