@@ -223,7 +223,7 @@ namespace Business.Store
                 invoiceItems[rowHandle].ItemPrice = itemPrice;
                 ApplyItemPriceRound(invoiceItems, rowHandle, invoice);
             }
-            catch
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
             {
             }
         }
@@ -276,7 +276,7 @@ namespace Business.Store
                     ApplyItemPriceRound(invoiceItems, rowHandle, invoice);
                 }
             }
-            catch
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
             {
             }
         }
@@ -297,7 +297,7 @@ namespace Business.Store
                     ApplyItemPriceRound(invoiceItems, rowHandle, invoice);
                 }
             }
-            catch
+            catch (Exception ex) when (ex is FormatException || ex is InvalidCastException || ex is OverflowException)
             {
             }
         }
