@@ -425,7 +425,7 @@ namespace Business.Store
                     invoice.Item.Supplier.Code = Convert.ToString(invoiceItemMovement[72]);
                     invoice.Item.Supplier.LocalName = Convert.ToString(invoiceItemMovement[73]);
                     invoice.Item.Supplier.EnglishName = Convert.ToString(invoiceItemMovement[74]);
-                    invoice.Item.Supplier.CellPhone = Convert.ToString(invoiceItemMovement[75]);
+                    invoice.Item.Supplier.CellPhone = Convert.ToString(invoiceItemMovement[116]);
                     
                 }
 

@@ -44,7 +44,8 @@ public partial class InvoiceItemMovementDAO
         "costCenter.Size", "costCenter.PhoneSiteSupervisor", "itemGroup.Code", "item.SalePrice", "invoiceItem.InputCode",                        // 94-98
         "property.Code", "property.LocalName", "property.EnglishName", "groupRoot.Code", "groupRoot.LocalName", "groupRoot.EnglishName",         // 99-104
         "invoiceItem.InputCode", "item.AveragePrice", "invoice.Document", "project.LocalName", "project.EnglishName", "project.Code",            // 105-110
-        "invoiceItem.ItemCost", "invoiceItem.ProfitCalculation", "invoice.CashPaid", "invoice.AmountCardPaid", "item.CostPrice"                   // 111-115
+        "invoiceItem.ItemCost", "invoiceItem.ProfitCalculation", "invoice.CashPaid", "invoice.AmountCardPaid", "item.CostPrice",                  // 111-115
+        "supplier.CellPhone"                                                                                                                    // 116
     };
 
     const string InvoiceMovementJoins = @"
