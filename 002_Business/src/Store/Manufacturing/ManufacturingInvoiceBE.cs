@@ -85,9 +85,9 @@ namespace Business.Store.Manufacturing
         {
             string msg = string.Empty;
 
-            // A new code and number are assigned on every persist, including when an existing
-            // invoice is saved again.
-            await getLastCodeNumber(manufacturingInvoice);
+            // A new code and number are assigned only when the invoice has not been saved yet.
+            if (manufacturingInvoice.Id == Guid.Empty)
+                await getLastCodeNumber(manufacturingInvoice);
             manufacturingInvoice.PurchaseInvoice.UserEdited = AppBaseEntity.Instance.UserCurrentStatic;
             manufacturingInvoice.SaleInvoice.UserEdited = AppBaseEntity.Instance.UserCurrentStatic;
             // The sale invoice takes the manufacturing code as its document and copies the
