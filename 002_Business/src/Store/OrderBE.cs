@@ -1009,6 +1009,7 @@ namespace Business.Store
 
             #region DATES
             string itemCode = "";
+            _isDateDeducted = false;
             // Set j holds sales from (j - 3) days before toDate. For example, set 4 is the day
             // before toDate and set 10 is seven days before.
             for (int j = 4; j <= 10; j++)
@@ -1057,8 +1058,8 @@ namespace Business.Store
 
 
             #region WEEKS
-            // Cleared so the week numbers are filled on this call. The day flag checked in
-            // setSalesDateNumber is not cleared here.
+            // Cleared so the week numbers are filled on this call, as the day flag is before the
+            // day sets.
             _isWeekNumberSet = false;
             // Set j holds the week starting (j - 11) * 7 + 1 days before toDate. For example, set
             // 11 uses toDate minus 1 day and set 17 uses toDate minus 43 days.
