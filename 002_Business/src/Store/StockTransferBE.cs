@@ -570,6 +570,8 @@ namespace Business.Store
             ItemUnitDAO itemUnitDAO = new ItemUnitDAO();
             foreach (var group in groupedData)
             {
+                List<DataRow> acceptedRows = new List<DataRow>();
+                bool rowsRead = false;
                 try
                 {
                     DataRow firstRecord = group.First();
@@ -738,6 +740,7 @@ namespace Business.Store
                             stockTransferItem.ItemPrice = price;
                             stockTransferItem.Reference = Convert.ToString(reconRow["Reference"]);
                             stockTransfer.TransferItems.Add(stockTransferItem);
+                            acceptedRows.Add(reconRow);
                         }
                         catch (Exception e)
                         {
@@ -745,13 +748,20 @@ namespace Business.Store
                         }
                     }
                     // Rows rejected above are simply missing from the transfer. If none are left,
-                    // or Persist fails validation, the whole group is reported below with the
-                    // error message.
+                    // or Persist fails validation, the rows still in the transfer are reported
+                    // below with the error message.
+                    rowsRead = true;
                     await Persist(stockTransfer);
                 }
                 catch (Exception e)
                 {
-                    excelRecordMessages.UnProcessRecords.AddToNewRecordToExcel(group, e.Message);
+                    if (rowsRead)
+                    {
+                        foreach (DataRow acceptedRow in acceptedRows)
+                            excelRecordMessages.UnProcessRecords.addToNewRecordToExcel(acceptedRow, e.Message);
+                    }
+                    else
+                        excelRecordMessages.UnProcessRecords.AddToNewRecordToExcel(group, e.Message);
                 }
             }
           
