@@ -51,7 +51,7 @@ namespace Business.Store
                 throw new BEException(property.NameDisplay, BEException.MessageNumber.NameIsExist);
             }
             if (await _dao.CheckCode(property)) { throw new BEException(property.Name, BEException.MessageNumber.CodeExist); }
-            if (await _dao.CheckIsUniqueDefault(property)) { throw new BEException(property.Name, BEException.MessageNumber.OnlyOneIsDefault); }
+            if (property.IsDefault == 1 && await _dao.CheckIsUniqueDefault(property)) { throw new BEException(property.Name, BEException.MessageNumber.OnlyOneIsDefault); }
             // A template without an id number gets the next one here, after the uniqueness checks
             // have already run.
             if (property.IdNumber == 0)
@@ -83,11 +83,14 @@ namespace Business.Store
         public async Task<IList<StockTransferPropertyVO>> GetProbertyBy(string code)
         {
             IList<StockTransferPropertyVO> propertyVOList= await new StockTransferPropertyDAO().GetProbertyBy(code);
-            // When no template matches, a default one is created and the query runs once more.
+            // When no template matches and no default exists yet, a default one is created and the query runs once more.
             if (propertyVOList.Count == 0)
             {
-                await CreteDefaultStockTransferProperty();
-                propertyVOList = await new StockTransferPropertyDAO().GetProbertyBy(code);
+                if (await _dao.GetDefault() == null)
+                {
+                    await CreteDefaultStockTransferProperty();
+                    propertyVOList = await new StockTransferPropertyDAO().GetProbertyBy(code);
+                }
             }
 
             return propertyVOList;
