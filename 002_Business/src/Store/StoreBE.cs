@@ -155,9 +155,9 @@ namespace Business.Store
             {
                 StoreVO store = new StoreVO();
                 store.Id = (Guid)objects1[0];
-                store.Code = objects1[1].ToString();
-                store.LocalName = objects1[2].ToString();
-                store.EnglishName = objects1[3].ToString();
+                store.Code = Convert.ToString(objects1[1]);
+                store.LocalName = Convert.ToString(objects1[2]);
+                store.EnglishName = Convert.ToString(objects1[3]);
                 stores.Add(store);
             }
 
