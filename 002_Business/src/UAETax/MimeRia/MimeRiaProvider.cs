@@ -292,7 +292,7 @@ namespace Business.UAETax.MimeRia
                 TransactionType = "00000000",
                 PaymentTypeEnum = MapPaymentType(invoice.Type),
                 PaymentDueDate = invoice.DueDate.ToString("MM/dd/yyyy"),
-                Currency = "AED",
+                Currency = invoice.Currency?.CurrencyIsoCode ?? "AED",
                 CurrencyExchangeRate = invoice.Currency.Price,
                 CustomerName = invoice.ClientName,
                 CustomerCountry = "AE",
