@@ -125,10 +125,16 @@ namespace Business.UserAccess
                     FetchUserMenu = 1
                 };
 
+                IList<UserMenuVO> ownMenus = await new UserMenuDAO().GetMenuItems(currentUser, false);
                 currentUser.UserMenu = await GetMenuItems(currentUser);
+                IList<UserMenuVO> checkedMenus = ownMenus.Count > 0 ? ownMenus : currentUser.UserMenu;
 
-                if (currentUser.UserMenu.Any(o => o.Menu is not null && o.Menu.Id == currentMenu.Id) is false)
+                if (checkedMenus.Any(o => o.Menu is not null && o.Menu.Id == currentMenu.Id) is false)
                 {
+                    foreach (UserMenuVO padded in currentUser.UserMenu.Where(o => o.Menu is not null && o.Menu.Id == currentMenu.Id).ToList())
+                    {
+                        currentUser.UserMenu.Remove(padded);
+                    }
                     currentUser.UserMenu.Add(userMenu);
                     await userBE.Persist(currentUser, null);
                 }
