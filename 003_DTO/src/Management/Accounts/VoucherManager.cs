@@ -114,6 +114,7 @@ namespace DTO.Management.Accounts
             // Code arrives as text and is parsed here; a non-numeric code throws a format error
             // before any lookup.
             var voucher = await new VoucherBE().GetVoucherByCode(Convert.ToInt32(req.Code), req.VoucherKind , voucherProperties);
+            if (voucher == null) throw new BEException("Code : " + req.Code, BEException.MessageNumber.ObjectDoesnotExsit);
 
             voucher.SpecialNumber = req.SpecialNumber;
 
@@ -204,10 +205,11 @@ namespace DTO.Management.Accounts
             var voucherProperties = propertyId.HasValue ? await new VoucherPropertiesDAO().GetBy(propertyId.Value) : null;
 
             var voucher = await new VoucherBE().GetVoucherByCode(Convert.ToInt32(req.Code), req.VoucherKind, voucherProperties);
+            if (voucher == null) throw new BEException("Code : " + req.Code, BEException.MessageNumber.ObjectDoesnotExsit);
 
             // Each cheque's VoucherMain is set to null before mapping; the cheques point back to
             // the parent voucher, and this breaks that link for the mapped result.
-            voucher.VoucherCheques.Modify(x=>x.VoucherMain = null);
+            voucher.VoucherCheques?.Modify(x=>x.VoucherMain = null);
 
             var defaultMapper = (VoucherDTO)mapper.Map<VoucherDTO>(voucher);
 
@@ -223,8 +225,7 @@ namespace DTO.Management.Accounts
             var voucherProperties = propertyId.HasValue ? await new VoucherPropertiesDAO().GetBy(propertyId.Value) : null;
 
             var voucher = await new VoucherBE().GetVoucherByCode(req.Code, req.VoucherKind, voucherProperties);
-            // A missing voucher is reported with its code; Edit and Get have no such check and
-            // would fail on the null voucher.
+            // A missing voucher is reported with its code.
             if (voucher == null) throw new BEException("Code : " + req.Code, BEException.MessageNumber.ObjectDoesnotExsit);
 
             // The voucher goes to the recycle bin, and IsDeleted is read back from the same object
