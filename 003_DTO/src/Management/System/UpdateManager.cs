@@ -325,6 +325,7 @@ public class UpdateManager : ManagerBase
                     stagnantChecks++;
                     if (stagnantChecks > 10) // 15 seconds of no progress
                     {
+                        try { await downloadTask; } catch { }
                         throw new TimeoutException("Download appears to be stagnant");
                     }
                 }
@@ -366,6 +367,7 @@ public class UpdateManager : ManagerBase
 
                 if (elapsed > TimeSpan.FromMinutes(2))
                 {
+                    try { await downloadTask; } catch { }
                     throw new TimeoutException("Download timeout - no file created");
                 }
             }
