@@ -883,12 +883,12 @@ namespace FDM.Store
             new InvoiceBE().CheckInvoiceTypesByProperty(DoesNotExist, type);
         }
         /// <summary>
-        /// Both parameters are ignored: the call always uses an empty parent id and empty code, so
-        /// this returns the same list as the parameterless overload.
+        /// Filters by the given parent id and code; an empty parent id and empty code return the
+        /// same list as the parameterless overload.
         /// </summary>
         public async Task<IList<RepresentativeVO>> GetRepresentativeList(Guid parentId, string code)
         {
-            return await new Business.Accounts.Representative.RepresentativeBE().GetBy(Guid.Empty, "", RepresentativeVO.Kinds.Representative);
+            return await new Business.Accounts.Representative.RepresentativeBE().GetBy(parentId, code, RepresentativeVO.Kinds.Representative);
         }
         /// <summary>
         /// invoice is declared ref here but passed by value below, so the callee cannot replace the
