@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -149,11 +150,16 @@ namespace TaxService.SaudiTax
 
             byte[] qrCodeBytes = Convert.FromBase64String(base64);
 
-            // These separators split the text on the raw tag bytes, and "\x01\n" expects a first
-            // length of 10. At most 6 pieces are returned.
-            string[] splitArray = { "\x01\n", "\x02", "\x03", "\x04", "\x05", "\x07" };
+            // Each field is read as one tag byte, one length byte and that many value bytes.
+            // At most 6 pieces are returned.
             int numberOfResult = 6;
-            string[] results = Encoding.UTF8.GetString(qrCodeBytes).Split(splitArray, numberOfResult, StringSplitOptions.RemoveEmptyEntries);
+            List<string> values = new List<string>();
+            for (int i = 0; i + 1 < qrCodeBytes.Length && values.Count < numberOfResult; i += 2 + qrCodeBytes[i + 1])
+            {
+                int len = Math.Min(qrCodeBytes[i + 1], qrCodeBytes.Length - i - 2);
+                values.Add(Encoding.UTF8.GetString(qrCodeBytes, i + 2, len));
+            }
+            string[] results = values.ToArray();
 
             int cnt = 0;
 
