@@ -126,7 +126,7 @@ public class AppBaseEntity : EntityBase
             return;
         try
         {
-            var currentResources = CultureInfo.CurrentUICulture;
+            var currentResources = Data.Localization.Resources.Culture;
             //الحصول على اسماء الحقول باللغة العربية
             Data.Localization.Resources.Culture = new CultureInfo("ar");
             // The key must match a public static property name exactly; an unknown key leaves both
