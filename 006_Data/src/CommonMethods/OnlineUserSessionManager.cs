@@ -7,11 +7,12 @@ namespace Data.CommonMethods
 {
     /// <summary>
     /// Keeps web user sessions in one static dictionary keyed by the Guid stored in the current
-    /// request's Items. The dictionary is a plain Dictionary shared across all requests, with no
-    /// locking.
+    /// request's Items. The dictionary is a plain Dictionary shared across all requests, guarded
+    /// by a static lock.
     /// </summary>
     public class OnlineUserSessionManager
     {
+        private static readonly object _sessionLock = new object();
         private static IHttpContextAccessor _httpContext = new HttpContextAccessor();
         public static Dictionary<Guid, OnlineUserSession> OnlineUserSessionList { get; set; } = new Dictionary<Guid, OnlineUserSession>();
 
@@ -28,7 +29,10 @@ namespace Data.CommonMethods
 
         public static bool CheckDictionaryKey(Guid key)
         {
-            return OnlineUserSessionList.ContainsKey(key);
+            lock (_sessionLock)
+            {
+                return OnlineUserSessionList.ContainsKey(key);
+            }
         }
 
         public static Guid PublicKey
@@ -79,7 +83,10 @@ namespace Data.CommonMethods
             {
                 Guid key = CurrentKey;
 
-                return OnlineUserSessionList[key];
+                lock (_sessionLock)
+                {
+                    return OnlineUserSessionList[key];
+                }
             }
         }
 
@@ -89,23 +96,35 @@ namespace Data.CommonMethods
             {
                 Guid key = CurrentKey;
                 if (key != Guid.Empty)
-                    return OnlineUserSessionList[key].CurrentOnlineUser;
+                {
+                    lock (_sessionLock)
+                    {
+                        return OnlineUserSessionList[key].CurrentOnlineUser;
+                    }
+                }
                 else
                     return null;
             }
             // The setter requires an existing session for the current key.
             set
             {
-                OnlineUserSessionList[CurrentKey].CurrentOnlineUser = value;
+                Guid key = CurrentKey;
+                lock (_sessionLock)
+                {
+                    OnlineUserSessionList[key].CurrentOnlineUser = value;
+                }
             }
         }
 
         public static void CreateNewOnlineUserSession()
         {
             Guid key = CurrentKey;
-            if (OnlineUserSessionList.ContainsKey(key) == false)
+            lock (_sessionLock)
             {
-                OnlineUserSessionList.Add(key, new OnlineUserSession());
+                if (OnlineUserSessionList.ContainsKey(key) == false)
+                {
+                    OnlineUserSessionList.Add(key, new OnlineUserSession());
+                }
             }
         }
 
@@ -135,7 +154,11 @@ namespace Data.CommonMethods
             // the key from Items.
             if (_httpContext.HttpContext != null && _httpContext.HttpContext.Items != null && IskeyExist)
             {
-                OnlineUserSessionList.Remove(CurrentKey);
+                Guid key = CurrentKey;
+                lock (_sessionLock)
+                {
+                    OnlineUserSessionList.Remove(key);
+                }
                 _httpContext.HttpContext.Items.Remove(NameKeys.OnlineUserSessionKey);
             }
         }
