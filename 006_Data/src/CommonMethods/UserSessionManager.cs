@@ -14,6 +14,8 @@ namespace Data.CommonMethods
         public static Dictionary<System.Guid, UserSession> UserSessionList { get; set; } =
             new Dictionary<System.Guid, UserSession>();
 
+        private static readonly object _userSessionListLock = new object();
+
         private static IHttpContextAccessor? _httpContext =
     new HttpContextAccessor();
 
@@ -103,9 +105,12 @@ namespace Data.CommonMethods
         public static void CreateNewUserSession()
         {
             var currentKey = CurrentKey;
-            if (!UserSessionList.ContainsKey(currentKey))
+            lock (_userSessionListLock)
             {
-                UserSessionList.Add(currentKey, new UserSession());
+                if (!UserSessionList.ContainsKey(currentKey))
+                {
+                    UserSessionList.Add(currentKey, new UserSession());
+                }
             }
         }
         public static void SetUserSessionKey(Guid userSessionKey)
@@ -132,7 +137,11 @@ namespace Data.CommonMethods
         {
             if (_httpContext!.HttpContext != null && _httpContext.HttpContext.Items != null && IskeyExist)
             {
-                UserSessionList.Remove(CurrentKey);
+                var currentKey = CurrentKey;
+                lock (_userSessionListLock)
+                {
+                    UserSessionList.Remove(currentKey);
+                }
                 _httpContext.HttpContext.Items.Remove("UserSessionKey");
             }
         }
