@@ -61,6 +61,7 @@ namespace Data.CommonMethods
             }
             catch (Exception e)
             {
+                throw;
             }
         }
 
@@ -99,7 +100,7 @@ namespace Data.CommonMethods
             {
                 using (StreamReader streamReader = new StreamReader(fileStream))
                 {
-                    XmlReader reader = XmlReader.Create(path);
+                    using XmlReader reader = XmlReader.Create(path);
                     var content = streamReader.ReadToEnd();
                     path = null;
                      obj = JsonConvert.DeserializeObject<T>(content);
