@@ -20,7 +20,7 @@ public class TeacherDAO : RepositoryBase
 	{
 		// Empty id or customer lists are replaced by a one-item list holding Guid.Empty, because
 		// an empty IN list is not valid; the All flag set to 1 then makes the test true.
-		return await Session.CreateQuery(@"
+		var rows = await Session.CreateQuery(@"
 			SELECT  SUM(t.LocalDebit), SUM(t.LocalCredit) , SUM(t.MainDebit), SUM(t.MainCredit)
 			FROM TeacherVO as t
             left  join  t.Account acc
@@ -43,7 +43,6 @@ public class TeacherDAO : RepositoryBase
             OR t.LocalDebit Like : code
             )
             AND (t.LocalCredit + t.LocalDebit) > 0
-            ORDER BY t.MovementNumber
 			")
           .SetParameter("code" , "%" + code + "%")
           .SetParameter("fromDate", fromDate)
@@ -55,7 +54,19 @@ public class TeacherDAO : RepositoryBase
           .SetParameter("branch", branch != null ? branch.Id : Guid.Empty).SetParameter("AllBranch", branch == null ? 1 : 0)
           .SetParameter("voucherKind", voucherKind.HasValue ? voucherKind : VoucherVO.VoucherKinds.ChequeVoucher)
           .SetParameter("AllvoucherKind", !voucherKind.HasValue ? 1 : 0)
-          .ListAsync<TeacherVO>();
+          .ListAsync();
+		var result = new List<TeacherVO>();
+		foreach (object[] v in rows)
+		{
+			result.Add(new TeacherVO
+			{
+				LocalDebit = Convert.ToDecimal(v[0]),
+				LocalCredit = Convert.ToDecimal(v[1]),
+				MainDebit = Convert.ToDecimal(v[2]),
+				MainCredit = Convert.ToDecimal(v[3])
+			});
+		}
+		return result;
 	}
 	public async System.Threading.Tasks.Task<object[]> GetAccountSums(System.Guid id)
 	{
@@ -197,7 +208,7 @@ public class TeacherDAO : RepositoryBase
             WHERE
             ( customer.Id =:id " + accountParam + @")
 			AND (t.LocalDebit + t.LocalCredit > 0)
-            AND voucher.Id <> :voucherId
+            AND (voucher.Id IS NULL OR voucher.Id <> :voucherId)
 			")
 		.SetParameter("id" , customerSupplier.Id)
 		.SetParameter("voucherId", voucherId)
