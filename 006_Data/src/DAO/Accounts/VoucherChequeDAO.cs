@@ -71,9 +71,9 @@ namespace Data.DAO.Accounts
 			if (customerSupplier != null)
 			{
 				// On the web runtime, the customer filter depends on the online user kind.
-				// Landlords are matched through the owner join added below; tenants and management
-				// users are matched on the voucher item's customer. Other runtimes always match on
-				// the voucher item's customer.
+				// Landlords are matched through the owner join added below; every other user kind,
+				// and no user kind, is matched on the voucher item's customer, as on the other
+				// runtimes.
 				if (UserSessionManager.RuntimePlatform == CommonMethods.RuntimePlatforms.Web)
 				{
 					if (userKind != null)
@@ -87,12 +87,13 @@ namespace Data.DAO.Accounts
 
 							case OnlineUserVO.OnlineUserKind.Tenant:
 							case OnlineUserVO.OnlineUserKind.Management:
-								filterPart += " AND (customerSupplier.Id = :customerSupplierId)";
-								break;
                             default:
+								filterPart += " AND (customerSupplier.Id = :customerSupplierId)";
 								break;
                         }
 					}
+					else
+						filterPart += " AND (customerSupplier.Id = :customerSupplierId)";
 				}
 				else
 					filterPart += " AND (customerSupplier.Id = :customerSupplierId)";
@@ -645,7 +646,7 @@ namespace Data.DAO.Accounts
             WHERE
 			(cheque.ChequeDate BETWEEN :fromDate AND :toDate)
             and ( voucher.VoucherKind =:receipt)
-            Group BY voucher.VoucherKind,voucher.VoucherType,
+            Group BY cheque.Id,voucher.VoucherKind,voucher.VoucherType,
             cheque.LocalAmount,cheque.AmountPaid,cheque.Discount,cheque.chequeStatus,
             cheque.ChequeDate
 
@@ -667,7 +668,7 @@ namespace Data.DAO.Accounts
             WHERE
 			(cheque.ChequeDate BETWEEN :fromDate AND :toDate)
             and (voucher.VoucherKind =:payment )
-            Group BY voucher.VoucherKind,voucher.VoucherType,
+            Group BY cheque.Id,voucher.VoucherKind,voucher.VoucherType,
             cheque.LocalAmount,cheque.AmountPaid,cheque.Discount,cheque.chequeStatus,
             cheque.ChequeDate
 
