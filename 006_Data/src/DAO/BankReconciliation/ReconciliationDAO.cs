@@ -68,6 +68,8 @@ namespace Data.DAO.BankReconciliation
                 reconciliationTeacher.Teacher.LocalCredit = System.Convert.ToDecimal(data[i++]);
 
 
+                if (reconciliationTeachers.Any(o => o.Id == reconciliationTeacher.Id))
+                    continue;
                 reconciliationTeachers.Add(reconciliationTeacher);
             }
             if (reconciliationTeacher == null)
@@ -201,7 +203,7 @@ namespace Data.DAO.BankReconciliation
             LEFT JOIN reconciliation.Account account
             WHERE
 
-            ( :CustomerIds IN  (SELECT reconciliationTeacher.Teacher.Customer.Id FROM ReconciliationTeacherVO as reconciliationTeacher WHERE reconciliationTeacher.Reconciliation.Id = reconciliation.Id.Id)  OR 1= :AllCustomerIds )
+            ( EXISTS (SELECT reconciliationTeacher.Id FROM ReconciliationTeacherVO as reconciliationTeacher WHERE reconciliationTeacher.Reconciliation.Id = reconciliation.Id AND reconciliationTeacher.Teacher.Customer.Id IN (:CustomerIds))  OR 1= :AllCustomerIds )
 
             AND  ( reconciliation.Account.Id = :ids OR 1= :AllIds)
             AND  ( reconciliation.ReconciliationDate BETWEEN :fromDate AND :toDate )
