@@ -86,13 +86,12 @@ namespace Data.DAO.Commons
             return query;
         }
         /// <summary>
-        /// The returned IQuery comes from a scope that is disposed when this method returns, so it
-        /// is built from a session that may already be closed by the time it is listed.
+        /// The returned IQuery is built on the shared session, so it can still be listed after
+        /// this method returns.
         /// </summary>
         public static async Task<IQuery> GetCurrencies()
         {
-            using var scope = await StatelessSessionScope.CreateStatelessSessionScopeAsync();
-            var returned = scope.Session.CreateQuery(@"
+            var returned = Session.CreateQuery(@"
 			FROM CurrencyVO as cur
 			Order BY cur.Type ASC
 			")
