@@ -8,8 +8,8 @@ namespace Data.DAO.Commons
     public class CompanyLogDAO : CompanyRepositoryBase
     {
         /// <summary>
-        /// Returns "OK" both on success and when an exception is caught, so callers cannot detect a
-        /// failed merge. The using block disposes the shared Session.
+        /// Returns "OK" on success, or the exception message when the merge fails.
+        /// The using block disposes the shared Session.
         /// </summary>
         public async Task<string> MergeAsyncTask(CompanyLogVO entity)
         {
@@ -27,9 +27,9 @@ namespace Data.DAO.Commons
                     await session.FlushAsync();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return msg;
+                return ex.Message;
             }
             return msg;
         }
