@@ -176,7 +176,7 @@ namespace Data.DAO.Commons.NHListener
         public Task OnPostRecreateCollectionAsync(PostCollectionRecreateEvent @event, CancellationToken cancellationToken)
         {
 			OnOperationCompleted();
-			return null;
+			return Task.CompletedTask;
 		}
 
         public void OnPostRecreateCollection(PostCollectionRecreateEvent @event)
