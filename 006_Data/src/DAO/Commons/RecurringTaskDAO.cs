@@ -54,7 +54,7 @@ namespace Data.DAO.Commons
 
                 // LockTimeout 0 makes the call fail at once instead of blocking. sp_getapplock
                 // returns 0 or 1 when the lock is granted and a negative value when it is not.
-                var result = await session.CreateSQLQuery("exec sp_getapplock @Resource = 'RecurringTask', @LockMode = 'Exclusive', @LockOwner = 'Session', @LockTimeout = 0")
+                var result = await session.CreateSQLQuery("declare @result int; exec @result = sp_getapplock @Resource = 'RecurringTask', @LockMode = 'Exclusive', @LockOwner = 'Session', @LockTimeout = 0; select @result as result")
                     .UniqueResultAsync<int>();
 
                 if (result >= 0)
