@@ -24,15 +24,15 @@ namespace Data.DAO.HR.Salary
 			SELECT COUNT (onceOffCalculationEmployee.Id)
             FROM OnceOffCalculationEmployeeVO as onceOffCalculationEmployee
             WHERE
-            (onceOffCalculationEmployee.Employee IS NOT NULL AND onceOffCalculationEmployee.Employee.Id =:employeeId )
+            (onceOffCalculationEmployee.Employee IS NOT NULL AND onceOffCalculationEmployee.Department IS NULL AND onceOffCalculationEmployee.Employee.Id =:employeeId )
             ")
            .SetParameter("employeeId", employeeId)
            .SetReadOnly(true)
            .UniqueResultAsync<long>()
            ;
 
-            // Employee rows that also carry a department are counted above but excluded here, so
-            // such a count can still give an empty list.
+            // Employee rows that also carry a department are excluded here and in the count above,
+            // so a nonzero count always matches rows of this filter.
             string whereExpression = "(onceOffCalculationEmployee.Employee IS NOT NULL AND onceOffCalculationEmployee.Department IS NULL AND onceOffCalculationEmployee.Employee.Id =:employeeId )";
             if (count == 0)
             {
