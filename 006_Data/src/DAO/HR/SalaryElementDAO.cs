@@ -549,9 +549,10 @@ namespace Data.DAO.HR
 
             foreach (object[] obj in x)
             {
-                // Add throws if the same name comes back twice, such as from two active elements
-                // or two items sharing an element name.
-                amounts.Add(Convert.ToString($"{obj[0]}"), obj[1]);
+                // A name that comes back twice, such as from two active elements or two items
+                // sharing an element name, has its amounts summed.
+                string key = Convert.ToString($"{obj[0]}");
+                amounts[key] = amounts.ContainsKey(key) ? (object)(Convert.ToDecimal(amounts[key]) + Convert.ToDecimal(obj[1])) : obj[1];
             }
 
 
