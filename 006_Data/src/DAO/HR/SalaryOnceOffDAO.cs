@@ -291,7 +291,7 @@ namespace Data.DAO.HR
 		/// <summary>
 		/// Finds entries whose items are not yet calculated for the given employees and whose
 		/// EffectiveDate is on or before the last day of the salary month. For example, a
-		/// salaryMonthDate in February 2024 gives 29 Feb 2024. Any exception gives an empty list.
+		/// salaryMonthDate in February 2024 gives 29 Feb 2024. Any exception is passed to the caller.
 		/// </summary>
 		public async Task<IList<SalaryOnceOffVO>> GetSalaryOnceOffsBy(List<Guid> employeeIds, DateTime salaryMonthDate, bool ignorOnceOffAllowance, bool ignorOnceOffDeduction)
 		{
@@ -351,7 +351,7 @@ namespace Data.DAO.HR
 			}
 			catch (Exception)
 			{
-				return new List<SalaryOnceOffVO>();
+				throw;
 			}
 		}
 
