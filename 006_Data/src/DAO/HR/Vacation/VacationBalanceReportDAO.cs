@@ -337,8 +337,9 @@ namespace Data.DAO.HR.Vacation
                 mq.Add(query);
 
                 // This query has column 8 for the summed order days and column 9 for the
-                // correlated redemption total. VacationOrderSummaryList reads only up to index 8
-                // and gets just two result sets here, so the redemption column is not read.
+                // correlated redemption total. VacationOrderSummaryList reads only up to index 8,
+                // so the redemption column is not read; redemption totals come from the third
+                // result set added below.
                 query = Session.CreateQuery(@"
 			SELECT employee.Id,employee.Code,employee.LocalName,employee.EnglishName
             ,vacation.Id, vacation.Code,vacation.LocalName,vacation.EnglishName
@@ -351,6 +352,25 @@ namespace Data.DAO.HR.Vacation
             FROM VacationOrderVO as vacationOrder
             LEFT JOIN vacationOrder.Employee as employee
             LEFT JOIN vacationOrder.Vacation as vacation
+
+            WHERE
+            (employee.Id =:employeeId)
+
+            GROUP BY employee.Id,employee.Code,employee.LocalName,employee.EnglishName
+            ,vacation.Id,vacation.Code,vacation.LocalName,vacation.EnglishName
+
+			")
+                .SetParameter("employeeId", employeeId).SetReadOnly(true);
+                mq.Add(query);
+
+                query = Session.CreateQuery(@"
+			SELECT employee.Id,employee.Code,employee.LocalName,employee.EnglishName
+            ,vacation.Id,vacation.Code,vacation.LocalName,vacation.EnglishName
+            ,SUM(vacationRedemption.VacationDays)
+
+            FROM VacationRedemptionVO as vacationRedemption
+            LEFT JOIN vacationRedemption.Employee as employee
+            LEFT JOIN vacationRedemption.Vacation as vacation
 
             WHERE
             (employee.Id =:employeeId)
@@ -446,8 +466,8 @@ namespace Data.DAO.HR.Vacation
 
             }
 
-            // There is a third result set only when the three-query summary is used; the
-            // per-employee method adds only two queries.
+            // There is a third result set when redemption totals are queried; both summary
+            // methods add it.
             if (list.Count > 2)
             {
                 foreach (object[] obj in (IList)list[2])
