@@ -211,7 +211,7 @@ namespace Data.DAO.Maintenance
            .SetParameter("fromCode", "%"+ fromCode + "%")
            .SetParameter("fromNumber", fromNumber)
            .SetParameter("toNumber", toNumber)
-           .SetParameter("specialNumber", "%" + specialNumber + "%")
+           .SetParameter("specialNumber", string.IsNullOrEmpty(specialNumber) ? null : "%" + specialNumber + "%", NHibernateUtil.String)
            .SetParameter("dateFrom", dateFrom.Date)
            .SetParameter("dateTo", dateTo.Date)
            .ListAsync();
