@@ -79,6 +79,7 @@ namespace Data.DAO.Maintenance
                 o.Code.IsLike(code, NHibernate.Criterion.MatchMode.Anywhere))
                 .Fetch(o => o.Branch).Eager
                .Fetch(o => o.PropertyUsers).Eager
+                .TransformUsing(Transformers.DistinctRootEntity)
                 .ListAsync();
             return jobList;
         }
