@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Data.VO.Maintenance;
 using NHibernate;
 using NHibernate.Criterion;
+using NHibernate.Transform;
 
 namespace Data.DAO.Maintenance
 {
@@ -40,7 +41,7 @@ namespace Data.DAO.Maintenance
                 code = "";
             }
 
-            return await Session.QueryOver<MaintenanceStageVO>().Where(o => o.LocalName.IsLike(code, MatchMode.Anywhere) || o.EnglishName.IsLike(code, MatchMode.Anywhere) || o.Code.IsLike(code, MatchMode.Anywhere) ).Fetch(o => o.PropertyUsers).Eager.ListAsync();
+            return await Session.QueryOver<MaintenanceStageVO>().Where(o => o.LocalName.IsLike(code, MatchMode.Anywhere) || o.EnglishName.IsLike(code, MatchMode.Anywhere) || o.Code.IsLike(code, MatchMode.Anywhere) ).Fetch(o => o.PropertyUsers).Eager.TransformUsing(Transformers.DistinctRootEntity).ListAsync();
         }
 
         #endregion
