@@ -190,7 +190,8 @@ public class WebMenuDAO : RepositoryBase
                 webMenu.PageRoute = :pageRoute
                 {condition}
 			")
-                .SetParameter("pageRoute", webMenu.PageRoute);
+                .SetParameter("pageRoute", webMenu.PageRoute)
+                .SetMaxResults(1);
 
             if (webMenu.Id != Guid.Empty)
                 query.SetParameter("id", webMenu.Id);
