@@ -39,9 +39,9 @@ namespace Data.DAO.RealEstate
             {
                 searchQuery = @"
                         WHERE
-                        realEstateUnit.Code LIKE :search
+                        ( realEstateUnit.Code LIKE :search
                         OR realEstateUnit.LocalName LIKE :search
-                        OR realEstateUnit.EnglishName LIKE :search
+                        OR realEstateUnit.EnglishName LIKE :search )
                     ";
             }
 
@@ -286,8 +286,8 @@ namespace Data.DAO.RealEstate
                     .SetParameter("AllrealEstateKind", realEstateKind != null ? 0 : 1)
                     .SetParameter("fromCode", fromCode)
                     .SetParameter("toCode", toCode)
-                    .SetParameter("allParents", realEstateIds.Count == 0 ? 1 : 0)
-                    .SetParameterList("realEstateIds", realEstateIds.Count == 0 ? new List<Guid> { Guid.NewGuid() } : realEstateIds)
+                    .SetParameter("allParents", realEstateIds == null || realEstateIds.Count == 0 ? 1 : 0)
+                    .SetParameterList("realEstateIds", realEstateIds == null || realEstateIds.Count == 0 ? new List<Guid> { Guid.NewGuid() } : realEstateIds)
                     .SetReadOnly(true);
                 // :code appears in the query only when codeQuery was added, so it is bound under
                 // that same condition. Binding it otherwise would name a parameter the query
@@ -303,7 +303,7 @@ namespace Data.DAO.RealEstate
             }
             catch (Exception e)
             {
-                return null;
+                throw;
             }
         }
         public async Task<IList> GetAvailableRealEstateUnits(Guid parentId, string code, int fromCode, int toCode, CostCenterVO costCenter, BranchVO branch, string note = null, RealEstateUnitVO.Statuses? status = null, Guid unitTypeId = new Guid(), RealEstateVO.Kinds? realEstateKind = null, IList<Guid> realEstateIds = null, Guid realEstateUnitId = new Guid())
@@ -318,25 +318,25 @@ namespace Data.DAO.RealEstate
 
             try
             {
-                // realEstateUnit.RealEstate.Parent and the other dotted paths in WHERE are
-                // implicit joins on top of the left joins declared above. They can drop units
-                // whose real estate or parent is missing.
+                // The WHERE conditions use the aliases of the left joins declared below, so units
+                // whose real estate, parent, cost center or unit type is missing are kept.
                 return await Session.CreateQuery($@"
             SELECT realEstateUnit.Id, realEstateUnit.LocalName, realEstateUnit.EnglishName, realEstateUnit.Code, realEstateUnit.Note,realEstateUnit.Photo,realEstateUnit.Status,realEstateUnit.PeopleAllowed
             FROM RealEstateUnitVO as realEstateUnit
 
 			left  join  realEstateUnit.RealEstate parent
+			left  join  parent.Parent realEstateParent
             left  join  realEstateUnit.CostCenter costCenter
             left  join  realEstateUnit.UnitType unitType
 
 			WHERE
-            ( realEstateUnit.RealEstate.Parent.Id IN (:realEstateIds) OR 1=:allParents OR realEstateUnit.RealEstate.Id IN (:realEstateIds))
-            AND ( realEstateUnit.RealEstate.Id =:parentId OR 1=:allItem)
-            AND (  realEstateUnit.CostCenter.Id = :costCenter OR 1= :AllcostCenter)
+            ( realEstateParent.Id IN (:realEstateIds) OR 1=:allParents OR parent.Id IN (:realEstateIds))
+            AND ( parent.Id =:parentId OR 1=:allItem)
+            AND (  costCenter.Id = :costCenter OR 1= :AllcostCenter)
             AND (  realEstateUnit.Status = :status OR 1= :AllStatus)
-			AND (  realEstateUnit.RealEstate.Kind = :realEstateKind OR 1= :AllrealEstateKind)
+			AND (  parent.Kind = :realEstateKind OR 1= :AllrealEstateKind)
             AND (realEstateUnit.Number BETWEEN :fromCode AND :toCode)
-			AND (realEstateUnit.UnitType.Id = :unitTypeId OR 1= :AllunitTypeId)
+			AND (unitType.Id = :unitTypeId OR 1= :AllunitTypeId)
 			AND
 			(
 			realEstateUnit.LocalName LIKE :code
@@ -362,14 +362,14 @@ namespace Data.DAO.RealEstate
                     .SetParameter("code", "%" + code + "%")
                     .SetParameter("fromCode", fromCode)
                     .SetParameter("toCode", toCode)
-                    .SetParameter("allParents", realEstateIds.Count == 0 ? 1 : 0)
-                    .SetParameterList("realEstateIds", realEstateIds.Count == 0 ? new List<Guid> { Guid.NewGuid() } : realEstateIds)
+                    .SetParameter("allParents", realEstateIds == null || realEstateIds.Count == 0 ? 1 : 0)
+                    .SetParameterList("realEstateIds", realEstateIds == null || realEstateIds.Count == 0 ? new List<Guid> { Guid.NewGuid() } : realEstateIds)
                     .SetReadOnly(true)
                     .ListAsync();
             }
             catch (Exception e)
             {
-                return null;
+                throw;
             }
         }
         public async Task<bool> isNameExist(RealEstateUnitVO realEstateUnit)
