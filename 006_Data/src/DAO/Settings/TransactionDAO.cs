@@ -54,7 +54,7 @@ namespace Data.DAO.Settings
 			WHERE
 			vou.IsDeleted =1
             AND (vou.VoucherDate BETWEEN :fromDate AND :toDate)
-            AND vou.Currency.Id =: currencyId
+            AND (vou.Currency.Id =: currencyId OR 1= :AllCurrency)
             AND (vou.Code BETWEEN :fromCode AND :toCode)
             AND (vou.UserEdited.Id IN (:userIds) OR 1= :AlluserIds)
             AND ( vou.VoucherKind =: voucherKind OR 1=:AllvoucherKind )
@@ -67,8 +67,8 @@ namespace Data.DAO.Settings
 			vou.SpecialNumber Like : code
             OR vou.Number Like : code
 			OR vou.Code Like : code
-            OR  vou.Note LIKE :note
             )
+            AND (vou.Note LIKE :note OR 1= :AllNote)
 
 			")
                 .SetParameter("fromDate", fromDate)
@@ -78,7 +78,9 @@ namespace Data.DAO.Settings
                 .SetParameter("fromCode", fromCode)
                 .SetParameter("toCode", toCode)
                 .SetParameter("note", "%" + note + "%")
+                .SetParameter("AllNote", string.IsNullOrEmpty(note) ? 1 : 0)
                 .SetParameter("currencyId", currency.HasValue ? currency : Guid.Empty)
+                .SetParameter("AllCurrency", currency.HasValue ? 0 : 1)
                 .SetParameter("code", "%%")
                 .SetParameter("invoiceVoucher", VoucherVO.VoucherKinds.InvoiceVoucher)
                 .SetParameter("branch", branch != null ? branch.Id : Guid.Empty)
@@ -100,7 +102,7 @@ namespace Data.DAO.Settings
 			WHERE
 			invoice.IsDeleted =1
             AND (invoice.InvoiceDate BETWEEN :fromDate AND :toDate)
-            AND invoice.Currency.Id =: currencyId
+            AND (invoice.Currency.Id =: currencyId OR 1= :AllCurrency)
             AND ( invoice.UserEdited.Id IN (:userIds) OR 1= :AlluserIds)
             AND (  invoice.Kind = :kind OR 1= :AllKind)
             AND (  invoice.Branch.Id = :branch OR 1= :AllBranch)
@@ -110,8 +112,8 @@ namespace Data.DAO.Settings
 			invoice.SpecialNumber Like : code
             OR invoice.Number Like : code
 			OR invoice.Code Like : code
-            OR  invoice.Note LIKE :note
             )
+            AND (invoice.Note LIKE :note OR 1= :AllNote)
 
 			")
                 .SetParameter("fromDate", fromDate)
@@ -121,6 +123,8 @@ namespace Data.DAO.Settings
                 .SetParameterList("userIds", userIds.Count == 0 ? new List<Guid>() { Guid.Empty } : userIds)
                 .SetParameter("AlluserIds", userIds.Count == 0 ? 1 : 0)
                 .SetParameter("note", "%" + note + "%")
+                .SetParameter("AllNote", string.IsNullOrEmpty(note) ? 1 : 0)
+                .SetParameter("AllCurrency", currency.HasValue ? 0 : 1)
                 .SetParameter("kind", invoiceKind)
                 .SetParameter("AllKind", invoiceKind.HasValue == false ? 1 : 0)
                 .SetParameter("branch", branch != null ? branch.Id : Guid.Empty)
@@ -140,7 +144,7 @@ namespace Data.DAO.Settings
 			WHERE
 			ord.IsDeleted = 1
             AND (ord.OrderDate BETWEEN :fromDate AND :toDate)
-            AND ord.Currency.Id =: currencyId
+            AND (ord.Currency.Id =: currencyId OR 1= :AllCurrency)
             AND ( ord.UserEdited.Id IN (:userIds) OR 1= :AlluserIds)
 
             AND (  ord.Branch.Id = :branch OR 1= :AllBranch)
@@ -151,6 +155,7 @@ namespace Data.DAO.Settings
                 .SetParameter("fromDate", fromDate)
                 .SetParameter("toDate", toDate)
                 .SetParameter("currencyId", currency.HasValue ? currency : Guid.Empty)
+                .SetParameter("AllCurrency", currency.HasValue ? 0 : 1)
                 .SetParameterList("userIds", userIds.Count == 0 ? new List<Guid>() { Guid.Empty } : userIds)
                 .SetParameter("AlluserIds", userIds.Count == 0 ? 1 : 0)
                 .SetParameter("note", "%" + note + "%")
@@ -316,7 +321,7 @@ namespace Data.DAO.Settings
                         var transaction = new TransactionVO
                         {
                             Id = (Guid)item[index++],
-                            Code = Convert.ToString(index++),
+                            Code = Convert.ToString(item[index++]),
                             Number = Convert.ToInt32(item[index++]),
                             ItemDate = Convert.ToDateTime(item[index++]),
                             ItemKindType = ((MaintenanceJobVO.Statuses)item[index++]).GetDescriptionResource(),
