@@ -61,9 +61,10 @@ namespace Data.DAO.Store
             AND (invoice.Note LIKE :note OR invoice.Note IS NULL)
             AND (invoice.ClientName LIKE :clientName OR invoice.ClientName is NULL)
             AND ( :store IN  (SELECT invoiceItem.Store.Id FROM InvoiceItemVO as invoiceItem WHERE invoiceItem.Invoice.Id = invoice.Id)  OR 1= :Allstore )
-            AND ( :itemGroup IN (SELECT invoiceItem.Item.ItemGroup.Id FROM InvoiceItemVO as invoiceItem WHERE invoiceItem.Invoice.Id = invoice.Id)  OR 1= :AllitemGroup )
+            AND ( itemGroup.Id = :itemGroup  OR 1= :AllitemGroup )
             AND ( :itemClass IN (SELECT invoiceItem.Item.ItemClass.Id FROM InvoiceItemVO as invoiceItem WHERE invoiceItem.Invoice.Id = invoice.Id) OR 1= :AllitemClass )
 
+            AND (item.Id IN (:itemIds) OR 1= :AllitemIds)
             AND (orderParent.OrderType = :orderType OR 1= :allOrderType)
             AND (orderParent.Status = :orderStatus OR 1= :allOrderStatus)
             ORDER BY invoice.Number ASC
@@ -92,6 +93,8 @@ namespace Data.DAO.Store
 			.SetParameter("AllitemGroup", itemGroup == null ? 1 : 0)
 			.SetParameter("itemClass", itemClass.HasValue ? itemClass : Guid.Empty)
 			.SetParameter("AllitemClass", itemClass == null ? 1 : 0)			
+			.SetParameterList("itemIds", itemIds == null || itemIds.Count == 0 ? new List<Guid>{ Guid.Empty} : itemIds)
+			.SetParameter("AllitemIds", itemIds == null || itemIds.Count == 0 ? 1 : 0)
 			.SetParameter("orderType", orderType == null ? orderType : orderType)
 			.SetParameter("allOrderType", orderType == null ? 1 : 0)
 			.SetParameter("orderStatus", orderStatus == null ? orderStatus : orderStatus)
