@@ -102,8 +102,8 @@ namespace Data.DAO.Store
             {
                 // This fragment uses both :code and :note. Both parameters are bound from the same
                 // note text further down.
-                noteWhereString = @"AND invoice.Code LIKE :code
-                AND (invoice.Note LIKE :note OR invoice.Note IS NULL)";
+                noteWhereString = @"AND (invoice.Code LIKE :code
+                OR invoice.Note LIKE :note)";
             }
 
             string bookNumberWhereString = "";
