@@ -83,7 +83,7 @@ namespace Data.DAO.Store
             // exist and the first is not empty.
             if (codes != null && codes.Length > 1 && !string.IsNullOrEmpty(codes[0]))
             {
-                codesClause = "OR item.Code IN (:codes)";
+                likeClause = likeClause.Replace("OR linkedBarcode.BarCode LIKE :code", "OR linkedBarcode.BarCode LIKE :code OR item.Code IN (:codes)");
             }
             // serviceOption goes into filterClause, which sits before the LIKE group. enableShelf
             // and excludeIds go into whereClause, which comes after it.
@@ -754,6 +754,7 @@ FROM AddOnsVO as addon
 LEFT JOIN addon.Item as addonItem
 LEFT JOIN addon.ItemUnit as addonUnit
 LEFT JOIN addon.ItemParent as item
+LEFT JOIN item.ItemClass as itemClass
 WHERE (item.Code = :code OR item.Number = :number)
 " + filterClause + @"
 ORDER BY addon.ItemSequence ASC
@@ -1403,6 +1404,10 @@ ORDER BY addon.ItemSequence ASC
                     parentIds.Add(currentParentId);
                 }
             }
+            if (parentIds.Count == 0)
+            {
+                return null;
+            }
             Guid mainParentId = parentIds.Last();
             StoreVO result = await Session.GetAsync<StoreVO>(mainParentId);
             return result;
@@ -1427,9 +1432,13 @@ ORDER BY addon.ItemSequence ASC
                 .ListAsync();
             Dictionary<string, decimal> values = new Dictionary<string, decimal>();
             int index = 0;
-            foreach (object[] res in result)
+            foreach (object row in result)
             {
-                values.Add(priceProperties[index++], (decimal)res[0]);
+                object[] res = row as object[] ?? new[] { row };
+                for (index = 0; index < res.Length; index++)
+                {
+                    values.Add(priceProperties[index], (decimal)res[index]);
+                }
             }
 
             return values;
