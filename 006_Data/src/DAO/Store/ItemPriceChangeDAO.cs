@@ -86,7 +86,7 @@ namespace Data.DAO.Store
                                 WHERE 
                                     itemPrCh.Code = :Code
             ")
-                .SetParameter("Code", Code)
+                .SetParameter("Code", Code.Code)
                 .SetMaxResults(1)
                 .SetReadOnly(true)
                 .ListAsync();
