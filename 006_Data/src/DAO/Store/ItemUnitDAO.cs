@@ -211,9 +211,10 @@ AND itemUnit.ConversionRate = :conversionRate
 		{
 			// Takes the highest barcode across all units, not only this item's units.
 			var result = Session.CreateQuery(@"
-			SELECT MAX (BarCode) FROM ItemUnitVO
-
-			");
+			SELECT BarCode FROM ItemUnitVO
+			WHERE BarCode IS NOT NULL
+			ORDER BY LENGTH(BarCode) DESC, BarCode DESC
+			").SetMaxResults(1);
 			try
 			{
 				// Adds unitsCount and then one more, so with a maximum of 1000 and 2 units the
