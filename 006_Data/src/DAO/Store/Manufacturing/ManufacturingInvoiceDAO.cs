@@ -117,11 +117,11 @@ namespace Data.DAO.Store.Manufacturing
             var number = await GetInvoicePreviousNumber(manufacturingInvoice.Number
                                         , manufacturingInvoice.ManufacturingProperty.Id
                                         , Projections.Max);
-            // With nothing below, this returns the last invoice, not the first, so previous on the
-            // first invoice jumps to the end.
+            // With nothing below, this returns the first invoice, so previous on the first invoice
+            // stays put.
             if (number == 0)
             {
-                return await GetLast(manufacturingInvoice);
+                return await GetFirst(manufacturingInvoice);
             }
             return await GetManufacturingInvoiceBy(manufacturingInvoice, number);
 
