@@ -124,13 +124,16 @@ namespace Data.DAO.Store
 
         public async Task<string> GetLastCode()
         {
-            // MAX on a string code compares the text, so "9" ranks above "10".
+            // Longer codes rank first and equal lengths compare by text, so "10" ranks above "9".
             string result = await Session.CreateQuery(@"
                                             SELECT
-                                                MAX(mixMatch.Code)
+                                                mixMatch.Code
                                             FROM
                                                 MixMatchVO as mixMatch
-").UniqueResultAsync<string>();
+                                            WHERE
+                                                mixMatch.Code IS NOT NULL
+                                            ORDER BY LENGTH(mixMatch.Code) DESC, mixMatch.Code DESC
+").SetMaxResults(1).UniqueResultAsync<string>();
 
             // With no campaigns yet, "1" is returned. Otherwise the caller gets the highest
             // existing code, not the next one.
