@@ -99,8 +99,7 @@ namespace Data.DAO.Commons
 		}
 
 		/// <summary>
-		/// Same as GetNewCode but returns an int, and it also raises Number on the tracked entity,
-		/// e.g. 7 returns 8.
+		/// Same as GetNewCode but returns an int, e.g. 7 returns 8.
 		/// </summary>
 		public async Task<int> GetLastNumber()
 		{
@@ -114,7 +113,7 @@ namespace Data.DAO.Commons
 				return 1;
 			}
 			TemplateVO template = templ;
-			return ++template.Number;
+			return template.Number + 1;
 		}
 
 		/// <summary>

@@ -238,9 +238,6 @@ namespace Data.DAO.Store
                 return 1;
             }
             var lastNumber = OrderProp.IdNumber + 1;
-            // This writes the new number onto the loaded entity, which the session is tracking, so
-            // a later flush may save it to that row.
-            OrderProp.IdNumber = lastNumber;
             return lastNumber;
         }
 
@@ -261,7 +258,6 @@ namespace Data.DAO.Store
                 return 1;
             }
             var lastNumber = OrderProp.AutoNumber + 1;
-            OrderProp.AutoNumber = lastNumber;
             return lastNumber;
         }
 

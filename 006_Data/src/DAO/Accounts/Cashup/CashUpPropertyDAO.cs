@@ -24,7 +24,7 @@ namespace Data.DAO.Accounts.Cashup
             if (cashupProprity == null)
                 return 1;
             else
-                return ++cashupProprity.IdNumber;
+                return cashupProprity.IdNumber + 1;
         }
 
 
