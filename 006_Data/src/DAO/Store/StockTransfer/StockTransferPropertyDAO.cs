@@ -81,8 +81,7 @@ public class StockTransferPropertyDAO : RepositoryBase
     }
 
     /// <summary>
-    /// As written, any count, whether 0 or at least 1, makes this return false, so it always
-    /// returns false.
+    /// True when another property is already flagged default.
     /// </summary>
     public async Task<bool> CheckIsUniqueDefault(StockTransferPropertyVO prop)
     {
@@ -98,7 +97,7 @@ public class StockTransferPropertyDAO : RepositoryBase
             .SetParameter("id", prop.Id)
             .SetReadOnly(true)
             .UniqueResultAsync<long>();
-        if (result >= 1 || result == 0)
+        if (result == 0)
         {
             return false;
         }
