@@ -126,10 +126,11 @@ namespace Data.DAO.UserAccess
             {
                 foreach (object[] row in rows)
                 {
-                    // Columns are read by position: 0 edit, 1 print, 3 add. Changing the SELECT
+                    // Columns are read by position: 0 edit, 1 print, 2 view, 3 add. Changing the SELECT
                     // order shifts these indexes.
                     isAllowEdit = Convert.ToBoolean(row[0]);
                     isAllowPrint = Convert.ToBoolean(row[1]);
+                    isAllowView = Convert.ToBoolean(row[2]);
                     isAllowAdd = Convert.ToBoolean(row[3]);
                 }
             }
