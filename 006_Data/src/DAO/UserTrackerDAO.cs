@@ -64,6 +64,7 @@ public class UserTrackerDAO : RepositoryBase
 
 			WHERE 
                 userEdited.Id = :userEditedID
+            ORDER BY userTracker.EventDate DESC
 			";
 
 
