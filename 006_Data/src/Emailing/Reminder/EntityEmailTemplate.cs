@@ -139,12 +139,12 @@ namespace Data.Emailing.Reminder
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(ChequeDate)", Voucher?.Cheque?.ChequeDate.ToShortDateString());
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(BankName)", Voucher?.Cheque?.Bank?.Name);
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(LocalAmount)", Convert.ToString(Voucher?.Cheque?.LocalAmount));
-                    // DateTime.Now minus a nullable date is a nullable TimeSpan. It is null only
+                    // A nullable date minus DateTime.Now is a nullable TimeSpan. It is null only
                     // when there is no cheque, and then (days) becomes empty. Days counts whole
-                    // days and drops the remainder, so it is positive once the cheque date has
-                    // passed and negative before it. A cheque dated midnight ten days ahead, read
-                    // at noon today, gives -9.
-                    entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(days)", DateTime.Now - Voucher?.Cheque?.ChequeDate != null ? (DateTime.Now - Voucher?.Cheque?.ChequeDate).Value.Days.ToString() : "");
+                    // days and drops the remainder, so it is positive before the cheque date and
+                    // negative once it has passed. A cheque dated midnight ten days ahead, read
+                    // at noon today, gives 9.
+                    entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(days)", Voucher?.Cheque?.ChequeDate - DateTime.Now != null ? (Voucher?.Cheque?.ChequeDate - DateTime.Now).Value.Days.ToString() : "");
                     break;
 
                 case EntityNames.InvoiceSale:
@@ -206,9 +206,9 @@ namespace Data.Emailing.Reminder
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(userName)", lease.UserEdited?.Name);
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(company name)", company.Name);
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(client)", lease.Tenant?.Name);
-                    // Days counts from EndDate to now, so a lease ending in the future gives a
-                    // negative count, and one that has already ended gives a positive count.
-                    entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(days)", (DateTime.Now - lease.EndDate).Days.ToString());
+                    // Days counts from now to EndDate, so a lease ending in the future gives a
+                    // positive count, and one that has already ended gives a negative count.
+                    entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(days)", (lease.EndDate - DateTime.Now).Days.ToString());
                     break;
 
                 // Document templates have no (userName) token, and the employee name stands in for
@@ -220,10 +220,10 @@ namespace Data.Emailing.Reminder
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(DocumentType)", document.DocumentType?.Name);
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(Document)", document.Name);
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(ExpiryDate)", document.ExpiryDate.ToShortDateString());
-                    // This counts from ExpiryDate to now with the same sign rule as the lease:
-                    // negative before expiry, positive after. All four Document templates carry
+                    // This counts from now to ExpiryDate with the same sign rule as the lease:
+                    // positive before expiry, negative after. All four Document templates carry
                     // (days), including Add, Edit and Delete.
-                    entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(days)", (DateTime.Now - document.ExpiryDate).Days.ToString());
+                    entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(days)", (document.ExpiryDate - DateTime.Now).Days.ToString());
 
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(employee)", document.Employee?.Name);
                     entityEmailTemplate.Body = entityEmailTemplate.Body.Replace("(company name)", company.Name);
