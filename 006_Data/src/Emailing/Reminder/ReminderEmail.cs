@@ -320,6 +320,7 @@ namespace Data.Emailing.Reminder
                 return;
             }
             toNumbers.Clear();
+            _smsBodyContent = null;
             isObjectReminder = false;
             string entityName = entity.GetType().Name.Replace("Proxy", "");
             string _toNumbers = "";
@@ -331,7 +332,7 @@ namespace Data.Emailing.Reminder
                     entityKind = voucher.VoucherKind.ToString();
                     entityType = voucher.VoucherType.ToString();
                     // SmsBody fills _smsBodyContent by ref. Documents and salary runs do not set
-                    // it, so they send whatever body the last call left in this field.
+                    // it, so the body stays empty for them and nothing is sent.
                     SmsBody.Instance.GetVoucherSmsBody(voucher, triggerKind, ref _smsBodyContent);
                     break;
                 case "InvoiceVO":
