@@ -271,14 +271,14 @@ namespace Data.Services.Common
         private string GenerateCron()
         {
             Validate();
-            string day = _everyNDays == null ? (_day == null ? "*" : _day.ToString()) :
+            string day = _day != null ? _day.ToString() : _week != null ? "?" : _everyNDays == null ? "*" :
                 (_everyNDays == 1 ? "*" : "1/" + _everyNDays.Value);
 
             string month = _month == null ? "*" : _month.ToString();
             string dayOfWeek = _week == null ? "?" : _week.ToString();
             string year = _year == null ? "*" : _year.ToString();
             //Get hours from time if hourly option is selected
-            string hours = !EveryHour ? Time.Hours.ToString() : $"0/{Time.Hours}";
+            string hours = !EveryHour ? Time.Hours.ToString() : (Time.Hours == 0 ? "*" : $"0/{Time.Hours}");
 
             string cron_expression = $@"{Time.Seconds} {Time.Minutes} {hours} {day} {month} {dayOfWeek} {year}";
             return cron_expression;
@@ -297,7 +297,8 @@ namespace Data.Services.Common
 
             int sec = int.Parse(item[0]);
             int minutes = int.Parse(item[1]);
-            int hour = int.Parse(item[2]);
+            string[] hourItems = item[2].Split('/');
+            int hour = item[2] == "*" ? 0 : int.Parse(hourItems[hourItems.Length - 1]);
             return new TimeSpan(hour, minutes, sec);
         }
         /// <summary>
@@ -334,7 +335,7 @@ namespace Data.Services.Common
                     int hourStart = int.Parse(hourParts[0]);
                     int step = int.Parse(hourParts[1]);
                     _everyHour = true;
-                    Time = new TimeSpan(hourStart, min, sec);
+                    Time = new TimeSpan(step, min, sec);
                 }
             }
             else
@@ -405,8 +406,8 @@ namespace Data.Services.Common
                 description.Append($"At {Time.Hours:D2}:{Time.Minutes:D2}:{Time.Seconds:D2}");
             }
 
-            // Handle Day Part (4th part)
-            if (_everyNDays != null)
+            // Handle Day Part (4th part); a set day or weekday takes precedence, as in GenerateCron
+            if (_everyNDays != null && _day == null && _week == null)
             {
                 if (_everyNDays == 1)
                     description.Append(" every day");
