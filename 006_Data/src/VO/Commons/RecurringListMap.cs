@@ -14,9 +14,9 @@ namespace Data.VO.Commons
 			Map(x => x.Amount);
 			Map(x => x.ChequeNumber);
 
-			// Saving or deleting a task entry also saves or deletes its schedule, which always
+			// Saving a task entry also saves its schedule, which always
 			// loads eagerly.
-			References(x => x.ScheduleRecurring, "ScheduleRecurring").Not.LazyLoad().Cascade.AllDeleteOrphan();
+			References(x => x.ScheduleRecurring, "ScheduleRecurring").Not.LazyLoad().Cascade.SaveUpdate();
 		}
 	}
 	#endregion
