@@ -2,6 +2,7 @@ using Data.DAO.Commons;
 using Data.VO.HR.Salary;
 using Data.VO.Resources;
 using System;
+using System.Globalization;
 
 namespace Data.VO.HR.Attendance
 {
@@ -190,9 +191,9 @@ namespace Data.VO.HR.Attendance
                 {
                     if (AttendanceHours.Value.Minutes.ToString().Length == 1)
                     {
-                        return _attendanceHoursNumber = Convert.ToDecimal(AttendanceHours.Value.Hours + ".0" + Math.Abs(AttendanceHours.Value.Minutes));
+                        return _attendanceHoursNumber = Convert.ToDecimal(AttendanceHours.Value.Hours + ".0" + Math.Abs(AttendanceHours.Value.Minutes), CultureInfo.InvariantCulture);
                     }
-                    return _attendanceHoursNumber = Convert.ToDecimal(AttendanceHours.Value.Hours + "." + Math.Abs(AttendanceHours.Value.Minutes));
+                    return _attendanceHoursNumber = Convert.ToDecimal(AttendanceHours.Value.Hours + "." + Math.Abs(AttendanceHours.Value.Minutes), CultureInfo.InvariantCulture);
                 }
                 else if (IsGroup)
                 {
@@ -241,9 +242,9 @@ namespace Data.VO.HR.Attendance
                 {
                     if (ActualHours.Value.Minutes.ToString().Length == 1)
                     {
-                        return _actualHoursNumber = Convert.ToDecimal(ActualHours.Value.Hours + ".0" + Math.Abs(ActualHours.Value.Minutes));
+                        return _actualHoursNumber = Convert.ToDecimal(ActualHours.Value.Hours + ".0" + Math.Abs(ActualHours.Value.Minutes), CultureInfo.InvariantCulture);
                     }
-                    return _actualHoursNumber = Convert.ToDecimal(ActualHours.Value.Hours + "." + Math.Abs(ActualHours.Value.Minutes));
+                    return _actualHoursNumber = Convert.ToDecimal(ActualHours.Value.Hours + "." + Math.Abs(ActualHours.Value.Minutes), CultureInfo.InvariantCulture);
                 }
                 else if (IsGroup)
                 {
@@ -346,9 +347,9 @@ namespace Data.VO.HR.Attendance
                 {
                     if (Math.Abs(HoursDifference.Value.Minutes).ToString().Length == 1)
                     {
-                        return _hoursDiff = Convert.ToDecimal(HoursDifference.Value.Hours + ".0" + Math.Abs(HoursDifference.Value.Minutes));
+                        return _hoursDiff = Convert.ToDecimal(HoursDifference.Value.Hours + ".0" + Math.Abs(HoursDifference.Value.Minutes), CultureInfo.InvariantCulture);
                     }
-                    return _hoursDiff = Convert.ToDecimal(HoursDifference.Value.Hours + "." + Math.Abs(HoursDifference.Value.Minutes));
+                    return _hoursDiff = Convert.ToDecimal(HoursDifference.Value.Hours + "." + Math.Abs(HoursDifference.Value.Minutes), CultureInfo.InvariantCulture);
                 }
                 else if (IsGroup)
                 {
