@@ -48,7 +48,7 @@ namespace Data.VO.HR.HRCommon
         }
 
         /// <summary>
-        /// Backing field for Status; the setter decides the stored value.
+        /// Backing field for Status; the setter stores the value it is given.
         /// </summary>
         private Statuses _status;
 
@@ -58,8 +58,8 @@ namespace Data.VO.HR.HRCommon
         public virtual AccountVO.NodeTypes NodeType { get; set; }
         public virtual DateTime IssueDate { get; set; } = DateTime.Now;
         /// <summary>
-        /// Issue and expiry both default to now, so a new document reads as expired unless
-        /// ExpiryDate is moved into the future before Status is set.
+        /// Issue and expiry both default to now, so a new document reads as expired until
+        /// ExpiryDate is moved into the future.
         /// </summary>
         public virtual DateTime ExpiryDate { get; set; } = DateTime.Now;
 
@@ -70,32 +70,30 @@ namespace Data.VO.HR.HRCommon
         public virtual string Note { get; set; }
 
         /// <summary>
-        /// The setter ignores the incoming value and derives the status from ExpiryDate. An expiry
-        /// at or before now sets Expired and a later expiry sets Active. Renewed or Cancel are
-        /// therefore never stored through this setter, and the status is fixed at the moment of
-        /// assignment rather than on read.
+        /// The setter stores the incoming value. Renewed and Cancel are returned as stored; an
+        /// Active or Expired status is derived from ExpiryDate on read. An expiry at or before now
+        /// reads as Expired and a later expiry reads as Active.
         /// </summary>
         public virtual Statuses Status
         {
             get
             {
-                return this._status;
-            }
-            set
-            {
-                if (ExpiryDate <= DateTime.Now)
+                if (this._status == Statuses.Renewed || this._status == Statuses.Cancel)
                 {
-                    this._status = Statuses.Expired;
+                    return this._status;
                 }
-                else if (ExpiryDate > DateTime.Now)
+                else if (ExpiryDate <= DateTime.Now)
                 {
-                    this._status = Statuses.Active;
+                    return Statuses.Expired;
                 }
                 else
                 {
-                    this._status = value;
+                    return Statuses.Active;
                 }
-
+            }
+            set
+            {
+                this._status = value;
             }
         }
         public virtual Kinds Kind { get; set; }
