@@ -27,7 +27,7 @@ namespace Data.VO.HR.HRCommon
         /// </summary>
         public virtual int AddtionalControlLimit { get; set; }
         public virtual BranchVO Branch { get; set; }
-        public virtual IList<EmployeeRequestPropertyDetailVO> EmployeeRequestPropertyDetails { get; set; }
+        public virtual IList<EmployeeRequestPropertyDetailVO> EmployeeRequestPropertyDetails { get; set; } = new List<EmployeeRequestPropertyDetailVO>();
         public virtual IList<PropertyUserVO> PropertyUsers { get; set; } = new List<PropertyUserVO>();
     }
     public class EmployeeRequestPropertyMap : EntityWithNameAndUserEditedCreatedDateMapping<EmployeeRequestPropertyVO>
