@@ -111,6 +111,7 @@ namespace Data.VO.Maintenance
             Map(x => x.FileName);
             Map(e => e.Repeated);
             Map(e => e.HasDeductedQuantity);
+            Map(e => e.ItemSequence);
             Map(e => e.Weight);
             Map(e => e.DimensionLength);
             Map(e => e.DimensionWidth);
