@@ -309,9 +309,9 @@ namespace Data.VO.RealEstate
                 foreach (var cheques in chequeVouchers)
                 {
                     // Returned cheques are left out here and reported separately by
-                    // ReturnedChequeAmount. This line assumes VoucherCheques is non-null, which
-                    // the other cheque totals check for.
-                    ChequesAmount += cheques.VoucherCheques.Where(o => o.chequeStatus != VoucherChequeVO.ChequeStatuses.Returned).Sum(o => o.LocalAmount);
+                    // ReturnedChequeAmount. A null VoucherCheques counts as empty, as in the
+                    // other cheque totals.
+                    ChequesAmount += (cheques.VoucherCheques ?? Enumerable.Empty<VoucherChequeVO>()).Where(o => o.chequeStatus != VoucherChequeVO.ChequeStatuses.Returned).Sum(o => o.LocalAmount);
                 }
                 return ChequesAmount;
             }
