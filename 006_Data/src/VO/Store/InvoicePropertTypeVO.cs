@@ -7,7 +7,6 @@ using NHibernate.Envers.Configuration.Attributes;
 namespace Data.VO.Store
 {
     [Audited]
-    [RevisionEntity]
     public class InvoicePropertyTypeVO : AppBaseEntity
     {
 
