@@ -24,7 +24,6 @@ namespace Data.VO.Store
     /// when these are loaded, and fall back to stored values otherwise.
     /// </summary>
     [Audited]
-    [RevisionEntity]
     public class InvoiceVO : AppBaseEntity
     {
         public InvoiceVO()
