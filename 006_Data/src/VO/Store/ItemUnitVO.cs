@@ -49,19 +49,19 @@ namespace Data.VO.Store
         {
             get
             {
-                // Circle, Ellipse and Parallelogram always read back as 0, whatever Height, Width
-                // or a prior set held.
+                // Circle and Ellipse take Height and Width as their full axes; Parallelogram is
+                // base times height.
                 if (Shape == Shapes.Circle)
                 {
-                    _area = (decimal)0;
+                    _area = (decimal)System.Math.PI * (Height / 2) * (Width / 2);
                 }
                 else if (Shape == Shapes.Ellipse)
                 {
-                    _area = 0;
+                    _area = (decimal)System.Math.PI * (Height / 2) * (Width / 2);
                 }
                 else if (Shape == Shapes.Parallelogram)
                 {
-                    _area = 0;
+                    _area = Height * Width;
                 }
                 else if (Shape == Shapes.Square || Shape == Shapes.Rectangle)
                 {
