@@ -70,7 +70,7 @@ namespace Data.Validation
         private decimal _format;
         public FormatAttribute(int format)
         {
-            _format = Decimal.Round(_format, format);
+            _format = format;
         }
         public decimal Format { get => _format; set => _format = value; }
     }
