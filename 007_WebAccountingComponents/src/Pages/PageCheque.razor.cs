@@ -92,7 +92,7 @@ namespace WebAccounting.Components.Pages
 
             // The default note is written only when the voucher has none, so a note already stored
             // on an existing voucher is kept.
-            if (string.IsNullOrEmpty(Voucher.Note))
+            if (Voucher != null && string.IsNullOrEmpty(Voucher.Note))
             {
                 if (AppBaseEntity.RightToLeft)
                 {
