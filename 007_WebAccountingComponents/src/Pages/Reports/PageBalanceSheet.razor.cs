@@ -89,7 +89,8 @@ public partial class PageBalanceSheet : PageBase
 
     private async Task InitializeSearch()
     {
-        Search.From = DateTime.Now.Date.AddYears(-1);
+        if (Search.AccountTypeReport != BalanceSheetReportType.BalanceSheet)
+            Search.From = DateTime.Now.Date.AddYears(-1);
         Search.To = DateTime.Now.ToEndOfDay();
         Search.ShowParent = true;
 
