@@ -504,7 +504,7 @@ namespace WebAccounting.Components.Pages.Vouchers
             {
                 // Item payments are fetched only when the invoice already has voucher links.
                 InvoiceItemVoucherList = await _fdm.GetInvoiceItemVouchers(invoiceVoucher.Invoice, invoiceVoucher);
-                invoiceVoucher.Invoice.InvoiceVouchers[InvoiceVouchersGrid.GetFocusedRowIndex()].InvoiceItemVouchers = InvoiceItemVoucherList;
+                invoiceVoucher.InvoiceItemVouchers = InvoiceItemVoucherList;
             }
         }
         #endregion Component Events Payment Details
