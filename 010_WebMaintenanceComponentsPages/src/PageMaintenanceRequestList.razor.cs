@@ -223,7 +223,7 @@ namespace WebMaintenance.Components.Pages
         private async Task Delete()
         {
             // Deletes only the focused grid row; with no focused row nothing happens.
-            if (Grid.GetFocusedRowIndex() < 0)
+            if (Grid == null || Grid.GetFocusedRowIndex() < 0)
                 return;
 
             var maintenanceRequest = Grid.GetDataItem(Grid.GetFocusedRowIndex()) as MaintenanceRequestVO;

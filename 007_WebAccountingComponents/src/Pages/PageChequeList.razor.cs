@@ -156,7 +156,7 @@ namespace WebAccounting.Components.Pages
         {
             try
             {
-                if (Grid.GetFocusedRowIndex() < 0)
+                if (Grid == null || Grid.GetFocusedRowIndex() < 0)
                 {
                     return;
                 }
@@ -182,7 +182,7 @@ namespace WebAccounting.Components.Pages
         {
             try
             {
-                if (Grid.GetFocusedRowIndex() < 0)
+                if (Grid == null || Grid.GetFocusedRowIndex() < 0)
                 {
                     return;
                 }

@@ -176,7 +176,7 @@ namespace WebAccounting.Components.Pages
         {
             // Like Edit and Delete, this does nothing when no row is focused, the item is not a
             // CustomerSupplierVO, or Kind is unset.
-            if (Grid.GetFocusedRowIndex() < 0) return;
+            if (Grid == null || Grid.GetFocusedRowIndex() < 0) return;
 
             var selected = Grid.GetDataItem(Grid.GetFocusedRowIndex()) as CustomerSupplierVO;
             if (selected == null) return;
@@ -192,7 +192,7 @@ namespace WebAccounting.Components.Pages
 
         private void Edit()
         {
-            if (Grid.GetFocusedRowIndex() < 0) return;
+            if (Grid == null || Grid.GetFocusedRowIndex() < 0) return;
 
             var selected = Grid.GetDataItem(Grid.GetFocusedRowIndex()) as CustomerSupplierVO;
             if (selected == null) return;
@@ -204,7 +204,7 @@ namespace WebAccounting.Components.Pages
 
         private async Task Delete()
         {
-            if (Grid.GetFocusedRowIndex() < 0) return;
+            if (Grid == null || Grid.GetFocusedRowIndex() < 0) return;
 
             var selected = Grid.GetDataItem(Grid.GetFocusedRowIndex()) as CustomerSupplierVO;
             if (selected == null) return;

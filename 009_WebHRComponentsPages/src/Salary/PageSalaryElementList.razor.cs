@@ -140,7 +140,7 @@ namespace WebHR.Components.Pages.Salary
         private async Task Edit()
         {
             // A negative index means no row is focused, so there is nothing to edit.
-            if (Grid.GetFocusedRowIndex() < 0)
+            if (Grid == null || Grid.GetFocusedRowIndex() < 0)
             {
                 return;
             }
@@ -156,7 +156,7 @@ namespace WebHR.Components.Pages.Salary
 
         private async Task Delete()
         {
-            if (Grid.GetFocusedRowIndex() < 0)
+            if (Grid == null || Grid.GetFocusedRowIndex() < 0)
             {
                 return;
             }

@@ -164,7 +164,7 @@ namespace WebHR.Components.Pages.Salary
 
         private async Task EditSelected()
         {
-            var focusedRowIndex = Grid!.GetFocusedRowIndex();
+            var focusedRowIndex = Grid?.GetFocusedRowIndex() ?? -1;
             // When no row is focused, nothing happens.
             if (focusedRowIndex < 0) return;
 
@@ -176,7 +176,7 @@ namespace WebHR.Components.Pages.Salary
 
         private async Task DeleteSelected()
         {
-            var focusedRowIndex = Grid!.GetFocusedRowIndex();
+            var focusedRowIndex = Grid?.GetFocusedRowIndex() ?? -1;
             if (focusedRowIndex < 0) return;
 
             var SalaryOnceOff = Grid.GetDataItem(focusedRowIndex) as SalaryOnceOffVO;

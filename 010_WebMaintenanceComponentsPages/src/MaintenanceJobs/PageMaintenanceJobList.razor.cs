@@ -160,7 +160,7 @@ namespace WebMaintenance.Components.Pages.MaintenanceJobs
         async Task Delete()
         {
             // A negative index means no row is focused, so nothing is deleted.
-            if (Grid.GetFocusedRowIndex() < 0) return;
+            if (Grid == null || Grid.GetFocusedRowIndex() < 0) return;
 
             var MaintenanceJob = (Grid.GetDataItem(Grid.GetFocusedRowIndex()) as MaintenanceJobVO);
 

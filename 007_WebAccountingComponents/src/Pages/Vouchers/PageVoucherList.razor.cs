@@ -193,7 +193,7 @@ namespace WebAccounting.Components.Pages.Vouchers
         private async Task Edit()
         {
             // A focused row index below zero means no row is focused. Edit then does nothing.
-            if (Grid.GetFocusedRowIndex() < 0)
+            if (Grid == null || Grid.GetFocusedRowIndex() < 0)
             {
                 return;
             }
@@ -210,7 +210,7 @@ namespace WebAccounting.Components.Pages.Vouchers
         private async Task Delete()
         {
             // Without a focused row there is nothing to delete and no prompt is shown.
-            if (Grid.GetFocusedRowIndex() < 0)
+            if (Grid == null || Grid.GetFocusedRowIndex() < 0)
             {
                 return;
             }

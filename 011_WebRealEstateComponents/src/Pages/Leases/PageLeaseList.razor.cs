@@ -300,7 +300,7 @@ namespace WebRealEstate.Components.Pages.Leases
         }
         private async Task Delete()
         {
-            if (Grid.GetFocusedRowIndex() < 0)
+            if (Grid is null || Grid.GetFocusedRowIndex() < 0)
             {
                 return;
             }
@@ -357,7 +357,7 @@ namespace WebRealEstate.Components.Pages.Leases
         private async Task Edit()
         {
             // A negative focused index means no row is selected.
-            if (Grid.GetFocusedRowIndex() < 0)
+            if (Grid is null || Grid.GetFocusedRowIndex() < 0)
             {
                 return;
             }
@@ -373,7 +373,7 @@ namespace WebRealEstate.Components.Pages.Leases
         {
             try
             {
-                if (Grid.GetFocusedRowIndex() < 0)
+                if (Grid is null || Grid.GetFocusedRowIndex() < 0)
                 {
                     return;
                 }
