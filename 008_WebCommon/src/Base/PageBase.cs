@@ -768,24 +768,28 @@ namespace WebCommon.Base
         /// when the browser window is resized using the shared <c>globalHandlers</c> module.
         /// <para>Pages that opt-in must <b>override</b> this method to define resize behaviour.</para>
         /// </summary>
-        [JSInvokable]
         protected virtual Task OnGlobalResizeAsync(int width, int height)
         {
-            // JavaScript can reach this protected method only because it is marked JSInvokable on
-            // the object passed to registerHandlers.
+            // JavaScript reaches this protected method through the public JSInvokable entry point
+            // on the object passed to registerHandlers.
             return Task.CompletedTask;
         }
+
+        [JSInvokable("OnGlobalResizeAsync")]
+        public Task InvokeGlobalResizeAsync(int width, int height) => OnGlobalResizeAsync(width, height);
 
         /// <summary>
         /// Called from JavaScript (when <see cref="EnableGlobalJsHandlers"/> is <c>true</c>)
         /// on every heartbeat tick using the shared <c>globalHandlers</c> module.
         /// <para>Pages that opt-in must <b>override</b> this method to define heartbeat behaviour.</para>
         /// </summary>
-        [JSInvokable]
         protected virtual Task OnGlobalHeartbeatAsync()
         {
             return Task.CompletedTask;
         }
+
+        [JSInvokable("OnGlobalHeartbeatAsync")]
+        public Task InvokeGlobalHeartbeatAsync() => OnGlobalHeartbeatAsync();
 
         #endregion
 
