@@ -84,11 +84,11 @@ public class WebContactDialog : ComponentBase
             // task still pending.
             _fdm.validate(Contact);
             
-            IsSave = true;
             if (OnSave.HasDelegate)
             {
                 await OnSave.InvokeAsync(Contact);
             }
+            IsSave = true;
 
             // 關閉視窗
             IsVisible = false;
@@ -115,8 +115,8 @@ public class WebContactDialog : ComponentBase
         builder.AddComponentParameter(1, "HeaderText", Resources.Contact);
         builder.AddComponentParameter(2, "Width", "600px");
         builder.AddComponentParameter(3, "AllowDrag", true);
-        // Outside clicks would hide the popup without completing the pending task. Every close
-        // must go through HandleSave or HandleCancel.
+        // Outside clicks would hide the popup without completing the pending task. Every other close
+        // must complete the pending task, through HandleSave, HandleCancel or VisibleChanged.
         builder.AddComponentParameter(4, "CloseOnOutsideClick", false);
         builder.AddComponentParameter(5, "ShowCloseButton", true);
         builder.AddComponentParameter(6, "ShowFooter", true);
@@ -125,8 +125,16 @@ public class WebContactDialog : ComponentBase
         // null.
         builder.AddComponentParameter(8, "CloseButtonClick", EventCallback.Factory.Create(this, HandleCancel));
         builder.AddComponentParameter(9, "Visible", IsVisible);
-        // Keeps IsVisible in step when the popup changes its own visibility.
-        builder.AddComponentParameter(10, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value => IsVisible = value));
+        // Keeps IsVisible in step when the popup changes its own visibility, and releases the
+        // awaiting caller when the popup hides itself.
+        builder.AddComponentParameter(10, "VisibleChanged", EventCallback.Factory.Create<bool>(this, value =>
+        {
+            IsVisible = value;
+            if (!value)
+            {
+                _tcs?.TrySetResult();
+            }
+        }));
         builder.AddAttribute(11, "BodyTemplate", (RenderFragment<IPopupElementInfo>)(popupContext => body =>
         {
             body.OpenElement(0, "div");

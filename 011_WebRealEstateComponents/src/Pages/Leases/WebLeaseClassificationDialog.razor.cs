@@ -49,8 +49,8 @@ namespace WebRealEstate.Components.Pages.Leases
                 // The source is created fresh on each call, so every ShowPopUp waits on its own
                 // completion.
                 _tcs = new TaskCompletionSource();
-                // The caller's task stays pending here until Save succeeds or Cancel is pressed,
-                // since only those paths complete _tcs.
+                // The caller's task stays pending here until Save succeeds, Cancel is pressed or
+                // the popup hides itself, since only those paths complete _tcs.
                 await _tcs.Task; // Wait until popup is closed
 
                 return;
@@ -113,8 +113,8 @@ namespace WebRealEstate.Components.Pages.Leases
             builder.AddAttribute(2, "CssClass", "responsive-popup");
             builder.AddAttribute(3, "Width", "450px");
             builder.AddAttribute(4, "AllowDrag", true);
-            // Outside clicks are disabled so the popup closes only through the buttons, which are
-            // the paths that release the waiting caller.
+            // Outside clicks are disabled; every other close releases the waiting caller, through
+            // the buttons or VisibleChanged.
             builder.AddAttribute(5, "CloseOnOutsideClick", false);
             builder.AddAttribute(6, "ShowCloseButton", true);
             builder.AddAttribute(7, "ShowFooter", true);
@@ -124,8 +124,15 @@ namespace WebRealEstate.Components.Pages.Leases
             builder.AddAttribute(9, "CloseButtonClick", EventCallback.Factory.Create(this, HandleCancel));
             builder.AddAttribute(10, "Visible", IsVisible);
             // Writes the popup's own visibility changes back so the next render does not push a
-            // stale Visible value.
-            builder.AddAttribute(11, "VisibleChanged", EventCallback.Factory.Create<bool>(this, (bool value) => IsVisible = value));
+            // stale Visible value, and releases the waiting caller when the popup hides itself.
+            builder.AddAttribute(11, "VisibleChanged", EventCallback.Factory.Create<bool>(this, (bool value) =>
+            {
+                IsVisible = value;
+                if (!value)
+                {
+                    _tcs?.TrySetResult();
+                }
+            }));
             builder.AddAttribute(12, "BodyTemplate", (RenderFragment<IPopupElementInfo>)(popupContext => bodyBuilder =>
             {
                 bodyBuilder.OpenElement(13, "div");
