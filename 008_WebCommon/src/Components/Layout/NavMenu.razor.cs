@@ -116,6 +116,7 @@ namespace WebCommon.Components.Layout
 					// Recorded before loading, so a load that throws is not retried on every
 					// render until the flag changes again.
 					IsPrivateUser = SessionService.IsPrivateUser;
+					bool hadItems = MenuList != null && MenuList.Count > 0;
 
 					// LoadNavMenu is synchronous, so it runs on a worker thread to keep the render
 					// thread free.
@@ -140,8 +141,10 @@ namespace WebCommon.Components.Layout
 					}
 
 					// Needed because the list arrives after render; the new render enters this
-					// method again, and the guard above then skips the reload.
-					StateHasChanged();
+					// method again, and the guard above then skips the reload. An empty list
+					// replacing an empty one changes nothing on screen, so no render is requested.
+					if (hadItems || (MenuList != null && MenuList.Count > 0))
+						StateHasChanged();
 				}
 				catch (Exception ex)
 				{
