@@ -82,10 +82,21 @@ namespace WebCommon.Components.Pages.Commons.Documents
             try
             {
                 await beginEdit();
-                CheckPermission();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ShowException(ex, "Error");
+            }
+        }
+
+        protected override void OnAfterRender(bool firstRender)
+        {
+            base.OnAfterRender(firstRender);
+            // The toolbar reference exists only after the first render.
+            if (firstRender)
+            {
+                CheckPermission();
+                StateHasChanged();
             }
         }
 
