@@ -29,6 +29,8 @@ namespace WebCommon.Components.Pages.Commons
 
         private string Code { get; set; }
         private ITreeList TreeList { get; set; }
+        private string _baseFormID;
+        private ClassificationVO.ClassificationTypes? _loadedType;
 
         [Parameter]
         public new string PageMode
@@ -41,9 +43,10 @@ namespace WebCommon.Components.Pages.Commons
                 {
                     ClassificationType = mode;
                     // Appends the kind to FormID so that each kind keeps its own form identity,
-                    // for example "X_Product". Each parse adds another suffix to whatever FormID
-                    // holds at that time.
-                    FormID = $"{FormID}_{ClassificationType}";
+                    // for example "X_Product". The suffix always goes on the FormID held at the
+                    // first parse, so only the current kind appears.
+                    _baseFormID ??= FormID;
+                    FormID = $"{_baseFormID}_{ClassificationType}";
                 }
                 else
                 {
@@ -72,12 +75,21 @@ namespace WebCommon.Components.Pages.Commons
         {
             try
             {
+                _loadedType = ClassificationType;
                 await dgSearch();
             }
             catch (Exception ex)
             {
                 ShowException(ex, "Error");
             }
+        }
+
+        protected override async Task OnParametersSetAsync()
+        {
+            await base.OnParametersSetAsync();
+            if (_loadedType == ClassificationType) return;
+            _loadedType = ClassificationType;
+            await dgSearch();
         }
 
         /// <summary>
