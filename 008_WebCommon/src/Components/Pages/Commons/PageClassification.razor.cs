@@ -52,10 +52,11 @@ namespace WebCommon.Components.Pages.Commons
         public string Parent { get; set; }
 
         /// <summary>
-        /// This is static, so every instance of this page shares one value. BeginEdit and the
-        /// toolbar read whatever kind was parsed last, not necessarily this page's own route value.
+        /// Held per page instance, so BeginEdit and the toolbar read this page's own route value.
         /// </summary>
-        public static ClassificationVO.ClassificationTypes? ClassificationType { get; set; }
+        public ClassificationVO.ClassificationTypes? ClassificationType { get; set; }
+
+        private bool _skipNextParametersLoad;
 
         ClassificationVO Classification = new ClassificationVO();
         private ClassificationFDM _fdm = new ClassificationFDM();
@@ -64,6 +65,8 @@ namespace WebCommon.Components.Pages.Commons
         {
             try
             {
+                // The first load fetches here, and later route changes fetch in OnParametersSetAsync.
+                _skipNextParametersLoad = true;
                 await BeginEdit(true);
                 StateHasChanged();
             }
@@ -72,6 +75,24 @@ namespace WebCommon.Components.Pages.Commons
                 // Waits briefly before showing the error, so the message is raised after the first
                 // render step has had a chance to run.
                 await Task.Delay(50);
+                ShowException(ex, "Error");
+            }
+        }
+
+        protected override async Task OnParametersSetAsync()
+        {
+            if (_skipNextParametersLoad)
+            {
+                _skipNextParametersLoad = false;
+                return;
+            }
+
+            try
+            {
+                await BeginEdit(true);
+            }
+            catch (Exception ex)
+            {
                 ShowException(ex, "Error");
             }
         }

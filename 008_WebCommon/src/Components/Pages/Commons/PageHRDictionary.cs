@@ -66,11 +66,12 @@ namespace WebCommon.Components.Pages.Commons
 
         private DevExpress.Blazor.IGrid? OnceOffEmployeesGrid { get; set; }
         /// <summary>
-        /// Static, so one value is held for the whole type rather than per page instance. The
-        /// PageMode setter writes it, and the visibility checks, new-record creation and navigation
-        /// read it.
+        /// Held per page instance. The PageMode setter writes it, and the visibility checks,
+        /// new-record creation and navigation read it.
         /// </summary>
-        public static HRDictionaryVO.EntityKinds? EntityKind { get; set; }
+        public HRDictionaryVO.EntityKinds? EntityKind { get; set; }
+
+        private bool _skipNextParametersLoad;
 
         /// <summary>
         /// Visible برای EntityKind های Allowance, Deduction, OnceOffAllowance, OnceOffDeduction (2, 3, 4, 5)
@@ -106,8 +107,9 @@ namespace WebCommon.Components.Pages.Commons
         {
             try
             {
-                // Only the first load fetches from the data layer. BeginEdit does nothing when
-                // fetchObject is false.
+                // The first load fetches here, and later route changes fetch in OnParametersSetAsync.
+                // BeginEdit does nothing when fetchObject is false.
+                _skipNextParametersLoad = true;
                 await BeginEdit(true);
                 StateHasChanged();
             }
@@ -115,6 +117,24 @@ namespace WebCommon.Components.Pages.Commons
             {
                 // The short delay lets the page finish its first render before the error is shown.
                 await Task.Delay(50);
+                ShowException(ex, "Error");
+            }
+        }
+
+        protected override async Task OnParametersSetAsync()
+        {
+            if (_skipNextParametersLoad)
+            {
+                _skipNextParametersLoad = false;
+                return;
+            }
+
+            try
+            {
+                await BeginEdit(true);
+            }
+            catch (Exception ex)
+            {
                 ShowException(ex, "Error");
             }
         }
