@@ -47,6 +47,49 @@ public class AccountsBusinessTests
     }
 
     [Fact]
+    public async Task A_statement_of_several_customers_runs_each_balance_from_its_own_opening()
+    {
+        LogIn(await NewUser());
+        var (sales, prefix) = (await NewAccount("Sales"), Unique("S"));
+        var customers = new List<CustomerSupplierVO>();
+        foreach (var (code, opening, sale) in new[] { ("A", 100m, 10m), ("B", 200m, 20m), ("C", 300m, 30m) })
+        {
+            var customer = new CustomerSupplierVO { Code = prefix + code, LocalName = Unique("Client "), Kind = CustomerSupplierVO.Kinds.Customer, Account = await NewAccount("Client") };
+            customer.Account.AccountType = AccountVO.AccountTypes.AccountsReceivable;
+            await new CustomerSupplierDAO().PersistList(new global::Data.EntityBase[] { customer.Account, customer });
+            foreach (var (amount, date) in new[] { (opening, DateTime.Today.AddDays(-10)), (sale, DateTime.Today), (sale, DateTime.Today) })
+            {
+                var voucher = await NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (customer.Account, amount), (sales, -amount));
+                (voucher.VoucherDate, voucher.VoucherItems.First(o => o.Account == customer.Account).CustomerSupplier) = (date, customer);
+                await new VoucherBE().PersistVoucher(voucher);
+            }
+            customers.Add(customer);
+        }
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var rows = await new TeacherBE().GetTeacherBy("", new List<Guid>(), customers.Select(o => o.Id).Reverse().ToList(), new List<Guid>(), DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1),
+            await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local), 0, 0, null, null, true, CostCenterVO.RangeKinds.All, false, false, false, "", "", false, "", false, false, false, 0, 0, global::Data.VO.Commons.CommonVO.ToggleOption.OFF);
+        Assert.Equal(new[] { 100m, 110m, 120m, 120m, 200m, 220m, 240m, 240m, 300m, 330m, 360m, 360m }, rows.Select(o => o.Balance));
+    }
+
+    [Fact]
+    public async Task The_cash_flow_statement_runs_where_no_retained_earnings_account_is_set()
+    {
+        var user = await NewUser();
+        LogIn(user);
+        var (capital, bank) = (await NewAccount("Capital"), await NewAccount("Bank"));
+        (capital.AccountType, bank.AccountType) = (AccountVO.AccountTypes.Equity, AccountVO.AccountTypes.Bank);
+        await new global::Data.DAO.Commons.MessageDAO().PersistList(new global::Data.EntityBase[] { capital, bank });
+        var voucher = await NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (bank, 500), (capital, -500));
+        voucher.VoucherDate = new DateTime(2045, 3, 10);
+        await new VoucherBE().PersistVoucher(voucher);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var rows = await new CashFlowBE().GetCashFlowAsync("", new DateTime(2045, 3, 9), new DateTime(2045, 3, 11), null, await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local), user, false, false);
+        Assert.Equal(500m, rows.Single(o => o.Account.Id == capital.Id).PeriodCredit);
+    }
+
+    [Fact]
     public async Task A_new_main_group_of_customers_gets_its_account_under_the_default_customers_account()
     {
         LogIn(await NewUser());

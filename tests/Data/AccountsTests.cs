@@ -194,6 +194,24 @@ public class AccountsTests
     }
 
     [Fact]
+    public async Task A_reconciliation_read_back_lists_each_line_once_though_its_voucher_has_several_cheques()
+    {
+        TestDatabase.Connect();
+        var bank = await NewAccount(AccountVO.AccountTypes.Bank);
+        var receipt = NewEntryVoucher(await NewVoucherProperty(), 1, bank, await NewAccount(AccountVO.AccountTypes.Income), 300m, DateTime.Today);
+        foreach (var amount in new[] { 100m, 200m })
+            receipt.VoucherCheques.Add(new VoucherChequeVO { VoucherMain = receipt, ChequeNumber = Guid.NewGuid().ToString("N")[..10], ChequeDate = DateTime.Today, LocalAmount = amount });
+        await new VoucherDAO().PersistAsync(receipt);
+        var reconciliations = new ReconciliationDAO();
+        var reconciliation = new ReconciliationVO { Account = bank, Number = 1, EndingBalance = 300m };
+        reconciliation.ReconciliationTeachers.Add(new ReconciliationTeacherVO { Reconciliation = reconciliation, Teacher = receipt.VoucherItems[0].TeacherDebit, IsReconciled = true });
+        await reconciliations.PersistAsync(reconciliation);
+        RepositoryBase.SessionClear();
+
+        Assert.Equal(300m, Assert.Single((await reconciliations.GetReconciliationBy(reconciliation.Id)).ReconciliationTeachers).Teacher.LocalDebit);
+    }
+
+    [Fact]
     public async Task The_depreciation_report_lists_an_assets_depreciations_of_the_period_by_its_sold_status()
     {
         TestDatabase.Connect();
