@@ -92,6 +92,46 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task A_scale_barcode_scanned_on_the_arabic_screen_gives_the_row_the_price_it_carries()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        // Digits 8 to 12 of the barcode carry the price with two decimals: 01250 is 12.50.
+        (goods.Item.EnableBarcodeFormat, goods.Item.PriceDigitStart, goods.Item.PriceDigits, goods.Item.PriceDecimal) = (true, 8, 5, 2);
+        var purchase = await NewInvoice(InvoiceVO.Kinds.Purchase, goods);
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ar");
+        try
+        {
+            await new ItemBE().InsertItemAsync2(new ItemInsertRequest { Invoice = purchase, InvoiceItems = purchase.InvoiceItems, Code = "2001234012505",
+                Item = goods.Item, MainStore = goods.Store, TaxDefault = goods.Tax, IsTaxable = true });
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+
+        Assert.Equal((goods.Item.Id, 12.50m), (purchase.InvoiceItems[0].Item.Id, purchase.InvoiceItems[0].ItemPrice));
+    }
+
+    [Fact]
+    public async Task A_commission_item_is_priced_on_the_invoice_less_every_commission_line_at_its_quantity()
+    {
+        LogIn(await NewUser());
+        var (goods, commission) = (await NewGoods(), await NewGoods());
+        (commission.Item.IsPricePercentage, commission.Item.PricePercentage) = (true, 10);
+        var sale = await NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        Row(sale, goods, 1, 100);
+        Row(sale, commission, 2, 10);
+
+        // The invoice screen adds the commission item once more: 10 % of the 100 that is not commission.
+        await new ItemBE().InsertItemAsync2(new ItemInsertRequest { Invoice = sale, InvoiceItems = sale.InvoiceItems, RowHandle = 2,
+            Item = commission.Item, MainStore = commission.Store, TaxDefault = commission.Tax, IsTaxable = true });
+
+        Assert.Equal((commission.Item.Id, 10m), (sale.InvoiceItems[2].Item.Id, sale.InvoiceItems[2].ItemPrice));
+    }
+
+    [Fact]
     public async Task The_item_movement_report_lists_the_purchase_in_and_the_sale_out()
     {
         LogIn(await NewUser());
