@@ -185,6 +185,24 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task A_new_order_property_takes_the_next_number_and_the_last_one_keeps_its_own()
+    {
+        LogIn(await NewUser());
+        var last = new OrderPropertiesVO { Code = Unique("OP"), LocalName = Unique("Orders "), OrderType = OrderVO.OrderTypes.Sales,
+            IdNumber = await new OrderPropertiesDAO().getLastIdNumber() + 10 };
+        await new OrderDAO().PersistAsync(last);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var property = await new OrderPropertiesBE().GetNew();
+        (property.LocalName, property.EnglishName) = (Unique("Orders "), Unique("Orders "));
+        await new OrderPropertiesBE().Persist(property);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        Assert.Equal(last.IdNumber, (await new OrderPropertiesDAO().GetById(last.Id)).IdNumber);
+        Assert.Equal((last.IdNumber + 1, (last.IdNumber + 1).ToString()), (property.IdNumber, property.Code));
+    }
+
+    [Fact]
     public async Task A_photographed_shopping_list_line_is_read_by_the_OCR_service_and_linked_to_its_item()
     {
         LogIn(await NewUser());
