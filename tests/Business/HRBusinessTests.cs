@@ -1,9 +1,15 @@
 using Business;
+using Business.HR.Attendance;
 using Business.HR.HRCommon;
+using Business.HR.Salary;
 using Business.HR.Vacation;
 using Data.VO.HR.HRCommon;
+using Data;
 using Data.DAO;
+using Data.VO.Commons;
 using Data.VO.HR;
+using Data.VO.HR.Attendance;
+using Data.VO.HR.Salary;
 using Data.VO.HR.Vacation;
 using static Tests.Business.BusinessSession;
 
@@ -61,6 +67,65 @@ public class HRBusinessTests
         var overlapping = await NewOrder(employee, vacation, new DateTime(2031, 2, 5), new DateTime(2031, 2, 6));
         var error = await Assert.ThrowsAsync<BEException>(() => be.VacationOrderCalculataion(overlapping));
         Assert.Equal((int)BEException.MessageNumber.NoDuplicate, error.HResult);
+    }
+
+    [Fact]
+    public async Task A_salary_changed_mid_month_pays_each_element_its_days_less_unpaid_leave_once_for_the_employee()
+    {
+        LogIn(await NewUser());
+        var (employee, _) = await EmployeeWithVacation(new DateTime(2030, 1, 1));
+        var unpaid = new VacationVO { Number = employee.Number, Code = "U" + employee.Number, LocalName = Unique("Unpaid "), SalaryEffect = VacationVO.SalaryEffects.ExcludeFromCalculation };
+        var housing = new HRDictionaryVO { Code = Unique("H"), LocalName = Unique("Housing "), EnglishName = Unique("Housing "), EntityKind = HRDictionaryVO.EntityKinds.Allowance, Amount = 3000 };
+        SalaryElementVO Salary(DateTime from, decimal amount, bool active)
+        {
+            var salary = new SalaryElementVO { Number = Random.Shared.Next(100_000, int.MaxValue), Code = Unique("S"), Employee = employee, ElementDate = from, IsActive = active };
+            salary.SalaryElementItems.Add(new SalaryElementItemVO { SalaryElement = salary, Element = housing, Amount = amount });
+            return salary;
+        }
+        // April 2034: 3000 a month until the 10th, 6000 from the 11th, and five days of unpaid leave from the 20th.
+        var leave = new VacationOrderVO { Number = employee.Number, Code = "L" + employee.Number, Employee = employee, Vacation = unpaid, VacationDays = 5,
+            FromDate = new DateTime(2034, 4, 20), ToDate = new DateTime(2034, 4, 24), ReturnDate = new DateTime(2034, 4, 25), VacationOrderDetails = new List<VacationOrderDetailVO>() };
+        foreach (var entity in new AppBaseEntity[] { unpaid, housing, Salary(new DateTime(2034, 3, 1), 3000, false), Salary(new DateTime(2034, 4, 11), 6000, true), leave })
+            await new RepositoryBase().PersistAsync(entity);
+
+        // The employee is also among the extra employees of the run.
+        var be = new SalaryCalculationBE();
+        var calculation = await be.CalculateSalary(new SalaryCalculationVO { SalaryMonth = new DateTime(2034, 4, 1), Employee = employee }, new List<Guid> { employee.Id });
+        // 10 days at 100 and 15 (the 20 from the 11th less the leave) at 200.
+        Assert.Equal(4000m, decimal.Round(Assert.Single(calculation.SalaryCalcEmployees).AllowanceTotal, 2));
+        await be.Persist(calculation);
+        RepositoryBase.SessionClear();
+
+        // The employee page lists the saved row with the items of both elements.
+        var row = Assert.Single(await be.GetSalaryCalcEmployeeBy(new DateTime(2034, 4, 1), new DateTime(2034, 4, 1), 0, 0, null, employee, "", null, null, null, null, null, CommonVO.ToggleOption.Yes));
+        Assert.Equal(new[] { 1000m, 3000m }, row.ElementItemDetails.Select(o => decimal.Round(o.Amount, 2)).OrderBy(o => o));
+    }
+
+    [Fact]
+    public async Task An_attendance_day_of_three_periods_in_turn_is_saved_and_one_of_overlapping_periods_is_refused()
+    {
+        LogIn(await NewUser());
+        var date = new DateTime(2035, 1, 7);
+        AttendanceYearVO Year(params (int From, int To)[] periods)
+        {
+            var year = new AttendanceYearVO { Year = 2035, Code = Unique("AY"), LocalName = Unique("Year "), AttendanceDays = new List<AttendanceDayVO>() };
+            var day = new AttendanceDayVO { AttendanceDate = date, MonthNumber = 1, DayOfWeek = date.DayOfWeek, AttendanceYear = year, AttendanceTimes = new List<AttendanceTimeVO>() };
+            foreach (var (from, to) in periods)
+                day.AttendanceTimes.Add(new AttendanceTimeVO { LogIn = date.AddHours(from), LogOut = date.AddHours(to), AttendanceDay = day });
+            year.AttendanceDays.Add(day);
+            return year;
+        }
+        var be = new AttendanceYearBE();
+        var saved = Year((8, 10), (11, 13), (14, 16));
+        await be.Persist(saved);
+        RepositoryBase.SessionClear();
+        // Opened and saved again, its periods as stored.
+        var opened = await new global::Data.DAO.HR.Attendance.AttendanceYearDAO().GetAttendanceYear(saved.Id);
+        Assert.Equal(3, opened.AttendanceDays.Single().AttendanceTimes.Count);
+        await be.Persist(opened);
+
+        var error = await Assert.ThrowsAsync<BEException>(() => be.Persist(Year((8, 12), (10, 14))));
+        Assert.Equal((int)BEException.MessageNumber.TimeInOutClashes, error.HResult);
     }
 
     [Fact]
