@@ -1,6 +1,7 @@
 using Business;
 using Business.Maintenance;
 using Data.DAO;
+using Data.DAO.Maintenance;
 using Data.VO.Accounts;
 using Data.VO.Maintenance;
 using static Tests.Business.BusinessSession;
@@ -61,6 +62,68 @@ public class MaintenanceBusinessTests
         await be.Persist(read);
         RepositoryBase.SessionClear();
         Assert.Equal("Repaired", (await be.GetMaintenanceJobById(job.Id)).MaintenanceJobDetails.Single(o => o.MaintenanceKind != null).MaintenanceJobStage.MaintenanceStage.LocalName);
+    }
+
+    /// <summary>
+    /// A contract with a kind of work for each (quantity, delivered) given, and a new request made
+    /// on it (not yet approved) that asks 2 of each kind.
+    /// </summary>
+    static async Task<(MaintenanceRequestVO Request, Guid ContractId)> NewContractRequest(params (decimal Quantity, decimal Delivered)[] kinds)
+    {
+        var dao = new RepositoryBase();
+        var customer = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Customer "), Kind = CustomerSupplierVO.Kinds.Customer };
+        var (element, model, part, defect) = (Module(MaintenanceModuleVO.ModuleTypes.MaintenanceElement, "Car"), Module(MaintenanceModuleVO.ModuleTypes.MaintenanceModel, "Sedan"),
+            Module(MaintenanceModuleVO.ModuleTypes.MaintenancePart, "Pipe"), Module(MaintenanceModuleVO.ModuleTypes.MaintenanceDefective, "Cracked"));
+        var property = new MaintenanceRequestPropertyVO { Code = Unique("R"), Number = UniqueNumber(), IdNumber = UniqueNumber(), LocalName = Unique("Requests ") };
+        var contract = new MaintenanceContractVO { Code = Unique("K"), Number = UniqueNumber(), Customer = customer };
+        foreach (var entity in new object[] { customer, element, model, part, defect, property, contract })
+            await dao.PersistAsync(entity);
+        var works = new List<MaintenanceModuleVO>();
+        foreach (var (quantity, delivered) in kinds)
+        {
+            works.Add(Module(MaintenanceModuleVO.ModuleTypes.MaintenanceKind, "Service"));
+            await dao.PersistAsync(works[^1]);
+            await dao.PersistAsync(new MaintenanceContractKindVO { MaintenanceContract = contract, MaintenanceKind = works[^1], Quantity = quantity, QuantityDelivered = delivered });
+        }
+        RepositoryBase.SessionClear();
+
+        var request = await new MaintenanceRequestBE().GetNew(property);
+        (request.Customer, request.MaintenanceElement, request.MaintenanceModel) = (customer, element, model);
+        request.MaintenanceContract = await new MaintenanceContractDAO().GetMaintenanceContractById(contract.Id);
+        for (var i = 0; i < works.Count; i++)
+            (request.RequestKinds[i].MaintenanceKind, request.RequestKinds[i].MaintenancePart, request.RequestKinds[i].MaintenanceDefective, request.RequestKinds[i].Quantity) = (works[i], part, defect, 2);
+        return (request, contract.Id);
+    }
+
+    /// <summary>The delivered quantity of each kind of the stored contract, by the kind's quantity.</summary>
+    static async Task<decimal[]> Delivered(Guid contractId)
+    {
+        RepositoryBase.SessionClear();
+        return (await new MaintenanceContractDAO().GetMaintenanceContractById(contractId)).ContractKinds.OrderBy(o => o.Quantity).Select(o => o.QuantityDelivered).ToArray();
+    }
+
+    [Fact]
+    public async Task An_approved_request_is_charged_to_each_contract_kind_with_quantity_left_also_after_one_used_up()
+    {
+        LogIn(await NewUser());
+        var (request, contractId) = await NewContractRequest((1, 1), (5, 0));
+        request.Status = MaintenanceContractVO.Statuses.Active;
+
+        await new MaintenanceRequestBE().Persist(request);
+        Assert.Equal(new[] { 1m, 2m }, await Delivered(contractId));
+    }
+
+    [Fact]
+    public async Task Cancelling_a_request_that_was_never_approved_gives_nothing_back_to_its_contract()
+    {
+        LogIn(await NewUser());
+        var (request, contractId) = await NewContractRequest((5, 0));
+        var be = new MaintenanceRequestBE();
+        await be.Persist(request);
+
+        request.DeletedReason = "Entered twice";
+        await be.Delete(request);
+        Assert.Equal(new[] { 0m }, await Delivered(contractId));
     }
 
     [Fact]
