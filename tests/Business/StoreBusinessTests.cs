@@ -132,6 +132,45 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task A_card_payment_asks_the_terminal_for_a_whole_total_in_minor_units()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        var invoice = await NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        Row(invoice, goods, 2, 50);
+        // The total the invoice screen works out before it takes the payment.
+        invoice.InvoiceTotal = invoice.InvoiceItems.Sum(o => o.Total);
+        // The terminal on this machine: one line a request, idle before the sale and then the sale complete.
+        var terminal = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        terminal.Start();
+        var sales = new List<string>();
+        using var stop = new CancellationTokenSource();
+        _ = Task.Run(async () =>
+        {
+            using var client = await terminal.AcceptTcpClientAsync();
+            using var reader = new StreamReader(client.GetStream());
+            using var writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+            var statuses = 0;
+            for (string line; (line = await reader.ReadLineAsync(stop.Token)) != null;)
+            {
+                if (line.StartsWith("startTransaction")) sales.Add(line);
+                await writer.WriteLineAsync(!line.StartsWith("getStatus") ? "OK" : statuses++ == 0 ? "No TXN"
+                    : "{\"complete\":true,\"authCode\":\"A1\",\"cardType\":\"VISA\",\"sourceid\":\"7\"}");
+            }
+        });
+        var machine = new global::Data.CommonMethods.PaymentMachine { server = "127.0.0.1", PortName = ((System.Net.IPEndPoint)terminal.LocalEndpoint).Port.ToString(),
+            TerminalType = global::Data.CommonMethods.PaymentMachine.TerminalTypes.Ngenius };
+
+        var paid = new FDM.Store.InvoiceFDM().CardPayment_NgeniusTerminal(ref invoice, machine);
+        stop.Cancel();
+        terminal.Stop();
+
+        Assert.Equal(115m, invoice.InvoiceTotalNet);
+        Assert.True((bool)paid[0], (string)paid[1]);
+        Assert.Contains("\"amount\":\"11500\"", Assert.Single(sales));
+    }
+
+    [Fact]
     public async Task The_item_movement_report_lists_the_purchase_in_and_the_sale_out()
     {
         LogIn(await NewUser());

@@ -112,6 +112,7 @@ public class SettingsPagesTests : WebPageTests
         Field(page, "Local Name").Change(Unique("Clerk "));
         Field(page, "User Name").Change(userName);
         Field(page, "Password").Change(Unique("pw"));
+        Field(page, "Email").Change("clerk@example.com");
         Press(page, "Save");
         Shown("was Saved successfully");
 
@@ -122,6 +123,7 @@ public class SettingsPagesTests : WebPageTests
         Press(list, "Edit");
         var saved = await new global::Data.DAO.UserDAO().GetUserBy(userName);
         Assert.EndsWith("/Settings/User/" + saved.Id, Navigation.Uri);
+        Assert.Equal("clerk@example.com", saved.Email);
     }
 
     /// <summary>A database on which no user was opened yet (no form tab rows): the program's start stores them, so an
