@@ -1,8 +1,11 @@
 using Business;
 using Business.Commons;
+using Business.Commons.Reminder;
 using Data.DAO.Commons;
+using Data.DAO.Commons.Reminder;
 using Data.Search;
 using Data.VO.Commons;
+using Data.VO.Commons.Reminder;
 using static Tests.Business.BusinessSession;
 
 namespace Tests.Business;
@@ -28,6 +31,65 @@ public class CommonsBusinessTests
         var users = (await be.SearchBy(new ServerSelectSH { Kind = SearchKinds.Users, SearchText = user.UserName })).Cast<global::Data.UserVO>();
         Assert.Equal(new[] { user.Id }, users.Select(o => o.Id));
         Assert.Empty(await be.Search<PatientVO>(SearchKinds.Patient, Unique("nobody ")));
+    }
+
+    [Fact]
+    public async Task A_schedule_made_again_after_its_tasks_were_saved_makes_no_task_on_a_saved_date()
+    {
+        LogIn(await NewUser());
+        var schedule = new ScheduleRecurringVO { Kind = ScheduleRecurringVO.Kinds.MONTHLY, Every = 1, MonthlyOnDay = 10, StartDate = new DateTime(2030, 1, 10), OccurrenceNumber = 3, Amount = 300, ChequeNumber = "1001" };
+        foreach (var task in await new ScheduleRecurringBE().CreateTaskRecurring(schedule))
+            schedule.RecurringTasks.Add(task);
+        await new ScheduleRecurringDAO().PersistAsync(schedule);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var saved = await new ScheduleRecurringDAO().GetScheduleRecurring(schedule.Id);
+        Assert.Equal(new[] { new DateTime(2030, 1, 10), new DateTime(2030, 2, 10), new DateTime(2030, 3, 10) }, saved.RecurringTasks.Select(o => o.TaskDate));
+        // The first task's date, the start date, is saved already, like the others.
+        Assert.Empty(await new ScheduleRecurringBE().CreateTaskRecurring(saved));
+        // The schedule the session holds now has a task list of its own, which no later flush should meet.
+        global::Data.DAO.RepositoryBase.SessionClear();
+    }
+
+    [Fact]
+    public async Task A_schedule_steps_to_its_weekday_every_second_week_and_to_28_February_in_a_common_year()
+    {
+        LogIn(await NewUser());
+        // From Wednesday 1 January 2025, on Mondays every second week.
+        var weekly = await new ScheduleRecurringBE().CreateTaskRecurring(new ScheduleRecurringVO { Kind = ScheduleRecurringVO.Kinds.WEEKLY, Every = 2, Monday = true, StartDate = new DateTime(2025, 1, 1), OccurrenceNumber = 4, Amount = 100, ChequeNumber = "1" });
+        var dates = weekly.Select(o => o.TaskDate).Skip(1).ToList();
+        Assert.All(dates, date => Assert.Equal(DayOfWeek.Monday, date.DayOfWeek));
+        Assert.Equal(new[] { 14.0, 14.0 }, dates.Zip(dates.Skip(1), (a, b) => (b - a).TotalDays));
+
+        // Every year on 29 February, from a leap year.
+        var yearly = await new ScheduleRecurringBE().CreateTaskRecurring(new ScheduleRecurringVO { Kind = ScheduleRecurringVO.Kinds.YEARLY, Every = 1, YearlyOnDate = new DateTime(2024, 2, 29), StartDate = new DateTime(2024, 2, 29), OccurrenceNumber = 3, Amount = 300, ChequeNumber = "1" });
+        Assert.Equal(new[] { new DateTime(2024, 2, 29), new DateTime(2025, 2, 28), new DateTime(2026, 2, 28) }, yearly.Select(o => o.TaskDate));
+    }
+
+    [Fact]
+    public async Task A_reporting_reminder_is_saved_with_the_cron_of_its_day_of_month_weekday_or_hour()
+    {
+        LogIn(await NewUser());
+        var report = new ReportVO { LocalName = Unique("Report "), FormID = "Invoices", ReportPath = "Invoices.repx" };
+        await new MessageDAO().PersistAsync(report);
+        async Task<ReminderVO> Saved(global::Data.Services.Common.CronScheduleService schedule)
+        {
+            var reminder = new ReminderVO { LocalName = Unique("Reminder "), TriggerKind = ReminderVO.TriggerKinds.Reporting, ReportingKind = ReminderVO.ReportingKinds.InvoiceList, Report = report, CronScheduleService = schedule };
+            reminder.ReminderReceivers.Add(new ReminderReceiverVO { Reminder = reminder });
+            await new ReminderBE().Persist(reminder);
+            global::Data.DAO.RepositoryBase.SessionClear();
+            return reminder;
+        }
+
+        var monthly = await Saved(new() { Time = TimeSpan.FromHours(7), Day = global::Data.Services.Common.CronScheduleService.DayOfMonth.Day15 });
+        Assert.Equal("0 0 7 15 * ? *", (await new ReminderDAO().GetReminder(monthly.Id)).CronExpression);
+        // A weekday leaves the day of the month open ("?"), which a schedule with a weekday needs.
+        var weekly = await Saved(new() { Time = TimeSpan.FromHours(7), Week = global::Data.Services.Common.CronScheduleService.WeekDay.Monday });
+        Assert.Equal("0 0 7 ? * 2 *", (await new ReminderDAO().GetReminder(weekly.Id)).CronExpression);
+        // Every hour, at half past.
+        var hourly = await Saved(new() { Time = TimeSpan.FromMinutes(30), EveryHour = true });
+        Assert.Equal("0 30 * * * ? *", (await new ReminderDAO().GetReminder(hourly.Id)).CronExpression);
+        Assert.Equal(TimeSpan.FromMinutes(30), hourly.SendingTime);
     }
 
     [Fact]
