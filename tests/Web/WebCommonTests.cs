@@ -86,6 +86,24 @@ public class WebCommonTests : WebPageTests
     }
 
     [Fact]
+    public async Task A_login_whose_saved_menu_rights_hide_every_page_gets_no_menu()
+    {
+        // The program's start makes the web menu.
+        _ = WebHost.Client();
+        await Visit();
+        var manager = await LogIn();
+        // Every page unticked on the online user's page and saved.
+        var online = await new OnlineUserFDM().GetOnlineUserById(global::Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser.Id);
+        Assert.NotEmpty(online.OnlineUserWebMenuList);
+        foreach (var right in online.OnlineUserWebMenuList) right.IsShow = false;
+        await new OnlineUserFDM().Persist(online);
+
+        await Session.SetOnlineUserSessionAsync(await new OnlineUserFDM().LogIn(manager.UserName, manager.Password));
+        Session.SendOnlineUserKeyToBackEnd();
+        Assert.Empty(await new WebMenuFDM().LoadNavMenu());
+    }
+
+    [Fact]
     public async Task A_login_is_listed_in_the_user_tracker_report()
     {
         await Visit();
@@ -136,6 +154,23 @@ public class WebCommonTests : WebPageTests
             p => p.Add(c => c.PageMode, "Product"));
         Assert.Equal(ClassificationVO.ClassificationTypes.Product,
             (await new ClassificationFDM().GetAllBy(new ClassificationFDM.Search { ClassificationType = ClassificationVO.ClassificationTypes.Product })).Single(c => c.LocalName == name).ClassificationType);
+    }
+
+    [Fact]
+    public async Task The_classification_list_moved_to_another_kind_lists_that_kind()
+    {
+        await Visit();
+        await LogIn();
+        var names = new Dictionary<ClassificationVO.ClassificationTypes, string>();
+        foreach (var kind in new[] { ClassificationVO.ClassificationTypes.Product, ClassificationVO.ClassificationTypes.Service })
+            await new global::Data.DAO.Commons.MessageDAO().PersistAsync(new ClassificationVO { Code = Unique("K"), LocalName = names[kind] = Unique(kind + " "), ClassificationType = kind });
+        var list = Open<WebCommon.Components.Pages.Commons.PageClassificationList>(l => Assert.Contains(Rows<ClassificationVO>(l), c => c.LocalName == names[ClassificationVO.ClassificationTypes.Product]),
+            p => p.Add(c => c.PageMode, "Product"));
+
+        // The menu's next kind opens on the same page.
+        list.Render(p => p.Add(c => c.PageMode, "Service"));
+        list.WaitForAssertion(() => Assert.Contains(Rows<ClassificationVO>(list), c => c.LocalName == names[ClassificationVO.ClassificationTypes.Service]));
+        Assert.All(Rows<ClassificationVO>(list), c => Assert.Equal(ClassificationVO.ClassificationTypes.Service, c.ClassificationType));
     }
 
     [Fact]

@@ -250,6 +250,30 @@ public class AccountingPagesTests : WebPageTests
     }
 
     [Fact]
+    public async Task A_cheque_handed_over_before_any_collection_opens_on_its_page()
+    {
+        await SignIn();
+        var receipt = await Tests.Business.AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.Receipt, (await NewAccount("Customer"), -300));
+        (receipt.OppositeAccount, receipt.DiscountAccount) = (await NewAccount("Cheques due"), await NewAccount("Discount"));
+        var cheque = new VoucherChequeVO { ChequeNumber = Unique("C"), LocalAmount = 300, VoucherMain = receipt, ChequeDate = DateTime.Today,
+            chequeStatus = VoucherChequeVO.ChequeStatuses.Delivered };
+        receipt.VoucherCheques.Add(cheque);
+        await new VoucherBE().PersistVoucher(receipt);
+        Guid id;
+        using (var session = await RepositoryBase.GetSessionForAsyncOperation())
+            id = await session.Query<VoucherChequeVO>().Where(c => c.ChequeNumber == cheque.ChequeNumber).Select(c => c.Id).SingleAsync();
+        // Opened later, as the list opens it: read back from the database.
+        RepositoryBase.SessionClear();
+        var dialogs = Dialogs();
+
+        var page = ctx.Render<PageCheque>(p => p.Add(x => x.Id, id.ToString()));
+        // Its number and status show once the page's load is done, with no error beside them.
+        page.WaitForAssertion(() => Assert.Contains($"value=\"{VoucherChequeVO.ChequeStatuses.Delivered}\"", page.Markup));
+        Assert.Contains($"value=\"{cheque.ChequeNumber}\"", page.Markup);
+        Assert.Empty(dialogs.FindAll(".message-error").Select(e => e.TextContent));
+    }
+
+    [Fact]
     public async Task Voucher_followup_lists_a_followup_sent_on_a_voucher()
     {
         var manager = await SignIn();
