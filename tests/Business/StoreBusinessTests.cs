@@ -92,6 +92,85 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task A_scale_barcode_scanned_on_the_arabic_screen_gives_the_row_the_price_it_carries()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        // Digits 8 to 12 of the barcode carry the price with two decimals: 01250 is 12.50.
+        (goods.Item.EnableBarcodeFormat, goods.Item.PriceDigitStart, goods.Item.PriceDigits, goods.Item.PriceDecimal) = (true, 8, 5, 2);
+        var purchase = await NewInvoice(InvoiceVO.Kinds.Purchase, goods);
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("ar");
+        try
+        {
+            await new ItemBE().InsertItemAsync2(new ItemInsertRequest { Invoice = purchase, InvoiceItems = purchase.InvoiceItems, Code = "2001234012505",
+                Item = goods.Item, MainStore = goods.Store, TaxDefault = goods.Tax, IsTaxable = true });
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+
+        Assert.Equal((goods.Item.Id, 12.50m), (purchase.InvoiceItems[0].Item.Id, purchase.InvoiceItems[0].ItemPrice));
+    }
+
+    [Fact]
+    public async Task A_commission_item_is_priced_on_the_invoice_less_every_commission_line_at_its_quantity()
+    {
+        LogIn(await NewUser());
+        var (goods, commission) = (await NewGoods(), await NewGoods());
+        (commission.Item.IsPricePercentage, commission.Item.PricePercentage) = (true, 10);
+        var sale = await NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        Row(sale, goods, 1, 100);
+        Row(sale, commission, 2, 10);
+
+        // The invoice screen adds the commission item once more: 10 % of the 100 that is not commission.
+        await new ItemBE().InsertItemAsync2(new ItemInsertRequest { Invoice = sale, InvoiceItems = sale.InvoiceItems, RowHandle = 2,
+            Item = commission.Item, MainStore = commission.Store, TaxDefault = commission.Tax, IsTaxable = true });
+
+        Assert.Equal((commission.Item.Id, 10m), (sale.InvoiceItems[2].Item.Id, sale.InvoiceItems[2].ItemPrice));
+    }
+
+    [Fact]
+    public async Task A_card_payment_asks_the_terminal_for_a_whole_total_in_minor_units()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        var invoice = await NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        Row(invoice, goods, 2, 50);
+        // The total the invoice screen works out before it takes the payment.
+        invoice.InvoiceTotal = invoice.InvoiceItems.Sum(o => o.Total);
+        // The terminal on this machine: one line a request, idle before the sale and then the sale complete.
+        var terminal = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        terminal.Start();
+        var sales = new List<string>();
+        using var stop = new CancellationTokenSource();
+        _ = Task.Run(async () =>
+        {
+            using var client = await terminal.AcceptTcpClientAsync();
+            using var reader = new StreamReader(client.GetStream());
+            using var writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+            var statuses = 0;
+            for (string line; (line = await reader.ReadLineAsync(stop.Token)) != null;)
+            {
+                if (line.StartsWith("startTransaction")) sales.Add(line);
+                await writer.WriteLineAsync(!line.StartsWith("getStatus") ? "OK" : statuses++ == 0 ? "No TXN"
+                    : "{\"complete\":true,\"authCode\":\"A1\",\"cardType\":\"VISA\",\"sourceid\":\"7\"}");
+            }
+        });
+        var machine = new global::Data.CommonMethods.PaymentMachine { server = "127.0.0.1", PortName = ((System.Net.IPEndPoint)terminal.LocalEndpoint).Port.ToString(),
+            TerminalType = global::Data.CommonMethods.PaymentMachine.TerminalTypes.Ngenius };
+
+        var paid = new FDM.Store.InvoiceFDM().CardPayment_NgeniusTerminal(ref invoice, machine);
+        stop.Cancel();
+        terminal.Stop();
+
+        Assert.Equal(115m, invoice.InvoiceTotalNet);
+        Assert.True((bool)paid[0], (string)paid[1]);
+        Assert.Contains("\"amount\":\"11500\"", Assert.Single(sales));
+    }
+
+    [Fact]
     public async Task The_item_movement_report_lists_the_purchase_in_and_the_sale_out()
     {
         LogIn(await NewUser());
@@ -142,6 +221,24 @@ public class StoreBusinessTests
         var orderItem = (await new OrderDAO().GetOrderById(order.Id)).OrderItems.Single();
         Assert.Equal(3m, orderItem.QuantityDelivered);
         Assert.Equal(2m, orderItem.QuantityLeft);
+    }
+
+    [Fact]
+    public async Task A_new_order_property_takes_the_next_number_and_the_last_one_keeps_its_own()
+    {
+        LogIn(await NewUser());
+        var last = new OrderPropertiesVO { Code = Unique("OP"), LocalName = Unique("Orders "), OrderType = OrderVO.OrderTypes.Sales,
+            IdNumber = await new OrderPropertiesDAO().getLastIdNumber() + 10 };
+        await new OrderDAO().PersistAsync(last);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var property = await new OrderPropertiesBE().GetNew();
+        (property.LocalName, property.EnglishName) = (Unique("Orders "), Unique("Orders "));
+        await new OrderPropertiesBE().Persist(property);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        Assert.Equal(last.IdNumber, (await new OrderPropertiesDAO().GetById(last.Id)).IdNumber);
+        Assert.Equal((last.IdNumber + 1, (last.IdNumber + 1).ToString()), (property.IdNumber, property.Code));
     }
 
     [Fact]

@@ -585,6 +585,7 @@ namespace Business.Commons
             var mainStore = request.MainStore;
             IList<ItemVO> itemList = new List<ItemVO>();
             var insertedCount = 0;
+            var giftRowsCount = 0;
 
             var orderBE = new OrderBE();
             var itemUnitDAO = new ItemUnitDAO();
@@ -779,7 +780,7 @@ namespace Business.Commons
                             // multiplication.
                             var priceCode = code.Substring(itemCurrent1.PriceDigitStart - 1, itemCurrent1.PriceDigits);
                             priceCode = priceCode.Insert(priceCode.Length - itemCurrent1.PriceDecimal, ".");
-                            itemPrice = Convert.ToDecimal(priceCode);
+                            itemPrice = Convert.ToDecimal(priceCode, System.Globalization.CultureInfo.InvariantCulture);
                             itemPrice = itemCurrent1.PriceDivision != 0 ? itemPrice / itemCurrent1.PriceDivision : itemPrice;
                             itemPrice = itemCurrent1.PriceMultiplication != 0 ? itemPrice * itemCurrent1.PriceMultiplication : itemPrice;
                         }
@@ -790,7 +791,7 @@ namespace Business.Commons
                             // Quantity is read the same way: with QuantityDigits 5 and
                             // QuantityDecimal 3, digits "01500" become "01.500", which is 1.5,
                             // before the optional division and multiplication.
-                            itemQuantity = Convert.ToDecimal(quantityCode.Insert(quantityCode.Length - itemCurrent1.QuantityDecimal, "."));
+                            itemQuantity = Convert.ToDecimal(quantityCode.Insert(quantityCode.Length - itemCurrent1.QuantityDecimal, "."), System.Globalization.CultureInfo.InvariantCulture);
                             itemQuantity = itemCurrent1.QuantityDivision != 0 ? itemQuantity / itemCurrent1.QuantityDivision : itemQuantity;
                             itemQuantity = itemCurrent1.QuantityMultiplication != 0 ? itemQuantity * itemCurrent1.QuantityMultiplication : itemQuantity;
                         }
@@ -843,6 +844,14 @@ namespace Business.Commons
                         request.IsTaxable,
                         request.InvoiceSettings.ShowSpecialOfferNotification,
                         request.NotifyAsync);
+
+                    while (currentRowHandle < request.OrderItems.Count &&
+                           request.OrderItems[currentRowHandle].Item != null &&
+                           request.OrderItems[currentRowHandle].itemSpecialOfferParent != null)
+                    {
+                        currentRowHandle++;
+                        giftRowsCount++;
+                    }
                 }
             }
 
@@ -856,7 +865,7 @@ namespace Business.Commons
             return new OrderItemInsertResult
             {
                 OrderItems = request.OrderItems,
-                NextRowHandle = request.RowHandle + insertedCount,
+                NextRowHandle = request.RowHandle + insertedCount + giftRowsCount,
                 InsertedItemsCount = insertedCount,
                 LastInsertedItem = itemList.LastOrDefault(),
                 SecondaryUnit = secondaryUnit,
@@ -1132,10 +1141,11 @@ namespace Business.Commons
         {
             if (itemCurrent.SpecialQuantityKind == ItemVO.SpecialQuantityKinds.Every)
             {
-                var dStr = "0";
+                var dStr = string.IsNullOrEmpty(itemCurrent.Discount) ? "0" : itemCurrent.Discount;
                 var percentageString = string.Empty;
-                // A discount like "10%" keeps its percent sign. A plain number, or one that parses
-                // to 0, is cleared to empty. A non-numeric value throws FormatException.
+                // A discount like "10%" keeps its percent sign, and a plain number is kept as is.
+                // An empty one, or one that parses to 0, is cleared to empty. A non-numeric value
+                // throws FormatException.
                 if (itemCurrent.Discount.Contains("%"))
                 {
                     dStr = itemCurrent.Discount.Replace("%", string.Empty);

@@ -161,9 +161,9 @@ namespace Business.School
             {
                 Guid guardianId = enrollment.Guardian.Id;
 
-                // The list is reloaded from storage only when it is not null; a null list reaches
-                // the Count check below and throws.
-                if (enrollment.Student.Representatives != null)
+                // The list is loaded from storage only when it is null, so links already in memory
+                // are kept.
+                if (enrollment.Student.Representatives == null)
                     enrollment.Student.Representatives = await new RepresentativeDAO().getCustSuppRepresentative(enrollment.Student);
 
                 if (enrollment.Student.Representatives.Count == 0
@@ -182,11 +182,10 @@ namespace Business.School
         {
             if (enrollment.Student == null)
                 throw new BEException("Please select a Student", BEException.MessageNumber.FieldIsNull);
-            // Both uniqueness checks pass the code; the second compares it against the Number
-            // field.
+            // Each uniqueness check passes the value of the field it compares against.
             if (await QueryExtension.IsCodeExist(_dao, enrollment.GetType(), enrollment.Id, enrollment.Code, "Code", ""))
                 throw new BEException(enrollment.Code, BEException.MessageNumber.CodeExist);
-            if (await QueryExtension.IsCodeExist(_dao, enrollment.GetType(), enrollment.Id, enrollment.Code, "Number", ""))
+            if (await QueryExtension.IsCodeExist(_dao, enrollment.GetType(), enrollment.Id, enrollment.Number.ToString(), "Number", ""))
                 throw new BEException(enrollment.Number.ToString(), BEException.MessageNumber.NumerExist);
             // Any subscription other than No requires a bus.
             if (enrollment.BusSubscription != EnrollmentManagementVO.BusSubscriptions.No && enrollment.Bus == null)

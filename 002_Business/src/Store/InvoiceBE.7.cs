@@ -89,9 +89,11 @@ namespace Business.Store
                 // that has a positive number, so the rebuilt voucher keeps it.
                 IList<Data.VO.Accounts.VoucherItemVO> listTest = invoice.Voucher.VoucherItems.Where(o => o.TeacherDebit != null).ToList();
                 listTest = listTest.Where(o => o.TeacherDebit.MovementNumber > 0).ToList();
-                // If no entry has a positive movement number the list is empty and indexing it
-                // throws.
-                movementNumber = listTest[0].TeacherDebit.MovementNumber;
+                // If no entry has a positive movement number, it stays 0.
+                if (listTest.Count > 0)
+                {
+                    movementNumber = listTest[0].TeacherDebit.MovementNumber;
+                }
             }
 
 
@@ -257,7 +259,7 @@ namespace Business.Store
 
                         }
                         //جعل العنصر في القيد فرع الفرع للعميل مسجل في الفاتورة  
-                        else if (voucherItem.Account != null && invoice.CustomerSupplier.Parent.Account != null && voucherItem.Account.Id != invoice.CustomerSupplier.Parent.Account.Id)
+                        else if (voucherItem.Account != null && invoice.CustomerSupplier.Account == null && invoice.CustomerSupplier.Parent != null && invoice.CustomerSupplier.Parent.Account != null && voucherItem.Account.Id != invoice.CustomerSupplier.Parent.Account.Id)
                         {
                             voucherItem.Account = invoice.CustomerSupplier.Parent.Account;
                             invoiceVouchers.Add(invoiceVoucher);
