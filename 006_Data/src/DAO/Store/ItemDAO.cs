@@ -60,30 +60,31 @@ namespace Data.DAO.Store
             }
 
             string likeClause = string.Empty;
+            var codesClause = string.Empty;
+
+            // The exact-code list is used only when code was actually split, so at least two parts
+            // exist and the first is not empty. It is one more alternative inside the LIKE group.
+            if (codes != null && codes.Length > 1 && !string.IsNullOrEmpty(codes[0]))
+            {
+                codesClause = "OR item.Code IN (:codes)";
+            }
 
             // Each clause added here has a parameter bound under the same condition further down.
             // NHibernate rejects a query with a named parameter left unbound or bound with no
             // matching name, so the two conditions must change together.
             if (code != string.Empty)
             {
-                likeClause = @"AND
+                likeClause = $@"AND
             (
                 item.LocalName LIKE :code
                 OR item.EnglishName LIKE :code
                 OR item.Code LIKE :code
                 OR item.Number LIKE :code
                 OR linkedBarcode.BarCode LIKE :code
+                {codesClause}
             )
             
             ";
-            }
-            var codesClause = string.Empty;
-
-            // The exact-code list is used only when code was actually split, so at least two parts
-            // exist and the first is not empty.
-            if (codes != null && codes.Length > 1 && !string.IsNullOrEmpty(codes[0]))
-            {
-                likeClause = likeClause.Replace("OR linkedBarcode.BarCode LIKE :code", "OR linkedBarcode.BarCode LIKE :code OR item.Code IN (:codes)");
             }
             // serviceOption goes into filterClause, which sits before the LIKE group. enableShelf
             // and excludeIds go into whereClause, which comes after it.
@@ -124,7 +125,6 @@ namespace Data.DAO.Store
             {filterClause}
 
             {likeClause}
-            {codesClause}
             {whereClause}
             Order BY itemGroup.Code, {orderByName} ASC
             ";
