@@ -125,8 +125,10 @@ namespace Business.UserAccess
                     FetchUserMenu = 1
                 };
 
-                IList<UserMenuVO> ownMenus = await new UserMenuDAO().GetMenuItems(currentUser, false);
                 currentUser.UserMenu = await GetMenuItems(currentUser);
+                // The user's own stored rows are the ones with an Id; the padding and the user
+                // type's or full menu's rows are new.
+                IList<UserMenuVO> ownMenus = currentUser.UserMenu.Where(o => o.Id != Guid.Empty).ToList();
                 IList<UserMenuVO> checkedMenus = ownMenus.Count > 0 ? ownMenus : currentUser.UserMenu;
 
                 if (checkedMenus.Any(o => o.Menu is not null && o.Menu.Id == currentMenu.Id) is false)
