@@ -91,7 +91,7 @@ namespace Business.School
             }
 
             // This second call passes bus.Number, with "Number" as the column name.
-            if (await _dao.IsCodeExist(bus.GetType(), bus.Id, $"{bus.Number}", "Number"))
+            if (await _dao.IsCodeExist(bus.GetType(), bus.Id, bus.Number.ToString(), "Number"))
             {
                 throw new BEException($"{bus.Number}", BEException.MessageNumber.NumerExist);
 

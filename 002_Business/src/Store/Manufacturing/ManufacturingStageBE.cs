@@ -75,7 +75,7 @@ namespace Business.Store.Manufacturing
                 throw new BEException(manufacturingStage.Code, BEException.MessageNumber.CodeExist);
             // Second lookup passes "Number" as the column to compare, reporting a duplicate stage
             // number.
-            if (await _dao.IsCodeExist(manufacturingStage.GetType(), manufacturingStage.Id, manufacturingStage.Number + "", "Number"))
+            if (await _dao.IsCodeExist(manufacturingStage.GetType(), manufacturingStage.Id, manufacturingStage.Number.ToString(), "Number"))
                 throw new BEException(manufacturingStage.Number + "", BEException.MessageNumber.NumerExist);
             if (await _dao.IsNameExist(manufacturingStage))
                 throw new BEException(manufacturingStage.NameDisplay ?? "", BEException.MessageNumber.NameIsExist);
