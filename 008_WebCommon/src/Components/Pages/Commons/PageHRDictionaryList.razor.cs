@@ -38,6 +38,8 @@ public class PageHRDictionaryList : PageBase
     bool IsTreeList => EntityKind == EntityKinds.Department;
 
     EntityKinds? EntityKind;
+    EntityKinds? LoadedKind;
+    bool RebindDataView;
 
     [Parameter]
     public new string PageMode
@@ -79,6 +81,24 @@ public class PageHRDictionaryList : PageBase
     {
         try
         {
+            LoadedKind = EntityKind;
+            await dgSearch();
+        }
+        catch (Exception ex)
+        {
+            ShowException(ex);
+        }
+    }
+
+    protected async override Task OnParametersSetAsync()
+    {
+        await base.OnParametersSetAsync();
+        if (EntityKind == LoadedKind)
+            return;
+        try
+        {
+            LoadedKind = EntityKind;
+            RebindDataView = true;
             await dgSearch();
         }
         catch (Exception ex)
@@ -89,8 +109,9 @@ public class PageHRDictionaryList : PageBase
 
     protected async override Task OnAfterRenderAsync(bool firstRender)
     {
-        if (firstRender)
+        if (firstRender || RebindDataView)
         {
+            RebindDataView = false;
             // Component references are assigned only during rendering, so the toolbar can be bound
             // to the grid or tree list only after the first render.
             if (IsTreeList)
