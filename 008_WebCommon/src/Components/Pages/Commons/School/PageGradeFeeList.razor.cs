@@ -34,8 +34,8 @@ namespace WebCommon.Components.Pages.Commons.School
                 // validated.
                 return Kind switch
                 {
-                    GradeFeeVO.Kinds.Individual => Resources.GradeFeesList,
-                    GradeFeeVO.Kinds.Group => Resources.PricePlan,
+                    GradeFeeVO.Kinds.Individual => Resources.PricePlan,
+                    GradeFeeVO.Kinds.Group => Resources.GradeFeesList,
                     null => "",
                 };
             }
