@@ -5,6 +5,7 @@ using FDM.Accounts;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
+using System.Linq.Expressions;
 using WebCommon.Base;
 
 namespace WebCommon.Components.Pages.DashboardWidgets;
@@ -41,6 +42,16 @@ public class ManagementDashboard : ComponentBase
         {
             chart.OpenComponent<DxChartLegend>(0);
             chart.AddComponentParameter(1, "Position", RelativePosition.Outside);
+            chart.CloseComponent();
+            chart.OpenComponent<DxChartBarSeries<FinancialSummaryVO, string, decimal>>(10);
+            chart.AddComponentParameter(11, "Name", "Revenue");
+            chart.AddComponentParameter(12, "ArgumentField", (Expression<Func<FinancialSummaryVO, string>>)(s => s.Month));
+            chart.AddComponentParameter(13, "ValueField", (Expression<Func<FinancialSummaryVO, decimal>>)(s => s.Revenue));
+            chart.CloseComponent();
+            chart.OpenComponent<DxChartBarSeries<FinancialSummaryVO, string, decimal>>(20);
+            chart.AddComponentParameter(21, "Name", "Expenses");
+            chart.AddComponentParameter(22, "ArgumentField", (Expression<Func<FinancialSummaryVO, string>>)(s => s.Month));
+            chart.AddComponentParameter(23, "ValueField", (Expression<Func<FinancialSummaryVO, decimal>>)(s => s.Expenses));
             chart.CloseComponent();
         }));
         builder.CloseComponent();
