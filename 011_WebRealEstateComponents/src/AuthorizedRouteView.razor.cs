@@ -4,6 +4,7 @@ using FDM.Online;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Rendering;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using System.Security;
@@ -23,6 +24,7 @@ namespace WebRealEstate.Components
 
         [Inject] private NavigationManager Navigation { get; set; }
         [Inject] private ILogger<AuthorizedRouteView> Logger { get; set; }
+        [Inject] private IDataProtectionProvider DataProtection { get; set; }
 
         protected override async Task OnParametersSetAsync()
         {
@@ -104,7 +106,8 @@ namespace WebRealEstate.Components
                 try
                 {
                     string Username = HttpContext.Request.Cookies["Username"];
-                    string Password = HttpContext.Request.Cookies["Password"];
+                    // The login page keeps the remembered password protected by the server's keys.
+                    string Password = DataProtection.CreateProtector("PageLogIn.RememberMe").Unprotect(HttpContext.Request.Cookies["Password"]);
                     if (string.IsNullOrEmpty(Username) || string.IsNullOrEmpty(Password))
                         throw new UnauthorizedAccessException();
                     var WOnlineUser = await (new OnlineUserFDM()).LogIn(Username, Password);

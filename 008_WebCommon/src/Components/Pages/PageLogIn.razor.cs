@@ -4,6 +4,7 @@ using FDM;
 using FDM.Online;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.Extensions.Logging;
 using Microsoft.JSInterop;
 using System.ComponentModel.DataAnnotations;
@@ -19,6 +20,9 @@ namespace WebCommon.Components.Pages
         [Inject] private ILogger<PageLogIn> Logger { get; set; }
         [Inject] private NavigationManager NavigationManager { get; set; }
         [Inject] private IJSRuntime JS { get; set; }
+        [Inject] private IDataProtectionProvider DataProtection { get; set; }
+        /// <summary>The remembered password's cookie holds it protected by the server's keys, never as typed.</summary>
+        private IDataProtector PasswordProtector => DataProtection.CreateProtector("PageLogIn.RememberMe");
 
         [SupplyParameterFromQuery]
         public string? ReturnUrl { get; set; }
@@ -72,7 +76,7 @@ namespace WebCommon.Components.Pages
                     }
 
                     var savedUsername = SessionService.GetCookie("Username");
-                    var savedPassword = SessionService.GetCookie("Password");
+                    var savedPassword = UnprotectPassword(SessionService.GetCookie("Password"));
 
                     if (!string.IsNullOrEmpty(savedUsername) && !string.IsNullOrEmpty(savedPassword))
                     {
@@ -80,6 +84,11 @@ namespace WebCommon.Components.Pages
                         loginModel.Username = savedUsername;
                         loginModel.Password = savedPassword;
                         await btnLoginClick();
+                    }
+                    else if (!string.IsNullOrEmpty(savedUsername))
+                    {
+                        loginModel.RememberMe = true;
+                        loginModel.Username = savedUsername;
                     }
 
                     try
@@ -115,7 +124,7 @@ namespace WebCommon.Components.Pages
                     if (loginModel.RememberMe)
                     {
                         await SafeJSInvoke("setCookie", "Username", loginModel.Username, 1);
-                        await SafeJSInvoke("setCookie", "Password", loginModel.Password, 1);
+                        await SafeJSInvoke("setCookie", "Password", PasswordProtector.Protect(loginModel.Password ?? ""), 1);
                     }
                     else
                     {
@@ -194,6 +203,13 @@ namespace WebCommon.Components.Pages
             if (!Uri.TryCreate(new Uri(baseUri), url, out var target))
                 return false;
             return target.AbsoluteUri.StartsWith(baseUri, StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>A cookie these keys did not protect (or none) remembers no password.</summary>
+        private string UnprotectPassword(string cookie)
+        {
+            try { return PasswordProtector.Unprotect(cookie); }
+            catch { return ""; }
         }
 
         // متد حفظ امن فراخوانی JS
