@@ -150,8 +150,8 @@ namespace WebCommon.Components.Pages
             TenantPageModeList = await PageRoute_Changed(WebsiteSettings.TenantPage);
 
             PublicPageRouteList = _fdm.GetPageRouteListBy(OnlineUserVO.OnlineUserKind.Public);
-            // The Public group is loaded last. Its mode type therefore sets PageModeValueFieldName
-            // for the initial render.
+            // The Public group is loaded last. Its mode type is therefore the last to set
+            // PageModeValueFieldName.
             PublicPageModeList = await PageRoute_Changed(WebsiteSettings.PublicPage);
         }
 
@@ -356,8 +356,8 @@ namespace WebCommon.Components.Pages
         /// <summary>
         /// This returns the selectable modes for a page route, or null when the route has no
         /// PageProject attribute or no ModeType. As a side effect it sets PageModeValueFieldName:
-        /// "Value" for enum modes and "Id" for property-list modes. The field is shared, so the
-        /// last route processed decides the value field for every mode combo box on the tab.
+        /// "Value" for enum modes and "Id" for property-list modes. Each mode combo box takes its
+        /// value field from its own selected page; this field is only the fallback.
         /// </summary>
         private async Task<IEnumerable> PageRoute_Changed(PageRoutes pageRoutes)
         {
@@ -387,6 +387,16 @@ namespace WebCommon.Components.Pages
                 }
             }
             return null;
+        }
+
+        private string GetPageModeValueFieldName(PageRoutes pageRoute)
+        {
+            PageProjectAttribute pageProject = WebMenuVO.GetPageProject(pageRoute);
+            if (pageProject == null || pageProject.ModeType == null)
+            {
+                return PageModeValueFieldName;
+            }
+            return pageProject.ModeType.IsEnum ? "Value" : "Id";
         }
 
         /// <summary>
@@ -495,7 +505,7 @@ namespace WebCommon.Components.Pages
         }
 
         /// <summary>
-        /// Any exception during initialization is swallowed. The page then renders with whatever
+        /// Any exception during initialization is shown as an error. The page then renders with whatever
         /// fields were already set, so WebsiteSettings or the route lists may still be null when
         /// the configuration tab builds.
         /// </summary>
@@ -531,8 +541,9 @@ namespace WebCommon.Components.Pages
                 await LoadPageConfiguration();
                 await InitializeServerInfo();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ShowException(ex, "Error");
             }
         }
 
@@ -706,7 +717,7 @@ namespace WebCommon.Components.Pages
         /// <summary>
         /// The server location comes from the geo-IP service at ServiceAddresses.IpInfoUrl, which
         /// reports the address the request comes from. Only an HttpRequestException is replaced with a placeholder.
-        /// Other exceptions propagate to OnInitializedAsync, where they are swallowed.
+        /// Other exceptions propagate to OnInitializedAsync, where they are shown as an error.
         /// </summary>
         public async Task GetIpDataAsync()
         {
@@ -872,6 +883,10 @@ namespace WebCommon.Components.Pages
 
         private void BuildPageConfigurationTab(RenderTreeBuilder builder)
         {
+            if (WebsiteSettings == null)
+            {
+                return;
+            }
             builder.OpenComponent<DxFormLayout>(0);
             builder.AddAttribute(1, "ChildContent", (RenderFragment)(layout =>
             {
@@ -914,7 +929,7 @@ namespace WebCommon.Components.Pages
                 group.OpenComponent<WebDxComboBox<object>>(12);
                 group.AddComponentParameter(13, "LabelText", "Mode");
                 group.AddComponentParameter(14, "ColSpanMd", 6);
-                group.AddComponentParameter(15, "ValueFieldName", PageModeValueFieldName);
+                group.AddComponentParameter(15, "ValueFieldName", GetPageModeValueFieldName(selectedPage));
                 group.AddComponentParameter(16, "Data", modeList());
                 group.AddComponentParameter(17, "Value", mode());
                 // The mode combo box is enabled only when the selected page requires a mode. A
