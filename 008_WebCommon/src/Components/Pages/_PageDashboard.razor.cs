@@ -163,11 +163,10 @@ namespace WebCommon.Components.Pages
 
             if (!string.IsNullOrEmpty(ErrorMessage))
             {
-                // Emitted as a plain element called "DxAlert" with string attributes, not as a
-                // component, so Text and Type become literal HTML attributes.
-                builder.OpenElement(15, "DxAlert");
-                builder.AddAttribute(16, "Text", ErrorMessage);
-                builder.AddAttribute(17, "Type", "AlertType.Error");
+                // Emitted as a plain div styled as an error alert, with the message as its text.
+                builder.OpenElement(15, "div");
+                builder.AddAttribute(16, "class", "alert alert-danger");
+                builder.AddContent(17, ErrorMessage);
                 builder.CloseElement();
             }
 
