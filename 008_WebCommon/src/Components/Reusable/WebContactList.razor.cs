@@ -37,11 +37,17 @@ namespace WebCommon.Components.Reusable
 
         /// <summary>
         /// Exceptions are not caught here; AddContact relies on its own try block, while the
-        /// Refresh button calls this directly.
+        /// Refresh button calls this through RefreshContacts.
         /// </summary>
         public async Task dgSearch()
         {
             await _fdm.getCustSuppContact(CustomerSupplier);
+        }
+
+        private async Task RefreshContacts()
+        {
+            try { await dgSearch(); }
+            catch (Exception ex) { MessageBox.ShowException(ex, "Error"); }
         }
 
         private async Task AddContact()
@@ -114,7 +120,7 @@ namespace WebCommon.Components.Reusable
             builder.OpenElement(4, "div");
             builder.AddAttribute(5, "class", "d-flex flex-row flex-wrap");
 
-            AddButton(builder, 6, ButtonRenderStyle.Secondary, ButtonRenderStyleMode.Outline, dgSearch, Data.Localization.Resources.Refresh, "fa-solid fa-arrows-rotate");
+            AddButton(builder, 6, ButtonRenderStyle.Secondary, ButtonRenderStyleMode.Outline, RefreshContacts, Data.Localization.Resources.Refresh, "fa-solid fa-arrows-rotate");
             AddButton(builder, 7, ButtonRenderStyle.Primary, null, AddContact, Data.Localization.Resources.Add, "fa-solid fa-plus");
             AddButton(builder, 8, ButtonRenderStyle.Info, null, EditContact, Data.Localization.Resources.Edit, "fa-solid fa-pen-to-square");
             AddButton(builder, 9, ButtonRenderStyle.Danger, null, DeleteContact, Data.Localization.Resources.Delete, "fa-regular fa-trash-can");
