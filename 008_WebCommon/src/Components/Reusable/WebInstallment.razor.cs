@@ -88,6 +88,12 @@ namespace WebCommon.Components.Reusable
 
         private void Grid_EditModelSaving(GridEditModelSavingEventArgs e)
         {
+            if (e.IsNew)
+            {
+                InstallmentList.Add((InstallmentVO)e.EditModel);
+                _ = NotifyInstallmentListChanged();
+                return;
+            }
             e.CopyChangesToDataItem();
         }
 
@@ -110,7 +116,7 @@ namespace WebCommon.Components.Reusable
         private async Task OnDataItemDeleting(GridDataItemDeletingEventArgs e)
         {
             var installment = e.DataItem as InstallmentVO;
-            if (installment != null && RemoveCondition(installment))
+            if (installment != null && !RemoveCondition(installment))
             {
                 e.Cancel = true; 
             }
