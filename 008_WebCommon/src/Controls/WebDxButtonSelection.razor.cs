@@ -172,9 +172,8 @@ namespace WebCommon.Controls
         private async Task HandleSelectedModelsListChanged()
         {
             await ModelListChanged.InvokeAsync(ModelList);
-            // ModelList is dereferenced without a null check, so this needs a non-null list;
-            // OnButtonClear leaves a null list null, which fails here in multi-select mode.
-            IdList = ModelList.Select(x => x.Id).ToList();
+            // A null ModelList (e.g. only IdList bound) yields an empty id list.
+            IdList = ModelList?.Select(x => x.Id).ToList() ?? new List<Guid>();
             if (IdListChanged.HasDelegate)
             {
                 await IdListChanged.InvokeAsync(IdList);
