@@ -207,6 +207,7 @@ namespace WebCommon.Helper.Inventory
 			totalDiscount = (decimal)fdm.FormulaCalculation(discountInput, baseAmount);
 
 			var items = orderItems.Where(o => o.Item is not null).ToList();
+			decimal itemsBase = isDiscountInclusiveTax ? items.Sum(o => o.TotalGross) : baseAmount;
 			// The flag is set around the loop so a caller that re-enters the footer handler while
 			// rows are being rewritten gets the guard above.
 			isStillCalculating = true;
@@ -217,7 +218,7 @@ namespace WebCommon.Helper.Inventory
 				// 200 and an item gross of 50, the item gets 5. Every share is rounded to 2 places
 				// on its own, so the shares can add up to a value a cent or so away from the
 				// total.
-				decimal distributed = baseAmount > 0 ? (totalDiscount * itemBase / baseAmount) : 0;
+				decimal distributed = itemsBase > 0 ? (totalDiscount * itemBase / itemsBase) : 0;
 				item.DiscountedMoney = decimal.Round(distributed, AppFraction);
 				item.Discount = item.DiscountedMoney.ToString();
 			}
