@@ -89,13 +89,13 @@ public class CustomReportStorageWebExtension : ReportStorageWebExtension
     }
 
     /// <summary>
-    ///     Returns the shared report layout.
+    ///     Returns the stored layout for the URL, as GetData does.
     /// </summary>
     /// <param name="url">The report's URL.</param>
     public override async Task<byte[]> GetDataAsync(string url)
     {
-        // This ignores the URL and returns the shared static layout, which may be null.
-        return await Task.FromResult(layout);
+        // The lookup is the same as the synchronous GetData for this URL.
+        return await Task.FromResult(GetData(url));
     }
 
     /// <summary>
