@@ -172,8 +172,9 @@ namespace WebCommon.ReportBase
                         break;
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.ShowException(ex, "Error");
             }
         }
 
@@ -370,6 +371,9 @@ namespace WebCommon.ReportBase
             }
             catch (Exception ex)
             {
+                loadOnlineReport = true;
+                PanelVisible = false;
+                StateHasChanged();
                 MessageBox.ShowException(ex, "Error");
             }
         }
