@@ -30,7 +30,7 @@ namespace WebCommon.Extinctions;
                     var path = pageBase.NavigationManager.ToBaseRelativePath(pageBase.NavigationManager.Uri);
                     // The longest route the path holds, so LeaseReport is not taken for Lease.
                     page = pages.OrderByDescending(p => p.PageRoute?.ToString().Length).FirstOrDefault(p =>
-                        path.Contains(p.PageRoute?.ToString(), StringComparison.OrdinalIgnoreCase));
+                        p.PageRoute is not null && path.Contains(p.PageRoute.ToString(), StringComparison.OrdinalIgnoreCase));
                 }
                 else
                 {

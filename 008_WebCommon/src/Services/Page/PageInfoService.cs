@@ -140,9 +140,11 @@ public class PageInfoService
             {
                 if (page.Count > 1)
                 {
-                    // The first attribute whose route name is a substring of the path wins, so a
-                    // short route name can match a longer path that contains it.
-                    pageMetadata = page.FirstOrDefault(p => path.Contains(p.PageRoute?.ToString(), StringComparison.OrdinalIgnoreCase)); ;
+                    // Among attributes whose route name is a substring of the path, the longest name
+                    // wins, so a short route name does not shadow a longer one containing it.
+                    pageMetadata = page.Where(p => p.PageRoute.HasValue && path.Contains(p.PageRoute.Value.ToString(), StringComparison.OrdinalIgnoreCase))
+                        .OrderByDescending(p => p.PageRoute!.Value.ToString().Length)
+                        .FirstOrDefault();
                 }
                 else
                 {
