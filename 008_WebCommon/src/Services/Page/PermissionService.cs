@@ -42,12 +42,12 @@ public class PermissionService : IPermissionService
         {
             // BackSteps grows by one per group route and by one more when a mode type exists; for
             // example, two group routes plus a mode type add 3.
-            if (pageInfo.PageProjectAttribute.GroupRouteList is {Length: > 0})
+            if (pageInfo.PageProjectAttribute?.GroupRouteList is {Length: > 0})
             {
                 toolStripFilters.BackSteps += (byte)pageInfo.PageProjectAttribute.GroupRouteList.Length;
             }
 
-            if (pageInfo.PageProjectAttribute.ModeType is not null)
+            if (pageInfo.PageProjectAttribute?.ModeType is not null)
             {
                 toolStripFilters.BackSteps++;
             }
@@ -146,11 +146,12 @@ public class PermissionService : IPermissionService
         {
             IPageInfo? attribute;
             // This uses the same route-in-path matching as PageInfoService, but here it is checked
-            // against the current relative URI; no match yields null.
+            // against the current relative URI; the longest route the path holds wins, and no match
+            // yields null.
             if (attributeList.Count > 1)
             {
                 var path = pageBase.NavigationManager.ToBaseRelativePath(pageBase.NavigationManager.Uri);
-                attribute = attributeList.FirstOrDefault(p => path.Contains(p.PageRoute?.ToString(), StringComparison.OrdinalIgnoreCase)); ;
+                attribute = attributeList.OrderByDescending(p => p.PageRoute?.ToString().Length).FirstOrDefault(p => p.PageRoute is not null && path.Contains(p.PageRoute.ToString(), StringComparison.OrdinalIgnoreCase)); ;
             }
             else
             {
