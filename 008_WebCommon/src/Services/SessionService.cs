@@ -144,12 +144,12 @@ public class SessionService(IHttpContextAccessor httpContextAccessor)
     public void SetCookie(string key, string value, int? expireTime = null)
     {
         var options = new CookieOptions();
-        // With no expiry given, the cookie expires 10 ms from now, so it is effectively
-        // short-lived.
+        // With no expiry given, the cookie has no expiry date, so it lives for the browser
+        // session.
         if (expireTime.HasValue)
             options.Expires = DateTime.Now.AddMinutes((double)expireTime);
         else
-            options.Expires = DateTime.Now.AddMilliseconds(10);
+            options.Expires = null;
         _httpContextAccessor.HttpContext?.Response.Cookies.Append(key, value, options);
     }
     public string GetCookie(string key)
