@@ -247,12 +247,22 @@ namespace WebHR.Components.Pages
                         await NavigateEmployee(1);
                         break;
                     case ToolStripButtonType.FirstRow:
-                        Employee = await _fdm.GetEmployeeFirst();
-                        await BeginEdit();
+                        var firstEmployee = await _fdm.GetEmployeeFirst();
+                        if (firstEmployee != null)
+                        {
+                            Employee = firstEmployee;
+                            await UpdateBrowserUrl(WebMenuVO.PageRoutes.Employee, Employee.Id);
+                            await BeginEdit();
+                        }
                         break;
                     case ToolStripButtonType.LastRow:
-                        Employee = await _fdm.GetEmployeeLast();
-                        await BeginEdit();
+                        var lastEmployee = await _fdm.GetEmployeeLast();
+                        if (lastEmployee != null)
+                        {
+                            Employee = lastEmployee;
+                            await UpdateBrowserUrl(WebMenuVO.PageRoutes.Employee, Employee.Id);
+                            await BeginEdit();
+                        }
                         break;
                 }
             }
