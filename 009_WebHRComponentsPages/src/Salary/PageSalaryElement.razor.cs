@@ -331,17 +331,8 @@ public partial class PageSalaryElement : PageBase
                 return;
             }
 
-            var newItem = new SalaryElementItemVO
-            {
-                SalaryElement = SalaryElement,
-                Amount = 0.0M,
-                Element = new HRDictionaryVO()
-            };
-
-            SalaryElement.SalaryElementItems.Add(newItem);
-            // The new item is last in the list, so Count - 1 is its row index when the grid is in
-            // list order.
-            await GridItems.StartEditRowAsync(SalaryElement.SalaryElementItems.Count - 1);
+            // The grid opens a new row; the item joins the list only when that row is saved.
+            await GridItems.StartEditNewRowAsync();
 
             StateHasChanged();
         }
@@ -381,7 +372,12 @@ public partial class PageSalaryElement : PageBase
         if (e.IsNew)
         {
             // A fresh instance for new rows keeps a cancelled insert out of SalaryElementItems.
-            e.EditModel = new SalaryElementItemVO();
+            e.EditModel = new SalaryElementItemVO
+            {
+                SalaryElement = SalaryElement,
+                Amount = 0.0M,
+                Element = new HRDictionaryVO()
+            };
         }
         else
         {
