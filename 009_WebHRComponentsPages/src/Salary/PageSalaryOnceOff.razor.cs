@@ -116,7 +116,7 @@ public partial class PageSalaryOnceOff : PageBase
                 SalaryOnceOff = await _fdm.GetNewSalaryOnceOff(kind);
             }
             // The lists depend on the fetched record's kind, so they load only after the record is
-            // known. Navigation keeps them and does not reload.
+            // known. Navigation reloads them for the newly shown record.
             await LoadElementsByKind();
         }
 
@@ -237,8 +237,9 @@ public partial class PageSalaryOnceOff : PageBase
         {
             SalaryOnceOff = onceOff;
             await UpdateBrowserUrl(PageRoutes.SalaryOnceOff, onceOff.Id);
-            // The record is already loaded, so no fetch happens. Only the item list, the blank row
-            // and the progress are refreshed.
+            // The record is already loaded, so no fetch happens. The kind-dependent lists, the item
+            // list, the blank row and the progress are refreshed.
+            await LoadElementsByKind();
             await BeginEdit(fetchObject: false);
             StateHasChanged();
         }
@@ -304,14 +305,26 @@ public partial class PageSalaryOnceOff : PageBase
             var rowModel = (SalaryOnceOffItemVO)e.DataItem;
 
             // Edits to calculated rows are rejected, and the grid keeps the stored values.
-            if (rowModel.IsCalculated)
+            if (rowModel != null && rowModel.IsCalculated)
             {
                 e.Cancel = true;
                 ShowWarning(Resources.CannotEditCalculatedItem ?? "Cannot edit calculated items", "Warning");
                 return;
             }
 
-            e.CopyChangesToDataItem();
+            if (e.IsNew)
+            {
+                if (editModel.Id == Guid.Empty)
+                {
+                    editModel.Id = Guid.NewGuid();
+                }
+                editModel.SalaryOnceOff = SalaryOnceOff;
+                SalaryOnceOff.SalaryOnceOffItems.Add(editModel);
+            }
+            else
+            {
+                e.CopyChangesToDataItem();
+            }
             StateHasChanged();
         }
         catch (Exception exp)
@@ -342,6 +355,11 @@ public partial class PageSalaryOnceOff : PageBase
         {
             e.Cancel = true;
             ShowMessage(Resources.CannotDeleteCalculatedItem ?? "Cannot delete calculated items", "Confirmation");
+        }
+        else
+        {
+            SalaryOnceOff.SalaryOnceOffItems.Remove(item);
+            StateHasChanged();
         }
     }
 
