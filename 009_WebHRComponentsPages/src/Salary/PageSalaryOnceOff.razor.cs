@@ -110,9 +110,9 @@ public partial class PageSalaryOnceOff : PageBase
             }
             else
             {
-                // The kind chosen on the list page wins over the kind parsed from the route. If
-                // neither is set, the enum's default value is used.
-                var kind = PageSalaryOnceOffList.Kind ?? Kind.GetValueOrDefault();
+                // The kind is parsed from the route, which the list page fills with its own kind.
+                // If none is set, the enum's default value is used.
+                var kind = Kind.GetValueOrDefault();
                 SalaryOnceOff = await _fdm.GetNewSalaryOnceOff(kind);
             }
             // The lists depend on the fetched record's kind, so they load only after the record is

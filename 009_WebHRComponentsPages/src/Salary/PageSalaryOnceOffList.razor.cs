@@ -35,9 +35,9 @@ namespace WebHR.Components.Pages.Salary
                 if (Enum.TryParse(value, true, out SalaryOnceOffVO.Kinds parsed))
                 {
                     Kind = parsed;
-                    // Adds the kind to the form id set in the constructor, so each kind gets its
+                    // Builds the form id from the base name and the kind, so each kind gets its
                     // own form id, such as "frmSalaryOnceOffIndex_" followed by the enum name.
-                    FormID += $"_{Kind}";
+                    FormID = $"frmSalaryOnceOffIndex_{Kind}";
                 }
                 else
                 {
@@ -46,7 +46,7 @@ namespace WebHR.Components.Pages.Salary
             }
         }
 
-        public static new SalaryOnceOffVO.Kinds? Kind { get; set; }
+        public new SalaryOnceOffVO.Kinds? Kind { get; set; }
 
 
 
