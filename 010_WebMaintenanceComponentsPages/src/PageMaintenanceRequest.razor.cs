@@ -572,6 +572,13 @@ public partial class PageMaintenanceRequest : PageBase
         builder.AddComponentParameter(21, "ReadOnly", ReadOnly);
         builder.AddComponentParameter(22, "Date", MaintenanceRequest?.RequestDate);
         builder.AddComponentParameter(23, "Mask", DateTimeMask.ShortTime);
+        builder.AddComponentParameter(82, "DateChanged", EventCallback.Factory.Create<DateTime?>(this, value =>
+        {
+            if (value is DateTime time)
+            {
+                MaintenanceRequest.RequestDate = MaintenanceRequest.RequestDate.Date + time.TimeOfDay;
+            }
+        }));
         builder.CloseComponent();
 
         builder.OpenComponent<WebDxButtonSelect<CustomerSupplierVO>>(24);
