@@ -80,7 +80,7 @@ namespace WebRealEstate.Components
 
             // Define pages that don't require authentication
             bool isAuthExempt = relativePath.Equals("login", StringComparison.OrdinalIgnoreCase) ||
-                          relativePath.Contains("CultureController", System.StringComparison.OrdinalIgnoreCase);
+                          relativePath.Split('?', '#')[0].Contains("CultureController", System.StringComparison.OrdinalIgnoreCase);
 
 
             if (isAuthExempt)
