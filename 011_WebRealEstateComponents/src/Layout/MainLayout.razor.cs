@@ -103,8 +103,8 @@ public class MainLayout : LayoutComponentBase
                 target.AddComponentParameter(32, "class", "button-link hidden");
                 target.AddComponentParameter(33, "ChildContent", (RenderFragment)(content =>
                 {
-                    content.OpenElement(34, "WebRealEstate.Components.Pages.UserImage");
-                    content.CloseElement();
+                    content.OpenComponent<WebCommon.Components.Layout.UserImage>(34);
+                    content.CloseComponent();
                 }));
                 target.CloseComponent();
             }
