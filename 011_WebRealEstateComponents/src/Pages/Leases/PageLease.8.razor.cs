@@ -91,6 +91,7 @@ namespace WebRealEstate.Components.Pages.Leases {
                     __builder5.OpenComponent<WebControls.Controls.WebDxMemo>(957);
                     __builder5.AddComponentParameter(958, "LabelText", Resources.Note);
                     __builder5.AddComponentParameter(959, "Text", Lease?.CheckOutNote);
+                    __builder5.AddComponentParameter(1039, "TextChanged", EventCallback.Factory.Create<string>(this, (string __value) => Lease.CheckOutNote = __value));
                     __builder5.AddComponentParameter(960, "Enabled", !IsCheckOut);
                     __builder5.AddComponentParameter(961, "ColSpanMd", 12);
                     __builder5.CloseComponent();
