@@ -560,8 +560,8 @@ namespace WebRealEstate.Components.Pages.Leases
         {
             try
             {
-                await LeaseCalculation();
                 LeaseRentalCalculation();
+                await LeaseCalculation();
             }
             catch (Exception e)
             {
@@ -574,9 +574,9 @@ namespace WebRealEstate.Components.Pages.Leases
         {
             try
             {
-                Lease.EndDate = Lease.StartDate.AddDays(daysNumber);
-                await LeaseCalculation();
+                Lease.EndDate = Lease.StartDate.AddDays(realEstateSetting.DaysCalculationType == RealEstateSettingVO.DaysCalculationTypes.PlusOne ? daysNumber - 1 : daysNumber);
                 LeaseRentalCalculation();
+                await LeaseCalculation();
             }
             catch (Exception e)
             {
@@ -632,7 +632,7 @@ namespace WebRealEstate.Components.Pages.Leases
                 // rental kind.
                 if (Lease.RealEstateUnit != null && Lease.RealEstateUnit.RentPrices.Count > 0)
                 {
-                    Lease.RentalValue = Lease.RealEstateUnit.RentPrices.FirstOrDefault(o => o.RentalKind == Lease.RentalKind).Price;
+                    Lease.RentalValue = Lease.RealEstateUnit.RentPrices.FirstOrDefault(o => o.RentalKind == Lease.RentalKind)?.Price ?? Lease.RentalValue;
                 }
                 await LeaseCalculation();
             }
