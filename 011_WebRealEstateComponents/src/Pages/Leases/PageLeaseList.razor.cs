@@ -397,6 +397,8 @@ namespace WebRealEstate.Components.Pages.Leases
 
         private async void AddNewMaintenanceRequest()
         {
+            try
+            {
             if (Grid.GetFocusedRowIndex() < 0)
             {
                 return;
@@ -424,6 +426,11 @@ namespace WebRealEstate.Components.Pages.Leases
                 });
 
             NavigationManager.NavigateTo(url, false, false);
+            }
+            catch (Exception ex)
+            {
+                ShowException(ex);
+            }
         }
 
         #endregion
