@@ -165,8 +165,9 @@ public class PageRealEstateUnit : PageBase
                     break;
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            this.ShowException(ex);
         }
     }
 
