@@ -47,16 +47,17 @@ namespace WebRealEstate.Components.Pages
         /// <summary>
         /// Binds the Building filter to search.RealEstateIds. The setter copies the value into a
         /// new List and turns null into an empty list, so dgSearch can read Count without a null
-        /// check.
+        /// check. For a landlord, only the ids of the landlord's own buildings are kept.
         /// </summary>
         private IList<Guid> RealEstateIdList
         {
             get => search.RealEstateIds;
             set
             {
-                search.RealEstateIds = value?.ToList() ?? new List<Guid>();
+                search.RealEstateIds = value?.Where(id => landlordRealEstateIds == null || landlordRealEstateIds.Contains(id)).ToList() ?? new List<Guid>();
             }
         }
+        private HashSet<Guid> landlordRealEstateIds;
         private string CurrencyShortName = String.Empty;
         private DxAccordion accordion;
         private DxButton btnShowAll;
@@ -170,6 +171,7 @@ namespace WebRealEstate.Components.Pages
                 case OnlineUserVO.OnlineUserKind.Landlord:
                     var o = await _fdm.GetLandlordRealEstateList(OnlineUserSessionManager.CurrentOnlineUser.Landlord);
                     search.RealEstateIds = o.Select(x => x.RealEstate.Id).ToList();
+                    landlordRealEstateIds = new HashSet<Guid>(search.RealEstateIds);
                     break;
 
                 case OnlineUserVO.OnlineUserKind.Client:

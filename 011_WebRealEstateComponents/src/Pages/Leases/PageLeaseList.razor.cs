@@ -150,6 +150,9 @@ namespace WebRealEstate.Components.Pages.Leases
                 Search.RealEstateIds = RealEstateIdList.ToList();
                 if (OnlineUserSessionManager.CurrentOnlineUser.UserKind == OnlineUserVO.OnlineUserKind.Landlord)
                 {
+                    // Of the picked buildings, a landlord keeps only the landlord's own.
+                    var own = (await new RealEstateUnitFDM().GetLandlordRealEstateList(OnlineUserSessionManager.CurrentOnlineUser.Landlord)).Select(x => x.RealEstate.Id).ToList();
+                    Search.RealEstateIds.RemoveAll(id => !own.Contains(id));
                     Search.RealEstateIds.Add( OnlineUserSessionManager.CurrentOnlineUser.Landlord.Id );
                 }
                 IList<LeaseVO> leases = new List<LeaseVO>();
