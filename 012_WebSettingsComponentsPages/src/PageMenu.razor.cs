@@ -56,6 +56,7 @@ namespace WebSettings.Components.Pages
             }
             catch (Exception ex)
             {
+                ShowException(ex, "Error");
             }
         }
 
@@ -119,7 +120,7 @@ namespace WebSettings.Components.Pages
                 switch (e.ButtonType)
                 {
                     case WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Delete:
-                        Delete();
+                        await Delete();
                         return;
                     case WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Cancel:
                         // Cancel hands the current entry back to the tool strip as its data
