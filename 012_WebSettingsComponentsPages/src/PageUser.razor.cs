@@ -104,12 +104,13 @@ namespace WebSettings.Components.Pages
             // whether or not the save succeeded.
             string s = await FDM.Persist(User, _itemGroups);
 
-            ShowMessage(s, "Confirmation");
-
-            if (User.Id == Guid.Empty)   // After find ResponseId Load data again. Because we want to show new records detils in web page  
+            if (User.Id != Guid.Empty)   // After find ResponseId Load data again. Because we want to show new records detils in web page  
             {
+                await UpdateBrowserUrl(WebMenuVO.PageRoutes.User, User.Id);
                 await BeginEdit();
             }
+
+            ShowMessage(s, "Confirmation");
         }
 
         private async Task Delete()
