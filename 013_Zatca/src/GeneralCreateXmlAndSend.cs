@@ -99,10 +99,8 @@ namespace Zatca
                         {
                             mainBill.Customer.SchemeID = "NAT";
                         }
-                        // Quantity is parsed with the invariant culture, but the other fields use
-                        // the current culture, so a comma decimal separator can parse differently
-                        // across fields.
-                        decimal quantity = decimal.Parse(item.Quantity, System.Globalization.CultureInfo.InvariantCulture);
+                        // Quantity is parsed with the current culture, like the other fields.
+                        decimal quantity = decimal.Parse(item.Quantity, System.Globalization.CultureInfo.CurrentCulture);
                         mainBill.InvoiceLines.Add(new InvoiceLineData(
                             index.ToString(),
                             quantity,
