@@ -174,6 +174,23 @@ public class WebCommonTests : WebPageTests
     }
 
     [Fact]
+    public async Task The_hr_dictionary_list_moved_from_a_grid_kind_to_the_department_tree_lists_the_departments()
+    {
+        await Visit();
+        await LogIn();
+        var names = new Dictionary<global::Data.VO.HR.HRDictionaryVO.EntityKinds, string>();
+        foreach (var kind in new[] { global::Data.VO.HR.HRDictionaryVO.EntityKinds.Profession, global::Data.VO.HR.HRDictionaryVO.EntityKinds.Department })
+            await new global::Data.DAO.Commons.MessageDAO().PersistAsync(new global::Data.VO.HR.HRDictionaryVO { Code = Unique("H"), LocalName = names[kind] = Unique(kind + " "), EntityKind = kind });
+        var list = Open<WebCommon.Components.Pages.Commons.PageHRDictionaryList>(l => Assert.Contains(Rows<global::Data.VO.HR.HRDictionaryVO>(l), d => d.LocalName == names[global::Data.VO.HR.HRDictionaryVO.EntityKinds.Profession]),
+            p => p.Add(c => c.PageMode, "Profession"));
+
+        // The menu's department entry opens on the same page, which shows them as a tree.
+        list.Render(p => p.Add(c => c.PageMode, "Department"));
+        list.WaitForAssertion(() => Assert.Contains(Rows<global::Data.VO.HR.HRDictionaryVO>(list), d => d.LocalName == names[global::Data.VO.HR.HRDictionaryVO.EntityKinds.Department]));
+        Assert.DoesNotContain(Rows<global::Data.VO.HR.HRDictionaryVO>(list), d => d.LocalName == names[global::Data.VO.HR.HRDictionaryVO.EntityKinds.Profession]);
+    }
+
+    [Fact]
     public async Task School_grade_fees_list_the_fees_of_the_kind_the_address_names()
     {
         await Visit();
