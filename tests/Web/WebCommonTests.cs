@@ -86,6 +86,31 @@ public class WebCommonTests : WebPageTests
     }
 
     [Fact]
+    public async Task A_login_remembered_keeps_no_plain_password_in_its_cookie_and_logs_in_again_on_the_next_visit()
+    {
+        await Visit();
+        var manager = await NewManager();
+        var login = ctx.Render<PageLogIn>();
+        login.Find("input[type=text]").Change(manager.UserName);
+        login.Find("input[type=password]").Change(manager.Password);
+        login.Find("input[type=checkbox]").Change(true);
+        for (var attempt = 0; attempt < 3 && !Navigation.Uri.EndsWith("/Dashboard"); attempt++)
+        {
+            login.Find("button[type=submit]").Click();
+            await Until(() => Navigation.Uri.EndsWith("/Dashboard"));
+        }
+        var password = ctx.JSInterop.Invocations["setCookie"].Last(i => (string)i.Arguments[0] == "Password").Arguments[1] as string;
+        Assert.NotEqual(manager.Password, password);
+
+        // The next visit, as the public user, brings the cookies back.
+        Navigation.NavigateTo("/Login");
+        await Visit();
+        new HttpContextAccessor().HttpContext!.Request.Headers.Cookie = $"Username={manager.UserName}; Password={password}";
+        Open<PageLogIn>(_ => Assert.EndsWith("/Dashboard", Navigation.Uri));
+        Assert.True(Session.IsManagement);
+    }
+
+    [Fact]
     public async Task A_login_whose_saved_menu_rights_hide_every_page_gets_no_menu()
     {
         // The program's start makes the web menu.
