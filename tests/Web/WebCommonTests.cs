@@ -162,6 +162,22 @@ public class WebCommonTests : WebPageTests
     }
 
     [Fact]
+    public async Task The_management_dashboard_charts_the_month_s_revenue_and_expenses()
+    {
+        await Visit();
+        await LogIn();
+        var account = await NewAccount("Sales");
+        var receipt = await Tests.Business.AccountsBusinessTests.NewVoucher(global::Data.VO.Accounts.VoucherVO.VoucherKinds.Receipt, (account, 55m), (account, -55m));
+        receipt.LocalTotal = 55m;
+        await new global::Data.DAO.Accounts.VoucherDAO().MergeAsync(receipt);
+
+        var dashboard = Open<PageDashboard>(d => Assert.Contains(DateTime.Today.ToString("MMM"), d.Find(".dx-chart").TextContent));
+        Assert.Contains("Management Dashboard", dashboard.Markup);
+        Assert.Contains("Revenue", dashboard.Find(".dx-chart").TextContent);
+        Assert.Contains("Expenses", dashboard.Find(".dx-chart").TextContent);
+    }
+
+    [Fact]
     public async Task A_classification_saved_on_its_page_shows_in_the_list_of_its_kind()
     {
         await Visit();
