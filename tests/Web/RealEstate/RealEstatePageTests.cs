@@ -315,6 +315,23 @@ public class RealEstatePageTests : WebPageTests
         Assert.Equal(report ? Resources.LeaseReport : Resources.LeaseList, list.Find("h3").TextContent);
     }
 
+    /// <summary>The page serves the lease list and the lease report; on the report's route the tool strip
+    /// follows the report's menu rights, not those of the lease list whose route name the report's holds.</summary>
+    [Fact]
+    public async Task Lease_report_s_tool_strip_follows_the_report_s_menu_rights()
+    {
+        _ = WebHost.Client();
+        await SignIn();
+        var online = await new FDM.Online.OnlineUserFDM().GetOnlineUserById(global::Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser.Id);
+        foreach (var right in online.OnlineUserWebMenuList.Where(r => r.WebMenu.PageRoute == global::Data.VO.Online.WebMenuVO.PageRoutes.Lease))
+            right.AllowPrint = false;
+        await new FDM.Online.OnlineUserFDM().Persist(online);
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("RealEstate/Reports/LeaseReport");
+        var list = ctx.Render<PageLeaseList>();
+        await Settled(list);
+        Assert.Contains(list.FindAll("button"), b => b.TextContent.Trim() == "Print");
+    }
+
     [Fact]
     public async Task Lease_request_saved_for_a_unit()
     {
