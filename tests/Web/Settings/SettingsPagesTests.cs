@@ -126,6 +126,27 @@ public class SettingsPagesTests : WebPageTests
         Assert.Equal("clerk@example.com", saved.Email);
     }
 
+    /// <summary>A new user saved on the new page is read back and shown, and the address the browser is given is the
+    /// saved user's, so a reload opens it.</summary>
+    [Fact]
+    public async Task A_new_user_saved_on_its_page_is_shown_at_its_own_address()
+    {
+        await SignIn();
+        var page = ctx.Render<PageUser>(p => p.Add(x => x.Id, "New"));
+        var (name, userName) = (Unique("Clerk "), Unique("clerk"));
+        Settled(page);
+        Field(page, "Local Name").Change(name);
+        Field(page, "User Name").Change(userName);
+        Field(page, "Password").Change(Unique("pw"));
+        Press(page, "Save");
+        Shown("was Saved successfully");
+        Settled(page);
+
+        var saved = await new global::Data.DAO.UserDAO().GetUserBy(userName);
+        Assert.Equal("User - " + name, page.Find("h3").TextContent);
+        Assert.Equal("/Settings/User/" + saved.Id, Assert.Single(ctx.JSInterop.Invocations["updateUrl"]).Arguments[0]);
+    }
+
     /// <summary>A database on which no user was opened yet (no form tab rows): the program's start stores them, so an
     /// existing user opened with its page's loads in BeginEdit's order writes nothing beside the menu list it replaced
     /// (NHibernate refused that write); a change saved on it is kept, and opening a new user on the way leaves every
