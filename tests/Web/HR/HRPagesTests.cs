@@ -110,6 +110,21 @@ public class HRPagesTests : WebPageTests
     }
 
     [Fact]
+    public async Task Employee_card_s_last_and_first_buttons_show_the_last_and_first_employee_at_their_address()
+    {
+        var (one, two) = (await NewEmployee(new DateTime(2030, 1, 1)), await NewEmployee(new DateTime(2030, 1, 1)));
+        var fdm = new FDM.HR.EmployeeFDM();
+        var (first, last) = (await fdm.GetEmployeeFirst(), await fdm.GetEmployeeLast());
+        var page = Open<PageEmployee>(p => p.Add(x => x.Id, (one.Number < two.Number ? one : two).Id.ToString()));
+        foreach (var (icon, shown) in new[] { ("fa-forward-fast", last), ("fa-backward-fast", first) })
+        {
+            page.FindAll("button").First(b => b.InnerHtml.Contains(icon)).Click();
+            page.WaitForAssertion(() => Assert.Equal(shown.Code, Field(page, Resources.Code).GetAttribute("value")));
+            Assert.Equal("/HR/Employee/" + shown.Id, ctx.JSInterop.Invocations["updateUrl"].Last().Arguments[0]);
+        }
+    }
+
+    [Fact]
     public async Task Salary_element_and_once_off_allowance_saved_on_their_pages_are_listed_under_their_employee()
     {
         var employee = await NewEmployee(new DateTime(2030, 1, 1));
