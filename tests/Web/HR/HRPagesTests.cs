@@ -150,6 +150,16 @@ public class HRPagesTests : WebPageTests
     }
 
     [Fact]
+    public async Task Once_off_lists_of_two_kinds_open_at_once_each_make_new_entries_of_their_own_kind()
+    {
+        IRenderedComponent<PageSalaryOnceOffList> List(SalaryOnceOffVO.Kinds kind) => ctx.Render<PageSalaryOnceOffList>(p => p.Add(x => x.PageMode, kind.ToString()));
+        var allowances = List(SalaryOnceOffVO.Kinds.OnceOffAllowance);
+        List(SalaryOnceOffVO.Kinds.OnceOffDeduction);
+        await allowances.InvokeAsync(() => allowances.FindAll("button").First(b => b.TextContent.Trim() == "New").Click());
+        Assert.EndsWith("/HR/Salary/SalaryOnceOff/OnceOffAllowance/New", Navigation.Uri);
+    }
+
+    [Fact]
     public async Task Once_off_allowance_rows_picked_in_its_grid_are_saved_one_with_its_equation_s_amount()
     {
         var (first, second) = (await NewEmployee(new DateTime(2030, 1, 1)), await NewEmployee(new DateTime(2030, 1, 1)));
