@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Xml.Linq;
 using Data.VO.Commons;
@@ -45,5 +46,25 @@ public class ZATCAInvoiceMapTests
             return Encoding.UTF8.GetString(qr, i + 2, qr[i + 1]);
         }
         Assert.Equal(new[] { "Seller", "300000000000003", "2024-05-01", "115.00", "15.00", invoice.PihZATCA }, Enumerable.Range(1, 6).Select(Tag));
+    }
+
+    [Fact]
+    public void Map_sends_a_fractional_quantity_written_in_the_Arabic_culture()
+    {
+        using var authority = new AuthorityStandIn("""{"reportingStatus":"REPORTED","validationResults":{"status":"PASS"}}""");
+        var invoice = new InvoiceVO
+        {
+            Code = "S-13", ICV = 13, Kind = InvoiceVO.Kinds.Sale, InvoiceDate = new DateTime(2024, 5, 1), InvoiceTotal = 34.5m,
+            Company = new BranchVO { LocalName = "Seller", EnglishName = "Seller", VatRegNo = "300000000000003", ZatcaLink = authority.Url },
+            InvoiceItems = new List<InvoiceItemVO> { Row("Cable", 1.5m, 20) }
+        };
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("ar");
+        try { new ZATCAInvoiceMap().Map(ref invoice); }
+        finally { CultureInfo.CurrentCulture = culture; }
+
+        Assert.Null(invoice.ErrorMessageZATCA);
+        var line = XElement.Parse(authority.InvoiceXml).Element(Cac + "InvoiceLine");
+        Assert.Equal(("1.5", "30.00"), (line.Element(Cbc + "InvoicedQuantity").Value, line.Element(Cbc + "LineExtensionAmount").Value));
     }
 }
