@@ -207,6 +207,9 @@ public class MaintenancePagesTests : WebPageTests
         }
         await Click(() => page.FindAll("tbody tr").Last().Children[4]);
         await Fire(() => page.FindAll("tbody tr").Last().Children[4].QuerySelector("input"), e => e.ChangeAsync(new ChangeEventArgs { Value = "2" }));
+        // The time typed in its own box is saved as the time of the request date.
+        var time = new TimeSpan(9, 30, 0);
+        await Fire(() => Field(page, Resources.RequestTime), e => e.ChangeAsync(new ChangeEventArgs { Value = DateTime.Today.Add(time).ToString("t") }));
         await Save(page);
 
         RepositoryBase.SessionClear();
@@ -214,6 +217,7 @@ public class MaintenancePagesTests : WebPageTests
         var request = await new MaintenanceRequestFDM().GetMaintenanceRequestById(found.Single().Id);
         var line = request.RequestKinds.Single();
         Assert.Equal((kind.Id, part.Id, defect.Id, 2m), (line.MaintenanceKind.Id, line.MaintenancePart.Id, line.MaintenanceDefective.Id, line.Quantity));
+        Assert.Equal((DateTime.Today, time), (request.RequestDate.Date, request.RequestDate.TimeOfDay));
 
         await Listed(ctx.Render<PageMaintenanceRequestList>(), request.Code, subject.Customer);
     }
