@@ -168,6 +168,21 @@ public class RealEstatePageTests : WebPageTests
         page.WaitForAssertion(() => Assert.Contains(page.FindAll("td"), td => td.TextContent == global::Data.DAO.Commons.DataHelper.GetDescriptionResource(RentPriceVO.RentalKinds.Monthly)), Wait);
     }
 
+    [Fact]
+    public async Task Unit_saved_without_a_building_is_refused()
+    {
+        await SignIn();
+        var refusal = new global::Data.DAO.Commons.MessageDAO().GetMessage((int)global::Business.BEException.MessageNumber.SelectParent);
+        var page = ctx.Render<PageRealEstateUnit>(p => p.Add(x => x.Id, "New"));
+        Loaded(page);
+        await Settled(page);
+        Field(page, Resources.LocalName).Change(Unique("Flat "));
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("message-error", dialogs.Markup), Wait);
+        Assert.Contains(refusal, dialogs.Markup);
+        await Settled(page);
+    }
+
     /// <summary>A tenant and an available unit of its own building, saved, and the lease settings.</summary>
     static async Task<(CustomerSupplierVO Tenant, RealEstateUnitVO Unit)> NewTenantAndUnit()
     {
