@@ -211,11 +211,9 @@ public class RealEstatePageTests : WebPageTests
         }
     }
 
-    [Fact]
-    public async Task Lease_saved_on_its_page_keeps_its_installment()
+    /// <summary>Opens a new lease on its page with the tenant and the unit chosen, back at its Lease tab.</summary>
+    async Task<IRenderedComponent<PageLease>> NewLeasePage(CustomerSupplierVO tenant, RealEstateUnitVO unit)
     {
-        await SignIn();
-        var (tenant, unit) = await NewTenantAndUnit();
         var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
         Click(page, Resources.Lease);
         Loaded(page);
@@ -223,6 +221,15 @@ public class RealEstatePageTests : WebPageTests
         await Choose(page, tenant);
         await Choose(page, unit);
         Click(page, Resources.Lease);
+        return page;
+    }
+
+    [Fact]
+    public async Task Lease_saved_on_its_page_keeps_its_installment()
+    {
+        await SignIn();
+        var (tenant, unit) = await NewTenantAndUnit();
+        var page = await NewLeasePage(tenant, unit);
         Field(page, Resources.ContractDate).Change(DateTime.Today.ToString("yyyy-MM-dd"));
         Field(page, Resources.RentalValue).Change("12000");
         Click(page, Resources.Installment);
@@ -237,6 +244,36 @@ public class RealEstatePageTests : WebPageTests
         Assert.Contains(global::Data.DAO.Commons.DataHelper.GetDescriptionResource(SearchParameterVO.CashedUp.NotCollected), page.Find(".cm-installment-container tbody tr").TextContent);
         await Settled(page);
         Assert.Equal(12000, Assert.Single((await new LeaseFDM().GetLeaseBy(id)).InstallmentList).Amount);
+    }
+
+    /// <summary>With days counted from the start day to the end day, both included, the days typed give the end
+    /// date and the rent, and the tax is taken on that rent.</summary>
+    [Fact]
+    public async Task Days_typed_on_a_lease_give_its_end_date_rent_and_tax()
+    {
+        await SignIn();
+        var (tenant, unit) = await NewTenantAndUnit();
+        var setting = await new RealEstateSettingDAO().GetRealEstateSetting();
+        var counting = setting.DaysCalculationType;
+        setting.DaysCalculationType = RealEstateSettingVO.DaysCalculationTypes.PlusOne;
+        await new RepositoryBase().PersistAsync(setting);
+        try
+        {
+            var page = await NewLeasePage(tenant, unit);
+            Field(page, Resources.StartDate).Change(DateTime.Today.ToString("yyyy-MM-dd"));
+            Field(page, Resources.DailyFee).Change("100");
+            Field(page, Resources.TaxPercentage).Change("10");
+            Field(page, Resources.DaysNumber).Change("30");
+            page.WaitForAssertion(() => Assert.Equal("3000", Field(page, Resources.RentalValue).GetAttribute("value")), Wait);
+            await Settled(page);
+            var end = DateTime.Parse(Field(page, Resources.EndDate).GetAttribute("value"));
+            Assert.Equal(("30", DateTime.Today.AddDays(29), "300"), (Field(page, Resources.DaysNumber).GetAttribute("value"), end.Date, Field(page, Resources.TaxAmount).GetAttribute("value")));
+        }
+        finally
+        {
+            setting.DaysCalculationType = counting;
+            await new RepositoryBase().PersistAsync(setting);
+        }
     }
 
     /// <summary>A lease of a new tenant on a new unit, saved with the building's accounts as the page fills them.</summary>
