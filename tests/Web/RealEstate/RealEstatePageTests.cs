@@ -384,6 +384,39 @@ public class RealEstatePageTests : WebPageTests
         Assert.Contains(list.FindAll("button"), b => b.TextContent.Trim() == "Print");
     }
 
+    /// <summary>A landlord whose Building filter picks another owner's building as well sees the units and leases
+    /// of the landlord's own building only.</summary>
+    [Fact]
+    public async Task Landlord_sees_only_the_units_and_leases_of_the_landlords_own_buildings()
+    {
+        await SignIn();
+        var (own, ownTenant) = await NewLease();
+        var (other, otherTenant) = await NewLease();
+        var landlord = new global::Data.VO.Accounts.Representative.RepresentativeVO { Code = Unique("L"), LocalName = Unique("Landlord "), Kind = global::Data.VO.Accounts.Representative.RepresentativeVO.Kinds.Owner };
+        await new RepositoryBase().PersistAsync(landlord);
+        await new RepositoryBase().PersistAsync(new LandlordRealEstateVO { Landlord = landlord, RealEstate = own.RealEstateUnit.RealEstate });
+        var online = new global::Data.VO.Online.OnlineUserVO { UserName = Unique("landlord"), Password = Unique("pw"), Landlord = landlord, UserKind = global::Data.VO.Online.OnlineUserVO.OnlineUserKind.Landlord, EnableLogIn = CommonVO.ToggleOption.Enable };
+        await new global::FDM.Online.OnlineUserFDM().Persist(online);
+        await Session.SetOnlineUserSessionAsync(await new global::FDM.Online.OnlineUserFDM().LogIn(online.UserName, online.Password));
+        Session.SendOnlineUserKeyToBackEnd();
+        IList<Guid> buildings = new List<Guid> { own.RealEstateUnit.RealEstate.Id, other.RealEstateUnit.RealEstate.Id };
+
+        var units = ctx.Render<PageRealEstateUniteList>();
+        await Settled(units);
+        await units.InvokeAsync(() => units.FindComponent<WebDxButtonSelect<RealEstateVO>>().Instance.IdListChanged.InvokeAsync(buildings));
+        await Search(units, "Flat");
+        units.WaitForAssertion(() => Assert.Contains(own.RealEstateUnit.Name, Text(units)), Wait);
+        Assert.DoesNotContain(other.RealEstateUnit.Name, Text(units));
+
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("RealEstate/Leases/Lease");
+        var leases = ctx.Render<PageLeaseList>();
+        await Settled(leases);
+        await leases.InvokeAsync(() => leases.FindComponent<WebDxButtonSelect<RealEstateVO>>().Instance.IdListChanged.InvokeAsync(buildings));
+        Click(leases, "Search");
+        leases.WaitForAssertion(() => Assert.Contains(ownTenant.Name, Text(leases)), Wait);
+        Assert.DoesNotContain(otherTenant.Name, Text(leases));
+    }
+
     [Fact]
     public async Task Lease_request_saved_for_a_unit()
     {
