@@ -86,6 +86,31 @@ public class WebCommonTests : WebPageTests
     }
 
     [Fact]
+    public async Task A_login_remembered_keeps_no_plain_password_in_its_cookie_and_logs_in_again_on_the_next_visit()
+    {
+        await Visit();
+        var manager = await NewManager();
+        var login = ctx.Render<PageLogIn>();
+        login.Find("input[type=text]").Change(manager.UserName);
+        login.Find("input[type=password]").Change(manager.Password);
+        login.Find("input[type=checkbox]").Change(true);
+        for (var attempt = 0; attempt < 3 && !Navigation.Uri.EndsWith("/Dashboard"); attempt++)
+        {
+            login.Find("button[type=submit]").Click();
+            await Until(() => Navigation.Uri.EndsWith("/Dashboard"));
+        }
+        var password = ctx.JSInterop.Invocations["setCookie"].Last(i => (string)i.Arguments[0] == "Password").Arguments[1] as string;
+        Assert.NotEqual(manager.Password, password);
+
+        // The next visit, as the public user, brings the cookies back.
+        Navigation.NavigateTo("/Login");
+        await Visit();
+        new HttpContextAccessor().HttpContext!.Request.Headers.Cookie = $"Username={manager.UserName}; Password={password}";
+        Open<PageLogIn>(_ => Assert.EndsWith("/Dashboard", Navigation.Uri));
+        Assert.True(Session.IsManagement);
+    }
+
+    [Fact]
     public async Task A_login_whose_saved_menu_rights_hide_every_page_gets_no_menu()
     {
         // The program's start makes the web menu.
@@ -137,6 +162,22 @@ public class WebCommonTests : WebPageTests
     }
 
     [Fact]
+    public async Task The_management_dashboard_charts_the_month_s_revenue_and_expenses()
+    {
+        await Visit();
+        await LogIn();
+        var account = await NewAccount("Sales");
+        var receipt = await Tests.Business.AccountsBusinessTests.NewVoucher(global::Data.VO.Accounts.VoucherVO.VoucherKinds.Receipt, (account, 55m), (account, -55m));
+        receipt.LocalTotal = 55m;
+        await new global::Data.DAO.Accounts.VoucherDAO().MergeAsync(receipt);
+
+        var dashboard = Open<PageDashboard>(d => Assert.Contains(DateTime.Today.ToString("MMM"), d.Find(".dx-chart").TextContent));
+        Assert.Contains("Management Dashboard", dashboard.Markup);
+        Assert.Contains("Revenue", dashboard.Find(".dx-chart").TextContent);
+        Assert.Contains("Expenses", dashboard.Find(".dx-chart").TextContent);
+    }
+
+    [Fact]
     public async Task A_classification_saved_on_its_page_shows_in_the_list_of_its_kind()
     {
         await Visit();
@@ -171,6 +212,23 @@ public class WebCommonTests : WebPageTests
         list.Render(p => p.Add(c => c.PageMode, "Service"));
         list.WaitForAssertion(() => Assert.Contains(Rows<ClassificationVO>(list), c => c.LocalName == names[ClassificationVO.ClassificationTypes.Service]));
         Assert.All(Rows<ClassificationVO>(list), c => Assert.Equal(ClassificationVO.ClassificationTypes.Service, c.ClassificationType));
+    }
+
+    [Fact]
+    public async Task The_hr_dictionary_list_moved_from_a_grid_kind_to_the_department_tree_lists_the_departments()
+    {
+        await Visit();
+        await LogIn();
+        var names = new Dictionary<global::Data.VO.HR.HRDictionaryVO.EntityKinds, string>();
+        foreach (var kind in new[] { global::Data.VO.HR.HRDictionaryVO.EntityKinds.Profession, global::Data.VO.HR.HRDictionaryVO.EntityKinds.Department })
+            await new global::Data.DAO.Commons.MessageDAO().PersistAsync(new global::Data.VO.HR.HRDictionaryVO { Code = Unique("H"), LocalName = names[kind] = Unique(kind + " "), EntityKind = kind });
+        var list = Open<WebCommon.Components.Pages.Commons.PageHRDictionaryList>(l => Assert.Contains(Rows<global::Data.VO.HR.HRDictionaryVO>(l), d => d.LocalName == names[global::Data.VO.HR.HRDictionaryVO.EntityKinds.Profession]),
+            p => p.Add(c => c.PageMode, "Profession"));
+
+        // The menu's department entry opens on the same page, which shows them as a tree.
+        list.Render(p => p.Add(c => c.PageMode, "Department"));
+        list.WaitForAssertion(() => Assert.Contains(Rows<global::Data.VO.HR.HRDictionaryVO>(list), d => d.LocalName == names[global::Data.VO.HR.HRDictionaryVO.EntityKinds.Department]));
+        Assert.DoesNotContain(Rows<global::Data.VO.HR.HRDictionaryVO>(list), d => d.LocalName == names[global::Data.VO.HR.HRDictionaryVO.EntityKinds.Profession]);
     }
 
     [Fact]

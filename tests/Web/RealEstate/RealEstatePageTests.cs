@@ -168,6 +168,21 @@ public class RealEstatePageTests : WebPageTests
         page.WaitForAssertion(() => Assert.Contains(page.FindAll("td"), td => td.TextContent == global::Data.DAO.Commons.DataHelper.GetDescriptionResource(RentPriceVO.RentalKinds.Monthly)), Wait);
     }
 
+    [Fact]
+    public async Task Unit_saved_without_a_building_is_refused()
+    {
+        await SignIn();
+        var refusal = new global::Data.DAO.Commons.MessageDAO().GetMessage((int)global::Business.BEException.MessageNumber.SelectParent);
+        var page = ctx.Render<PageRealEstateUnit>(p => p.Add(x => x.Id, "New"));
+        Loaded(page);
+        await Settled(page);
+        Field(page, Resources.LocalName).Change(Unique("Flat "));
+        Click(page, "Save");
+        dialogs.WaitForAssertion(() => Assert.Contains("message-error", dialogs.Markup), Wait);
+        Assert.Contains(refusal, dialogs.Markup);
+        await Settled(page);
+    }
+
     /// <summary>A tenant and an available unit of its own building, saved, and the lease settings.</summary>
     static async Task<(CustomerSupplierVO Tenant, RealEstateUnitVO Unit)> NewTenantAndUnit()
     {
@@ -196,11 +211,9 @@ public class RealEstatePageTests : WebPageTests
         }
     }
 
-    [Fact]
-    public async Task Lease_saved_on_its_page_keeps_its_installment()
+    /// <summary>Opens a new lease on its page with the tenant and the unit chosen, back at its Lease tab.</summary>
+    async Task<IRenderedComponent<PageLease>> NewLeasePage(CustomerSupplierVO tenant, RealEstateUnitVO unit)
     {
-        await SignIn();
-        var (tenant, unit) = await NewTenantAndUnit();
         var page = ctx.Render<PageLease>(p => p.Add(x => x.Id, "New"));
         Click(page, Resources.Lease);
         Loaded(page);
@@ -208,6 +221,15 @@ public class RealEstatePageTests : WebPageTests
         await Choose(page, tenant);
         await Choose(page, unit);
         Click(page, Resources.Lease);
+        return page;
+    }
+
+    [Fact]
+    public async Task Lease_saved_on_its_page_keeps_its_installment()
+    {
+        await SignIn();
+        var (tenant, unit) = await NewTenantAndUnit();
+        var page = await NewLeasePage(tenant, unit);
         Field(page, Resources.ContractDate).Change(DateTime.Today.ToString("yyyy-MM-dd"));
         Field(page, Resources.RentalValue).Change("12000");
         Click(page, Resources.Installment);
@@ -222,6 +244,36 @@ public class RealEstatePageTests : WebPageTests
         Assert.Contains(global::Data.DAO.Commons.DataHelper.GetDescriptionResource(SearchParameterVO.CashedUp.NotCollected), page.Find(".cm-installment-container tbody tr").TextContent);
         await Settled(page);
         Assert.Equal(12000, Assert.Single((await new LeaseFDM().GetLeaseBy(id)).InstallmentList).Amount);
+    }
+
+    /// <summary>With days counted from the start day to the end day, both included, the days typed give the end
+    /// date and the rent, and the tax is taken on that rent.</summary>
+    [Fact]
+    public async Task Days_typed_on_a_lease_give_its_end_date_rent_and_tax()
+    {
+        await SignIn();
+        var (tenant, unit) = await NewTenantAndUnit();
+        var setting = await new RealEstateSettingDAO().GetRealEstateSetting();
+        var counting = setting.DaysCalculationType;
+        setting.DaysCalculationType = RealEstateSettingVO.DaysCalculationTypes.PlusOne;
+        await new RepositoryBase().PersistAsync(setting);
+        try
+        {
+            var page = await NewLeasePage(tenant, unit);
+            Field(page, Resources.StartDate).Change(DateTime.Today.ToString("yyyy-MM-dd"));
+            Field(page, Resources.DailyFee).Change("100");
+            Field(page, Resources.TaxPercentage).Change("10");
+            Field(page, Resources.DaysNumber).Change("30");
+            page.WaitForAssertion(() => Assert.Equal("3000", Field(page, Resources.RentalValue).GetAttribute("value")), Wait);
+            await Settled(page);
+            var end = DateTime.Parse(Field(page, Resources.EndDate).GetAttribute("value"));
+            Assert.Equal(("30", DateTime.Today.AddDays(29), "300"), (Field(page, Resources.DaysNumber).GetAttribute("value"), end.Date, Field(page, Resources.TaxAmount).GetAttribute("value")));
+        }
+        finally
+        {
+            setting.DaysCalculationType = counting;
+            await new RepositoryBase().PersistAsync(setting);
+        }
     }
 
     /// <summary>A lease of a new tenant on a new unit, saved with the building's accounts as the page fills them.</summary>
@@ -313,6 +365,56 @@ public class RealEstatePageTests : WebPageTests
         await Search(list, lease.Code);
         list.WaitForAssertion(() => Assert.Contains(tenant.Name, Text(list)), Wait);
         Assert.Equal(report ? Resources.LeaseReport : Resources.LeaseList, list.Find("h3").TextContent);
+    }
+
+    /// <summary>The page serves the lease list and the lease report; on the report's route the tool strip
+    /// follows the report's menu rights, not those of the lease list whose route name the report's holds.</summary>
+    [Fact]
+    public async Task Lease_report_s_tool_strip_follows_the_report_s_menu_rights()
+    {
+        _ = WebHost.Client();
+        await SignIn();
+        var online = await new FDM.Online.OnlineUserFDM().GetOnlineUserById(global::Data.CommonMethods.OnlineUserSessionManager.CurrentOnlineUser.Id);
+        foreach (var right in online.OnlineUserWebMenuList.Where(r => r.WebMenu.PageRoute == global::Data.VO.Online.WebMenuVO.PageRoutes.Lease))
+            right.AllowPrint = false;
+        await new FDM.Online.OnlineUserFDM().Persist(online);
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("RealEstate/Reports/LeaseReport");
+        var list = ctx.Render<PageLeaseList>();
+        await Settled(list);
+        Assert.Contains(list.FindAll("button"), b => b.TextContent.Trim() == "Print");
+    }
+
+    /// <summary>A landlord whose Building filter picks another owner's building as well sees the units and leases
+    /// of the landlord's own building only.</summary>
+    [Fact]
+    public async Task Landlord_sees_only_the_units_and_leases_of_the_landlords_own_buildings()
+    {
+        await SignIn();
+        var (own, ownTenant) = await NewLease();
+        var (other, otherTenant) = await NewLease();
+        var landlord = new global::Data.VO.Accounts.Representative.RepresentativeVO { Code = Unique("L"), LocalName = Unique("Landlord "), Kind = global::Data.VO.Accounts.Representative.RepresentativeVO.Kinds.Owner };
+        await new RepositoryBase().PersistAsync(landlord);
+        await new RepositoryBase().PersistAsync(new LandlordRealEstateVO { Landlord = landlord, RealEstate = own.RealEstateUnit.RealEstate });
+        var online = new global::Data.VO.Online.OnlineUserVO { UserName = Unique("landlord"), Password = Unique("pw"), Landlord = landlord, UserKind = global::Data.VO.Online.OnlineUserVO.OnlineUserKind.Landlord, EnableLogIn = CommonVO.ToggleOption.Enable };
+        await new global::FDM.Online.OnlineUserFDM().Persist(online);
+        await Session.SetOnlineUserSessionAsync(await new global::FDM.Online.OnlineUserFDM().LogIn(online.UserName, online.Password));
+        Session.SendOnlineUserKeyToBackEnd();
+        IList<Guid> buildings = new List<Guid> { own.RealEstateUnit.RealEstate.Id, other.RealEstateUnit.RealEstate.Id };
+
+        var units = ctx.Render<PageRealEstateUniteList>();
+        await Settled(units);
+        await units.InvokeAsync(() => units.FindComponent<WebDxButtonSelect<RealEstateVO>>().Instance.IdListChanged.InvokeAsync(buildings));
+        await Search(units, "Flat");
+        units.WaitForAssertion(() => Assert.Contains(own.RealEstateUnit.Name, Text(units)), Wait);
+        Assert.DoesNotContain(other.RealEstateUnit.Name, Text(units));
+
+        ctx.Services.GetRequiredService<NavigationManager>().NavigateTo("RealEstate/Leases/Lease");
+        var leases = ctx.Render<PageLeaseList>();
+        await Settled(leases);
+        await leases.InvokeAsync(() => leases.FindComponent<WebDxButtonSelect<RealEstateVO>>().Instance.IdListChanged.InvokeAsync(buildings));
+        Click(leases, "Search");
+        leases.WaitForAssertion(() => Assert.Contains(ownTenant.Name, Text(leases)), Wait);
+        Assert.DoesNotContain(otherTenant.Name, Text(leases));
     }
 
     [Fact]
