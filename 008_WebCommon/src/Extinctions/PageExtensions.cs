@@ -13,6 +13,15 @@ namespace WebCommon.Extinctions;
     public static class PageExtensions
     {
         /// <summary>
+        /// Of a page's route attributes, the one whose route the path holds, case-insensitively; the
+        /// longest such route wins, so LeaseReport is not taken for Lease. Null when the path holds none.
+        /// </summary>
+        public static T? LongestRouteIn<T>(this IEnumerable<T> pages, string path) where T : IPageInfo =>
+            pages.Where(p => p.PageRoute is not null && path.Contains(p.PageRoute.ToString(), StringComparison.OrdinalIgnoreCase))
+                .OrderByDescending(p => p.PageRoute.ToString().Length)
+                .FirstOrDefault();
+
+        /// <summary>
         /// When a page has several route attributes, the one contained in the current relative path
         /// is chosen, case-insensitively. With no match, it forces a full reload and still returns
         /// null.
@@ -28,9 +37,7 @@ namespace WebCommon.Extinctions;
                 if (pages.Count > 1)
                 {
                     var path = pageBase.NavigationManager.ToBaseRelativePath(pageBase.NavigationManager.Uri);
-                    // The longest route the path holds, so LeaseReport is not taken for Lease.
-                    page = pages.OrderByDescending(p => p.PageRoute?.ToString().Length).FirstOrDefault(p =>
-                        p.PageRoute is not null && path.Contains(p.PageRoute.ToString(), StringComparison.OrdinalIgnoreCase));
+                    page = pages.LongestRouteIn(path);
                 }
                 else
                 {

@@ -6,6 +6,7 @@ using Data.VO.Online;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using WebCommon.Extinctions;
 using WebControls.Extinctions;
 using static Data.VO.Online.WebMenuVO;
 
@@ -142,9 +143,7 @@ public class PageInfoService
                 {
                     // Among attributes whose route name is a substring of the path, the longest name
                     // wins, so a short route name does not shadow a longer one containing it.
-                    pageMetadata = page.Where(p => p.PageRoute.HasValue && path.Contains(p.PageRoute.Value.ToString(), StringComparison.OrdinalIgnoreCase))
-                        .OrderByDescending(p => p.PageRoute!.Value.ToString().Length)
-                        .FirstOrDefault();
+                    pageMetadata = page.LongestRouteIn(path);
                 }
                 else
                 {

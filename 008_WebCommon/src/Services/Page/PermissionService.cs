@@ -5,6 +5,7 @@ using System.Linq;
 using Data.CommonMethods;
 using Data.VO.Online;
 using WebCommon.Base;
+using WebCommon.Extinctions;
 using WebControls.Controls.ToolStrip;
 using static WebControls.Controls.ToolStrip.ToolStrip;
 
@@ -151,7 +152,7 @@ public class PermissionService : IPermissionService
             if (attributeList.Count > 1)
             {
                 var path = pageBase.NavigationManager.ToBaseRelativePath(pageBase.NavigationManager.Uri);
-                attribute = attributeList.OrderByDescending(p => p.PageRoute?.ToString().Length).FirstOrDefault(p => p.PageRoute is not null && path.Contains(p.PageRoute.ToString(), StringComparison.OrdinalIgnoreCase)); ;
+                attribute = attributeList.LongestRouteIn(path);
             }
             else
             {
