@@ -107,7 +107,7 @@ namespace WebRealEstate.Components
                 {
                     string Username = HttpContext.Request.Cookies["Username"];
                     // The login page keeps the remembered password protected by the server's keys.
-                    string Password = DataProtection.CreateProtector("PageLogIn.RememberMe").Unprotect(HttpContext.Request.Cookies["Password"]);
+                    string Password = DataProtection.CreateProtector(WebCommon.Components.Pages.PageLogIn.RememberedPasswordPurpose).Unprotect(HttpContext.Request.Cookies["Password"]);
                     if (string.IsNullOrEmpty(Username) || string.IsNullOrEmpty(Password))
                         throw new UnauthorizedAccessException();
                     var WOnlineUser = await (new OnlineUserFDM()).LogIn(Username, Password);

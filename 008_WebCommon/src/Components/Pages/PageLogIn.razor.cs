@@ -22,7 +22,8 @@ namespace WebCommon.Components.Pages
         [Inject] private IJSRuntime JS { get; set; }
         [Inject] private IDataProtectionProvider DataProtection { get; set; }
         /// <summary>The remembered password's cookie holds it protected by the server's keys, never as typed.</summary>
-        private IDataProtector PasswordProtector => DataProtection.CreateProtector("PageLogIn.RememberMe");
+        public const string RememberedPasswordPurpose = "PageLogIn.RememberMe";
+        private IDataProtector PasswordProtector => DataProtection.CreateProtector(RememberedPasswordPurpose);
 
         [SupplyParameterFromQuery]
         public string? ReturnUrl { get; set; }
