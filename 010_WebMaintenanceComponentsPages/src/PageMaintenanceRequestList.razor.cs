@@ -444,7 +444,7 @@ namespace WebMaintenance.Components.Pages
             builder.OpenComponent<WebCardView<MaintenanceRequestVO>>(0);
             // The card view reads from the same list as the grid, so a search refreshes both
             // layouts.
-            builder.AddComponentParameter(1, "Data", (IEnumerable)MaintenanceRequestList);
+            builder.AddComponentParameter(1, "Data", MaintenanceRequestList);
             builder.AddComponentParameter(2, "OnDetailsClick", EventCallback.Factory.Create<MaintenanceRequestVO>(this, CardView_DetailsClick));
             builder.AddAttribute(3, "DataRowTemplate", (RenderFragment<WebCardViewContext>)CardDataRows);
             builder.AddAttribute(4, "BottomRowTemplate", (RenderFragment<WebCardViewContext>)CardBottomRow);

@@ -45,8 +45,8 @@ namespace Zatca
                     // include VAT. For example, a net of 115 with tax 15 gives a taxable amount of
                     // 100.
                     mainBill.TaxTotal = new InvoiceTaxTotal(
-                        (decimal)sender.InvoiceTaxTotal,
-                        (decimal)sender.InvoiceTotalNet - (decimal)sender.InvoiceTaxTotal,
+                        sender.InvoiceTaxTotal,
+                        sender.InvoiceTotalNet - sender.InvoiceTaxTotal,
                         decimal.Zero, decimal.Zero
                     );
                     List<InvoiceTaxSubtotal> taxSubtotals = new List<InvoiceTaxSubtotal>();
@@ -61,7 +61,7 @@ namespace Zatca
                     taxSubtotals.Add(
                         new InvoiceTaxSubtotal(
                             taxAmount: sender.InvoiceTaxTotal,
-                            taxableAmount: (decimal)sender.InvoiceTotalNet - (decimal)sender.InvoiceTaxTotal,
+                            taxableAmount: sender.InvoiceTotalNet - sender.InvoiceTaxTotal,
                             vatPercent: vat,
                             taxCategoryId: category,
                             taxExemptionReasonCode: ExemptionReasonCode,

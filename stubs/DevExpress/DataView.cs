@@ -246,7 +246,7 @@ namespace DevExpress.Blazor
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             Open(b, "div", GetType().Name.ToLowerInvariant());
-            DxData.Cascade<DxDataView>(b, this, (RenderFragment)RenderDeclarations);
+            DxData.Cascade<DxDataView>(b, this, RenderDeclarations);
             RenderTop(b);
             if (focused >= Rows.Count) focused = Rows.Count - 1;
             if (FocusedRowEnabled && focused < 0 && Rows.Count > 0) focused = 0;

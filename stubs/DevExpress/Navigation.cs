@@ -129,7 +129,7 @@ namespace DevExpress.Blazor
         protected override void BuildRenderTree(RenderTreeBuilder b)
         {
             Open(b, "div", "dx-treeview");
-            DxData.Cascade<DxTreeView>(b, this, (RenderFragment)(c => { c.AddContent(0, DataMappings); c.AddContent(1, Nodes); }));
+            DxData.Cascade<DxTreeView>(b, this, c => { c.AddContent(0, DataMappings); c.AddContent(1, Nodes); });
             if (ShowFilterPanel)
             {
                 b.OpenElement(8, "input");

@@ -60,7 +60,7 @@ namespace Business.Accounts {
             DateTime fromDate,DateTime toDate,Data.VO.Accounts.CostCenterVO costCenterMain)
         {
             var list = new List<TrialBalanceVO>() as IList<TrialBalanceVO>;
-            list = await _dao.GetCostCenterGeneralTrialBalance(showZeroAccount, currency, branch,fromDate,toDate,(IList<int>)null);
+            list = await _dao.GetCostCenterGeneralTrialBalance(showZeroAccount, currency, branch,fromDate,toDate,null);
             list = await addTheRestOfAccounts(list, costCenterMain);
             list = TrialBalanceFilter(list, showParent, showZeroAccount, treeLevel,costCenterMain);
             return list;

@@ -1278,11 +1278,11 @@ namespace Business.Accounts
             if (difference < 0)
                 difference *= -1;
 
-            if (difference > ((InvoiceVO)voucher.Invoice).InvoiceProperty.SettlementLessAmount)
+            if (difference > voucher.Invoice.InvoiceProperty.SettlementLessAmount)
                 return false;
 
             // A settlement account is required once the gap qualifies.
-            if (((InvoiceVO)voucher.Invoice).InvoiceProperty.SettlementAccount == null)
+            if (voucher.Invoice.InvoiceProperty.SettlementAccount == null)
             {
                 throw new BEException("Settlement Account", BEException.MessageNumber.SelectAccount);
             }
@@ -1297,7 +1297,7 @@ namespace Business.Accounts
                 voucherItem.LocalDebit = difference;
                 voucherItem.LocalCredit = 0;
             }
-            voucherItem.Account = ((InvoiceVO)voucher.Invoice).InvoiceProperty.SettlementAccount;
+            voucherItem.Account = voucher.Invoice.InvoiceProperty.SettlementAccount;
             voucherItem.VoucherMain = voucher;
 
             voucher.VoucherItems.Add(voucherItem);

@@ -314,7 +314,7 @@ namespace Business.CRM
 
             // The DAO result is cast to a single row task. The first column is null when no event
             // matched.
-            var result = await (Task<object[]>)_dao.getLastTaskEventBy(task);
+            var result = await _dao.getLastTaskEventBy(task);
 
             if (result[0] == null)
                 throw new BEException("Last Task Event", BEException.MessageNumber.ObjectDoesnotExsit);

@@ -395,7 +395,7 @@ namespace Business.Commons
                 // cost-centre rows. type must be T or a type derived from it with a public
                 // parameterless constructor.
                 T Entity = (T)Activator.CreateInstance(type);
-                AppBaseEntity T1 = Entity as AppBaseEntity;
+                AppBaseEntity T1 = Entity;
                 if (T1 != null)
                 {
                     T1.Id = (Guid)Row[0];

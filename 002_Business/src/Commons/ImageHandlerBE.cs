@@ -36,7 +36,7 @@ namespace Business.Commons
 
             // Create a new bitmap with the desired dimensions
             var resizedImage = new Bitmap(newWidth, newHeight, PixelFormat.Format24bppRgb);
-            using (var graphics = Graphics.FromImage((Image)resizedImage))
+            using (var graphics = Graphics.FromImage(resizedImage))
             {
                 graphics.CompositingQuality = CompositingQuality.HighQuality;
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;
@@ -78,7 +78,7 @@ namespace Business.Commons
 
             // Create a new bitmap with the desired dimensions
             var resizedImage = new Bitmap(newWidth, newHeight);
-            using (var graphics = Graphics.FromImage((Image)resizedImage))
+            using (var graphics = Graphics.FromImage(resizedImage))
             {
                 graphics.CompositingQuality = CompositingQuality.HighQuality;
                 graphics.InterpolationMode = InterpolationMode.HighQualityBicubic;

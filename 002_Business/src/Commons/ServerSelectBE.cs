@@ -376,12 +376,12 @@ public partial class ServerSelectBE
                 ProcessEntity<T, RealEstateVO>();
                 // An item belongs under a parent when the references match or the ids match, so
                 // copies loaded separately still link; a null parent gathers the root items.
-                return (IList<T>)(object)CommonMethod.BuildTreeFromList((RealEstateVO)null, (IList<RealEstateVO>)(object)list, (i, p) => i.Parent == p || (p != null && i.Parent != null && i.Parent.Id == p.Id));
+                return (IList<T>)(object)CommonMethod.BuildTreeFromList(null, (IList<RealEstateVO>)(object)list, (i, p) => i.Parent == p || (p != null && i.Parent != null && i.Parent.Id == p.Id));
             case SearchKinds.Site:
                 return list;
             case SearchKinds.HRDictionary:
                 ProcessEntity<T, HRDictionaryVO>();
-                return (IList<T>)(object)CommonMethod.BuildTreeFromList((HRDictionaryVO)null, (IList<HRDictionaryVO>)(object)list, (i, p) => i.Parent == p || (p != null && i.Parent != null && i.Parent.Id == p.Id));
+                return (IList<T>)(object)CommonMethod.BuildTreeFromList(null, (IList<HRDictionaryVO>)(object)list, (i, p) => i.Parent == p || (p != null && i.Parent != null && i.Parent.Id == p.Id));
         }
         throw new NotImplementedException($"This functionality is not yet implemented for SearchKind: {kind}. Please review and implement the required logic.");
     }

@@ -253,7 +253,7 @@ namespace Business.FixedAsset
                         // A stopped amortization stops the whole batch, not just its own row.
                         throw new BEException(amort.Name, BEException.MessageNumber.AssetIsSold);
                     }
-                    amort.Depreciations = amort.Depreciations.Where(o => ((EntityBase)o).Id != Guid.Empty).ToList();
+                    amort.Depreciations = amort.Depreciations.Where(o => o.Id != Guid.Empty).ToList();
                     DepreciationVO depreciation = new DepreciationVO();
 
 
@@ -391,7 +391,7 @@ namespace Business.FixedAsset
                 throw new BEException(depreciation.Amortization.Name, BEException.MessageNumber.AssetIsSold);
             }
 
-            depreciation.Amortization.Depreciations = depreciation.Amortization.Depreciations.Where(o => ((EntityBase)o).Id != Guid.Empty).ToList();
+            depreciation.Amortization.Depreciations = depreciation.Amortization.Depreciations.Where(o => o.Id != Guid.Empty).ToList();
 
             DateTime dateBefore;
 
@@ -597,12 +597,12 @@ namespace Business.FixedAsset
         /// </summary>
         void validation(AmortizationVO amort)
         {
-            if (amort.Parent != null && ((EntityBase)amort).Id == ((EntityBase)amort.Parent).Id)
+            if (amort.Parent != null && amort.Id == amort.Parent.Id)
             {
                 throw new BEException(amort.Code, BEException.MessageNumber.ParentCanNotBeTheSameItem);
             }
 
-            if (string.IsNullOrEmpty(((AppBaseEntity)amort).LocalName))
+            if (string.IsNullOrEmpty(amort.LocalName))
             {
                 throw new BEException(amort.Code, BEException.MessageNumber.FieldIsNull);
             }

@@ -258,7 +258,7 @@ namespace Business.HR
             {
                 serviceEndDate = DateTime.Now;
             }
-            TimeSpan workingDays = (TimeSpan)(serviceEndDate.Value.AddDays(1) - joiningDate);
+            TimeSpan workingDays = serviceEndDate.Value.AddDays(1) - joiningDate;
             return workingDays.Days;
         }
         async Task<EmployeeVO> validation(EmployeeVO employee)

@@ -2127,7 +2127,7 @@ namespace Business.Online
                     {
                         return true;
                     }
-                    return (WebMenuVO.ProjectModules?)x.ProjectModule == currentWebProject;
+                    return x.ProjectModule == currentWebProject;
                 }
             ).ToList();
 
@@ -2756,7 +2756,7 @@ namespace Business.Online
         /// </summary>
         public bool RequiresPageMode(WebMenuVO.PageRoutes pageRoute)
         {
-            WebMenuVO.PageProjectAttribute pageMode = WebMenuVO.GetPageProject((WebMenuVO.PageRoutes)pageRoute);
+            WebMenuVO.PageProjectAttribute pageMode = WebMenuVO.GetPageProject(pageRoute);
 
             if (pageMode != null && pageMode.ModeType != null)
             {

@@ -26,7 +26,7 @@ namespace Business.Store
             dataTable = dataTable.Rows.Cast<DataRow>().Where(row => !row.ItemArray.All(field => field is DBNull || string.IsNullOrWhiteSpace(field as string))).CopyToDataTable();
             var dtGroup = dataTable
         .AsEnumerable()
-        .GroupBy(r => new { Col1 = (object)r["invoiceCode"] })
+        .GroupBy(r => new { Col1 = r["invoiceCode"] })
         .ToList();
 
             // Rows with an empty invoiceCode form a group with an empty key. Removing it means a

@@ -346,7 +346,7 @@ namespace Business.Store
 
 
                 invoice.InvoiceItem.Invoice.ClientName = invoiceItemMovement[21]?.ToString();
-                invoice.InvoiceItem.Invoice.Id = (Guid)(invoiceItemMovement[22] != null ? (Guid)invoiceItemMovement[22] : Guid.Empty);
+                invoice.InvoiceItem.Invoice.Id = invoiceItemMovement[22] != null ? (Guid)invoiceItemMovement[22] : Guid.Empty;
                 invoice.InvoiceItem.CostPrice = (invoiceItemMovement[23] != null ? (decimal)invoiceItemMovement[23] : 0) * changePriceRate;
                 invoice.InvoiceItem.ItemColor = new ItemAttributeVO { LocalName = (string)invoiceItemMovement[24], EnglishName = (string)invoiceItemMovement[25] };
                 invoice.InvoiceItem.ItemSize = new ItemAttributeVO { LocalName = (string)invoiceItemMovement[26], EnglishName = (string)invoiceItemMovement[27] };

@@ -128,7 +128,7 @@ namespace Business.Store
 
         private static DateTime? GetNullableDateTime(object value)
         {
-            return value == null || value == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(value);
+            return value == null || value == DBNull.Value ? null : Convert.ToDateTime(value);
         }
 
         private static Guid GetGuid(object value)

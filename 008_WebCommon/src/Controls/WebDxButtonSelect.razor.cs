@@ -244,7 +244,7 @@ namespace WebCommon.Controls
             // also bound.
             await this.ModelChanged.InvokeAsync(Model);
 
-            Id = Model?.Id ?? (Guid)Guid.Empty;
+            Id = Model?.Id ?? Guid.Empty;
             if (this.IdChanged.HasDelegate)
             {
                 await this.IdChanged.InvokeAsync(Id);

@@ -62,7 +62,7 @@ namespace WebCommon.Extinctions;
             // SetDataView. Otherwise it just re-renders.
             if (page.CardView == null || !page.IsXSmallScreen)
             {
-                await Grid.AutoFitColumnWithRefresh((Action?)(() => { page.PageStateHasChanged(); }));
+                await Grid.AutoFitColumnWithRefresh(() => { page.PageStateHasChanged(); });
             }
             else {
                 page.PageStateHasChanged();

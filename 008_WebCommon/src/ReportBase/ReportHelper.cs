@@ -121,7 +121,7 @@ namespace WebCommon.ReportBase
                 {
                     report.PrintingSystem.StartPrint += (s, e) =>
                         {
-                            e.PrintDocument.PrinterSettings.Copies = (short)reportVO.CopiesNumber;
+                            e.PrintDocument.PrinterSettings.Copies = reportVO.CopiesNumber;
                         };
                 }
 

@@ -416,7 +416,7 @@ public class PageRealEstateUnit : PageBase
     private void RenderAttachmentsTab(RenderTreeBuilder builder)
     {
         builder.OpenComponent<WebAttachments>(0);
-        builder.AddComponentParameter(1, "OwnerClass", (AppBaseEntity)this.RealEstateUnit);
+        builder.AddComponentParameter(1, "OwnerClass", this.RealEstateUnit);
         builder.CloseComponent();
     }
 

@@ -154,11 +154,11 @@ namespace Business.HR.Attendance
                             if (machineSettings.IgnoreIntervalTime > 0 && timeSheetEmployee.TimeSheetEmployeeLogs.Count > 0 && timeSheetEmployee.TimeSheetEmployeeLogs[timeSheetEmployee.TimeSheetEmployeeLogs.Count - 1].LogIn != null)
                             {
                                 var lastLog = timeSheetEmployee.TimeSheetEmployeeLogs[timeSheetEmployee.TimeSheetEmployeeLogs.Count - 1];
-                                if (lastLog.LogOut != null && lastLog.LogOut.HasValue && lastLog.LogOut.Value.AddMinutes((double)machineSettings.IgnoreIntervalTime) > attendanceMachine.DateTimeRecord)
+                                if (lastLog.LogOut != null && lastLog.LogOut.HasValue && lastLog.LogOut.Value.AddMinutes(machineSettings.IgnoreIntervalTime) > attendanceMachine.DateTimeRecord)
                                 {
                                     continue;
                                 }
-                                else if (!lastLog.LogOut.HasValue && lastLog.LogIn.Value.AddMinutes((double)machineSettings.IgnoreIntervalTime) > attendanceMachine.DateTimeRecord)
+                                else if (!lastLog.LogOut.HasValue && lastLog.LogIn.Value.AddMinutes(machineSettings.IgnoreIntervalTime) > attendanceMachine.DateTimeRecord)
                                 {
                                     continue;
                                 }

@@ -298,8 +298,8 @@ namespace Business.HR.Attendance
                 // A span under 0.9 minutes counts as a clash. For example, in 08:00:00 and out
                 // 08:00:30 gives 0.5 and is rejected. An out time earlier than the in time gives a
                 // negative span and is rejected too.
-                if (((TimeSpan?)item.TimeLogOut) != null && differenceInMinutes < 0.9)
-                    throw new BEException(((TimeSpan?)item.TimeLogOut).Value.ToString(), BEException.MessageNumber.TimeInOutClashes);
+                if (item.TimeLogOut != null && differenceInMinutes < 0.9)
+                    throw new BEException(item.TimeLogOut.Value.ToString(), BEException.MessageNumber.TimeInOutClashes);
                 item.TimeSheetEmployee = timeSheetEmployee;
                 // The time-of-day values are rejoined onto the attendance date. A TimeLogOut that
                 // is null leaves LogOut null.

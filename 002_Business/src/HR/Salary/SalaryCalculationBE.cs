@@ -675,11 +675,11 @@ namespace Business.HR.Salary
                     // 3000 / 30 * 24 = 2400. Active items use the current working days and
                     // inactive items use previousDays, so a mid-month element change splits the
                     // month between the two element sets.
-                    salaryElementItem.Amount = ((salaryElementItem.Amount) / (decimal)currentMonthDays) * currentDays;
+                    salaryElementItem.Amount = ((salaryElementItem.Amount) / currentMonthDays) * currentDays;
                 }
                 else
                 {
-                    salaryElementItem.Amount = ((salaryElementItem.Amount) / (decimal)currentMonthDays) * previousDays;
+                    salaryElementItem.Amount = ((salaryElementItem.Amount) / currentMonthDays) * previousDays;
                 }
                 // Only Normal allowances go to AllowanceTotal. Basic-salary allowances, flagged
                 // either by IsBasicSalary or by kind, go to BasicSalary. An allowance of any other

@@ -716,7 +716,7 @@ namespace Business.HR.Salary
                 item.Element = elementList[i];
                 item.Amount = elementList[i].Amount;
 
-                salaryOnceOffItemsList.Add((SalaryOnceOffItemVO)item);
+                salaryOnceOffItemsList.Add(item);
             }
             return salaryOnceOff;
         }

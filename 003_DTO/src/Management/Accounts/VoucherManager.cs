@@ -32,7 +32,7 @@ namespace DTO.Management.Accounts
             //client application need to set Code and PropertyCode , specialNumber
             var voucher = await _be.GetNewVoucherBy(req.VoucherKind, voucherProperties);
 
-            var defaultMapper = (VoucherDTO)mapper.Map<VoucherDTO>(voucher);
+            var defaultMapper = mapper.Map<VoucherDTO>(voucher);
             // The result of this second mapping is discarded; only the DTO from the line above is
             // returned.
             mapper.Map<VoucherVO>(defaultMapper);
@@ -98,7 +98,7 @@ namespace DTO.Management.Accounts
             }
 
             var saveMsg = await _be.PersistVoucher(voucher);
-            var propertyVM = (VoucherDTO)mapper.Map<VoucherDTO>(voucher);
+            var propertyVM = mapper.Map<VoucherDTO>(voucher);
 
             return new ResponseDTO{ Message = saveMsg, Model = propertyVM };
         }
@@ -192,7 +192,7 @@ namespace DTO.Management.Accounts
             }
 
             var saveMsg = await _be.PersistVoucher(voucher);
-            var propertyVM = (VoucherDTO)mapper.Map<VoucherDTO>(voucher);
+            var propertyVM = mapper.Map<VoucherDTO>(voucher);
 
             return new ResponseDTO { Message = saveMsg, Model = propertyVM };
         }
@@ -211,7 +211,7 @@ namespace DTO.Management.Accounts
             // the parent voucher, and this breaks that link for the mapped result.
             voucher.VoucherCheques?.Modify(x=>x.VoucherMain = null);
 
-            var defaultMapper = (VoucherDTO)mapper.Map<VoucherDTO>(voucher);
+            var defaultMapper = mapper.Map<VoucherDTO>(voucher);
 
             return defaultMapper;
         }

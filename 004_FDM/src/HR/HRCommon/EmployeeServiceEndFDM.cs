@@ -102,7 +102,7 @@ namespace FDM.HR.HRCommon
         /// </summary>
         /// <param name="joiningDate">Joning Date.</param>
         /// <param name="serviceEndDate">Service End Date.</param>
-        public decimal getWorkingDays(DateTime joiningDate, DateTime serviceEndDate) => (decimal)new EmployeeBE().getWorkingDays(joiningDate, serviceEndDate);
+        public decimal getWorkingDays(DateTime joiningDate, DateTime serviceEndDate) => new EmployeeBE().getWorkingDays(joiningDate, serviceEndDate);
 
         /// <summary>
         /// get Employee Working Days.

@@ -1340,7 +1340,7 @@ namespace Data.DAO.Accounts
 
 			// The result holds two lists in the order they were added: cash voucher rows first,
 			// then cheque rows. Callers index into it by that position.
-			return (IList)await mq.ListAsync();
+			return await mq.ListAsync();
 
 
 		}

@@ -552,7 +552,7 @@ namespace Data.DAO.HR
                 // A name that comes back twice, such as from two active elements or two items
                 // sharing an element name, has its amounts summed.
                 string key = Convert.ToString($"{obj[0]}");
-                amounts[key] = amounts.ContainsKey(key) ? (object)(Convert.ToDecimal(amounts[key]) + Convert.ToDecimal(obj[1])) : obj[1];
+                amounts[key] = amounts.ContainsKey(key) ? Convert.ToDecimal(amounts[key]) + Convert.ToDecimal(obj[1]) : obj[1];
             }
 
 

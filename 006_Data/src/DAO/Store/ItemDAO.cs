@@ -1254,7 +1254,7 @@ ORDER BY addon.ItemSequence ASC
                 return null;
             }
 
-            barCodeFormat = barCodeFormat.Substring(0, (int)DataHelper.BarcodeFormatLength);
+            barCodeFormat = barCodeFormat.Substring(0, DataHelper.BarcodeFormatLength);
             string itemFetch = await ItemFetch();
             var result = await Session.CreateQuery($@"
 			FROM ItemVO as item

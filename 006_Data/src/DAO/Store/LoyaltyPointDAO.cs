@@ -39,7 +39,7 @@ namespace Data.DAO.Store
             .SetParameter("toDate", toDate)
             .SetParameterList("customerIds", customerIds.Count > 0 ? customerIds : new List<Guid> { Guid.Empty })
             .SetParameter("allcustomer", customerIds.Count > 0 ? 0 : 1)
-            .SetParameter("branch", branch != null ? (Guid)branch.Id : Guid.Empty)
+            .SetParameter("branch", branch != null ? branch.Id : Guid.Empty)
             .SetParameter("AllBranch", branch == null ? 1 : 0)
             .SetReadOnly(true).ListAsync();
         }

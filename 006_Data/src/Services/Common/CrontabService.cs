@@ -110,11 +110,11 @@ namespace Data.Services.Common
         {
             get
             {
-                return _day.HasValue ? (DayOfMonth)_day.Value : (DayOfMonth?)null;
+                return _day.HasValue ? (DayOfMonth)_day.Value : null;
             }
             set
             {
-                _day = value == null ? (int?)null : (int)value.Value;
+                _day = value == null ? null : (int)value.Value;
             }
         }
 
@@ -126,11 +126,11 @@ namespace Data.Services.Common
         {
             get
             {
-                return _month.HasValue ? (MonthName)_month.Value : (MonthName?)null;
+                return _month.HasValue ? (MonthName)_month.Value : null;
             }
             set
             {
-                _month = value == null ? (int?)null : (int)value.Value;
+                _month = value == null ? null : (int)value.Value;
             }
         }
 
@@ -142,11 +142,11 @@ namespace Data.Services.Common
         {
             get
             {
-                return _week.HasValue ? (WeekDay)_week.Value : (WeekDay?)null;
+                return _week.HasValue ? (WeekDay)_week.Value : null;
             }
             set
             {
-                _week = value == null ? (int?)null : (int)value.Value;
+                _week = value == null ? null : (int)value.Value;
             }
         }
 
@@ -377,13 +377,13 @@ namespace Data.Services.Common
             }
 
             // Month
-            _month = parts[4] == "*" ? (int?)null : int.Parse(parts[4]);
+            _month = parts[4] == "*" ? null : int.Parse(parts[4]);
 
             // Week
-            _week = (parts[5] == "?" || parts[5] == "*") ? (int?)null : int.Parse(parts[5]);
+            _week = (parts[5] == "?" || parts[5] == "*") ? null : int.Parse(parts[5]);
 
             // Year (optional 7th part)
-            _year = (parts.Length > 6 && parts[6] != "*") ? int.Parse(parts[6]) : (int?)null;
+            _year = (parts.Length > 6 && parts[6] != "*") ? int.Parse(parts[6]) : null;
         }
 
 

@@ -98,7 +98,7 @@ namespace Data.VO.Accounts
                 return null;
             // Exact, case-sensitive match and the first hit wins, e.g. "en-US" gives US, then
             // "USD".
-            var code = CurrencyCodeList.FirstOrDefault(c => (((string)c.Value)) == this.CurrencyCode);
+            var code = CurrencyCodeList.FirstOrDefault(c => c.Value == this.CurrencyCode);
             if (code != null && code.Key is CurrencyCodes currency1)
                 return GetIsoCode(currency1);
             return null;

@@ -150,7 +150,7 @@ namespace Data.VO.RealEstate
 
         public virtual DateTime? CreationEndDateTime { get; set; }
 
-        public virtual TimeSpan? CreationPeriod => CreationStartDateTime == null || CreationEndDateTime == null ? (TimeSpan?)null : CreationEndDateTime.Value - CreationStartDateTime.Value;
+        public virtual TimeSpan? CreationPeriod => CreationStartDateTime == null || CreationEndDateTime == null ? null : CreationEndDateTime.Value - CreationStartDateTime.Value;
 
         public virtual bool IsMultiUnits { get; set; }
 

@@ -385,8 +385,8 @@ namespace WebAccounting.Components.Pages.Vouchers
                     layout.AddComponentParameter(98, "LabelText", LabelCollection["Users"]);
                     // The user list is passed as IEnumerable<object> because that is the
                     // parameter's type. It is the list loaded in InitializeSearch.
-                    layout.AddComponentParameter(99, "Data", (IEnumerable<object>)UserList);
-                    layout.AddComponentParameter(100, "IdList", (IList<Guid>)Search.UserIds);
+                    layout.AddComponentParameter(99, "Data", UserList);
+                    layout.AddComponentParameter(100, "IdList", Search.UserIds);
                     layout.AddComponentParameter(101, "IdListChanged", EventCallback.Factory.Create<IList<Guid>>(this, (IList<Guid> ids) =>
                     {
                         // A null id list from the dropdown is stored as an empty list, so

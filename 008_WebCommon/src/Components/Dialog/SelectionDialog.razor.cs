@@ -188,7 +188,7 @@ namespace WebCommon.Components.Dialog
                 builder.OpenComponent<WebDxComboBox<SelectionKinds>>(34);
                 builder.AddComponentParameter(35, "Value", SelectionKind);
                 builder.AddComponentParameter(36, "ValueChanged", EventCallback.Factory.Create<SelectionKinds>(this, OnSelectionKindChanged));
-                builder.AddComponentParameter(37, "Enum", (Enum)SelectionKinds.Employee);
+                builder.AddComponentParameter(37, "Enum", SelectionKinds.Employee);
                 builder.AddComponentParameter(38, "IsForm", false);
                 builder.AddComponentParameter(39, "InputId", "SelectionDialogType");
                 builder.AddComponentParameter(40, "CssClass", "w-100");
@@ -312,7 +312,7 @@ namespace WebCommon.Components.Dialog
             if (DisplayMode == DisplayModes.Grid)
             {
                 builder.OpenComponent<DxGrid>(119);
-                builder.AddComponentParameter(120, "Data", (object)Data);
+                builder.AddComponentParameter(120, "Data", Data);
                 builder.AddComponentParameter(121, "FocusedRowEnabled", true);
                 builder.AddComponentParameter(122, "SelectionMode", SelectionMode);
                 builder.AddComponentParameter(123, "AllowSelectRowByClick", true);
@@ -329,7 +329,7 @@ namespace WebCommon.Components.Dialog
             if (DisplayMode == DisplayModes.Tree)
             {
                 builder.OpenComponent<DxTreeList>(131);
-                builder.AddComponentParameter(132, "Data", (object)Data);
+                builder.AddComponentParameter(132, "Data", Data);
                 builder.AddComponentParameter(133, "KeyFieldName", "Id");
                 builder.AddComponentParameter(134, "ParentKeyFieldName", "Parent.Id");
                 builder.AddComponentParameter(135, "FocusedRowEnabled", true);

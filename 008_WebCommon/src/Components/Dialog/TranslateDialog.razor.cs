@@ -72,7 +72,7 @@ namespace WebCommon.Components.Dialog
             {
                 var translation = new TranslationVO();
                 translation.IsShow = true;
-                ((AppBaseEntity)translation).LocalizationKey =label.Key.Replace(WebHelper.TranslationGridColumn, "");
+                translation.LocalizationKey =label.Key.Replace(WebHelper.TranslationGridColumn, "");
                 translation.FormID = PageName;
                 // ControlID keeps the marker, which keeps grid-column rows distinct from plain
                 // labels and lets IsGridColumn be derived from it.

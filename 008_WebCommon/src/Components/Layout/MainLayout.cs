@@ -32,7 +32,7 @@ using CommonMethods = Data.CommonMethods;
             __builder.AddAttribute(2, "class", "page " + (IsRTL ? "rtl-layout" : ""));
             __builder.AddAttribute(3, "b-pydm8xxgl6");
             __builder.OpenComponent<WebCommon.Components.Layout.Drawer>(4);
-            __builder.AddComponentParameter(5, "DrawerHeader", (object)(drawerHeader));
+            __builder.AddComponentParameter(5, "DrawerHeader", drawerHeader);
             __builder.AddAttribute(6, "DrawerBody", (Microsoft.AspNetCore.Components.RenderFragment)((__builder2) => {
                 __builder2.OpenElement(7, "div");
                 __builder2.AddAttribute(8, "class", "w-100");

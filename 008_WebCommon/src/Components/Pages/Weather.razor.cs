@@ -40,7 +40,7 @@ public class Weather : ComponentBase
         // Column field names must match WeatherForecast property names exactly, since the grid
         // binds by name.
         builder.OpenComponent<DxGrid>(6);
-        builder.AddComponentParameter(7, "Data", (object)forecasts);
+        builder.AddComponentParameter(7, "Data", forecasts);
         builder.AddComponentParameter(8, "CssClass", "mw-1100");
         builder.AddAttribute(9, "Columns", (RenderFragment)(columns =>
         {

@@ -195,7 +195,7 @@ namespace WebRealEstate.Components.Pages.Leases {
             __builder3.OpenComponent<WebCommon.Components.Reusable.WebInstallment>(1052);
             // The lease is passed as its AppBaseEntity base type, the type the installment
             // component's Entity parameter takes.
-            __builder3.AddComponentParameter(1053, "Entity", (Data.AppBaseEntity)Lease);
+            __builder3.AddComponentParameter(1053, "Entity", Lease);
             __builder3.AddComponentParameter(1054, "InstallmentList", Lease.InstallmentList);
             // As with conditions, a list raised by the child replaces Lease.InstallmentList.
             __builder3.AddComponentParameter(1055, "InstallmentListChanged", EventCallback.Factory.Create<IList<InstallmentVO>>(this, Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.InstallmentList = __value, Lease.InstallmentList)));

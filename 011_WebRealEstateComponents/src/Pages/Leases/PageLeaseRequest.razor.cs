@@ -293,7 +293,7 @@ namespace WebRealEstate.Components.Pages.Leases
         private void BuildAttachmentsTab(RenderTreeBuilder builder)
         {
             builder.OpenComponent<WebCommon.Components.Reusable.WebAttachments>(184);
-            builder.AddComponentParameter(185, "OwnerClass", (Data.AppBaseEntity)LeaseRequest);
+            builder.AddComponentParameter(185, "OwnerClass", LeaseRequest);
             builder.CloseComponent();
         }
 

@@ -678,7 +678,7 @@ namespace Data.DAO.HR.Vacation
                                 {
                                     // The return day itself is not counted. For a start on
                                     // 2024‑03‑10 and a return on 2024‑03‑20, that gives 10 days.
-                                    days += (int)(returnDate.Value - fromDate).Days;
+                                    days += (returnDate.Value - fromDate).Days;
                                     vacationDaysExplanation += $"Vacation start {fromDate.ToShortDateString()} and return {returnDate.Value.ToShortDateString()} are in the same month. ";
                                     continue;
                                 }
@@ -715,13 +715,13 @@ namespace Data.DAO.HR.Vacation
                             }
                             else if (fromDate.Month == salaryMonth.Month && toDate.Month == salaryMonth.Month && !returnDate.HasValue)
                             {
-                                days += (int)(toDate - fromDate).Days + 1;
+                                days += (toDate - fromDate).Days + 1;
                                 vacationDaysExplanation += $"Vacation period {fromDate.ToShortDateString()} to {toDate.ToShortDateString()} is in the month. ";
 
                             }
                             else if (fromDate.Month == salaryMonth.Month && toDate.Month == salaryMonth.Month && salaryMonth.Year == fromDate.Year && returnDate.HasValue)
                             {
-                                days += (int)(returnDate.Value - fromDate).Days;
+                                days += (returnDate.Value - fromDate).Days;
                                 vacationDaysExplanation += $"Vacation start {fromDate.ToShortDateString()} and return {returnDate.Value.ToShortDateString()} are in the same month. ";
                             }
 

@@ -104,7 +104,7 @@ namespace WebCommon.Components.Pages.DashboardWidgets
             builder.AddAttribute(40, "class", "dashboard-card dashboard-card-wide");
             builder.AddMarkupContent(41, "<h3><i class=\"fas fa-user-friends\"></i> My Tenants</h3>\r\n        ");
             builder.OpenComponent<DxGrid>(42);
-            builder.AddComponentParameter(43, "Data", (object)LandlordTenants);
+            builder.AddComponentParameter(43, "Data", LandlordTenants);
             builder.AddComponentParameter(44, "ShowFilterRow", true);
             builder.AddComponentParameter(45, "Columns", (RenderFragment)RenderTenantColumns);
             builder.CloseComponent();

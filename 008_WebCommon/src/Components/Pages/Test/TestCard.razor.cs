@@ -86,7 +86,7 @@ public class TestCard : PageBase
         builder.AddComponentParameter(7, "DateChanged",
             EventCallback.Factory.Create<DateTimeOffset?>(this, value => Date = value));
         // DateExpression gives the editor the field identity used for validation messages.
-        builder.AddComponentParameter(8, "DateExpression", (Expression<Func<DateTimeOffset?>>)(() => Date));
+        builder.AddComponentParameter(8, "DateExpression", () => Date);
         builder.AddAttribute(9, "ChildContent", (RenderFragment)(mask =>
         {
             // Enables offset-aware masking so the typed offset is kept in the DateTimeOffset
@@ -103,7 +103,7 @@ public class TestCard : PageBase
         builder.AddComponentParameter(15, "Date", Date1);
         builder.AddComponentParameter(16, "DateChanged",
             EventCallback.Factory.Create<DateTime?>(this, value => Date1 = value));
-        builder.AddComponentParameter(17, "DateExpression", (Expression<Func<DateTime?>>)(() => Date1));
+        builder.AddComponentParameter(17, "DateExpression", () => Date1);
         builder.CloseComponent();
 
         builder.OpenComponent<DxDateEdit<DateTimeOffset?>>(19);
@@ -112,7 +112,7 @@ public class TestCard : PageBase
         builder.AddComponentParameter(22, "Date", Date2);
         builder.AddComponentParameter(23, "DateChanged",
             EventCallback.Factory.Create<DateTimeOffset?>(this, value => Date2 = value));
-        builder.AddComponentParameter(24, "DateExpression", (Expression<Func<DateTimeOffset?>>)(() => Date2));
+        builder.AddComponentParameter(24, "DateExpression", () => Date2);
         builder.AddAttribute(25, "ChildContent", (RenderFragment)(mask =>
         {
             mask.OpenComponent<DxDateTimeOffsetMaskProperties>(26);
