@@ -28,7 +28,7 @@ namespace TaxService.SaudiTax
 
             // Validate QR parameters 
 
-            if (validateQR(SellerName, VatNumber, invoiceDateTime, invoiceTotal, vatTotal))
+            if (HasInvalidQRParameter(SellerName, VatNumber, invoiceDateTime, invoiceTotal, vatTotal))
             {
                 return "";
             }
@@ -71,10 +71,9 @@ namespace TaxService.SaudiTax
         /// <summary>
         /// Validate QR parameters 
         /// </summary>
-        private bool validateQR(string sellerName, string vatNumber, DateTime invoiceDateTime, decimal invoiceTotal, decimal vatTotal)
+        private bool HasInvalidQRParameter(string sellerName, string vatNumber, DateTime invoiceDateTime, decimal invoiceTotal, decimal vatTotal)
         {
-            // Returns true when a parameter is invalid, which is the reverse of the usual meaning
-            // of a validate method.
+            // Returns true when a parameter is invalid.
             if (string.IsNullOrEmpty(sellerName))
             {
                 return true;
