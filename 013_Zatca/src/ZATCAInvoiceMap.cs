@@ -63,22 +63,22 @@ public class ZATCAInvoiceMap
         {
             zATCAInvoice.customClassList = new System.Collections.Generic.List<Zatca.Entity.InvoiceD>();
 
-            foreach (var x in invoice.InvoiceItems)
+            foreach (var invoiceItem in invoice.InvoiceItems)
             {
                 Entity.InvoiceD invoiceD=new Zatca.Entity.InvoiceD();
-                invoiceD.Quantity = Convert.ToString(x.Quantity);
-                invoiceD.ItemPrice = Convert.ToString(x.ItemPrice);
-                invoiceD.TaxAmount = Convert.ToString(x.TaxAmount);
-                invoiceD.TotalNet = Convert.ToString(x.TotalNet);
+                invoiceD.Quantity = Convert.ToString(invoiceItem.Quantity);
+                invoiceD.ItemPrice = Convert.ToString(invoiceItem.ItemPrice);
+                invoiceD.TaxAmount = Convert.ToString(invoiceItem.TaxAmount);
+                invoiceD.TotalNet = Convert.ToString(invoiceItem.TotalNet);
                 // Each line item must have a non-null Item, or this throws before anything is
                 // sent.
-                invoiceD.ItemName = x.Item.Name;
-                invoiceD.PercentageTax = Convert.ToString(x.PercentageTax);
-                if (x.Tax != null)
+                invoiceD.ItemName = invoiceItem.Item.Name;
+                invoiceD.PercentageTax = Convert.ToString(invoiceItem.PercentageTax);
+                if (invoiceItem.Tax != null)
                 {
-                    invoiceD.TaxCategory = x.Tax.TaxCategory;
+                    invoiceD.TaxCategory = invoiceItem.Tax.TaxCategory;
                 }
-                invoiceD.DiscountedMoney = Convert.ToString(x.DiscountedMoney);
+                invoiceD.DiscountedMoney = Convert.ToString(invoiceItem.DiscountedMoney);
                 zATCAInvoice.customClassList.Add(invoiceD);
             }
         }
