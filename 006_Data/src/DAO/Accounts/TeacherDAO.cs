@@ -537,14 +537,14 @@ public class TeacherDAO : RepositoryBase
 		voucherIds = (from x in teachers where x.Voucher != null && x.Voucher.Id != System.Guid.Empty select x.Voucher.Id).ToHashSet().ToList();
 
 		var voucherChequeDAO = new VoucherChequeDAO();
-		System.Collections.Generic.Dictionary<Guid, List<string>> temp = await voucherChequeDAO.GetChequeNumbersByVoucherIds(voucherIds);
-		if (temp == null || temp.Count == 0)
+		System.Collections.Generic.Dictionary<Guid, List<string>> chequeNumbersByVoucher = await voucherChequeDAO.GetChequeNumbersByVoucherIds(voucherIds);
+		if (chequeNumbersByVoucher == null || chequeNumbersByVoucher.Count == 0)
 			return;
 
 		System.Text.StringBuilder chequeNumbers = new System.Text.StringBuilder();
 		foreach (var teacher in teachers)
 		{
-			if (teacher.Voucher != null && temp.TryGetValue(teacher.Voucher.Id, out var chequeNumberList))
+			if (teacher.Voucher != null && chequeNumbersByVoucher.TryGetValue(teacher.Voucher.Id, out var chequeNumberList))
 			{
 				// One builder is reused for every movement line, so it has to be cleared before
 				// each line.
@@ -1042,7 +1042,7 @@ WHERE 1=1
 	/// </summary>
 	private async Task<IList<TeacherVO>> getTeacherList(IList list, bool aggregationAccounts)
 	{
-		IList<TeacherVO> temp = new System.Collections.Generic.List<TeacherVO>();
+		IList<TeacherVO> teachers = new System.Collections.Generic.List<TeacherVO>();
 		TeacherVO teacher = new TeacherVO();
 
 		foreach (object[] obj in list)
@@ -1227,7 +1227,7 @@ WHERE 1=1
 				teacher.OtherCredit = Convert.ToDecimal(obj[67]);
             }
 			
-            temp.Add(teacher);
+            teachers.Add(teacher);
 			// A fresh instance is created after each Add, so the rows in the list never share one
 			// object.
 			teacher = new TeacherVO();
@@ -1235,7 +1235,7 @@ WHERE 1=1
 
 		// OrderBy is stable, so rows with the same MovementDate keep the movement number and item
 		// order from the query.
-		return temp.OrderBy(o => o.MovementDate).ToList();
+		return teachers.OrderBy(o => o.MovementDate).ToList();
 	}
 
 	/// <summary>
