@@ -1436,7 +1436,7 @@ namespace Data.DAO.Accounts
 		{
 			var result = await ExecuteWithSessionAsync(async (currentSession) =>
 			{
-				var xl = await Session.CreateQuery(
+				return await Session.CreateQuery(
 				@"
                 SELECT
                 voucher.CreatedDate ,voucher.IsPost,voucher.IsDeleted
@@ -1451,8 +1451,6 @@ namespace Data.DAO.Accounts
 			   )
 			   .SetParameter("voucherId", voucherId)
 			   .ListAsync();
-
-				return xl;
 
 			});
 

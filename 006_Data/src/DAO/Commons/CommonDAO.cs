@@ -91,13 +91,12 @@ namespace Data.DAO.Commons
         /// </summary>
         public static async Task<IQuery> GetCurrencies()
         {
-            var returned = Session.CreateQuery(@"
+            return Session.CreateQuery(@"
 			FROM CurrencyVO as cur
 			Order BY cur.Type ASC
 			")
                 .SetCacheable(true)
                 ;
-            return returned;
         }
         /// <summary>
         /// Runs one multi-query with a result list per template family, in this order: invoice,
