@@ -219,9 +219,7 @@ namespace TaxService.SaudiTax
                 if (!string.IsNullOrEmpty(TLVString))
                 {
 
-                    string tmpResult2 = tmpResult;
-                    tmpResult2 = tmpResult2.Replace(TLVString, "");
-                    output.Append($"{tmpResult2}{Environment.NewLine}");
+                    output.Append($"{tmpResult.Replace(TLVString, "")}{Environment.NewLine}");
                 }
                 else
                 {
