@@ -164,7 +164,7 @@ namespace TaxService.SaudiTax
 
             StringBuilder output = new StringBuilder();
 
-            foreach (string tmpResult in results)
+            foreach (string fieldValue in results)
             {
                 if (cnt == 0)
                 {
@@ -182,7 +182,7 @@ namespace TaxService.SaudiTax
                 {
                     output.Append($"\n Invoice total: ");
 
-                    TLVString = tmpResult;
+                    TLVString = fieldValue;
 
                     // Keeps printable ASCII only, which strips the leading length byte from the
                     // total.
@@ -199,7 +199,7 @@ namespace TaxService.SaudiTax
                 else if (cnt == 4)
                 {
                     output.Append($"\n Vat total: ");
-                    TLVString = tmpResult;
+                    TLVString = fieldValue;
                     TLVString = Regex.Replace(TLVString, @"[^ !""#$%&'()*+,-./0-9:;<=>?@A-Z\[\\\]^_`a-z{|}~]", "");
                     if (!string.IsNullOrEmpty(TLVString))
                     {
@@ -211,7 +211,7 @@ namespace TaxService.SaudiTax
 
                 cnt++;
 
-                TLVString = tmpResult;
+                TLVString = fieldValue;
 
                 TLVString = new string(TLVString.TakeWhile(char.IsControl).ToArray());
 
@@ -219,11 +219,11 @@ namespace TaxService.SaudiTax
                 if (!string.IsNullOrEmpty(TLVString))
                 {
 
-                    output.Append($"{tmpResult.Replace(TLVString, "")}{Environment.NewLine}");
+                    output.Append($"{fieldValue.Replace(TLVString, "")}{Environment.NewLine}");
                 }
                 else
                 {
-                    TLVString = tmpResult;
+                    TLVString = fieldValue;
                     TLVString = Regex.Replace(TLVString, @"^[0 - 9]([.,][0 - 9]{ 1,3})?$", "");
 
                     if (!string.IsNullOrEmpty(TLVString))
