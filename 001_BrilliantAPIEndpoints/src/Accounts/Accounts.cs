@@ -35,8 +35,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
             }
-            var resp = await new CustomerSupplierManager().GetNewCustomerSupplier(req);
-            return resp;
+            return await new CustomerSupplierManager().GetNewCustomerSupplier(req);
         }
     }
 
@@ -52,8 +51,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         {
             req.NodeType = NodeTypes.Sub;
             req.Kind=Kinds.Customer;
-            var resp = await new CustomerSupplierManager().AddNewCustomerSupplier(req); 
-            return resp;
+            return await new CustomerSupplierManager().AddNewCustomerSupplier(req);
         }
 
     }
@@ -69,8 +67,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         {
             req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Supplier;
-            var resp = await new CustomerSupplierManager().AddNewCustomerSupplier(req);
-            return resp;
+            return await new CustomerSupplierManager().AddNewCustomerSupplier(req);
         }
     }
     public class CustomerGetEP : Endpoint<CustomerSupplierGet, CustomerSupplierDTO>
@@ -85,8 +82,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         {
             req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Customer;
-            var resp = await new CustomerSupplierManager().GetCustomerSupplierBy(req);
-            return resp;
+            return await new CustomerSupplierManager().GetCustomerSupplierBy(req);
         }
 
     }
@@ -102,8 +98,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         {
             req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Supplier;
-            var resp = await new CustomerSupplierManager().GetCustomerSupplierBy(req);
-            return resp;
+            return await new CustomerSupplierManager().GetCustomerSupplierBy(req);
         }
     }
     public class CustomerEditEP : Endpoint<CustomerSupplierEdit,ResponseDTO>
@@ -118,8 +113,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         {
             req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Customer;
-            var resp = await new CustomerSupplierManager().EditCustomerSupplierBy(req);
-            return resp;
+            return await new CustomerSupplierManager().EditCustomerSupplierBy(req);
         }
 
     }
@@ -135,8 +129,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         {
             req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Supplier;
-            var resp = await new CustomerSupplierManager().EditCustomerSupplierBy(req);
-            return resp;
+            return await new CustomerSupplierManager().EditCustomerSupplierBy(req);
         }
     }
     public class CustomerDeleteEP : Endpoint<CustomerSupplierGet,ResponseDTO>
@@ -151,8 +144,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         {
             req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Customer;
-            var resp = await new CustomerSupplierManager().DeleteCustomerSupplierBy(req);
-            return resp;
+            return await new CustomerSupplierManager().DeleteCustomerSupplierBy(req);
         }
 
     }
@@ -168,8 +160,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         {
             req.NodeType = NodeTypes.Sub;
             req.Kind = Kinds.Supplier;
-            var resp = await new CustomerSupplierManager().DeleteCustomerSupplierBy(req);
-            return resp;
+            return await new CustomerSupplierManager().DeleteCustomerSupplierBy(req);
         }
     }
     public class CustomerSupplierListEP  : Endpoint<CustomerSupplierSearch, PagedResultDTO>
@@ -196,8 +187,7 @@ namespace BrilliantAPI.Endpoints.Accounts
             }
             req.NodeType = NodeTypes.Sub;
 
-            var resp= await new CustomerSupplierManager().GetCustomerSupplierList(req);
-            return resp;
+            return await new CustomerSupplierManager().GetCustomerSupplierList(req);
         }
     }
 
@@ -225,8 +215,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
             }
 
-            var resp = await new CustomerSupplierManager().GetCustomerSupplierAccount(req);
-            return resp;
+            return await new CustomerSupplierManager().GetCustomerSupplierAccount(req);
         }
     }
     public class TeacherEP : Endpoint<TeacherSearch, IList<TeacherDTO>>
@@ -238,8 +227,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         }
         public override async Task<IList<TeacherDTO>> ExecuteAsync(TeacherSearch req, CancellationToken ct)
         {
-            var resp = await new TeacherManager().GetTeacherList(req);
-            return resp;
+            return await new TeacherManager().GetTeacherList(req);
         }
     }
 
@@ -267,8 +255,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
             }
-            var resp = await new VoucherManager().GetNewVoucher(req);
-            return resp;
+            return await new VoucherManager().GetNewVoucher(req);
         }
     }
     public class VoucherAddEP : Endpoint<VoucherAdd, ResponseDTO>
@@ -296,8 +283,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
             }
-            var resp = await new VoucherManager().AddNewVoucher(req);
-            return resp;
+            return await new VoucherManager().AddNewVoucher(req);
         }
     }
     public class VoucherGetEP : Endpoint<VoucherGet, VoucherDTO>
@@ -325,8 +311,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
             }
-            var resp = await new VoucherManager().GetVoucherBy(req);
-            return resp;
+            return await new VoucherManager().GetVoucherBy(req);
         }
     }
     public class VoucherEditEP : Endpoint<VoucherEdit, ResponseDTO>
@@ -354,8 +339,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                 default:
                         throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
             }
-            var resp = await new VoucherManager().EditVoucherBy(req);
-            return resp;
+            return await new VoucherManager().EditVoucherBy(req);
         }
     }
 
@@ -384,8 +368,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                 default:
                     throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
             }
-            var resp = await new VoucherManager().DeleteVoucherBy(req);
-            return resp;
+            return await new VoucherManager().DeleteVoucherBy(req);
         }
     }
     public class VoucherSearchEP: Endpoint<VoucherSearch,PagedResultDTO>
@@ -397,8 +380,7 @@ namespace BrilliantAPI.Endpoints.Accounts
         }
         public override async Task<PagedResultDTO> ExecuteAsync(VoucherSearch req, CancellationToken ct)
         {
-            var resp = await new VoucherManager().GetVoucherList(req);
-            return resp;
+            return await new VoucherManager().GetVoucherList(req);
         }
     }
     public class VoucherListByKindEP: Endpoint<VoucherListByKind, PagedResultDTO>
@@ -436,8 +418,7 @@ namespace BrilliantAPI.Endpoints.Accounts
                 PageSize = req.PageSize
             };
 
-            var resp = await new VoucherManager().GetVoucherList(search);
-            return resp;
+            return await new VoucherManager().GetVoucherList(search);
         }
     }
 }

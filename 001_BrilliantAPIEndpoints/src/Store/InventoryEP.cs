@@ -17,8 +17,7 @@ public class InvoiceItemMovementEP: Endpoint<InvoiceItemMovementSearch, IList<In
   public override async Task<IList<InvoiceItemMovementDTO>> ExecuteAsync(InvoiceItemMovementSearch req, CancellationToken ct)
   {
     var mg = new InvoiceItemMovementManager();
-    var response = await mg.GetInvoiceItemMovement(req);
-    return response;
+    return await mg.GetInvoiceItemMovement(req);
   }
 }
 
@@ -34,7 +33,6 @@ public class GeneralInventoryEP: Endpoint<InvoiceGeneralInventorySearch, PagedRe
   public override async Task<PagedResultDTO> ExecuteAsync(InvoiceGeneralInventorySearch req, CancellationToken ct)
   {
     var mg = new InvoiceItemMovementManager();
-    var response = await mg.GetGeneralInventory(req);
-    return response;
+    return await mg.GetGeneralInventory(req);
   }
 }

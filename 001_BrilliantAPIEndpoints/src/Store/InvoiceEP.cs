@@ -24,8 +24,7 @@ public class InvoiceNewEP: Endpoint<InvoiceNew, InvoiceDTO>
             _ => throw new ArgumentOutOfRangeException(nameof(kind), $"Unsupported invoice kind: {kind}")
         };
         var mg = new InvoiceManager();
-        var response = await mg.GetNewInvoice(req);
-        return response;
+        return await mg.GetNewInvoice(req);
     }
 }
 
@@ -42,8 +41,7 @@ public class InvoiceSaleAddEP: Endpoint<InvoiceAdd, ResponseDTO>
     {
         req.Kind = Data.VO.Store.InvoiceVO.Kinds.Sale;
         var mg = new InvoiceManager();
-        var resDto = await mg.AddNewInvoice(req);
-        return resDto;
+        return await mg.AddNewInvoice(req);
     }
 }
 
@@ -60,8 +58,7 @@ public class InvoicePurchaseAddEP: Endpoint<InvoiceAdd, ResponseDTO>
     {
         req.Kind = Data.VO.Store.InvoiceVO.Kinds.Purchase;
         var mg = new InvoiceManager();
-        var resDto = await mg.AddNewInvoice(req);
-        return resDto;
+        return await mg.AddNewInvoice(req);
     }
 }
 
@@ -78,8 +75,7 @@ public class InvoiceSaleGetEP: Endpoint<InvoiceGet, InvoiceDTO>
     {
         req.Kind = Data.VO.Store.InvoiceVO.Kinds.Sale;
         var mg = new InvoiceManager();
-        var resDto = await mg.GetInvoiceBy(req);
-        return resDto;
+        return await mg.GetInvoiceBy(req);
     }
 }
 
@@ -96,8 +92,7 @@ public class InvoicePurchaseGetEP: Endpoint<InvoiceGet, InvoiceDTO>
     {
         req.Kind = Data.VO.Store.InvoiceVO.Kinds.Purchase;
         var mg = new InvoiceManager();
-        var resDto = await mg.GetInvoiceBy(req);
-        return resDto;
+        return await mg.GetInvoiceBy(req);
     }
 }
 
@@ -114,8 +109,7 @@ public class InvoiceSaleEditEP: Endpoint<InvoiceEdit, ResponseDTO>
     {
         req.Kind = Data.VO.Store.InvoiceVO.Kinds.Sale;
         var mg = new InvoiceManager();
-        var resDto = await mg.EditInvoiceBy(req);
-        return resDto;
+        return await mg.EditInvoiceBy(req);
     }
 }
 
@@ -132,8 +126,7 @@ public class InvoicePurchaseEditEP: Endpoint<InvoiceEdit, ResponseDTO>
     {
         req.Kind = Data.VO.Store.InvoiceVO.Kinds.Purchase;
         var mg = new InvoiceManager();
-        var resDto = await mg.EditInvoiceBy(req);
-        return resDto;
+        return await mg.EditInvoiceBy(req);
     }
 }
 
@@ -150,8 +143,7 @@ public class InvoiceSaleDeleteEP: Endpoint<InvoiceGet, ResponseDTO>
     {
         req.Kind = Data.VO.Store.InvoiceVO.Kinds.Sale;
         var mg = new InvoiceManager();
-        var resDto = await mg.DeleteInvoiceBy(req);
-        return resDto;
+        return await mg.DeleteInvoiceBy(req);
     }
 }
 
@@ -168,8 +160,7 @@ public class InvoicePurchaseDeleteEP: Endpoint<InvoiceGet, ResponseDTO>
     {
         req.Kind = Data.VO.Store.InvoiceVO.Kinds.Purchase;
         var mg = new InvoiceManager();
-        var resDto = await mg.DeleteInvoiceBy(req);
-        return resDto;
+        return await mg.DeleteInvoiceBy(req);
     }
 }
 
@@ -185,8 +176,7 @@ public class InvoiceSearchEP: Endpoint<InvoiceSearch, PagedResultDTO>
     public override async Task<PagedResultDTO> ExecuteAsync(InvoiceSearch req, CancellationToken ct)
     {
         var mg = new InvoiceManager();
-        var res = await mg.GetInvoiceList(req);
-        return res;
+        return await mg.GetInvoiceList(req);
     }
 }
 
@@ -235,9 +225,7 @@ public class InvoiceListByKindEP: Endpoint<InvoiceListByKind, PagedResultDTO>
             PageSize = req.PageSize,
         };
         var mg = new InvoiceManager();
-        var res = await mg.GetInvoiceList(request);
-        
-        return res;
+        return await mg.GetInvoiceList(request);
         
     }
 }

@@ -25,8 +25,7 @@ public class ItemNewEP: Endpoint<ItemNew, ItemDTO>
     public override async Task<ItemDTO> ExecuteAsync(ItemNew req, CancellationToken ct)
     {
         var mg = new ItemManager();
-        var resDto = await mg.GetNewItem(req);
-        return resDto;
+        return await mg.GetNewItem(req);
     }
 }
 
@@ -44,8 +43,7 @@ public class ItemAddEP: Endpoint<ItemAdd, ResponseDTO>
     public override async Task<ResponseDTO> ExecuteAsync(ItemAdd req, CancellationToken ct)
     {
         var mg = new ItemManager();
-        var resDto = await mg.AddNewItem(req);
-        return resDto;
+        return await mg.AddNewItem(req);
     }
 }
 
@@ -61,8 +59,7 @@ public class ItemGetEP: Endpoint<ItemGet, ItemDTO>
     public override async Task<ItemDTO> ExecuteAsync(ItemGet req, CancellationToken ct)
     {
         var mg = new ItemManager();
-        var resDto = await mg.GetItemBy(req);
-        return resDto;
+        return await mg.GetItemBy(req);
     }
 }
 
@@ -79,8 +76,7 @@ public class ItemEditEP: Endpoint<ItemEdit, ResponseDTO>
     public override async Task<ResponseDTO> ExecuteAsync(ItemEdit req, CancellationToken ct)
     {
         var mg = new ItemManager();
-        var resDto = await mg.EditItemBy(req);
-        return resDto;
+        return await mg.EditItemBy(req);
     }
 }
 
@@ -97,8 +93,7 @@ public class ItemDeleteEP: Endpoint<ItemGet, ResponseDTO>
     public override async Task<ResponseDTO> ExecuteAsync(ItemGet req, CancellationToken ct)
     {
         var mg = new ItemManager();
-        var resDto = await mg.DeleteItemBy(req);
-        return resDto;
+        return await mg.DeleteItemBy(req);
     }
 }
 
@@ -115,7 +110,6 @@ public class ItemListEP: Endpoint<ItemSearch, PagedResultDTO>
     public override async Task<PagedResultDTO> ExecuteAsync(ItemSearch req, CancellationToken ct)
     {
         var mg = new ItemManager();
-        var resDto = await mg.GetItemListBy(req);
-        return resDto;
+        return await mg.GetItemListBy(req);
     }
 }

@@ -31,8 +31,7 @@ public class OrderNewEP: Endpoint<OrderNew, OrderDTO>
         };
 
         var mg = new OrderManager();
-        var response = await mg.GetNewOrder(req);
-        return response;
+        return await mg.GetNewOrder(req);
     }
 }
 
@@ -49,8 +48,7 @@ public class OrderSaleAddEP: Endpoint<OrderAdd, ResponseDTO>
     {
         req.OrderType = Data.VO.Store.OrderVO.OrderTypes.Sale;
         var mg = new OrderManager();
-        var resDto = await mg.AddNewOrder(req);
-        return resDto;
+        return await mg.AddNewOrder(req);
     }
 }
 
@@ -67,8 +65,7 @@ public class OrderPurchaseAddEP: Endpoint<OrderAdd, ResponseDTO>
     {
         req.OrderType = Data.VO.Store.OrderVO.OrderTypes.Purchase;
         var mg = new OrderManager();
-        var resDto = await mg.AddNewOrder(req);
-        return resDto;
+        return await mg.AddNewOrder(req);
     }
 }
 
@@ -98,8 +95,7 @@ public class OrderGetEP: Endpoint<OrderGet, OrderDTO>
                 throw new NotImplementedException($"The route {HttpContext.Request.Path} is not implemented.");
         }
         var mg = new OrderManager();
-        var resDto = await mg.GetOrderBy(req);
-        return resDto;
+        return await mg.GetOrderBy(req);
     }
 }
 public class OrderEditEP : Endpoint<OrderEdit, ResponseDTO>

@@ -20,8 +20,7 @@ namespace BrilliantAPI.Endpoints.Accounts.Cheques
         }
         public override async Task<PagedResultDTO> ExecuteAsync(VoucherChequeSearch req, CancellationToken ct)
         {
-            var resp= await new ChequeManager().GetChequeList(req);
-            return resp;
+            return await new ChequeManager().GetChequeList(req);
         }
     }
 }
