@@ -202,14 +202,14 @@ public class OrderRowDetails : Endpoint<OrderRowDetailsDTO, OrderItemDTO>
     }
     public override Task<OrderItemDTO> ExecuteAsync(OrderRowDetailsDTO req, CancellationToken ct)
     {
-        var setAsDefaultPrice = new UpdateOrderRowDetailsDTO()
+        var request = new UpdateOrderRowDetailsDTO()
         {
             ItemCode = req.ItemCode,
             CustomerSupplierCode = req.CustomerSupplierCode,
             Quantity = req.Quantity,
             Type = req.Type,
         };
-        return new OrderManager().GetRowDetails(setAsDefaultPrice, true);
+        return new OrderManager().GetRowDetails(request, true);
     }
 }
 
