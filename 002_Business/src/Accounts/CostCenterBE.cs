@@ -422,8 +422,7 @@ namespace Business.Accounts
         public async Task<string> GetCostCenterNameBy(Guid costCenterId)
         {
             CostCenterDAO costCenterDAO = new CostCenterDAO();
-            string name = await costCenterDAO.GetCostCenterNameBy(costCenterId);
-            return name;
+            return await costCenterDAO.GetCostCenterNameBy(costCenterId);
 
         }
         /// <summary>

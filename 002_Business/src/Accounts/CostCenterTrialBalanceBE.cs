@@ -98,8 +98,7 @@ namespace Business.Accounts {
 			}
 			list.Add(moderatedAccount);
 		}
-		var trialBalanceVOList = PopulateTreeView(list, costCenterMain!=null ?costCenterMain.Id: Guid.Empty);
-        return trialBalanceVOList;
+		return PopulateTreeView(list, costCenterMain!=null ?costCenterMain.Id: Guid.Empty);
     }
 
          private IList<TrialBalanceVO> PopulateTreeView(IList<TrialBalanceVO> list ,Guid parentId)

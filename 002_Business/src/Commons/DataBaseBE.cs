@@ -100,8 +100,7 @@ namespace Business.Commons
             // Messages are refreshed after the schema update so they come from the updated
             // database.
             await messageBE.UpdateMessages();
-            string message = $"Database {connection.DataBaseName} on server {connection.Server} updated successfully.";
-            return message;
+            return $"Database {connection.DataBaseName} on server {connection.Server} updated successfully.";
         }
 
         public string CheckDataBaseConnection(DataBaseVO dataBase)

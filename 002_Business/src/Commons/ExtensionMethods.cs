@@ -142,8 +142,7 @@ public static class ExtensionMethods {
         try {
             var expression = new Expression(equation, ExpressiveOptions.IgnoreCaseForParsing);
             var result = expression.Evaluate();
-            var converted = Convert.ToDecimal(result);
-            return converted;
+            return Convert.ToDecimal(result);
         } catch (Exception) {
             return decimal.Zero;
         }

@@ -76,8 +76,7 @@ namespace Business.RealEstate
 		{
 			await validation(realEstateUnit);
 			await createCostCenter(realEstateUnit);
-			string message = await dao.MergeAsync(realEstateUnit);
-			return message;
+			return await dao.MergeAsync(realEstateUnit);
 		}
 
 		private async Task createCostCenter(RealEstateUnitVO realEstateUnit)
@@ -155,8 +154,7 @@ namespace Business.RealEstate
 		public async Task<string> Delete(RealEstateUnitVO realEstate)
 		{
 			realEstate.RentPrices = realEstate.RentPrices.Where(o => o.Id != Guid.Empty).ToList();
-			var message = await dao.DeleteAsync(realEstate);
-			return message;
+			return await dao.DeleteAsync(realEstate);
 		}
 
 		public async Task<RealEstateUnitVO> GetBy(Guid realEstateUnitId)

@@ -11,8 +11,7 @@ namespace Business.Settings
         public async Task<string> Persist(ManufacturingSettingVO manufacturingSetting)
         {
             var dao = new ManufacturingSettingDAO();
-            var result = await dao.PersistAsync(manufacturingSetting);
-            return result;
+            return await dao.PersistAsync(manufacturingSetting);
         }
     }
 }

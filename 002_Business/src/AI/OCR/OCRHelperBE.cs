@@ -31,8 +31,7 @@ namespace Business.AI.OCR
             }
 
             var options = new JsonSerializerOptions { WriteIndented = true };
-            var substitude = JsonSerializer.Serialize(root, options);
-            return substitude;
+            return JsonSerializer.Serialize(root, options);
         }
 
         private static object BuildRepresentation(Type propType, int depth)

@@ -624,8 +624,7 @@ namespace Business.Accounts.Cashup
             decimal? totalCr = cashUp.Voucher.VoucherItems.Sum(o => o.InputCredit);
             decimal? totalDr = cashUp.Voucher.VoucherItems.Sum(o => o.InputDebit);
 
-            var msg = await beVoucher.PersistVoucher(cashUp.Voucher);
-            return msg;
+            return await beVoucher.PersistVoucher(cashUp.Voucher);
         }
 
         /// <summary>

@@ -222,8 +222,7 @@ namespace Business.HR.Attendance
         {
             // The record is reloaded by Id, so only the Id of the argument is used.
             timeSheetEmployee = await _dao.GetTimeSheetEmployee(timeSheetEmployee.Id);
-            string result = await _dao.DeleteAsync(timeSheetEmployee);
-            return result;
+            return await _dao.DeleteAsync(timeSheetEmployee);
         }
         /// <summary>
         /// The order matters. Validation normalises the date and rebuilds the logs, then the number
@@ -234,8 +233,7 @@ namespace Business.HR.Attendance
             await validate(timeSheetEmployee);
             await getLastCodeNumber(timeSheetEmployee);
             hoursCalculation(timeSheetEmployee);
-            string result = await _dao.MergeAsync(timeSheetEmployee);
-            return result;
+            return await _dao.MergeAsync(timeSheetEmployee);
         }
         private void hoursCalculation(TimeSheetEmployeeVO timeSheetEmployee)
         {

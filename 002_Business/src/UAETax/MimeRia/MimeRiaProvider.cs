@@ -142,8 +142,7 @@ namespace Business.UAETax.MimeRia
                 var response = await _httpService.GetAsync(url, new AuthenticationHeaderValue("Bearer", token));
                 var raw = await response.Content.ReadAsStringAsync();
 
-                var result = _httpService.Deserialize<UAEP1_InvoiceStatusResponse>((raw));
-                return result;
+                return _httpService.Deserialize<UAEP1_InvoiceStatusResponse>((raw));
             }
             catch (Exception)
             {
@@ -204,8 +203,7 @@ namespace Business.UAETax.MimeRia
                     request,
                     new AuthenticationHeaderValue("Bearer", token));
                 var raw = await httpResponse.Content.ReadAsStringAsync();
-                var result = _httpService.Deserialize<UAEP1_ValidateResponse>((raw));
-                return result;
+                return _httpService.Deserialize<UAEP1_ValidateResponse>((raw));
             }
             catch (Exception ex)
             {

@@ -54,8 +54,7 @@ namespace Business.Commons.Diagram.Draw
                 throw new ArgumentException("The object is empty and must be saved first before proceeding. Please save the entity and try again.", nameof(entity));
 
             entityDictionary.Clear();
-            var root = await BuildMindMapTree(entity);
-            return root;
+            return await BuildMindMapTree(entity);
         }
 
         /// <summary>
