@@ -211,13 +211,11 @@ namespace FDM
             }
             catch
             {
-                IFingerprintManager dpfpAndJasPer = new NullFingerprintManager();
-                return dpfpAndJasPer;
+                return new NullFingerprintManager();
             }
             if (fingerprintBE == null)
             {
-                IFingerprintManager dpfpAndJasPer = new NullFingerprintManager();
-                return dpfpAndJasPer;
+                return new NullFingerprintManager();
             }
 
             return fingerprintBE.GetFingerprintManager();

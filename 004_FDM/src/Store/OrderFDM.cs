@@ -234,8 +234,7 @@ namespace FDM.Store
         public async Task<OrderVO> GetOrderBy(string code, OrderPropertiesVO orderProperty)
         {
             OrderDAO dao = new OrderDAO();
-            OrderVO order = await dao.GetOrderBy(code, orderProperty);
-            return order;
+            return await dao.GetOrderBy(code, orderProperty);
         }
 
 

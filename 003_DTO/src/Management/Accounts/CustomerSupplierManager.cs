@@ -47,8 +47,7 @@ namespace DTO.Management.Accounts
             vo.WorkAdrees = req.WorkAdrees;
             var msg = await _be.Persist(vo, vo.AddAcountByDefault);
             var model = mapper.Map<CustomerSupplierDTO>(vo);
-            var res = new ResponseDTO { Message = msg, Model = model };
-            return res;
+            return new ResponseDTO { Message = msg, Model = model };
         }
         [PermissionHandler("frmCustomerSupplier", ActionType.View)]
         public async Task<CustomerSupplierDTO> GetCustomerSupplierBy(CustomerSupplierGet req)
@@ -63,8 +62,7 @@ namespace DTO.Management.Accounts
             {
                 throw new BEException($"Code : {req.Code}", BEException.MessageNumber.ObjectDoesnotExsit);
             }
-            var res = mapper.Map<CustomerSupplierDTO>(vo);
-            return res;
+            return mapper.Map<CustomerSupplierDTO>(vo);
         }
         [PermissionHandler("frmCustomerSupplier", ActionType.Edit)]
         public async Task<ResponseDTO> EditCustomerSupplierBy(CustomerSupplierEdit req)
@@ -95,8 +93,7 @@ namespace DTO.Management.Accounts
             vo.WorkAdrees = req.WorkAdrees;
             var msg = await _be.Persist(vo, vo.AddAcountByDefault);
             var model = mapper.Map<CustomerSupplierDTO>(vo);
-            var res = new ResponseDTO { Message = msg, Model = model };
-            return res;
+            return new ResponseDTO { Message = msg, Model = model };
         }
         [PermissionHandler("frmCustomerSupplier", ActionType.Delete)]
         public async Task<ResponseDTO> DeleteCustomerSupplierBy(CustomerSupplierGet req)
@@ -114,8 +111,7 @@ namespace DTO.Management.Accounts
                 LocalName = vo.LocalName,
                 Name = vo.Name
             };
-            var res = new ResponseDTO { Message = msg, Model = model };
-            return res;
+            return new ResponseDTO { Message = msg, Model = model };
         }
         [PermissionHandler("CustSuppIndex", ActionType.View)]
         public async Task<PagedResultDTO> GetCustomerSupplierList(CustomerSupplierSearch req)
@@ -136,8 +132,7 @@ namespace DTO.Management.Accounts
                 throw new BEException($"Code : {req.Code}", BEException.MessageNumber.ObjectDoesnotExsit);
             }
             var account = (await _be.GetAccountBy(vo)).Item1;
-            var res = mapper.Map<AccountDTO>(account);
-            return res;
+            return mapper.Map<AccountDTO>(account);
         }
     }
 }

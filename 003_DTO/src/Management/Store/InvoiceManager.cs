@@ -340,8 +340,7 @@ namespace DTO.Management.Store
                 , shippingAddress: shippingAddress, useTime: req.UseTime, fromTime: req.FromTime, toTime: req.ToTime
                 , invoiceTypes: req.InvoiceTypes, IsRSDPost: req.IsRSDPost, isManufacturingInvoiceList: req.IsManufacturingInvoiceList
                 );
-            PagedResultDTO pagedResult = mapper.MapPagedResult<InvoiceDTO, InvoiceVO>(invoices, req);
-            return pagedResult;
+            return mapper.MapPagedResult<InvoiceDTO, InvoiceVO>(invoices, req);
         }
 
         /// <summary>

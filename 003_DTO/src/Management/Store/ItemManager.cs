@@ -50,8 +50,7 @@ namespace DTO.Management.Store
             // defaults are applied there.
             var vo = await _be.GetNewItem(itemGroupVO.Id);
 
-            var result = mapper.Map<ItemDTO>(vo);
-            return result;
+            return mapper.Map<ItemDTO>(vo);
         }
 
         [PermissionHandler("frmItem", ActionType.Add)]
@@ -152,8 +151,7 @@ namespace DTO.Management.Store
                     BEException.MessageNumber.ObjectDoesnotExsit);
             }
 
-            var result = mapper.Map<ItemDTO>(vo);
-            return result;
+            return mapper.Map<ItemDTO>(vo);
         }
 
         [PermissionHandler("frmItem", ActionType.Delete)]
