@@ -67,7 +67,7 @@ namespace FDM.BankReconciliation
         /// <summary>
         /// Search criteria for GetReconciliationBy; From, To and Branch come from BaseFromToSearch.
         /// </summary>
-        public class apg : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public Int32 FromCode { get; set; }
             public Int32 ToCode { get; set; }
@@ -87,7 +87,7 @@ namespace FDM.BankReconciliation
         /// <summary>
         /// Only dates, code range, account, branch, customer and user lists and note reach the DAO.
         /// </summary>
-        public async Task<IList<ReconciliationVO>> GetReconciliationBy(apg search)
+        public async Task<IList<ReconciliationVO>> GetReconciliationBy(Search search)
         {
             return await new ReconciliationDAO().GetReconciliationBy(search.From, search.To, search.FromCode, search.ToCode,
                 search.AccountId, search.Branch,

@@ -36,7 +36,7 @@ namespace FDM.School
         /// <summary>
         /// Uses the base Code and the date range only; FromCode, ToCode and User are not passed.
         /// </summary>
-        async public Task<IList<BusVO>> GetBusBy(sv search)
+        async public Task<IList<BusVO>> GetBusBy(Search search)
         {
             return await new BusBE().GetBusBy(search.Code, search.From, search.To);
         }
@@ -49,7 +49,7 @@ namespace FDM.School
             new BusBE().addBusFees(ref bus);
         }
 
-        public class sv : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
 

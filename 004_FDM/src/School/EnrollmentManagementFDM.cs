@@ -16,7 +16,7 @@ namespace FDM.School
     /// </summary>
     public class EnrollmentManagementFDM : FDMBase
     {
-        public class tb : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
 
@@ -29,7 +29,7 @@ namespace FDM.School
         /// Only Code and the date range of the search are used; the code bounds and User are
         /// ignored.
         /// </summary>
-        async public Task<IList<EnrollmentManagementVO>> GetEnrollmentsBy(tb search)
+        async public Task<IList<EnrollmentManagementVO>> GetEnrollmentsBy(Search search)
         {
             return await new EnrollmentManagementBE().GetEnrollmentBy(search.Code, search.From, search.To);
         }

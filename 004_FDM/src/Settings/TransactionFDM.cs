@@ -18,7 +18,7 @@ namespace FDM.Settings
         /// Search criteria; IsVoucher, IsInvoice and IsOrder pick which kinds of transaction are
         /// searched.
         /// </summary>
-        public class ss : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
 
@@ -46,7 +46,7 @@ namespace FDM.Settings
         /// Searches by the base Code and a single currency id; FromCode, ToCode, User, IsPosted and
         /// Note are not passed.
         /// </summary>
-        async public Task<IList<TransactionVO>> GetBy(ss search)
+        async public Task<IList<TransactionVO>> GetBy(Search search)
         {
             return await new TransactionBE().GetSearchFor(search.From, search.To, search.Currency, search.UserIds, search.VoucherKind, search.InvoiceKind, search.Branch, search.Code, search.IsVoucher, search.IsInvoice, search.IsOrder, search.SearchParameter);
         }

@@ -77,7 +77,7 @@ namespace FDM.Store
         /// here has no effect on reports that do not pass it along. Collection members start empty
         /// rather than null, so callers can add to them without creating the list first.
         /// </summary>
-        public class fi : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public IList<Guid> ItemIds { get; set; } = new List<Guid>();
             public bool DueDate { get; set; }
@@ -218,17 +218,17 @@ namespace FDM.Store
         /// <summary>
         /// From, To, Item and Note are the only filter members this expiry report reads.
         /// </summary>
-        public async Task<IList<ItemExpiryDateInVO>> GetItemExpiryDateInList(fi search)
+        public async Task<IList<ItemExpiryDateInVO>> GetItemExpiryDateInList(Search search)
         {
             return await new ItemExpiryDateInDAO().GetItemExpiryDateInList(search.From, search.To, search.Item, search.Note);
         }
 
-        public async Task<IList<LoyaltyPointVO>> GetLoyaltyPointList(fi search)
+        public async Task<IList<LoyaltyPointVO>> GetLoyaltyPointList(Search search)
         {
             return await new LoyaltyPointBE().GetLoyaltyPointList(search.From, search.To, search.Code, search.CustomerIds, search.Branch);
         }
 
-        public async Task<IList<ItemExpiryDateOutDetailVO>> GetItemExpiryDateOutDetail(fi search)
+        public async Task<IList<ItemExpiryDateOutDetailVO>> GetItemExpiryDateOutDetail(Search search)
         {
             return await new ItemExpiryDateOutDAO().GetItemExpiryDateOutDetail(search.From, search.To, search.Item, search.Note);
         }
@@ -257,7 +257,7 @@ namespace FDM.Store
             return await new InvoiceDAO().GetLastInvoice(invoice);
         }
 
-        public async Task<IList<InvoiceItemMovementVO>> GetGeneralInventory(fi search)
+        public async Task<IList<InvoiceItemMovementVO>> GetGeneralInventory(Search search)
         {
             return await new InvoiceItemMovementDAO().GetGeneralInventory(search.From, search.To, search.ItemIds, search.Store, search.ItemGroup, search.ItemClass, search.Branch, search.ItemPrices, search.GroupIds, search.BalanceBefore, search.BalanceAfter, search.movementType);
         }
@@ -272,12 +272,12 @@ namespace FDM.Store
             return await new InvoiceBE().ImportStockAdjustmentFromExcel(dataTable, stockAdjustment, excelRecordMessages);
         }
 
-        public async Task<IList<InvoiceItemMovementVO>> GetItemMovementSummaryBy(fi search)
+        public async Task<IList<InvoiceItemMovementVO>> GetItemMovementSummaryBy(Search search)
         {
             return await new InvoiceItemMovementBE().GetItemMovementSummaryBy(search.From, search.To, search.ItemIds, search.Store, search.ItemGroup, search.ItemClass, search.Branch, search.Kind, search.UserIds, search.RepresentativeIdList, search.InvoiceProperty, search.GroupIds, search.InvoiceTypes, search.ClientName, search.CustomerSupplier);
         }
 
-        public async Task<IList<InvoiceVO>> GetImportedInvoiceBy(fi search)
+        public async Task<IList<InvoiceVO>> GetImportedInvoiceBy(Search search)
         {
             return await new InvoiceBE().GetImportedInvoiceBy(search.Kind, search.Code, search.From, search.To, search.CustomerSupplier, search.CostCenter, search.Currency, search.Branch);
         }
@@ -287,7 +287,7 @@ namespace FDM.Store
             return await new LoyaltyPointBE().GetCustomerLoyaltyPoint_Value(customerId);
         }
 
-        public async Task<IList<InvoiceItemMovementVO>> GetItemBalanceByStore(fi search)
+        public async Task<IList<InvoiceItemMovementVO>> GetItemBalanceByStore(Search search)
         {
             return await new InvoiceItemMovementDAO().GetItemBalanceByStore(search.From, search.To, search.ItemIds, search.Store, search.GroupIds, search.ItemClass, search.Branch, search.Kind, search.ItemPrices);
         }
@@ -322,7 +322,7 @@ namespace FDM.Store
             return await new InvoiceBE().InvoiceUnPost(invoice, false, true, false);
         }
 
-        public async Task<IList<InvoiceItemMovementVO>> GetItemAnalysis(fi search)
+        public async Task<IList<InvoiceItemMovementVO>> GetItemAnalysis(Search search)
         {
             return await new InvoiceItemMovementDAO().GetItemAnalysis(search.From, search.To, search.ItemIds, search.Store, search.ItemGroup, search.ItemClass, search.Branch, search.ItemAnalysisKind, search.ItemCostPriceKind, search.GroupIds, search.CostCenter);
         }
@@ -343,7 +343,7 @@ namespace FDM.Store
 
 
 
-        public async Task<IList<InvoiceItemMovementVO>> GetGeneralItemUnitsReport(fi search)
+        public async Task<IList<InvoiceItemMovementVO>> GetGeneralItemUnitsReport(Search search)
         {
             return await new InvoiceItemMovementBE().GetGeneralItemUnitsReport(search.From, search.To, search.ItemIds, search.Store, search.GroupIds, search.ItemClass, search.Branch, search.ItemPrices);
         }
@@ -369,7 +369,7 @@ namespace FDM.Store
             return await new InvoicePropertiesBE().GetNew();
         }
 
-        public async Task<IList<InvoiceItemMovementVO>> GetItemsForStockAdjustment(fi search)
+        public async Task<IList<InvoiceItemMovementVO>> GetItemsForStockAdjustment(Search search)
         {
             // Stock adjustment is a point-in-time balance: only the To date is passed, never From.
             return await new InvoiceItemMovementDAO().GetItemsForStockAdjustment(search.To, search.ItemIds, search.Store, search.GroupIds, search.ItemClass, search.Branch, search.ItemPrices, search.ShowAll);
@@ -380,7 +380,7 @@ namespace FDM.Store
             return await new ItemSettingDAO().IsPharmacyIntegrationEnable();
         }
 
-        public async Task<IList<InvoiceItemVO>> GetInvoiceOrderReport(fi search)
+        public async Task<IList<InvoiceItemVO>> GetInvoiceOrderReport(Search search)
         {
             return await new InvoiceBE().GetInvoiceOrderReport(search.From, search.To, search.ItemIds, search.Store, search.ItemGroup, search.ItemClass, search.Kind, search.Branch, search.Currency, search.CostCenter, search.ClientName, search.BookNumber, search.Document, search.Note, search.UserIds, search.InvoiceProperty, search.OrderType, search.OrderStatus);
         }
@@ -443,7 +443,7 @@ namespace FDM.Store
             return await new InvoiceDAO().GetInvoicesBy(code);
         }
 
-        public async Task<IList<InvoiceVO>> GetInvoicesBySearch(fi search)
+        public async Task<IList<InvoiceVO>> GetInvoicesBySearch(Search search)
         {
             return await new InvoiceDAO().GetInvoicesBySearch(search.From, search.To, search.DueDate, search.ItemIds, search.Store, search.ItemGroup, search.ItemClass, search.Kind, search.Branch, search.Currency, search.CostCenterIdList, search.ClientName, search.BookNumber, search.Document, search.Note, search.UserIds, search.InvoicePropertyIDList, search.IsPosted, search.InvoiceType, search.IsPointOfSale, search.IsCashedUp, search.IsStockEffect, search.RepresentativeId, search.ShippingAddress, search.UseTime, search.FromTime, search.ToTime, search.InvoiceTypes, search.IsRSDPost, search.IsManufacturingInvoiceList, search.FromCode, search.ToCode, search.ItemCode, search.CustomerSupplier);
         }
@@ -453,7 +453,7 @@ namespace FDM.Store
         /// search.Kind is null; callers must set Kind before using it. GetInvoicesBySearch passes
         /// Kind as nullable instead.
         /// </summary>
-        public async Task<IList<InvoiceVO>> GetInvoicesBy(fi search)
+        public async Task<IList<InvoiceVO>> GetInvoicesBy(Search search)
         {
             return await new InvoiceDAO().GetInvoicesBy(search.Kind.Value, search.IsImported, search.From, search.To, search.CustomerSupplier, search.Code, search.IsInvoiceOnHold, search.InvoicePropertyId, search.Branch, search.ItemCode);
         }
@@ -479,17 +479,17 @@ namespace FDM.Store
             return await new ItemBE().GetItemBalanceNotification(invoiceItem, invoiceKind);
         }
 
-        public async Task<IList<InvoiceVoucherVO>> GetInvoiceVouchersAgingReportBy(fi search)
+        public async Task<IList<InvoiceVoucherVO>> GetInvoiceVouchersAgingReportBy(Search search)
         {
             return await new InvoiceVoucherBE().GetInvoiceVouchersAgingReportBy(search.DateSearch, search.From, search.To, search.Kind, search.Branch, search.Currency, search.CostCenter, search.ClientName, search.BookNumber, search.Document, search.Note, search.PaymentStatus, search.DaysPeriodAging, search.CountPeriod, search.Representative);
         }
 
-        public async Task<IList<InvoiceItemVO>> GetCostCenterItemSummary(fi search)
+        public async Task<IList<InvoiceItemVO>> GetCostCenterItemSummary(Search search)
         {
             return await new InvoiceBE().GetCostCenterItemSummary(search.From, search.To, search.accountIds, search.CostCenterIdList, search.ItemIds, search.CustomerIds, search.Branch, search.AccountType);
         }
 
-        public async Task<IList<InvoiceVoucherReportVO>> GetInvoicePaymentSummary(fi search)
+        public async Task<IList<InvoiceVoucherReportVO>> GetInvoicePaymentSummary(Search search)
         {
             return await new InvoiceVoucherBE().GetInvoicePaymentSummary(search.DateSearch, search.From, search.To, search.Kind, search.Branch, search.Currency, search.CostCenter, search.ClientName, search.BookNumber, search.Document, search.Note, search.PaymentStatus, search.PaymentStatus2, search.UserIds, search.ReturnInvoiceView, search.CustomerSupplier, search.VoucherKind);
         }
@@ -515,22 +515,22 @@ namespace FDM.Store
             return await new InvoiceBE().CloneStockAdjustment(invoiceItemMovement);
         }
 
-        public async Task<IList<InvoiceItemVO>> GetInvoiceItem(fi search)
+        public async Task<IList<InvoiceItemVO>> GetInvoiceItem(Search search)
         {
             return await new InvoiceBE().GetInvoiceItem(search.Code, search.InvoiceIds);
         }
 
-        public async Task<IList<InvoiceItemVO>> GetInvoiceItemsForReturn(fi search)
+        public async Task<IList<InvoiceItemVO>> GetInvoiceItemsForReturn(Search search)
         {
             return await new InvoiceBE().GetInvoiceItemsForReturn(search.Code, search.InvoiceIds);
         }
 
-        public async Task<IList<InvoiceItemMovementVO>> GetItemMovementBy(fi search)
+        public async Task<IList<InvoiceItemMovementVO>> GetItemMovementBy(Search search)
         {
             return await new InvoiceItemMovementBE().GetItemMovementBy(search.From, search.To, search.Kind, search.InvoiceType, search.FromCode, search.ToCode, search.Item, search.BookNumber, search.Code, search.ItemColor, search.ItemSize, search.Store, search.RepresentativeIdList, search.InvoiceProperty, search.ClientName, search.UserIds, search.Branch, search.GroupIds, search.CustomerSupplier, search.CostCenter, search.MovementFilter);
         }
 
-        public async Task<IList<InvoiceItemMovementVO>> GetInvoiceItemSubscriptionBy(fi search)
+        public async Task<IList<InvoiceItemMovementVO>> GetInvoiceItemSubscriptionBy(Search search)
         {
             return await new InvoiceItemSubscriptionDAO().GetInvoiceItemSubscriptionBy(search.From, search.To, search.Kind, search.InvoiceType, search.FromCode, search.ToCode, search.Item, search.BookNumber, search.Code, search.ItemColor, search.ItemSize, search.Store, search.RepresentativeId, search.CustomerSupplier, search.InvoiceProperty);
         }
@@ -585,7 +585,7 @@ namespace FDM.Store
             return new InvoiceBE().GetDiscount(formula, total, maxDiscount);
         }
        
-        public async Task<IList<InvoiceVoucherVO>> GetInvoiceVouchersReportBy(fi search)
+        public async Task<IList<InvoiceVoucherVO>> GetInvoiceVouchersReportBy(Search search)
         {
             return await new InvoiceVoucherBE().GetInvoiceVouchersReportBy(search.DateSearch, search.From, search.To, search.Kind, search.Branch, search.Currency, search.CostCenter, search.ClientName, search.BookNumber, search.Document, search.Note, search.PaymentStatus);
         }
@@ -609,7 +609,7 @@ namespace FDM.Store
             return new ItemAttributeDAO().GetItemSerialNumberInAttribute(kind, itemId, storeId, serialNo);
         }
 
-        public async Task<IList<ItemSerialNumberVO>> GetItemSerialNumberBySearch(fi search)
+        public async Task<IList<ItemSerialNumberVO>> GetItemSerialNumberBySearch(Search search)
         {
             return await new ItemSerialNumberBE().GetItemSerialNumberBySearch(search.From, search.To, search.Kind, search.ItemIds, search.ClientName, search.Note, search.UserIds,search.Status);
         }

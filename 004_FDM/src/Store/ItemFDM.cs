@@ -158,7 +158,7 @@ namespace FDM.Store
         /// Not async; returns the business layer's task directly, so any exception surfaces when
         /// the task is awaited rather than inside this frame.
         /// </summary>
-        public Task<IList<ItemRawVO>> GetItemRawsBySearch(InvoiceFDM.fi search)
+        public Task<IList<ItemRawVO>> GetItemRawsBySearch(InvoiceFDM.Search search)
         {
             return new ItemRawBE().GetItemRawsBySearch(search.Code, search.Item, search.ItemRaw, search.ItemGroup, search.StageId);
         }

@@ -40,7 +40,7 @@ namespace FDM.Store
         /// Search criteria shared by the order, invoice, cancellation and request-tracking queries;
         /// each query reads only the members it passes on, and the rest are ignored.
         /// </summary>
-        public class mv : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             #region Variables
 
@@ -129,7 +129,7 @@ namespace FDM.Store
 
         #region Request
 
-        public async Task<IList<Data.VO.Store.StockTransfer.RequestTrackingVO>> GetRequestTracking(mv search)
+        public async Task<IList<Data.VO.Store.StockTransfer.RequestTrackingVO>> GetRequestTracking(Search search)
         {
             // Only the request type, dates, branch, code, items and the request, order and
             // transfer ids narrow the tracking list.
@@ -262,7 +262,7 @@ namespace FDM.Store
 
         }
 
-        public async Task<IList<OrderVO>> GetOrderListBy(mv search)
+        public async Task<IList<OrderVO>> GetOrderListBy(Search search)
         {
             // This DAO instance is created and thrown away; only the business call below runs.
             new OrderDAO();
@@ -282,7 +282,7 @@ namespace FDM.Store
         /// <summary>
         /// requestType falls back to the enum default when it is not given.
         /// </summary>
-        public async Task<IList<OrderVO>> GetOrdersBy(OrderVO.OrderTypes orderType, OrderVO.Kinds kind, mv search, OrderPropertiesVO.RequestTypes requestType = default)
+        public async Task<IList<OrderVO>> GetOrdersBy(OrderVO.OrderTypes orderType, OrderVO.Kinds kind, Search search, OrderPropertiesVO.RequestTypes requestType = default)
         {
             return await new OrderDAO().GetOrdersBy(orderType, kind, 
                 search.Code,
@@ -301,7 +301,7 @@ namespace FDM.Store
             return await be.GetTaxsBy("", TaxVO.TaxKinds.PurchaseTax);
         }
 
-        public async Task<IList<OrderItemVO>> GetOrderItemStatusBy(mv search)
+        public async Task<IList<OrderItemVO>> GetOrderItemStatusBy(Search search)
         {
             return await new OrderBE().GetOrderItemStatusBy(
                 search.From, 
@@ -322,7 +322,7 @@ namespace FDM.Store
             );
         }
 
-        public async Task<IList<OrderItemVO>> GetOrderItems(mv search)
+        public async Task<IList<OrderItemVO>> GetOrderItems(Search search)
         {
             // Only the item ids from the search are used here; dates and stores are ignored.
             return await new OrderDAO().GetOrderItems(
@@ -335,7 +335,7 @@ namespace FDM.Store
             return await new OrderDAO().GetOrdersForSelectById(orderIds, orderItemIds);
         }
 
-        public async Task<IList<OrderWorksheetVO>> GetOrderWorksheetBy(mv search)
+        public async Task<IList<OrderWorksheetVO>> GetOrderWorksheetBy(Search search)
         {
             return await new OrderBE().GetOrderWorksheetBy(search.From, search.To, search.Branch, search.CustomerSupplier,
                 search.ItemIds, search.ItemGroup, search.Classification, search.Store, search.ItemSupplierVisibility
@@ -346,7 +346,7 @@ namespace FDM.Store
         {
             return await new OrderBE().GetOrderDashboardBy(fromdate, todate);
         }
-        public async Task<IList<OrderVO>> GetOrderListDisplay(IList<OrderVO> orderList, mv search)
+        public async Task<IList<OrderVO>> GetOrderListDisplay(IList<OrderVO> orderList, Search search)
         {
 
             // The list passed in is filtered again by date range and statuses before it is shown.
@@ -363,7 +363,7 @@ namespace FDM.Store
 
         #region Invoice
 
-        public async Task<IList<InvoiceItemVO>> GetInvocieItemVoidListBy(mv search)
+        public async Task<IList<InvoiceItemVO>> GetInvocieItemVoidListBy(Search search)
         {
             return await new InvoiceBE().GetInvocieItemVoidListBy(search.From, search.To, search.ItemIds,
                 search.Store, search.ItemGroup, search.ItemClass, search.Branch,
@@ -408,7 +408,7 @@ namespace FDM.Store
             return await new OrderBE().GetOrderCanceledByOrder(order);
 
         }
-        public async Task<IList<OrderCanceledVO>> GetOrderCanceledListBy(mv search)
+        public async Task<IList<OrderCanceledVO>> GetOrderCanceledListBy(Search search)
         {
             // Cancellations are filtered by the single Status and Kind values, not by StatusList
             // or OrderKinds.

@@ -74,7 +74,7 @@ namespace FDM.Store
         /// Only the named fields of the search object are passed on; any other field it holds has
         /// no effect on the result.
         /// </summary>
-        async public Task<IList<StockTransferVO>> GetBySearch(InvoiceFDM.fi search)
+        async public Task<IList<StockTransferVO>> GetBySearch(InvoiceFDM.Search search)
         {
             return await new StockTransferBE().GetBySearch(search.From, search.To, search.FromCode, search.ToCode, search.Store,search.StoreTo,search.Currency,search.BookNumber, search.Document, search.Branch, search.UserIds, search.IsPosted, search.ItemIds, search.StockTransferProperty,search.ToBranch);
 

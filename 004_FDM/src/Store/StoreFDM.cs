@@ -18,7 +18,7 @@ namespace FDM.Store
         /// Only the Code of the search is used; its date range and FromCode/ToCode are ignored
         /// here.
         /// </summary>
-        async public Task<IList<StoreVO>> GetMainBy(qn search, StoreVO.Kinds Kind)
+        async public Task<IList<StoreVO>> GetMainBy(Search search, StoreVO.Kinds Kind)
         {
             return await new StoreDAO().GetMainBy(search.Code, Kind);
         }
@@ -65,7 +65,7 @@ namespace FDM.Store
         /// <summary>
         /// Search criteria for stores: code bounds added to the base from/to range.
         /// </summary>
-        public class qn : BaseFromToSearch
+        public class Search : BaseFromToSearch
         {
             public int FromCode { get; set; }
             public int ToCode { get; set; }
