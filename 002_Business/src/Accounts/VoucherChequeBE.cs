@@ -175,7 +175,7 @@ namespace Business.Accounts
             }
             if (voucherCheque.AmountLeft < 0)
             {
-                throw new BEException(voucherCheque.ChequeNumber, 34);
+                throw new BEException(voucherCheque.ChequeNumber, BEException.MessageNumber.ChequesAmountDifferent);
             }
 
             // A Canceled status is never replaced by PaidOff or PartiallyPaid. For example,

@@ -74,7 +74,7 @@ namespace Business.Store
                 {
                     msg = "تعذر استيراد الأرقام التسلسلية. لا توجد أصناف في الفاتورة.";
                 }
-                throw new BEException(msg, 18);
+                throw new BEException(msg, BEException.MessageNumber.NoItemInserted);
             }
 
             // 1. Validate input data table
@@ -127,7 +127,7 @@ namespace Business.Store
                     {
                         msg = "تعذر استيراد الأرقام التسلسلية. الأرقام التسلسلية المقدمة في ملف Excel غير موجودة في النظام. يرجى التحقق من وجود الأرقام التسلسلية وأنها لم يتم بيعها أو إرجاعها مسبقًا.";
                     }
-                    throw new BEException(msg, 18);
+                    throw new BEException(msg, BEException.MessageNumber.NoItemInserted);
                 }
             }
 
@@ -151,7 +151,7 @@ namespace Business.Store
                 {
                     msg = "تعذر استيراد الأرقام التسلسلية. لا توجد مواد مفعل لها خاصية الرقم التسلسلي في هذه الفاتورة.";
                 }
-                throw new BEException(msg, 18);
+                throw new BEException(msg, BEException.MessageNumber.NoItemInserted);
             }
 
             // 3. Initialize lists on invoice items

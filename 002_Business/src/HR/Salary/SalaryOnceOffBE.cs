@@ -295,7 +295,7 @@ namespace Business.HR.Salary
             var messageDAO = new MessageDAO();
             // The count is the number of once-off entries created or extended, not the number of
             // employees.
-            return $"{messageDAO.GetMessage(101)} for {calculationCounter} Logs";
+            return $"{messageDAO.GetMessage((int)BEException.MessageNumber.CalculationCompleted)} for {calculationCounter} Logs";
         }
 
         /// <summary>
