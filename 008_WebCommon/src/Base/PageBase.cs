@@ -521,8 +521,7 @@ namespace WebCommon.Base
         {
             // The button captions are fixed English strings and are not taken from
             // LabelCollection.
-            var Response = await MessageBox?.ShowWarningConfirmationAsync(text, title, "Yes", "No");
-            return Response;
+            return await MessageBox?.ShowWarningConfirmationAsync(text, title, "Yes", "No");
         }
         #endregion
 

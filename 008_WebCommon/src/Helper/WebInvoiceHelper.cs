@@ -463,8 +463,7 @@ public class WebInvoiceHelper
 
     public static async Task<decimal> GetItemBalanceByAsync(Data.VO.Store.InvoiceItemVO invoiceItem)
     {
-        var balance = await new Data.DAO.Store.InvoiceItemMovementDAO().GetItemBalanceBy(invoiceItem.Item, invoiceItem.Store);
-        return balance;
+        return await new Data.DAO.Store.InvoiceItemMovementDAO().GetItemBalanceBy(invoiceItem.Item, invoiceItem.Store);
     }
 
     public static void QuantityRound(IList<Data.VO.Store.InvoiceItemVO> invoiceItems, int rowHandle, Data.VO.Store.InvoiceVO invoice)
@@ -869,8 +868,7 @@ public class WebInvoiceHelper
     {
         if (input == null) return input;
 
-        var result = Regex.Replace(input, @"[^0-9]", "");
-        return result;
+        return Regex.Replace(input, @"[^0-9]", "");
     }
 
     #endregion

@@ -613,9 +613,7 @@ namespace WebCommon.Components.Pages
         {
             get
             {
-                var step = UpdateStepIndex;
-                var totalStep = UpdateTotalSteps;
-                return $"{step} / {totalStep}";
+                return $"{UpdateStepIndex} / {UpdateTotalSteps}";
             }
         }
 

@@ -195,7 +195,6 @@ public class PageInfoService
             return null;
         }
 
-        var menu = await new FDM.Online.WebMenuFDM().GetMenuBy(pageInfo.PageRoute, pageMode);
-        return menu;
+        return await new FDM.Online.WebMenuFDM().GetMenuBy(pageInfo.PageRoute, pageMode);
     }
 }
