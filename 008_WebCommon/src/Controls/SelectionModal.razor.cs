@@ -351,9 +351,7 @@ namespace WebCommon.Controls
         {
             try
             {
-                var result =  await NavigationManagerExtinctions.SelectionNavigateTo(JS, SearchKind, null, false);
-
-                CanAddOrEdit = result;
+                CanAddOrEdit = await NavigationManagerExtinctions.SelectionNavigateTo(JS, SearchKind, null, false);
 
                 if (ShowParent) { await LoadParentData(); }
                 await Search();

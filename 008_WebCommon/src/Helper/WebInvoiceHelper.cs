@@ -600,8 +600,7 @@ public class WebInvoiceHelper
                 if (itemGroups.Count == 0)
                 {
                     invoiceTotal = isDiscountInclusiveTax ? invoiceItems.Where(o => o.Item != null).Sum(o => o.TotalGross) : invoiceItems.Where(o => o.Item != null).Sum(o => o.Total);
-                    decimal specificTotalDiscount = fdm.GetDiscount($"{totalDiscount}%", invoiceTotal, invoiceTotal);
-                    totalDiscount = specificTotalDiscount;
+                    totalDiscount = fdm.GetDiscount($"{totalDiscount}%", invoiceTotal, invoiceTotal);
                 }
                 else
                 {

@@ -503,8 +503,7 @@ namespace WebCommon.Components.Dialog
         {
             try
             {
-                var v = await NavigationManagerExtinctions.SelectionNavigateTo(JS, SearchKind);
-                CanAddOrEdit = v;
+                CanAddOrEdit = await NavigationManagerExtinctions.SelectionNavigateTo(JS, SearchKind);
 
                 // This maps the incoming SearchKind to the combo box value and remembers whether
                 // leads were included. OnSelectionKindChanged needs that flag to map the value
@@ -808,8 +807,7 @@ namespace WebCommon.Components.Dialog
                     break;
             }
 
-            var v = await NavigationManagerExtinctions.SelectionNavigateTo(JS, SearchKind);
-            CanAddOrEdit = v;
+            CanAddOrEdit = await NavigationManagerExtinctions.SelectionNavigateTo(JS, SearchKind);
 
 
             await dgSearch();
