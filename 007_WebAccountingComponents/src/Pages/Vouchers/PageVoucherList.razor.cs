@@ -149,9 +149,9 @@ namespace WebAccounting.Components.Pages.Vouchers
 
                         // Add always opens a new voucher with the default property for the General
                         // kind. It ignores any property filter taken from PageMode.
-                        var voucherPropertDefaultyId = await _fdm.GetVoucherPropertyDefaultId(VoucherVO.VoucherKinds.EntryVoucher);
+                        var voucherPropertyDefaultId = await _fdm.GetVoucherPropertyDefaultId(VoucherVO.VoucherKinds.EntryVoucher);
 
-                        Guid id = voucherPropertDefaultyId;
+                        Guid id = voucherPropertyDefaultId;
 
                         NavigateToNew(PageRoutes.Voucher, id);
 

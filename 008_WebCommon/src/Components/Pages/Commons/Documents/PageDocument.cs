@@ -206,8 +206,8 @@ namespace WebCommon.Components.Pages.Commons.Documents
                     case ToolStrip.ToolStripButtonType.Save:
                         // Persist sends the whole in-memory Document, including every field edited
                         // through the ValueChanged callbacks below.
-                        var message18 = await Fdm.Persist(Document);
-                        ShowMessage(message18, "Confirmation");
+                        var message = await Fdm.Persist(Document);
+                        ShowMessage(message, "Confirmation");
 
                         if (IsNew)
                         {
