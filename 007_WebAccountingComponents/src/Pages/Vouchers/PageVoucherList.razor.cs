@@ -151,9 +151,7 @@ namespace WebAccounting.Components.Pages.Vouchers
                         // kind. It ignores any property filter taken from PageMode.
                         var voucherPropertyDefaultId = await _fdm.GetVoucherPropertyDefaultId(VoucherVO.VoucherKinds.EntryVoucher);
 
-                        Guid id = voucherPropertyDefaultId;
-
-                        NavigateToNew(PageRoutes.Voucher, id);
+                        NavigateToNew(PageRoutes.Voucher, voucherPropertyDefaultId);
 
                         break;
 
