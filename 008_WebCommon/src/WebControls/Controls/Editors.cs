@@ -62,7 +62,7 @@ namespace WebControls.Controls
             b.CloseComponent();
         }
 
-        /// <summary>Opens a stand-in editor with the common settings and the caller's attributes.</summary>
+        /// <summary>Opens the editor (T) with the common settings and the caller's attributes.</summary>
         protected void Open<T>(RenderTreeBuilder b, IDictionary<string, object> attributes = null) where T : Microsoft.AspNetCore.Components.IComponent
         {
             b.OpenComponent<T>(10);
