@@ -174,21 +174,10 @@ namespace WebRealEstate.Components.Pages.Leases
                     __builder5.AddMarkupContent(336, "\r\n\r\n                ");
                     AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 337, (338, "LabelText", global::Data.Localization.Resources.Insurance), (339, "Enabled", !IsCheckOut), (340, "ColSpanMd", 6), (341, "Value", Lease.Insurance), (342, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.Insurance = __value, Lease.Insurance))));
                     __builder5.AddMarkupContent(343, "\r\n                ");
-                    // This box is built through named locals for its sequence numbers and flags.
-                    // The numbers still follow the literal run of 344 to 350 around it, and must
-                    // stay unique and increasing within this method.
-                    Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder = __builder5;
-                    int componentSequence = 344;
-                    int labelSequence = 345;
-                    string labelText = global::Data.Localization.Resources.ManagementRevenue;
-                    int enabledSequence = 346;
-                    bool enabled = !IsCheckOut;
-                    int fixedSequence = 347;
                     // A fixed management revenue (the real estate's Fixed kind) is read-only. Each
                     // ?. step yields null when Lease, its RealEstateUnit or that unit's RealEstate
                     // is null, which is not Fixed, so a lease with no linked real estate gives false.
-                    bool? revenueFixed = Lease?.RealEstateUnit?.RealEstate?.ManagementRevenueKind == RealEstateVO.ManagementRevenueKinds.Fixed;
-                    AddEditor<WebControls.Controls.WebDxTextBox<System.Decimal>>(builder, componentSequence, (labelSequence, "LabelText", labelText), (enabledSequence, "Enabled", enabled), (fixedSequence, "ReadOnly", revenueFixed.GetValueOrDefault()), (348, "ColSpanMd", 6), (349, "Value", Lease.ManagementRevenueValue), (350, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementRevenueValue = __value, Lease.ManagementRevenueValue))));
+                    AddEditor<WebControls.Controls.WebDxTextBox<System.Decimal>>(__builder5, 344, (345, "LabelText", global::Data.Localization.Resources.ManagementRevenue), (346, "Enabled", !IsCheckOut), (347, "ReadOnly", Lease?.RealEstateUnit?.RealEstate?.ManagementRevenueKind == RealEstateVO.ManagementRevenueKinds.Fixed), (348, "ColSpanMd", 6), (349, "Value", Lease.ManagementRevenueValue), (350, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.ManagementRevenueValue = __value, Lease.ManagementRevenueValue))));
                     __builder5.AddMarkupContent(351, "\r\n\r\n                ");
                     AddEditor<WebControls.Controls.WebDxTextBox<global::System.Decimal>>(__builder5, 352, (353, "LabelText", global::Data.Localization.Resources.OtherFee), (354, "Enabled", !IsCheckOut), (355, "ColSpanMd", 6), (356, "Value", Lease.OtherFee), (357, "ValueChanged", Microsoft.AspNetCore.Components.EventCallback.Factory.Create<System.Decimal>(this, global::Microsoft.AspNetCore.Components.CompilerServices.RuntimeHelpers.CreateInferredEventCallback(this, __value => Lease.OtherFee = __value, Lease.OtherFee))));
                     __builder5.AddMarkupContent(358, "\r\n                ");
