@@ -481,9 +481,9 @@ namespace WebRealEstate.Components.Pages.Leases
 
             // Units whose type uses channel tax carry no property tax, so its tax, percentage and
             // amount are all cleared.
-            var propertyTax = Lease.RealEstateUnit?.UnitType != null &&
+            var channelTax = Lease.RealEstateUnit?.UnitType != null &&
                 Lease.RealEstateUnit?.UnitType.TaxKind == RealEstateTemplateVO.TaxKinds.ChannelTax;
-            if (propertyTax)//at channels tax must be none
+            if (channelTax)//at channels tax must be none
             {
                 Lease.PropertyTax = null;
                 Lease.PropertyTaxPercentage = 0;
