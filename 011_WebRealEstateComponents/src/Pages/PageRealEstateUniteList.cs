@@ -169,8 +169,8 @@ namespace WebRealEstate.Components.Pages
                     break;
 
                 case OnlineUserVO.OnlineUserKind.Landlord:
-                    var o = await _fdm.GetLandlordRealEstateList(OnlineUserSessionManager.CurrentOnlineUser.Landlord);
-                    search.RealEstateIds = o.Select(x => x.RealEstate.Id).ToList();
+                    var landlordRealEstates = await _fdm.GetLandlordRealEstateList(OnlineUserSessionManager.CurrentOnlineUser.Landlord);
+                    search.RealEstateIds = landlordRealEstates.Select(x => x.RealEstate.Id).ToList();
                     landlordRealEstateIds = new HashSet<Guid>(search.RealEstateIds);
                     break;
 
