@@ -182,11 +182,11 @@ namespace WebHR.Components.Pages.Salary
         {
             if (salaryElement == null) return;
 
-            var toolStrip = ToolStripFilters[ToolStrip.ToolStripButtonType.Edit];
+            var editButton = ToolStripFilters[ToolStrip.ToolStripButtonType.Edit];
 
             // Card details open the record only when the Edit button exists and the user has its
             // permission.
-            if (toolStrip != null && toolStrip.HasPermission)
+            if (editButton != null && editButton.HasPermission)
             {
                 NavigateTo(WebMenuVO.PageRoutes.SalaryElement, salaryElement.Id);
             }
