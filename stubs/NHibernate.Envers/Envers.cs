@@ -14,9 +14,6 @@ namespace NHibernate.Envers.Configuration.Attributes
         public RelationTargetAuditMode TargetAuditMode { get; set; } = RelationTargetAuditMode.Audited;
         public bool WithModifiedFlag { get; set; }
     }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public class RevisionEntityAttribute : Attribute { }
 }
 
 namespace NHibernate.Envers
