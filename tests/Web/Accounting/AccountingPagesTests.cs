@@ -27,17 +27,6 @@ namespace Tests.Web.Accounting;
 [Collection("Database")]
 public class AccountingPagesTests : WebPageTests
 {
-    /// <summary>The default voucher property of a kind, made when there is none.</summary>
-    static async Task<VoucherPropertiesVO> DefaultProperty(VoucherVO.VoucherKinds kind)
-    {
-        var dao = new VoucherPropertiesDAO();
-        if (await dao.GetVoucherPropertyDefault(kind) is { } found) return found;
-        var property = await Tests.Business.AccountsBusinessTests.NewVoucherProperty(kind);
-        property.IsDefault = 1;
-        await dao.PersistAsync(property);
-        return property;
-    }
-
     /// <summary>The vouchers of a property as stored, read on a session of the test's own (the page works on the
     /// shared one meanwhile): id, local total, rows, deleted.</summary>
     static async Task<List<(Guid Id, decimal Total, int Rows, bool Deleted)>> Stored(Guid propertyId)
