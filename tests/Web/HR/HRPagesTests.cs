@@ -145,8 +145,7 @@ public class HRPagesTests : WebPageTests
         var kind = SalaryOnceOffVO.Kinds.OnceOffAllowance.ToString();
         page = ctx.Render<PageSalaryOnceOff>(p => p.Add(x => x.Id, onceOff.Id.ToString()).Add(x => x.PageMode, kind));
         page.WaitForAssertion(() => Assert.Contains(onceOff.Note, page.Markup));
-        var note = onceOff.Note;
-        Lists<PageSalaryOnceOffList>(employee, note, p => p.Add(x => x.PageMode, kind));
+        Lists<PageSalaryOnceOffList>(employee, onceOff.Note, p => p.Add(x => x.PageMode, kind));
     }
 
     [Fact]
