@@ -437,7 +437,6 @@ namespace DevExpress.Blazor
 
         internal async Task InvokeNew() => await StartEditNewRowAsync();
         internal Task InvokeEdit(object item) => StartEditRowAsync(Rows.IndexOf(item));
-        internal bool IsEditing(object item) => editing && SameRow(editItem, item);
     }
 
     /// <summary>Base of the edit event args: the row, its edit model, whether it is new, and Cancel.</summary>
