@@ -394,7 +394,7 @@ namespace Business.Store
                 throw new BEException("", BEException.MessageNumber.NoClientSelected);
             }
 
-            if (invoice.InvoiceProperty.UniqueSpecialNumber && !string.IsNullOrEmpty(invoice.SpecialNumber) && await _dao.IsSpecialNumberUnique(invoice))
+            if (invoice.InvoiceProperty.UniqueSpecialNumber && !string.IsNullOrEmpty(invoice.SpecialNumber) && await _dao.IsSpecialNumberTaken(invoice))
             {
                 throw new BEException("Special Number " + invoice.SpecialNumber, BEException.MessageNumber.NoDuplicate);
             }

@@ -629,7 +629,7 @@ namespace Data.DAO.Store
         /// True when another invoice of the same property already has this invoice's special
         /// number, which the caller refuses.
         /// </summary>
-        public async Task<bool> IsSpecialNumberUnique(InvoiceVO invoice)
+        public async Task<bool> IsSpecialNumberTaken(InvoiceVO invoice)
         {
             return await Session.CreateQuery(@"
 			SELECT COUNT(*) FROM InvoiceVO as invoice

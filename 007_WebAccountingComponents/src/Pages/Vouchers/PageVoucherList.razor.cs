@@ -147,8 +147,8 @@ namespace WebAccounting.Components.Pages.Vouchers
                 {
                     case ToolStripButtonType.Add:
 
-                        // Add always opens a new voucher with the default property for the General
-                        // kind. It ignores any property filter taken from PageMode.
+                        // Add always opens a new voucher with the default property for the entry
+                        // voucher kind. It ignores any property filter taken from PageMode.
                         var voucherPropertyDefaultId = await _fdm.GetVoucherPropertyDefaultId(VoucherVO.VoucherKinds.EntryVoucher);
 
                         NavigateToNew(PageRoutes.Voucher, voucherPropertyDefaultId);
