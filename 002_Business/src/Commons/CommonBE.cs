@@ -395,12 +395,11 @@ namespace Business.Commons
                 // cost-centre rows. type must be T or a type derived from it with a public
                 // parameterless constructor.
                 T Entity = (T)Activator.CreateInstance(type);
-                AppBaseEntity T1 = Entity;
-                if (T1 != null)
+                if (Entity != null)
                 {
-                    T1.Id = (Guid)Row[0];
-                    T1.EnglishName = Convert.ToString(Row[1]);
-                    T1.LocalName = Convert.ToString(Row[2]);
+                    Entity.Id = (Guid)Row[0];
+                    Entity.EnglishName = Convert.ToString(Row[1]);
+                    Entity.LocalName = Convert.ToString(Row[2]);
                 }
                 Entities.Add(Entity);
             }
