@@ -279,6 +279,23 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task A_sheet_of_rows_with_no_invoice_code_hands_its_items_to_the_form_even_where_a_unit_code_is_unknown()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        var sheet = new System.Data.DataTable();
+        foreach (var column in new[] { "invoiceCode", "StoreCode", "CostCenterCode", "ItemCode", "TaxCode", "clientCode", "UnitCode", "ItemQuantity", "ItemPrice",
+            "ItemExpiryDateIn", "PercentageTax", "TaxAmount", "Discount", "RowNote", "Reference" })
+            sheet.Columns.Add(column);
+        sheet.Rows.Add("", goods.Store.Code, "", goods.Item.Code, goods.Tax.Code, "", "1", "2", "5", "", "15", "1.5", "", "", "");
+        var form = new global::Data.CommonMethods.ExcelRecordMessages();
+
+        var message = await new InvoiceBE().ImportFullInvoice(sheet, await NewInvoice(InvoiceVO.Kinds.Sale, goods), form);
+        Assert.Equal("Invoice item list with 1 items has been added to the form.", message);
+        Assert.Equal((goods.Item.Id, 2m), ((IList<InvoiceItemVO>)form.List).Select(o => (o.Item.Id, o.Quantity)).Single());
+    }
+
+    [Fact]
     public async Task An_invoice_with_no_items_is_refused()
     {
         LogIn(await NewUser());

@@ -127,7 +127,7 @@ namespace Business.Store
                             invoiceItem.Unit = units.FirstOrDefault(o => o.Code == Convert.ToInt32(dr["UnitCode"]));
                             if (invoiceItem.Unit == null)
                             {
-                                invoiceItem.Unit = invoiceItem.Item.Units.FirstOrDefault(o => o.Unit.Id == invoiceItem.Unit.Id)?.Unit;
+                                invoiceItem.Unit = invoiceItem.Item.Units.FirstOrDefault(o => o.Unit.Code == Convert.ToInt32(dr["UnitCode"]))?.Unit;
                             }
                             invoiceItem.Quantity = Convert.ToDecimal(dr["ItemQuantity"]);
                             invoiceItem.ItemPrice = Convert.ToDecimal(dr["ItemPrice"]);
