@@ -296,6 +296,43 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task A_credit_sale_given_another_customer_moves_the_receipts_paying_it_to_that_customer()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        await Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
+        var customers = new List<CustomerSupplierVO>();
+        foreach (var name in new[] { "Client ", "Other client " })
+        {
+            var customer = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique(name), Kind = CustomerSupplierVO.Kinds.Customer, Account = await NewAccount(name) };
+            customer.Account.AccountType = AccountVO.AccountTypes.AccountsReceivable;
+            await new CustomerSupplierDAO().PersistList(new global::Data.EntityBase[] { customer.Account, customer });
+            customers.Add(customer);
+        }
+        var sale = await NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        (sale.Type, sale.CustomerSupplier, sale.AccountDebit) = (InvoiceVO.InvoiceTypes.Credit, customers[0], customers[0].Account);
+        Row(sale, goods, 4, 6);
+        (sale.CashPaid, sale.CustomerCashTaken) = (0, 0);
+        await new InvoiceBE().Persist(sale);
+        global::Data.DAO.RepositoryBase.SessionClear();
+        var receipt = await AccountsBusinessTests.NewVoucher(VoucherVO.VoucherKinds.Receipt, (customers[0].Account, -20));
+        (receipt.VoucherItems.Last().CustomerSupplier, receipt.OppositeAccount, receipt.DiscountAccount) = (customers[0], goods.Cash, await NewAccount("Discount"));
+        var vouchers = new FDM.Accounts.VoucherFDM();
+        receipt.InvoiceVouchers = await vouchers.GetInvoiceVouchersBy(receipt.Id, customers[0].Account, customers[0], VoucherVO.VoucherKinds.Receipt, null);
+        receipt.InvoiceVouchers.Single().AmountPaid = 20;
+        await vouchers.Persist(receipt);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var saved = await new InvoiceDAO().GetInvoiceById(sale.Id);
+        saved.CustomerSupplier = customers[1];
+        await new InvoiceBE().InvoiceVouchers_SetCustomerAccount(saved);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var line = (await new InvoiceDAO().GetInvoiceById(sale.Id)).InvoiceVouchers.Single().Voucher.VoucherItems.Single();
+        Assert.Equal((customers[1].Account.Id, customers[1].Id), (line.Account.Id, line.CustomerSupplier.Id));
+    }
+
+    [Fact]
     public async Task An_invoice_with_no_items_is_refused()
     {
         LogIn(await NewUser());

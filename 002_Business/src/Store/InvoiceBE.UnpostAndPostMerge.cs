@@ -274,8 +274,8 @@ namespace Business.Store
 
                     }
                 }
-                // The changed links are passed to DeleteListAsync, and its message is returned.
-                return await _dao.DeleteListAsync(invoiceVouchers);
+                // The changed links are saved with their vouchers, and the save message is returned.
+                return await _dao.MergeList(invoiceVouchers);
             }
             return "";
         }
