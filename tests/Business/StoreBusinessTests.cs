@@ -333,6 +333,27 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task A_new_invoice_whose_signed_copy_lies_in_the_users_files_folder_gets_it_attached()
+    {
+        var user = await NewUser();
+        user.FilesPath = Directory.CreateTempSubdirectory().FullName;
+        LogIn(user);
+        var goods = await NewGoods();
+        await Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
+        var sale = await NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        Row(sale, goods, 4, 6);
+        sale.UserEdited = user;
+        var name = await new InvoiceBE().getFileNameForAttachment(sale);
+        // The signed copy, put beforehand in the user's files folder under the name the invoice gives it.
+        File.WriteAllText(user.FilesPath + "\\" + name, "signed");
+
+        await new InvoiceBE().Persist(sale);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        Assert.Equal(name, (await new global::Data.DAO.Commons.FileDAO().GetFiles(sale.Id)).Single().LocalName);
+    }
+
+    [Fact]
     public async Task An_invoice_with_no_items_is_refused()
     {
         LogIn(await NewUser());

@@ -419,26 +419,22 @@ public partial class InvoiceBE
 
     private async Task addSignDocument(InvoiceVO invoice)
     {
-
-        // With no entity recorded by the audit listener yet, there is no owner to attach the file
-        // to.
-        if (Data.DAO.Commons.NHListener.AuditableListener.entityId == Guid.Empty) return;
-
         FileVO _file = new FileVO();
-        if (invoice.Id == Guid.Empty)
-        {
-            _file.OwnerId = Data.DAO.Commons.NHListener.AuditableListener.entityId;
-        }
-        else
-        {
-            _file.OwnerId = invoice.Id;
-        }
+        _file.OwnerId = invoice.Id;
 
         _file.LocalName = await getFileNameForAttachment(invoice);
         _file.Path = invoice.UserEdited?.FilesPath + "\\" + _file.LocalName;
 
         // The attachment is recorded only if the file already exists at the user's files path.
         if (!File.Exists(_file.Path)) return;
+
+        // A new invoice has no Id before its merge, so its file joins the invoice's files, which
+        // take the Id after the merge.
+        if (invoice.Id == Guid.Empty)
+        {
+            (invoice.Files ??= new List<FileVO>()).Add(_file);
+            return;
+        }
 
         FileBE fileBE = new FileBE();
         await fileBE.Persist(_file);
