@@ -1,6 +1,7 @@
 using Business.Commons;
 using Business.UAETax;
 using Business.UAETax.MimeRia.Models;
+using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.Store;
 using Microsoft.AspNetCore.Builder;
@@ -18,6 +19,7 @@ public class UAETaxBusinessTests
         var goods = await StoreBusinessTests.NewGoods();
         var invoice = await StoreBusinessTests.NewInvoice(InvoiceVO.Kinds.Sale, goods);
         invoice.ClientName = "Customer";
+        invoice.CustomerSupplier = new CustomerSupplierVO { TaxNumber = "100234567890003" };
         StoreBusinessTests.Row(invoice, goods, 2, 50);
         await using var provider = new UAEInvoicing.UAEInvoicingServer().Build("http://127.0.0.1:0");
         await provider.StartAsync();
@@ -30,6 +32,7 @@ public class UAETaxBusinessTests
         var status = (UAEP1_InvoiceStatusResponse)await manager.GetInvoiceStatusAsync(branch, submitted.Id);
         Assert.True(status.Success);
         Assert.Equal(invoice.Code, status.Data.Header.InvoiceNo);
+        Assert.Equal("100234567890003", status.Data.Header.CustomerTRN);
         Assert.Equal(100m, status.Data.Lines.Sum(o => o.UnitPrice * o.Quantity));
     }
 }

@@ -295,7 +295,7 @@ namespace Business.UAETax.MimeRia
                 CustomerName = invoice.ClientName,
                 CustomerCountry = "AE",
                 CustomerCity = "Dubai",
-                CustomerTRN = "100000000000003",
+                CustomerTRN = invoice.CustomerSupplier?.TaxNumber,
                 TaxScheme = "VAT",
                 RegistrationNo = string.IsNullOrEmpty(invoice.CustomerSupplier?.TaxNumber) ? "TL-123456" : invoice.CustomerSupplier?.TaxNumber,
                 RegistrationType = Business.UAETax.MimeRia.Models.RegistrationType.TL,
