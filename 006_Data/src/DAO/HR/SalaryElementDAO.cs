@@ -486,7 +486,8 @@ namespace Data.DAO.HR
 
         /// <summary>
         /// Compares ElementDate for equality, so a stored time of day must match exactly for two
-        /// entries on the same date to be seen as duplicates.
+        /// entries on the same date to be seen as duplicates. The element's own Id is excluded, as
+        /// in the code check.
         /// </summary>
         public async System.Threading.Tasks.Task<bool> HasAnySalaryElementSameDate(SalaryElementVO salaryElement)
         {
@@ -496,10 +497,12 @@ namespace Data.DAO.HR
             salaryElement.IsActive = :isActive
 			AND salaryElement.Employee.Id = :id
             AND salaryElement.ElementDate = :elementDate
+			AND salaryElement.Id <> :salaryElementId
 			")
                  .SetParameter("isActive", true)
                   .SetParameter("elementDate", salaryElement.ElementDate)
                  .SetParameter("id", salaryElement.Employee.Id)
+                 .SetParameter("salaryElementId", salaryElement.Id)
                  .ListAsync<SalaryElementVO>();
 
             if (salaryElements.Count == 0)
