@@ -6,6 +6,7 @@ using Business.HR.Vacation;
 using Data.VO.HR.HRCommon;
 using Data;
 using Data.DAO;
+using Data.DAO.HR;
 using Data.VO.Commons;
 using Data.VO.HR;
 using Data.VO.HR.Attendance;
@@ -99,6 +100,29 @@ public class HRBusinessTests
         // The employee page lists the saved row with the items of both elements.
         var row = Assert.Single(await be.GetSalaryCalcEmployeeBy(new DateTime(2034, 4, 1), new DateTime(2034, 4, 1), 0, 0, null, employee, "", null, null, null, null, null, CommonVO.ToggleOption.Yes));
         Assert.Equal(new[] { 1000m, 3000m }, row.ElementItemDetails.Select(o => decimal.Round(o.Amount, 2)).OrderBy(o => o));
+    }
+
+    [Fact]
+    public async Task A_salary_element_whose_amount_is_edited_is_saved_again_as_a_new_version_of_its_own_code()
+    {
+        LogIn(await NewUser());
+        var (employee, _) = await EmployeeWithVacation(new DateTime(2030, 1, 1));
+        var housing = new HRDictionaryVO { Code = Unique("H"), LocalName = Unique("Housing "), EnglishName = Unique("Housing "), EntityKind = HRDictionaryVO.EntityKinds.Allowance, Amount = 3000 };
+        await new RepositoryBase().PersistAsync(housing);
+        // An imported element, whose code is not its number.
+        var salary = new SalaryElementVO { Code = Unique("S"), Employee = employee, ElementDate = new DateTime(2034, 1, 1) };
+        salary.SalaryElementItems.Add(new SalaryElementItemVO { SalaryElement = salary, Element = housing, Amount = 3000 });
+        var be = new SalaryElementBE();
+        await be.Persist(salary);
+        RepositoryBase.SessionClear();
+
+        // The screen saves the element it read with a new amount.
+        var read = await new SalaryElementDAO().GetLastSalaryElement();
+        read.SalaryElementItems.Single().Amount = 4000;
+        await be.Persist(read);
+        RepositoryBase.SessionClear();
+        var current = await new SalaryElementDAO().GetLastSalaryElement();
+        Assert.Equal((salary.Code, true, 4000m), (current.Code, current.IsActive, current.SalaryElementItems.Single().Amount));
     }
 
     [Fact]

@@ -149,7 +149,7 @@ namespace Business.HR.Salary
         {
             SalaryElementVO newSalaryElement = new SalaryElementVO();
             newSalaryElement.Number = await _dao.GetLastNumber() + 1;
-            newSalaryElement.Code = salaryElement.Number.ToString();
+            newSalaryElement.Code = salaryElement.Code;
             newSalaryElement.LocalName = salaryElement.LocalName;
             newSalaryElement.EnglishName = salaryElement.EnglishName;
             newSalaryElement.Employee = salaryElement.Employee;
