@@ -5,6 +5,7 @@ using Business.HR.Salary;
 using Business.HR.Vacation;
 using Data.VO.HR.HRCommon;
 using Data;
+using Data.CommonMethods;
 using Data.DAO;
 using Data.DAO.HR;
 using Data.VO.Commons;
@@ -123,6 +124,13 @@ public class HRBusinessTests
         RepositoryBase.SessionClear();
         var current = await new SalaryElementDAO().GetLastSalaryElement();
         Assert.Equal((salary.Code, true, 4000m), (current.Code, current.IsActive, current.SalaryElementItems.Single().Amount));
+
+        // A sheet that imports the code again leaves both versions as they are.
+        var sheet = new System.Data.DataTable();
+        foreach (var column in new[] { "Code", "Employee Code", "Element Date", "Note", "Element Kind", "Element Code", "Amount", "Row Note" })
+            sheet.Columns.Add(column);
+        sheet.Rows.Add(salary.Code, employee.Code, "2034-02-01", "", "Allowance", housing.Code, "5000", "");
+        Assert.EndsWith(" 0", await be.ImportFromExcel(sheet, new ExcelRecordMessages()));
     }
 
     [Fact]

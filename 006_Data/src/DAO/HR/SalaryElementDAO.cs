@@ -34,7 +34,7 @@ namespace Data.DAO.HR
 			WHERE salaryElement.Code = :Code
 			")
                 .SetParameter("Code", Code)
-                .UniqueResultAsync<SalaryElementVO>();
+                .SetMaxResults(1).UniqueResultAsync<SalaryElementVO>();
         }
 
         /// <summary>
