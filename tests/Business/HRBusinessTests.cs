@@ -8,6 +8,7 @@ using Data;
 using Data.CommonMethods;
 using Data.DAO;
 using Data.DAO.HR;
+using Data.DAO.HR.Attendance;
 using Data.VO.Commons;
 using Data.VO.HR;
 using Data.VO.HR.Attendance;
@@ -69,6 +70,10 @@ public class HRBusinessTests
         var overlapping = await NewOrder(employee, vacation, new DateTime(2031, 2, 5), new DateTime(2031, 2, 6));
         var error = await Assert.ThrowsAsync<BEException>(() => be.VacationOrderCalculataion(overlapping));
         Assert.Equal((int)BEException.MessageNumber.NoDuplicate, error.HResult);
+
+        // A payout formula over the days of the month takes this month's.
+        var payout = await new VacationBE().AmountCalaculate(new OnceOffCalculationSettingVO { MathEquation = "[Days Of The Month] * 2" }, employee);
+        Assert.Equal(DateTime.DaysInMonth(DateTime.Today.Year, DateTime.Today.Month) * 2m, decimal.Round(payout, 2));
     }
 
     [Fact]
@@ -134,6 +139,30 @@ public class HRBusinessTests
     }
 
     [Fact]
+    public async Task An_early_check_out_paid_by_an_equation_of_the_days_of_the_month_is_saved_as_a_once_off_allowance_of_its_log()
+    {
+        LogIn(await NewUser());
+        var (employee, _) = await EmployeeWithVacation(new DateTime(2030, 1, 1));
+        var element = new HRDictionaryVO { Code = Unique("E"), LocalName = Unique("Overtime "), EntityKind = HRDictionaryVO.EntityKinds.OnceOffAllowance };
+        var setting = new OnceOffCalculationSettingVO { Code = Unique("F"), LocalName = Unique("Overtime "), Element = element,
+            Type = OnceOffCalculationSettingVO.Types.WorkingDays_Overtime_Checkout, ToMinute = 120, MathEquation = "[Days Of The Month] * 2" };
+        var day = new DateTime(2035, 3, 5);
+        var timeSheet = new TimeSheetEmployeeVO { Code = Unique("T"), Employee = employee, AttendanceDate = day };
+        var log = new TimeSheetEmployeeLogVO { TimeSheetEmployee = timeSheet, LogIn = day.AddHours(8), LogOut = day.AddHours(17) };
+        foreach (var entity in new AppBaseEntity[] { element, setting, new OnceOffCalculationEmployeeVO { Employee = employee, OnceOffCalculationSetting = setting }, timeSheet, log })
+            await new RepositoryBase().PersistAsync(entity);
+
+        // Scheduled out at 16:00, out at 17:00.
+        var summary = new AttendanceEmployeeSummaryVO { Employee = employee, Kind = AttendanceDayVO.Kinds.WorkingDay, TimeSheetEmployeeLogId = log.Id,
+            AttendanceLogOutDate = day.AddHours(16), ActualLogOutDate = day.AddHours(17) };
+        await new SalaryOnceOffBE().OnceOffCalculate(new List<AttendanceEmployeeSummaryVO> { summary }, day);
+        RepositoryBase.SessionClear();
+        var onceOff = (await new TimeSheetEmployeeDAO().GetTimeSheetEmployeeLogBy(log.Id, false)).SalaryOnceOff;
+        // 60 minutes at twice the days of the entry's month.
+        Assert.Equal(DateTime.DaysInMonth(onceOff.OnceOffDate.Year, onceOff.OnceOffDate.Month) * 2 * 60m, decimal.Round(onceOff.SalaryOnceOffItems.Single().Amount, 2));
+    }
+
+    [Fact]
     public async Task An_attendance_day_of_three_periods_in_turn_is_saved_and_one_of_overlapping_periods_is_refused()
     {
         LogIn(await NewUser());
@@ -181,5 +210,9 @@ public class HRBusinessTests
 
         Assert.Equal(new DateTime(2031, 12, 31), (await new global::Data.DAO.HR.EmployeeDAO().GetEmployeeBy(employee.Id)).ServiceEndDate);
         Assert.Equal(42m, decimal.Round(serviceEnd.SalaryOnceOff.SalaryOnceOffItems.Single().Amount, 2));
+
+        // A formula over the days of the month takes the month of the submission date, as the allowance's date.
+        (serviceEnd.SubmissionDate, serviceEnd.StatusOnceOffCalculation) = (new DateTime(2031, 2, 10), new OnceOffCalculationSettingVO { MathEquation = "[Days Of The Month] * 2" });
+        Assert.Equal(56m, decimal.Round(await be.AmountCalaculate(serviceEnd), 2));
     }
 }

@@ -147,7 +147,8 @@ namespace Business.HR.HRCommon
 			var salaryOnceOffItem = new SalaryOnceOffItemVO()
 			{
 				Employee = employeeServiceEnd.Employee,
-				OnceOffCalculation = employeeServiceEnd.StatusOnceOffCalculation
+				OnceOffCalculation = employeeServiceEnd.StatusOnceOffCalculation,
+				SalaryOnceOff = new SalaryOnceOffVO() { OnceOffDate = employeeServiceEnd.SubmissionDate }
 			};
 			return await new SalaryOnceOffBE().AmountCalaculate(salaryOnceOffItem);
 		}

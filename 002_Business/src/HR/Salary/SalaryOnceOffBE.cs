@@ -401,6 +401,7 @@ namespace Business.HR.Salary
             salaryOnceOffItem.OnceOffCalculation = onceOffCalculationEmployee.OnceOffCalculationSetting;
             salaryOnceOffItem.Element = onceOffCalculationEmployee.OnceOffCalculationSetting.Element;
             salaryOnceOffItem.Employee = onceOffCalculationEmployee.Employee;
+            salaryOnceOffItem.SalaryOnceOff = salaryOnceOff;
             salaryOnceOffItem.Amount = await AmountCalaculate(salaryOnceOffItem);
             // Only the absence path passes 1 here. The zero branch applies when a computed gap is
             // exactly 0.
@@ -417,7 +418,6 @@ namespace Business.HR.Salary
                 salaryOnceOff.Note = salaryOnceOff.Note.Remove(255);
             }
 
-            salaryOnceOffItem.SalaryOnceOff = salaryOnceOff;
             salaryOnceOff.SalaryOnceOffItems.Add(salaryOnceOffItem);
         }
 

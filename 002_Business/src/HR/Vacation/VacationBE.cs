@@ -48,8 +48,8 @@ public class VacationBE
         return await _dao.DeleteAsync(vacation);
     }
     /// <summary>
-    /// Builds an unsaved once-off item so the salary once-off calculation can be reused for one
-    /// employee and one setting.
+    /// Builds an unsaved once-off item, under a header of today's date, so the salary once-off
+    /// calculation can be reused for one employee and one setting.
     /// </summary>
     public async Task<decimal> AmountCalaculate(OnceOffCalculationSettingVO onceOffCalculation, EmployeeVO employee)
     {
@@ -60,6 +60,7 @@ public class VacationBE
         {
             Employee = employee,
             OnceOffCalculation = onceOffCalculation,
+            SalaryOnceOff = new SalaryOnceOffVO(),
         };
         SalaryOnceOffBE salaryOnceOffBE = new SalaryOnceOffBE();
         return await salaryOnceOffBE.AmountCalaculate(salaryOnceOffItem);
