@@ -32,7 +32,7 @@ namespace Business.HR.HRCommon
 		OnceOffCalculationSettingDAO _dao = new OnceOffCalculationSettingDAO();
 
 		#endregion Variables
-		public async Task<string> GetOnceOffCalculationSettings(OnceOffCalculationSettingVO onceOffCalculationSetting)
+		public async Task<string> Delete(OnceOffCalculationSettingVO onceOffCalculationSetting)
 		{
 			return await _dao.DeleteAsync(onceOffCalculationSetting);
 		}

@@ -15,11 +15,7 @@ namespace FDM.HR.HRCommon
     {
         public async Task<IList<OnceOffCalculationSettingVO>> GetOnceOffCalculationSettings(string code) => await new OnceOffCalculationSettingDAO().GetOnceOffCalculationSettings(code);
 
-        /// <summary>
-        /// Delete goes through the business component's GetOnceOffCalculationSettings overload that
-        /// takes a setting and returns a message.
-        /// </summary>
-        public async Task<string> Delete(OnceOffCalculationSettingVO onceOffCalculationSetting) => await new OnceOffCalculationSettingBE().GetOnceOffCalculationSettings(onceOffCalculationSetting);
+        public async Task<string> Delete(OnceOffCalculationSettingVO onceOffCalculationSetting) => await new OnceOffCalculationSettingBE().Delete(onceOffCalculationSetting);
 
         public async Task<OnceOffCalculationSettingVO> GetNewOnceOffCalculationSetting() => await new OnceOffCalculationSettingBE().GetNewOnceOffCalculationSetting();
 
