@@ -1,3 +1,4 @@
+using Data;
 using Data.DAO.Accounts;
 using Data.VO.Accounts;
 using static Tests.Api.ApiHost;
@@ -95,5 +96,12 @@ public class AccountsApiTests
         var (status, body) = await Post("Cheque/List", new { FromDate = DateTime.Today.AddYears(-1), ToDate = DateTime.Today });
         Assert.True(status == 200, body.ToString());
         Assert.Equal(400, (await Post("Cheque/List", new { ChequeStatus = "NoSuchStatus" })).Status);
+    }
+
+    [Fact]
+    public async Task The_cheque_list_is_refused_to_a_user_without_the_right_to_view_it()
+    {
+        var user = LogIn(Anonymous(), UserVO.UserTypes.Admin);
+        Assert.Equal(500, (await Post(user, "Cheque/List", new { FromDate = DateTime.Today.AddYears(-1), ToDate = DateTime.Today })).Status);
     }
 }

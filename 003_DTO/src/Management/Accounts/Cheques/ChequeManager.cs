@@ -19,6 +19,7 @@ public class ChequeManager:ManagerBase
     /// Always fetches from offset 0 with int.MaxValue rows, so every match is loaded and paging
     /// happens only in MapPagedResult using req.
     /// </summary>
+    [PermissionHandler("frmChequesIndex", ActionType.View)]
     public async Task<PagedResultDTO> GetChequeList(VoucherChequeSearch req)
     {
         var fd = req.FromDate.ValidatePast();
