@@ -169,18 +169,19 @@ public class AccountsBusinessTests
     }
 
     [Fact]
-    public async Task A_cash_up_takes_the_cashiers_cash_sales_and_posts_its_entry()
+    public async Task A_cash_up_takes_the_cashiers_cash_sales_and_sale_returns_and_posts_its_entry()
     {
         var cashier = await NewUser();
         LogIn(cashier);
         var goods = await StoreBusinessTests.NewGoods();
         await StoreBusinessTests.Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
         var sale = await StoreBusinessTests.Save(InvoiceVO.Kinds.Sale, goods, 4, 6, pointOfSale: true);
+        var saleReturn = await StoreBusinessTests.Save(InvoiceVO.Kinds.ReturnSale, goods, 1, 6);
         // The cashier's till account, which the cash sales debited, and shortage account.
         (cashier.CashSale, cashier.CashShortage) = (goods.Cash, await NewAccount("Shortage"));
         await new VoucherPropertiesDAO().PersistAsync(cashier);
         var property = new CashUpPropertyVO { Code = Unique("CU"), LocalName = Unique("Cash-up "), IdNumber = Random.Shared.Next(1000, int.MaxValue),
-            AccountCash = await NewAccount("Drawer"), AccountShortage = await NewAccount("Shortage"), AccountSurplus = await NewAccount("Surplus") };
+            AccountCash = await NewAccount("Drawer"), AccountShortage = await NewAccount("Shortage"), AccountSurplus = await NewAccount("Surplus"), ShowSaleReturn = true };
         await new global::Data.DAO.Accounts.Cashup.CashUpPropertyDAO().PersistAsync(property);
         // The default properties of the cash-up's entry voucher, as the settings define them.
         if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucherCashUp) == null)
@@ -196,6 +197,7 @@ public class AccountsBusinessTests
         cashUp.Cashier = cashier;
         await be.CashUpFor(cashUp);
         Assert.Equal(new[] { sale.Id }, cashUp.Invoices.Select(o => o.Id));
+        Assert.Equal(new[] { saleReturn.Id }, cashUp.ReturnSaleInvoices.Select(o => o.Id));
         Assert.Equal(27.6m, cashUp.CashTotal);
         cashUp.AmountReceived = 27m;
         await be.Persist(cashUp, false);
@@ -204,5 +206,8 @@ public class AccountsBusinessTests
         Assert.True(cashUp.Voucher.IsPost);
         Assert.Equal(27.6m, cashUp.Voucher.VoucherItems.Sum(o => o.LocalDebit));
         Assert.True((await new global::Data.DAO.Store.InvoiceDAO().GetInvoiceById(sale.Id)).IsCashedUp);
+        // The return is the cash-up's return, not one of its sales.
+        Assert.Equal(new[] { sale.Id }, (await new global::Data.DAO.Store.InvoiceDAO().GetInvoicesBy(cashUp, true)).Select(o => o.Id));
+        Assert.Equal(cashUp.Id, (await new global::Data.DAO.Store.InvoiceDAO().GetInvoiceById(saleReturn.Id)).ReturnSaleCashUp.Id);
     }
 }

@@ -425,9 +425,9 @@ namespace Business.Accounts.Cashup
             {
                 foreach (InvoiceVO invoice in cashUp.ReturnSaleInvoices)
                 {
-                    // Return invoices are written through the same "CashUp" field as sales, while
-                    // Persist sets ReturnSaleCashUp in memory.
-                    await daoInvoice.UpdateAsync(invoice, "CashUp", cashUp);
+                    // Return invoices are linked through their own ReturnSaleCashUp field, which
+                    // Delete releases, so they are never read back as the cash-up's sales.
+                    await daoInvoice.UpdateAsync(invoice, "ReturnSaleCashUp", cashUp);
                     await daoInvoice.UpdateAsync(invoice, "IsCashedUp", invoice.IsCashedUp);
                 }
             }
@@ -661,6 +661,7 @@ namespace Business.Accounts.Cashup
                 isMerge = true;
             }
 
+            cashUp.ReturnSaleInvoices = await new InvoiceDAO().GetReturnInvoicesBy(cashUp);
             if (cashUp.ReturnSaleInvoices != null)
             {
                 foreach (InvoiceVO invoice in cashUp.ReturnSaleInvoices)

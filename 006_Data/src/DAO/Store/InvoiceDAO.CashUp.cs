@@ -59,6 +59,12 @@ namespace Data.DAO.Store
 				.SetParameter("ignore", ignoreIsCashedUp ? 1 : 0)
 				.ListAsync<InvoiceVO>();
 
+		/// <summary>The sale returns a cash-up took in.</summary>
+		public async Task<IList<InvoiceVO>> GetReturnInvoicesBy(CashUpVO cashUp) =>
+			await Session.CreateQuery("FROM InvoiceVO as invoice WHERE invoice.ReturnSaleCashUp.Id = :cashUp ORDER BY invoice.Number")
+				.SetParameter("cashUp", cashUp.Id)
+				.ListAsync<InvoiceVO>();
+
 		public async Task<List<Guid>> GetInvoiceIdsByCashUp(Guid cashUpId) =>
 			(await Session.CreateQuery("SELECT invoice.Id FROM InvoiceVO as invoice WHERE invoice.CashUp.Id = :cashUp")
 				.SetParameter("cashUp", cashUpId)
