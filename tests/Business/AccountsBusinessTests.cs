@@ -169,6 +169,22 @@ public class AccountsBusinessTests
     }
 
     [Fact]
+    public async Task A_returned_cheque_with_nothing_collected_stays_returned_when_saved()
+    {
+        LogIn(await NewUser());
+        var (customer, chequesDue) = (await NewAccount("Customer"), await NewAccount("Cheques due"));
+        var receipt = await NewVoucher(VoucherVO.VoucherKinds.Receipt, (chequesDue, 300), (customer, -300));
+        (receipt.OppositeAccount, receipt.DiscountAccount) = (chequesDue, await NewAccount("Discount"));
+        await new VoucherBE().PersistVoucher(receipt);
+        var cheque = new VoucherChequeVO { ChequeNumber = Unique("C"), LocalAmount = 300, VoucherMain = receipt, ChequeDate = DateTime.Today,
+            chequeStatus = VoucherChequeVO.ChequeStatuses.Returned, Vouchers = new List<VoucherVO>() };
+
+        await new VoucherChequeBE().Persist(cheque, null);
+
+        Assert.Equal(VoucherChequeVO.ChequeStatuses.Returned, cheque.chequeStatus);
+    }
+
+    [Fact]
     public async Task A_cash_up_takes_the_cashiers_cash_sales_and_sale_returns_and_posts_its_entry()
     {
         var cashier = await NewUser();

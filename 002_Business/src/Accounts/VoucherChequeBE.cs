@@ -178,8 +178,8 @@ namespace Business.Accounts
                 throw new BEException(voucherCheque.ChequeNumber, BEException.MessageNumber.ChequesAmountDifferent);
             }
 
-            // A Canceled status is never replaced by PaidOff or PartiallyPaid. For example,
-            // LocalAmount 1000 with 400 paid gives PartiallyPaid; 1000 paid gives PaidOff.
+            // A Returned status is never replaced. Otherwise, for example, LocalAmount 1000 with
+            // 400 paid gives PartiallyCollected; 1000 paid gives Collected.
             if (voucherCheque.AmountPaid == voucherCheque.LocalAmount && voucherCheque.chequeStatus != VoucherChequeVO.ChequeStatuses.Returned)
             {
                 voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Collected;
@@ -188,7 +188,7 @@ namespace Business.Accounts
             {
                 voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.PartiallyCollected;
             }
-            else if (voucherCheque.AmountLeft == 0 && voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Returned)
+            else if (voucherCheque.chequeStatus == VoucherChequeVO.ChequeStatuses.Returned)
             {
                 voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Returned;
             }
@@ -199,7 +199,7 @@ namespace Business.Accounts
             else
             {
                 // Any case not matched above, including a cheque with nothing paid that was not
-                // Pending, falls back to Founded.
+                // Delivered, falls back to Ready.
                 voucherCheque.chequeStatus = VoucherChequeVO.ChequeStatuses.Ready;
             }
 
