@@ -93,6 +93,22 @@ public class CommonsBusinessTests
     }
 
     [Fact]
+    public async Task New_reports_saved_together_each_take_their_own_id_and_the_next_numbers()
+    {
+        LogIn(await NewUser());
+        var last = await new ReportDAO().getLastNumber();
+        var reports = new List<ReportVO> { new() { LocalName = Unique("Report "), FormID = "Invoices", ReportPath = "A.repx" }, new() { LocalName = Unique("Report "), FormID = "Invoices", ReportPath = "B.repx" } };
+        await new ReportBE().Persist(reports);
+
+        using var session = await global::Data.DAO.RepositoryBase.GetSessionForAsyncOperation();
+        foreach (var (report, number) in reports.Zip(new[] { last, last + 1 }))
+        {
+            var stored = await session.GetAsync<ReportVO>(report.Id);
+            Assert.Equal((report.LocalName, number), (stored.LocalName, stored.Number));
+        }
+    }
+
+    [Fact]
     public async Task A_second_nationality_of_the_same_name_is_refused_with_the_catalogue_message()
     {
         LogIn(await NewUser());

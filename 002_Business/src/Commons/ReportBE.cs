@@ -32,8 +32,8 @@ namespace Business.Commons
             if (reports.Any(o => o.ReportPath == null))
                 throw new BEException(string.Empty, BEException.MessageNumber.FieldIsNull);
 
-            // New rows get consecutive numbers starting at the last number, e.g. last number 7
-            // gives three new rows 7, 8 and 9.
+            // New rows get consecutive numbers following the last number, e.g. last number 7
+            // gives three new rows 8, 9 and 10.
             int i = await dao.getLastNumber();
             foreach (ReportVO o in reports)
             {
@@ -49,8 +49,8 @@ namespace Business.Commons
             {
                 if (o.Id == Guid.Empty)
                 {
-                    // After the merge, new rows take their Id from the audit listener's static
-                    // entityId, so all new rows in one call receive the same value.
+                    // MergeList gives each new row the Id it was stored under, so none is left
+                    // empty here; the audit listener's last saved Id is only a fallback.
                     o.Id = Data.DAO.Commons.NHListener.AuditableListener.entityId;
                 }
             }

@@ -158,6 +158,7 @@ namespace Data.DAO
             }, Saved(list.FirstOrDefault()));
         }
 
+        /// <summary>Merges the list in one transaction, flushing every batchSize entities; a new entity takes the Id it was stored under.</summary>
         public Task<string> MergeList<T>(IEnumerable<T> list, int batchSize = 100) where T : class
         {
             return Write(async (session, ct) =>
@@ -165,7 +166,9 @@ namespace Data.DAO
                 var count = 0;
                 foreach (var entity in list)
                 {
-                    await session.MergeAsync(entity, ct);
+                    var merged = await session.MergeAsync(entity, ct);
+                    if (entity is EntityBase original && merged is EntityBase stored)
+                        original.Id = stored.Id;
                     if (++count % batchSize == 0)
                         await session.FlushAsync(ct);
                 }
