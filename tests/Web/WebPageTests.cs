@@ -40,13 +40,22 @@ public abstract class WebPageTests : IDisposable
         BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
     }
 
-    public virtual void Dispose() => ctx.Dispose();
+    /// <summary>The visitor's requests: none ends, so the database session the program opens for each is closed here.</summary>
+    readonly List<HttpContext> requests = new();
+
+    public virtual void Dispose()
+    {
+        ctx.Dispose();
+        foreach (var http in requests)
+            http.Features.Get<NHibernate.ISession>()?.Dispose();
+    }
 
     /// <summary>A visitor's request with a session of its own. Set synchronously (this is no async method), so
     /// it stays the calling test's.</summary>
-    protected static void NewRequest()
+    protected void NewRequest()
     {
         var http = new DefaultHttpContext();
+        requests.Add(http);
         var cache = new MemoryDistributedCache(Options.Create(new MemoryDistributedCacheOptions()));
         http.Features.Set<ISessionFeature>(new SessionFeature { Session = new DistributedSession(cache, Unique("s"), TimeSpan.FromMinutes(20), TimeSpan.FromMinutes(1), () => true, NullLoggerFactory.Instance, true) });
         new HttpContextAccessor().HttpContext = http;
