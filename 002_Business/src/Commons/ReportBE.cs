@@ -44,16 +44,8 @@ namespace Business.Commons
             }
 
             // Saved in batches of 50.
+            // MergeList gives each new row the Id it was stored under.
             string result = await dao.MergeList(reports , 50);
-            foreach (ReportVO o in reports)
-            {
-                if (o.Id == Guid.Empty)
-                {
-                    // MergeList gives each new row the Id it was stored under, so none is left
-                    // empty here; the audit listener's last saved Id is only a fallback.
-                    o.Id = Data.DAO.Commons.NHListener.AuditableListener.entityId;
-                }
-            }
 
             return result;
         }
