@@ -47,7 +47,11 @@ public abstract class WebPageTests : IDisposable
     {
         ctx.Dispose();
         foreach (var http in requests)
-            http.Features.Get<NHibernate.ISession>()?.Dispose();
+        {
+            // A page load still running when the test ends keeps the connection busy, and the session can't close it.
+            try { http.Features.Get<NHibernate.ISession>()?.Dispose(); }
+            catch (NHibernate.ADOException) { }
+        }
     }
 
     /// <summary>A visitor's request with a session of its own. Set synchronously (this is no async method), so
