@@ -83,11 +83,13 @@ public class InvoiceApiTests
         (status, body) = await Post("Invoice/Sale/Edit", new
         {
             Code = code, InvoiceDate = DateTime.Today, Type = InvoiceVO.InvoiceTypes.Credit, CustomerSupplierCode = customer.Code, InvoicePropertyCode = property,
-            InvoiceItemList = new[] { new { Id = row.GetProperty("id").GetGuid(), ItemCode = item, Quantity = 3m, ItemPrice = 10m } }
+            InvoiceItemList = new[] { new { Id = row.GetProperty("id").GetGuid(), ItemCode = item, Quantity = 3m, ItemPrice = 10m },
+                new { Id = Guid.Empty, ItemCode = item, Quantity = 1m, ItemPrice = 10m }, new { Id = Guid.Empty, ItemCode = item, Quantity = 2m, ItemPrice = 10m } }
         });
         Assert.True(status == 200, body.ToString());
+        // The row edited, and each of the two new rows (no Id yet) saved once.
         (status, body) = await Post("Invoice/Sale/Get", new { Code = code, PropertyCode = property });
-        Assert.Equal(3m, Assert.Single(body.GetProperty("invoiceItems").EnumerateArray()).GetProperty("quantity").GetDecimal());
+        Assert.Equal(new[] { 1m, 2m, 3m }, body.GetProperty("invoiceItems").EnumerateArray().Select(r => r.GetProperty("quantity").GetDecimal()).Order());
 
         foreach (var route in new[] { "Invoice/Search", "Invoice/Sale/List" })
         {

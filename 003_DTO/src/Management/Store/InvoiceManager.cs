@@ -218,9 +218,10 @@ namespace DTO.Management.Store
 
             foreach (InvoiceItemEdit invoiceItemEdit in req.InvoiceItemList)
             {
-                var invoiceItem = Invoice.InvoiceItems.FirstOrDefault(x => x.Id == invoiceItemEdit.Id);
+                var invoiceItem = Invoice.InvoiceItems.FirstOrDefault(x => x.Id != Guid.Empty && x.Id == invoiceItemEdit.Id);
                 // A request row whose Id matches no saved row becomes a new row; its Id stays
-                // empty, which the check below uses to append it.
+                // empty, which the check below uses to append it. A new row appended earlier in this
+                // loop keeps its empty Id too and is never matched, so each new row is its own.
                 if (invoiceItem == null) { invoiceItem = new InvoiceItemVO(); }
                 invoiceItem.ItemPrice = invoiceItemEdit.ItemPrice;
                 invoiceItem.Quantity = invoiceItemEdit.Quantity;
