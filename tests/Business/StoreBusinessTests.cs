@@ -221,6 +221,10 @@ public class StoreBusinessTests
         var orderItem = (await new OrderDAO().GetOrderById(order.Id)).OrderItems.Single();
         Assert.Equal(3m, orderItem.QuantityDelivered);
         Assert.Equal(2m, orderItem.QuantityLeft);
+        // The order report asked for no currency lists the row delivered against the order.
+        var report = await new InvoiceBE().GetInvoiceOrderReport(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), new List<Guid>(), null, null, null, null, null, null, null,
+            "", "", "", "", new List<Guid>(), null, null, null);
+        Assert.Contains(report, r => r.Invoice.Id == invoice.Id);
     }
 
     [Fact]

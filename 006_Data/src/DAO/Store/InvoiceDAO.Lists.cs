@@ -49,7 +49,7 @@ namespace Data.DAO.Store
             WHERE
             orderItemSource IS NOT NULL
             AND (invoice.InvoiceDate BETWEEN :fromDate AND :toDate)
-            AND invoice.Currency.Id =: currencyId
+            AND (invoice.Currency.Id = :currencyId OR 1 = :AllCurrency)
             AND (  invoice.Branch.Id = :branch OR 1= :AllBranch)
             AND (  invoice.CostCenter.Id = :costCenter OR 1= :AllcostCenter)
             AND ( invoice.InvoiceProperty.Id = :invoiceProperty OR 1=:AllInvoiceProperty )
@@ -72,6 +72,7 @@ namespace Data.DAO.Store
 			.SetParameter("fromDate", fromDate)
 			.SetParameter("toDate", toDate)
 			.SetParameter("currencyId", currencyId.HasValue ? currencyId : Guid.Empty)
+			.SetParameter("AllCurrency", currencyId == null ? 1 : 0)
 			.SetParameter("branch", branch != null ? branch.Id : Guid.Empty)
 			.SetParameter("AllBranch", branch == null ? 1 : 0)
 			.SetParameter("costCenter", costCenter != null ? costCenter.Id : Guid.Empty)
