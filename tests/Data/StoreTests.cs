@@ -103,6 +103,18 @@ public class StoreTests
         Assert.Equal(new[] { 10m, 3m, -4m }, ((IList)all[1]).Cast<object[]>().Select(o => (decimal)o[0] - (decimal)o[2]).OrderByDescending(o => o));
     }
 
+    [Fact]
+    public async Task The_invoice_of_a_property_is_its_highest_numbered_one()
+    {
+        var (property, _, _) = await SaveCatalog(InvoiceVO.Kinds.Sale);
+        var dao = new InvoiceDAO();
+        foreach (var number in new[] { 2, 1 })
+            await dao.PersistAsync(new InvoiceVO { Code = Unique("INV-"), Number = number, InvoiceProperty = property, Kind = InvoiceVO.Kinds.Sale, InvoiceItems = new List<InvoiceItemVO>() });
+        RepositoryBase.SessionClear();
+
+        Assert.Equal(2, (await dao.GetInvoiceByProperty(property.Id)).Number);
+    }
+
     static List<(int Tag, string Value)> ReadTlv(string base64)
     {
         var bytes = Convert.FromBase64String(base64);

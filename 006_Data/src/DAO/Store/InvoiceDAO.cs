@@ -38,8 +38,7 @@ namespace Data.DAO.Store
 
         public async Task<InvoiceVO> GetInvoiceByProperty(Guid invoicePropertyId)
         {
-            // There is no row limit here. If more than one invoice has this property,
-            // UniqueResultAsync throws.
+            // SetMaxResults(1) with the descending order picks the one with the highest number.
             return await Session.CreateQuery(@"
             " + await getInvoiceLeftJoinFetch() + @"
 
@@ -48,7 +47,7 @@ namespace Data.DAO.Store
 			ORDER BY invoice.Number DESC
 			")
            .SetParameter("propertyId", invoicePropertyId)
-
+            .SetMaxResults(1)
               .UniqueResultAsync<InvoiceVO>();
         }
         /// <summary>
