@@ -80,6 +80,8 @@ public class AccountingPagesTests : WebPageTests
         var dialogs = Dialogs();
         var page = ctx.Render<PageVoucher>(p => p.Add(x => x.PageMode, property.Id.ToString()).Add(x => x.Id, "New"));
         page.WaitForAssertion(() => Assert.Contains(property.Name + " - New", page.Markup));
+        // A journal voucher's rows take a project.
+        Assert.Contains("Project", page.Find(".dxgrid thead").TextContent);
 
         EnterRow(page, dialogs, 0, 250, 0, expenses);
         EnterRow(page, dialogs, 1, 0, 200, bank);

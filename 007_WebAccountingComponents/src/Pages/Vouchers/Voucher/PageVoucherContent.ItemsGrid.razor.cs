@@ -35,7 +35,7 @@ namespace WebAccounting.Components.Pages.Vouchers.Voucher
         public DxGrid VoucherItemsGrid { get; set; }
 
         #region Fields
-        private bool IsEntryVoucher => Voucher?.VoucherKind != VoucherVO.VoucherKinds.EntryVoucher;
+        private bool IsEntryVoucher => Voucher?.VoucherKind == VoucherVO.VoucherKinds.EntryVoucher;
         /// <summary>
         /// A Credit voucher hides the debit column, and a null Voucher shows both columns.
         /// </summary>
