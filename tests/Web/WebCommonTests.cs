@@ -390,4 +390,21 @@ public class WebCommonTests : WebPageTests
         await Click(cut, "Remove");
         Assert.Equal(2, Assert.Single(conditions).ItemSequence);
     }
+
+    [Fact]
+    public async Task An_invoice_discount_for_a_category_is_shared_by_its_rows_after_an_empty_row()
+    {
+        await SignIn();
+        var group = new global::Data.VO.Store.StoreVO { Code = Unique("G"), LocalName = Unique("Group "), Kind = global::Data.VO.Store.StoreVO.Kinds.ItemGroup, Type = global::Data.VO.Store.StoreVO.NodeTypes.Leaf };
+        var discount = new DiscountVO { Code = Unique("D"), LocalName = Unique("Discount "), DiscountType = DiscountVO.DiscountTypes.ForCategories, Percentage = 10 };
+        discount.DiscountItemGroups.Add(new DiscountItemGroupVO { Discount = discount, ItemGroup = group });
+        await new global::Data.DAO.Commons.DiscountDAO().PersistList(new EntityBase[] { group, discount });
+        // An empty row (no item yet) above two rows of the group, 100 and 200.
+        var rows = new List<global::Data.VO.Store.InvoiceItemVO> { new() };
+        foreach (var gross in new[] { 100m, 200m })
+            rows.Add(new global::Data.VO.Store.InvoiceItemVO { Item = new global::Data.VO.Store.ItemVO { ItemGroup = group }, TotalGross = gross, Total = gross });
+
+        await WebCommon.Helper.WebInvoiceHelper.InvoiceDiscountAsync(false, new FDM.Store.InvoiceFDM(), rows, 0, false, "", 300, 300, false, discount);
+        Assert.Equal(new[] { 0m, 10m, 20m }, rows.Select(r => r.DiscountedMoney));
+    }
 }

@@ -646,18 +646,18 @@ public class WebInvoiceHelper
                     // Each line in a selected group gets totalDiscount × its TotalGross / base.
                     // For example, a discount of 30, a line gross of 200 and a base of 600 give
                     // 10, rounded to AppFraction places.
-                    itemDiscount = totalDiscount * invoiceItems[rowHandleIndex].TotalGross / invoiceTotal;
-                    invoiceItems[rowHandleIndex].Discount = Math.Round(itemDiscount, AppFraction).ToString();
-                    invoiceItems[rowHandleIndex].DiscountedMoney = Math.Round(itemDiscount, AppFraction);
+                    itemDiscount = totalDiscount * filteredItems[rowHandleIndex].TotalGross / invoiceTotal;
+                    filteredItems[rowHandleIndex].Discount = Math.Round(itemDiscount, AppFraction).ToString();
+                    filteredItems[rowHandleIndex].DiscountedMoney = Math.Round(itemDiscount, AppFraction);
                 }
                 rowHandleIndex++;
             }
             else
             {
                 isStillCalculating = true;
-                itemDiscount = totalDiscount * invoiceItems[rowHandleIndex].TotalCost;
-                invoiceItems[rowHandleIndex].Discount = Math.Round(itemDiscount, AppFraction).ToString();
-                invoiceItems[rowHandleIndex].DiscountedMoney = Math.Round(itemDiscount, AppFraction);
+                itemDiscount = totalDiscount * filteredItems[rowHandleIndex].TotalCost;
+                filteredItems[rowHandleIndex].Discount = Math.Round(itemDiscount, AppFraction).ToString();
+                filteredItems[rowHandleIndex].DiscountedMoney = Math.Round(itemDiscount, AppFraction);
                 rowHandleIndex++;
             }
         }
