@@ -37,9 +37,18 @@ public class AccountsApiTests
         var property = new VoucherPropertiesVO { Code = Unique("V"), LocalName = Unique("Vouchers "), EnglishName = Unique("Vouchers "), VoucherKind = VoucherVO.VoucherKinds.EntryVoucher,
             IsPost = true, IdNumber = Random.Shared.Next(1000, int.MaxValue), Currency = await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local) };
         await Persist(property);
-        (status, body) = await Post("Voucher/EntryVoucher/Add", new { PropertyCode = property.Code, Code = Random.Shared.Next(1000, int.MaxValue),
+        var voucherCode = Random.Shared.Next(1000, int.MaxValue);
+        (status, body) = await Post("Voucher/EntryVoucher/Add", new { PropertyCode = property.Code, Code = voucherCode,
             VoucherItems = new[] { new { AccountNumber = main * 10 + 1, InputDebit = 50m, InputCredit = 0m }, new { AccountNumber = main * 10 + 2, InputDebit = 0m, InputCredit = 50m } } });
         Assert.True(status == 200, body.ToString());
+        // An edit that sends new lines only (empty Ids) saves each of them once.
+        (status, body) = await Post("Voucher/EntryVoucher/Edit", new { PropertyCode = property.Code, Code = voucherCode,
+            VoucherItems = new[] { new { AccountNumber = main * 10 + 1, InputDebit = 30m, InputCredit = 0m }, new { AccountNumber = main * 10 + 1, InputDebit = 20m, InputCredit = 0m },
+                new { AccountNumber = main * 10 + 2, InputDebit = 0m, InputCredit = 50m } } });
+        Assert.True(status == 200, body.ToString());
+        (status, body) = await Post("Voucher/EntryVoucher/Get", new { PropertyCode = property.Code, Code = voucherCode });
+        Assert.True(status == 200, body.ToString());
+        Assert.Equal(new[] { 0m, 20m, 30m }, body.GetProperty("voucherItems").EnumerateArray().Select(x => x.GetProperty("inputDebit").GetDecimal()).Order());
 
         (status, body) = await Post("Account/Delete", new { Number = main * 10 + 3 });
         Assert.True(status == 200, body.ToString());

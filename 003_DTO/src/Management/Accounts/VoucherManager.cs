@@ -130,7 +130,7 @@ namespace DTO.Management.Accounts
             //set voucher items
             foreach (var voucherItemEdit in req.VoucherItems)
             {
-                var voucherItem = voucher.VoucherItems.FirstOrDefault(x => x.Id == voucherItemEdit.Id);
+                var voucherItem = voucher.VoucherItems.FirstOrDefault(x => x.Id != Guid.Empty && x.Id == voucherItemEdit.Id);
                 if (voucherItem == null)
                     voucherItem = new VoucherItemVO();
                 voucherItem.InputCredit = voucherItemEdit.InputCredit;
@@ -145,7 +145,8 @@ namespace DTO.Management.Accounts
                     voucherItem.CustomerSupplier = await CommonBE.GetEntityByCodeOptional<CustomerSupplierVO>(voucherItemEdit.CustomerSupplierCode, nameof(voucherItemEdit.CustomerSupplierCode));
 
                 // An item keeps Guid.Empty only when no existing line matched its Id, so it is
-                // appended; a matched line is written back at its own position.
+                // appended; a matched line is written back at its own position. A new line appended
+                // earlier in this loop keeps its empty Id and is never matched.
                 if (voucherItem.Id == Guid.Empty)
                     voucher.VoucherItems.Add(voucherItem);
                 else
@@ -169,7 +170,7 @@ namespace DTO.Management.Accounts
 
                 foreach (var chequeEdit in req.VoucherCheques)
                 {
-                    var voucherCheque = voucher.VoucherCheques.FirstOrDefault(x => x.Id == chequeEdit.Id);
+                    var voucherCheque = voucher.VoucherCheques.FirstOrDefault(x => x.Id != Guid.Empty && x.Id == chequeEdit.Id);
                     if (voucherCheque == null)
                     {
                         voucherCheque = new VoucherChequeVO();
@@ -192,6 +193,9 @@ namespace DTO.Management.Accounts
             }
 
             var saveMsg = await _be.PersistVoucher(voucher);
+            // The lines kept from the loaded voucher hold account proxies that the save leaves
+            // without a session, so the saved voucher is read again before it is mapped.
+            voucher = await new VoucherBE().GetVoucherByCode(voucher.Code, req.VoucherKind, voucherProperties);
             var propertyVM = mapper.Map<VoucherDTO>(voucher);
 
             return new ResponseDTO { Message = saveMsg, Model = propertyVM };

@@ -241,7 +241,7 @@ namespace DTO.Management.Store
             {
                 // پیدا کردن ردیف بر اساس شناسه (Id)
                 var orderItem = entity.OrderItems
-                    .FirstOrDefault(x => x.Id == orderItemEdit.Id);
+                    .FirstOrDefault(x => x.Id != Guid.Empty && x.Id == orderItemEdit.Id);
 
                 // A row is rebuilt from scratch when its Id has no match, when it has no item, or
                 // when the request names a different item code. A rebuilt row gets a fresh unit,
