@@ -118,6 +118,10 @@ public class HRTests
         var listed = Assert.Single(await dao.GetVacationOrderListBy("", order.OrderDate, order.OrderDate, 0, 0, new List<Guid>(),
             new List<Guid> { employee.Id }, null, null, VacationOrderVO.VacationDateTypes.OrderDate));
         Assert.Equal((10m, new DateTime(2032, 3, 20)), (listed.VacationDays, listed.ReturnDate));
+
+        // An order with no return date that starts in March of a later year counts nothing in March 2032.
+        await NewOrder(employee, vacation, new DateTime(2034, 3, 25), new DateTime(2034, 4, 3), null);
+        Assert.Equal(10, (await dao.GetVacationBy(employee.Id, new DateTime(2032, 3, 1))).Item1);
     }
 
     [Fact]

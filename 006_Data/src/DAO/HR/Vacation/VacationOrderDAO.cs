@@ -727,7 +727,7 @@ namespace Data.DAO.HR.Vacation
 
                         }
                     } // if there is no return date
-                    else if (days == 0 && fromDate.Month == salaryMonth.Month)
+                    else if (days == 0 && fromDate.Year == salaryMonth.Year && fromDate.Month == salaryMonth.Month)
                     {
                         // With no return date, the month is counted from the start day onward. A
                         // start on 2024‑03‑10 in a 31‑day month gives 31 − 9 = 22 days.
@@ -735,7 +735,7 @@ namespace Data.DAO.HR.Vacation
                         vacationDaysExplanation += $"Vacation starts {fromDate.ToShortDateString()} in the month. ";
 
                     }
-                    else if (days > 0 && fromDate.Month == salaryMonth.Month)
+                    else if (days > 0 && fromDate.Year == salaryMonth.Year && fromDate.Month == salaryMonth.Month)
                     {
                         // A later order that also starts in this month adds its own days to the
                         // total, with the same formula as the no-return-date case above.
@@ -747,14 +747,14 @@ namespace Data.DAO.HR.Vacation
                         vacationDaysExplanation += $"Vacation started before the current month. ";
                         return (daysInMonth, vacationDaysExplanation);
                     }
-                    else if (fromDate.Month == salaryMonth.Month && toDate.Month > salaryMonth.Month)
+                    else if (fromDate.Year == salaryMonth.Year && fromDate.Month == salaryMonth.Month && toDate.Month > salaryMonth.Month)
                     {
                         // Unlike the branch above, the start day is not counted here. A start on
                         // the 10th of a 31‑day month gives 21 days.
                         days += daysInMonth - fromDate.Day;
                         vacationDaysExplanation += $"Vacation starts {fromDate.ToShortDateString()} and ends in a future month. ";
                     }
-                    else if (toDate.Month == salaryMonth.Month && fromDate.Month < salaryMonth.Month)
+                    else if (toDate.Year == salaryMonth.Year && toDate.Month == salaryMonth.Month && fromDate.Month < salaryMonth.Month)
                     {
                         // This adds the days after the end day. An end on the 20th of a 31‑day
                         // month gives 11 days.
