@@ -135,4 +135,28 @@ public class MaintenanceBusinessTests
         var error = await Assert.ThrowsAsync<BEException>(() => new MaintenanceJobBE().Persist(job));
         Assert.Equal((int)BEException.MessageNumber.AmountMustBeEqualTo, error.HResult);
     }
+
+    [Fact]
+    public async Task A_contract_cancellation_is_deleted_unless_its_contract_has_a_request()
+    {
+        LogIn(await NewUser());
+        var be = new ContractCancelBE();
+        async Task<ContractCancelVO> Cancel(MaintenanceContractVO contract)
+        {
+            var cancel = new ContractCancelVO { Code = Unique("X"), Number = UniqueNumber(), CanceledDate = DateTime.Today, MaintenanceContract = contract };
+            await be.Persist(cancel);
+            RepositoryBase.SessionClear();
+            return cancel;
+        }
+
+        var cancel = await Cancel((await NewContractRequest((5, 0))).Request.MaintenanceContract);
+        await be.DeleteById(cancel.Id);
+        Assert.Null(await new ContractCancelDAO().GetContractCancelById(cancel.Id));
+
+        var (request, _) = await NewContractRequest((5, 0));
+        await new MaintenanceRequestBE().Persist(request);
+        cancel = await Cancel(request.MaintenanceContract);
+        var error = await Assert.ThrowsAsync<BEException>(() => be.DeleteById(cancel.Id));
+        Assert.Equal((int)BEException.MessageNumber.CanNOTDeleteHaveDependencies, error.HResult);
+    }
 }

@@ -70,7 +70,7 @@ namespace Business.Maintenance
         public async Task<string> DeleteById(Guid contractCancelId)
         {
 
-            // A cancellation that still has any linked request cannot be removed.
+            // A cancellation whose contract has any request cannot be removed.
             if (await _dao.IsContractHasAnyRequest(contractCancelId) > 0) { throw new BEException("", BEException.MessageNumber.CanNOTDeleteHaveDependencies); }
 
             var contractCancel = await _dao.GetContractCancelById(contractCancelId);

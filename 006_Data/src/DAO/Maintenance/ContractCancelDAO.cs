@@ -167,13 +167,19 @@ namespace Data.DAO.Maintenance
             .UniqueResultAsync<ContractCancelVO>();
         }
 
+        /// <summary>How many maintenance requests were made under the cancelled contract.</summary>
         public async Task<int> IsContractHasAnyRequest(Guid contractCancelId)
         {
-            return await Session.QueryOver<ContractCancelVO>()
-                .Where(o => o.Id == contractCancelId)
-                .Select(Projections.Count("ContractCancel.Id"))
-                .ReadOnly()
-                .SingleOrDefaultAsync<int>();
+            return (int)await Session.CreateQuery(
+                @"
+			SELECT COUNT(request.Id)
+			FROM MaintenanceRequestVO as request, ContractCancelVO as contractCancel
+			WHERE contractCancel.Id = :contractCancelId
+			AND request.MaintenanceContract = contractCancel.MaintenanceContract
+			")
+            .SetParameter("contractCancelId", contractCancelId)
+            .SetReadOnly(true)
+            .UniqueResultAsync<long>();
         }
 
         /// <summary>
