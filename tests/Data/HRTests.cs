@@ -159,4 +159,14 @@ public class HRTests
         var items = await dao.GetMultipleDeductionsAndAllowancesById(allowance);
         Assert.Equal(new[] { 50m, 100m }, items.Select(o => o.Amount).OrderBy(o => o));
     }
+
+    [Fact]
+    public void Reading_the_actual_hours_of_a_group_row_keeps_its_scheduled_hours()
+    {
+        var day = new DateTime(2031, 3, 4);
+        var group = new AttendanceEmployeeSummaryVO { IsGroup = true, AttendanceHours = TimeSpan.FromHours(16),
+            ActualLogInDate = day.AddHours(8), ActualLogOutDate = day.AddHours(17) };
+        Assert.Equal(TimeSpan.FromHours(9), group.ActualHours);
+        Assert.Equal(TimeSpan.FromHours(16), group.AttendanceHours);
+    }
 }

@@ -258,41 +258,40 @@ namespace Data.VO.HR.Attendance
             }
         }
         /// <summary>
-        /// Same wrap rule as CalculateAttendanceHours, applied to the actual punches. The result is
-        /// also written into the scheduled-hours field.
+        /// Same wrap rule as CalculateAttendanceHours, applied to the actual punches.
         /// </summary>
         public TimeSpan? CalculateActualHours()
         {
             if (ActualLogOut == null)
             {
-                _attendanceHours = null;
-                return _attendanceHours;
+                _actualHours = null;
+                return _actualHours;
             }
             if (ActualLogIn == null || ActualLogOut == null)
             {
-                _attendanceHours = null;
-                return _attendanceHours;
+                _actualHours = null;
+                return _actualHours;
             }
 
             if (ActualLogOut.Value == TimeSpan.Zero)
             {
-                _attendanceHours = TimeSpan.FromHours(24) - ActualLogIn.Value;
+                _actualHours = TimeSpan.FromHours(24) - ActualLogIn.Value;
             }
             else
             {
                 if (ActualLogOut.Value <= ActualLogIn.Value)
                 {
 
-                    _attendanceHours = TimeSpan.FromHours(24) - ActualLogIn.Value + ActualLogOut.Value;
+                    _actualHours = TimeSpan.FromHours(24) - ActualLogIn.Value + ActualLogOut.Value;
 
                 }
                 else
                 {
-                    _attendanceHours = ActualLogOut.Value - ActualLogIn.Value;
+                    _actualHours = ActualLogOut.Value - ActualLogIn.Value;
                 }
             }
 
-            return _attendanceHours;
+            return _actualHours;
         }
         TimeSpan? _hoursDifference = null;
         /// <summary>
