@@ -215,4 +215,24 @@ public class HRBusinessTests
         (serviceEnd.SubmissionDate, serviceEnd.StatusOnceOffCalculation) = (new DateTime(2031, 2, 10), new OnceOffCalculationSettingVO { MathEquation = "[Days Of The Month] * 2" });
         Assert.Equal(56m, decimal.Round(await be.AmountCalaculate(serviceEnd), 2));
     }
+
+    [Fact]
+    public async Task A_document_sheet_row_whose_type_is_unknown_is_reported_and_the_other_rows_imported()
+    {
+        LogIn(await NewUser());
+        var (employee, _) = await EmployeeWithVacation(new DateTime(2030, 1, 1));
+        var passport = new HRDictionaryVO { Code = Unique("D"), LocalName = Unique("Passport "), EnglishName = Unique("Passport "), EntityKind = HRDictionaryVO.EntityKinds.DocumentType };
+        await new RepositoryBase().PersistAsync(passport);
+        var sheet = new System.Data.DataTable();
+        foreach (var column in new[] { "Document Parent Code", "Document Type Code", "Cost Center Code", "Employee Code", "Customer Code", "Supplier Code",
+            "Local Name", "English Name", "Document Code", "Issue Place", "Issue Date", "Expiry Date", "Note" })
+            sheet.Columns.Add(column);
+        sheet.Rows.Add("", passport.Code, "", employee.Code, "", "", "Passport", "Passport", "P1", "Riyadh", "2030-01-01", "2035-01-01", "");
+        sheet.Rows.Add("", "No such type", "", employee.Code, "", "", "Visa", "Visa", "V1", "Riyadh", "2030-01-01", "2031-01-01", "");
+
+        var message = await new DocumentBE().ImportDocument(sheet, new DocumentVO(), new ExcelRecordMessages());
+        Assert.StartsWith("Success imported 1 documents", message);
+        Assert.Contains("Document Type Code No such type not found in the system", message);
+        Assert.Contains("Error in row 2", message);
+    }
 }

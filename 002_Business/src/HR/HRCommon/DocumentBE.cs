@@ -234,6 +234,7 @@ namespace Business.HR.HRCommon
         {
 
             StringBuilder sb = new StringBuilder();
+            StringBuilder errors = new StringBuilder();
             int counter = 0;
             #region Document Parent
            
@@ -364,11 +365,12 @@ namespace Business.HR.HRCommon
                #endregion
                 #endregion
                 #region Show error message
-                // A row with any lookup error is not saved. The buffer is cleared here so errors
-                // don't carry over to the next row.
+                // A row with any lookup error is not saved. Its errors and row number go to the
+                // result, and the buffer is cleared so they don't carry over to the next row.
                 if (sb.Length > 0)
                 {
-                    sb.AppendLine($"Error in row {counter}");
+                    sb.AppendLine($"Error in row {excelRecordMessages.CurrentRow}");
+                    errors.Append(sb);
                     sb.Clear();
                 }
                 #endregion
@@ -395,7 +397,7 @@ namespace Business.HR.HRCommon
                 #endregion
             }
 
-            return $"Success imported {counter} documents";
+            return $"Success imported {counter} documents" + (errors.Length > 0 ? Environment.NewLine + errors : "");
         }
 
         private async Task<IList<EmployeeVO>> getEmployeeList(DocumentVO document, List<string> objectCodes)
