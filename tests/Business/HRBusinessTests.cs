@@ -229,9 +229,10 @@ public class HRBusinessTests
             sheet.Columns.Add(column);
         sheet.Rows.Add("", passport.Code, "", employee.Code, "", "", "Passport", "Passport", "P1", "Riyadh", "2030-01-01", "2035-01-01", "");
         sheet.Rows.Add("", "No such type", "", employee.Code, "", "", "Visa", "Visa", "V1", "Riyadh", "2030-01-01", "2031-01-01", "");
+        sheet.Rows.Add("", passport.Code, "", employee.Code, "", "", "Passport", "Passport", "P2", "Riyadh", "2030-01-01", "2035-01-01", "");
 
         var message = await new DocumentBE().ImportDocument(sheet, new DocumentVO(), new ExcelRecordMessages());
-        Assert.StartsWith("Success imported 1 documents", message);
+        Assert.StartsWith("Success imported 2 documents", message);
         Assert.Contains("Document Type Code No such type not found in the system", message);
         Assert.Contains("Error in row 2", message);
     }

@@ -389,6 +389,9 @@ namespace Business.HR.HRCommon
                         // The counter counts only rows that reach the save, so the returned total
                         // excludes skipped rows.
                         counter++;
+                    // Each saved row takes the next number, as a new document does; its code
+                    // follows from it on save.
+                    newDocument.Number = await _dao.GetLastNumber();
                     DocumentBE documentBE = new DocumentBE();
                     // Each row is saved on its own. An exception from validation or saving ends
                     // the import, and earlier rows stay saved.
