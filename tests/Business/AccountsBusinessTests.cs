@@ -185,7 +185,7 @@ public class AccountsBusinessTests
     }
 
     [Fact]
-    public async Task A_cash_up_takes_the_cashiers_cash_sales_and_sale_returns_and_posts_its_entry()
+    public async Task A_cash_up_takes_the_cashiers_cash_sales_sale_returns_and_receipts_posts_its_entry_and_lets_them_go_when_deleted()
     {
         var cashier = await NewUser();
         LogIn(cashier);
@@ -193,11 +193,15 @@ public class AccountsBusinessTests
         await StoreBusinessTests.Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
         var sale = await StoreBusinessTests.Save(InvoiceVO.Kinds.Sale, goods, 4, 6, pointOfSale: true);
         var saleReturn = await StoreBusinessTests.Save(InvoiceVO.Kinds.ReturnSale, goods, 1, 6);
+        var receipt = await NewVoucher(VoucherVO.VoucherKinds.Receipt, (goods.Cash, 50), (await NewAccount("Customer"), -50));
+        (receipt.OppositeAccount, receipt.DiscountAccount) = (goods.Cash, await NewAccount("Discount"));
+        await new VoucherBE().PersistVoucher(receipt);
         // The cashier's till account, which the cash sales debited, and shortage account.
         (cashier.CashSale, cashier.CashShortage) = (goods.Cash, await NewAccount("Shortage"));
         await new VoucherPropertiesDAO().PersistAsync(cashier);
         var property = new CashUpPropertyVO { Code = Unique("CU"), LocalName = Unique("Cash-up "), IdNumber = Random.Shared.Next(1000, int.MaxValue),
-            AccountCash = await NewAccount("Drawer"), AccountShortage = await NewAccount("Shortage"), AccountSurplus = await NewAccount("Surplus"), ShowSaleReturn = true };
+            AccountCash = await NewAccount("Drawer"), AccountShortage = await NewAccount("Shortage"), AccountSurplus = await NewAccount("Surplus"), ShowSaleReturn = true,
+            ShowReceiptVouchers = true, AccountReceiptCashBox = await NewAccount("Receipts") };
         await new global::Data.DAO.Accounts.Cashup.CashUpPropertyDAO().PersistAsync(property);
         // The default properties of the cash-up's entry voucher, as the settings define them.
         if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucherCashUp) == null)
@@ -214,16 +218,30 @@ public class AccountsBusinessTests
         await be.CashUpFor(cashUp);
         Assert.Equal(new[] { sale.Id }, cashUp.Invoices.Select(o => o.Id));
         Assert.Equal(new[] { saleReturn.Id }, cashUp.ReturnSaleInvoices.Select(o => o.Id));
+        Assert.Equal(new[] { receipt.Id }, cashUp.Vouchers.Select(o => o.Id));
         Assert.Equal(27.6m, cashUp.CashTotal);
-        cashUp.AmountReceived = 27m;
+        cashUp.AmountReceived = 77m;
         await be.Persist(cashUp, false);
 
         Assert.Equal(0.6m, cashUp.AmountShortage);
         Assert.True(cashUp.Voucher.IsPost);
-        Assert.Equal(27.6m, cashUp.Voucher.VoucherItems.Sum(o => o.LocalDebit));
+        Assert.Equal(77.6m, cashUp.Voucher.VoucherItems.Sum(o => o.LocalDebit));
         Assert.True((await new global::Data.DAO.Store.InvoiceDAO().GetInvoiceById(sale.Id)).IsCashedUp);
         // The return is the cash-up's return, not one of its sales.
         Assert.Equal(new[] { sale.Id }, (await new global::Data.DAO.Store.InvoiceDAO().GetInvoicesBy(cashUp, true)).Select(o => o.Id));
         Assert.Equal(cashUp.Id, (await new global::Data.DAO.Store.InvoiceDAO().GetInvoiceById(saleReturn.Id)).ReturnSaleCashUp.Id);
+        Assert.Equal(cashUp.Id, (await new VoucherDAO().getById(receipt.Id)).VoucherCashUp.Id);
+
+        // Deleted, it lets go of the documents it took in, and its entry goes to the recycle bin.
+        var entryVoucher = (await new global::Data.DAO.Accounts.Cashup.CashUpDAO().GetCashupBy(cashUp.Id)).Voucher.Id;
+        await be.Delete(cashUp);
+        global::Data.DAO.RepositoryBase.SessionClear();
+        Assert.Null(await new global::Data.DAO.Accounts.Cashup.CashUpDAO().GetCashupBy(cashUp.Id));
+        Assert.False((await new global::Data.DAO.Store.InvoiceDAO().GetInvoiceById(sale.Id)).IsCashedUp);
+        Assert.Null((await new global::Data.DAO.Store.InvoiceDAO().GetInvoiceById(saleReturn.Id)).ReturnSaleCashUp);
+        var released = await new VoucherDAO().getById(receipt.Id);
+        Assert.False(released.IsCashedUp);
+        Assert.Null(released.VoucherCashUp);
+        Assert.True((await new VoucherDAO().getById(entryVoucher)).IsDeleted);
     }
 }

@@ -638,13 +638,15 @@ namespace Business.Accounts.Cashup
             // Reloads the cash-up, so the argument is needed only for its id.
             cashUp = await daoCashup.GetCashupBy(cashUp.Id);
             bool isMerge = false;
-            // Vouchers are released only when a balancing voucher exists.
-            if (cashUp.Voucher != null)
+            cashUp.Vouchers = await new VoucherDAO().GetVouchersBy(cashUp);
+            if (cashUp.Vouchers != null)
             {
                 foreach (VoucherVO voucher in cashUp.Vouchers)
                 {
                     voucher.VoucherCashUp = null;
                     voucher.IsCashedUp = false;
+                    await daoCashup.UpdateAsync(voucher, "VoucherCashUp", voucher.VoucherCashUp);
+                    await daoCashup.UpdateAsync(voucher, "IsCashedUp", voucher.IsCashedUp);
                 }
                 isMerge = true;
             }
@@ -698,6 +700,14 @@ namespace Business.Accounts.Cashup
                     await manufacturingInvoiceBE.Delete(manufacturingInvoice);
                     cashUp.ManufacturingInvoice = null;
                 }
+            }
+
+            // The entry voucher goes to the recycle bin (its posting undone) and lets go of the
+            // cash-up, whose row it would otherwise keep from being deleted.
+            if (cashUp.Voucher != null)
+            {
+                await new VoucherBE().RemoveToRecycle(cashUp.Voucher);
+                await daoCashup.UpdateAsync(cashUp.Voucher, "CashUp", null);
             }
 
             msg = await daoCashup.DeleteAsync(cashUp); //Eq Delete

@@ -1429,6 +1429,12 @@ namespace Data.DAO.Accounts
 			return vouchers;
 		}
 
+		/// <summary>The vouchers a cash-up took in.</summary>
+		public async Task<IList<VoucherVO>> GetVouchersBy(Data.VO.Accounts.Cashup.CashUpVO cashUp) =>
+			await Session.CreateQuery("FROM VoucherVO as voucher WHERE voucher.VoucherCashUp.Id = :cashUp ORDER BY voucher.Number")
+				.SetParameter("cashUp", cashUp.Id)
+				.ListAsync<VoucherVO>();
+
 
 
 
