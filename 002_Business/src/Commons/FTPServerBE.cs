@@ -52,8 +52,10 @@ namespace Business.Commons
 
                     // Upload the File to the FTP server
 
+                    // Without overwrite, OnFileExist names another path; with no callback the
+                    // existing file is kept and the upload stops with a message.
                     while (ftpClient.FileExists(remotePath) && !isReportOverwrite)
-                        remotePath = OnFileExist();
+                        remotePath = OnFileExist?.Invoke() ?? throw new Exception($"File '{remotePath}' already exists on the FTP server.");
 
                     // FtpRemoteExists.AddToEnd appends to an existing remote file, but the loop
                     // above has already moved to a free name, so append only applies if a file
