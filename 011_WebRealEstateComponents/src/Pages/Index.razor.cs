@@ -31,6 +31,7 @@ public class Index: WebCommon.Base.PageBase
         private DxAccordion accordion;
         private IEnumerable<FinancialProductInfo> _items;
         private bool ShowModal;
+        private SelectionModal<AccountVO> SelectionModal;
 
         [Inject]
         ProtectedSessionStorage sessionStorage { get; set; }
@@ -130,7 +131,7 @@ public class Index: WebCommon.Base.PageBase
     });
 
         #region Selection demo
-        private IReadOnlyList<Product> SelectedData = new List<Product>();
+        private IList<AccountVO> SelectedData = new List<AccountVO>();
         private List<Product> Products = new List<Product>();
         #endregion
         #endregion
@@ -401,7 +402,7 @@ public class Index: WebCommon.Base.PageBase
                 {
                     builder.OpenElement(145, "li");
                     builder.AddAttribute(146, CssScope);
-                    builder.AddContent(147, product.ToString());
+                    builder.AddContent(147, product.CodeName);
                     builder.CloseElement();
                 }
                 builder.CloseElement();
@@ -410,11 +411,12 @@ public class Index: WebCommon.Base.PageBase
             builder.AddMarkupContent(148, "\r\n\r\n");
 
             builder.OpenComponent<SelectionModal<AccountVO>>(149);
-            builder.AddComponentParameter(150, "IsVisible", ShowModal);
-            builder.AddComponentParameter(151, "TItem", "Product");
+            builder.AddComponentParameter(150, "IsVisibleChanged", EventCallback.Factory.Create<bool>(this, visible => ShowModal = visible));
+            builder.AddComponentParameter(151, "OnMultipleSelection", EventCallback.Factory.Create<IList<AccountVO>>(this, OnSelectionConfirmed));
             builder.AddComponentParameter(152, "SearchKind", SearchKinds.Accounts);
             builder.AddComponentParameter(153, "Title", "Select Products");
             builder.AddComponentParameter(154, "IsMultiSelect", true);
+            builder.AddComponentReferenceCapture(155, value => SelectionModal = (SelectionModal<AccountVO>)value);
             builder.CloseComponent();
         }
         #endregion
@@ -455,14 +457,15 @@ public class Index: WebCommon.Base.PageBase
         #region Selection events
         private void OpenSelection()
         {
-            // The button's EventCallback re-renders this page after the handler, and that render
-            // passes IsVisible true to the modal.
+            // The modal shows itself; it reports its closing through IsVisibleChanged.
             ShowModal = true;
+            SelectionModal.OpenSelection();
         }
 
-        private void OnSelectionConfirmed(IReadOnlyList<Product> selectedItems)
+        private void OnSelectionConfirmed(IList<AccountVO> selectedItems)
         {
-            // The list passed in is kept as given, not copied.
+            // The list passed in is kept as given, not copied. A cancelled selection comes as an
+            // empty list, which empties the list under the button.
             SelectedData = selectedItems;
             // Queues a re-render so the list under the button shows the new selection.
             this.StateHasChanged();

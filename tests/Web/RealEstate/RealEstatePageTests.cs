@@ -32,6 +32,9 @@ public class RealEstatePageTests : WebPageTests
     public RealEstatePageTests()
     {
         ctx.Services.AddLogging();
+        // The browser's session storage the welcome page injects, which the program's interactive components register.
+        ctx.Services.AddDataProtection();
+        ctx.Services.AddScoped<Microsoft.AspNetCore.Components.Server.ProtectedBrowserStorage.ProtectedSessionStorage>();
     }
 
     /// <summary>Once the manager is signed in: the shared dialogs, settled.</summary>
@@ -448,5 +451,23 @@ public class RealEstatePageTests : WebPageTests
     {
         Assert.Contains("Find Your Perfect Rental Home", ctx.Render<Home2>().Markup);
         Assert.Contains("Find Your Perfect Rental Home", ctx.Render<Home3>().Markup);
+    }
+
+    [Fact]
+    public async Task Accounts_picked_in_the_welcome_pages_selection_are_listed_and_the_selection_opens_again()
+    {
+        await SignIn();
+        var page = ctx.Render<WebRealEstate.Components.Pages.Index>();
+        var search = "input[placeholder='" + Resources.EnterSearchTextAndPressButton + "']";
+
+        foreach (var account in new[] { await NewAccount("Picked"), await NewAccount("Picked") })
+        {
+            Click(page, "Open Selection");
+            page.WaitForAssertion(() => page.Find(search).Input(account.Name), Wait);
+            page.WaitForAssertion(() => page.FindAll("td").First(td => td.TextContent == account.Name).Click(), Wait);
+            Click(page, Resources.SelectTitle);
+            page.WaitForAssertion(() => Assert.Equal(account.CodeName, Assert.Single(page.FindAll("h5 + ul > li")).TextContent), Wait);
+            Assert.Empty(page.FindAll(search));
+        }
     }
 }
