@@ -247,7 +247,7 @@ public class WebCommonTests : WebPageTests
     }
 
     [Fact]
-    public async Task A_document_found_in_its_folder_on_the_list_is_saved_on_its_page()
+    public async Task A_document_found_in_its_folder_on_the_list_is_saved_on_its_page_and_new_adds_one_to_that_folder()
     {
         await Visit();
         await LogIn();
@@ -266,6 +266,10 @@ public class WebCommonTests : WebPageTests
         var list = Open<WebCommon.Components.Pages.Commons.Documents.PageDocumentList>(l => Assert.Contains(folder.LocalName, l.Markup));
         await Press(list, () => list.FindAll("span").FirstOrDefault(s => s.TextContent.Trim() == folder.LocalName));
         list.WaitForAssertion(() => Assert.Contains(document.LocalName, list.Markup));
+        // New opens a new document in the chosen folder.
+        await Click(list, "New");
+        Open<WebCommon.Components.Pages.Commons.Documents.PageDocument>(p => Assert.Equal(folder.Name, Field(p, "Parent").GetAttribute("value")),
+            p => p.Add(d => d.Id, "New"));
 
         var page = Open<WebCommon.Components.Pages.Commons.Documents.PageDocument>(p => Assert.Equal(document.LocalName, Field(p, "Local name").GetAttribute("value")),
             p => p.Add(d => d.Id, document.Id.ToString()));

@@ -42,6 +42,10 @@ namespace WebCommon.Components.Pages.Commons.Documents
         [SupplyParameterFromQuery]
         public string? KindId { get; set; }
 
+        /// <summary>The folder a new document is placed in (the one chosen on the list).</summary>
+        [SupplyParameterFromQuery]
+        public string? ParentId { get; set; }
+
         /// <summary>
         /// Starts as an empty object so rendering works before beginEdit replaces it.
         /// </summary>
@@ -134,8 +138,11 @@ namespace WebCommon.Components.Pages.Commons.Documents
                     // built from _employee, _documentParent and _customerSupplier.
                     await InitializeFromQueryParameters();
 
-                    // The parent-document argument comes from _documentParent, which nothing on
-                    // this page sets, so a new document starts without a parent.
+                    // The parent-document argument is the folder the ParentId query value names;
+                    // without one (or with the empty id of "All") a new document starts without a
+                    // parent.
+                    if (Guid.TryParse(ParentId, out var parentId) && parentId != Guid.Empty)
+                        _documentParent = await Fdm.GetEmployeeDocumentBy(parentId);
                     Document = await Fdm.GetNewDocument(_employee, _documentParent, default, null, _customerSupplier);
                 }
 

@@ -215,7 +215,7 @@ public partial class PageDocumentList : PageBase
     {
         var parentId = SelectedTreeDocument?.Id ?? Guid.Empty;
 
-        NavigateToNew(PageRoutes.Document);
+        NavigateToNewWithQuery(PageRoutes.Document, new Dictionary<string, string> { ["ParentId"] = parentId.ToString() });
     }
 
     private async Task EditMainDocument()
@@ -267,7 +267,7 @@ public partial class PageDocumentList : PageBase
 
             var parentId = SelectedTreeDocument.Id;
 
-            NavigateToNew(PageRoutes.Document);
+            NavigateToNewWithQuery(PageRoutes.Document, new Dictionary<string, string> { ["ParentId"] = parentId.ToString() });
         }
         catch (Exception e)
         {
