@@ -2,10 +2,14 @@ using Data;
 using Data.DAO;
 using Data.DAO.Accounts;
 using Data.DAO.BankReconciliation;
+using Data.DAO.Commons;
 using Data.DAO.FixedAsset;
+using Data.DAO.RealEstate;
 using Data.VO.Accounts;
 using Data.VO.BankReconciliation;
+using Data.VO.Commons;
 using Data.VO.FixedAsset;
+using Data.VO.RealEstate;
 using System.Collections;
 
 namespace Tests.Data;
@@ -227,5 +231,36 @@ public class AccountsTests
         var rows = (await Report(AssetStatuses.ExcludeIsSold)).Cast<object[]>().Where(r => (string)r[5] == asset.Code).ToList();
         Assert.Equal(new[] { 1100m, 1000m }, rows.Select(r => (decimal)r[3]).Order().Reverse());
         Assert.DoesNotContain((await Report(AssetStatuses.IsSold)).Cast<object[]>(), r => (string)r[5] == asset.Code);
+    }
+
+    [Fact]
+    public async Task Asking_for_the_next_number_leaves_the_highest_record_as_it_was_when_the_session_saves_later()
+    {
+        TestDatabase.Connect();
+        // The record is made the highest of its table, the next number is asked for, and a new record is saved (which flushes the session).
+        async Task Check<T>(T highest, T added, Func<Task<string>> next) where T : AppBaseEntity
+        {
+            var max = await RepositoryBase.Session.CreateQuery($"SELECT MAX(e.Number) FROM {typeof(T).Name} e").UniqueResultAsync<int?>() ?? 0;
+            ((dynamic)highest).Number = max + 1;
+            await new RepositoryBase().PersistAsync(highest);
+            RepositoryBase.SessionClear();
+            Assert.Equal((max + 2).ToString(), await next());
+            ((dynamic)added).Number = max + 2;
+            await new RepositoryBase().PersistAsync(added);
+            RepositoryBase.SessionClear();
+            Assert.Equal(max + 1, ((dynamic)await RepositoryBase.Session.GetAsync<T>(highest.Id)).Number);
+        }
+        CurrencyVO Currency() => new() { Code = Guid.NewGuid().ToString("N")[..8], LocalName = "Currency", Type = CurrencyVO.Types.Other, Price = 1 };
+        await Check(Currency(), Currency(), () => new CurrencyDAO().GetLastCode());
+        await Check(Currency(), Currency(), async () => (await new CurrencyDAO().getLastNumber()).ToString());
+        CustomerSupplierVO Supplier() => new() { Code = Guid.NewGuid().ToString("N")[..8], LocalName = "Supplier", Kind = CustomerSupplierVO.Kinds.Supplier };
+        await Check(Supplier(), Supplier(), () => new CustomerSupplierDAO().GetLastCode(CustomerSupplierVO.Kinds.Supplier));
+        VoucherPropertiesVO Property() => new() { VoucherKind = VoucherVO.VoucherKinds.EntryVoucher, IdNumber = random.Next(1000, int.MaxValue), LocalName = "Entry" };
+        await Check(Property(), Property(), async () => (await new VoucherPropertiesDAO().getLastNumber()).ToString());
+        TemplateVO Template() => new() { Code = Guid.NewGuid().ToString("N")[..8], LocalName = "Template" };
+        await Check(Template(), Template(), () => new TemplateDAO().GetNewCode());
+        RealEstateTemplateVO RealEstateTemplate() => new() { Code = Guid.NewGuid().ToString("N")[..8], LocalName = "Template" };
+        await Check(RealEstateTemplate(), RealEstateTemplate(), () => new RealEstateTemplateDAO().GetNewCode());
+        await Check(RealEstateTemplate(), RealEstateTemplate(), async () => (await new RealEstateTemplateDAO().GetLastNumber()).ToString());
     }
 }

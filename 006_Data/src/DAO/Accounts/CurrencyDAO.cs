@@ -102,10 +102,8 @@ namespace Data.DAO.Accounts
             // An empty table starts numbering at "1".
             if (query == null)
                 return "1";
-            // This increments Number on the entity the session loaded and is tracking, so a later
-            // flush writes the new value back. For example, a highest Number of 7 returns "8" and
-            // leaves the entity at 8.
-            var Result = (++query.Number).ToString();
+            // For example, a highest Number of 7 returns "8".
+            var Result = (query.Number + 1).ToString();
             return Result;
         }
 
@@ -162,10 +160,7 @@ namespace Data.DAO.Accounts
             if (query == null)
                 return 1;
 
-            // This mutates the tracked entity the same way GetLastCode does, so a flush persists
-            // the incremented Number.
             var Result = query.Number + 1;
-            query.Number = Result;
             return Result;
         }
 

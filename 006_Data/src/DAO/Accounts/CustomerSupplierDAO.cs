@@ -923,7 +923,7 @@ namespace Data.DAO.Accounts
             }
             else
             {
-                return (++customerSuppliers[0].Number).ToString();
+                return (customerSuppliers[0].Number + 1).ToString();
             }
         }
 

@@ -98,15 +98,11 @@ namespace Data.DAO.Accounts
 
             if (voucher == null)
                 return 1;
-            // This changes the loaded entity itself, so a later flush of this session could write
-            // the incremented Number back to that row.
-            voucher.Number += 1;
-            return voucher.Number;
+            return voucher.Number + 1;
         }
 
         /// <summary>
-        /// Same rule as getLastNumber but over IdNumber, with the same side effect on the loaded
-        /// entity.
+        /// Same rule as getLastNumber but over IdNumber.
         /// </summary>
         public async Task<int> getLastIdNumber()
         {

@@ -60,8 +60,7 @@ namespace Data.DAO.Commons
 		}
 
 		/// <summary>
-		/// Returns the next template number as text. This changes Number on the loaded, tracked
-		/// entity, so a later flush may save that change.
+		/// Returns the next template number as text.
 		/// </summary>
 		public async Task<string> GetNewCode()
 		{
@@ -75,7 +74,7 @@ namespace Data.DAO.Commons
                 return "1";
             }
             TemplateVO templateVO = newTemplate;
-            return (templateVO.Number += 1)+"";
+            return (templateVO.Number + 1)+"";
 		}
 
         public async Task<TemplateVO> GetById(Guid id)

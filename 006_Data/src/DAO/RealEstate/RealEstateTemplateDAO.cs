@@ -40,10 +40,7 @@ public class RealEstateTemplateDAO : RepositoryBase
 			return "1";
 		}
 
-		// This changes the loaded entity, so a later session flush may write the incremented
-		// Number back to that row.
-		lastRecord.Number = lastRecord.Number + 1;
-		return lastRecord.Number.ToString();
+		return (lastRecord.Number + 1).ToString();
 	}
 	public async Task<RealEstateTemplateVO> GetById(Guid id)
 	{
@@ -56,8 +53,7 @@ public class RealEstateTemplateDAO : RepositoryBase
     }
 
 	/// <summary>
-	/// Despite the name, this returns the next number (highest plus one), or 1 when empty, and has
-	/// the same side effect on the loaded entity.
+	/// Despite the name, this returns the next number (highest plus one), or 1 when empty.
 	/// </summary>
 	public async Task<int> GetLastNumber()
 	{
@@ -71,8 +67,7 @@ public class RealEstateTemplateDAO : RepositoryBase
 		{
 			return 1;
 		}
-		lastRecord.Number = lastRecord.Number + 1;
-		return  lastRecord.Number;
+		return  lastRecord.Number + 1;
 	}
 
     public async Task<IList<RealEstateTemplateVO>> GetBy(string code,RealEstateTemplateVO.Kinds kind)

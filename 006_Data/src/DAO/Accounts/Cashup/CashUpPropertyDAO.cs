@@ -10,8 +10,7 @@ namespace Data.DAO.Accounts.Cashup
     public class CashUpPropertyDAO : RepositoryBase
     {
         /// <summary>
-        /// Returns 1 when there are no properties, else the highest IdNumber plus one. The
-        /// increment also changes the loaded entity's IdNumber.
+        /// Returns 1 when there are no properties, else the highest IdNumber plus one.
         /// </summary>
         public async System.Threading.Tasks.Task<int> getLastIdNumber()
         {
