@@ -263,4 +263,21 @@ public class AccountsTests
         await Check(RealEstateTemplate(), RealEstateTemplate(), () => new RealEstateTemplateDAO().GetNewCode());
         await Check(RealEstateTemplate(), RealEstateTemplate(), async () => (await new RealEstateTemplateDAO().GetLastNumber()).ToString());
     }
+
+    [Fact]
+    public async Task The_voucher_screen_lists_take_the_default_property_of_the_kind_when_no_property_is_given()
+    {
+        TestDatabase.Connect();
+        var properties = new VoucherPropertiesDAO();
+        var kind = VoucherVO.VoucherKinds.TeacherGroupMonthly;
+        if (await properties.GetVoucherPropertyDefault(kind) == null)
+        {
+            var entry = await NewVoucherProperty();
+            (entry.VoucherKind, entry.IsDefault) = (kind, 1);
+            await properties.PersistAsync(entry);
+        }
+        var lists = await new VoucherDAO().GetObjectsList(null, kind, CostCenterVO.ObjectKinds.CostCenter);
+        Assert.Equal(4, lists.Count);
+        Assert.Equal((await properties.GetVoucherPropertyDefault(kind)).Id, ((IList)lists[2]).Cast<VoucherPropertiesVO>().Last().Id);
+    }
 }

@@ -522,7 +522,7 @@ namespace Data.DAO.Accounts
 
 
 			//ایتم ها
-			NHibernate.IQuery queryGetCostCenters = await CommonDAO.GetCostCenters(voucherProperty.CostCenterKind, false,
+			NHibernate.IQuery queryGetCostCenters = await CommonDAO.GetCostCenters(voucherProperty?.CostCenterKind ?? VoucherPropertiesVO.CostCenterKinds.CostCenter, false,
 				InvoiceVO.Kinds.Purchase, false, false);
 			mq.Add(queryGetCostCenters);
 
