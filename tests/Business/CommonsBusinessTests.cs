@@ -118,4 +118,16 @@ public class CommonsBusinessTests
         var error = await Assert.ThrowsAsync<BEException>(() => new NationalityBE().Persist(new NationalityVO { Code = Unique("N"), LocalName = name }));
         Assert.Equal("this Name is exist, please type another one", error.DetailMessage);
     }
+
+    [Fact]
+    public async Task A_report_of_a_form_is_found_for_any_mode_when_no_mode_is_given()
+    {
+        LogIn(await NewUser());
+        var report = new ReportVO { LocalName = Unique("Report "), FormID = Unique("Form"), Mode = "Sale", ReportPath = "A.repx" };
+        await new MessageDAO().PersistAsync(report);
+
+        Assert.Equal(report.Id, (await new ReportDAO().GetReportBy(report.FormID, null)).Id);
+        Assert.Equal(report.Id, (await new ReportDAO().GetReportBy(report.FormID, "Sale")).Id);
+        Assert.Null(await new ReportDAO().GetReportBy(report.FormID, "Purchase"));
+    }
 }

@@ -64,8 +64,7 @@ namespace Data.DAO.Commons
             // Runs on its own stateless session, so the result is not tracked by the main session.
             await using var scope = await StatelessSessionScope.CreateStatelessSessionScopeAsync();
 			// One fixed query: the 1=:allReports and 1=:noPropertyId flags switch the filters off
-			// instead of changing the text. A null mode gives 0 for allReports, so it matches only
-			// reports whose Mode equals the bound null value.
+			// instead of changing the text. An empty or null mode matches every mode, as in GetReportsBy.
 			return await scope.Session.CreateQuery(@"
 			FROM ReportVO as report
 			WHERE report.FormID = :formID
@@ -74,7 +73,7 @@ namespace Data.DAO.Commons
 			")
 			.SetParameter("formID", formID)
             .SetParameter("mode", mode)
-            .SetParameter("allReports", mode == "" ? 1 : 0)
+            .SetParameter("allReports", string.IsNullOrEmpty(mode) ? 1 : 0)
 			.SetParameter("propertyId", propertyId != null ? propertyId : Guid.Empty)
 			.SetParameter("noPropertyId",  propertyId == null ? 1 : 0)
 			.SetMaxResults(1)
