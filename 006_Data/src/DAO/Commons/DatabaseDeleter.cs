@@ -332,6 +332,16 @@ namespace Data.DAO.Commons
                         session.Query<VO.Store.StockTransfer.StockTransferVO>().Delete();
                     }),
 
+                    ("Delete account allocation items", () =>
+                    {
+                        session.Query<VO.Accounts.Allocation.AccountAllocationItemVO>().Delete();
+                    }),
+
+                    ("Delete account allocations", () =>
+                    {
+                        session.Query<VO.Accounts.Allocation.AccountAllocationVO>().Delete();
+                    }),
+
                     ("Delete vouchers", () =>
                     {
                         session.Query<VO.Accounts.VoucherVO>().Delete();
@@ -430,14 +440,6 @@ namespace Data.DAO.Commons
                     ("Delete documents", () =>
                     {
                         session.Query<VO.HR.HRCommon.DocumentVO>().Delete();
-                    })
-                    , ("Delete account allocations", () =>
-                    {
-                        session.Query<VO.Accounts.Allocation.AccountAllocationVO>().Delete();
-                    })
-                    , ("Delete account allocation items", () =>
-                    {
-                        session.Query<VO.Accounts.Allocation.AccountAllocationItemVO>().Delete();
                     })
                 };
 
