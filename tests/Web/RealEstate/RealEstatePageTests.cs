@@ -463,6 +463,8 @@ public class RealEstatePageTests : WebPageTests
         foreach (var account in new[] { await NewAccount("Picked"), await NewAccount("Picked") })
         {
             Click(page, "Open Selection");
+            // The search the modal runs on opening ends before the typed one starts, so it can't overwrite its rows.
+            page.WaitForAssertion(() => Assert.False(page.FindAll("button").First(b => b.TextContent.Trim() == Resources.Search).HasAttribute("disabled")), Wait);
             page.WaitForAssertion(() => page.Find(search).Input(account.Name), Wait);
             page.WaitForAssertion(() => page.FindAll("td").First(td => td.TextContent == account.Name).Click(), Wait);
             Click(page, Resources.SelectTitle);
