@@ -195,7 +195,7 @@ namespace DTO.Management.Accounts
             var saveMsg = await _be.PersistVoucher(voucher);
             // The lines kept from the loaded voucher hold account proxies that the save leaves
             // without a session, so the saved voucher is read again before it is mapped.
-            voucher = await new VoucherBE().GetVoucherByCode(voucher.Code, req.VoucherKind, voucherProperties);
+            voucher = await _be.GetVoucherByCode(voucher.Code, req.VoucherKind, voucherProperties);
             var propertyVM = mapper.Map<VoucherDTO>(voucher);
 
             return new ResponseDTO { Message = saveMsg, Model = propertyVM };
