@@ -40,17 +40,20 @@ public abstract class WebPageTests : IDisposable
         BunitContext.DefaultWaitTimeout = TimeSpan.FromSeconds(10);
     }
 
-    /// <summary>The visitor's requests: none ends, so the database session the program opens for each is closed here.</summary>
-    readonly List<HttpContext> requests = new();
+    /// <summary>The visitors' requests: none ends, so the database session the program opens for each is closed
+    /// when a test ends. A page load still running then would fall back to the shared session that the next test
+    /// uses: the request is left without one, so that load opens another, which a later test's end closes.</summary>
+    static readonly List<HttpContext> requests = new();
 
     public virtual void Dispose()
     {
         ctx.Dispose();
         foreach (var http in requests)
         {
-            // A page load still running when the test ends keeps the connection busy, and the session can't close it.
+            // A page load still running keeps the connection busy, and the session can't close it.
             try { http.Features.Get<NHibernate.ISession>()?.Dispose(); }
             catch (NHibernate.ADOException) { }
+            finally { http.Features.Set<NHibernate.ISession>(null); }
         }
     }
 
