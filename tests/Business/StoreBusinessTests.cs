@@ -112,6 +112,9 @@ public class StoreBusinessTests
         }
 
         Assert.Equal((goods.Item.Id, 12.50m), (purchase.InvoiceItems[0].Item.Id, purchase.InvoiceItems[0].ItemPrice));
+        // An inventory line made from the same barcode keeps that price too.
+        var line = await new InventoryBE().CreateInventoryItemBy(null, goods.Item, InventoryVO.Kinds.GRN, goods.Store, 1, 0, null, "2001234012505");
+        Assert.Equal(12.50m, line.ItemPrice);
     }
 
     [Fact]

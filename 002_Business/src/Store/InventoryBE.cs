@@ -69,9 +69,8 @@ namespace Business.Store
                 {
                 }
             }
-            // Price is derived above but never stored on the line. Only quantity, store and unit
-            // are assigned.
             inventoryItem.Quantity = quantity;
+            inventoryItem.ItemPrice = price;
             inventoryItem.Store = store;
             // When no secondary unit is given, the item's main unit is loaded.
             inventoryItem.Unit = secondaryUnit ?? await new ItemUnitDAO().GetMainUnit(item);
