@@ -295,11 +295,13 @@ public class StoreBusinessTests
             "ItemExpiryDateIn", "PercentageTax", "TaxAmount", "Discount", "RowNote", "Reference" })
             sheet.Columns.Add(column);
         sheet.Rows.Add("", goods.Store.Code, "", goods.Item.Code, goods.Tax.Code, "", "1", "2", "5", "", "15", "1.5", "", "", "");
+        // A row whose tax amount cell is left empty.
+        sheet.Rows.Add("", goods.Store.Code, "", goods.Item.Code, goods.Tax.Code, "", "1", "3", "5", "", "15", "", "", "", "");
         var form = new global::Data.CommonMethods.ExcelRecordMessages();
 
         var message = await new InvoiceBE().ImportFullInvoice(sheet, await NewInvoice(InvoiceVO.Kinds.Sale, goods), form);
-        Assert.Equal("Invoice item list with 1 items has been added to the form.", message);
-        Assert.Equal((goods.Item.Id, 2m), ((IList<InvoiceItemVO>)form.List).Select(o => (o.Item.Id, o.Quantity)).Single());
+        Assert.Equal("Invoice item list with 2 items has been added to the form.", message);
+        Assert.Equal(new[] { (goods.Item.Id, 2m), (goods.Item.Id, 3m) }, ((IList<InvoiceItemVO>)form.List).Select(o => (o.Item.Id, o.Quantity)));
     }
 
     [Fact]

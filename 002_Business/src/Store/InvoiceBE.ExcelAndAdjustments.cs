@@ -136,8 +136,10 @@ namespace Business.Store
                                 invoiceItem.ItemExpiryDateIn = new ItemExpiryDateInVO();
                                 invoiceItem.ItemExpiryDateIn.ExpiryDate = Convert.ToDateTime(dr["ItemExpiryDateIn"]);
                             }
-                            invoiceItem.PercentageTax = Convert.ToDecimal(dr["PercentageTax"]);
-                            invoiceItem.TaxAmount = Convert.ToDecimal(dr["TaxAmount"]);
+                            if (!string.IsNullOrEmpty(Convert.ToString(dr["PercentageTax"])))
+                                invoiceItem.PercentageTax = Convert.ToDecimal(dr["PercentageTax"]);
+                            if (!string.IsNullOrEmpty(Convert.ToString(dr["TaxAmount"])))
+                                invoiceItem.TaxAmount = Convert.ToDecimal(dr["TaxAmount"]);
                             invoiceItem.Discount = Convert.ToString(dr["Discount"]);
                             if (!string.IsNullOrEmpty(invoiceItem.Discount))
                             {
