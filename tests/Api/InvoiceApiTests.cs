@@ -90,6 +90,11 @@ public class InvoiceApiTests
         // The row edited, and each of the two new rows (no Id yet) saved once.
         (status, body) = await Post("Invoice/Sale/Get", new { Code = code, PropertyCode = property });
         Assert.Equal(new[] { 1m, 2m, 3m }, body.GetProperty("invoiceItems").EnumerateArray().Select(r => r.GetProperty("quantity").GetDecimal()).Order());
+        // An edit of a code no sale has is reported as not found.
+        var unknown = Unique("INV");
+        (status, body) = await Post("Invoice/Sale/Edit", new { Code = unknown, InvoiceDate = DateTime.Today, InvoicePropertyCode = property, InvoiceItemList = new[] { new { ItemCode = item, Quantity = 1m, ItemPrice = 10m } } });
+        Assert.Equal(500, status);
+        Assert.Contains(unknown, body.GetProperty("reason").GetString());
 
         foreach (var route in new[] { "Invoice/Search", "Invoice/Sale/List" })
         {

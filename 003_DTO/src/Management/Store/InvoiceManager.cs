@@ -168,6 +168,7 @@ namespace DTO.Management.Store
             // The invoice is reloaded by code and kind, then overwritten field by field from the
             // request before persisting.
             Invoice = await _be.GetInvoiceByCode(req.Code, req.Kind, property);
+            if (Invoice == null) { throw new BEException(nameof(Properties.Resources.Code) + " : " + req.Code, BEException.MessageNumber.ObjectDoesnotExsit); }
             await ReadApart(Invoice);
 
 
