@@ -410,5 +410,9 @@ public class WebCommonTests : WebPageTests
 
         await WebCommon.Helper.WebInvoiceHelper.InvoiceDiscountAsync(false, new FDM.Store.InvoiceFDM(), rows, 0, false, "", 300, 300, false, discount);
         Assert.Equal(new[] { 0m, 10m, 20m }, rows.Select(r => r.DiscountedMoney));
+
+        // With no category, 10 % of the gross of 300 (345 with tax) is shared by each row's gross.
+        await WebCommon.Helper.WebInvoiceHelper.InvoiceDiscountAsync(false, new FDM.Store.InvoiceFDM(), rows, 0, false, "10%", 300, 345);
+        Assert.Equal(new[] { 0m, 10m, 20m }, rows.Select(r => r.DiscountedMoney));
     }
 }

@@ -655,7 +655,7 @@ public class WebInvoiceHelper
             else
             {
                 isStillCalculating = true;
-                itemDiscount = totalDiscount * filteredItems[rowHandleIndex].TotalCost;
+                itemDiscount = totalDiscount * filteredItems[rowHandleIndex].TotalGross / totalGross;
                 filteredItems[rowHandleIndex].Discount = Math.Round(itemDiscount, AppFraction).ToString();
                 filteredItems[rowHandleIndex].DiscountedMoney = Math.Round(itemDiscount, AppFraction);
                 rowHandleIndex++;
