@@ -9,6 +9,7 @@ using Data.CommonMethods;
 using Data.DAO;
 using Data.DAO.HR;
 using Data.DAO.HR.Attendance;
+using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.HR;
 using Data.VO.HR.Attendance;
@@ -230,9 +231,14 @@ public class HRBusinessTests
         sheet.Rows.Add("", passport.Code, "", employee.Code, "", "", "Passport", "Passport", "P1", "Riyadh", "2030-01-01", "2035-01-01", "");
         sheet.Rows.Add("", "No such type", "", employee.Code, "", "", "Visa", "Visa", "V1", "Riyadh", "2030-01-01", "2031-01-01", "");
         sheet.Rows.Add("", passport.Code, "", employee.Code, "", "", "Passport", "Passport", "P2", "Riyadh", "2030-01-01", "2035-01-01", "");
+        // A row of a supplier's document, with no employee code, on the same sheet.
+        var supplier = new CustomerSupplierVO { Code = Unique("SU"), LocalName = Unique("Supplier "), Kind = CustomerSupplierVO.Kinds.Supplier };
+        await new RepositoryBase().PersistAsync(supplier);
+        sheet.Rows.Add("", passport.Code, "", "", "", supplier.Code, "Licence", "Licence", "L1", "Riyadh", "2030-01-01", "2035-01-01", "");
 
-        var message = await new DocumentBE().ImportDocument(sheet, new DocumentVO(), new ExcelRecordMessages());
-        Assert.StartsWith("Success imported 2 documents", message);
+        var be = new DocumentBE();
+        var message = await be.ImportDocument(sheet, new DocumentVO(), new ExcelRecordMessages());
+        Assert.StartsWith("Success imported 3 documents", message);
         Assert.Contains("Document Type Code No such type not found in the system", message);
         Assert.Contains("Error in row 2", message);
     }

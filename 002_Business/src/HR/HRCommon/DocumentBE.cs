@@ -331,10 +331,9 @@ namespace Business.HR.HRCommon
                 }
                 #endregion
                 #region Is null in Employees 
-                // Only one owner is set per row. Employees take precedence, then suppliers, then
-                // customers, decided by which lookup returned anything at all, not by which cell
-                // the row fills.
-                if (employees.Count > 0)
+                // Only one owner is set per row, decided by which code cell the row fills.
+                // Employees take precedence, then suppliers, then customers.
+                if (!string.IsNullOrEmpty(Convert.ToString(row["Employee Code"])))
                 {
                     string employeeCode = Convert.ToString(row["Employee Code"]);
                     newDocument.Employee = employees.Where(o => o.Code == Convert.ToString(row["Employee Code"])).FirstOrDefault();
@@ -345,7 +344,7 @@ namespace Business.HR.HRCommon
                 }
                 #endregion
                 #region Is null In Supplier 
-                else if (supplierList.Count > 0)
+                else if (!string.IsNullOrEmpty(Convert.ToString(row["Supplier Code"])))
                     {
                         newDocument.CustomerSupplier = supplierList.Where(o => o.Code == Convert.ToString(row["Supplier Code"])).FirstOrDefault();
                         if (newDocument.CustomerSupplier == null)
@@ -354,7 +353,7 @@ namespace Business.HR.HRCommon
                         }
                     }
                 #region Is null In Customer
-                else if (customerList.Count > 0)
+                else if (!string.IsNullOrEmpty(Convert.ToString(row["Customer Code"])))
                     {
                         newDocument.CustomerSupplier = customerList.Where(o => o.Code == Convert.ToString(row["Customer Code"])).FirstOrDefault();
                         if (newDocument.CustomerSupplier == null)
