@@ -9,6 +9,7 @@ using Data.CommonMethods;
 using Data.DAO;
 using Data.DAO.HR;
 using Data.DAO.HR.Attendance;
+using Data.DAO.HR.HRCommon;
 using Data.VO.Accounts;
 using Data.VO.Commons;
 using Data.VO.HR;
@@ -241,5 +242,14 @@ public class HRBusinessTests
         Assert.StartsWith("Success imported 3 documents", message);
         Assert.Contains("Document Type Code No such type not found in the system", message);
         Assert.Contains("Error in row 2", message);
+
+        // With the first passport deleted, the second one saved again keeps its code.
+        var passports = await new RepositoryBase().ExecuteWithSessionAsync(s => s.QueryOver<DocumentVO>().Where(d => d.Employee.Id == employee.Id).OrderBy(d => d.Number).Asc.ListAsync());
+        await be.Delete(passports[0]);
+        RepositoryBase.SessionClear();
+        var second = await new DocumentDAO().GetEmployeeDocumentBy(passports[1].Id);
+        await be.Persist(second);
+        RepositoryBase.SessionClear();
+        Assert.Equal(passports[1].Code, (await new DocumentDAO().GetEmployeeDocumentBy(second.Id)).Code);
     }
 }

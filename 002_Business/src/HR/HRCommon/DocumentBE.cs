@@ -197,13 +197,14 @@ namespace Business.HR.HRCommon
             return documents;
         }
         /// <summary>
-        /// Validation runs before the code is refreshed, so the uniqueness check sees the code as
-        /// it was passed in.
+        /// A new document takes the code that follows its number before validation, so the
+        /// uniqueness check sees the code that is stored; a saved document keeps its code.
         /// </summary>
         public async Task<string> Persist(DocumentVO document)
         { 
+            if (document.Id == Guid.Empty)
+                await setDocumentNumber(document);
             await validation(document); 
-            await setDocumentNumber(document);
             
             return await _dao.MergeAsync(document);
         }
