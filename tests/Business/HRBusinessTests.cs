@@ -252,4 +252,27 @@ public class HRBusinessTests
         RepositoryBase.SessionClear();
         Assert.Equal(passports[1].Code, (await new DocumentDAO().GetEmployeeDocumentBy(second.Id)).Code);
     }
+
+    [Fact]
+    public async Task An_employee_request_search_fills_the_grid_with_the_values_of_its_status_drop_downs()
+    {
+        LogIn(await NewUser());
+        var property = new EmployeeRequestPropertyVO { Number = Random.Shared.Next(100_000, int.MaxValue), Code = Unique("RP"), LocalName = Unique("Request "), EnglishName = Unique("Request "), StartCode = Unique("R") + "1" };
+        await new RepositoryBase().PersistAsync(property);
+        var be = new EmployeeRequestBE();
+        var request = await be.GetNewEmployeeRequest(property);
+        (request.LocalName, request.Branch, request.Department, request.Employee) = (Unique("Leave "), null, null, null);
+        // Two status drop-downs: one set, one left without a value.
+        request.JsonData = Newtonsoft.Json.JsonConvert.SerializeObject(new[] {
+            new DynamicControlData { ControlName = "Column1", ControlData = "Approved", DropDownKind = EmployeeRequestPropertyDetailVO.DropDownKinds.Status },
+            new DynamicControlData { ControlName = "Column2", DropDownKind = EmployeeRequestPropertyDetailVO.DropDownKinds.Status } });
+        await be.Persist(request);
+
+        var grid = new System.Data.DataTable();
+        foreach (var column in new[] { "Id", "Code", "Name", "Number", "SpecialNumber", "Description", "Note", "RequestDate", "Status", "EmployeeRequestProperty.Name", "Column1", "Column2" })
+            grid.Columns.Add(column, typeof(object));
+        await be.GetEmployeeRequestBy(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), "", "", 0, 0, "", "", "", null, null, null, null, property, grid);
+        var row = Assert.Single(grid.Rows.Cast<System.Data.DataRow>());
+        Assert.Equal((request.Code, (object)EmployeeRequestVO.Statuses.Approved, (object)DBNull.Value), (row["Code"], row["Column1"], row["Column2"]));
+    }
 }

@@ -103,8 +103,8 @@ namespace Business.HR.HRCommon
                     }
 
                     // Status drop-downs store the enum member as text and are turned back into the
-                    // enum here.
-                    foreach (DynamicControlData item in DynamicControlsData.Where(w => w.DropDownKind == EmployeeRequestPropertyDetailVO.DropDownKinds.Status))
+                    // enum here; one left without a value leaves its cell empty.
+                    foreach (DynamicControlData item in DynamicControlsData.Where(w => w.DropDownKind == EmployeeRequestPropertyDetailVO.DropDownKinds.Status && w.ControlData != null))
                     {
                         empRequest[item.ControlName] = (EmployeeRequestVO.Statuses)Enum.Parse(typeof(EmployeeRequestVO.Statuses), item.ControlData.ToString());
                     }
