@@ -1,3 +1,4 @@
+using Business.HR.Salary;
 using Data.DAO;
 using Data.DAO.HR;
 using Data.DAO.HR.Attendance;
@@ -156,7 +157,9 @@ public class HRTests
             await dao.PersistAsync(onceOff);
         RepositoryBase.SessionClear();
 
-        var items = await dao.GetMultipleDeductionsAndAllowancesById(allowance);
+        // The business call fills the list it is given and returns the entry's header.
+        var items = new List<SalaryOnceOffItemVO>();
+        Assert.Equal(code, (await new SalaryOnceOffBE().GetMultipleDeductionsAndAllowancesById(allowance, items)).MultiEntryCode);
         Assert.Equal(new[] { 50m, 100m }, items.Select(o => o.Amount).OrderBy(o => o));
     }
 

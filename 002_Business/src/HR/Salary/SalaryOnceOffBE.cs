@@ -765,8 +765,10 @@ namespace Business.HR.Salary
 
         public async Task<SalaryOnceOffVO> GetMultipleDeductionsAndAllowancesById(SalaryOnceOffVO salaryOnceOff, IList<SalaryOnceOffItemVO> salaryOnceOffItemsList)
         {
-
-            salaryOnceOffItemsList = await new SalaryOnceOffDAO().GetMultipleDeductionsAndAllowancesById(salaryOnceOff);
+            // The caller's list is filled with the loaded items.
+            salaryOnceOffItemsList.Clear();
+            foreach (var item in await new SalaryOnceOffDAO().GetMultipleDeductionsAndAllowancesById(salaryOnceOff))
+                salaryOnceOffItemsList.Add(item);
             // The returned header is taken from the last item. If there are no items, the header
             // passed in is returned unchanged.
             var multipleEntries = salaryOnceOffItemsList.LastOrDefault();
