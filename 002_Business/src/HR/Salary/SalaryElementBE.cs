@@ -204,8 +204,8 @@ namespace Business.HR.Salary
                 throw new BEException(salaryElement.Code, BEException.MessageNumber.NoEmployee);
             }
 
-            // At most one item may be an Allowance-kind or basic-salary element. This is the same
-            // condition GetNewSalaryElement uses to detect a basic salary.
+            // At most one item may be a basic salary: an element of the basic-salary kind or one
+            // flagged as the basic salary.
             if (salaryElement.SalaryElementItems.Count(o => o.Element.SalaryElementKind== HRDictionaryVO.SalaryElementKinds.BasicSaraly || o.Element.IsBasicSalary==true)>1) {
                 throw new BEException("Basic Salary: " , BEException.MessageNumber.OnlyOneIsDefault); 
             }
