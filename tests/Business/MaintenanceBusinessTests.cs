@@ -127,13 +127,20 @@ public class MaintenanceBusinessTests
     }
 
     [Fact]
-    public async Task A_stage_item_whose_customer_amount_is_above_its_total_is_refused()
+    public async Task A_stage_item_whose_paid_amounts_are_above_or_below_its_total_is_refused()
     {
         LogIn(await NewUser());
-        var (job, _) = await NewJob(120);
+        // Paid by the customer (120, 80), or shared by the customer and the insurance (50 + 30).
+        foreach (var (kind, customerAmount, insuranceAmount) in new[] { (MaintenanceStageItemVO.PaymentKinds.Customer, 120m, 0m),
+            (MaintenanceStageItemVO.PaymentKinds.Customer, 80m, 0m), (MaintenanceStageItemVO.PaymentKinds.Maintenance, 50m, 30m) })
+        {
+            var (job, _) = await NewJob(customerAmount);
+            var item = job.MaintenanceJobDetails[0].MaintenanceJobStage.MaintenanceStageItems[0];
+            (item.PaymentKind, item.InsuranceAmount) = (kind, insuranceAmount);
 
-        var error = await Assert.ThrowsAsync<BEException>(() => new MaintenanceJobBE().Persist(job));
-        Assert.Equal((int)BEException.MessageNumber.AmountMustBeEqualTo, error.HResult);
+            var error = await Assert.ThrowsAsync<BEException>(() => new MaintenanceJobBE().Persist(job));
+            Assert.Equal((int)BEException.MessageNumber.AmountMustBeEqualTo, error.HResult);
+        }
     }
 
     [Fact]

@@ -456,11 +456,11 @@ public class MaintenanceJobBE
                 {
                     item.MaintenanceJobStage = detail.MaintenanceJobStage;
                     // validate payment equal total
-                    if (item.PaymentKind == MaintenanceStageItemVO.PaymentKinds.Maintenance && item.CustomerAmount + item.InsuranceAmount - item.TotalNet >= 0.001M)
+                    if (item.PaymentKind == MaintenanceStageItemVO.PaymentKinds.Maintenance && Math.Abs(item.CustomerAmount + item.InsuranceAmount - item.TotalNet) >= 0.001M)
                     {
                         throw new BEException(Data.CommonMethods.HelperName.TotalNetCaption, BEException.MessageNumber.AmountMustBeEqualTo);
                     }
-                    if (item.PaymentKind == MaintenanceStageItemVO.PaymentKinds.Customer && item.CustomerAmount - item.TotalNet >= 0.001M)
+                    if (item.PaymentKind == MaintenanceStageItemVO.PaymentKinds.Customer && Math.Abs(item.CustomerAmount - item.TotalNet) >= 0.001M)
                     {
                         throw new BEException(Data.CommonMethods.HelperName.CustomerAmount, BEException.MessageNumber.AmountMustBeEqualTo);
                     }
