@@ -3,6 +3,8 @@ using Business.Maintenance;
 using Data.DAO;
 using Data.DAO.Maintenance;
 using Data.VO.Accounts;
+using Data.VO.Commons;
+using Data.VO.FixedAsset;
 using Data.VO.Maintenance;
 using static Tests.Business.BusinessSession;
 
@@ -141,6 +143,20 @@ public class MaintenanceBusinessTests
             var error = await Assert.ThrowsAsync<BEException>(() => new MaintenanceJobBE().Persist(job));
             Assert.Equal((int)BEException.MessageNumber.AmountMustBeEqualTo, error.HResult);
         }
+    }
+
+    [Fact]
+    public async Task A_contract_type_that_spreads_revenue_gets_a_main_amortization_for_its_contracts_to_hang_under()
+    {
+        LogIn(await NewUser());
+        var be = new MaintenanceContractPropertyBE();
+        var property = await be.GetNew();
+        (property.LocalName, property.EnableExpenseAndRevenueAllocation) = (Unique("Contracts "), CommonVO.ToggleOption.Yes);
+        await be.Persist(property);
+        RepositoryBase.SessionClear();
+
+        var amortization = (await new MaintenanceContractPropertyDAO().GetMaintenanceContractById(property.Id)).Amortization;
+        Assert.Equal((property.LocalName, AmortizationVO.NodeTypes.Main), (amortization.LocalName, amortization.NodeType));
     }
 
     [Fact]

@@ -41,7 +41,7 @@ namespace Business.Maintenance
             property.Amortization = await new AmortizationBE().GetNewAmortization(null);
             property.Amortization.LocalName = property.LocalName;
             property.Amortization.EnglishName = property.EnglishName;
-            property.Amortization.NodeType = Data.VO.FixedAsset.AmortizationVO.NodeTypes.Sub;
+            property.Amortization.NodeType = Data.VO.FixedAsset.AmortizationVO.NodeTypes.Main;
         }
 
         async private Task validate(MaintenanceContractPropertyVO property)
