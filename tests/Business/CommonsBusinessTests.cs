@@ -1,11 +1,14 @@
 using Business;
 using Business.Commons;
 using Business.Commons.Reminder;
+using Business.Settings;
 using Data.DAO.Commons;
 using Data.DAO.Commons.Reminder;
+using Data.DAO.Settings;
 using Data.Search;
 using Data.VO.Commons;
 using Data.VO.Commons.Reminder;
+using Data.VO.Settings;
 using static Tests.Business.BusinessSession;
 
 namespace Tests.Business;
@@ -129,5 +132,21 @@ public class CommonsBusinessTests
         Assert.Equal(report.Id, (await new ReportDAO().GetReportBy(report.FormID, null)).Id);
         Assert.Equal(report.Id, (await new ReportDAO().GetReportBy(report.FormID, "Sale")).Id);
         Assert.Null(await new ReportDAO().GetReportBy(report.FormID, "Purchase"));
+    }
+
+    [Fact]
+    public async Task The_voucher_settings_row_is_saved_again_and_a_second_row_is_refused()
+    {
+        LogIn(await NewUser());
+        var (be, dao) = (new VoucherSettingsBE(), new VoucherSettingsDAO());
+        // The stored row, or the first one on a new database, saved as read.
+        await be.Persist(await dao.GetVoucherSettings());
+        global::Data.DAO.RepositoryBase.SessionClear();
+        var settings = await dao.GetVoucherSettings();
+        await be.Persist(settings);
+
+        var error = await Assert.ThrowsAsync<BEException>(() => be.Persist(new VoucherSettingsVO { IsPost = settings.IsPost }));
+        Assert.Equal((int)BEException.MessageNumber.OnlyOneIsDefault, error.HResult);
+        Assert.Equal(1, await dao.GetRowsCount());
     }
 }

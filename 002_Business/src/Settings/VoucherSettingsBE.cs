@@ -12,8 +12,8 @@ namespace Business.Settings
         {
             VoucherSettingsDAO voucherSettingsDAO =new VoucherSettingsDAO();
             
-            // This check only refuses when more than one row already exists.
-            if (await voucherSettingsDAO.GetRowsCount() > 1)
+            // A new row is refused once one exists; the stored row itself is saved again.
+            if (voucherSettings.Id == Guid.Empty && await voucherSettingsDAO.GetRowsCount() > 0)
             {
                 throw new BEException("", BEException.MessageNumber.OnlyOneIsDefault);
             }
