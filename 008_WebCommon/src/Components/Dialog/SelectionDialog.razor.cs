@@ -565,8 +565,8 @@ namespace WebCommon.Components.Dialog
         {
             try
             {
-                // This collects the selected node together with its descendants. ParentIdList is
-                // assigned but dgSearch passes only Search, so the filter is not read here.
+                // This collects the selected node together with its descendants; dgSearch passes
+                // them with the search.
                 ParentIdList = ParentTreeView.TreeSelectionChanged_GetIdListwithChildren(e);
                 await dgSearch();
             }
@@ -755,6 +755,7 @@ namespace WebCommon.Components.Dialog
                 StateHasChanged();
                 // The lookups read the typed text as SearchText.
                 Search.SearchText = Search.Text;
+                Search.IdList = ParentIdList;
                 this.Data = await _fdm.SearchBy(Search);
             }
             catch (Exception ex)
