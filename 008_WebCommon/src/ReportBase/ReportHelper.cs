@@ -100,10 +100,10 @@ namespace WebCommon.ReportBase
         {
             RegisterTrustedAssemblies();
             var xtraReport = new XtraReport();
-            // Here the data source is attached before the layout is read, unlike LoadReport, which
-            // binds after loading.
-            PrepareDataSource(xtraReport, dataSource);
+            // The data source is attached after the layout is read, as in LoadReport, so the
+            // layout's own properties do not replace it.
             xtraReport.LoadLayoutFromXml(reportStream, false);
+            PrepareDataSource(xtraReport, dataSource);
 
             return xtraReport;
 
