@@ -282,6 +282,21 @@ namespace Data.DAO.Commons
                         session.Query<VO.Store.InvoiceItemReturnVO>().Delete();
                     }),
 
+                    ("Delete item expiry out details", () =>
+                    {
+                        session.Query<VO.Store.ItemExpiryDateOutDetailVO>().Delete();
+                    }),
+
+                    ("Delete item expiry out headers", () =>
+                    {
+                        session.Query<VO.Store.ItemExpiryDateOutVO>().Delete();
+                    }),
+
+                    ("Delete item expiry in headers", () =>
+                    {
+                        session.Query<VO.Store.ItemExpiryDateInVO>().Delete();
+                    }),
+
                     ("Delete invoice items", () =>
                     {
                         session.Query<VO.Store.InvoiceItemVO>().Delete();
@@ -405,21 +420,6 @@ namespace Data.DAO.Commons
                     ("Delete leases", () =>
                     {
                         session.Query<VO.RealEstate.LeaseVO>().Delete();
-                    }),
-
-                    ("Delete item expiry out headers", () =>
-                    {
-                        session.Query<VO.Store.ItemExpiryDateOutVO>().Delete();
-                    }),
-
-                    ("Delete item expiry out details", () =>
-                    {
-                        session.Query<VO.Store.ItemExpiryDateOutDetailVO>().Delete();
-                    }),
-
-                    ("Delete item expiry in headers", () =>
-                    {
-                        session.Query<VO.Store.ItemExpiryDateInVO>().Delete();
                     }),
 
                     ("Delete followups", () =>
