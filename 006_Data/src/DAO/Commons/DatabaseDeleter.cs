@@ -53,8 +53,8 @@ namespace Data.DAO.Commons
             try
             {
                 // Order matters: the update steps first null out cross-references (cheques,
-                // recurring entry vouchers, teacher and salary links) so the delete steps that
-                // follow do not fail on foreign keys that point both ways. Each delete step
+                // recurring entry vouchers, teacher, invoice and salary links) so the delete steps
+                // that follow do not fail on foreign keys that point both ways. Each delete step
                 // removes child rows before their parents, e.g. voucher items before vouchers and
                 // invoice items before invoices.
                 var steps = new List<(string, Action)>
@@ -126,6 +126,24 @@ namespace Data.DAO.Commons
                             Voucher = null,
                             Invoice = null,
                             CostCenter = null
+                        });
+                    }),
+
+                    ("Clear invoice links", () =>
+                    {
+                        // Invoice items and their movements, subscriptions and returns reference
+                        // each other, and so do vouchers and invoices, so the items' and the
+                        // vouchers' side is cleared before the rows they point to are deleted.
+                        session.Query<VO.Store.InvoiceItemVO>().Update(i => new VO.Store.InvoiceItemVO()
+                        {
+                            InvoiceItemMovement = null,
+                            InvoiceItemSubscription = null,
+                            InvoiceItemReturn = null
+                        });
+
+                        session.Query<VoucherVO>().Where(i => i.Invoice != null).Update(i => new VO.Accounts.VoucherVO()
+                        {
+                            Invoice = null
                         });
                     }),
 
