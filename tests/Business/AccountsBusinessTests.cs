@@ -106,6 +106,22 @@ public class AccountsBusinessTests
     }
 
     [Fact]
+    public async Task A_new_cost_center_under_a_parent_takes_the_code_after_its_last_child()
+    {
+        LogIn(await NewUser());
+        var number = Random.Shared.Next(1_000_000, int.MaxValue - 1);
+        // A center of another parent with the same number as the parent's last child, saved first.
+        var other = new CostCenterVO { Code = Unique("Z") + "-3", LocalName = Unique("Site "), Number = number, ObjectKind = CostCenterVO.ObjectKinds.CostCenter };
+        var parent = new CostCenterVO { Code = Unique("P"), LocalName = Unique("Site "), Number = number - 1, ObjectKind = CostCenterVO.ObjectKinds.CostCenter };
+        var child = new CostCenterVO { Code = parent.Code + "-7", LocalName = Unique("Site "), Number = number, ObjectKind = CostCenterVO.ObjectKinds.CostCenter, Parent = parent };
+        foreach (var center in new[] { other, parent, child })
+            await new CostCenterDAO().PersistAsync(center);
+
+        var next = await new CostCenterBE().GetNew(parent, CostCenterVO.ObjectKinds.CostCenter);
+        Assert.Equal((number + 1, parent.Code + "-8"), (next.Number, next.Code));
+    }
+
+    [Fact]
     public async Task A_voucher_whose_debits_and_credits_differ_is_refused()
     {
         LogIn(await NewUser());

@@ -91,9 +91,7 @@ namespace Data.DAO.Accounts
 
         /// <summary>
         /// Returns the Number and Code of the highest-numbered child of the parent, within the
-        /// parent's object kind, or null when it has none. The outer query does not filter by
-        /// parent, so another center with the same number can also match, and only the first row is
-        /// kept.
+        /// parent's object kind, or null when it has none.
         /// </summary>
         public async Task<object[]> GetLastCostCenterNumberBy(CostCenterVO parent)
         {
@@ -101,7 +99,9 @@ namespace Data.DAO.Accounts
             SELECT costCenter.Number, costCenter.Code
 			FROM CostCenterVO as costCenter
 			WHERE
-			 costCenter.Number = (SELECT MAX (costCenter2.Number)
+			 costCenter.Parent.Id =: parentId
+            AND costCenter.ObjectKind = :objectKind
+			AND costCenter.Number = (SELECT MAX (costCenter2.Number)
 			FROM CostCenterVO as costCenter2
 			LEFT JOIN  costCenter2.Parent as parent2
 			WHERE
