@@ -1,6 +1,8 @@
 using Business;
 using Business.Accounts;
+using Business.Accounts.Allocation;
 using Business.Accounts.Cashup;
+using Data.VO.Accounts.Allocation;
 using Data.VO.Accounts.Cashup;
 using Data.VO.Store;
 using Data.DAO.Accounts;
@@ -128,6 +130,37 @@ public class AccountsBusinessTests
         var voucher = await NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (await NewAccount("Expenses"), 250), (await NewAccount("Bank"), -200));
 
         var error = await Assert.ThrowsAsync<BEException>(() => new VoucherBE().PersistVoucher(voucher));
+        Assert.Equal((int)BEException.MessageNumber.DebitCreditNotEqual, error.HResult);
+    }
+
+    [Fact]
+    public async Task An_allocation_is_saved_with_its_voucher_and_one_that_does_not_balance_without_an_allocator_line_is_refused()
+    {
+        LogIn(await NewUser());
+        // The default properties of the allocation's entry voucher, as the settings define them.
+        if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher) == null)
+        {
+            var entry = await NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucher);
+            entry.IsDefault = 1;
+            await new VoucherPropertiesDAO().PersistAsync(entry);
+        }
+        var (rent, siteA, siteB) = (await NewAccount("Rent"), await NewAccount("Site A"), await NewAccount("Site B"));
+        var be = new AccountAllocationBE();
+        async Task<AccountAllocationVO> Allocation(decimal first, decimal second)
+        {
+            var allocation = await be.getNewAccountAllocation();
+            allocation.AllocationDate = DateTime.Today;
+            allocation.AccountAllocationItems = new List<AccountAllocationItemVO> { new() { Account = rent, Credit = 300 },
+                new() { Account = siteA, Debit = first }, new() { Account = siteB, Debit = second } };
+            return allocation;
+        }
+        var balanced = await Allocation(100, 200);
+        await be.Persist(balanced);
+        global::Data.DAO.RepositoryBase.SessionClear();
+        var saved = await new global::Data.DAO.Accounts.Allocation.AccountAllocationDAO().GetById(balanced.Id);
+        Assert.Equal(300m, (await new VoucherDAO().getById(saved.Voucher.Id)).VoucherItems.Sum(o => o.LocalDebit));
+
+        var error = await Assert.ThrowsAsync<BEException>(async () => await be.Persist(await Allocation(100, 150)));
         Assert.Equal((int)BEException.MessageNumber.DebitCreditNotEqual, error.HResult);
     }
 

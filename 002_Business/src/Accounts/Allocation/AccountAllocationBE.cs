@@ -137,6 +137,11 @@ public class AccountAllocationBE
         var totalDebit = accountAllocation.AccountAllocationItems.Sum(o => o.Debit);
         var totalCredit = accountAllocation.AccountAllocationItems.Sum(o => o.Credit);
         var totalDiff = totalDebit - totalCredit;
+        // Without an allocator line there is no side to spread a difference on.
+        if (allocatorItem == null && totalDiff != 0)
+        {
+            throw new BEException(accountAllocation.Code, BEException.MessageNumber.DebitCreditNotEqual);
+        }
         decimal singleUnitDiff = 0;
         // Spreads any imbalance evenly across the non-allocator lines, on the side opposite the
         // allocator, and repeats until the totals agree. E.g. a diff of 10 over 4 lines moves 2.5
