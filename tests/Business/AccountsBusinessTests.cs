@@ -39,8 +39,16 @@ public class AccountsBusinessTests
     {
         LogIn(await NewUser());
         var (expenses, bank) = (await NewAccount("Expenses"), await NewAccount("Bank"));
+        var project = new global::Data.VO.Construction.ProjectVO { Code = Unique("PR"), LocalName = Unique("Project "), NodeType = global::Data.VO.Construction.ProjectVO.NodeTypes.Sub,
+            StartDate = new DateTime(2030, 1, 1), ExpectedEndDate = new DateTime(2030, 12, 31) };
+        await new global::Data.DAO.Construction.ProjectDAO().PersistAsync(project);
         var voucher = await NewVoucher(VoucherVO.VoucherKinds.EntryVoucher, (expenses, 250), (bank, -250));
+        // The expenses row charged to a project read on the session, as a saved voucher's rows are.
+        voucher.VoucherItems.First(o => o.Account == expenses).Project = await new global::Data.DAO.Construction.ProjectDAO().GetById(project.Id);
         await new VoucherBE().PersistVoucher(voucher);
+        global::Data.DAO.RepositoryBase.SessionClear();
+        var stored = await new global::Data.DAO.Construction.ProjectDAO().GetById(project.Id);
+        Assert.Equal((new DateTime(2030, 1, 1), new DateTime(2030, 12, 31)), (stored.StartDate, stored.ExpectedEndDate));
 
         var balance = await new TrialBalanceBE().GetGeneralTrialBalance(false, false, await new CurrencyDAO().GetCurrencyBy(CurrencyVO.Types.Local), null, 100, DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), null);
         var rows = balance.Where(o => o.AccountCode == expenses.Code || o.AccountCode == bank.Code).ToDictionary(o => o.AccountCode);

@@ -1089,14 +1089,15 @@ namespace Business.Accounts
                 {
                     await new CustomerSupplierBE().GetCustomerByid(voucherItem.CustomerSupplier.Id, voucher, true);
                 }
-                // A project whose start date is after 1900 has that date replaced by the current
-                // time. Its expected end date is replaced too when it is after 1900.
+                // A project whose start date is unset (before 1900, as on the project lists the
+                // screens read) takes the current time. Its expected end date does too when it is
+                // unset.
                 if (voucherItem.Project != null)
                 {
-                    if (voucherItem.Project.StartDate.Year > 1900)
+                    if (voucherItem.Project.StartDate.Year < 1900)
                     {
                         voucherItem.Project.StartDate = DateTime.Now;
-                        if (voucherItem.Project.ExpectedEndDate.Year > 1900)
+                        if (voucherItem.Project.ExpectedEndDate.Year < 1900)
                         {
                             voucherItem.Project.ExpectedEndDate = DateTime.Now;
                         }
