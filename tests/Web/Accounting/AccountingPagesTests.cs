@@ -64,7 +64,7 @@ public class AccountingPagesTests : WebPageTests
     void EnterRow(IRenderedComponent<PageVoucher> page, IRenderedComponent<CommonComponents> dialogs, int row, decimal debit, decimal credit, AccountVO account)
     {
         AngleSharp.Dom.IElement Row() => page.FindAll(".dxgrid tbody tr")[row];
-        page.WaitForAssertion(() => { if (Row().QuerySelector("input") == null) Row().Click(); Row().QuerySelectorAll("input")[0].Change(debit.ToString()); });
+        page.WaitForAssertion(() => page.InvokeAsync(() => { if (Row().QuerySelector("input") == null) Row().Click(); Row().QuerySelectorAll("input")[0].Change(debit.ToString()); }).Wait());
         Row().QuerySelectorAll("input")[1].Change(credit.ToString());
         Row().QuerySelector("button").Click();
         Pick(dialogs, account.Name);
@@ -141,7 +141,7 @@ public class AccountingPagesTests : WebPageTests
 
         // The row's one amount, in the column the page shows for the kind.
         AngleSharp.Dom.IElement Row() => page.FindAll(".dxgrid tbody tr")[0];
-        page.WaitForAssertion(() => { Row().Click(); Row().QuerySelector("input")!.Change("120"); });
+        page.WaitForAssertion(() => page.InvokeAsync(() => { Row().Click(); Row().QuerySelector("input")!.Change("120"); }).Wait());
         Row().QuerySelector("button")!.Click();
         Pick(dialogs, party.Name);
         page.WaitForAssertion(() => Assert.Contains(party.Name, Row().TextContent));
@@ -319,7 +319,7 @@ public class AccountingPagesTests : WebPageTests
         page.WaitForAssertion(() => page.FindAll("button").First(b => b.TextContent.Contains("▸")).Click());
         page.WaitForAssertion(() => page.FindAll("select").Single(s => s.QuerySelectorAll("option").Any(o => o.TextContent == "PDC")).Change(((int)VoucherVO.VoucherTypes.Cheque).ToString()));
         AngleSharp.Dom.IElement Row() => page.FindAll(".dxgrid tbody tr")[0];
-        page.WaitForAssertion(() => { Row().Click(); Row().QuerySelector("input")!.Change("300"); });
+        page.WaitForAssertion(() => page.InvokeAsync(() => { Row().Click(); Row().QuerySelector("input")!.Change("300"); }).Wait());
         Row().QuerySelector("button")!.Click();
         Pick(dialogs, customer.Name);
 
@@ -327,7 +327,7 @@ public class AccountingPagesTests : WebPageTests
         page.WaitForAssertion(() => page.FindAll(".nav-link, button").First(b => b.TextContent.Trim() == "Cheque").Click());
         AngleSharp.Dom.IElement Cheque(int row) => page.Find(".cm-voucher-cheque-container").QuerySelectorAll("tbody tr")[row];
         var number = Unique("C");
-        page.WaitForAssertion(() => { Cheque(0).Click(); Cheque(0).QuerySelectorAll("input")[0].Change("300"); });
+        page.WaitForAssertion(() => page.InvokeAsync(() => { Cheque(0).Click(); Cheque(0).QuerySelectorAll("input")[0].Change("300"); }).Wait());
         Cheque(0).QuerySelectorAll("input")[1].Change(number);
         var select = Cheque(0).QuerySelector("select")!;
         select.Change(select.QuerySelectorAll("option").Single(o => o.TextContent == bank.Name).GetAttribute("value"));

@@ -117,7 +117,7 @@ public class RealEstatePageTests : WebPageTests
     /// from what the dialog found and confirms, as a user does.</summary>
     static void Pick(IRenderedComponent<IComponent> page, string label, string name)
     {
-        page.WaitForAssertion(() => { Field(page, label).Input(name); Field(page, label).KeyDown(new KeyboardEventArgs { Key = "Enter" }); });
+        page.WaitForAssertion(() => page.InvokeAsync(() => { Field(page, label).Input(name); Field(page, label).KeyDown(new KeyboardEventArgs { Key = "Enter" }); }).Wait());
         page.WaitForAssertion(() => page.FindAll("td").First(td => td.TextContent == name).Click(), Wait);
         Click(page, Resources.SelectTitle);
         page.WaitForAssertion(() => Assert.Equal(name, Field(page, label).GetAttribute("value")), Wait);
