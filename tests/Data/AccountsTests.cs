@@ -265,6 +265,22 @@ public class AccountsTests
     }
 
     [Fact]
+    public async Task The_parties_of_an_account_are_counted_by_the_leaves_of_the_groups_linked_to_it()
+    {
+        TestDatabase.Connect();
+        var dao = new CustomerSupplierDAO();
+        CustomerSupplierVO Party(CustomerSupplierVO.NodeTypes nodeType, CustomerSupplierVO? parent) =>
+            new() { Code = Guid.NewGuid().ToString("N")[..8], LocalName = "Customer", Kind = CustomerSupplierVO.Kinds.Customer, NodeType = nodeType, Parent = parent };
+        var group = Party(CustomerSupplierVO.NodeTypes.Main, null);
+        group.Account = await NewAccount(AccountVO.AccountTypes.AccountsReceivable);
+        await dao.PersistAsync(group);
+        foreach (var nodeType in new[] { CustomerSupplierVO.NodeTypes.Sub, CustomerSupplierVO.NodeTypes.Sub, CustomerSupplierVO.NodeTypes.Main })
+            await dao.PersistAsync(Party(nodeType, group));
+
+        Assert.Equal(2, await dao.GetNumberofAccounts(group.Account.Id));
+    }
+
+    [Fact]
     public async Task The_voucher_screen_lists_take_the_default_property_of_the_kind_when_no_property_is_given()
     {
         TestDatabase.Connect();

@@ -939,7 +939,7 @@ namespace Data.DAO.Accounts
                 @"
 			 SELECT COUNT (customerSupplier.Number) FROM CustomerSupplierVO as customerSupplier
 			LEFT JOIN customerSupplier.Parent as parent
-			LEFT JOIN customerSupplier.Account as customerSupplier
+			LEFT JOIN customerSupplier.Account as account
 			WHERE
 			parent.Account.Id =:accountId
 			AND customerSupplier.NodeType =:nodeType
