@@ -216,6 +216,30 @@ public class AccountsTests
     }
 
     [Fact]
+    public async Task The_reconciliation_search_keeps_to_the_number_range_and_the_users_given()
+    {
+        TestDatabase.Connect();
+        var bank = await NewAccount(AccountVO.AccountTypes.Bank);
+        var users = new UserDAO();
+        var reconciliations = new ReconciliationDAO();
+        var number = await reconciliations.getLastNumber();
+        var reconcilers = new List<Guid>();
+        foreach (var i in new[] { 0, 1 })
+        {
+            var user = await users.GetNewUser();
+            user.LocalName = user.EnglishName = user.UserName = "Reconciler " + Guid.NewGuid().ToString("N")[..8];
+            await users.PersistAsync(user);
+            reconcilers.Add(user.Id);
+            await reconciliations.PersistAsync(new ReconciliationVO { Account = bank, Number = number + i, Code = (number + i).ToString(), UserEdited = user });
+        }
+        Task<IList<ReconciliationVO>> Search(int fromCode, int toCode, List<Guid> userIds) =>
+            reconciliations.GetReconciliationBy(DateTime.Today.AddDays(-1), DateTime.Today.AddDays(1), fromCode, toCode, bank.Id, null, [], userIds, "");
+        Assert.Equal(2, (await Search(0, 0, [])).Count);
+        Assert.Equal(number.ToString(), Assert.Single(await Search(number, number, [])).Code);
+        Assert.Equal((number + 1).ToString(), Assert.Single(await Search(0, 0, [reconcilers[1]])).Code);
+    }
+
+    [Fact]
     public async Task The_depreciation_report_lists_an_assets_depreciations_of_the_period_by_its_sold_status()
     {
         TestDatabase.Connect();

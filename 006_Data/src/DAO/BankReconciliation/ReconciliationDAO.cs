@@ -206,6 +206,8 @@ namespace Data.DAO.BankReconciliation
             ( EXISTS (SELECT reconciliationTeacher.Id FROM ReconciliationTeacherVO as reconciliationTeacher WHERE reconciliationTeacher.Reconciliation.Id = reconciliation.Id AND reconciliationTeacher.Teacher.Customer.Id IN (:CustomerIds))  OR 1= :AllCustomerIds )
 
             AND  ( reconciliation.Account.Id = :ids OR 1= :AllIds)
+            AND  ( reconciliation.Number BETWEEN :fromCode AND :toCode)
+            AND  ( reconciliation.UserEdited.Id IN (:userIds) OR 1= :AllUserIds)
             AND  ( reconciliation.ReconciliationDate BETWEEN :fromDate AND :toDate )
 			AND ( reconciliation.Branch.Id = :branch OR 1= :AllBranch)
 
@@ -222,6 +224,10 @@ namespace Data.DAO.BankReconciliation
                    .SetParameter<DateTime>("toDate", toDate)
                    .SetParameter<Guid>("ids", accountId != Guid.Empty ? accountId : Guid.Empty)
                    .SetParameter<int>("AllIds", accountId != Guid.Empty ? 0 : 1)
+                   .SetParameter<int>("fromCode", fromCode)
+                   .SetParameter<int>("toCode", toCode == 0 ? int.MaxValue : toCode)
+                   .SetParameterList("userIds", userIds.Count == 0 ? new List<Guid> { Guid.Empty } : userIds)
+                   .SetParameter<int>("AllUserIds", userIds.Count == 0 ? 1 : 0)
                    .SetParameterList("CustomerIds", customerIds.Count == 0 ? new List<Guid> { Guid.Empty } : customerIds)
                    .SetParameter<int>("AllCustomerIds", customerIds.Count == 0 ? 1 : 0)
                    .SetParameter<Guid>("branch", branch != null ? branch.Id : Guid.Empty)
