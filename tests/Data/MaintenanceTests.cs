@@ -64,4 +64,16 @@ public class MaintenanceTests
         Assert.True(await dao.isCodeExist(new MaintenanceJobVO { Code = job.Code }));
         Assert.True(await dao.isNumberExist(new MaintenanceJobVO { Number = job.Number, MaintenanceJobProperty = job.MaintenanceJobProperty }));
     }
+
+    [Fact]
+    public async Task The_default_stage_is_the_one_of_the_lowest_number_among_several()
+    {
+        TestDatabase.Connect();
+        var dao = new MaintenanceStageDAO();
+        foreach (var name in new[] { "Received", "Repaired" })
+            await dao.PersistAsync(new MaintenanceStageVO { Code = Unique("S"), Number = UniqueNumber(), LocalName = name });
+
+        var stage = await new global::Business.Maintenance.MaintenanceStageBE().GetMaintenanceJobDefault();
+        Assert.Equal(await dao.GetFirstNumber(), stage!.Number);
+    }
 }

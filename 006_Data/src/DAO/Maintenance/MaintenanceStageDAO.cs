@@ -16,8 +16,9 @@ namespace Data.DAO.Maintenance
 
         public async Task<MaintenanceStageVO> GetMaintenanceStageDefault()
         {
-            // No filter, so this throws if more than one stage exists and returns null if none.
-            return await Session.QueryOver<MaintenanceStageVO>().Fetch(o => o.PropertyUsers).Eager.SingleOrDefaultAsync();
+            // The stage of the lowest number, the first one made (MaintenanceStageBE makes it when
+            // there is none); null when there is none.
+            return await getFirst();
         }
 
         public async Task<MaintenanceStageVO> GetMaintenanceStageById(Guid maintenanceJobId)
