@@ -301,4 +301,47 @@ public class AccountsBusinessTests
         Assert.Null(released.VoucherCashUp);
         Assert.True((await new VoucherDAO().getById(entryVoucher)).IsDeleted);
     }
+
+    [Fact]
+    public async Task A_cash_up_whose_manufacturing_invoice_cannot_be_saved_is_removed_and_its_error_reported()
+    {
+        var cashier = await NewUser();
+        LogIn(cashier);
+        var (goods, raw) = (await StoreBusinessTests.NewGoods(), await StoreBusinessTests.NewGoods());
+        await StoreBusinessTests.Save(InvoiceVO.Kinds.Purchase, goods, 1, 4);
+        var sale = await StoreBusinessTests.Save(InvoiceVO.Kinds.Sale, goods, 1, 10, pointOfSale: true);
+        // The item sold is made on cash-up from one raw item, which may not be sold below zero and has no stock.
+        var dao = new global::Data.DAO.RepositoryBase();
+        await dao.UpdateAsync(goods.Item.ItemClass, "AutoManufacturing", global::Data.VO.Commons.CommonVO.ToggleOption.YES);
+        await dao.UpdateAsync(raw.Item, "NoSaleZeroBalance", true);
+        await dao.PersistAsync(new global::Data.VO.Store.Manufacturing.ItemRawVO { ItemParent = goods.Item, Item = raw.Item, Unit = raw.Unit, Quantity = 1, ItemPrice = 2 });
+        if (await new global::Data.DAO.Store.Manufacturing.ManufacturingPropertyDAO().GetDefaultManufacturingPropertyBy() == null)
+            await dao.PersistAsync(new global::Data.VO.Store.Manufacturing.ManufacturingPropertyVO { Code = Unique("M"), LocalName = Unique("Manufacturing "), IsDefault = true,
+                InvoicePurchaseProperty = (await StoreBusinessTests.NewInvoice(InvoiceVO.Kinds.Purchase, raw)).InvoiceProperty,
+                InvoiceSaleProperty = (await StoreBusinessTests.NewInvoice(InvoiceVO.Kinds.Sale, raw)).InvoiceProperty });
+        (cashier.CashSale, cashier.CashShortage) = (goods.Cash, await NewAccount("Shortage"));
+        await new VoucherPropertiesDAO().PersistAsync(cashier);
+        var property = new CashUpPropertyVO { Code = Unique("CU"), LocalName = Unique("Cash-up "), IdNumber = Random.Shared.Next(1000, int.MaxValue),
+            AccountCash = await NewAccount("Drawer"), AutoManufacturing = global::Data.VO.Commons.CommonVO.ToggleOption.YES };
+        await new global::Data.DAO.Accounts.Cashup.CashUpPropertyDAO().PersistAsync(property);
+        if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucherCashUp) == null)
+        {
+            var entry = await NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucherCashUp);
+            entry.IsDefault = 1;
+            await new VoucherPropertiesDAO().PersistAsync(entry);
+        }
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var be = new CashUpBE();
+        var cashUp = await be.GetNewCashUp(property);
+        cashUp.Cashier = cashier;
+        await be.CashUpFor(cashUp);
+        cashUp.AmountReceived = cashUp.CashNetTotal;
+        var error = await Assert.ThrowsAsync<BEException>(() => be.Persist(cashUp, false));
+
+        Assert.Equal((int)BEException.MessageNumber.NoQuantityInStock, error.HResult);
+        global::Data.DAO.RepositoryBase.SessionClear();
+        Assert.Null(await new global::Data.DAO.Accounts.Cashup.CashUpDAO().GetCashupBy(cashUp.Id));
+        Assert.False((await new global::Data.DAO.Store.InvoiceDAO().GetInvoiceById(sale.Id)).IsCashedUp);
+    }
 }

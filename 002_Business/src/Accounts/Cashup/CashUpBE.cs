@@ -395,9 +395,9 @@ namespace Business.Accounts.Cashup
             {
 
                 // Any failure here removes the cash-up that was just saved, so a cash-up is never
-                // kept without its manufacturing invoice. The error itself is swallowed.
+                // kept without its manufacturing invoice, and the error goes on to the caller.
                 await Delete(cashUp);
-                return;
+                throw;
             }
         }
 
