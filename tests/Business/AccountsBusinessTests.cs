@@ -116,6 +116,20 @@ public class AccountsBusinessTests
     }
 
     [Fact]
+    public async Task A_customers_opening_balance_is_written_to_one_side_of_its_account()
+    {
+        LogIn(await NewUser());
+        var customer = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Client "), Kind = CustomerSupplierVO.Kinds.Customer, Account = await NewAccount("Client") };
+        await new CustomerSupplierDAO().PersistList(new global::Data.EntityBase[] { customer.Account, customer });
+        customer.OpeningBalance = 250;
+
+        await new CustomerSupplierBE().UpdateOpeningBalance(customer);
+        global::Data.DAO.RepositoryBase.SessionClear();
+        var account = await new AccountDAO().GetBy(customer.Account.Id);
+        Assert.Equal((250m, 0m), (account.OpeningDebit, account.OpeningCredit));
+    }
+
+    [Fact]
     public async Task A_new_cost_center_under_a_parent_takes_the_code_after_its_last_child()
     {
         LogIn(await NewUser());

@@ -487,14 +487,15 @@ namespace Business.Accounts
 
         public async Task UpdateOpeningBalance(CustomerSupplierVO customerSupplier)
         {
-            // The same opening balance is written to both OpeningCredit and OpeningDebit of the
-            // linked account.
+            // The opening balance is debit minus credit, as SumBalance is: a positive one is written
+            // to OpeningDebit of the linked account and a negative one to its OpeningCredit, the
+            // other side being zero.
             await dao.UpdateAsync(customerSupplier, "OpeningBalance", customerSupplier.OpeningBalance);
 
             if (customerSupplier.Account != null)
             {
-                await dao.UpdateAsync(customerSupplier.Account, "OpeningCredit", customerSupplier.OpeningBalance);
-                await dao.UpdateAsync(customerSupplier.Account, "OpeningDebit", customerSupplier.OpeningBalance);
+                await dao.UpdateAsync(customerSupplier.Account, "OpeningCredit", Math.Max(-customerSupplier.OpeningBalance, 0));
+                await dao.UpdateAsync(customerSupplier.Account, "OpeningDebit", Math.Max(customerSupplier.OpeningBalance, 0));
             }
         }
 
