@@ -149,4 +149,34 @@ public class CommonsBusinessTests
         Assert.Equal((int)BEException.MessageNumber.OnlyOneIsDefault, error.HResult);
         Assert.Equal(1, await dao.GetRowsCount());
     }
+
+    [Fact]
+    public void The_card_terminal_is_shown_a_card_failure_prompt_and_not_an_approved_reply()
+    {
+        // The terminal on this machine: one line a request, each answered OK.
+        var terminal = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        terminal.Start();
+        using var stop = new CancellationTokenSource();
+        _ = Task.Run(async () =>
+        {
+            using var client = await terminal.AcceptTcpClientAsync();
+            using var reader = new StreamReader(client.GetStream());
+            using var writer = new StreamWriter(client.GetStream()) { AutoFlush = true };
+            while (await reader.ReadLineAsync(stop.Token) != null)
+                await writer.WriteLineAsync("OK");
+        });
+        var port = ((System.Net.IPEndPoint)terminal.LocalEndpoint).Port;
+        var machine = new global::Data.CommonMethods.PaymentMachine { server = "127.0.0.1", PortName = port.ToString(),
+            TerminalType = global::Data.CommonMethods.PaymentMachine.TerminalTypes.Ngenius };
+        var ngenius = new global::Business.Commons.NgeniusPaymentMachine.NgeniusTerminal();
+        Assert.True(ngenius.Connect("127.0.0.1", port));
+
+        var failure = ngenius.updateTransaction(machine, "1150", "PIN Entry timed out, remove card and click OK");
+        var approved = ngenius.updateTransaction(machine, "1150", "{\"complete\": true, \"authCode\": \"A1\", \"cardType\": \"Diners Club\", \"sourceid\": \"7\"}");
+        ngenius.Disconnect();
+        stop.Cancel();
+        terminal.Stop();
+
+        Assert.Equal(("OK", ""), (failure, approved));
+    }
 }

@@ -330,8 +330,8 @@ namespace Business.Commons.NgeniusPaymentMachine
             {
                 foreach (string expectedResponse in expectedResponses)
                 {
-                    // The match counts distinct shared characters, not their order, so the
-                    // threshold is 80% of the prompt length. For "Card Declined" (13 chars) the
+                    // The match counts the characters that stand at the same place in both, and
+                    // the threshold is 80% of the prompt length. For "Card Declined" (13 chars) the
                     // threshold is 10.
                     int similarityThreshold = (int)(expectedResponse.Length * 0.8);
                     if (CountCommonCharacters(msg, expectedResponse) >= similarityThreshold)
@@ -365,12 +365,12 @@ namespace Business.Commons.NgeniusPaymentMachine
             }
         }
         /// <summary>
-        /// Intersect yields distinct characters, so repeated letters count once and the comparison
-        /// is case-sensitive.
+        /// Counts the places, up to the shorter length, where both strings hold the same character;
+        /// the comparison is case-sensitive.
         /// </summary>
         private int CountCommonCharacters(string str1, string str2)
         {
-            return str1.Intersect(str2).Count();
+            return str1.Zip(str2).Count(o => o.First == o.Second);
         }
 
         /// <summary>
