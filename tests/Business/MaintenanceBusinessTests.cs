@@ -105,14 +105,15 @@ public class MaintenanceBusinessTests
     }
 
     [Fact]
-    public async Task An_approved_request_is_charged_to_each_contract_kind_with_quantity_left_also_after_one_used_up()
+    public async Task An_approved_request_is_charged_to_each_contract_kind_with_enough_quantity_left_also_after_one_used_up()
     {
         LogIn(await NewUser());
-        var (request, contractId) = await NewContractRequest((1, 1), (5, 0));
+        // The 2 asked of the middle kind are more than the 1 it has left.
+        var (request, contractId) = await NewContractRequest((1, 1), (3, 2), (5, 0));
         request.Status = MaintenanceContractVO.Statuses.Active;
 
         await new MaintenanceRequestBE().Persist(request);
-        Assert.Equal(new[] { 1m, 2m }, await Delivered(contractId));
+        Assert.Equal(new[] { 1m, 2m, 2m }, await Delivered(contractId));
     }
 
     [Fact]

@@ -187,15 +187,13 @@ namespace Business.Maintenance
 
                 foreach (MaintenanceContractKindVO maintenanceContractKind in maintenanceRequest.MaintenanceContract.ContractKinds.Where(o => o.MaintenanceKind != null && o.MaintenanceKind.Id == maintenanceRequestKind.MaintenanceKind.Id).ToList())
                 {
-                    // A contract kind with nothing left is skipped, and the remaining kinds are
-                    // still charged.
-                    if (maintenanceContractKind.QuantityLeft == 0)
+                    // A contract kind with less left than the requested quantity (or nothing left)
+                    // is skipped, and the remaining kinds are still charged.
+                    if (maintenanceContractKind.QuantityLeft < maintenanceRequestKind.Quantity)
                     {
                         continue;
                     }
 
-                    // The full requested quantity is added even when it exceeds QuantityLeft; only
-                    // an exact zero stops the charge.
                     maintenanceContractKind.QuantityDelivered += maintenanceRequestKind.Quantity;
                     maintenanceRequestKind.HasDeductedQuantity = true;
                 }
