@@ -350,6 +350,30 @@ public class WebCommonTests : WebPageTests
     }
 
     [Fact]
+    public async Task Two_reports_open_in_the_designer_at_once_each_load_with_their_own_data()
+    {
+        await Visit();
+        await LogIn();
+        var storage = ctx.Services.GetRequiredService<global::DevExpress.XtraReports.Web.Extensions.ReportStorageWebExtension>();
+        var sources = new Dictionary<string, List<ClassificationVO>>();
+        foreach (var name in new[] { Unique("First "), Unique("Second ") })
+        {
+            // Each user's own designer popup, opened on a report of its own.
+            var popup = ctx.Render<WebCommon.ReportBase.PopupReportDesign>();
+            sources[name] = new List<ClassificationVO> { new() { Code = Unique("A"), LocalName = name } };
+            await popup.InvokeAsync(() => popup.Instance.ShowPopUp(new ReportVO { FormID = Unique("frm"), LocalName = name }, sources[name]));
+        }
+
+        // Each designer loads its report with its own rows, the first one's too, though the second was opened last.
+        foreach (var (name, rows) in sources)
+        {
+            var report = new global::DevExpress.XtraReports.UI.XtraReport();
+            await storage.AfterGetDataAsync(name, report);
+            Assert.Same(rows, report.DataSource);
+        }
+    }
+
+    [Fact]
     public async Task A_landing_page_chosen_in_the_website_settings_by_a_system_administrator_is_stored()
     {
         await Visit();

@@ -13,8 +13,8 @@ namespace WebCommon.ReportBase;
 public class CustomReportStorageWebExtension : ReportStorageWebExtension
 {
     /// <summary>
-    /// These static fields are shared by every instance and request: the last values assigned are
-    /// served to all callers.
+    /// These static fields are shared by every instance and request, so no report is served from
+    /// them: each report's layout and data source are kept under its URL in ReportDesignData.
     /// </summary>
     public static byte[]? layout;
     public static object? DataSource;
@@ -99,13 +99,14 @@ public class CustomReportStorageWebExtension : ReportStorageWebExtension
     }
 
     /// <summary>
-    ///     Assigns the shared data source to the loaded report.
+    ///     Assigns the data source kept for the report's URL to the loaded report.
     /// </summary>
     /// <param name="url">The report's URL.</param>
     /// <param name="report">The loaded report.</param>
     public override async Task AfterGetDataAsync(string url, XtraReport report)
     {
-        report.DataSource = DataSource;
+        if (ReportDesignData.TryGetValue(url, out var reportDesignData))
+            report.DataSource = reportDesignData.DataSource;
     }
 
     /// <summary>
