@@ -439,4 +439,14 @@ public class WebCommonTests : WebPageTests
         await WebCommon.Helper.WebInvoiceHelper.InvoiceDiscountAsync(false, new FDM.Store.InvoiceFDM(), rows, 0, false, "10%", 300, 345);
         Assert.Equal(new[] { 0m, 10m, 20m }, rows.Select(r => r.DiscountedMoney));
     }
+
+    [Fact]
+    public void A_line_discount_on_a_row_with_no_total_yet_comes_to_nothing()
+    {
+        var invoice = new global::Data.VO.Store.InvoiceVO { InvoiceProperty = new global::Data.VO.Store.InvoicePropertiesVO() };
+        var rows = new List<global::Data.VO.Store.InvoiceItemVO> { new() { Invoice = invoice, Discount = "5" } };
+
+        WebCommon.Helper.WebInvoiceHelper.ApplyItemDiscount(rows, 0, new FDM.Store.InvoiceFDM());
+        Assert.Equal(0m, rows[0].DiscountedMoney);
+    }
 }

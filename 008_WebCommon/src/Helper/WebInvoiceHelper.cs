@@ -551,8 +551,9 @@ public class WebInvoiceHelper
         var totalGross = invoiceItems[rowHandle].TotalGross;
 
         // The result is scaled by TotalGross / base, so the stored amount is a share of the gross.
-        // For example, with Total 114 and TotalGross 100, 11.4 becomes 10.
-        invoiceItems[rowHandle].DiscountedMoney = itemDiscount * (totalGross / (invoiceTotal));
+        // For example, with Total 114 and TotalGross 100, 11.4 becomes 10. A base of zero (no
+        // invoice, or no total yet) gives no discount.
+        invoiceItems[rowHandle].DiscountedMoney = invoiceTotal == decimal.Zero ? decimal.Zero : itemDiscount * (totalGross / (invoiceTotal));
         invoiceItems[rowHandle].Discount = invoiceItems[rowHandle].DiscountedMoney.ToString();
         invoiceItems[rowHandle].DiscountPercentage = fdm.ConvertNumberToPercentage(invoiceItems[rowHandle].DiscountedMoney, invoiceTotal).ToString();
     }
