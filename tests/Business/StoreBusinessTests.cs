@@ -305,6 +305,30 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task A_sheet_of_sales_saves_each_invoice_with_the_customer_of_its_client_code()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        await Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
+        var customer = new CustomerSupplierVO { Code = Unique("C"), LocalName = Unique("Client "), Kind = CustomerSupplierVO.Kinds.Customer, Account = await NewAccount("Client") };
+        await new CustomerSupplierDAO().PersistList(new global::Data.EntityBase[] { customer.Account, customer });
+        var sale = await NewInvoice(InvoiceVO.Kinds.Sale, goods);
+        (sale.InvoiceProperty.AccountDebit, sale.InvoiceProperty.AccountCredit) = (goods.Cash, goods.Trade);
+        var sheet = new System.Data.DataTable();
+        foreach (var column in new[] { "invoiceCode", "InvoiceType", "InvoiceDate", "BookNumber", "SpecialNumber", "Note", "Document", "clientCode", "clientName", "StoreCode",
+            "CostCenterCode", "ItemCode", "TaxCode", "UnitCode", "ItemQuantity", "ItemPrice", "ItemExpiryDateIn", "PercentageTax", "TaxAmount", "Discount", "RowNote", "Reference" })
+            sheet.Columns.Add(column);
+        // A sales order: the import works out no row totals, and only an order is saved without them.
+        sheet.Rows.Add(Unique("INV"), "SalesOrder", DateTime.Today.ToString("s"), "", "", "", "", customer.Code, "", goods.Store.Code,
+            "", goods.Item.Code, goods.Tax.Code, goods.Unit.Code.ToString(), "2", "6", "", "15", "", "", "", "");
+
+        await new InvoiceBE().ImportFullInvoice(sheet, sale, new global::Data.CommonMethods.ExcelRecordMessages());
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        Assert.Equal(customer.Id, (await new InvoiceDAO().GetInvoiceByProperty(sale.InvoiceProperty.Id)).CustomerSupplier?.Id);
+    }
+
+    [Fact]
     public async Task A_credit_sale_given_another_customer_moves_the_receipts_paying_it_to_that_customer()
     {
         LogIn(await NewUser());

@@ -97,7 +97,7 @@ namespace Business.Store
             customerSupplierKind = CustomerSupplierVO.Kinds.None;
 
             if (invoice.Kind == InvoiceVO.Kinds.Sale || invoice.Kind == InvoiceVO.Kinds.Purchase)
-                customerSupplierKind = CustomerSupplierVO.Kinds.Supplier;
+                customerSupplierKind = invoice.Kind == InvoiceVO.Kinds.Sale ? CustomerSupplierVO.Kinds.Customer : CustomerSupplierVO.Kinds.Supplier;
             var customerSuppliers = await new CustomerSupplierDAO().GetCustomerSuppliersBy(customerCodes, true, customerSupplierKind);
             IList<ItemVO> items = null;
             IList<ItemAttributeVO> units = null;
