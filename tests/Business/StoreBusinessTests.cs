@@ -355,6 +355,11 @@ public class StoreBusinessTests
         receipt.InvoiceVouchers.Single().AmountPaid = 20;
         await vouchers.Persist(receipt);
         global::Data.DAO.RepositoryBase.SessionClear();
+        // A voucher listing a thousand other invoices before the sale reads the sale's earlier payment from the second batch of ids.
+        var listed = new VoucherVO { InvoiceVouchers = Enumerable.Range(0, 1000).Select(_ => new InvoiceVoucherVO { Invoice = new InvoiceVO { Id = Guid.NewGuid() } })
+            .Append(new InvoiceVoucherVO { Invoice = sale }).ToList() };
+        await new InvoiceVoucherBE().getAmountPaid_ReturnTotalNetBy(listed);
+        Assert.Equal(20m, listed.InvoiceVouchers.Last().AmountPrevious);
 
         var saved = await new InvoiceDAO().GetInvoiceById(sale.Id);
         saved.CustomerSupplier = customers[1];

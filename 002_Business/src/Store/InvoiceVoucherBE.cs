@@ -499,8 +499,8 @@ namespace Business.Store
         {
             List<Guid> invoiceIds = voucher.InvoiceVouchers.Where(o => o.Invoice != null).Select(o => o.Invoice.Id).ToList();
             IList results = null;
-            // Ids are queried in groups of at most 1000 per call, and the results of every group
-            // are appended to the first result.
+            // Ids are queried in groups of at most 1000 per call, and the rows of each of a group's
+            // two result lists are appended to the same list of the first result.
             foreach (Guid[] invoicesIdsArray in invoiceIds.Chunk(1000))
             {
                 IList tmpResults = await dao.getAmountPaid_ReturnTotalNetBy(invoicesIdsArray.ToList());
@@ -510,9 +510,12 @@ namespace Business.Store
                 }
                 else
                 {
-                    foreach (var item in tmpResults)
+                    for (int list = 0; list < tmpResults.Count; list++)
                     {
-                        results.Add(item);
+                        foreach (var item in (IList)tmpResults[list])
+                        {
+                            ((IList)results[list]).Add(item);
+                        }
                     }
                 }
             }
