@@ -231,6 +231,38 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task A_transfer_of_an_ordered_item_edited_and_saved_again_counts_its_new_quantity_as_delivered()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        await Save(InvoiceVO.Kinds.Purchase, goods, 10, 4);
+        var order = await NewOrder(goods, 10);
+        await new OrderBE().Persist(order);
+        var storeTo = new StoreVO { Code = Unique("S"), LocalName = Unique("Store "), Kind = StoreVO.Kinds.Store, Type = StoreVO.NodeTypes.Leaf };
+        await new StoreDAO().PersistAsync(storeTo);
+        global::Data.DAO.RepositoryBase.SessionClear();
+        // The order request, read on the session the transfer is saved on.
+        order = await new OrderDAO().GetOrderById(order.Id);
+
+        var transfer = await new StockTransferBE().GetNewStockTransfer(goods.Store, null);
+        (transfer.StoreFrom, transfer.StoreTo) = (goods.Store, storeTo);
+        transfer.TransferItems.Insert(0, new global::Data.VO.Store.StockTransfer.StockTransferItemVO { Item = goods.Item, Unit = goods.Unit, Quantity = 4, ItemPrice = 4,
+            StoreFrom = goods.Store, StoreTo = storeTo, RequestItemSource = order.OrderItems[0] });
+        await new StockTransferBE().Persist(transfer);
+        global::Data.DAO.RepositoryBase.SessionClear();
+        Assert.Equal(4m, (await new OrderDAO().GetOrderById(order.Id)).OrderItems.Single().QuantityDelivered);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        // The transfer is read again on the session and its row changed from 4 to 6.
+        transfer = await new global::Data.DAO.Store.StockTransfer.StockTransferDAO().GetById(transfer.Id);
+        transfer.TransferItems.Single().Quantity = 6;
+        await new StockTransferBE().Persist(transfer);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        Assert.Equal(6m, (await new OrderDAO().GetOrderById(order.Id)).OrderItems.Single().QuantityDelivered);
+    }
+
+    [Fact]
     public async Task A_new_order_property_takes_the_next_number_and_the_last_one_keeps_its_own()
     {
         LogIn(await NewUser());

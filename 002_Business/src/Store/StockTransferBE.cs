@@ -145,14 +145,15 @@ namespace Business.Store
                 {
                     OrderDAO daoOrder = new OrderDAO();
 
-                    // On an edit, the quantity read from the stored order item is subtracted
-                    // before the current row quantity is added, so a resave does not count it
-                    // twice. Example: delivered 10, stored 4, row now 6 gives 10 - 4 + 6 = 12.
+                    // On an edit, the row's quantity as stored before this save (none for a row
+                    // added during the edit) is subtracted before the current row quantity is
+                    // added, so a resave does not count it twice. Example: delivered 10, stored 4,
+                    // row now 6 gives 10 - 4 + 6 = 12.
                     if (stockTransfer.Id != Guid.Empty)
                     {
-                        OrderItemVO orderItem = await daoOrder.GetorderItem(transferItem.RequestItemSource.Id);
-                        transferItem.RequestItemSource.QuantityDelivered = transferItem.RequestItemSource.QuantityDelivered - orderItem.Quantity;
-                        transferItem.RequestItemSource.MainQuantityDelivered = transferItem.RequestItemSource.MainQuantityDelivered - orderItem.MainQuantity;
+                        var storedQuantity = await dao.GetTransferItemQuantity(transferItem.Id);
+                        transferItem.RequestItemSource.QuantityDelivered = transferItem.RequestItemSource.QuantityDelivered - storedQuantity.Item1;
+                        transferItem.RequestItemSource.MainQuantityDelivered = transferItem.RequestItemSource.MainQuantityDelivered - storedQuantity.Item2;
                     }
                     transferItem.RequestItemSource.QuantityDelivered = transferItem.RequestItemSource.QuantityDelivered + transferItem.Quantity;
                     transferItem.RequestItemSource.MainUnit = transferItem.MainUnit;

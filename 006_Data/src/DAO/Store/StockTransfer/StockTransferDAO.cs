@@ -166,6 +166,17 @@ public class StockTransferDAO : RepositoryBase
     }
 
 
+    /// <summary>
+    /// A transfer row's quantity and main quantity as stored, read on a session of its own so that
+    /// a row the caller's session holds is not read with its unsaved edits; zeros for a row not saved.
+    /// </summary>
+    public async Task<(decimal, decimal)> GetTransferItemQuantity(Guid transferItemId)
+    {
+        using var session = await GetSessionForAsyncOperation();
+        var transferItem = await session.GetAsync<StockTransferItemVO>(transferItemId);
+        return (transferItem?.Quantity ?? 0, transferItem?.MainQuantity ?? 0);
+    }
+
     public async Task<StockTransferVO> GetById
     (
         Guid id
