@@ -231,7 +231,7 @@ public class StoreBusinessTests
     }
 
     [Fact]
-    public async Task A_transfer_of_an_ordered_item_edited_and_saved_again_counts_its_new_quantity_as_delivered()
+    public async Task A_transfer_of_an_ordered_item_edited_and_saved_again_counts_its_new_quantity_as_delivered_and_marks_the_order_executed_once_all_is_delivered()
     {
         LogIn(await NewUser());
         var goods = await NewGoods();
@@ -260,6 +260,15 @@ public class StoreBusinessTests
         global::Data.DAO.RepositoryBase.SessionClear();
 
         Assert.Equal(6m, (await new OrderDAO().GetOrderById(order.Id)).OrderItems.Single().QuantityDelivered);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        // Delivering all ten marks the order executed.
+        transfer = await new global::Data.DAO.Store.StockTransfer.StockTransferDAO().GetById(transfer.Id);
+        transfer.TransferItems.Single().Quantity = 10;
+        await new StockTransferBE().Persist(transfer);
+        global::Data.DAO.RepositoryBase.SessionClear();
+        var done = await new OrderDAO().GetOrderById(order.Id);
+        Assert.Equal((10m, OrderVO.Statuses.Executed), (done.OrderItems.Single().QuantityDelivered, done.Status));
     }
 
     [Fact]

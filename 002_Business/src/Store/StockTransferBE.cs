@@ -135,7 +135,7 @@ namespace Business.Store
 
         /// <summary>
         /// Adds each row's quantities to the delivered totals of the order item the row came from.
-        /// When every item of that order has nothing left, the order item is marked Executed.
+        /// When every item of that order has nothing left, the order is marked Executed.
         /// </summary>
         public async Task OrderRequestMvement(StockTransferVO stockTransfer)
         {
@@ -172,7 +172,7 @@ namespace Business.Store
                     if (transferItem.RequestItemSource.OrderParent.OrderItems.Sum(o => o.QuantityLeft) <= 0)
                     {
 
-                        await dao.UpdateAsync(transferItem.RequestItemSource, "Status", OrderVO.Statuses.Executed);
+                        await dao.UpdateAsync(transferItem.RequestItemSource.OrderParent, "Status", OrderVO.Statuses.Executed);
                     }
                 }
 
