@@ -231,6 +231,21 @@ public class StoreBusinessTests
     }
 
     [Fact]
+    public async Task An_item_added_again_on_an_invoice_that_collects_quantities_adds_one_to_its_row()
+    {
+        LogIn(await NewUser());
+        var goods = await NewGoods();
+        var invoice = await NewInvoice(InvoiceVO.Kinds.Purchase, goods);
+        invoice.InvoiceProperty.IsQuantityCollect = true;
+
+        for (int row = 0; row < 2; row++)
+            await new InvoiceBE().InsertItem(new global::Data.Services.Inventory.InventoryRequestInsertItem { Model = invoice, ItemList = { goods.Item },
+                ItemQuantity = 1, RowHandle = row, MainStore = goods.Store, TaxDefault = goods.Tax, IsTaxable = true });
+
+        Assert.Equal(2m, invoice.InvoiceItems.Single(o => o.Item != null).Quantity);
+    }
+
+    [Fact]
     public async Task A_transfer_of_an_ordered_item_edited_and_saved_again_counts_its_new_quantity_as_delivered_and_marks_the_order_executed_once_all_is_delivered()
     {
         LogIn(await NewUser());

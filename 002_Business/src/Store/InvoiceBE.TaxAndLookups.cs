@@ -428,11 +428,11 @@ namespace Business.Store
                 // With quantity collection on, a repeat scan of an item that already has a row
                 // adds one to the first such row instead of adding a new line. Orders being
                 // converted and special-offer items always get their own rows.
-                if (invoice.InvoiceProperty.IsQuantityCollect && totalQuantity > 1 && !request.IsConvertFromOrder && !selectedItem.IsSpecialOfferEnable)
+                if (invoice.InvoiceProperty.IsQuantityCollect && totalQuantity > 0 && !request.IsConvertFromOrder && !selectedItem.IsSpecialOfferEnable)
                 {
                     invoice.InvoiceItems.First(o => o.Item != null && o.Item.Id == selectedItem.Id && o.itemSpecialOfferParent == null).Quantity += 1;
 
-                    if (totalQuantity > 1)
+                    if (totalQuantity > 0)
                         continue;
                 }
 
