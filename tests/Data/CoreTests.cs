@@ -23,5 +23,11 @@ public class CoreTests
         var read = await dao.GetUserBy(user.UserName, "secret");
         Assert.Equal(user.Id, read.Id);
         Assert.Null(await dao.GetUserBy(user.UserName, "wrong"));
+
+        // Saving the user's skin name leaves the session with the user it has loaded.
+        await dao.PersistUserSkinName(read.Id, "Dark");
+        Assert.True(RepositoryBase.Session.Contains(read));
+        RepositoryBase.SessionClear();
+        Assert.Equal("Dark", (await dao.GetUserBy(user.UserName, "secret")).SkinName);
     }
 }

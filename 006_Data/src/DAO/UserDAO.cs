@@ -343,12 +343,12 @@ public class UserDAO : RepositoryBase
     }
 
     /// <summary>
-    /// Disposes the Session it was given when done, so the shared session cannot be used after this
-    /// call.
+    /// Bulk HQL update runs in its own async session, as PersistUserInterface does, so the shared
+    /// session and what it has loaded stay as they were.
     /// </summary>
     public async Task PersistUserSkinName(Guid userId, string skinName)
     {
-        using (var session = Session)
+        using (var session = await GetSessionForAsyncOperation())
         {
             await session.CreateQuery("UPDATE UserVO SET SkinName=:skinName WHERE Id=:id")
                 .SetParameter("skinName", skinName)
