@@ -165,6 +165,41 @@ public class HRBusinessTests
     }
 
     [Fact]
+    public async Task A_working_day_left_early_is_deducted_as_an_incomplete_day_and_days_worked_longer_are_not()
+    {
+        LogIn(await NewUser());
+        var (employee, _) = await EmployeeWithVacation(new DateTime(2030, 1, 1));
+        var element = new HRDictionaryVO { Code = Unique("E"), LocalName = Unique("Short day "), EntityKind = HRDictionaryVO.EntityKinds.OnceOffDeduction };
+        OnceOffCalculationSettingVO Setting(OnceOffCalculationSettingVO.Types type) =>
+            new() { Code = Unique("F"), LocalName = Unique("Short day "), Element = element, Type = type, ToMinute = 120, MathEquation = "2" };
+        var (checkOut, totalHours) = (Setting(OnceOffCalculationSettingVO.Types.IncompleteDayCheckOut), Setting(OnceOffCalculationSettingVO.Types.IncompleteDayTotalHours));
+        foreach (var entity in new AppBaseEntity[] { element, checkOut, totalHours, new OnceOffCalculationEmployeeVO { Employee = employee, OnceOffCalculationSetting = checkOut },
+            new OnceOffCalculationEmployeeVO { Employee = employee, OnceOffCalculationSetting = totalHours } })
+            await new RepositoryBase().PersistAsync(entity);
+
+        // Scheduled 8:00 to 16:00: out at 15:00, out at 17:00, in at 7:00.
+        var days = new List<(TimeSheetEmployeeLogVO Log, AttendanceEmployeeSummaryVO Summary)>();
+        foreach (var (day, logIn, logOut) in new[] { (new DateTime(2035, 3, 6), 8, 15), (new DateTime(2035, 3, 7), 8, 17), (new DateTime(2035, 3, 8), 7, 16) })
+        {
+            var timeSheet = new TimeSheetEmployeeVO { Code = Unique("T"), Employee = employee, AttendanceDate = day };
+            var log = new TimeSheetEmployeeLogVO { TimeSheetEmployee = timeSheet, LogIn = day.AddHours(logIn), LogOut = day.AddHours(logOut) };
+            await new RepositoryBase().PersistAsync(timeSheet);
+            await new RepositoryBase().PersistAsync(log);
+            days.Add((log, new AttendanceEmployeeSummaryVO { Employee = employee, Kind = AttendanceDayVO.Kinds.WorkingDay, TimeSheetEmployeeLogId = log.Id,
+                AttendanceLogInDate = day.AddHours(8), AttendanceLogOutDate = day.AddHours(16), ActualLogInDate = day.AddHours(logIn), ActualLogOutDate = day.AddHours(logOut) }));
+        }
+        await new SalaryOnceOffBE().OnceOffCalculate(days.Select(d => d.Summary).ToList(), new DateTime(2035, 3, 8));
+        RepositoryBase.SessionClear();
+        var onceOffs = new List<SalaryOnceOffVO>();
+        foreach (var (log, _) in days)
+            onceOffs.Add((await new TimeSheetEmployeeDAO().GetTimeSheetEmployeeLogBy(log.Id, false)).SalaryOnceOff);
+        // The hour short is deducted at twice its minutes; the longer days are not deducted.
+        var item = Assert.Single(onceOffs[0].SalaryOnceOffItems);
+        Assert.Equal((SalaryOnceOffVO.Kinds.OnceOffDeduction, checkOut.Id, 120m), (onceOffs[0].Kind, item.OnceOffCalculation.Id, decimal.Round(item.Amount, 2)));
+        Assert.Equal(new SalaryOnceOffVO[] { null, null }, onceOffs.Skip(1));
+    }
+
+    [Fact]
     public async Task An_attendance_day_of_three_periods_in_turn_is_saved_and_one_of_overlapping_periods_is_refused()
     {
         LogIn(await NewUser());

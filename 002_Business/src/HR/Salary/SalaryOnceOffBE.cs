@@ -219,9 +219,9 @@ namespace Business.HR.Salary
                             else if (currentAttendanceEmployee.ActualLogOut == null)
                             {
                             }                          
-                            else if (currentAttendanceEmployee.AttendanceLogOutDate != null && currentAttendanceEmployee.AttendanceLogOutDate < currentAttendanceEmployee.ActualLogOutDate)
+                            else if (currentAttendanceEmployee.AttendanceLogOutDate != null && currentAttendanceEmployee.ActualLogOutDate < currentAttendanceEmployee.AttendanceLogOutDate)
                             {
-                                minutes = (currentAttendanceEmployee.ActualLogOutDate.Value - currentAttendanceEmployee.AttendanceLogOutDate.Value).TotalMinutes;
+                                minutes = (currentAttendanceEmployee.AttendanceLogOutDate.Value - currentAttendanceEmployee.ActualLogOutDate.Value).TotalMinutes;
                                 var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.IncompleteDayCheckOut && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
                                 if (onceOffCalculationEmployee != null)
                                 {
@@ -229,9 +229,9 @@ namespace Business.HR.Salary
                                     calculationCounter = await createAutoOnceOff(currentAttendanceEmployee, onceOffCalculationEmployee, SalaryOnceOffVO.Kinds.OnceOffDeduction, toDate, minutes, calculationCounter);
                                 }
                             }
-                            else if (currentAttendanceEmployee.AttendanceLogOutDate != null && currentAttendanceEmployee.ActualHours > currentAttendanceEmployee.AttendanceHours)
+                            else if (currentAttendanceEmployee.AttendanceLogOutDate != null && currentAttendanceEmployee.ActualHours < currentAttendanceEmployee.AttendanceHours)
                             {
-                                minutes = (currentAttendanceEmployee.ActualHours.Value - currentAttendanceEmployee.AttendanceHours.Value).TotalMinutes;
+                                minutes = (currentAttendanceEmployee.AttendanceHours.Value - currentAttendanceEmployee.ActualHours.Value).TotalMinutes;
                                 var onceOffCalculationEmployee = onceOffCalculationEmployeeList.FirstOrDefault(o => o.OnceOffCalculationSetting.Type == OnceOffCalculationSettingVO.Types.IncompleteDayTotalHours && minutes > o.OnceOffCalculationSetting.FromMinute && minutes <= o.OnceOffCalculationSetting.ToMinute);
                                 if (onceOffCalculationEmployee != null)
                                 {
