@@ -193,14 +193,14 @@ public partial class PageSalaryOnceOff : PageBase
                     break;
 
                 case WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.First:
-                    var firstOnceOff = await _fdm.GetFirstSalaryOnceOff();
+                    var firstOnceOff = await _fdm.GetFirstSalaryOnceOff(SalaryOnceOff.Kind);
                     await HandleNavigation(firstOnceOff);
                     break;
 
                 case WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Prev:
                     if (SalaryOnceOff != null)
                     {
-                        var prevOnceOff = await _fdm.GetPreviousSalaryOnceOff(SalaryOnceOff.Number);
+                        var prevOnceOff = await _fdm.GetPreviousSalaryOnceOff(SalaryOnceOff.Number, SalaryOnceOff.Kind);
                         await HandleNavigation(prevOnceOff);
                     }
                     break;
@@ -208,13 +208,13 @@ public partial class PageSalaryOnceOff : PageBase
                 case WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Next:
                     if (SalaryOnceOff != null)
                     {
-                        var nextOnceOff = await _fdm.GetNextSalaryOnceOff(SalaryOnceOff.Number);
+                        var nextOnceOff = await _fdm.GetNextSalaryOnceOff(SalaryOnceOff.Number, SalaryOnceOff.Kind);
                         await HandleNavigation(nextOnceOff);
                     }
                     break;
 
                 case WebControls.Controls.ToolStrip.ToolStrip.ToolStripButtonType.Last:
-                    var lastOnceOff = await _fdm.GetLastSalaryOnceOff();
+                    var lastOnceOff = await _fdm.GetLastSalaryOnceOff(SalaryOnceOff.Kind);
                     await HandleNavigation(lastOnceOff);
                     break;
 

@@ -149,6 +149,28 @@ public class HRPagesTests : WebPageTests
     }
 
     [Fact]
+    public async Task Once_off_deduction_s_last_and_next_buttons_keep_to_deductions_where_an_allowance_has_the_next_number()
+    {
+        // Numbers are given per kind: two deductions, then an allowance with the number after them.
+        var fdm = new FDM.HR.Salaray.SalaryOnceOffFDM();
+        var number = Math.Max((await fdm.GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.OnceOffAllowance)).Number, (await fdm.GetNewSalaryOnceOff(SalaryOnceOffVO.Kinds.OnceOffDeduction)).Number);
+        var entries = new List<SalaryOnceOffVO>();
+        foreach (var (kind, offset) in new[] { (SalaryOnceOffVO.Kinds.OnceOffDeduction, 0), (SalaryOnceOffVO.Kinds.OnceOffDeduction, 1), (SalaryOnceOffVO.Kinds.OnceOffAllowance, 2) })
+        {
+            entries.Add(new SalaryOnceOffVO { Kind = kind, Number = number + offset, Code = (number + offset).ToString(), Note = Unique("Entry ") });
+            await new RepositoryBase().PersistAsync(entries[^1]);
+        }
+        var page = ctx.Render<PageSalaryOnceOff>(p => p.Add(x => x.Id, entries[0].Id.ToString()).Add(x => x.PageMode, SalaryOnceOffVO.Kinds.OnceOffDeduction.ToString()));
+        page.WaitForAssertion(() => Assert.Contains(entries[0].Note, page.Markup));
+        Task Press(string icon) => page.InvokeAsync(() => page.FindAll("button").First(b => b.InnerHtml.Contains(icon)).ClickAsync(new()));
+        await Press("fa-forward-fast");
+        page.WaitForAssertion(() => Assert.Contains(entries[1].Note, page.Markup));
+        // No deduction follows the last one: the page stays on it.
+        await Press("fa-forward-step");
+        Assert.Equal((true, false), (page.Markup.Contains(entries[1].Note), page.Markup.Contains(entries[2].Note)));
+    }
+
+    [Fact]
     public async Task Once_off_lists_of_two_kinds_open_at_once_each_make_new_entries_of_their_own_kind()
     {
         IRenderedComponent<PageSalaryOnceOffList> List(SalaryOnceOffVO.Kinds kind) => ctx.Render<PageSalaryOnceOffList>(p => p.Add(x => x.PageMode, kind.ToString()));

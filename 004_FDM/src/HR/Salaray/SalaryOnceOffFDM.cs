@@ -115,13 +115,13 @@ namespace FDM.HR.Salaray
         /// Record navigation works from the current document number; what is returned when there is
         /// no next record depends on the data component.
         /// </summary>
-        public async Task<SalaryOnceOffVO> GetNextSalaryOnceOff(int number) => await new SalaryOnceOffDAO().GetNextSalaryOnceOff(number);
+        public async Task<SalaryOnceOffVO> GetNextSalaryOnceOff(int number, SalaryOnceOffVO.Kinds kind) => await new SalaryOnceOffDAO().GetNextSalaryOnceOff(number, kind);
 
-        public async Task<SalaryOnceOffVO> GetFirstSalaryOnceOff() => await new SalaryOnceOffDAO().GetFirstSalaryOnceOff();
+        public async Task<SalaryOnceOffVO> GetFirstSalaryOnceOff(SalaryOnceOffVO.Kinds kind) => await new SalaryOnceOffDAO().GetFirstSalaryOnceOff(kind);
 
-        public async Task<SalaryOnceOffVO> GetPreviousSalaryOnceOff(int number) => await new SalaryOnceOffDAO().GetPreviousSalaryOnceOff(number);
+        public async Task<SalaryOnceOffVO> GetPreviousSalaryOnceOff(int number, SalaryOnceOffVO.Kinds kind) => await new SalaryOnceOffDAO().GetPreviousSalaryOnceOff(number, kind);
 
-        public async Task<SalaryOnceOffVO> GetLastSalaryOnceOff() => await new SalaryOnceOffDAO().GetLastSalaryOnceOff();
+        public async Task<SalaryOnceOffVO> GetLastSalaryOnceOff(SalaryOnceOffVO.Kinds kind) => await new SalaryOnceOffDAO().GetLastSalaryOnceOff(kind);
 
         public async Task<SalaryOnceOffVO> GetSalaryOnceOffBy(string str) => await new SalaryOnceOffDAO().GetSalaryOnceOffBy(str);
 

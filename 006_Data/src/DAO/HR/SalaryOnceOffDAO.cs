@@ -445,17 +445,17 @@ namespace Data.DAO.HR
 			return await Session.Query<SalaryOnceOffVO>().Where(o => o.LocalName.StartsWith(text) || o.EnglishName.StartsWith(text) || o.Code.StartsWith(text) || o.Number.ToString().StartsWith(text)).FirstOrDefaultAsync();
 		}
 
-		public async Task<SalaryOnceOffVO> GetLastSalaryOnceOff()
+		public async Task<SalaryOnceOffVO> GetLastSalaryOnceOff(SalaryOnceOffVO.Kinds kind)
 		{
-			// Gets the entry with the highest Number across all kinds. If two entries share that
-			// Number, UniqueResultAsync can fail despite SetMaxResults.
+			// Gets the entry of the kind with the highest Number; numbers are given per kind.
 			return await Session.CreateQuery(@"
 			FROM SalaryOnceOffVO as salaryOnceOff
-			WHERE salaryOnceOff.Number =
-			(	SELECt MAX (salaryOnceOff2.Number) FROM SalaryOnceOffVO as salaryOnceOff2	)
+			WHERE salaryOnceOff.Kind =:kind AND salaryOnceOff.Number =
+			(	SELECt MAX (salaryOnceOff2.Number) FROM SalaryOnceOffVO as salaryOnceOff2 WHERE salaryOnceOff2.Kind =:kind	)
 
 			")
 		   .SetMaxResults(1)
+		   .SetParameter("kind", kind)
 		   .UniqueResultAsync<SalaryOnceOffVO>();
 		}
 
@@ -463,27 +463,28 @@ namespace Data.DAO.HR
 		/// Looks up exactly number - 1. If that Number does not exist, the result is null; gaps are
 		/// not skipped.
 		/// </summary>
-		public async Task<SalaryOnceOffVO> GetPreviousSalaryOnceOff(int number)
+		public async Task<SalaryOnceOffVO> GetPreviousSalaryOnceOff(int number, SalaryOnceOffVO.Kinds kind)
 		{
 			number = number - 1;
-			return await GetSalaryOnceOffByNumber(number);
+			return await GetSalaryOnceOffByNumber(number, kind);
 
 		}
 
-		private async Task<SalaryOnceOffVO> GetSalaryOnceOffByNumber(int number)
+		private async Task<SalaryOnceOffVO> GetSalaryOnceOffByNumber(int number, SalaryOnceOffVO.Kinds kind)
 		{
-			return await Session.Query<SalaryOnceOffVO>().Where(o => o.Number == number).FirstOrDefaultAsync();
+			return await Session.Query<SalaryOnceOffVO>().Where(o => o.Number == number && o.Kind == kind).FirstOrDefaultAsync();
 		}
 
-		public async Task<SalaryOnceOffVO> GetFirstSalaryOnceOff()
+		public async Task<SalaryOnceOffVO> GetFirstSalaryOnceOff(SalaryOnceOffVO.Kinds kind)
 		{
 			return await Session.CreateQuery(@"
 			FROM SalaryOnceOffVO as salaryOnceOff
-			WHERE salaryOnceOff.Number =
-			(	SELECt MIN (salaryOnceOff2.Number) FROM SalaryOnceOffVO as salaryOnceOff2	)
+			WHERE salaryOnceOff.Kind =:kind AND salaryOnceOff.Number =
+			(	SELECt MIN (salaryOnceOff2.Number) FROM SalaryOnceOffVO as salaryOnceOff2 WHERE salaryOnceOff2.Kind =:kind	)
 
 			")
 		   .SetMaxResults(1)
+		   .SetParameter("kind", kind)
 		   .UniqueResultAsync<SalaryOnceOffVO>();
 		}
 
@@ -491,10 +492,10 @@ namespace Data.DAO.HR
 		/// Looks up exactly number + 1. If that Number does not exist, the result is null; gaps are
 		/// not skipped.
 		/// </summary>
-		public async Task<SalaryOnceOffVO> GetNextSalaryOnceOff(int number)
+		public async Task<SalaryOnceOffVO> GetNextSalaryOnceOff(int number, SalaryOnceOffVO.Kinds kind)
 		{
 			number = number + 1;
-			return await GetSalaryOnceOffByNumber(number);
+			return await GetSalaryOnceOffByNumber(number, kind);
 		}
 
 		/// <summary>
