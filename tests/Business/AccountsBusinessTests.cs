@@ -24,6 +24,32 @@ public class AccountsBusinessTests
         return property;
     }
 
+    /// <summary>Makes a default voucher property of the kind, as the settings define one, where none is.</summary>
+    static async Task EnsureDefaultVoucherProperty(VoucherVO.VoucherKinds kind)
+    {
+        if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(kind) == null)
+        {
+            var entry = await NewVoucherProperty(kind);
+            entry.IsDefault = 1;
+            await new VoucherPropertiesDAO().PersistAsync(entry);
+        }
+    }
+
+    /// <summary>Saves the cash-up setting, with the default properties of the cash-up's entry voucher as the
+    /// settings define them, and gathers a new cash-up of the cashier on it.</summary>
+    static async Task<(CashUpBE, CashUpVO)> CashUpFor(global::Data.UserVO cashier, CashUpPropertyVO property)
+    {
+        await new global::Data.DAO.Accounts.Cashup.CashUpPropertyDAO().PersistAsync(property);
+        await EnsureDefaultVoucherProperty(VoucherVO.VoucherKinds.EntryVoucherCashUp);
+        global::Data.DAO.RepositoryBase.SessionClear();
+
+        var be = new CashUpBE();
+        var cashUp = await be.GetNewCashUp(property);
+        cashUp.Cashier = cashier;
+        await be.CashUpFor(cashUp);
+        return (be, cashUp);
+    }
+
     /// <summary>A new voucher of the kind with its lines: positive amounts debit, negative ones credit.</summary>
     internal static async Task<VoucherVO> NewVoucher(VoucherVO.VoucherKinds kind, params (AccountVO Account, decimal Amount)[] lines)
     {
@@ -160,12 +186,7 @@ public class AccountsBusinessTests
     {
         LogIn(await NewUser());
         // The default properties of the allocation's entry voucher, as the settings define them.
-        if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucher) == null)
-        {
-            var entry = await NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucher);
-            entry.IsDefault = 1;
-            await new VoucherPropertiesDAO().PersistAsync(entry);
-        }
+        await EnsureDefaultVoucherProperty(VoucherVO.VoucherKinds.EntryVoucher);
         var (rent, siteA, siteB) = (await NewAccount("Rent"), await NewAccount("Site A"), await NewAccount("Site B"));
         var be = new AccountAllocationBE();
         async Task<AccountAllocationVO> Allocation(decimal first, decimal second)
@@ -273,20 +294,7 @@ public class AccountsBusinessTests
         var property = new CashUpPropertyVO { Code = Unique("CU"), LocalName = Unique("Cash-up "), IdNumber = Random.Shared.Next(1000, int.MaxValue),
             AccountCash = await NewAccount("Drawer"), AccountShortage = await NewAccount("Shortage"), AccountSurplus = await NewAccount("Surplus"), ShowSaleReturn = true,
             ShowReceiptVouchers = true, AccountReceiptCashBox = await NewAccount("Receipts") };
-        await new global::Data.DAO.Accounts.Cashup.CashUpPropertyDAO().PersistAsync(property);
-        // The default properties of the cash-up's entry voucher, as the settings define them.
-        if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucherCashUp) == null)
-        {
-            var entry = await NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucherCashUp);
-            entry.IsDefault = 1;
-            await new VoucherPropertiesDAO().PersistAsync(entry);
-        }
-        global::Data.DAO.RepositoryBase.SessionClear();
-
-        var be = new CashUpBE();
-        var cashUp = await be.GetNewCashUp(property);
-        cashUp.Cashier = cashier;
-        await be.CashUpFor(cashUp);
+        var (be, cashUp) = await CashUpFor(cashier, property);
         Assert.Equal(new[] { sale.Id }, cashUp.Invoices.Select(o => o.Id));
         Assert.Equal(new[] { saleReturn.Id }, cashUp.ReturnSaleInvoices.Select(o => o.Id));
         Assert.Equal(new[] { receipt.Id }, cashUp.Vouchers.Select(o => o.Id));
@@ -337,19 +345,7 @@ public class AccountsBusinessTests
         await new VoucherPropertiesDAO().PersistAsync(cashier);
         var property = new CashUpPropertyVO { Code = Unique("CU"), LocalName = Unique("Cash-up "), IdNumber = Random.Shared.Next(1000, int.MaxValue),
             AccountCash = await NewAccount("Drawer"), AutoManufacturing = global::Data.VO.Commons.CommonVO.ToggleOption.YES };
-        await new global::Data.DAO.Accounts.Cashup.CashUpPropertyDAO().PersistAsync(property);
-        if (await new VoucherPropertiesDAO().GetVoucherPropertyDefault(VoucherVO.VoucherKinds.EntryVoucherCashUp) == null)
-        {
-            var entry = await NewVoucherProperty(VoucherVO.VoucherKinds.EntryVoucherCashUp);
-            entry.IsDefault = 1;
-            await new VoucherPropertiesDAO().PersistAsync(entry);
-        }
-        global::Data.DAO.RepositoryBase.SessionClear();
-
-        var be = new CashUpBE();
-        var cashUp = await be.GetNewCashUp(property);
-        cashUp.Cashier = cashier;
-        await be.CashUpFor(cashUp);
+        var (be, cashUp) = await CashUpFor(cashier, property);
         cashUp.AmountReceived = cashUp.CashNetTotal;
         var error = await Assert.ThrowsAsync<BEException>(() => be.Persist(cashUp, false));
 
