@@ -268,20 +268,20 @@ public class StoreBusinessTests
         Assert.Equal(4m, (await new OrderDAO().GetOrderById(order.Id)).OrderItems.Single().QuantityDelivered);
         global::Data.DAO.RepositoryBase.SessionClear();
 
-        // The transfer is read again on the session and its row changed from 4 to 6.
-        transfer = await new global::Data.DAO.Store.StockTransfer.StockTransferDAO().GetById(transfer.Id);
-        transfer.TransferItems.Single().Quantity = 6;
-        await new StockTransferBE().Persist(transfer);
-        global::Data.DAO.RepositoryBase.SessionClear();
-
+        // The transfer is read again on the session, its row given a new quantity and saved.
+        async Task Resave(decimal quantity)
+        {
+            var saved = await new global::Data.DAO.Store.StockTransfer.StockTransferDAO().GetById(transfer.Id);
+            saved.TransferItems.Single().Quantity = quantity;
+            await new StockTransferBE().Persist(saved);
+            global::Data.DAO.RepositoryBase.SessionClear();
+        }
+        await Resave(6);
         Assert.Equal(6m, (await new OrderDAO().GetOrderById(order.Id)).OrderItems.Single().QuantityDelivered);
         global::Data.DAO.RepositoryBase.SessionClear();
 
         // Delivering all ten marks the order executed.
-        transfer = await new global::Data.DAO.Store.StockTransfer.StockTransferDAO().GetById(transfer.Id);
-        transfer.TransferItems.Single().Quantity = 10;
-        await new StockTransferBE().Persist(transfer);
-        global::Data.DAO.RepositoryBase.SessionClear();
+        await Resave(10);
         var done = await new OrderDAO().GetOrderById(order.Id);
         Assert.Equal((10m, OrderVO.Statuses.Executed), (done.OrderItems.Single().QuantityDelivered, done.Status));
     }
